@@ -1,0 +1,10 @@
+/// <summary>
+/// None is 0, so an unassigned field reads as None.
+/// </summary>
+public enum AnimalRoomType
+{
+	None,
+	Henhouse,
+	Kennel,
+	Pigsty
+}

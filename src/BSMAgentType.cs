@@ -1,0 +1,7 @@
+/// <summary>
+/// CityEnemy is the only member, so it is also the default.
+/// </summary>
+public enum BSMAgentType
+{
+	CityEnemy
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Base is 0, so an unassigned field reads as Base.
+/// </summary>
+public enum BastionItemEditorType
+{
+	Base,
+	Dependent,
+	Broken
+}

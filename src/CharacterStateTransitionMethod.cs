@@ -1,0 +1,11 @@
+public enum CharacterStateTransitionMethod
+{
+	/// <summary>
+	/// None is zero, so a default-initialised field asks for no transition.
+	/// </summary>
+	None,
+	AddNew,
+	BackToPrevious,
+	UnrollStack,
+	SwapTop
+}

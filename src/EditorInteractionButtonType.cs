@@ -1,0 +1,8 @@
+public enum EditorInteractionButtonType
+{
+	/// <summary>
+	/// Icon is zero and so is the default button type.
+	/// </summary>
+	Icon,
+	Text
+}

@@ -1,0 +1,370 @@
+using System.Collections;
+using System.Runtime.InteropServices;
+using UnityEngine;
+
+[ExecuteInEditMode]
+[RequireComponent(typeof(MeshFilter))]
+public class EnemyFOV : MonoBehaviour
+{
+	/// <summary>
+	/// Sequential layout keeps two floats, 8 bytes, matching the ComputeBuffer stride.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential)]
+	public struct AngleDistanceBuffer
+	{
+		public float Angle;
+
+		public float Distance;
+	}
+
+	public const int AngleDistanceBufferSize = 8;
+
+	[Range(1f, 360f)]
+	public float ViewAngle = 55f;
+
+	[Range(0.02f, 4f)]
+	public float Resolution = 1f;
+
+	public LayerMask ObstacleMask;
+
+	public float RayCastUpdateDelay = 0.015f;
+
+	private float _previousRayCastUpdateDelay = float.MinValue;
+
+	private Vector3 _angleInfo = default(Vector3);
+
+	private LayerMask _obstacleMaskWithoutPlayer;
+
+	private RaycastHit[] _hits = new RaycastHit[50];
+
+	[HideInInspector]
+	public int PlayerLayer;
+
+	private MeshRenderer _meshR;
+
+	private ComputeBuffer _angleDistanceBuffer;
+
+	private AngleDistanceBuffer[] _angleDistanceBufferArray;
+
+	private MaterialPropertyBlock _propertyBlock;
+
+	private WaitForSeconds _rayCastUpdateDelayWait;
+
+	private Coroutine _updateFOVCoroutine;
+
+	private int _previousPointCount;
+
+	private float _editorLastUpdateTime;
+
+	private Vector3[] _cachedDirections;
+
+	private bool _dataNeedsRecaching;
+
+	private float _previousViewAngle;
+
+	private float _previousGlobalRotationStep;
+
+	private Vector3 _defaultScale;
+
+	private Color _firstColor;
+
+	private Color _secondColor;
+
+	private float _lastMultipler = 1f;
+
+	public static Color FovNormalColor = new Color(0.01054281f, 0.2867647f, 0.1953257f);
+
+	public static Color FovAlertedColor = new Color(0.4485294f, 0.4066788f, 0.06925821f);
+
+	public static Color FovDetectedColor = new Color(0.5367647f, 0.05130834f, 0.05130834f);
+
+	public static Color FovStunColor = new Color(0.5f, 0.5f, 0.5f);
+
+	public bool PlayerIsVisible { get; private set; }
+
+	public float CurrentSecondColorDistance { get; private set; }
+
+	/// <summary>
+	/// One point per 1/Resolution degrees plus the end point, at least 3. ViewAngle 55 at
+	/// Resolution 1 gives 56 points.
+	/// </summary>
+	public int GetPointCount()
+	{
+		int num = Mathf.RoundToInt(ViewAngle * Resolution) + 1;
+		if (num < 3)
+		{
+			num = 3;
+		}
+		return num;
+	}
+
+	private void Awake()
+	{
+		_defaultScale = base.transform.localScale;
+	}
+
+	/// <summary>
+	/// The old GPU buffer is released before replacement; the colours are reapplied because a fresh
+	/// property block drops them.
+	/// </summary>
+	private void RecreateArrays(int pointCount)
+	{
+		if (_angleDistanceBuffer != null)
+		{
+			_angleDistanceBuffer.Release();
+		}
+		if (pointCount > 0)
+		{
+			_propertyBlock = new MaterialPropertyBlock();
+			_angleDistanceBuffer = new ComputeBuffer(pointCount, 8);
+			_cachedDirections = new Vector3[pointCount];
+			_angleDistanceBufferArray = new AngleDistanceBuffer[pointCount];
+			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
+			_propertyBlock.SetBuffer("_AngleDistanceBuffer", _angleDistanceBuffer);
+			_propertyBlock.SetFloat("_AngleDistanceBufferSize", pointCount);
+			_meshR.SetPropertyBlock(_propertyBlock);
+			_dataNeedsRecaching = true;
+			SetFirstColor(_firstColor);
+			SetSecondColor(_secondColor);
+		}
+		else
+		{
+			_angleDistanceBuffer = null;
+		}
+	}
+
+	/// <summary>
+	/// Scales only x and z from the Awake-time scale, leaving current y; identical multipliers skip
+	/// the write.
+	/// </summary>
+	public void ChangeConeScale(float multipler)
+	{
+		if (Mathf.Abs(_lastMultipler - multipler) > float.Epsilon)
+		{
+			base.transform.localScale = new Vector3(_defaultScale.x * multipler, base.transform.localScale.y, _defaultScale.z * multipler);
+			_lastMultipler = multipler;
+		}
+	}
+
+	private IEnumerator UpdateFOV()
+	{
+		// The wait object is built once when the coroutine starts, so later RayCastUpdateDelay
+		// edits take effect only after a restart.
+		if (RayCastUpdateDelay != _previousRayCastUpdateDelay)
+		{
+			_rayCastUpdateDelayWait = new WaitForSeconds(RayCastUpdateDelay);
+		}
+		while (true)
+		{
+			DrawFieldOfView();
+			yield return _rayCastUpdateDelayWait;
+		}
+	}
+
+	/// <summary>
+	/// Arrays are rebuilt before the coroutine so the first draw has buffers; a running coroutine
+	/// is stopped first to avoid two loops.
+	/// </summary>
+	private void OnEnable()
+	{
+		_meshR = GetComponent<MeshRenderer>();
+		int pointCount = GetPointCount();
+		_previousPointCount = pointCount;
+		RecreateArrays(pointCount);
+		if (Application.isPlaying)
+		{
+			if (_updateFOVCoroutine != null)
+			{
+				StopCoroutine(_updateFOVCoroutine);
+				_updateFOVCoroutine = null;
+			}
+			_updateFOVCoroutine = StartCoroutine(UpdateFOV());
+		}
+	}
+
+	private void OnDisable()
+	{
+		if (_angleDistanceBuffer != null)
+		{
+			_angleDistanceBuffer.Release();
+		}
+		if (_updateFOVCoroutine != null)
+		{
+			StopCoroutine(_updateFOVCoroutine);
+			_updateFOVCoroutine = null;
+		}
+	}
+
+	private void UpdateEditor()
+	{
+		_propertyBlock.SetColor("_FirstColor", _meshR.sharedMaterial.GetColor("_FirstColor"));
+		_propertyBlock.SetColor("_SecondColor", _meshR.sharedMaterial.GetColor("_SecondColor"));
+		if (Time.realtimeSinceStartup > _editorLastUpdateTime + RayCastUpdateDelay)
+		{
+			_editorLastUpdateTime = Time.realtimeSinceStartup;
+			DrawFieldOfView();
+		}
+	}
+
+	private void OnValidate()
+	{
+		if (ViewAngle < 1f)
+		{
+			ViewAngle = 1f;
+		}
+		if (ViewAngle > 360f)
+		{
+			ViewAngle = 360f;
+		}
+		if (Resolution < 0.02f)
+		{
+			Resolution = 0.02f;
+		}
+		else if (Resolution > 4f)
+		{
+			Resolution = 4f;
+		}
+		if (RayCastUpdateDelay < 0f)
+		{
+			RayCastUpdateDelay = 0f;
+		}
+		// Obstacle mask minus the player layer, used to measure how far the cone reaches past the
+		// player. Rebuilt only in OnValidate.
+		_obstacleMaskWithoutPlayer = (LayerMask)(ObstacleMask.value & ~(1 << PlayerLayer));
+	}
+
+	public void SetFirstColor(Color color)
+	{
+		_propertyBlock.SetColor("_FirstColor", color);
+		_firstColor = color;
+	}
+
+	public void SetSecondColor(Color color)
+	{
+		_propertyBlock.SetColor("_SecondColor", color);
+		_secondColor = color;
+	}
+
+	/// <summary>
+	/// Clamped to 0-1 and also stored so callers can read it back.
+	/// </summary>
+	public void SetSecondColorDistance(float distance)
+	{
+		if (distance < 0f)
+		{
+			distance = 0f;
+		}
+		else if (distance > 1f)
+		{
+			distance = 1f;
+		}
+		CurrentSecondColorDistance = distance;
+		_propertyBlock.SetFloat("_SecondColorDistance", distance);
+	}
+
+	/// <summary>
+	/// Rebuilds on point-count change or lost buffer, recomputes directions only when angle or
+	/// quantised rotation changes, then casts every ray each call.
+	/// </summary>
+	private void DrawFieldOfView()
+	{
+		float y = base.transform.rotation.eulerAngles.y;
+		int pointCount = GetPointCount();
+		if (_previousPointCount != pointCount || _angleDistanceBuffer == null)
+		{
+			_previousPointCount = pointCount;
+			RecreateArrays(pointCount);
+		}
+		if (_previousViewAngle != ViewAngle)
+		{
+			_previousViewAngle = ViewAngle;
+			_dataNeedsRecaching = true;
+		}
+		// Angular step between rays; 55 degrees over 56 points gives 1 degree.
+		float num = ViewAngle / (float)(pointCount - 1);
+		// Start angle snapped to whole steps (truncated toward zero) so small yaw changes skip
+		// recomputation; yaw 90, angle 55, step 1 gives 62.
+		float num2 = (int)((y - ViewAngle * 0.5f) / num) * num;
+		if (_previousGlobalRotationStep != num2)
+		{
+			_previousGlobalRotationStep = num2;
+			_dataNeedsRecaching = true;
+		}
+		if (_dataNeedsRecaching)
+		{
+			_dataNeedsRecaching = false;
+			for (int i = 0; i < pointCount; i++)
+			{
+				float num3 = num * (float)i;
+				num3 += num2;
+				// Wraps into 0-360 for the shader and for DirFromAngle.
+				if (num3 >= 360f)
+				{
+					num3 %= 360f;
+				}
+				if (num3 < 0f)
+				{
+					num3 += 360f;
+				}
+				_cachedDirections[i] = DirFromAngle(num3);
+				_angleDistanceBufferArray[i].Angle = num3;
+			}
+			_angleInfo.x = _angleDistanceBufferArray[0].Angle;
+			_angleInfo.y = _angleDistanceBufferArray[pointCount - 1].Angle;
+			_angleInfo.z = num;
+		}
+		Vector3 lossyScale = base.transform.lossyScale;
+		// Ray length is half the larger of x and z world scale, the cone mesh radius.
+		float num4 = Mathf.Max(lossyScale.z, lossyScale.x) * 0.5f;
+		if (_angleDistanceBuffer != null)
+		{
+			PlayerIsVisible = false;
+			for (int j = 0; j < pointCount; j++)
+			{
+				float num5 = ViewCast(j, num4, out var playerIsVisible);
+				if (playerIsVisible)
+				{
+					PlayerIsVisible = true;
+				}
+				// Stored as a fraction of the radius, 1 meaning unobstructed.
+				_angleDistanceBufferArray[j].Distance = num5 / num4;
+			}
+			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
+			_propertyBlock.SetVector("_AngleInfo", _angleInfo);
+			_meshR.SetPropertyBlock(_propertyBlock);
+		}
+	}
+
+	/// <summary>
+	/// The first cast includes triggers so the player is detected; on a player hit a second cast
+	/// without the player layer lets the cone pass through the player to the next obstacle.
+	/// </summary>
+	private float ViewCast(int pointIndex, float viewRadius, out bool playerIsVisible)
+	{
+		playerIsVisible = false;
+		RaycastHit hitInfo;
+		Vector3 position = base.transform.position;
+		if (Physics.Raycast(position, _cachedDirections[pointIndex], out hitInfo, viewRadius, ObstacleMask, QueryTriggerInteraction.Collide))
+		{
+			if (hitInfo.collider.gameObject.layer == PlayerLayer)
+			{
+				playerIsVisible = true;
+				if (Physics.Raycast(position, _cachedDirections[pointIndex], out hitInfo, viewRadius, _obstacleMaskWithoutPlayer))
+				{
+					return hitInfo.distance;
+				}
+				return viewRadius;
+			}
+			return hitInfo.distance;
+		}
+		return viewRadius;
+	}
+
+	/// <summary>
+	/// Yaw in degrees to an XZ unit vector: 0 is +Z, 90 is +X.
+	/// </summary>
+	public Vector3 DirFromAngle(float angleInDegrees)
+	{
+		return new Vector3(Mathf.Sin(angleInDegrees * ((float)System.Math.PI / 180f)), 0f, Mathf.Cos(angleInDegrees * ((float)System.Math.PI / 180f)));
+	}
+}

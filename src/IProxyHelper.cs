@@ -1,0 +1,7 @@
+public interface IProxyHelper
+{
+	/// <summary>
+	/// This is a single query deciding whether battle music should increase.
+	/// </summary>
+	bool ShouldIncreaseBattleMusic();
+}

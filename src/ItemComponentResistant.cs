@@ -1,0 +1,16 @@
+using Bewildered.SmartLibrary;
+
+/// <summary>
+/// A marker trait that carries no data.
+/// </summary>
+public class ItemComponentResistant : ItemComponentBase
+{
+	public ItemComponentResistant(ItemComponentType type)
+		: base(type)
+	{
+	}
+
+	public ItemComponentResistant()
+	{
+	}
+}

@@ -1,0 +1,24 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Sorts by RotTime ascending, with the lowest value first.
+/// </summary>
+public class ItemRotTimeComparer : IComparer<Item>
+{
+
+    public int Compare(Item x, Item y)
+    {
+        if (x.RotTime > y.RotTime)
+        {
+            return 1;
+        }
+        else if (x.RotTime < y.RotTime)
+        {
+            return -1;
+        }
+        else
+        {
+            return 0;
+        }
+    }
+}

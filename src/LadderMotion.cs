@@ -1,0 +1,10 @@
+public enum LadderMotion
+{
+	/// <summary>
+	/// NotClimbing is zero, the value of a fresh field.
+	/// </summary>
+	NotClimbing,
+	ClimbingUp,
+	IdleOnTheLadder,
+	ClimbingDown
+}

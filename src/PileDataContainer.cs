@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Holds pile editor data and keeps the random item boundaries in sync with the item database.
+/// </summary>
+public class PileDataContainer : MonoBehaviour
+{
+	public int Id;
+
+	public int ModelId;
+
+	public string PrefabName;
+
+	public Sprite EditorIcon;
+
+	public List<RandomValue> RandomizeBoundaries = new List<RandomValue>();
+
+	public void Start()
+	{
+		StaticTagFinder.ItemDatabase.OnItemRemoved += RemoveEditorItems;
+	}
+
+	private void OnDestroy()
+	{
+		StaticTagFinder.ItemDatabase.OnItemRemoved -= RemoveEditorItems;
+	}
+
+	private void RemoveEditorItems(int id)
+	{
+		// Iterates backwards so removals do not shift entries not yet checked; every matching id
+		// is removed.
+		for (int num = RandomizeBoundaries.Count - 1; num >= 0; num--)
+		{
+			if (RandomizeBoundaries[num].Id == id)
+			{
+				RandomizeBoundaries.Remove(RandomizeBoundaries[num]);
+			}
+		}
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Pool of hit clips for player weapons on heavy armor.
+/// </summary>
+[Serializable]
+public class PlayerWeaponIntoMobHeavyArmorTypeSoundsClips
+{
+    [SerializeField] public AudioClip[] Clips;
+}

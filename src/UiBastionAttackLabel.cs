@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no fields or behaviour.
+/// </summary>
+public class UiBastionAttackLabel : MonoBehaviour
+{
+
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to UiTodoElement; it exists as a separate component type.
+/// </summary>
+public class UiTodoQuestElement : UiTodoElement
+{
+
+}

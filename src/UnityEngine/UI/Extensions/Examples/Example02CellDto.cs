@@ -1,0 +1,10 @@
+namespace UnityEngine.UI.Extensions.Examples
+{
+    /// <summary>
+    /// Data item for one cell in Example02ScrollView.
+    /// </summary>
+    public class Example02CellDto
+    {
+        public string Message;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace UnityEngine.UI.Extensions.Examples
+{
+    /// <summary>
+    /// One instance is shared by the cells. It holds the press callback and the selected index.
+    /// </summary>
+    public class Example03ScrollViewContext
+    {
+        public Action<Example03ScrollViewCell> OnPressedCell;
+        public int SelectedIndex;
+    }
+}
