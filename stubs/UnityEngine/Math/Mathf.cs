@@ -48,6 +48,8 @@ namespace UnityEngine
 
 		public static float Ceil(float f) => (float)Math.Ceiling(f);
 
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+
 		/// <summary>Nearest integer; halves go to the even neighbour (2.5 gives 2, 3.5 gives 4).</summary>
 		public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
 
@@ -82,7 +84,7 @@ namespace UnityEngine
 		/// </summary>
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
-			float deltaTime = FrameDeltaTime();
+			float deltaTime = Time.deltaTime;
 			if (deltaTime <= 0f)
 			{
 				return current;
@@ -106,35 +108,6 @@ namespace UnityEngine
 				currentVelocity = 0f;
 			}
 			return result;
-		}
-
-		private static Func<float> _frameDeltaTime;
-
-		/// <summary>
-		/// The frame time from the engine clock (UnityEngine.Time.deltaTime), looked up once by name so
-		/// that these maths types do not depend on the player loop's types.
-		/// </summary>
-		private static float FrameDeltaTime()
-		{
-			if (_frameDeltaTime == null)
-			{
-				Type time = typeof(Mathf).Assembly.GetType("UnityEngine.Time");
-				System.Reflection.PropertyInfo p = time?.GetProperty("deltaTime", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static);
-				System.Reflection.FieldInfo f = p == null ? time?.GetField("deltaTime", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static) : null;
-				if (p != null)
-				{
-					_frameDeltaTime = (Func<float>)Delegate.CreateDelegate(typeof(Func<float>), p.GetGetMethod());
-				}
-				else if (f != null)
-				{
-					_frameDeltaTime = () => (float)f.GetValue(null);
-				}
-				else
-				{
-					throw new InvalidOperationException("UnityEngine.Time.deltaTime is not available.");
-				}
-			}
-			return _frameDeltaTime();
 		}
 
 		/// <summary>

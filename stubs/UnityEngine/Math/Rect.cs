@@ -53,6 +53,11 @@ namespace UnityEngine
 			set { _height = value; }
 		}
 
+		public float xMin => _x;
+		public float yMin => _y;
+		public float xMax => _x + _width;
+		public float yMax => _y + _height;
+
 		public Vector2 size
 		{
 			get { return new Vector2(_width, _height); }

@@ -1,0 +1,69 @@
+// The start's device: finds objects by path and hands clicks, typing and key presses to the
+// engine stand-in as a player's mouse and keyboard would.
+using System;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+
+namespace Start
+{
+    public static class Device
+    {
+        /// <summary>Finds a live object by its path ("Canvas/Menu/NewGame"), the last parts matching, active ones first.</summary>
+        public static GameObject FindObject(string path)
+        {
+            string[] parts = path.Trim().Trim('/').Split('/');
+            GameObject[] all = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>()
+                .Where(g => g.scene.IsValid() && Matches(g.transform, parts)).ToArray();
+            GameObject found = all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault();
+            if (found == null) throw new ArgumentException("no object at '" + path + "'");
+            return found;
+        }
+
+        static bool Matches(Transform t, string[] parts)
+        {
+            for (int i = parts.Length - 1; i >= 0; i--, t = t.parent)
+                if (t == null || t.name != parts[i]) return false;
+            return true;
+        }
+
+        /// <summary>"a/b c d" gives the path "a/b" and the text "c d"; a path with spaces is quoted: "a b/c" text.</summary>
+        public static void SplitPathAndText(string rest, out string path, out string text)
+        {
+            rest = rest.Trim();
+            if (rest.StartsWith("\""))
+            {
+                int end = rest.IndexOf('"', 1);
+                path = rest.Substring(1, end - 1);
+                text = rest.Substring(end + 1).Trim();
+                return;
+            }
+            int space = rest.IndexOf(' ');
+            path = space < 0 ? rest : rest.Substring(0, space);
+            text = space < 0 ? "" : rest.Substring(space + 1);
+        }
+
+        public static void Click(GameObject go)
+        {
+            throw new NotSupportedException("clicks need the UI stand-in");
+        }
+
+        public static void Type(GameObject go, string text)
+        {
+            throw new NotSupportedException("typing needs the UI stand-in");
+        }
+
+        public static string Describe(GameObject go)
+        {
+            var sb = new StringBuilder();
+            sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)").AppendLine();
+            foreach (Component c in go.GetComponents<Component>())
+                sb.Append("  ").Append(c.GetType().Name).AppendLine(c is Behaviour b && !b.enabled ? " (disabled)" : "");
+            foreach (Transform child in go.transform)
+                sb.Append("  child: ").Append(child.name).AppendLine(child.gameObject.activeSelf ? "" : " (inactive)");
+            return sb.ToString();
+        }
+
+        static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
+    }
+}
