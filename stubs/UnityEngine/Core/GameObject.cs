@@ -317,10 +317,8 @@ namespace UnityEngine
             Type filter = Type.GetType("UnityEngine.MeshFilter"), renderer = Type.GetType("UnityEngine.MeshRenderer");
             if (filter != null) g.AddComponent(filter);
             if (renderer != null) g.AddComponent(renderer);
-            string colliderName = type == PrimitiveType.Sphere ? "SphereCollider" : type == PrimitiveType.Capsule ? "CapsuleCollider"
-                : type == PrimitiveType.Plane || type == PrimitiveType.Quad ? "MeshCollider" : "BoxCollider";
-            Type collider = Type.GetType("UnityEngine." + colliderName);
-            if (collider != null) g.AddComponent(collider);
+            g.AddComponent(type == PrimitiveType.Sphere ? typeof(SphereCollider) : type == PrimitiveType.Capsule || type == PrimitiveType.Cylinder ? typeof(CapsuleCollider)
+                : type == PrimitiveType.Plane || type == PrimitiveType.Quad ? typeof(MeshCollider) : typeof(BoxCollider));
             return g;
         }
 
