@@ -1,0 +1,329 @@
+// Stand-in for the engine's pointer and keyboard device on the UI: the host's "click", "type" and
+// "show" lines arrive here. A click goes through ExecuteEvents as the engine's input module would send
+// a real mouse click; typing selects an input field, types the text and submits it; Describe prints
+// the state of the UI components under an object. The pointer data it keeps is what the input
+// modules report (GetLastPointerEventData, IsPointerOverGameObject) and what RaycastAll returns.
+using System;
+using System.Collections.Generic;
+using System.Text;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public static partial class UiDevice
+    {
+        /// <summary>Two clicks on the same object closer than this (unscaled seconds) make a double click.</summary>
+        const float k_DoubleClickTime = 0.3f;
+
+        static readonly Dictionary<int, PointerEventData> s_Pointers = new Dictionary<int, PointerEventData>();
+        static GameObject s_LastPress;
+        static float s_LastClickTime = float.NegativeInfinity;
+        static int s_LastClickCount;
+
+        /// <summary>The component kinds that Type can type into, in order: the first one found on the object wins.</summary>
+        static readonly List<KeyValuePair<Type, Func<Component, string, bool>>> s_Typers = new List<KeyValuePair<Type, Func<Component, string, bool>>>();
+
+        /// <summary>The component kinds that Describe reports, each with its one-line state.</summary>
+        static readonly List<KeyValuePair<Type, Func<Component, string>>> s_Describers = new List<KeyValuePair<Type, Func<Component, string>>>();
+
+        static UiDevice()
+        {
+            EngineHost.AddResetAction(Reset);
+            AddUiKinds();
+            AddTextMeshProKinds();
+        }
+
+        /// <summary>Registers a component kind that Type can type into. <paramref name="type"/> types the
+        /// text into the component (select, type, submit) and says whether it took it.</summary>
+        public static void AddTyper<T>(Func<T, string, bool> type) where T : Component
+        {
+            s_Typers.Add(new KeyValuePair<Type, Func<Component, string, bool>>(typeof(T), (c, s) => type((T)c, s)));
+        }
+
+        /// <summary>Registers a component kind that Describe reports with a one-line state.</summary>
+        public static void AddDescriber<T>(Func<T, string> describe) where T : Component
+        {
+            s_Describers.Add(new KeyValuePair<Type, Func<Component, string>>(typeof(T), c => describe((T)c)));
+        }
+
+        /// <summary>The TextMeshPro stand-in's kinds (implemented beside it, if present).</summary>
+        static partial void AddTextMeshProKinds();
+
+        static void Reset()
+        {
+            s_Pointers.Clear();
+            s_LastPress = null;
+            s_LastClickTime = float.NegativeInfinity;
+            s_LastClickCount = 0;
+        }
+
+        // ---- the pointer, as the event system and input modules see it ----
+
+        internal static PointerEventData GetPointerData(int pointerId)
+        {
+            PointerEventData data;
+            return s_Pointers.TryGetValue(pointerId, out data) ? data : null;
+        }
+
+        internal static bool IsPointerOver(int pointerId)
+        {
+            PointerEventData data = GetPointerData(pointerId);
+            return data != null && data.pointerEnter != null;
+        }
+
+        /// <summary>The objects under the device's pointer, topmost first: the object the pointer is on,
+        /// then those above it in the hierarchy that hold a raycast target graphic.</summary>
+        internal static void Raycast(PointerEventData eventData, List<RaycastResult> results)
+        {
+            PointerEventData data = GetPointerData(PointerInputModule.kMouseLeftId);
+            GameObject over = data != null ? data.pointerEnter : null;
+            if (over == null) return;
+            int index = 0;
+            for (Transform t = over.transform; t != null; t = t.parent)
+            {
+                if (t.gameObject != over)
+                {
+                    bool target = false;
+                    foreach (Graphic g in t.GetComponents<Graphic>())
+                        if (g.isActiveAndEnabled && g.raycastTarget) target = true;
+                    if (!target) continue;
+                }
+                results.Add(new RaycastResult
+                {
+                    gameObject = t.gameObject,
+                    module = t.GetComponentInParent<BaseRaycaster>(),
+                    index = index++,
+                    screenPosition = data.position
+                });
+            }
+        }
+
+        /// <summary>The engine's pointer move: exit to the objects left (up to the common ancestor),
+        /// enter to the objects reached, keeping the pointer's hovered list.</summary>
+        internal static void MovePointer(PointerEventData data, GameObject newEnterTarget)
+        {
+            if (newEnterTarget == null || data.pointerEnter == null)
+            {
+                foreach (GameObject h in data.hovered.ToArray())
+                    ExecuteEvents.Execute(h, data, ExecuteEvents.pointerExitHandler);
+                data.hovered.Clear();
+                if (newEnterTarget == null)
+                {
+                    data.pointerEnter = null;
+                    return;
+                }
+            }
+            if (data.pointerEnter == newEnterTarget) return;
+
+            GameObject commonRoot = null;
+            if (data.pointerEnter != null)
+                for (Transform t = newEnterTarget.transform; t != null && commonRoot == null; t = t.parent)
+                    if (data.pointerEnter.transform == t || data.pointerEnter.transform.IsChildOf(t)) commonRoot = t.gameObject;
+
+            if (data.pointerEnter != null)
+            {
+                for (Transform t = data.pointerEnter.transform; t != null; t = t.parent)
+                {
+                    if (commonRoot != null && commonRoot.transform == t) break;
+                    ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerExitHandler);
+                    data.hovered.Remove(t.gameObject);
+                }
+            }
+
+            data.pointerEnter = newEnterTarget;
+            for (Transform t = newEnterTarget.transform; t != null && t.gameObject != commonRoot; t = t.parent)
+            {
+                ExecuteEvents.Execute(t.gameObject, data, ExecuteEvents.pointerEnterHandler);
+                data.hovered.Add(t.gameObject);
+            }
+        }
+
+        // ---- click ----
+
+        /// <summary>Why a click on <paramref name="go"/> would not reach it, or null when it would.</summary>
+        public static string WhyNotClickable(GameObject go)
+        {
+            if (go == null) return "no such object";
+            if (!go.activeInHierarchy) return "'" + go.name + "' is not active";
+            if (!CanvasGroup.GroupsAllow(go.transform, true)) return "a CanvasGroup above '" + go.name + "' does not block raycasts";
+            return null;
+        }
+
+        /// <summary>A left mouse click on <paramref name="go"/>, as the engine's input module sends it:
+        /// pointer enter, down (to the first handler up the hierarchy; a selectable there takes the
+        /// selection, otherwise the selection is cleared), up, click (when press and release found the
+        /// same handler), then the pointer leaves. Returns false when nothing handled the press or click,
+        /// or when the object cannot be clicked (inactive, or under a CanvasGroup that lets raycasts through).</summary>
+        public static bool Click(GameObject go) { return Click(go, PointerEventData.InputButton.Left); }
+
+        /// <summary>A click with the given button (the right and middle buttons have their own pointer ids).</summary>
+        public static bool Click(GameObject go, PointerEventData.InputButton button)
+        {
+            string why = WhyNotClickable(go);
+            if (why != null)
+            {
+                Debug.LogWarning("Click: " + why);
+                return false;
+            }
+            EventSystem es = EventSystem.current;
+            int id = button == PointerEventData.InputButton.Left ? PointerInputModule.kMouseLeftId
+                : button == PointerEventData.InputButton.Right ? PointerInputModule.kMouseRightId : PointerInputModule.kMouseMiddleId;
+            PointerEventData data = new PointerEventData(es) { pointerId = id, button = button, position = ScreenPoint(go) };
+            s_Pointers[id] = data;
+            // The mouse ids share one pointer position: what the left pointer is over is what the screen shows under the mouse.
+            if (id != PointerInputModule.kMouseLeftId) s_Pointers[PointerInputModule.kMouseLeftId] = data;
+
+            RaycastResult hit = new RaycastResult { gameObject = go, module = go.GetComponentInParent<BaseRaycaster>(), screenPosition = data.position };
+            data.pointerCurrentRaycast = hit;
+            bool handled = false;
+            try
+            {
+                MovePointer(data, go);
+
+                // press
+                data.eligibleForClick = true;
+                data.delta = Vector2.zero;
+                data.dragging = false;
+                data.useDragThreshold = true;
+                data.pressPosition = data.position;
+                data.pointerPressRaycast = hit;
+                if (es != null)
+                {
+                    GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
+                    if (selectHandler != es.currentSelectedGameObject) es.SetSelectedGameObject(null, data);
+                }
+                GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+                if (pressed != null) handled = true;
+                else pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+
+                float now = Time.unscaledTime;
+                if (pressed != null && pressed == s_LastPress && now - s_LastClickTime < k_DoubleClickTime) s_LastClickCount++;
+                else s_LastClickCount = 1;
+                s_LastPress = pressed;
+                s_LastClickTime = now;
+                data.clickCount = s_LastClickCount;
+                data.clickTime = now;
+                data.pointerPress = pressed;
+                data.rawPointerPress = go;
+                data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+                if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+
+                // release
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+                if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+                {
+                    data.pointerClick = clickHandler;
+                    ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+                    handled = true;
+                }
+                data.eligibleForClick = false;
+                data.pointerPress = null;
+                data.rawPointerPress = null;
+                data.pointerClick = null;
+                data.pointerDrag = null;
+                data.dragging = false;
+            }
+            finally
+            {
+                // the pointer leaves the object
+                MovePointer(data, null);
+            }
+            return handled;
+        }
+
+        /// <summary>The centre of the object's rectangle on the screen.</summary>
+        static Vector2 ScreenPoint(GameObject go)
+        {
+            RectTransform rt = go.transform as RectTransform;
+            if (rt == null) return Vector2.zero;
+            var corners = new Vector3[4];
+            rt.GetWorldCorners(corners);
+            Vector3 c = (corners[0] + corners[2]) * 0.5f;
+            return new Vector2(c.x, c.y);
+        }
+
+        /// <summary>Gives the keyboard focus to <paramref name="go"/> through the event system (select
+        /// and deselect events), as a click on it would.</summary>
+        public static void Select(GameObject go)
+        {
+            EventSystem es = EventSystem.current;
+            if (es != null)
+            {
+                if (es.currentSelectedGameObject != go) es.SetSelectedGameObject(go, new BaseEventData(es));
+            }
+            else ExecuteEvents.Execute(go, new BaseEventData(null), ExecuteEvents.selectHandler);
+        }
+
+        // ---- typing ----
+
+        /// <summary>Types <paramref name="text"/> into the input field on <paramref name="go"/> (or the first
+        /// one below it): selects the field, types the text over its content character by character
+        /// (each change raises onValueChanged), then presses Enter (onEndEdit, and onSubmit where the
+        /// field has one). Returns false when there is no field or it is not interactable.</summary>
+        public static bool Type(GameObject go, string text)
+        {
+            string why = WhyNotClickable(go);
+            if (why != null)
+            {
+                Debug.LogWarning("Type: " + why);
+                return false;
+            }
+            for (int pass = 0; pass < 2; pass++)
+                foreach (var kind in s_Typers)
+                {
+                    Component c = pass == 0 ? go.GetComponent(kind.Key) : go.GetComponentInChildren(kind.Key);
+                    if (c != null) return kind.Value(c, text ?? "");
+                }
+            Debug.LogWarning("Type: no input field on '" + go.name + "'");
+            return false;
+        }
+
+        // ---- show ----
+
+        /// <summary>A few lines with the state of the UI components on <paramref name="go"/> and its
+        /// active children: texts, toggles, sliders, dropdowns, input fields, interactable flags.</summary>
+        public static string Describe(GameObject go)
+        {
+            if (go == null) return "(no such object)";
+            var sb = new StringBuilder();
+            Describe(go.transform, "", sb, true);
+            return sb.ToString().TrimEnd('\n');
+        }
+
+        static void Describe(Transform t, string path, StringBuilder sb, bool root)
+        {
+            GameObject go = t.gameObject;
+            string name = root ? go.name : path + go.name;
+            if (root && !go.activeInHierarchy) sb.Append(name).Append(": (inactive)\n");
+            var parts = new List<string>();
+            foreach (Component c in go.GetComponents<Component>())
+            {
+                if (c == null) continue;
+                // the most derived registered kind describes the component
+                Func<Component, string> describe = null;
+                Type best = null;
+                foreach (var kind in s_Describers)
+                    if (kind.Key.IsInstanceOfType(c) && (best == null || kind.Key.IsSubclassOf(best))) { best = kind.Key; describe = kind.Value; }
+                if (describe == null) continue;
+                string s = describe(c);
+                if (!string.IsNullOrEmpty(s)) parts.Add(s);
+            }
+            if (parts.Count > 0) sb.Append(name).Append(": ").Append(string.Join("; ", parts)).Append('\n');
+            foreach (Transform child in t)
+                if (child.gameObject.activeSelf) Describe(child, name + "/", sb, false);
+        }
+
+        internal static string Quote(string s) { return s == null ? "null" : "\"" + s.Replace("\n", "\\n") + "\""; }
+
+        static string Flag(Selectable s) { return s.IsInteractable() ? "" : " (not interactable)"; }
+
+        /// <summary>The engine UI's own kinds.</summary>
+        static void AddUiKinds()
+        {
+            AddDescriber<Selectable>(s => s.GetType().Name + Flag(s));
+            AddDescriber<CanvasGroup>(g => g.alpha == 1f && g.interactable && g.blocksRaycasts ? null
+                : "CanvasGroup alpha=" + g.alpha + (g.interactable ? "" : " not interactable") + (g.blocksRaycasts ? "" : " no raycasts"));
+        }
+    }
+}
