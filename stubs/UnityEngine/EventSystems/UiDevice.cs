@@ -259,8 +259,9 @@ namespace UnityEngine.EventSystems
 
         /// <summary>Types <paramref name="text"/> into the input field on <paramref name="go"/> (or the first
         /// one below it): selects the field, types the text over its content character by character
-        /// (each change raises onValueChanged), then presses Enter (onEndEdit, and onSubmit where the
-        /// field has one). Returns false when there is no field or it is not interactable.</summary>
+        /// (each change raises onValueChanged), then presses Enter (onSubmit, then onEndEdit as the field
+        /// loses the focus). On a Dropdown it chooses the option with that text (or index); on a Slider
+        /// it sets that value. Returns false when there is no such control or it is not interactable.</summary>
         public static bool Type(GameObject go, string text)
         {
             string why = WhyNotClickable(go);
@@ -316,12 +317,76 @@ namespace UnityEngine.EventSystems
 
         internal static string Quote(string s) { return s == null ? "null" : "\"" + s.Replace("\n", "\\n") + "\""; }
 
+        /// <summary>Typing into an InputField: select it, type over its text, press Enter.</summary>
+        static bool TypeInto(InputField f, string text)
+        {
+            if (!f.IsActive() || !f.IsInteractable() || f.readOnly)
+            {
+                Debug.LogWarning("Type: '" + f.name + "' is not interactable");
+                return false;
+            }
+            Select(f.gameObject);
+            f.TypeByDevice(text);
+            f.PressEnter();
+            return true;
+        }
+
+        /// <summary>Choosing a Dropdown option as the open list does: by its text, else by its index.</summary>
+        static bool Choose(Dropdown d, string option)
+        {
+            if (!d.IsActive() || !d.IsInteractable())
+            {
+                Debug.LogWarning("Type: '" + d.name + "' is not interactable");
+                return false;
+            }
+            int index = d.options.FindIndex(o => o.text == option);
+            if (index < 0) index = d.options.FindIndex(o => o.text != null && string.Equals(o.text.Trim(), option.Trim(), StringComparison.OrdinalIgnoreCase));
+            int parsed;
+            if (index < 0 && int.TryParse(option, out parsed) && parsed >= 0 && parsed < d.options.Count) index = parsed;
+            if (index < 0)
+            {
+                Debug.LogWarning("Type: '" + d.name + "' has no option " + Quote(option));
+                return false;
+            }
+            Select(d.gameObject);
+            d.Show();
+            d.value = index;
+            d.Hide();
+            return true;
+        }
+
+        /// <summary>Dragging a Slider to a value (a number, invariant culture).</summary>
+        static bool SetSlider(Slider s, string value)
+        {
+            float v;
+            if (!s.IsActive() || !s.IsInteractable() || !float.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v))
+            {
+                Debug.LogWarning("Type: '" + s.name + "' is not interactable or " + Quote(value) + " is not a number");
+                return false;
+            }
+            Select(s.gameObject);
+            s.value = v;
+            return true;
+        }
+
         static string Flag(Selectable s) { return s.IsInteractable() ? "" : " (not interactable)"; }
 
         /// <summary>The engine UI's own kinds.</summary>
         static void AddUiKinds()
         {
+            AddTyper<InputField>(TypeInto);
+            AddTyper<Dropdown>(Choose);
+            AddTyper<Slider>(SetSlider);
+
+            AddDescriber<Text>(t => "Text " + Quote(t.text));
             AddDescriber<Selectable>(s => s.GetType().Name + Flag(s));
+            AddDescriber<Toggle>(t => "Toggle isOn=" + t.isOn + Flag(t));
+            AddDescriber<Slider>(s => "Slider value=" + s.value + " [" + s.minValue + ".." + s.maxValue + "]" + Flag(s));
+            AddDescriber<Scrollbar>(s => "Scrollbar value=" + s.value + Flag(s));
+            AddDescriber<Dropdown>(d => "Dropdown value=" + d.value + " caption=" + Quote(d.options.Count > 0 ? d.options[Mathf.Clamp(d.value, 0, d.options.Count - 1)].text : "")
+                + " options=[" + string.Join(", ", d.options.ConvertAll(o => o.text)) + "]" + (d.IsShown ? " (open)" : "") + Flag(d));
+            AddDescriber<InputField>(f => "InputField text=" + Quote(f.text) + (f.isFocused ? " (focused)" : "") + Flag(f));
+            AddDescriber<Image>(i => i.type == Image.Type.Filled ? "Image fillAmount=" + i.fillAmount : null);
             AddDescriber<CanvasGroup>(g => g.alpha == 1f && g.interactable && g.blocksRaycasts ? null
                 : "CanvasGroup alpha=" + g.alpha + (g.interactable ? "" : " not interactable") + (g.blocksRaycasts ? "" : " no raycasts"));
         }

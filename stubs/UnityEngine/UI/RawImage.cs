@@ -1,0 +1,13 @@
+// Stand-in for the engine's UnityEngine.UI.RawImage: a drawn texture; the texture and its UV
+// rectangle are kept, nothing is drawn.
+namespace UnityEngine.UI
+{
+    public class RawImage : MaskableGraphic
+    {
+        [SerializeField] Rect m_UVRect = new Rect(0f, 0f, 1f, 1f);
+
+        protected RawImage() { }
+
+        public Rect uvRect { get { return m_UVRect; } set { m_UVRect = value; } }
+    }
+}
