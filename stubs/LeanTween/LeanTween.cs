@@ -1,5 +1,5 @@
 // Replacement for the LeanTween tweening library: starts tweens of a plain value (float, Vector2,
-// Vector3, handed to the caller's update callback) and of a target's position, scale and alpha,
+// Vector3, handed to the caller's update callback) and of a target's position, scale and UI alpha,
 // and advances them all once a frame on the player loop (after Update), with their delays, easing,
 // pause and cancel. A tween whose target object has been destroyed is dropped without callbacks.
 using System;
@@ -47,6 +47,21 @@ public static class LeanTween
     }
 
     // ---- property tweens: start from the target's value when the delay is over ----
+
+    /// <summary>Fades the alpha of the UI graphic (Image, Text ...) on the rectangle to <paramref name="to"/>.</summary>
+    public static LTDescr alpha(RectTransform rectTrans, float to, float time)
+    {
+        UnityEngine.UI.Graphic graphic = rectTrans.GetComponent<UnityEngine.UI.Graphic>();
+        Func<Vector3> read = () => new Vector3(graphic != null ? graphic.color.a : 1f, 0f, 0f);
+        Action<Vector3> apply = v =>
+        {
+            if (graphic == null) return;
+            Color c = graphic.color;
+            c.a = v.x;
+            graphic.color = c;
+        };
+        return Add(new LTDescr(NextId(), rectTrans, LTDescr.Kind.Float, read(), new Vector3(to, 0f, 0f), time, read, apply));
+    }
 
     /// <summary>Moves a UI rectangle's anchored position to <paramref name="to"/>.</summary>
     public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
