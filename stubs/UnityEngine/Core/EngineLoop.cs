@@ -440,6 +440,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 ForEachActive("FixedUpdate", true);
+                ContactMessages.Step();
                 ResumeCoroutines(Phase.Fixed);
             }
             Time.EndFixed();
