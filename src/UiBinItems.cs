@@ -1,5 +1,5 @@
 using System;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 /// <summary>
@@ -22,7 +22,7 @@ public class UiBinItems : MonoBehaviour
 
     public void DeleteItemDropField()
     {
-        UiEditorManager.TryToDeleteItem();
+        EditorSTF.UiEditorManager.TryToDeleteItem();
         // Listeners are notified even if nothing was deleted.
         OnItemDeleted?.Invoke();
     }

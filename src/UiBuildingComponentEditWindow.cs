@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -274,7 +274,7 @@ public class UiBuildingComponentEditWindow : MonoBehaviour
 
     public void ChangeIconClick()
     {
-        UiEditorManager.UiInteractionIconSelectWindow.OpenWindow(this, _selectedComponent, _buildingData);
+        EditorSTF.UiEditorManager.UiInteractionIconSelectWindow.OpenWindow(this, _selectedComponent, _buildingData);
     }
 
     private void OpenSelectedTab()

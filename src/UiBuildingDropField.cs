@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -27,7 +27,7 @@ public class UiBuildingDropField : MonoBehaviour, IDropHandler
 
     public void OnDrop(PointerEventData eventData)
     {
-        var draggedBuilding = UiEditorManager.UiDraggedBuilding.DraggedBuilding;
+        var draggedBuilding = EditorSTF.UiEditorManager.UiDraggedBuilding.DraggedBuilding;
 
         // The upgrade controller is checked first; if both were set, the workshop branch would
         // never run.
@@ -38,7 +38,7 @@ public class UiBuildingDropField : MonoBehaviour, IDropHandler
             if (_selectedBuilding.HasComponent(BuildingType.Upgrade, out var componentData) && draggedBuilding != null)
             {
                 var upgradeComponent = (UpgradeComponentData)componentData;
-                upgradeComponent.NextBuildingId = UiEditorManager.UiDraggedBuilding.DraggedBuilding.Id;
+                upgradeComponent.NextBuildingId = EditorSTF.UiEditorManager.UiDraggedBuilding.DraggedBuilding.Id;
                 _upgradecontroller.Init(_selectedBuilding);
             }
         }

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 /// <summary>
@@ -17,7 +17,7 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
     public UiEditorObjectPaletteItem UiPaletteItemPrefab;
     public Transform ModelsHolder;
 
-    private List<BuildingBaseData> _buildingsData => ModData.BuildingsData;
+    private List<BuildingBaseData> _buildingsData => EditorSTF.ModData.BuildingsData;
 
     /// <summary>
     /// Each Init creates a palette item for every model without clearing the earlier ones.

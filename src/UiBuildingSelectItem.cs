@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -84,18 +84,18 @@ public class UiBuildingSelectItem : MonoBehaviour, IBeginDragHandler, IDragHandl
         Debug.Log("OnBeginDrag");
         // The shared dragged-building object holds this building while the drag lasts, and drop
         // fields read it from there.
-        UiEditorManager.UiDraggedBuilding.StartDragging(BuildingData);
+        EditorSTF.UiEditorManager.UiDraggedBuilding.StartDragging(BuildingData);
     }
 
     public void OnDrag(PointerEventData eventData)
     {
         // The drag visual follows the raw mouse position.
-        UiEditorManager.UiDraggedBuilding.transform.position = Input.mousePosition;
+        EditorSTF.UiEditorManager.UiDraggedBuilding.transform.position = Input.mousePosition;
     }
 
     public void OnEndDrag(PointerEventData eventData)
     {
         // Dragging stops at the end of every drag, whether or not a drop field took it.
-        UiEditorManager.UiDraggedBuilding.StopDragging();
+        EditorSTF.UiEditorManager.UiDraggedBuilding.StopDragging();
     }
 }

@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -28,7 +28,7 @@ public class UiDismantleItem : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // receives show and hide.
         if (SiegeEditorMainController.IsEditor)
         {
-            UiEditorManager.UiItemTooltip.ShowItemTooltip(_itemDbRef);
+            EditorSTF.UiEditorManager.UiItemTooltip.ShowItemTooltip(_itemDbRef);
         }
         else
         {
@@ -41,7 +41,7 @@ public class UiDismantleItem : MonoBehaviour, IPointerEnterHandler, IPointerExit
         // Must pick the same manager as on enter, or the shown tooltip is never hidden.
         if (SiegeEditorMainController.IsEditor)
         {
-            UiEditorManager.UiItemTooltip.HideItemTooltip();
+            EditorSTF.UiEditorManager.UiItemTooltip.HideItemTooltip();
         }
         else
         {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 public class UiEditorBaseEditWindow : MonoBehaviour
@@ -22,7 +22,7 @@ public class UiEditorBaseEditWindow : MonoBehaviour
 	{
 		if (!_isBaseOptionsInitialized)
 		{
-			UiBaseOptions = UiEditorManager.InitUiEditorBaseOptionsPanel(objectSpeakers, BaseOptionsHolder);
+			UiBaseOptions = EditorSTF.UiEditorManager.InitUiEditorBaseOptionsPanel(objectSpeakers, BaseOptionsHolder);
 			_isBaseOptionsInitialized = true;
 		}
 		else

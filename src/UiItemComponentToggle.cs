@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -32,11 +32,11 @@ public class UiItemComponentToggle : MonoBehaviour
         CheckMark.SetActive(this._isOn);
         if(this._isOn)
         {
-            EditorItemsController.AddComponentToItem(this._itemData, this._type);
+            EditorSTF.EditorItemsController.AddComponentToItem(this._itemData, this._type);
         }
         else
         {
-            EditorItemsController.RemoveComponentFromItem(this._itemData, this._type);
+            EditorSTF.EditorItemsController.RemoveComponentFromItem(this._itemData, this._type);
         }
     }
 

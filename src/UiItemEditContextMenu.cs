@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -27,21 +27,21 @@ public class UiItemEditContextMenu : MonoBehaviour, IPointerExitHandler, IPointe
     private void CloseContextMenu()
     {
         this.gameObject.SetActive(false);
-        UiEditorManager.UiItemTooltip.HideItemTooltip();
+        EditorSTF.UiEditorManager.UiItemTooltip.HideItemTooltip();
     }
 
     public void EditQuantityClick()
     {
-        UiEditorManager.UiItemManage.Init(this._item, this._container, false, string.Empty);
+        EditorSTF.UiEditorManager.UiItemManage.Init(this._item, this._container, false, string.Empty);
         this.CloseContextMenu();
     }
 
     public void PropertiesClick()
     {
         // Switches to the items tab before asking the controller to edit the item.
-        UiEditorManager.TabDropdown.value = 2; //index of TabDropdown to show items tab
-        UiEditorManager._UiEconomyEditor.ChangeTab(EconomyTab.Items);
-        EditorItemsController.TryToEdit(this._item.Id);
+        EditorSTF.UiEditorManager.TabDropdown.value = 2; //index of TabDropdown to show items tab
+        EditorSTF.UiEditorManager._UiEconomyEditor.ChangeTab(EconomyTab.Items);
+        EditorSTF.EditorItemsController.TryToEdit(this._item.Id);
         this.CloseContextMenu();
     }
 
@@ -50,18 +50,18 @@ public class UiItemEditContextMenu : MonoBehaviour, IPointerExitHandler, IPointe
         this._container.RemoveItem(this._item);  
         this.CloseContextMenu();
         // Refreshes after removal so the panel no longer shows the deleted item.
-        UiEditorManager.UiPropertiesPanel.Refresh(true);
+        EditorSTF.UiEditorManager.UiPropertiesPanel.Refresh(true);
     }
 
     public void Init(IEditorItemContaier container, Item item, Vector2 posOnScreen)
     {
         this._container = container;
         this._item = item;
-        UiEditorManager.UiItemTooltip.HideItemTooltip();
+        EditorSTF.UiEditorManager.UiItemTooltip.HideItemTooltip();
         this.gameObject.SetActive(true);
         // The offset is multiplied by the canvas scale factor so the gap from the cursor stays the
         // same at any UI scale; posOnScreen is not used.
-        this.transform.position = (Vector3)(UiEditorManager.Canvas.scaleFactor * _itemButtonsOffset) + Input.mousePosition;
+        this.transform.position = (Vector3)(EditorSTF.UiEditorManager.Canvas.scaleFactor * _itemButtonsOffset) + Input.mousePosition;
     }
 
     public void OnPointerEnter(PointerEventData eventData)

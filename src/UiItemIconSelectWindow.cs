@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 public class UiItemIconSelectWindow : MonoBehaviour
@@ -62,7 +62,7 @@ public class UiItemIconSelectWindow : MonoBehaviour
             this._uiIcons.Add(label);
             label.Init(iconPair, () =>
             {
-                EditorItemsController.ChangeIcon(iconPair.Key);
+                EditorSTF.EditorItemsController.ChangeIcon(iconPair.Key);
             });
         }
     }

@@ -1,6 +1,4 @@
-using EditorSTF;
-using EditorSTF.Data;
-using EditorSTF.Data.EditorData;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -69,7 +67,7 @@ public class UiMoveToWaypoint : UiMoveWaypoint
         base.DeleteClick();
 
         _labelSpeaker.SetDefaultHighlight();
-        WaypointsEditorController.RemoveNextWaypoint(_selectedSpeaker, _waypoint.Id);
+        EditorSTF.WaypointsEditorController.RemoveNextWaypoint(_selectedSpeaker, _waypoint.Id);
     }
 
     public override void UpdateValues()

@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TMPro;
@@ -24,10 +24,10 @@ public class UiMoveWaypoint : UiWaypointLabelItem
         base.OnPointerClick(eventData);
 
         // Clears the current selection so only the end speaker of this waypoint ends up selected.
-        ObjectSelector.UnselectAllSelectedSpeakers();
+        EditorSTF.ObjectSelector.UnselectAllSelectedSpeakers();
         _labelSpeaker.IsSelected = true;
 
-        UiEditorManager.UiPropertiesPanel.Refresh(true);
+        EditorSTF.UiEditorManager.UiPropertiesPanel.Refresh(true);
     }
 
 }

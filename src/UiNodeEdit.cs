@@ -46,7 +46,7 @@ public class UiNodeEdit : MonoBehaviour
 
     public TMP_Dropdown TraderSelectDropdown;
 
-    private UiTextEventSketchSelectWindow _uiTextEventSketchSelectWindow => UiEditorManager.UiTextEventSketchSelectWindow;
+    private UiTextEventSketchSelectWindow _uiTextEventSketchSelectWindow => EditorSTF.UiEditorManager.UiTextEventSketchSelectWindow;
 
     [NonSerialized]
     public List<NodeConsequenceType> EditableConsequences = new List<NodeConsequenceType>()
@@ -320,7 +320,7 @@ public class UiNodeEdit : MonoBehaviour
     {
         if (_uiRequirementEditWindow == null)
         {
-            _uiRequirementEditWindow = Instantiate(UiRequirementEditWindowPrefab, UiEditorManager.transform);
+            _uiRequirementEditWindow = Instantiate(UiRequirementEditWindowPrefab, EditorSTF.UiEditorManager.transform);
         }
         _uiRequirementEditWindow.Init(this, _uiNode, nodeRequirement);
     }    
@@ -329,7 +329,7 @@ public class UiNodeEdit : MonoBehaviour
     {
         if (_uiConsequenceEditWindow == null)
         {
-            _uiConsequenceEditWindow = Instantiate(UiConsequenceEditWindowPrefab, UiEditorManager.transform);
+            _uiConsequenceEditWindow = Instantiate(UiConsequenceEditWindowPrefab, EditorSTF.UiEditorManager.transform);
         }
         _uiConsequenceEditWindow.Init(this, nodeConsequence);
     }
@@ -627,7 +627,7 @@ public class UiNodeEdit : MonoBehaviour
     /// </summary>
     private void SetTradeDropdown(TMP_Dropdown dropdown)
     {
-        List<TraderData> traders = ModData.Traders;
+        List<TraderData> traders = EditorSTF.ModData.Traders;
 
         if (traders == null || traders.Count == 0)
         {
@@ -684,7 +684,7 @@ public class UiNodeEdit : MonoBehaviour
 
     private void SetTrader(int index)
     {
-        _uiNode.NodeData.TraderId = ModData.Traders[index].Id;
+        _uiNode.NodeData.TraderId = EditorSTF.ModData.Traders[index].Id;
         _uiNode.RefreshText();
     }
 }

@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -121,7 +121,7 @@ public class UiTriggerEffectInput : MonoBehaviour, IPointerEnterHandler, IPointe
     private void HighlightAssociatedRequirements()
     {
         var usedRequirements = RpnEvaluate.GetAllArgumentsFromExpression(_triggerEffect.SpecialExpression);
-        UiEditorManager.UiNodeTriggerEditorWindow.HighlightRequirements(usedRequirements);
+        EditorSTF.UiEditorManager.UiNodeTriggerEditorWindow.HighlightRequirements(usedRequirements);
     }
 
     private void SetTooltip()
@@ -164,7 +164,7 @@ public class UiTriggerEffectInput : MonoBehaviour, IPointerEnterHandler, IPointe
         // While the field is focused the highlight stays after the pointer leaves.
         if (!EditorHotkeysController.IsInputFieldActive)
         {
-            UiEditorManager.UiNodeTriggerEditorWindow.EndHighlightingRequirements();
+            EditorSTF.UiEditorManager.UiNodeTriggerEditorWindow.EndHighlightingRequirements();
         }
     }
 

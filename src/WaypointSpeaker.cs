@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -26,8 +26,8 @@ public class WaypointSpeaker : ObjectSpeaker
 
     void Start ()
 	{
-		DefaultMaterial = WaypointsEditorController.DefaultWaypointMaterial;
-		SelectedMaterial = WaypointsEditorController.SelectedWaypointMaterial;
+		DefaultMaterial = EditorSTF.WaypointsEditorController.DefaultWaypointMaterial;
+		SelectedMaterial = EditorSTF.WaypointsEditorController.SelectedWaypointMaterial;
 
 		// The agent is added disabled so it does not snap the marker onto the NavMesh or start
 		// pathing in the editor.
@@ -68,7 +68,7 @@ public class WaypointSpeaker : ObjectSpeaker
 		// the cursor until it is placed.
 		newWaypoint.IsTemplateObject = true;
 
-		List<WaypointSpeaker> connectedWaypointSpeakers = WaypointsEditorController.GetSpeakersConnectedTo(this);
+		List<WaypointSpeaker> connectedWaypointSpeakers = EditorSTF.WaypointsEditorController.GetSpeakersConnectedTo(this);
 
 		for (int i = 0; i < connectedWaypointSpeakers.Count; i++)
 		{
@@ -92,14 +92,14 @@ public class WaypointSpeaker : ObjectSpeaker
 	public override void OnObjectSelected()
 	{
 		base.OnObjectSelected();
-		WaypointsEditorController.SelectSpeaker(this);
+		EditorSTF.WaypointsEditorController.SelectSpeaker(this);
 	}
 
 	public override void OnObjectUnselected()
 	{
 		base.OnObjectUnselected();
 		SetDefaultHighlight();
-		WaypointsEditorController.UnselectSpeaker(this);
+		EditorSTF.WaypointsEditorController.UnselectSpeaker(this);
 	}
 
 	public override SiegeVector3 GetPosition()
@@ -116,7 +116,7 @@ public class WaypointSpeaker : ObjectSpeaker
 	{
 		base.Delete();
 		MainController.ObjectsEditorController.RemoveWaypoint(this);
-		WaypointsEditorController.RefreshConnectionLines();
+		EditorSTF.WaypointsEditorController.RefreshConnectionLines();
 	}
 
 	public bool ContainsNextWaypoint(int id)
