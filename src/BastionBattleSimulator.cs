@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BastionInventoryInit;
 using Elvivia.Windows;
 using TMPro;
 using UnityEngine;
@@ -185,7 +184,7 @@ public class BastionBattleSimulator : MonoBehaviour
             from: Castle.GetMinutesFromDayStartOnDay(),
             to: Castle.GetMinutesFromDayStartOnDay(battleTickHour, 0));
 
-        _uiBattle.SetBattleInfo(isFoodAttack ? BastionNotificationType.FirstBattleFood : BastionNotificationType.FirstBattle);
+        _uiBattle.SetBattleInfo(isFoodAttack ? BastionNotificationType.BattleHasStartedSiegeEngines : BastionNotificationType.BattleHasStarted);
 
         if (isFoodAttack) StaticTagFinder.TrebuchetAttack.SetHideButtonState(true);
 
@@ -606,13 +605,4 @@ public class BastionBattleSimulator : MonoBehaviour
             return strongHitCategory;
         }
     }
-}
-
-public enum BastionConsequenceCategory
-{
-    Random,
-    Fortifications,
-    Armament,
-    Defenders,
-    None
 }

@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Elvivia.Windows;
-using Elvivia.Windows.Stats;
-using Elvivia.Windows.Stats.Monsters;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Siege.ExpeditionSystem;
 using Text = UnityEngine.UI.Text;
 
 /// <summary>
@@ -1964,9 +1961,9 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
             backpack = StaticTagFinder.ScavengeManager.ScavengerCharacter.Equipment.Backpack;
         }
 
-        if (relationshipOfOrder == RelationshipOfOrder.EqualOrMore)
+        if (relationshipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
-            // LowerThan is the negation of the EqualOrMore check; Any needs each listed id present
+            // LowerThan is the negation of the HigherThanOrExactly check; Any needs each listed id present
             // in the store or backpack.
             bool checkinventory = StaticTagFinder.CommonInventory.Inventory.HaveEveryItemFromList(items, 1, backpack != null ? backpack.Items : null);
             if (checkinventory)
