@@ -1,9 +1,6 @@
-using Inventory;
-using WelteTix.Tne;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;
-using Raccoon;
 using System.Collections.Generic;
 
 /// <summary>
@@ -481,7 +478,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddBackpackLogOnEndScavenge(int day, Inventory.Inventory inv)
+    public void AddBackpackLogOnEndScavenge(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {
@@ -489,7 +486,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddCommonInventoryLogOnDayEnded(int day, Inventory.Inventory inv)
+    public void AddCommonInventoryLogOnDayEnded(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {
@@ -497,7 +494,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddCommonInventoryLogOnDayStarted(int day, Inventory.Inventory inv)
+    public void AddCommonInventoryLogOnDayStarted(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {
