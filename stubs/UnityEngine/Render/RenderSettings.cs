@@ -1,0 +1,24 @@
+// Stand-in for the engine's UnityEngine.RenderSettings: the scene's fog, ambient colours and skybox
+// material, kept as set.
+namespace UnityEngine
+{
+    public static class RenderSettings
+    {
+        static RenderSettings()
+        {
+            EngineHost.AddResetAction(() =>
+            {
+                fog = false; fogDensity = 0.01f; fogColor = new Color(0.5f, 0.5f, 0.5f, 1f); skybox = null;
+                ambientSkyColor = ambientEquatorColor = ambientGroundColor = new Color(0.5f, 0.5f, 0.5f, 1f);
+            });
+        }
+
+        public static bool fog { get; set; }
+        public static float fogDensity { get; set; } = 0.01f;
+        public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color ambientSkyColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color ambientEquatorColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Color ambientGroundColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
+        public static Material skybox { get; set; }
+    }
+}
