@@ -11,9 +11,11 @@ namespace UnityEngine.EventSystems
             UiDevice.Raycast(eventData, resultAppendList);
         }
 
+        public virtual Camera eventCamera { get { return null; } }
+
         public virtual int sortOrderPriority { get { return int.MinValue; } }
         public virtual int renderOrderPriority { get { return int.MinValue; } }
 
-        public override string ToString() { return "Name: " + gameObject + "\neventCamera: null"; }
+        public override string ToString() { return "Name: " + gameObject + "\neventCamera: " + eventCamera; }
     }
 }

@@ -59,6 +59,9 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        public Camera enterEventCamera { get { return pointerCurrentRaycast.module != null ? pointerCurrentRaycast.module.eventCamera : null; } }
+        public Camera pressEventCamera { get { return pointerPressRaycast.module != null ? pointerPressRaycast.module.eventCamera : null; } }
+
         public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
         public bool IsScrolling() { return scrollDelta.sqrMagnitude > 0f; }
 

@@ -152,8 +152,10 @@ namespace UnityEngine.EventSystems
         /// <summary>A left mouse click on <paramref name="go"/>, as the engine's input module sends it:
         /// pointer enter, down (to the first handler up the hierarchy; a selectable there takes the
         /// selection, otherwise the selection is cleared), up, click (when press and release found the
-        /// same handler), then the pointer leaves. Returns false when nothing handled the press or click,
-        /// or when the object cannot be clicked (inactive, or under a CanvasGroup that lets raycasts through).</summary>
+        /// same handler), then the pointer leaves. Returns false when nothing handled the press or click, when
+        /// the control that took it is not interactable, or when the object cannot be clicked (inactive, or
+        /// under a CanvasGroup that lets raycasts through). Two clicks on the same object less than 0.3 s
+        /// (unscaled time) apart make a double click (clickCount 2), as with a real mouse.</summary>
         public static bool Click(GameObject go) { return Click(go, PointerEventData.InputButton.Left); }
 
         /// <summary>A click with the given button (the right and middle buttons have their own pointer ids).</summary>
@@ -216,6 +218,12 @@ namespace UnityEngine.EventSystems
                     data.pointerClick = clickHandler;
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
                     handled = true;
+                }
+                Selectable control = pressed != null ? pressed.GetComponent<Selectable>() : null;
+                if (control != null && !control.IsInteractable())
+                {
+                    Debug.LogWarning("Click: '" + pressed.name + "' is not interactable");
+                    handled = false;
                 }
                 data.eligibleForClick = false;
                 data.pointerPress = null;

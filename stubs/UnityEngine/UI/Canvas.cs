@@ -16,6 +16,7 @@ namespace UnityEngine
         string m_SortingLayerName = "Default";
         bool m_OverrideSorting;
         bool m_PixelPerfect;
+        Camera m_WorldCamera;
 
         public RenderMode renderMode { get { return m_RenderMode; } set { m_RenderMode = value; } }
         public float scaleFactor { get { return m_ScaleFactor; } set { m_ScaleFactor = value; } }
@@ -26,6 +27,7 @@ namespace UnityEngine
         public string sortingLayerName { get { return m_SortingLayerName; } set { m_SortingLayerName = value; } }
         public bool overrideSorting { get { return m_OverrideSorting; } set { m_OverrideSorting = value; } }
         public bool pixelPerfect { get { return m_PixelPerfect; } set { m_PixelPerfect = value; } }
+        public Camera worldCamera { get { return m_WorldCamera; } set { m_WorldCamera = value; } }
 
         /// <summary>A canvas with no enabled canvas above it.</summary>
         public bool isRootCanvas

@@ -15,11 +15,15 @@ namespace UnityEngine.UI
         public class OptionData
         {
             [SerializeField] string m_Text;
+            [SerializeField] Sprite m_Image;
 
             public OptionData() { }
             public OptionData(string text) { m_Text = text; }
+            public OptionData(Sprite image) { m_Image = image; }
+            public OptionData(string text, Sprite image) { m_Text = text; m_Image = image; }
 
             public string text { get { return m_Text; } set { m_Text = value; } }
+            public Sprite image { get { return m_Image; } set { m_Image = value; } }
         }
 
         [Serializable]
@@ -76,6 +80,11 @@ namespace UnityEngine.UI
         {
             OptionData data = options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : null;
             if (m_CaptionText != null) m_CaptionText.text = data != null && data.text != null ? data.text : "";
+            if (m_CaptionImage != null)
+            {
+                m_CaptionImage.sprite = data != null ? data.image : null;
+                m_CaptionImage.enabled = m_CaptionImage.sprite != null;
+            }
         }
 
         public void AddOptions(List<OptionData> options)
@@ -87,6 +96,12 @@ namespace UnityEngine.UI
         public void AddOptions(List<string> options)
         {
             foreach (string s in options) this.options.Add(new OptionData(s));
+            RefreshShownValue();
+        }
+
+        public void AddOptions(List<Sprite> options)
+        {
+            foreach (Sprite s in options) this.options.Add(new OptionData(s));
             RefreshShownValue();
         }
 

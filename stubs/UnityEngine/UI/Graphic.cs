@@ -10,6 +10,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] bool m_RaycastTarget = true;
+        [SerializeField] protected Material m_Material;
 
         /// <summary>The canvas renderer's tint (what CrossFadeColor / CrossFadeAlpha change); white by default.</summary>
         [System.NonSerialized] internal Color m_RendererColor = Color.white;
@@ -37,6 +38,12 @@ namespace UnityEngine.UI
         }
 
         public int depth { get { return -1; } }
+
+        /// <summary>The material set on the graphic, else the default UI material (none here: null).</summary>
+        public virtual Material material { get { return m_Material != null ? m_Material : defaultMaterial; } set { m_Material = value; SetMaterialDirty(); } }
+        public virtual Material defaultMaterial { get { return null; } }
+        public virtual Material materialForRendering { get { return material; } }
+        public virtual Texture mainTexture { get { return material != null ? material.mainTexture : null; } }
 
         public virtual void SetAllDirty() { SetLayoutDirty(); SetVerticesDirty(); SetMaterialDirty(); }
         public virtual void SetLayoutDirty() { }

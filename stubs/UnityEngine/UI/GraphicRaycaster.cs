@@ -17,6 +17,17 @@ namespace UnityEngine.UI
         public bool ignoreReversedGraphics { get { return m_IgnoreReversedGraphics; } set { m_IgnoreReversedGraphics = value; } }
         public BlockingObjects blockingObjects { get { return m_BlockingObjects; } set { m_BlockingObjects = value; } }
 
+        /// <summary>The canvas's camera, except on an overlay canvas.</summary>
+        public override Camera eventCamera
+        {
+            get
+            {
+                Canvas c = GetComponent<Canvas>();
+                if (c == null || c.renderMode == RenderMode.ScreenSpaceOverlay) return null;
+                return c.worldCamera;
+            }
+        }
+
         public override int sortOrderPriority
         {
             get

@@ -1,5 +1,7 @@
-// Stand-in for the engine's UnityEngine.UI.Image: a drawn sprite. Its settings (fill, type, aspect)
-// are kept; nothing is drawn.
+// Stand-in for the engine's UnityEngine.UI.Image: a drawn sprite. The sprite (and the override a
+// sprite-swap transition sets) and the settings (fill, type, aspect) are kept; nothing is drawn.
+using System;
+
 namespace UnityEngine.UI
 {
     public class Image : MaskableGraphic
@@ -12,6 +14,8 @@ namespace UnityEngine.UI
         public enum Origin180 { Bottom, Left, Top, Right }
         public enum Origin360 { Bottom, Right, Top, Left }
 
+        [SerializeField] Sprite m_Sprite;
+        [NonSerialized] Sprite m_OverrideSprite;
         [SerializeField] Type m_Type = Type.Simple;
         [SerializeField] bool m_PreserveAspect;
         [SerializeField] bool m_FillCenter = true;
@@ -22,6 +26,25 @@ namespace UnityEngine.UI
         [SerializeField] float m_AlphaHitTestMinimumThreshold;
 
         protected Image() { }
+
+        public Sprite sprite { get { return m_Sprite; } set { if (m_Sprite == value) return; m_Sprite = value; SetAllDirty(); } }
+
+        /// <summary>Shown instead of sprite while set (a sprite-swap transition sets it).</summary>
+        public Sprite overrideSprite { get { return activeSprite; } set { m_OverrideSprite = value; SetAllDirty(); } }
+
+        Sprite activeSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } }
+
+        public override Texture mainTexture
+        {
+            get
+            {
+                Sprite s = activeSprite;
+                if (s != null) return s.texture;
+                return base.mainTexture;
+            }
+        }
+
+        public bool hasBorder { get { return false; } }
 
         public Type type { get { return m_Type; } set { m_Type = value; } }
         public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }

@@ -276,6 +276,7 @@ namespace UnityEngine.UI
         {
             if (EventSystem.current != null && EventSystem.current.currentSelectedGameObject != gameObject)
                 EventSystem.current.SetSelectedGameObject(gameObject);
+            m_ShouldActivateNextUpdate = false;
             m_AllowInput = true;
             m_OriginalText = m_Text;
             m_WasCanceled = false;

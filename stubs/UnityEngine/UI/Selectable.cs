@@ -1,7 +1,7 @@
 // Stand-in for the engine's UnityEngine.UI.Selectable: the base of the interactive controls. It keeps
 // interactable (which a CanvasGroup above it can veto), the transition settings, the target graphic,
 // and its pointer / selection state from the events it receives; a colour-tint transition sets the
-// target graphic's renderer tint at once.
+// target graphic's renderer tint at once, a sprite swap the image's overrideSprite.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -14,6 +14,7 @@ namespace UnityEngine.UI
 
         [SerializeField] Transition m_Transition = Transition.ColorTint;
         [SerializeField] ColorBlock m_Colors = ColorBlock.defaultColorBlock;
+        [SerializeField] SpriteState m_SpriteState;
         [SerializeField] bool m_Interactable = true;
         [SerializeField] Graphic m_TargetGraphic;
 
@@ -25,6 +26,7 @@ namespace UnityEngine.UI
 
         public Transition transition { get { return m_Transition; } set { m_Transition = value; OnSetProperty(); } }
         public ColorBlock colors { get { return m_Colors; } set { m_Colors = value; OnSetProperty(); } }
+        public SpriteState spriteState { get { return m_SpriteState; } set { m_SpriteState = value; OnSetProperty(); } }
         public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; OnSetProperty(); } }
         public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
 
@@ -93,9 +95,22 @@ namespace UnityEngine.UI
             m_HasSelection = false;
         }
 
-        /// <summary>Shows a state: the colour tint goes to the target graphic's renderer tint at once.</summary>
+        /// <summary>Shows a state: the colour tint goes to the target graphic's renderer tint at once; a
+        /// sprite swap sets the image's overrideSprite.</summary>
         protected virtual void DoStateTransition(SelectionState state, bool instant)
         {
+            if (m_Transition == Transition.SpriteSwap && image != null)
+            {
+                switch (state)
+                {
+                    case SelectionState.Highlighted: image.overrideSprite = m_SpriteState.highlightedSprite; break;
+                    case SelectionState.Pressed: image.overrideSprite = m_SpriteState.pressedSprite; break;
+                    case SelectionState.Selected: image.overrideSprite = m_SpriteState.selectedSprite; break;
+                    case SelectionState.Disabled: image.overrideSprite = m_SpriteState.disabledSprite; break;
+                    default: image.overrideSprite = null; break;
+                }
+                return;
+            }
             if (m_Transition != Transition.ColorTint || m_TargetGraphic == null) return;
             Color tint;
             switch (state)

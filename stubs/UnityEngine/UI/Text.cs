@@ -8,7 +8,9 @@ namespace UnityEngine.UI
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = string.Empty;
+        [SerializeField] Font m_Font;
         [SerializeField] int m_FontSize = 14;
+        [SerializeField] FontStyle m_FontStyle = FontStyle.Normal;
         [SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
         [SerializeField] bool m_AlignByGeometry;
         [SerializeField] bool m_RichText = true;
@@ -39,7 +41,9 @@ namespace UnityEngine.UI
             }
         }
 
+        public Font font { get { return m_Font; } set { m_Font = value; SetAllDirty(); } }
         public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
+        public FontStyle fontStyle { get { return m_FontStyle; } set { m_FontStyle = value; } }
         public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
         public bool alignByGeometry { get { return m_AlignByGeometry; } set { m_AlignByGeometry = value; } }
         public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
