@@ -1,7 +1,7 @@
 // Stand-in for the engine's pointer and keyboard device on the UI: the host's "click", "type" and
-// "show" lines arrive here. A click goes through ExecuteEvents as the engine's input module would send
-// a real mouse click; typing selects an input field, types the text and submits it; Describe prints
-// the state of the UI components under an object. The pointer data it keeps is what the input
+// "show" lines arrive here. A click (and a drag, and the scroll wheel) goes through ExecuteEvents as
+// the engine's input module would send a real mouse action; typing selects an input field, types the
+// text and submits it; Describe prints the state of the UI components under an object. The pointer data it keeps is what the input
 // modules report (GetLastPointerEventData, IsPointerOverGameObject) and what RaycastAll returns.
 using System;
 using System.Collections.Generic;
@@ -167,70 +167,20 @@ namespace UnityEngine.EventSystems
                 Debug.LogWarning("Click: " + why);
                 return false;
             }
-            EventSystem es = EventSystem.current;
-            int id = button == PointerEventData.InputButton.Left ? PointerInputModule.kMouseLeftId
-                : button == PointerEventData.InputButton.Right ? PointerInputModule.kMouseRightId : PointerInputModule.kMouseMiddleId;
-            PointerEventData data = new PointerEventData(es) { pointerId = id, button = button, position = ScreenPoint(go) };
-            s_Pointers[id] = data;
-            // The mouse ids share one pointer position: what the left pointer is over is what the screen shows under the mouse.
-            if (id != PointerInputModule.kMouseLeftId) s_Pointers[PointerInputModule.kMouseLeftId] = data;
-
-            RaycastResult hit = new RaycastResult { gameObject = go, module = go.GetComponentInParent<BaseRaycaster>(), screenPosition = data.position };
-            data.pointerCurrentRaycast = hit;
+            PointerEventData data = NewPointer(go, button);
             bool handled = false;
             try
             {
                 MovePointer(data, go);
-
-                // press
-                data.eligibleForClick = true;
-                data.delta = Vector2.zero;
-                data.dragging = false;
-                data.useDragThreshold = true;
-                data.pressPosition = data.position;
-                data.pointerPressRaycast = hit;
-                if (es != null)
-                {
-                    GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
-                    if (selectHandler != es.currentSelectedGameObject) es.SetSelectedGameObject(null, data);
-                }
-                GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-                if (pressed != null) handled = true;
-                else pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-
-                float now = Time.unscaledTime;
-                if (pressed != null && pressed == s_LastPress && now - s_LastClickTime < k_DoubleClickTime) s_LastClickCount++;
-                else s_LastClickCount = 1;
-                s_LastPress = pressed;
-                s_LastClickTime = now;
-                data.clickCount = s_LastClickCount;
-                data.clickTime = now;
-                data.pointerPress = pressed;
-                data.rawPointerPress = go;
-                data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
-                if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
-
-                // release
-                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
-                GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
-                if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
-                {
-                    data.pointerClick = clickHandler;
-                    ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
-                    handled = true;
-                }
+                handled = Press(data, go);
+                handled |= Release(data, go);
+                GameObject pressed = data.lastPress;
                 Selectable control = pressed != null ? pressed.GetComponent<Selectable>() : null;
                 if (control != null && !control.IsInteractable())
                 {
                     Debug.LogWarning("Click: '" + pressed.name + "' is not interactable");
                     handled = false;
                 }
-                data.eligibleForClick = false;
-                data.pointerPress = null;
-                data.rawPointerPress = null;
-                data.pointerClick = null;
-                data.pointerDrag = null;
-                data.dragging = false;
             }
             finally
             {
@@ -238,6 +188,165 @@ namespace UnityEngine.EventSystems
                 MovePointer(data, null);
             }
             return handled;
+        }
+
+        /// <summary>A left-button drag from <paramref name="from"/> to <paramref name="to"/>, as the engine's
+        /// input module sends it: press on the first object, begin drag on its drag handler (the press
+        /// stops counting as a click), a drag step, the pointer moves to the second object (exit / enter),
+        /// another drag step, release there: drop on the first drop handler up from <paramref name="to"/>,
+        /// end drag; then the pointer leaves. <paramref name="to"/> null (or not under the pointer) drops
+        /// outside the UI. Returns false when <paramref name="from"/> has no drag handler.</summary>
+        public static bool Drag(GameObject from, GameObject to)
+        {
+            string why = WhyNotClickable(from);
+            if (why != null)
+            {
+                Debug.LogWarning("Drag: " + why);
+                return false;
+            }
+            if (to != null && WhyNotClickable(to) != null)
+            {
+                Debug.LogWarning("Drag: " + WhyNotClickable(to) + "; dropping outside the UI");
+                to = null;
+            }
+            PointerEventData data = NewPointer(from, PointerEventData.InputButton.Left);
+            bool started = false;
+            try
+            {
+                MovePointer(data, from);
+                Press(data, from);
+                if (data.pointerDrag != null)
+                {
+                    ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.beginDragHandler);
+                    data.dragging = true;
+                    started = true;
+                    if (data.pointerPress != data.pointerDrag)
+                    {
+                        ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+                        data.eligibleForClick = false;
+                        data.pointerPress = null;
+                        data.rawPointerPress = null;
+                    }
+                    ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+                }
+                else Debug.LogWarning("Drag: nothing on '" + from.name + "' can be dragged");
+
+                Vector2 end = to != null ? ScreenPoint(to) : data.position;
+                data.delta = end - data.position;
+                data.position = end;
+                data.pointerCurrentRaycast = to != null ? Hit(to, end) : new RaycastResult();
+                MovePointer(data, to);
+                if (data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
+                data.delta = Vector2.zero;
+                Release(data, to);
+            }
+            finally
+            {
+                MovePointer(data, null);
+            }
+            return started;
+        }
+
+        /// <summary>The mouse wheel over <paramref name="go"/>: a scroll event (positive delta is up) to the
+        /// first scroll handler up its hierarchy. Returns false when there is none.</summary>
+        public static bool Scroll(GameObject go, float delta)
+        {
+            string why = WhyNotClickable(go);
+            if (why != null)
+            {
+                Debug.LogWarning("Scroll: " + why);
+                return false;
+            }
+            PointerEventData data = NewPointer(go, PointerEventData.InputButton.Left);
+            data.scrollDelta = new Vector2(0f, delta);
+            try
+            {
+                MovePointer(data, go);
+                return ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.scrollHandler) != null;
+            }
+            finally
+            {
+                MovePointer(data, null);
+            }
+        }
+
+        static PointerEventData NewPointer(GameObject go, PointerEventData.InputButton button)
+        {
+            int id = button == PointerEventData.InputButton.Left ? PointerInputModule.kMouseLeftId
+                : button == PointerEventData.InputButton.Right ? PointerInputModule.kMouseRightId : PointerInputModule.kMouseMiddleId;
+            Vector2 at = ScreenPoint(go);
+            PointerEventData data = new PointerEventData(EventSystem.current) { pointerId = id, button = button, position = at };
+            data.pointerCurrentRaycast = Hit(go, at);
+            s_Pointers[id] = data;
+            // The mouse ids share one pointer position: what the left pointer is over is what the screen shows under the mouse.
+            if (id != PointerInputModule.kMouseLeftId) s_Pointers[PointerInputModule.kMouseLeftId] = data;
+            return data;
+        }
+
+        static RaycastResult Hit(GameObject go, Vector2 at)
+        {
+            return new RaycastResult { gameObject = go, module = go.GetComponentInParent<BaseRaycaster>(), screenPosition = at };
+        }
+
+        /// <summary>The button goes down over <paramref name="go"/>: a selectable up the hierarchy takes the
+        /// selection (otherwise it is cleared), pointer down goes to the first handler up the hierarchy,
+        /// and the drag handler is found. Returns whether a pointer down handler took it.</summary>
+        static bool Press(PointerEventData data, GameObject go)
+        {
+            EventSystem es = EventSystem.current;
+            data.eligibleForClick = true;
+            data.delta = Vector2.zero;
+            data.dragging = false;
+            data.useDragThreshold = true;
+            data.pressPosition = data.position;
+            data.pointerPressRaycast = data.pointerCurrentRaycast;
+            if (es != null)
+            {
+                GameObject selectHandler = ExecuteEvents.GetEventHandler<ISelectHandler>(go);
+                if (selectHandler != es.currentSelectedGameObject) es.SetSelectedGameObject(null, data);
+            }
+            GameObject pressed = ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            bool handled = pressed != null;
+            if (pressed == null) pressed = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+
+            float now = Time.unscaledTime;
+            if (pressed != null && pressed == s_LastPress && now - s_LastClickTime < k_DoubleClickTime) s_LastClickCount++;
+            else s_LastClickCount = 1;
+            s_LastPress = pressed;
+            s_LastClickTime = now;
+            data.clickCount = s_LastClickCount;
+            data.clickTime = now;
+            data.pointerPress = pressed;
+            data.rawPointerPress = go;
+            data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(go);
+            if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
+            return handled;
+        }
+
+        /// <summary>The button comes up over <paramref name="go"/> (null: outside the UI): pointer up to
+        /// the pressed object, click when the press and the release found the same click handler, else
+        /// drop after a drag; end drag. Returns whether a click was sent.</summary>
+        static bool Release(PointerEventData data, GameObject go)
+        {
+            bool clicked = false;
+            ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
+            GameObject clickHandler = ExecuteEvents.GetEventHandler<IPointerClickHandler>(go);
+            if (data.pointerPress != null && data.pointerPress == clickHandler && data.eligibleForClick)
+            {
+                data.pointerClick = clickHandler;
+                ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerClickHandler);
+                clicked = true;
+            }
+            else if (data.pointerDrag != null && data.dragging && go != null)
+                ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.dropHandler);
+            data.eligibleForClick = false;
+            data.pointerPress = null;
+            data.rawPointerPress = null;
+            data.pointerClick = null;
+            if (data.pointerDrag != null && data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
+            data.pointerDrag = null;
+            data.dragging = false;
+            return clicked;
         }
 
         /// <summary>The centre of the object's rectangle on the screen.</summary>
