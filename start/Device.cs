@@ -4,6 +4,7 @@ using System;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 namespace Start
 {
@@ -45,18 +46,19 @@ namespace Start
 
         public static void Click(GameObject go)
         {
-            throw new NotSupportedException("clicks need the UI stand-in");
+            if (!UiDevice.Click(go)) Console.Out.WriteLine("! the click changed nothing: " + (UiDevice.WhyNotClickable(go) ?? "nothing there handles a click or it is not interactable"));
         }
 
         public static void Type(GameObject go, string text)
         {
-            throw new NotSupportedException("typing needs the UI stand-in");
+            if (!UiDevice.Type(go, text)) Console.Out.WriteLine("! nothing there takes typed text");
         }
 
         public static string Describe(GameObject go)
         {
             var sb = new StringBuilder();
             sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)").AppendLine();
+            sb.Append(UiDevice.Describe(go));
             foreach (Component c in go.GetComponents<Component>())
                 sb.Append("  ").Append(c.GetType().Name).AppendLine(c is Behaviour b && !b.enabled ? " (disabled)" : "");
             foreach (Transform child in go.transform)
