@@ -95,6 +95,18 @@ namespace UnityEngine
         /// <summary>Draws nothing.</summary>
         public void Render() { }
 
+        /// <summary>The buffers that Render would draw into (kept; nothing is drawn).</summary>
+        internal RenderBuffer[] m_ColorTargets;
+        internal RenderBuffer m_DepthTarget;
+
+        public void SetTargetBuffers(RenderBuffer colorBuffer, RenderBuffer depthBuffer) { SetTargetBuffers(new[] { colorBuffer }, depthBuffer); }
+
+        public void SetTargetBuffers(RenderBuffer[] colorBuffer, RenderBuffer depthBuffer)
+        {
+            m_ColorTargets = colorBuffer;
+            m_DepthTarget = depthBuffer;
+        }
+
         public void CopyFrom(Camera other)
         {
             fieldOfView = other.fieldOfView;

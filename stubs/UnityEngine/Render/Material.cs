@@ -78,6 +78,9 @@ namespace UnityEngine
         public Vector4[] GetVectorArray(string name) { return m_Props.GetVectorArray(name); }
         public Vector4[] GetVectorArray(int nameID) { return m_Props.GetVectorArray(N(nameID)); }
 
+        public void SetColorArray(string name, Color[] values) { m_Props.SetVectorArray(name, Array.ConvertAll(values, c => (Vector4)c)); }
+        public void SetColorArray(int nameID, Color[] values) { SetColorArray(N(nameID), values); }
+
         public void SetMatrix(string name, Matrix4x4 value) { m_Props.SetMatrix(name, value); }
         public void SetMatrix(int nameID, Matrix4x4 value) { m_Props.SetMatrix(N(nameID), value); }
 

@@ -62,6 +62,10 @@ namespace UnityEngine
 
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
 
+        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(m_Vertices); }
+
+        public void GetColors(List<Color> colors) { colors.Clear(); colors.AddRange(m_Colors); }
+
         public Bounds bounds
         {
             get { return m_Bounds; }

@@ -58,6 +58,8 @@ namespace UnityEngine
             set { m_Bounds = value; }
         }
 
+        public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale); } }
+
         public Bounds localBounds
         {
             get

@@ -16,6 +16,7 @@ namespace UnityEngine
         public int heightmapMaximumLOD { get; set; }
         public float basemapDistance { get; set; } = 1000f;
         public bool drawTreesAndFoliage { get; set; } = true;
+        public bool drawHeightmap { get; set; } = true;
         public MaterialType materialType { get; set; }
         public Material materialTemplate { get; set; }
 

@@ -69,7 +69,30 @@ namespace UnityEngine
 
         public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
 
-        public Color[] GetPixels(int miplevel) { return GetPixels(); }
+        /// <summary>The pixels of a mip level: level 0 as stored, smaller levels averaged from it in square blocks.</summary>
+        public Color[] GetPixels(int miplevel)
+        {
+            if (miplevel <= 0) return GetPixels();
+            int w = Math.Max(1, m_Width >> miplevel), h = Math.Max(1, m_Height >> miplevel);
+            int bw = Math.Max(1, m_Width / w), bh = Math.Max(1, m_Height / h);
+            Color[] src = Pixels;
+            Color[] result = new Color[w * h];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    float r = 0f, g = 0f, b = 0f, a = 0f;
+                    int n = 0;
+                    for (int j = y * bh; j < Math.Min(m_Height, (y + 1) * bh); j++)
+                        for (int i = x * bw; i < Math.Min(m_Width, (x + 1) * bw); i++)
+                        {
+                            Color c = src[j * m_Width + i];
+                            r += c.r; g += c.g; b += c.b; a += c.a;
+                            n++;
+                        }
+                    if (n > 0) result[y * w + x] = new Color(r / n, g / n, b / n, a / n);
+                }
+            return result;
+        }
 
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
@@ -112,6 +135,67 @@ namespace UnityEngine
                 throw new ArgumentException("Array size must be at least width*height");
             Color[] p = Pixels;
             for (int i = 0; i < p.Length; i++) p[i] = colors[i];
+        }
+
+        /// <summary>Bytes per pixel of the raw data: 8-bit formats as the engine lays them out; other formats are kept as RGBA32.</summary>
+        int RawBytesPerPixel
+        {
+            get
+            {
+                switch (format)
+                {
+                    case TextureFormat.Alpha8: case TextureFormat.R8: return 1;
+                    case TextureFormat.RGB24: return 3;
+                    default: return 4;
+                }
+            }
+        }
+
+        /// <summary>The pixels as raw bytes, bottom row first.</summary>
+        public byte[] GetRawTextureData()
+        {
+            int bpp = RawBytesPerPixel;
+            Color[] p = Pixels;
+            byte[] data = new byte[p.Length * bpp];
+            for (int i = 0; i < p.Length; i++)
+            {
+                Color32 c = p[i];
+                int o = i * bpp;
+                switch (format)
+                {
+                    case TextureFormat.Alpha8: data[o] = c.a; break;
+                    case TextureFormat.R8: data[o] = c.r; break;
+                    case TextureFormat.RGB24: data[o] = c.r; data[o + 1] = c.g; data[o + 2] = c.b; break;
+                    case TextureFormat.ARGB32: data[o] = c.a; data[o + 1] = c.r; data[o + 2] = c.g; data[o + 3] = c.b; break;
+                    case TextureFormat.BGRA32: data[o] = c.b; data[o + 1] = c.g; data[o + 2] = c.r; data[o + 3] = c.a; break;
+                    default: data[o] = c.r; data[o + 1] = c.g; data[o + 2] = c.b; data[o + 3] = c.a; break;
+                }
+            }
+            return data;
+        }
+
+        /// <summary>Sets the pixels from raw bytes laid out as GetRawTextureData gives them.</summary>
+        public void LoadRawTextureData(byte[] data)
+        {
+            int bpp = RawBytesPerPixel;
+            Color[] p = Pixels;
+            if (data == null || data.Length < p.Length * bpp)
+                throw new ArgumentException("LoadRawTextureData: not enough data provided (will result in overread).");
+            for (int i = 0; i < p.Length; i++)
+            {
+                int o = i * bpp;
+                Color32 c;
+                switch (format)
+                {
+                    case TextureFormat.Alpha8: c = new Color32(255, 255, 255, data[o]); break;
+                    case TextureFormat.R8: c = new Color32(data[o], 0, 0, 255); break;
+                    case TextureFormat.RGB24: c = new Color32(data[o], data[o + 1], data[o + 2], 255); break;
+                    case TextureFormat.ARGB32: c = new Color32(data[o + 1], data[o + 2], data[o + 3], data[o]); break;
+                    case TextureFormat.BGRA32: c = new Color32(data[o + 2], data[o + 1], data[o], data[o + 3]); break;
+                    default: c = new Color32(data[o], data[o + 1], data[o + 2], data[o + 3]); break;
+                }
+                p[i] = c;
+            }
         }
 
         /// <summary>Uploads nothing: the pixels stay readable.</summary>

@@ -1,0 +1,36 @@
+// Stand-in for the engine's legacy UnityEngine.Animation and AnimationState: clips are not played; the
+// state of each clip name (its speed, weight, time) is kept, made on first use.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public sealed class AnimationState
+    {
+        public string name { get; internal set; }
+        public float speed { get; set; } = 1f;
+        public float weight { get; set; }
+        public float time { get; set; }
+        public bool enabled { get; set; }
+    }
+
+    public sealed class Animation : Behaviour
+    {
+        [NonSerialized] Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
+
+        /// <summary>The state of the clip with this name; the empty name is the default clip.</summary>
+        public AnimationState this[string name]
+        {
+            get
+            {
+                AnimationState s;
+                if (!m_States.TryGetValue(name ?? "", out s))
+                {
+                    s = new AnimationState { name = name ?? "" };
+                    m_States[s.name] = s;
+                }
+                return s;
+            }
+        }
+    }
+}

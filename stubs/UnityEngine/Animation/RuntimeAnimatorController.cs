@@ -1,0 +1,33 @@
+// Stand-in for the engine's UnityEngine.RuntimeAnimatorController and AnimatorOverrideController: named
+// controller assets that an Animator refers to. They hold no states; a controller's layer names may be
+// filled in by the host.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class RuntimeAnimatorController : Object
+    {
+        /// <summary>Layer names, base layer first (empty: a single base layer).</summary>
+        internal List<string> m_LayerNames = new List<string>();
+    }
+
+    public sealed class AnimatorOverrideController : RuntimeAnimatorController
+    {
+        public AnimatorOverrideController() { }
+
+        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
+
+        /// <summary>The controller whose clips this one replaces.</summary>
+        public RuntimeAnimatorController runtimeAnimatorController
+        {
+            get { return m_Base; }
+            set
+            {
+                m_Base = value;
+                m_LayerNames = value != null ? new List<string>(value.m_LayerNames) : new List<string>();
+            }
+        }
+
+        RuntimeAnimatorController m_Base;
+    }
+}
