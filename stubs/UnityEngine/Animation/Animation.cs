@@ -1,5 +1,5 @@
 // Stand-in for the engine's legacy UnityEngine.Animation and AnimationState: clips are not played; the
-// state of each clip name (its speed, weight, time) is kept, made on first use.
+// state of each clip name (its speed) is kept, made on first use.
 using System;
 using System.Collections.Generic;
 
@@ -7,11 +7,7 @@ namespace UnityEngine
 {
     public sealed class AnimationState
     {
-        public string name { get; internal set; }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; }
-        public float time { get; set; }
-        public bool enabled { get; set; }
     }
 
     public sealed class Animation : Behaviour
@@ -26,8 +22,8 @@ namespace UnityEngine
                 AnimationState s;
                 if (!m_States.TryGetValue(name ?? "", out s))
                 {
-                    s = new AnimationState { name = name ?? "" };
-                    m_States[s.name] = s;
+                    s = new AnimationState();
+                    m_States[name ?? ""] = s;
                 }
                 return s;
             }

@@ -1,8 +1,7 @@
 // Stand-in for the engine's UnityEngine.Animator, AnimatorStateInfo, AnimatorCullingMode and
 // AnimatorUpdateMode: no animation is evaluated. The parameters are kept by name hash, so GetX returns
-// what SetX stored (a trigger stays set until ResetTrigger, as no state machine consumes it); Play and
-// CrossFade record the state of each layer, which GetCurrentAnimatorStateInfo reports; layer weights
-// and settings are kept.
+// what SetX stored (a trigger stays set until ResetTrigger, as no state machine consumes it); Play records
+// the state of each layer, which GetCurrentAnimatorStateInfo reports; layer weights and settings are kept.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -16,22 +15,7 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_Name;
-        internal int m_Layer;
-
-        /// <summary>The hash of the state's name (0 when no state was played on the layer).</summary>
-        public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
-
-        public int fullPathHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Layer == 0 ? "Base Layer." + m_Name : m_Name); } }
-
-        public float normalizedTime { get; internal set; }
-        public float length { get { return 0f; } }
-        public float speed { get { return 1f; } }
-
-        public bool IsName(string name)
-        {
-            if (m_Name == null || name == null) return false;
-            return name == m_Name || name.EndsWith("." + m_Name, StringComparison.Ordinal);
-        }
+        internal float m_NormalizedTime;
 
         /// <summary>States carry no tags here.</summary>
         public bool IsTag(string tag) { return false; }
@@ -46,11 +30,9 @@ namespace UnityEngine
         [NonSerialized] Dictionary<int, AnimatorStateInfo> m_States = new Dictionary<int, AnimatorStateInfo>();
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; } = 1f;
         public AnimatorCullingMode cullingMode { get; set; }
         public AnimatorUpdateMode updateMode { get; set; }
         public bool fireEvents { get; set; } = true;
-        public bool applyRootMotion { get; set; }
 
         /// <summary>Nothing moves the object, so the root motion velocity is zero.</summary>
         public Vector3 velocity { get { return Vector3.zero; } }
@@ -74,8 +56,9 @@ namespace UnityEngine
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
         public void SetFloat(int id, float value) { m_Floats[id] = value; }
+
+        /// <summary>Damping needs an evaluated graph: the value is set at once.</summary>
         public void SetFloat(string name, float value, float dampTime, float deltaTime) { SetFloat(name, value); }
-        public void SetFloat(int id, float value, float dampTime, float deltaTime) { SetFloat(id, value); }
         public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
         public float GetFloat(int id) { float v; return m_Floats.TryGetValue(id, out v) ? v : 0f; }
 
@@ -96,6 +79,7 @@ namespace UnityEngine
 
         // ---- layers and states ----
 
+        /// <summary>The controller's layers (one base layer when it names none).</summary>
         public int layerCount
         {
             get
@@ -122,22 +106,17 @@ namespace UnityEngine
 
         public void SetLayerWeight(int layerIndex, float weight) { m_LayerWeights[layerIndex] = weight; }
 
-        public void Play(string stateName) { Play(stateName, -1, 0f); }
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            int l = layer < 0 ? 0 : layer;
-            m_States[l] = new AnimatorStateInfo { m_Name = stateName, m_Layer = l, normalizedTime = float.IsInfinity(normalizedTime) ? 0f : normalizedTime };
+            m_States[layer < 0 ? 0 : layer] = new AnimatorStateInfo { m_Name = stateName, m_NormalizedTime = normalizedTime };
         }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { Play(stateName, -1, 0f); }
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer) { Play(stateName, layer, 0f); }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             AnimatorStateInfo info;
-            return m_States.TryGetValue(layerIndex, out info) ? info : new AnimatorStateInfo { m_Layer = layerIndex };
+            return m_States.TryGetValue(layerIndex, out info) ? info : new AnimatorStateInfo();
         }
 
         /// <summary>Transitions are not run, so no layer is ever in one.</summary>
@@ -145,10 +124,5 @@ namespace UnityEngine
 
         /// <summary>Evaluates nothing.</summary>
         public void Update(float deltaTime) { }
-
-        public void Rebind()
-        {
-            m_Floats.Clear(); m_Ints.Clear(); m_Bools.Clear(); m_States.Clear(); m_LayerWeights.Clear();
-        }
     }
 }

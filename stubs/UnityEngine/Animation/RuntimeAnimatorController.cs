@@ -11,23 +11,5 @@ namespace UnityEngine
         internal List<string> m_LayerNames = new List<string>();
     }
 
-    public sealed class AnimatorOverrideController : RuntimeAnimatorController
-    {
-        public AnimatorOverrideController() { }
-
-        public AnimatorOverrideController(RuntimeAnimatorController controller) { runtimeAnimatorController = controller; }
-
-        /// <summary>The controller whose clips this one replaces.</summary>
-        public RuntimeAnimatorController runtimeAnimatorController
-        {
-            get { return m_Base; }
-            set
-            {
-                m_Base = value;
-                m_LayerNames = value != null ? new List<string>(value.m_LayerNames) : new List<string>();
-            }
-        }
-
-        RuntimeAnimatorController m_Base;
-    }
+    public sealed class AnimatorOverrideController : RuntimeAnimatorController { }
 }

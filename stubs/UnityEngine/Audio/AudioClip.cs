@@ -4,26 +4,18 @@ namespace UnityEngine
 {
     public sealed class AudioClip : Object
     {
-        AudioClip() : this(44100, 1, 44100) { }
+        int m_Samples = 44100;
+        int m_Frequency = 44100;
 
-        AudioClip(int samples, int channels, int frequency)
+        AudioClip() { }
+
+        internal AudioClip(string name, float seconds)
         {
-            this.samples = samples;
-            this.channels = channels;
-            this.frequency = frequency;
+            this.name = name;
+            m_Samples = (int)(seconds * m_Frequency);
         }
-
-        public int samples { get; private set; }
-        public int channels { get; private set; }
-        public int frequency { get; private set; }
 
         /// <summary>Length in seconds.</summary>
-        public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-
-        /// <summary>A silent clip of <paramref name="lengthSamples"/> samples (the engine's way to make a clip in code).</summary>
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-        {
-            return new AudioClip(lengthSamples, channels, frequency) { name = name };
-        }
+        public float length { get { return (float)m_Samples / m_Frequency; } }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's UnityEngine.Audio.AudioMixer and AudioMixerGroup: a mixer asset whose exposed
-// parameters (SetFloat / GetFloat) are kept by name, and whose groups are found by name. The mixer has no
-// group list of its own, so FindMatchingGroups gives the one group of that name (made on first use).
+// parameters (SetFloat) are kept by name, and whose groups are found by name. The mixer has no group list
+// of its own, so FindMatchingGroups gives the one group of that name (made on first use).
 using System;
 using System.Collections.Generic;
 
@@ -11,17 +11,11 @@ namespace UnityEngine.Audio
         [NonSerialized] Dictionary<string, float> m_Floats = new Dictionary<string, float>();
         [NonSerialized] Dictionary<string, AudioMixerGroup> m_Groups = new Dictionary<string, AudioMixerGroup>();
 
-        public AudioMixerGroup outputAudioMixerGroup { get; set; }
-
         public bool SetFloat(string name, float value)
         {
             m_Floats[name] = value;
             return true;
         }
-
-        public bool GetFloat(string name, out float value) { return m_Floats.TryGetValue(name, out value); }
-
-        public bool ClearFloat(string name) { return m_Floats.Remove(name); }
 
         public AudioMixerGroup[] FindMatchingGroups(string subPath)
         {
@@ -29,15 +23,12 @@ namespace UnityEngine.Audio
             AudioMixerGroup g;
             if (!m_Groups.TryGetValue(key, out g) || g == null)
             {
-                g = new AudioMixerGroup { name = key.Length == 0 ? "Master" : key, audioMixer = this };
+                g = new AudioMixerGroup { name = key.Length == 0 ? "Master" : key };
                 m_Groups[key] = g;
             }
             return new[] { g };
         }
     }
 
-    public class AudioMixerGroup : Object
-    {
-        public AudioMixer audioMixer { get; internal set; }
-    }
+    public class AudioMixerGroup : Object { }
 }

@@ -1,29 +1,26 @@
-// Stand-in for the engine's UnityEngine.Cursor, CursorLockMode and CursorMode: the cursor's visibility,
-// lock state and last set image kept as values.
+// Stand-in for the engine's UnityEngine.Cursor and CursorMode: the cursor's visibility and last set image
+// kept as values.
 namespace UnityEngine
 {
-    public enum CursorLockMode { None = 0, Locked = 1, Confined = 2 }
-
     public enum CursorMode { Auto = 0, ForceSoftware = 1 }
 
     public static class Cursor
     {
         static Cursor()
         {
-            EngineHost.AddResetAction(() => { visible = true; lockState = CursorLockMode.None; texture = null; hotspot = Vector2.zero; });
+            EngineHost.AddResetAction(() => { visible = true; s_Texture = null; s_Hotspot = Vector2.zero; });
         }
 
         public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
 
         /// <summary>The image set last (null is the system arrow) and its hotspot.</summary>
-        internal static Texture2D texture { get; private set; }
-        internal static Vector2 hotspot { get; private set; }
+        internal static Texture2D s_Texture;
+        internal static Vector2 s_Hotspot;
 
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
         {
-            Cursor.texture = texture;
-            Cursor.hotspot = hotspot;
+            s_Texture = texture;
+            s_Hotspot = hotspot;
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the engine's immediate-mode GUI (UnityEngine.GUI, GUILayout, Event): OnGUI is never run by
 // the stand-in's player loop, so nothing is drawn; the calls give back what was passed in or nothing
-// pressed, and Event.current is a blank event.
+// pressed, and Event.current is a blank event (no key).
 namespace UnityEngine
 {
     public static class GUI
@@ -12,12 +12,8 @@ namespace UnityEngine
 
     public static class GUILayout
     {
-        public static bool Button(string text, params GUILayoutOption[] options) { return false; }
+        public static bool Button(string text) { return false; }
     }
-
-    public sealed class GUILayoutOption { }
-
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
 
     public sealed class Event
     {
@@ -26,8 +22,7 @@ namespace UnityEngine
         /// <summary>The event being handled: a blank one, as no GUI events are sent.</summary>
         public static Event current { get { return s_Blank; } }
 
-        public EventType type { get; set; } = EventType.Ignore;
-        public KeyCode keyCode { get; set; }
-        public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
+        public bool isKey { get { return false; } }
+        public KeyCode keyCode { get { return KeyCode.None; } }
     }
 }

@@ -1,6 +1,5 @@
-// Stand-in for the engine's UnityEngine.Profiling: Profiler (memory sizes reported from what the stand-in
-// holds: a texture's pixels at four bytes each, else nothing) and CustomSampler (named samplers that
-// measure nothing).
+// Stand-in for the engine's UnityEngine.Profiling: Profiler (the memory a texture would take by its size
+// and format, nothing for other objects) and CustomSampler (named samplers that measure nothing).
 namespace UnityEngine.Profiling
 {
     public static class Profiler
@@ -8,19 +7,16 @@ namespace UnityEngine.Profiling
         public static long GetRuntimeMemorySizeLong(Object o)
         {
             Texture t = o as Texture;
-            return t != null ? (long)t.width * t.height * 4 : 0L;
+            return t != null ? t.MemorySize : 0L;
         }
     }
 
-    public class Sampler
+    public sealed class CustomSampler
     {
-        public string name { get; internal set; }
-    }
+        readonly string m_Name;
 
-    public sealed class CustomSampler : Sampler
-    {
-        CustomSampler() { }
+        CustomSampler(string name) { m_Name = name; }
 
-        public static CustomSampler Create(string name) { return new CustomSampler { name = name }; }
+        public static CustomSampler Create(string name) { return new CustomSampler(name); }
     }
 }

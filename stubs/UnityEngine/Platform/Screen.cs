@@ -1,42 +1,39 @@
-// Stand-in for the engine's UnityEngine.Screen, Resolution and FullScreenMode: a 1920x1080 window at
-// 60 Hz by default, a fixed list of display modes, and SetResolution that keeps what it is given.
+// Stand-in for the engine's UnityEngine.Screen and Resolution: a 1920x1080 full-screen window at 60 Hz by
+// default, a fixed list of display modes, and SetResolution that keeps what it is given.
 using System;
 
 namespace UnityEngine
 {
-    public enum FullScreenMode { ExclusiveFullScreen = 0, FullScreenWindow = 1, MaximizedWindow = 2, Windowed = 3 }
-
     public struct Resolution
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
+        internal int m_RefreshRate;
 
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
+        public override string ToString() { return width + " x " + height + " @ " + m_RefreshRate + "Hz"; }
     }
 
     public static class Screen
     {
         const int DefaultWidth = 1920, DefaultHeight = 1080, DefaultRate = 60;
         static int s_Width = DefaultWidth, s_Height = DefaultHeight, s_Rate = DefaultRate;
-        static FullScreenMode s_Mode = FullScreenMode.FullScreenWindow;
+        static bool s_FullScreen = true;
 
         static Screen()
         {
             EngineHost.AddResetAction(() =>
             {
                 s_Width = DefaultWidth; s_Height = DefaultHeight; s_Rate = DefaultRate;
-                s_Mode = FullScreenMode.FullScreenWindow;
+                s_FullScreen = true;
             });
         }
 
         public static int width { get { return s_Width; } }
         public static int height { get { return s_Height; } }
-        public static float dpi { get { return 96f; } }
 
         public static Resolution currentResolution
         {
-            get { return new Resolution { width = s_Width, height = s_Height, refreshRate = s_Rate }; }
+            get { return new Resolution { width = s_Width, height = s_Height, m_RefreshRate = s_Rate }; }
         }
 
         /// <summary>The display modes offered (each at 60 Hz).</summary>
@@ -48,36 +45,26 @@ namespace UnityEngine
                                  { 1440, 900 }, { 1600, 900 }, { 1680, 1050 }, { 1920, 1080 }, { 1920, 1200 } };
                 Resolution[] result = new Resolution[sizes.GetLength(0)];
                 for (int i = 0; i < result.Length; i++)
-                    result[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = DefaultRate };
+                    result[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], m_RefreshRate = DefaultRate };
                 return result;
             }
         }
 
         public static bool fullScreen
         {
-            get { return s_Mode != FullScreenMode.Windowed; }
-            set { s_Mode = value ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed; }
-        }
-
-        public static FullScreenMode fullScreenMode
-        {
-            get { return s_Mode; }
-            set { s_Mode = value; }
+            get { return s_FullScreen; }
+            set { s_FullScreen = value; }
         }
 
         public static void SetResolution(int width, int height, bool fullscreen) { SetResolution(width, height, fullscreen, 0); }
 
+        /// <param name="preferredRefreshRate">0 keeps the current rate.</param>
         public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate)
-        {
-            SetResolution(width, height, fullscreen ? FullScreenMode.FullScreenWindow : FullScreenMode.Windowed, preferredRefreshRate);
-        }
-
-        public static void SetResolution(int width, int height, FullScreenMode fullscreenMode, int preferredRefreshRate)
         {
             s_Width = Math.Max(1, width);
             s_Height = Math.Max(1, height);
             if (preferredRefreshRate > 0) s_Rate = preferredRefreshRate;
-            s_Mode = fullscreenMode;
+            s_FullScreen = fullscreen;
         }
     }
 }

@@ -4,25 +4,19 @@ using System;
 
 namespace UnityEngine
 {
-    public sealed class ComputeBuffer : IDisposable
+    public sealed class ComputeBuffer
     {
         Array m_Data;
 
         public ComputeBuffer(int count, int stride)
         {
             this.count = count;
-            this.stride = stride;
         }
 
         public int count { get; private set; }
-        public int stride { get; private set; }
-
-        public bool IsValid() { return count > 0; }
 
         public void SetData(Array data) { m_Data = data != null ? (Array)data.Clone() : null; }
 
         public void Release() { m_Data = null; count = 0; }
-
-        public void Dispose() { Release(); }
     }
 }

@@ -1,28 +1,15 @@
-// Stand-in for the engine's UnityEngine.LODGroup and LOD: the detail levels (each a screen-height
-// threshold and its renderers) kept as given; no level is switched.
-using System;
-
+// Stand-in for the engine's UnityEngine.LODGroup and LOD: the detail levels (each with its renderers)
+// kept as given; no level is switched.
 namespace UnityEngine
 {
     public struct LOD
     {
-        public float screenRelativeTransitionHeight;
-        public float fadeTransitionWidth;
         public Renderer[] renderers;
-
-        public LOD(float screenRelativeTransitionHeight, Renderer[] renderers)
-        {
-            this.screenRelativeTransitionHeight = screenRelativeTransitionHeight;
-            fadeTransitionWidth = 0f;
-            this.renderers = renderers;
-        }
     }
 
     public class LODGroup : Component
     {
         LOD[] m_Lods = new LOD[0];
-
-        public bool enabled { get; set; } = true;
 
         public int lodCount { get { return m_Lods.Length; } }
 

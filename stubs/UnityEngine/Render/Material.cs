@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         MaterialProperties m_Props = new MaterialProperties();
         List<string> m_Keywords = new List<string>();
-        int m_RenderQueue = -1;
 
         Material() { }
 
@@ -22,17 +21,9 @@ namespace UnityEngine
             name = source.name;
             m_Props.CopyFrom(source.m_Props);
             m_Keywords.AddRange(source.m_Keywords);
-            m_RenderQueue = source.m_RenderQueue;
         }
 
         public Shader shader { get; set; }
-
-        /// <summary>The render queue set on the material, else the geometry queue (2000).</summary>
-        public int renderQueue
-        {
-            get { return m_RenderQueue >= 0 ? m_RenderQueue : 2000; }
-            set { m_RenderQueue = value; }
-        }
 
         public Color color
         {

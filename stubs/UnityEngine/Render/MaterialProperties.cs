@@ -1,6 +1,6 @@
 // Part of the engine stand-in's materials: the named values that a Material, a MaterialPropertyBlock or
-// the shader globals keep (floats, vectors and colours, textures, arrays, matrices). Kept in a list of
-// plain entries so that Instantiate's field copy gives a copy its own values.
+// the shader globals keep (floats, vectors and colours, textures, vector arrays, matrices). Kept in a list
+// of plain entries so that Instantiate's field copy gives a copy its own values.
 using System;
 using System.Collections.Generic;
 
@@ -15,18 +15,13 @@ namespace UnityEngine
         public Vector4 vector;
         public bool hasVector;
         public Texture texture;
-        public bool hasTexture;
-        public Vector2 textureOffset = Vector2.zero;
-        public Vector2 textureScale = Vector2.one;
         public Vector4[] vectorArray;
-        public float[] floatArray;
         public Matrix4x4 matrix = Matrix4x4.identity;
 
         public MaterialProperty Copy()
         {
             MaterialProperty p = (MaterialProperty)MemberwiseClone();
             if (vectorArray != null) p.vectorArray = (Vector4[])vectorArray.Clone();
-            if (floatArray != null) p.floatArray = (float[])floatArray.Clone();
             return p;
         }
     }
@@ -36,7 +31,7 @@ namespace UnityEngine
     {
         public List<MaterialProperty> entries = new List<MaterialProperty>();
 
-        public MaterialProperty Find(string name)
+        MaterialProperty Find(string name)
         {
             foreach (MaterialProperty p in entries)
                 if (p.name == name) return p;
@@ -50,7 +45,6 @@ namespace UnityEngine
             return p;
         }
 
-        public bool isEmpty { get { return entries.Count == 0; } }
 
         public void Clear() { entries.Clear(); }
 
@@ -68,17 +62,10 @@ namespace UnityEngine
         public float GetFloat(string name) { MaterialProperty p = Find(name); return p != null && p.hasNumber ? p.number : 0f; }
         public void SetVector(string name, Vector4 value) { MaterialProperty p = Get(name); p.vector = value; p.hasVector = true; }
         public Vector4 GetVector(string name) { MaterialProperty p = Find(name); return p != null && p.hasVector ? p.vector : Vector4.zero; }
-        public bool HasVector(string name) { MaterialProperty p = Find(name); return p != null && p.hasVector; }
-        public void SetTexture(string name, Texture value) { MaterialProperty p = Get(name); p.texture = value; p.hasTexture = true; }
+        public void SetTexture(string name, Texture value) { Get(name).texture = value; }
         public Texture GetTexture(string name) { MaterialProperty p = Find(name); return p != null ? p.texture : null; }
         public void SetVectorArray(string name, Vector4[] values) { Get(name).vectorArray = values != null ? (Vector4[])values.Clone() : null; }
         public Vector4[] GetVectorArray(string name) { MaterialProperty p = Find(name); return p != null && p.vectorArray != null ? (Vector4[])p.vectorArray.Clone() : null; }
-        public void SetFloatArray(string name, float[] values) { Get(name).floatArray = values != null ? (float[])values.Clone() : null; }
         public void SetMatrix(string name, Matrix4x4 value) { Get(name).matrix = value; }
-        public Matrix4x4 GetMatrix(string name) { MaterialProperty p = Find(name); return p != null ? p.matrix : Matrix4x4.identity; }
-        public void SetTextureOffset(string name, Vector2 value) { Get(name).textureOffset = value; }
-        public Vector2 GetTextureOffset(string name) { MaterialProperty p = Find(name); return p != null ? p.textureOffset : Vector2.zero; }
-        public void SetTextureScale(string name, Vector2 value) { Get(name).textureScale = value; }
-        public Vector2 GetTextureScale(string name) { MaterialProperty p = Find(name); return p != null ? p.textureScale : Vector2.one; }
     }
 }

@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         readonly MaterialProperties m_Props = new MaterialProperties();
 
-        public bool isEmpty { get { return m_Props.isEmpty && m_Buffers.Count == 0; } }
-
         public void Clear() { m_Props.Clear(); m_Buffers.Clear(); }
 
         internal MaterialPropertyBlock Copy()
@@ -35,8 +33,6 @@ namespace UnityEngine
         public void SetColor(int nameID, Color value) { m_Props.SetVector(N(nameID), value); }
         public void SetVector(string name, Vector4 value) { m_Props.SetVector(name, value); }
         public void SetVector(int nameID, Vector4 value) { m_Props.SetVector(N(nameID), value); }
-        public Vector4 GetVector(string name) { return m_Props.GetVector(name); }
-        public Vector4 GetVector(int nameID) { return m_Props.GetVector(N(nameID)); }
         public void SetTexture(string name, Texture value) { m_Props.SetTexture(name, value); }
         public void SetTexture(int nameID, Texture value) { m_Props.SetTexture(N(nameID), value); }
 

@@ -26,8 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public int vertexCount { get { return m_Vertices.Length; } }
-
         /// <summary>The indices of all sub-meshes together.</summary>
         public int[] triangles
         {

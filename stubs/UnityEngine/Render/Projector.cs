@@ -1,15 +1,5 @@
-// Stand-in for the engine's UnityEngine.Projector: the projection settings kept as values; nothing is projected.
+// Stand-in for the engine's UnityEngine.Projector: a component that projects a material; nothing is projected.
 namespace UnityEngine
 {
-    public sealed class Projector : Behaviour
-    {
-        public Material material { get; set; }
-        public float nearClipPlane { get; set; } = 0.1f;
-        public float farClipPlane { get; set; } = 100f;
-        public float fieldOfView { get; set; } = 60f;
-        public float aspectRatio { get; set; } = 1f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 10f;
-        public int ignoreLayers { get; set; }
-    }
+    public sealed class Projector : Behaviour { }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the engine's UnityEngine.RenderSettings: the scene's fog, ambient colours and skybox
+// Stand-in for the engine's UnityEngine.RenderSettings: the scene's fog colour and density, ambient colours and skybox
 // material, kept as set.
 namespace UnityEngine
 {
@@ -8,12 +8,11 @@ namespace UnityEngine
         {
             EngineHost.AddResetAction(() =>
             {
-                fog = false; fogDensity = 0.01f; fogColor = new Color(0.5f, 0.5f, 0.5f, 1f); skybox = null;
+                fogDensity = 0.01f; fogColor = new Color(0.5f, 0.5f, 0.5f, 1f); skybox = null;
                 ambientSkyColor = ambientEquatorColor = ambientGroundColor = new Color(0.5f, 0.5f, 0.5f, 1f);
             });
         }
 
-        public static bool fog { get; set; }
         public static float fogDensity { get; set; } = 0.01f;
         public static Color fogColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);
         public static Color ambientSkyColor { get; set; } = new Color(0.5f, 0.5f, 0.5f, 1f);

@@ -1,6 +1,8 @@
 // Stand-in for the engine's UnityEngine.RenderTexture, RenderTextureDescriptor, RenderTextureFormat,
 // RenderTextureReadWrite and RenderBuffer: a render target that keeps its size and format and holds no
 // picture (nothing is drawn). `active` is a plain static; GetTemporary hands out a fresh target.
+using System;
+
 namespace UnityEngine
 {
     public enum RenderTextureFormat
@@ -15,29 +17,16 @@ namespace UnityEngine
     public struct RenderBuffer
     {
         internal RenderTexture m_Texture;
-        internal bool m_Depth;
     }
 
+    /// <summary>What a render target is made of (size, format, depth, colour space, samples).</summary>
     public struct RenderTextureDescriptor
     {
-        public RenderTextureDescriptor(int width, int height, RenderTextureFormat colorFormat = RenderTextureFormat.Default, int depthBufferBits = 0) : this()
-        {
-            this.width = width;
-            this.height = height;
-            this.colorFormat = colorFormat;
-            this.depthBufferBits = depthBufferBits;
-            msaaSamples = 1;
-        }
+        internal int m_Width, m_Height, m_Depth, m_Samples;
+        internal RenderTextureFormat m_Format;
+        internal bool m_MipMap;
 
-        public int width { get; set; }
-        public int height { get; set; }
-        public RenderTextureFormat colorFormat { get; set; }
-        public int depthBufferBits { get; set; }
-        public int msaaSamples { get; set; }
         public bool sRGB { get; set; }
-        public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
     }
 
     public class RenderTexture : Texture
@@ -47,8 +36,6 @@ namespace UnityEngine
         RenderTexture() : this(256, 256, 0) { }
 
         public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
 
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite)
         {
@@ -60,42 +47,59 @@ namespace UnityEngine
             antiAliasing = 1;
         }
 
-        public RenderTexture(RenderTextureDescriptor desc)
-            : this(desc.width, desc.height, desc.depthBufferBits, desc.colorFormat, desc.sRGB ? RenderTextureReadWrite.sRGB : RenderTextureReadWrite.Linear)
+        RenderTexture(RenderTextureDescriptor desc)
+            : this(desc.m_Width, desc.m_Height, desc.m_Depth, desc.m_Format, desc.sRGB ? RenderTextureReadWrite.sRGB : RenderTextureReadWrite.Linear)
         {
-            antiAliasing = desc.msaaSamples > 0 ? desc.msaaSamples : 1;
-            useMipMap = desc.useMipMap;
-            autoGenerateMips = desc.autoGenerateMips;
-            enableRandomWrite = desc.enableRandomWrite;
+            antiAliasing = desc.m_Samples > 0 ? desc.m_Samples : 1;
+            useMipMap = desc.m_MipMap;
         }
 
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public bool sRGB { get; private set; }
+        /// <summary>Bits of the depth buffer (0, 16 or 24).</summary>
+        public int depth { get; private set; }
+        public RenderTextureFormat format { get; private set; }
+        bool sRGB { get; set; }
         public int antiAliasing { get; set; }
         public bool useMipMap { get; set; }
-        public bool autoGenerateMips { get; set; }
-        public bool enableRandomWrite { get; set; }
 
         public RenderTextureDescriptor descriptor
         {
             get
             {
-                return new RenderTextureDescriptor(width, height, format, depth)
+                return new RenderTextureDescriptor
                 {
-                    msaaSamples = antiAliasing, sRGB = sRGB, useMipMap = useMipMap,
-                    autoGenerateMips = autoGenerateMips, enableRandomWrite = enableRandomWrite
+                    m_Width = width, m_Height = height, m_Depth = depth, m_Format = format,
+                    m_Samples = antiAliasing, m_MipMap = useMipMap, sRGB = sRGB
                 };
             }
         }
 
         public RenderBuffer colorBuffer { get { return new RenderBuffer { m_Texture = this }; } }
-        public RenderBuffer depthBuffer { get { return new RenderBuffer { m_Texture = this, m_Depth = true }; } }
+        public RenderBuffer depthBuffer { get { return new RenderBuffer { m_Texture = this }; } }
 
         public bool Create() { m_Created = true; return true; }
         public bool IsCreated() { return m_Created; }
         public void Release() { m_Created = false; }
-        public void DiscardContents() { }
+
+        /// <summary>The memory the engine would hold for it: nothing until created, then the colour samples and the depth buffer.</summary>
+        internal override long MemorySize
+        {
+            get
+            {
+                if (!m_Created) return 0L;
+                int colour;
+                switch (format)
+                {
+                    case RenderTextureFormat.Depth: case RenderTextureFormat.Shadowmap: colour = 0; break;
+                    case RenderTextureFormat.R8: colour = 1; break;
+                    case RenderTextureFormat.RGB565: case RenderTextureFormat.ARGB4444: case RenderTextureFormat.ARGB1555: case RenderTextureFormat.RHalf: colour = 2; break;
+                    case RenderTextureFormat.ARGBHalf: case RenderTextureFormat.DefaultHDR: case RenderTextureFormat.RGFloat: colour = 8; break;
+                    case RenderTextureFormat.ARGBFloat: colour = 16; break;
+                    default: colour = 4; break;
+                }
+                int depthBytes = depth >= 24 ? 4 : depth > 0 ? 2 : 0;
+                return (long)width * height * (colour * Math.Max(1, antiAliasing) + depthBytes);
+            }
+        }
 
         /// <summary>The render target that ReadPixels and GL calls would use.</summary>
         public static RenderTexture active { get; set; }
@@ -105,23 +109,19 @@ namespace UnityEngine
             EngineHost.AddResetAction(() => active = null);
         }
 
-        public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) { return GetTemporary(width, height, depthBuffer, format, RenderTextureReadWrite.Default); }
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) { return GetTemporary(width, height, depthBuffer, format, readWrite, 1); }
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite)
+        {
+            return GetTemporary(width, height, depthBuffer, format, readWrite, 1);
+        }
 
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite, int antiAliasing)
         {
-            RenderTexture rt = new RenderTexture(width, height, depthBuffer, format, readWrite) { antiAliasing = antiAliasing };
-            rt.name = "TempBuffer";
-            return rt;
+            return new RenderTexture(width, height, depthBuffer, format, readWrite) { antiAliasing = antiAliasing, name = "TempBuffer" };
         }
 
         public static RenderTexture GetTemporary(RenderTextureDescriptor desc)
         {
-            RenderTexture rt = new RenderTexture(desc);
-            rt.name = "TempBuffer";
-            return rt;
+            return new RenderTexture(desc) { name = "TempBuffer" };
         }
 
         public static void ReleaseTemporary(RenderTexture temp)

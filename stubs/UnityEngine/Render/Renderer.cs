@@ -15,28 +15,16 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public ShadowCastingMode shadowCastingMode { get; set; } = ShadowCastingMode.On;
         public bool receiveShadows { get; set; } = true;
-        public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
-        public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
-        public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
         public string sortingLayerName { get; set; } = "Default";
-        public int lightmapIndex { get; set; } = -1;
-        public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public bool allowOcclusionWhenDynamic { get; set; } = true;
-        public Transform probeAnchor { get; set; }
-        public bool motionVectors { get; set; }
 
         /// <summary>Nothing is drawn, so a renderer counts as visible while it is enabled and active.</summary>
         public bool isVisible { get { return enabled && gameObject != null && gameObject.activeInHierarchy; } }
 
-        Bounds? m_Bounds;
-
-        /// <summary>World bounds: set ones, else a unit box (or the mesh's bounds) at the transform.</summary>
-        public virtual Bounds bounds
+        /// <summary>World bounds: the mesh's bounds placed by the transform, else a box of the object's scale at its position.</summary>
+        public Bounds bounds
         {
             get
             {
-                if (m_Bounds.HasValue) return m_Bounds.Value;
                 Mesh mesh = LocalMesh();
                 if (mesh != null)
                 {
@@ -55,19 +43,9 @@ namespace UnityEngine
                 }
                 return new Bounds(transform.position, transform.lossyScale);
             }
-            set { m_Bounds = value; }
         }
 
         public Matrix4x4 localToWorldMatrix { get { return Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale); } }
-
-        public Bounds localBounds
-        {
-            get
-            {
-                Mesh mesh = LocalMesh();
-                return mesh != null ? mesh.bounds : new Bounds(Vector3.zero, Vector3.one);
-            }
-        }
 
         internal virtual Mesh LocalMesh()
         {
@@ -139,44 +117,13 @@ namespace UnityEngine
             }
         }
 
-        public void GetSharedMaterials(System.Collections.Generic.List<Material> m) { m.Clear(); m.AddRange(m_Materials); }
-        public void GetMaterials(System.Collections.Generic.List<Material> m) { m.Clear(); m.AddRange(materials); }
-
-        public bool HasPropertyBlock() { return m_Block != null && !m_Block.isEmpty; }
-
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
             m_Block = properties == null ? null : properties.Copy();
         }
-
-        public void SetPropertyBlock(MaterialPropertyBlock properties, int materialIndex) { SetPropertyBlock(properties); }
-
-        /// <summary>Fills <paramref name="dest"/> with the block set last (cleared when none was set).</summary>
-        public void GetPropertyBlock(MaterialPropertyBlock dest)
-        {
-            dest.Clear();
-            if (m_Block != null) dest.CopyFrom(m_Block);
-        }
-
-        public void GetPropertyBlock(MaterialPropertyBlock dest, int materialIndex) { GetPropertyBlock(dest); }
     }
 
-    public class MeshRenderer : Renderer
-    {
-        public Mesh additionalVertexStreams { get; set; }
-    }
+    public class MeshRenderer : Renderer { }
 
-    public class BillboardRenderer : Renderer
-    {
-        public BillboardAsset billboard { get; set; }
-    }
-
-    /// <summary>Stand-in for the engine's BillboardAsset: a named asset with its size kept.</summary>
-    public class BillboardAsset : Object
-    {
-        public float width { get; set; } = 1f;
-        public float height { get; set; } = 1f;
-        public float bottom { get; set; }
-        public Material material { get; set; }
-    }
+    public class BillboardRenderer : Renderer { }
 }

@@ -32,20 +32,7 @@ namespace UnityEngine
 
         public float pixelsPerUnit { get; private set; }
 
-        /// <summary>The sprite's extent in world units around its pivot.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                Vector2 size = new Vector2(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit);
-                Vector2 centre = new Vector2((rect.width * 0.5f - pivot.x) / pixelsPerUnit, (rect.height * 0.5f - pivot.y) / pixelsPerUnit);
-                return new Bounds(new Vector3(centre.x, centre.y, 0f), new Vector3(size.x, size.y, 0f));
-            }
-        }
-
         /// <param name="pivot">Relative to the rectangle (0..1), as the engine takes it.</param>
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
             Vector2 px = new Vector2(pivot.x * rect.width, pivot.y * rect.height);

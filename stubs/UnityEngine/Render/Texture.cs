@@ -17,10 +17,13 @@ namespace UnityEngine
     {
         protected int m_Width, m_Height;
 
-        public virtual int width { get { return m_Width; } set { m_Width = value; } }
-        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+        public virtual int width { get { return m_Width; } }
+        public virtual int height { get { return m_Height; } }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
         public virtual int mipmapCount { get { return 1; } }
+
+        /// <summary>Bytes the engine would hold for the texture (what the profiler reports).</summary>
+        internal virtual long MemorySize { get { return (long)width * height * 4; } }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's UnityEngine.Texture2D: a real pixel array (row 0 at the bottom, as in the
-// engine) with Get/SetPixel(s), Resize, and PNG encoding and decoding (PngCodec). Apply uploads nothing;
+// engine) with GetPixel(s)/SetPixels, raw data, Resize, and PNG encoding and decoding (PngCodec). Apply uploads nothing;
 // ReadPixels has no rendered picture to read, so it leaves the pixels as they are.
 using System;
 
@@ -36,6 +36,28 @@ namespace UnityEngine
 
         public override int mipmapCount { get { return m_MipCount; } }
 
+        /// <summary>The engine's size of the texture: its pixels in its format, a third more with a mip chain.</summary>
+        internal override long MemorySize
+        {
+            get
+            {
+                double bpp;
+                switch (format)
+                {
+                    case TextureFormat.DXT1: bpp = 0.5; break;
+                    case TextureFormat.Alpha8: case TextureFormat.R8: case TextureFormat.DXT5: bpp = 1; break;
+                    case TextureFormat.ARGB4444: case TextureFormat.RGBA4444: case TextureFormat.RGB565: case TextureFormat.R16:
+                    case TextureFormat.RG16: case TextureFormat.RHalf: bpp = 2; break;
+                    case TextureFormat.RGB24: bpp = 3; break;
+                    case TextureFormat.RGBAHalf: case TextureFormat.RGFloat: bpp = 8; break;
+                    case TextureFormat.RGBAFloat: bpp = 16; break;
+                    default: bpp = 4; break;
+                }
+                double bytes = (double)m_Width * m_Height * bpp;
+                return (long)(m_MipCount > 1 ? bytes * 4.0 / 3.0 : bytes);
+            }
+        }
+
         /// <summary>The pixels, made (transparent black) when first needed so that big unused targets cost nothing.</summary>
         Color[] Pixels
         {
@@ -59,12 +81,6 @@ namespace UnityEngine
             if (wrapMode == TextureWrapMode.Clamp) return Math.Min(Math.Max(v, 0), size - 1);
             v %= size;
             return v < 0 ? v + size : v;
-        }
-
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
-            Pixels[y * m_Width + x] = color;
         }
 
         public Color[] GetPixels() { return (Color[])Pixels.Clone(); }
@@ -108,17 +124,6 @@ namespace UnityEngine
             if (colors == null || colors.Length < m_Width * m_Height)
                 throw new ArgumentException("Array size must be at least width*height");
             Array.Copy(colors, Pixels, m_Width * m_Height);
-        }
-
-        public void SetPixels(Color[] colors, int miplevel) { SetPixels(colors); }
-
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-        {
-            if (colors == null || colors.Length < blockWidth * blockHeight)
-                throw new ArgumentException("Array size must be at least blockWidth*blockHeight");
-            for (int j = 0; j < blockHeight; j++)
-                for (int i = 0; i < blockWidth; i++)
-                    SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
 
         public Color32[] GetPixels32()
@@ -201,7 +206,6 @@ namespace UnityEngine
         /// <summary>Uploads nothing: the pixels stay readable.</summary>
         public void Apply() { }
         public void Apply(bool updateMipmaps) { }
-        public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         /// <summary>Changes the size; the pixels become blank.</summary>
         public bool Resize(int width, int height)
@@ -210,13 +214,6 @@ namespace UnityEngine
             m_Height = Math.Max(0, height);
             m_Pixels = null;
             return true;
-        }
-
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            this.format = format;
-            m_MipCount = hasMipMap ? MipCount(width, height) : 1;
-            return Resize(width, height);
         }
 
         /// <summary>Nothing is rendered, so there is nothing to read: the pixels are left as they are.</summary>
@@ -228,9 +225,7 @@ namespace UnityEngine
 
         /// <summary>Reads a PNG (the kind EncodeToPNG writes, and other plain 8-bit ones): the texture takes its
         /// size and pixels. Data it cannot read leaves the texture as it was and returns false.</summary>
-        public bool LoadImage(byte[] data) { return LoadImage(data, false); }
-
-        public bool LoadImage(byte[] data, bool markNonReadable)
+        public bool LoadImage(byte[] data)
         {
             int w, h;
             Color[] pixels;

@@ -1,16 +1,18 @@
-// Stand-in for the engine's UnityEngine.Video.VideoClip: a named video of a given length and frame rate;
-// no pictures are kept. A placeholder clip loaded by name (Resources) lasts ten seconds at 30 frames a second.
+// Stand-in for the engine's UnityEngine.Video.VideoClip: a named video of a given length; no pictures are
+// kept. A placeholder clip loaded by name (Resources) lasts ten seconds.
 namespace UnityEngine.Video
 {
     public sealed class VideoClip : Object
     {
         VideoClip() { }
 
+        internal VideoClip(string name, double seconds)
+        {
+            this.name = name;
+            m_Length = seconds;
+        }
+
         /// <summary>Length in seconds.</summary>
-        public double length { get; internal set; } = 10.0;
-        public double frameRate { get; internal set; } = 30.0;
-        public ulong frameCount { get { return (ulong)System.Math.Round(length * frameRate); } }
-        public uint width { get; internal set; } = 1920;
-        public uint height { get; internal set; } = 1080;
+        internal double m_Length = 10.0;
     }
 }
