@@ -15,7 +15,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string m_Name;
-        internal float m_NormalizedTime;
 
         /// <summary>States carry no tags here.</summary>
         public bool IsTag(string tag) { return false; }
@@ -108,9 +107,10 @@ namespace UnityEngine
 
         public void Play(string stateName, int layer) { Play(stateName, layer, 0f); }
 
+        /// <summary>Records the state; the time in it is not kept, as nothing is evaluated.</summary>
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            m_States[layer < 0 ? 0 : layer] = new AnimatorStateInfo { m_Name = stateName, m_NormalizedTime = normalizedTime };
+            m_States[layer < 0 ? 0 : layer] = new AnimatorStateInfo { m_Name = stateName };
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)

@@ -3,10 +3,5 @@ namespace UnityEngine
 {
     public enum FontStyle { Normal = 0, Bold = 1, Italic = 2, BoldAndItalic = 3 }
 
-    public sealed class Font : Object
-    {
-        public Font() { }
-
-        public Font(string name) { this.name = name; }
-    }
+    public sealed class Font : Object { }
 }

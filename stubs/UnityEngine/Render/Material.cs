@@ -64,8 +64,6 @@ namespace UnityEngine
 
         public void SetVectorArray(string name, Vector4[] values) { m_Props.SetVectorArray(name, values); }
         public void SetVectorArray(int nameID, Vector4[] values) { m_Props.SetVectorArray(N(nameID), values); }
-        public void SetVectorArray(string name, List<Vector4> values) { m_Props.SetVectorArray(name, values.ToArray()); }
-        public void SetVectorArray(int nameID, List<Vector4> values) { m_Props.SetVectorArray(N(nameID), values.ToArray()); }
         public Vector4[] GetVectorArray(string name) { return m_Props.GetVectorArray(name); }
         public Vector4[] GetVectorArray(int nameID) { return m_Props.GetVectorArray(N(nameID)); }
 

@@ -57,7 +57,5 @@ namespace UnityEngine
         public static void SetGlobalTexture(int nameID, Texture value) { s_Globals.SetTexture(IdToName(nameID), value); }
         public static void SetGlobalVectorArray(string name, Vector4[] values) { s_Globals.SetVectorArray(name, values); }
         public static void SetGlobalVectorArray(int nameID, Vector4[] values) { s_Globals.SetVectorArray(IdToName(nameID), values); }
-        public static void SetGlobalVectorArray(string name, List<Vector4> values) { s_Globals.SetVectorArray(name, values.ToArray()); }
-        public static void SetGlobalVectorArray(int nameID, List<Vector4> values) { s_Globals.SetVectorArray(IdToName(nameID), values.ToArray()); }
     }
 }

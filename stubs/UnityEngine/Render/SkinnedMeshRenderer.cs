@@ -7,7 +7,6 @@ namespace UnityEngine
         public Mesh sharedMesh { get; set; }
         public Transform[] bones { get; set; } = new Transform[0];
         public Transform rootBone { get; set; }
-        public bool updateWhenOffscreen { get; set; }
 
         internal override Mesh LocalMesh() { return sharedMesh; }
     }

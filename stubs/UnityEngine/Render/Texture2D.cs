@@ -1,6 +1,6 @@
 // Stand-in for the engine's UnityEngine.Texture2D: a real pixel array (row 0 at the bottom, as in the
-// engine) with GetPixel(s)/SetPixels, raw data, Resize, and PNG encoding and decoding (PngCodec). Apply uploads nothing;
-// ReadPixels has no rendered picture to read, so it leaves the pixels as they are.
+// engine) with GetPixel(s)/SetPixels, raw data, Resize, and PNG encoding and decoding (PngCodec). Apply
+// uploads nothing; ReadPixels has no rendered picture to read, so it leaves the pixels as they are.
 using System;
 
 namespace UnityEngine
