@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using PrineRel;
 using Assets.Scripts;
 using GV.Utils.LoadBalance;
-using XMLSerializableClasses;
 using RootMotion.FinalIK;
 using System.Collections;
 using UnityEngine.AI;
-using Support.Helpers;
 
 using LP = GV.Utils.LoadBalance.LoadBalancerPriority;
 using Status = UnityEngine.AI.NavMeshPathStatus;
@@ -1140,7 +1138,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			{
 				// The hit interrupts the player's current work, except for fighting.
 				if (_playerCharacter.Action.IsInteractingWithObject && _playerCharacter.Action.WorkType != WorkType.Fighting &&
-					_playerCharacter.Action.WorkType != WorkType.NONE)
+					_playerCharacter.Action.WorkType != WorkType.None)
 				{
 					_playerCharacter.Action.BreakWork();
 				}
