@@ -1,5 +1,5 @@
-// Stand-in for the engine's UnityEngine.MaterialPropertyBlock: per-renderer values kept by name, handed to
-// Renderer.SetPropertyBlock and read back with Renderer.GetPropertyBlock.
+// Stand-in for the engine's UnityEngine.MaterialPropertyBlock: per-renderer values (and compute buffers)
+// kept by name; Renderer.SetPropertyBlock keeps a copy of them.
 namespace UnityEngine
 {
     public sealed class MaterialPropertyBlock
