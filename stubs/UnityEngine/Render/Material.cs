@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         MaterialProperties m_Props = new MaterialProperties();
         List<string> m_Keywords = new List<string>();
-        int m_RenderQueue = -1;
 
         Material() { }
 
@@ -22,17 +21,9 @@ namespace UnityEngine
             name = source.name;
             m_Props.CopyFrom(source.m_Props);
             m_Keywords.AddRange(source.m_Keywords);
-            m_RenderQueue = source.m_RenderQueue;
         }
 
         public Shader shader { get; set; }
-
-        /// <summary>The render queue set on the material, else the geometry queue (2000).</summary>
-        public int renderQueue
-        {
-            get { return m_RenderQueue >= 0 ? m_RenderQueue : 2000; }
-            set { m_RenderQueue = value; }
-        }
 
         public Color color
         {
@@ -73,10 +64,11 @@ namespace UnityEngine
 
         public void SetVectorArray(string name, Vector4[] values) { m_Props.SetVectorArray(name, values); }
         public void SetVectorArray(int nameID, Vector4[] values) { m_Props.SetVectorArray(N(nameID), values); }
-        public void SetVectorArray(string name, List<Vector4> values) { m_Props.SetVectorArray(name, values.ToArray()); }
-        public void SetVectorArray(int nameID, List<Vector4> values) { m_Props.SetVectorArray(N(nameID), values.ToArray()); }
         public Vector4[] GetVectorArray(string name) { return m_Props.GetVectorArray(name); }
         public Vector4[] GetVectorArray(int nameID) { return m_Props.GetVectorArray(N(nameID)); }
+
+        public void SetColorArray(string name, Color[] values) { m_Props.SetVectorArray(name, Array.ConvertAll(values, c => (Vector4)c)); }
+        public void SetColorArray(int nameID, Color[] values) { SetColorArray(N(nameID), values); }
 
         public void SetMatrix(string name, Matrix4x4 value) { m_Props.SetMatrix(name, value); }
         public void SetMatrix(int nameID, Matrix4x4 value) { m_Props.SetMatrix(N(nameID), value); }

@@ -26,8 +26,6 @@ namespace UnityEngine
             }
         }
 
-        public int vertexCount { get { return m_Vertices.Length; } }
-
         /// <summary>The indices of all sub-meshes together.</summary>
         public int[] triangles
         {
@@ -61,6 +59,10 @@ namespace UnityEngine
         }
 
         public void SetColors(List<Color> inColors) { m_Colors = inColors.ToArray(); }
+
+        public void GetVertices(List<Vector3> vertices) { vertices.Clear(); vertices.AddRange(m_Vertices); }
+
+        public void GetColors(List<Color> colors) { colors.Clear(); colors.AddRange(m_Colors); }
 
         public Bounds bounds
         {
