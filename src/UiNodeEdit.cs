@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static EditorSTF;
-using CustomMethods;
 
 /// <summary>
 /// Inspector panel for a single story node; Init rebuilds every section from the node's data, so
@@ -47,7 +46,7 @@ public class UiNodeEdit : MonoBehaviour
 
     public TMP_Dropdown TraderSelectDropdown;
 
-    private UiTextEventSketchSelectWindow _uiTextEventSketchSelectWindow => UiEditorManager.UiTextEventSketchSelectWindow;
+    private UiTextEventSketchSelectWindow _uiTextEventSketchSelectWindow => EditorSTF.UiEditorManager.UiTextEventSketchSelectWindow;
 
     [NonSerialized]
     public List<NodeConsequenceType> EditableConsequences = new List<NodeConsequenceType>()
@@ -321,7 +320,7 @@ public class UiNodeEdit : MonoBehaviour
     {
         if (_uiRequirementEditWindow == null)
         {
-            _uiRequirementEditWindow = Instantiate(UiRequirementEditWindowPrefab, UiEditorManager.transform);
+            _uiRequirementEditWindow = Instantiate(UiRequirementEditWindowPrefab, EditorSTF.UiEditorManager.transform);
         }
         _uiRequirementEditWindow.Init(this, _uiNode, nodeRequirement);
     }    
@@ -330,7 +329,7 @@ public class UiNodeEdit : MonoBehaviour
     {
         if (_uiConsequenceEditWindow == null)
         {
-            _uiConsequenceEditWindow = Instantiate(UiConsequenceEditWindowPrefab, UiEditorManager.transform);
+            _uiConsequenceEditWindow = Instantiate(UiConsequenceEditWindowPrefab, EditorSTF.UiEditorManager.transform);
         }
         _uiConsequenceEditWindow.Init(this, nodeConsequence);
     }
@@ -628,7 +627,7 @@ public class UiNodeEdit : MonoBehaviour
     /// </summary>
     private void SetTradeDropdown(TMP_Dropdown dropdown)
     {
-        List<TraderData> traders = ModData.Traders;
+        List<TraderData> traders = EditorSTF.ModData.Traders;
 
         if (traders == null || traders.Count == 0)
         {
@@ -685,7 +684,7 @@ public class UiNodeEdit : MonoBehaviour
 
     private void SetTrader(int index)
     {
-        _uiNode.NodeData.TraderId = ModData.Traders[index].Id;
+        _uiNode.NodeData.TraderId = EditorSTF.ModData.Traders[index].Id;
         _uiNode.RefreshText();
     }
 }
