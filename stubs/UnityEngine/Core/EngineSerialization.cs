@@ -101,9 +101,11 @@ namespace UnityEngine
             }
             if (t.IsValueType && t.Assembly == s_Stubs) return value;
             if (!IsSerializableType(t)) return value;
+            (value as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             object clone = NewInstance(t);
             foreach (FieldInfo f in SerializedFields(t))
                 f.SetValue(clone, CopyValue(f.GetValue(value), f.FieldType, map, depth + 1));
+            (clone as ISerializationCallbackReceiver)?.OnAfterDeserialize();
             return clone;
         }
     }

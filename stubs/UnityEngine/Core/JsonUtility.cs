@@ -29,6 +29,7 @@ namespace UnityEngine
 
         static void WriteObject(Utf8JsonWriter w, object obj, int depth)
         {
+            (obj as ISerializationCallbackReceiver)?.OnBeforeSerialize();
             w.WriteStartObject();
             foreach (FieldInfo f in EngineSerialization.SerializedFields(obj.GetType()))
             {
@@ -91,6 +92,7 @@ namespace UnityEngine
                 if (!e.TryGetProperty(f.Name, out v)) continue;
                 f.SetValue(obj, ReadValue(v, f.FieldType, f.GetValue(obj)));
             }
+            (obj as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         static object ReadValue(JsonElement v, Type type, object existing)
