@@ -270,7 +270,7 @@ public class ArrowPhysics : MonoBehaviour
             Stage = ArrowStage.Hit;
             checkHit = false;
         
-            var combatParticipant = collider.gameObject.GetComponent<ICombatParticipant>();
+            var combatParticipant = collider.gameObject.GetComponent<CombatParticipant>();
             
             if (combatParticipant != null)
             {

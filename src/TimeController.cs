@@ -357,7 +357,7 @@ public class TimeController : MonoBehaviour, ILoadBalancerTick
             _lowerLightIntensivity = true;
             // In bad weather the daytime sun runs at two thirds: 3 becomes 2. At other times of
             // day the cloudy value is used as it is.
-            if(Castle.TimeOfDay == TimeOfDayState.Day)
+            if(Castle.TimeOfDay == TimeOfDay.Day)
             {
                 _desiredLightInsesivity = SunLightIntensity / 1.5f;
             }
