@@ -1,0 +1,7 @@
+/// <summary>
+/// Objects named by a StaticTag attribute.
+/// </summary>
+public enum StaticTagType
+{
+    AudioController,
+}
