@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using TheGreatEscape.Save;
 
 public sealed class AlertLevelSaveGameRow : SaveGameRow
 {
@@ -14,7 +13,7 @@ public sealed class AlertLevelSaveGameRow : SaveGameRow
 
     public AlertLevelSaveGameRow()
     {
-        AlertLevel = (int)GV.AlertLevel.None;
+        AlertLevel = (int)global::AlertLevel.None;
         AlertZones = new List<AlertZoneSaveGameRow>();
     }
 
