@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using TheGreatEscape.Save;
 
 public sealed class AlertLevelSaveGameRow : SaveGameRow
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Security.AccessControl;
 using System.Xml.Serialization;
-using Source.ModHandler;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 

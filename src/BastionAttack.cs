@@ -1,4 +1,3 @@
-using SiegeEngine;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

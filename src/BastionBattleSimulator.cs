@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using BastionInventoryInit;
 using Elvivia.Windows;
 using TMPro;
 using UnityEngine;

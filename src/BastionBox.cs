@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BastionInventoryInit;
 using Elvivia.Windows;
 using UnityEngine;
 using UnityEngine.UI;

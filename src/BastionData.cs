@@ -1,4 +1,3 @@
-using Ookii.Dialogs;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,9 +1,7 @@
 using Inventory;
-using WelteTix.Tne;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;
-using Raccoon;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,5 +1,3 @@
-using Core.Factory;
-using SickDev.CommandSystem;
 using System;
 using UnityEngine;
 

@@ -1,14 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameplayEntities;
-using GameplayEntities.Controllers.Interfaces;
-using SharedUtils.Classes;
 using TMPro;
-using UtilsLib.Logic.FSM.StateControllers;
-using UtilsLib.Logic.FSM.States;
-using villagers.interfaces;
-using Utils;
-using Utils.Animation;
 using Object = UnityEngine.Object;
 
 public class CharacterEquipment:MonoBehaviour 

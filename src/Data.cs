@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Ookii.Dialogs;
 using UnityEngine;
 using UnityEngine.AI;
 

@@ -1,4 +1,3 @@
-using BezierSolution;
 using System.Collections.Generic;
 using UnityEngine;
 

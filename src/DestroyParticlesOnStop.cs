@@ -1,4 +1,3 @@
-using Extensions;
 using UnityEngine;
 
 public class DestroyParticlesOnStop : MonoBehaviour

@@ -1,4 +1,3 @@
-using Siege.ID;
 using System;
 using System.Collections.Generic;
 using System.Linq;

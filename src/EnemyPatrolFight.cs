@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using PrineRel;
 using Assets.Scripts;
 using GV.Utils.LoadBalance;
-using XMLSerializableClasses;
 using RootMotion.FinalIK;
 using System.Collections;
 using UnityEngine.AI;
-using Support.Helpers;
 
 using LP = GV.Utils.LoadBalance.LoadBalancerPriority;
 using Status = UnityEngine.AI.NavMeshPathStatus;

@@ -1,4 +1,3 @@
-using Raccoon;
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Siege.ParameterTags;
 using System;
 using UnityEngine;
 

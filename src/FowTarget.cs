@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Engine.ObsaVel.HelperFunctions;
 using UnityEngine;
 using Debug= UnityEngine.Debug;
 

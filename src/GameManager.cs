@@ -1,16 +1,9 @@
 using System;
-using Code.Core.Managers;
-using Code.GameContext;
-using Code.State;
-using Functions.ScriptableObjects;
-using GameDataEditor;
 using I2.Loc;
-using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Application = UnityEngine.Application;
-using Ookii.Dialogs;
 
 /// <summary>
 /// Class for managing game data/information.

@@ -1,12 +1,7 @@
 using System;
-using Algorithms;
 using System.Collections.Generic;
-using Code.GameContext;
-using UI;
-using UI.UiEvents;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityGLDebug;
 
 /// <summary>
 /// Class for managing game modes.

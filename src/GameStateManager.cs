@@ -1,8 +1,5 @@
 using System;
-using UI;
-using UiData;
 using UnityEngine;
-using UnityGLDebug;
 using UnityEngine.SceneManagement;
 
 /// <summary>

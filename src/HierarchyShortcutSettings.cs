@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using FIMSpace.Basics;
 using UnityEngine;
 
 public class HierarchyShortcutSettings : MonoBehaviour

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Engine.ObsaVel.HelperFunctions;
 using UnityEngine;
 
 /// <summary>

@@ -1,7 +1,5 @@
-using Siege.ExtensionMethods;
 using System;
 using System.Collections.Generic;
-using TrialAndTraining.gamemode;
 using UnityEngine;
 using UnityEngine.UI;
 

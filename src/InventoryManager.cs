@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Elvivia.Windows;
-using Elvivia.Windows.Stats;
-using Elvivia.Windows.Stats.Monsters;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Siege.ExpeditionSystem;
 using Text = UnityEngine.UI.Text;
 
 /// <summary>

@@ -1,4 +1,3 @@
-using Bewildered.SmartLibrary;
 
 /// <summary>
 /// The chance of making the user sick.

@@ -1,4 +1,3 @@
-using Bewildered.SmartLibrary;
 using System;
 using System.Linq;
 

@@ -1,4 +1,3 @@
-using Bewildered.SmartLibrary;
 
 /// <summary>
 /// A marker trait that carries no data.

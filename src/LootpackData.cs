@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ST;
 
 [Serializable]
 public class LootpackData

@@ -1,4 +1,3 @@
-using Siege.ClientEngine.Editor;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

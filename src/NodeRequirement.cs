@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using System;
-using SiegeEditor;
-using NodeEditorUI;
 
 [System.Serializable]
 public class NodeRequirement

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Siege.Events;
 using Elvivia.Windows;
-using Elvivia.Windows.Buildings;
 using TMPro;
 using UnityEngine;
 

@@ -1,5 +1,3 @@
-using Assets.Scripts.UI._2D;
-using Assets.Scripts.UI._2D.Components;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

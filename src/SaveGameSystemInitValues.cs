@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Ara;
 using UnityEngine;
 /// <summary>
 /// Builds the starting rows of each save table for a new game from the mod data and current

@@ -1,4 +1,3 @@
-using MapMagic;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Xml;
 using System.Xml.Serialization;
 using UnityEngine;
-using Ookii.Dialogs;
 
 /// <summary>
 /// Reads and writes scenario mods as one XML file per part, either under the persistent data "Mods"

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using GameData;
 using UnityEngine;
 using static SkinSystem;
 

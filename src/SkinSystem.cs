@@ -3,7 +3,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.RaceEnum;
-using GameData;
 using UnityEngine;
 
 #endregion

@@ -1,8 +1,5 @@
 using System;
-using Com.Ootii.Helpers;
 using Siege;
-using Siege.ModLoader;
-using Siege.Telemetry;
 using Elvivia.Windows;
 using UnityEngine;
 using UnityEngine.Assertions;

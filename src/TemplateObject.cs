@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using SimpleJSON;
 using HighlightingSystem;
 using UnityEngine.AI;
 using UnityEngine.Events;

@@ -1,4 +1,3 @@
-using MovementEffects;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using System;
-using Shapes2D;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

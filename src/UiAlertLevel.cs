@@ -1,5 +1,4 @@
 using System.Collections;
-using LeTai.Asset.TranslucentImage;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using ProjectTB.TagFinders;
 using System;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using FenvaDex.BastardIO;
-using FenvaDex.Json;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using Siege.GameMode;
 using UnityEngine;
 using UnityEngine.UI;
 

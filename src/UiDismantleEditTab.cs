@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using EditorSTF;
-using GameData.Building;
-using GameData.Building.Dismantle;
-using GameData.Items;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,4 @@
 using EditorSTF;
-using GameData.Building;
-using GameData.Building.Dormitory;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using EditorSTF;
-using GameData.Building.Crafting;
 using TMPro;
 using UnityEngine;
 

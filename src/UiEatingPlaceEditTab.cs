@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using EditorSTF;
-using GameData.Building;
-using GameData.Building.Eating;
 using UnityEngine;
 
 /// <summary>

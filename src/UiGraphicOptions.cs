@@ -1,4 +1,3 @@
-using Ookii.Dialogs;
 using SFB;
 using TMPro;
 using UnityEngine;

@@ -1,14 +1,7 @@
-using Siege.Gameplay;
-using Siege.Gameplay.Buildings;
-using Siege.Gameplay.Buildings.Components;
-using Siege.Gameplay.Buildings.Objects;
-using Siege.Gameplay.Buildings.Objects.Additional;
-using Siege.Gameplay.Items;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Siege.Gameplay.AI_and_pathfinding;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

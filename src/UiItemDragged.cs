@@ -1,4 +1,3 @@
-using Siege.ClientCore.Translation;
 using UnityEngine;
 using UnityEngine.UI;
 

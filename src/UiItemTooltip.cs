@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using System.Text;
-using Siege.ClientCore.Translation;
-using Siege.PlayerSetupMenu;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

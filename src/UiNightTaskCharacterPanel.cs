@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using tooltipclicks;
 using UnityEngine.UI;
 using TMPro;
 

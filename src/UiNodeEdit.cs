@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using static EditorSTF;
-using CustomMethods;
 
 /// <summary>
 /// Inspector panel for a single story node; Init rebuilds every section from the node's data, so

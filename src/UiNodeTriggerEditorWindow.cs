@@ -1,4 +1,3 @@
-using Ookii.Dialogs;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;

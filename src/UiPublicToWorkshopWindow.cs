@@ -1,4 +1,3 @@
-using Siege.ClientServerShared;
 using SFB;
 using Steamworks;
 using System;

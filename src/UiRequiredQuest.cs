@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

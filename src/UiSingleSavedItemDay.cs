@@ -1,4 +1,3 @@
-using SimpleJSON;
 using Siege;
 using TMPro;
 using UnityEngine;

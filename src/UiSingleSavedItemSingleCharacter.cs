@@ -1,4 +1,3 @@
-using AssetsManager;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

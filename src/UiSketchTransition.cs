@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using FenvaDex.BastardIO;
-using FenvaDex.BastardIO.Resourcepacks;
 
 /// <summary>
 /// Runs in edit mode too, so the illustration can be previewed in the editor without entering play

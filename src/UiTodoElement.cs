@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Vexe.Runtime.Extensions;
 
 /// <summary>
 /// One row of the on-screen task list; a parent row also owns and drives one row per child task,

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Rewired;
 using Elvivia.Windows;
 using TMPro;
 using UnityEngine;

@@ -1,5 +1,3 @@
-using Siege.ClientCore.Translation;
-using Siege.Inventory;
 using Elvivia.Windows;
 using UnityEngine;
 using UnityEngine.UI;

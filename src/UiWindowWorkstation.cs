@@ -6,7 +6,6 @@ using UnityEngine.Assertions;
 using System;
 using System.Linq;
 using System.Text;
-using Assets.Scripts.Common;
 using Elvivia.Windows;
 
 public class UiWindowWorkstation : UiBaseWindow, ILoadBalancerTick

@@ -2,7 +2,6 @@ using System;
 using Elvivia.Windows;
 using UnityEngine;
 using I2.Loc;
-using States;
 
 /// <summary>
 /// Rainwater collector: adds water each morning and every 160 minutes during rain or storms,
