@@ -13,7 +13,7 @@ public sealed class AlertLevelSaveGameRow : SaveGameRow
 
     public AlertLevelSaveGameRow()
     {
-        AlertLevel = (int)GV.AlertLevel.None;
+        AlertLevel = (int)global::AlertLevel.None;
         AlertZones = new List<AlertZoneSaveGameRow>();
     }
 

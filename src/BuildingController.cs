@@ -1,4 +1,3 @@
-using Inventory;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.EventSystems;
@@ -479,7 +478,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddBackpackLogOnEndScavenge(int day, Inventory.Inventory inv)
+    public void AddBackpackLogOnEndScavenge(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {
@@ -487,7 +486,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddCommonInventoryLogOnDayEnded(int day, Inventory.Inventory inv)
+    public void AddCommonInventoryLogOnDayEnded(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {
@@ -495,7 +494,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         }
     }
 
-    public void AddCommonInventoryLogOnDayStarted(int day, Inventory.Inventory inv)
+    public void AddCommonInventoryLogOnDayStarted(int day, Inventory inv)
     {
         if (_craftingLog != null)
         {

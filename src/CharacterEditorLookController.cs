@@ -210,7 +210,7 @@ public class CharacterEditorLookController : MonoBehaviour
         {
             CharacterToBeEdited.UnEquip(Slot.Hairs);
         }
-        CharacterToBeEdited.Equip(CurrentEqPreviewPart.EqPartName, RaceEnum.Race.None);
+        CharacterToBeEdited.Equip(CurrentEqPreviewPart.EqPartName, Assets.Scripts.RaceEnum.Race.None);
     }
     /// <summary>
     /// Slot.Null means face: it lists Head-type parts in that slot plus all hair parts. A leading

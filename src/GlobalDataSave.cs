@@ -1,4 +1,3 @@
-using StaticTagFinder.SaveGameSystem;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -26,15 +25,15 @@ public static class GlobalDataSave
         _globalIntData = new Dictionary<string, int>();
         _globalFloatData = new Dictionary<string, float>();
         _globalStringData = new Dictionary<string, string>();
-        PathToFile = FileManager.GetGlobalDataFilePath;
+        PathToFile = StaticTagFinder.SaveGameSystem.FileManager.GetGlobalDataFilePath;
         DeleteAll();
-        if (File.Exists(FileManager.GetGlobalDataFilePath))
+        if (File.Exists(StaticTagFinder.SaveGameSystem.FileManager.GetGlobalDataFilePath))
         {
             LoadFromFile();
         }
         else
         {
-            SetPathToFile(FileManager.GetGlobalDataFilePath);
+            SetPathToFile(StaticTagFinder.SaveGameSystem.FileManager.GetGlobalDataFilePath);
             Save();
         }
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using PrineRel;
 
 /// <summary>
 /// Hiding spot for night scavenging: it ticks only while Scavenge mode is on, shows its button to a

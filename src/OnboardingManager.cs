@@ -27,7 +27,7 @@ public class OnboardingManager : DontDestroyOnLoadStaticTagFinderObject
     {
         // Checked at the start of each day. Once day 6 is reached, the flag is written and this
         // check stops running.
-        if (Siege.Castle.Day >= 6)
+        if (Castle.Day >= 6)
         {
             FinishOnboarding();
             CoreLoop.Instance.UnregisterNewDayAction(TryFinishOnboarding);

@@ -33,7 +33,7 @@ public class ParticleTimeController : MonoBehaviour
     {
         for (int i = 0; i < GlobalParticlesToDisable.Count; i++)
         {
-            if (Siege.Castle.Day >= GlobalParticlesToDisable[i].DisableOnDay)
+            if (Castle.Day >= GlobalParticlesToDisable[i].DisableOnDay)
             {
                 GlobalParticlesToDisable[i].SetActive(false);
             }
@@ -50,7 +50,7 @@ public class ParticleTimeController : MonoBehaviour
         // object shows.
         IsActive = gameObject.activeSelf;
 
-        if (Siege.Castle.Day >= DisableOnDay)
+        if (Castle.Day >= DisableOnDay)
         {
             SetActive(false);
         }

@@ -19,7 +19,7 @@ public class PetsManager
 	/// <summary>
 	/// True from day 8 onward.
 	/// </summary>
-	public static bool ShouldFinishedAsPtaki { get { return IsPtaki && Siege.Castle.Day > 7; } }
+	public static bool ShouldFinishedAsPtaki { get { return IsPtaki && Castle.Day > 7; } }
 
 	private static bool CheckIfIsPtaki()
 	{

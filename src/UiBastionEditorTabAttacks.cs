@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
-using STF.EditorSTF;
+using static EditorSTF;
 using TMPro;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using UnityEngine.UI;
-using STF.EditorSTF;
+using static EditorSTF;
 using TMPro;
 
 

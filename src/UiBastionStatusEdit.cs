@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

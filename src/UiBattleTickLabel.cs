@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 

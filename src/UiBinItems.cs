@@ -1,5 +1,5 @@
 using System;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 /// <summary>

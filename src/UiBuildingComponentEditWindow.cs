@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 /// <summary>
@@ -91,7 +91,7 @@ public class UiDismantleEditTab : UiEditTab
 	/// New entries start with the item's MaxStack as their amount. Duplicates are allowed, so
 	/// dropping the same item twice adds two entries.
 	/// </summary>
-	public void AddItem(EditorSTF.Item draggedItem)
+	public void AddItem(Item draggedItem)
 	{
 		ItemInfo itemData = new ItemInfo()
 		{

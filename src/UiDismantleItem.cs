@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

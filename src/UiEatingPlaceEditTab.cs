@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 /// <summary>
@@ -96,7 +96,7 @@ public class UiEatingPlaceEditTab : UiEditTab
 		_uiObjects.Add(itemDropField.gameObject);
 	}
 
-	public void AddItem(EditorSTF.Item draggedItem)
+	public void AddItem(Item draggedItem)
 	{
 		// Ids stay unique, so dropping an item that is already listed changes nothing.
 		if (!_eatingComponent.AvailableItems.Contains(draggedItem.Id))

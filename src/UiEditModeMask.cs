@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

@@ -1,4 +1,4 @@
-using EditorSTF;
+using static EditorSTF;
 using UnityEngine;
 
 public class UiEditorEnemyWindow : UiEditorBaseEditWindow

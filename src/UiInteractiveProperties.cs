@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using EditorSTF;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,4 @@
-using EditorSTF;
-using EditorSTF.Data;
-using EditorSTF.Data.EditorData;
+using static EditorSTF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;

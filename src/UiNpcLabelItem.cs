@@ -1,4 +1,3 @@
-using STF;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
