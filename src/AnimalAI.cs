@@ -5,14 +5,6 @@ using UnityEngine.AI;
 using PrineRel;
 
 /// <summary>
-/// Animal status types by feeding
-/// </summary>
-public enum AnimalFeedLevel
-{
-    Full, Hungry, VeryHungry, Starving, Dead
-}
-
-/// <summary>
 /// Farm animal driven by the core loop. Each night it walks back, advances the hunger day counter
 /// and may slow down or die. Feeding resets the counter and allows one resource drop.
 /// </summary>

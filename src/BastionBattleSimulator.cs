@@ -606,12 +606,3 @@ public class BastionBattleSimulator : MonoBehaviour
         }
     }
 }
-
-public enum BastionConsequenceCategory
-{
-    Random,
-    Fortifications,
-    Armament,
-    Defenders,
-    None
-}
