@@ -72,13 +72,13 @@ public class ActivityStateMachine : MonoBehaviour
                     break;
                 case CharacterStateType.Emotion:
 
-                    if (controller.ReceivedEmotion != CharacterInterruptableActivityType.None)
+                    if (controller.ReceivedEmotion != CharacterEmotionActivityType.NONE)
                     {
                         controller.SetActionType((int)controller.ReceivedEmotion);
-                        // Only emotions strictly between Waving and Dance in enum order use the
+                        // Only emotions strictly between Unhappy and BellyDanceA in enum order use the
                         // sitting trigger, so reordering the enum changes which emotions play
                         // seated.
-                        if (controller.ReceivedEmotion > CharacterInterruptableActivityType.Waving && controller.ReceivedEmotion < CharacterInterruptableActivityType.Dance)
+                        if (controller.ReceivedEmotion > CharacterEmotionActivityType.Unhappy && controller.ReceivedEmotion < CharacterEmotionActivityType.BellyDanceA)
                         {
                             controller.Animator.SetTrigger("PlaySittingState");
                         }

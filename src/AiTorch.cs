@@ -42,9 +42,9 @@ public class AiTorch : MonoBehaviour {
     }
 
     public void TorchVisible() {
-        // More than two visible torches hide this one unless performance is set to VeryHigh;
+        // More than two visible torches hide this one unless the performance level is High;
         // day-start disabling wins over showing.
-        if(AiTorchForwarder.NumberOfVisible > 2 && StaticTagFinder.FPSCounter.DeepnesOfPerformanceSettingsOverride != FPSCounter.DeepnesOfPerformanceSettings.VeryHigh)
+        if(AiTorchForwarder.NumberOfVisible > 2 && StaticTagFinder.FPSCounter.DeepnesOfPerformanceSettingsOverride != PerformanceSpecialSettingsLevel.High)
             TorchSetInactive();
         else if(!_torchDisabled)
             TorchSetActive();

@@ -184,7 +184,7 @@ public class BastionBattleSimulator : MonoBehaviour
             from: Castle.GetMinutesFromDayStartOnDay(),
             to: Castle.GetMinutesFromDayStartOnDay(battleTickHour, 0));
 
-        _uiBattle.SetBattleInfo(isFoodAttack ? BastionNotificationType.FirstBattleFood : BastionNotificationType.FirstBattle);
+        _uiBattle.SetBattleInfo(isFoodAttack ? BastionNotificationType.BattleHasStartedSiegeEngines : BastionNotificationType.BattleHasStarted);
 
         if (isFoodAttack) StaticTagFinder.TrebuchetAttack.SetHideButtonState(true);
 

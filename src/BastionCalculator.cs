@@ -357,7 +357,7 @@ public static class BastionCalculator
     /// </summary>
     public static bool CheckItemOwnedRequirement(RelationshipOfOrder relationShipOfOrder, List<ItemInfo> itemsRequired, List<ItemInfo> itemsSentToday)
     {
-        if(relationShipOfOrder == RelationshipOfOrder.GreaterThan)
+        if(relationShipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
             if (HaveEveryItemFromList(itemsRequired, itemsSentToday)) return true;
         }

@@ -314,8 +314,8 @@ public class BastionStatusChecker
         }
 
         switch (relationshipOfOrder) {
-            case RelationshipOfOrder.HigherThan:
-                // HigherThan includes equality, while LowerThan is strict; Exactly compares floats
+            case RelationshipOfOrder.HigherThanOrExactly:
+                // HigherThanOrExactly includes equality, while LowerThan is strict; Exactly compares floats
                 // directly.
                 return currentValue >= valueToCheck;
             case RelationshipOfOrder.LowerThan:

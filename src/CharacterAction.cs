@@ -574,7 +574,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	public void StartWork(Work work, CharacterStateType newStateType = CharacterStateType.Interruptable)
 	{
 		this.ProgressBar.StartWork(work);
-		if (work.ActivityType != CharacterInterruptableActivityType.None)
+		if (work.ActivityType != CharacterInterruptableActivityType.NONE)
 		{
 			this.MecanimController.SetActivityStateWithActionType(work.ActivityType, newStateType);
 		}

@@ -850,7 +850,7 @@ public class CharacterEquipment:MonoBehaviour
             case CharacterStateType.Interruptable:
                 //do not handle it manually, hide equipment before play that animations - unity is buggy
                 if (controller.MyType == CharacterInterruptableActivityType.Sitting ||
-                    controller.MyType == CharacterInterruptableActivityType.Bow ||
+                    controller.MyType == CharacterInterruptableActivityType.Kneeling ||
 				    controller.MyType == CharacterInterruptableActivityType.DefaultInteraction)
                 {
                     SetWeaponAndShieldState(false);
@@ -888,16 +888,16 @@ public class CharacterEquipment:MonoBehaviour
                 break;
             case CharacterStateType.Emotion:
                 
-                // Emotions ordered at or after Throat, plus the listed work emotions, keep the
+                // Emotions ordered at or after Taunt1, plus the listed work emotions, keep the
                 // gear visible; every earlier emotion hides it.
-                if (controller.ReceivedEmotion >= CharacterEmotionActivityType.Throat ||
+                if (controller.ReceivedEmotion >= CharacterEmotionActivityType.Taunt1 ||
                     controller.ReceivedEmotion == CharacterEmotionActivityType.Treecutting ||
                     controller.ReceivedEmotion == CharacterEmotionActivityType.Pickaxe ||
                     controller.ReceivedEmotion == CharacterEmotionActivityType.CuttingGrass)
                 {
                     SetWeaponAndShieldState(true);
                 }
-                else if(controller.ReceivedEmotion < CharacterEmotionActivityType.Throat)
+                else if(controller.ReceivedEmotion < CharacterEmotionActivityType.Taunt1)
                 {
                     SetWeaponAndShieldState(false);
                 }
@@ -945,13 +945,13 @@ public class CharacterEquipment:MonoBehaviour
     }
     
     /// <summary>
-    /// Slot.LeftHand is treated as the weapon and Slot.RightHand as the shield. This uses the Slot
-    /// enum values, not the fixed indices 8 and 9 used by the properties above.
+    /// Slot.Weapon and Slot.Shield are the same indices (9 and 8) as the Weapon and Shield
+    /// properties above.
     /// </summary>
     private void SetWeaponAndShieldState(bool state)
     {
-        var weapon = EquippedObjects[(int)Slot.LeftHand];
-        var shield = EquippedObjects[(int)Slot.RightHand];
+        var weapon = EquippedObjects[(int)Slot.Weapon];
+        var shield = EquippedObjects[(int)Slot.Shield];
 
         if (weapon != null)
         {

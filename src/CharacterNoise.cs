@@ -226,7 +226,7 @@ public class CharacterNoise : MonoBehaviour
         bool isSprinting = _character.Action.MecanimController.CurrentMovementStateType == CharacterStateType.Sprinting;
         bool isRunning = _character.Action.MecanimController.CurrentMovementStateType == CharacterStateType.Running;
         bool isFightingExceptAssasinate = _character.Action.FightingObject.Fighting && !_character.Action.FightingObject.Ranged && !_character.Action.FightingObject.NextAttackIsAssasinateValue;
-        bool isHidingOrInTent = (_character.Action.WorkType == WorkType.Nothing) || (_character.Action.WorkType == WorkType.Hiding);
+        bool isHidingOrInTent = (_character.Action.WorkType == WorkType.None) || (_character.Action.WorkType == WorkType.Hiding);
         bool isWalking = _character.Action.WorkType == WorkType.Walking;
         bool isInsideCastle = _character.IsInsideCastle;
         bool isAliveAndNotActor = _character.IsAlive && !_character.IsActor;

@@ -202,8 +202,8 @@ public class CharacterSpeech : MonoBehaviour
     {
         // a: the new line is urgent. b: the current line is not urgent, so an alert never cuts off
         // another alert.
-        bool a = speechType == SpeechType.Alert || speechType == SpeechType.Error;
-        bool b = ActualSpeechType != SpeechType.Alert && ActualSpeechType != SpeechType.Error;
+        bool a = speechType == SpeechType.Alarm || speechType == SpeechType.Error;
+        bool b = ActualSpeechType != SpeechType.Alarm && ActualSpeechType != SpeechType.Error;
        
         return (!IsAlreadySpeaking || (IsAlreadySpeaking && a && b)) && Character.IsPlayable;
     }

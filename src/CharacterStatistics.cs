@@ -430,7 +430,7 @@ public class CharacterStatistics : MonoBehaviour
 
             switch (st.RelationshipOfOrder)
             {
-                case RelationshipOfOrder.HigherThan:
+                case RelationshipOfOrder.HigherThanOrExactly:
                     if (GetStatisticAccurateValue(st.Name) < st.Quantity)
                         return false;
                     break;
@@ -772,14 +772,14 @@ public class CharacterStatistics : MonoBehaviour
         }
 
         // The flag works as a latch, so each biography note is written once per crossing of the
-        // Thirst10 boundary in either direction. FatigueChange and SickChange use the same
+        // Thirst3 boundary in either direction. FatigueChange and SickChange use the same
         // pattern.
-        if (WasVeryThirsty && thirstStatistics < Statistics.Thirst10)
+        if (WasVeryThirsty && thirstStatistics < Statistics.Thirst3)
         {
             WasVeryThirsty = false;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.ThirstEnds, Character);
         }
-        else if (thirstStatistics >= Statistics.Thirst10 && !WasVeryThirsty)
+        else if (thirstStatistics >= Statistics.Thirst3 && !WasVeryThirsty)
         {
             WasVeryThirsty = true;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.VeryThirsted, Character);
@@ -826,12 +826,12 @@ public class CharacterStatistics : MonoBehaviour
             }
         }
 
-        if (WasVeryFatigued && fatigueStatistics < Statistics.Fatigue18)
+        if (WasVeryFatigued && fatigueStatistics < Statistics.Fatigue4)
         {
             WasVeryFatigued = false;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.FatigueEnds, Character);
         }
-        else if (fatigueStatistics >= Statistics.Fatigue18 && !WasVeryFatigued)
+        else if (fatigueStatistics >= Statistics.Fatigue4 && !WasVeryFatigued)
         {
             WasVeryFatigued = true;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.VeryFatigued, Character);
@@ -860,7 +860,7 @@ public class CharacterStatistics : MonoBehaviour
             {
                 StaticTagFinder.CharacterBiographyManager.AddNoteForAllExceptSelf(BiographyTag.FriendDeathByFight, Character);
             }
-            Character.Kill(DeathType.Killed, enemyAttacked ? NotificationType.DeathEnemiesWound : NotificationType.DeathWounds);
+            Character.Kill(DeathType.Killed, enemyAttacked ? NotificationType.DeathKilled : NotificationType.DeathWounds);
         } //if player died...
 
         Predicate<SpeechInfo> nameMatch = x => x.CharacterNameTag == Character.NameTag;
@@ -892,12 +892,12 @@ public class CharacterStatistics : MonoBehaviour
     {
         Statistics healthStatistics = GetHealthStatistics();
 
-        if (WasVerySick && healthStatistics < Statistics.Sickness30)
+        if (WasVerySick && healthStatistics < Statistics.Sickness4)
         {
             WasVerySick = false;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.SicknessEnds, Character);
         }
-        else if (healthStatistics >= Statistics.Sickness30 && !WasVerySick)
+        else if (healthStatistics >= Statistics.Sickness4 && !WasVerySick)
         {
             WasVerySick = true;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.VerySick, Character);

@@ -40,7 +40,7 @@ public class CharactersRefManager : MonoBehaviour
     {
         _charactersDic = new Dictionary<CharacterType, List<Character>>();
         _charactersCombinationsDic = new Dictionary<CharacterType[], List<Character>>();
-        _hardcodedUnlockableCharacters = new List<uint>() { Character.RENA_ID, Character.GERARD_ID, Character.DEMETRIUS_ID, Character.JACOB_ID, Character.KIMBRA_ID, Character.MIKEL_ID, Character.ROSE_ID };
+        _hardcodedUnlockableCharacters = new List<uint>() { AchievmentConstants.UnlockCharacterRenaId, AchievmentConstants.UnlockCharacterGerardId, AchievmentConstants.UnlockCharacterDemetriusId, AchievmentConstants.UnlockCharacterJacobId, AchievmentConstants.UnlockCharacterKimbraId, AchievmentConstants.UnlockCharacterMikelId, AchievmentConstants.UnlockCharacterRoseId };
         _customCharacterTypes = new Dictionary<CharacterRefType, CharacterType[]>() {
             { CharacterRefType.PlayableAndActor, new CharacterType[] { CharacterType.Playable, CharacterType.Actor } },
         };
@@ -178,31 +178,31 @@ public class CharactersRefManager : MonoBehaviour
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_NEW_CHARACTER);
         }
 
-        if (characterId == Character.RENA_ID)
+        if (characterId == AchievmentConstants.UnlockCharacterRenaId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_RENA);
         }
-        else if (characterId == Character.GERARD_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterGerardId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_GERARD);
         }
-        else if (characterId == Character.DEMETRIUS_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterDemetriusId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_DEMETRIUS);
         }
-        else if (characterId == Character.MIKEL_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterMikelId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_MIKEL);
         }
-        else if (characterId == Character.JACOB_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterJacobId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_JACOB);
         }
-        else if (characterId == Character.KIMBRA_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterKimbraId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_KIMBRA);
         }
-        else if (characterId == Character.ROSE_ID)
+        else if (characterId == AchievmentConstants.UnlockCharacterRoseId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CHARACTER_ROSE);
         }

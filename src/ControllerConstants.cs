@@ -378,7 +378,7 @@ public static class ControllerConstants {
             return HealthLevels.Wounded;
         else if (levelValue > ControllerConstants.Bloodied)
             return HealthLevels.Bloodied;
-        else return levelValue > ControllerConstants.NearDeath ? HealthLevels.NearDeath : HealthLevels.Death;
+        else return levelValue > ControllerConstants.NearDeath ? HealthLevels.NearDeath : HealthLevels.Dead;
     }
 
 }

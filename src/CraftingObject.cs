@@ -221,11 +221,11 @@ public class CraftingObject : InteractiveObjectBase
     public void InitData(CraftingComponentData craftingComponentData, Building building)
     {
         // A Fireplace cooks fish; every other building type crafts weapons.
-        _workType = WorkType.WORK_COOKING_FISH;
+        _workType = WorkType.Cooking;
 
         if (building.BuildingBaseData.SpecialBuildingType != SpecialBuilding.Fireplace)
         {
-            _workType = WorkType.WORK_CRAFTING_WEAPONS;
+            _workType = WorkType.Crafting;
         }
 
         _buildingData = StaticTagFinder.IODatabase.GetBuildingData(building.BuildingId);

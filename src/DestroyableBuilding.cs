@@ -117,7 +117,7 @@ public class DestroyableBuilding : InteractiveObjectBase
 			// Exact float equality, so computed percentages rarely match.
 			return HealthPercent == value;
 		}
-		if (relationshipOfOrder == RelationshipOfOrder.MoreOrEqual)
+		if (relationshipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
 		{
 			return HealthPercent >= value;
 		}

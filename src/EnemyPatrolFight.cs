@@ -1138,7 +1138,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			{
 				// The hit interrupts the player's current work, except for fighting.
 				if (_playerCharacter.Action.IsInteractingWithObject && _playerCharacter.Action.WorkType != WorkType.Fighting &&
-					_playerCharacter.Action.WorkType != WorkType.NONE)
+					_playerCharacter.Action.WorkType != WorkType.None)
 				{
 					_playerCharacter.Action.BreakWork();
 				}

@@ -517,8 +517,8 @@ public class GameSummaryManager : MonoBehaviour
 
     public int GetWonBattlesCount()
     {
-        // Both Victory and SmallVictory count as a won battle.
-        return StaticTagFinder.BastionManager.BattleSummaryResults.FindAll((BastionBattleResultData x) => x.BattleResult == BastionBattleConsequenceType.Victory || x.BattleResult == BastionBattleConsequenceType.SmallVictory).Count;
+        // Both BigVictory and SmallVictory count as a won battle.
+        return StaticTagFinder.BastionManager.BattleSummaryResults.FindAll((BastionBattleResultData x) => x.BattleResult == BastionBattleConsequenceType.BigVictory || x.BattleResult == BastionBattleConsequenceType.SmallVictory).Count;
     }
 
     public int GetAllBattlesCount()

@@ -872,8 +872,8 @@ public class EnviBaseData
         for (int i = 0; i < childs.Count; i++)
         {
             GameObject childGo = childs[i].gameObject;
-            // Only children on the NavmeshObstacle layer become nav cubes.
-            if (childGo.layer == (int)Layers.NavmeshObstacle)
+            // Only children on the Navcube layer become nav cubes.
+            if (childGo.layer == (int)Layers.Navcube)
             {
                 navCubesData.Add(new NavCubeData(childGo));
             }

@@ -1961,9 +1961,9 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
             backpack = StaticTagFinder.ScavengeManager.ScavengerCharacter.Equipment.Backpack;
         }
 
-        if (relationshipOfOrder == RelationshipOfOrder.EqualOrMore)
+        if (relationshipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
-            // LowerThan is the negation of the EqualOrMore check; Any needs each listed id present
+            // LowerThan is the negation of the HigherThanOrExactly check; Any needs each listed id present
             // in the store or backpack.
             bool checkinventory = StaticTagFinder.CommonInventory.Inventory.HaveEveryItemFromList(items, 1, backpack != null ? backpack.Items : null);
             if (checkinventory)

@@ -108,12 +108,12 @@ public static class LanguageManager
 
 	public static void LoadLanguage()
 	{
-		if (GameLanguage == Languages.Null)
+		if (GameLanguage == Languages.None)
 		{
 			Debug.Log($"GameLanguage {GameLanguage} is null, reloading from registry.");
 			LoadRegistry();
 		}
-		if (GameLanguage == Languages.Null)
+		if (GameLanguage == Languages.None)
 		{
 			Debug.LogError("Couldn't load language, switching to english");
 			GameLanguage = Languages.EN;

@@ -564,7 +564,7 @@ public class MecanimController : MonoBehaviour, IEquipmentUser
         {
             this.TargetRandomAnim = (float)UnityEngine.Random.Range(0, ControllerConstants.RandomSittingAnimCount + 1);
         }
-        else if (this.IdleAnimationType == IdleAnimationType.Standard)
+        else if (this.IdleAnimationType == IdleAnimationType.Normal)
         {
             this.TargetRandomAnim = (float)UnityEngine.Random.Range(0, ControllerConstants.RandomIddleCount + 1);
         }

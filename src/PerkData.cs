@@ -222,9 +222,9 @@ public class PerkData
 		{
 			positiveCount++;
 		}
-		// Character type counts as one more signal. An aggressive type alone, with neutral
+		// Character type counts as one more signal. A tough type alone, with neutral
 		// multipliers, makes the trait positive; a coward type alone makes it negative.
-		if (characterData.CharacterType == CharacterBehaviourType.CharacterTypeAggressive)
+		if (characterData.CharacterType == CharacterBehaviourType.CharacterTypeTough)
 		{
 			positiveCount++;
 		}

@@ -183,9 +183,9 @@ public class PlayerProjectile : MonoBehaviour
         {
             if (characterAction.IsInteractingWithObject)
             {
-                // Fighting and patrolling characters keep their action; any other work is
+                // Fighting and guarding characters keep their action; any other work is
                 // interrupted by the hit.
-                if (characterAction.WorkType != WorkType.Fighting && characterAction.WorkType != WorkType.Patrolling)
+                if (characterAction.WorkType != WorkType.Fighting && characterAction.WorkType != WorkType.Guarding)
                 {
                     characterAction.BreakWork();
                 }

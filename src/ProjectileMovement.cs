@@ -78,7 +78,7 @@ public class ProjectileMovement : MonoBehaviour, ILoadBalancerFixedUpdateTick, I
         RotateProjectile(newPosition, deltaTime);
 
         if (_projectileType == ProjectileType.ImportantCorpse || _projectileType == ProjectileType.Corpse ||
-            _projectileType == ProjectileType.None)
+            _projectileType == ProjectileType.Stone)
         {
             float height = 500;
             TryDestroyProjectile(height);
@@ -92,7 +92,7 @@ public class ProjectileMovement : MonoBehaviour, ILoadBalancerFixedUpdateTick, I
 
     private void RotateProjectile(Vector3 newPosition, float deltaTime)
     {
-        if (_projectileType == ProjectileType.None)
+        if (_projectileType == ProjectileType.Stone)
         {
             transform.Rotate(_randomRotationAxis, _rotationSpeed * deltaTime);
         }

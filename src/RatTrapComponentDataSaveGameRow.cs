@@ -55,9 +55,9 @@ public sealed class RatTrapComponentDataSaveGameRow : SaveGameRow
         // The trap's pile is always saved as PileType.Default, so a DeadAnimal PrefabName is never
         // stored for it.
         Pile = ratTrapObject.Pile != null ? new PileObjectSaveGameRow(ratTrapObject.Pile, PileType.Default) : null;
-        // Only Baited and Empty are derived here; any other RatTrapStates value can come only from
+        // Only Baited and Unarmed are derived here; any other RatTrapStates value can come only from
         // a loaded save.
-        State = ratTrapObject.IsBaited ? RatTrapStates.Baited : RatTrapStates.Empty;
+        State = ratTrapObject.IsBaited ? RatTrapStates.Baited : RatTrapStates.Unarmed;
         SettingBait = ratTrapObject.SettingBait;
         IsWorking = ratTrapObject.IsWorking;
         ItemsReadyToCollect = ratTrapObject.ItemsReadyToCollect;

@@ -329,8 +329,8 @@ public class RenderMap
             // triangle winding, so the culled face is swapped to keep the visible side consistent.
             // Example: scale (-1, 1, 1) is flipped, but (-1, -1, 1) is not.
             Culling = IsRendererOddNegativeScale(renderer)
-                ? CullingOption.BackfaceCulling
-                : CullingOption.FrontfaceCulling;
+                ? CullingOption.Back
+                : CullingOption.Front;
         }
     }
 
@@ -2087,7 +2087,7 @@ public class RenderMap
         tex.ReadPixels(
             new Rect(0, 0, (int) _localSettings.RenderResolution, (int) _localSettings.RenderResolution),
             0, 0, recalculateMipMaps: false);
-        if (colorMask != ColorMask.RGBA && colorMask != ColorMask.Off)
+        if (colorMask != ColorMask.RGBA && colorMask != ColorMask.None)
         {
             Color32[] colorToModify = tex.GetPixels32();
             if (colorMask == ColorMask.A)
@@ -2256,7 +2256,7 @@ public class RenderMap
         cam.targetTexture = temp;
         // lossyScale-style getters return a copy, so Set on it does not change the transform.
         cam.transform.localScale.Set(1f, 1f, 1f);
-        if (_localSettings.RenderRotation != RenderMapSettings.RotationOptions.RotateBy0)
+        if (_localSettings.RenderRotation != RenderMapSettings.RotationOptions.Degree0)
         {
             Debug.LogWarning("Warning: Rendering heightmap with RenderRotation other than 0");
         }

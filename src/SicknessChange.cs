@@ -68,12 +68,12 @@ public class SicknessChange : HealthChangesBase
     void AddBiographyEntry(Character character)
     {
         var level = character.Statistics.GetHealthStatistics();
-        if (character.Statistics.WasVerySick && level < Statistics.Sick3) //Visibility level VeryBad1
+        if (character.Statistics.WasVerySick && level < Statistics.Sickness3) //Visibility level VeryBad1
         {
             character.Statistics.WasVerySick = false;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.SicknessEnds, character);
         }
-        else if (level >= Statistics.Sick3 && !character.Statistics.WasVerySick) //Visibility level VeryBad1
+        else if (level >= Statistics.Sickness3 && !character.Statistics.WasVerySick) //Visibility level VeryBad1
         {
             character.Statistics.WasVerySick = true;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.VerySick, character);

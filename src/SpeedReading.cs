@@ -33,13 +33,13 @@ public class SpeedReadingHolder {
     private static Dictionary<ReadingSpeed, LettersPerMinuteRange> GetSampleData() {
         Dictionary<ReadingSpeed, LettersPerMinuteRange> dict = new Dictionary<ReadingSpeed, LettersPerMinuteRange>();
         // Each range starts where the one before ends; only the averages are used for timing.
-        dict.Add(ReadingSpeed.Snail, new LettersPerMinuteRange(10, 750));
+        dict.Add(ReadingSpeed.VerySlow, new LettersPerMinuteRange(10, 750));
         dict.Add(ReadingSpeed.Slow, new LettersPerMinuteRange(750, 1250));
-        dict.Add(ReadingSpeed.Moderate, new LettersPerMinuteRange(1250, 1750));
-        dict.Add(ReadingSpeed.Fast, new LettersPerMinuteRange(1750, 2250));
-        dict.Add(ReadingSpeed.Faster, new LettersPerMinuteRange(2250, 2750));
-        dict.Add(ReadingSpeed.Speed_2X, new LettersPerMinuteRange(2750, 3250));
-        dict.Add(ReadingSpeed.Sanic, new LettersPerMinuteRange(3250, 6250));
+        dict.Add(ReadingSpeed.Medium, new LettersPerMinuteRange(1250, 1750));
+        dict.Add(ReadingSpeed.UpperMedium, new LettersPerMinuteRange(1750, 2250));
+        dict.Add(ReadingSpeed.Fast, new LettersPerMinuteRange(2250, 2750));
+        dict.Add(ReadingSpeed.VeryFast, new LettersPerMinuteRange(2750, 3250));
+        dict.Add(ReadingSpeed.UltraFast, new LettersPerMinuteRange(3250, 6250));
         return dict;
     }
 }

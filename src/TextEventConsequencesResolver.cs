@@ -541,7 +541,7 @@ public static class TextEventConsequencesResolver
         {
             // In the intro there is no bastion manager yet, so changes are stored as offsets to
             // apply at start. Their sign is kept, so negative values lower the count.
-            if (state == BastionDefenderState.Normal)
+            if (state == BastionDefenderState.Healthy)
             {
                 BastionManager.SoldiersCountChangeAtStart += value;
             }
@@ -559,7 +559,7 @@ public static class TextEventConsequencesResolver
             // A single consequence with a 100 chance makes the effect certain. Each count field is
             // reset to 0 after use, so the shared object never carries one change into the next.
             var consequences = new[] { new BastionDefenderConsequence() { Chance = 100 } };
-            if (state == BastionDefenderState.Normal)
+            if (state == BastionDefenderState.Healthy)
             {
                 if (value > 0)
                 {

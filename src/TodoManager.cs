@@ -928,8 +928,8 @@ public class TodoManager : MonoBehaviour
         }
 
         // LowerThan means the inventory does not hold every listed item. Any means every listed id
-        // is present in some amount. Bigger and Exactly are delegated to the inventory.
-        if (relOfOrder == RelationshipOfOrder.Bigger)
+        // is present in some amount. HigherThanOrExactly and Exactly are delegated to the inventory.
+        if (relOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
             if (inventory.HaveEveryItemFromList(items))
             {
@@ -2049,9 +2049,9 @@ public class TodoManager : MonoBehaviour
 
     private bool AnimalStatusCheck(AnimalStatusData animalStatusData, AnimalAgentManager animal)
     {
-        if (animalStatusData.RelationshipOfOrder == RelationshipOfOrder.Bigger)
+        if (animalStatusData.RelationshipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
-            // Bigger means the feed value is at least Value, and LowerThan means it is at most
+            // HigherThanOrExactly means the feed value is at least Value, and LowerThan means it is at most
             // Value. Both bounds are inclusive, unlike the day and bed checks.
             if (animal.AnimalFoodSystem.FeedValue < animalStatusData.Value)
             {
@@ -2080,9 +2080,9 @@ public class TodoManager : MonoBehaviour
         bool ok = false;
         int currentDay = Castle.Day;
         int dayOfRequirement = day;
-        if (relOfOrder == RelationshipOfOrder.Bigger)
+        if (relOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
-            // Bigger is inclusive here, so day 5 satisfies day >= 5. LowerThan is strict, so day 5
+            // HigherThanOrExactly is inclusive here, so day 5 satisfies day >= 5. LowerThan is strict, so day 5
             // fails day < 5. Any other relation gives false.
             ok = currentDay >= dayOfRequirement;
         }
@@ -2103,7 +2103,7 @@ public class TodoManager : MonoBehaviour
         int bedsOwned = requirement.BedsOwned;
         int currentBedsOwned = StaticTagFinder.InteractiveObjectManager.GetBedsInDormitoriesCount();
         int dayOfRequirement = requirement.Day;
-        if (requirement.RelationshipOfOrder == RelationshipOfOrder.Bigger)
+        if (requirement.RelationshipOfOrder == RelationshipOfOrder.HigherThanOrExactly)
         {
             ok = currentBedsOwned >= bedsOwned;
         }

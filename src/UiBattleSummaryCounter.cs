@@ -43,7 +43,7 @@ public class UiBattleSummaryCounter : MonoBehaviour
         int count = 0;
         CountText.gameObject.SetActive(true);
         
-        if (type == BattleSummaryCounterType.SoldiersKilled)
+        if (type == BattleSummaryCounterType.SoldiersDeaths)
         {
             count = battleResultData.DeadDefenders;
             Icon.sprite = count > 0 ? ErrorDeadSoldiersSprite : DefaultDeadSoldiersSprite;

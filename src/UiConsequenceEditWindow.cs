@@ -309,47 +309,47 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
         VictuallingCheckboxes[1].SetAction(ChangeVictuallingUnlock, _nodeConsequence.Statuses[3] == StatusState.Unlock);
     }
     /// <summary>
-    /// Unchecking returns the slot to Keep; the panel is then redrawn so the paired box reflects
+    /// Unchecking returns the slot to Nothing; the panel is then redrawn so the paired box reflects
     /// the new state.
     /// </summary>
     private void ChangeBastionLock(bool state)
     {
-        _nodeConsequence.Statuses[0] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[0] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeBastionUnLock(bool state)
     {
-        _nodeConsequence.Statuses[0] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[0] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeArmamentLock(bool state)
     {
-        _nodeConsequence.Statuses[1] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[1] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeArmamentUnlock(bool state)
     {
-        _nodeConsequence.Statuses[1] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[1] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeFortificationsLock(bool state)
     {
-        _nodeConsequence.Statuses[2] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[2] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeFortificationsUnlock(bool state)
     {
-        _nodeConsequence.Statuses[2] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[2] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeVictuallingLock(bool state)
     {
-        _nodeConsequence.Statuses[3] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[3] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     private void ChangeVictuallingUnlock(bool state)
     {
-        _nodeConsequence.Statuses[3] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[3] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeBastionStatusPanel();
     }
     /// <summary>
@@ -366,22 +366,22 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
     }
     private void ChangeSleepOnGroundLock(bool state)
     {
-        _nodeConsequence.Statuses[0] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[0] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeNightActionsStatus();
     }
     private void ChangeSleepOnGroundUnlock(bool state)
     {
-        _nodeConsequence.Statuses[0] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[0] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeNightActionsStatus();
     }
     private void ChangeScoutingLock(bool state)
     {
-        _nodeConsequence.Statuses[1] = state ? StatusState.Lock : StatusState.Keep;
+        _nodeConsequence.Statuses[1] = state ? StatusState.Lock : StatusState.Nothing;
         InitChangeNightActionsStatus();
     }
     private void ChangeScoutingUnlock(bool state)
     {
-        _nodeConsequence.Statuses[1] = state ? StatusState.Unlock : StatusState.Keep;
+        _nodeConsequence.Statuses[1] = state ? StatusState.Unlock : StatusState.Nothing;
         InitChangeNightActionsStatus();
     }
 

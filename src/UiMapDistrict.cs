@@ -97,8 +97,8 @@ public class UiMapDistrict : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
     {
         IsActive = false; 
         Image.color = _defaultColor;
-        // Castle and NotAssigned never show the shared tooltip, so they do not hide it either.
-        if (District != District.NotAssigned && District != District.Castle)
+        // Castle and None never show the shared tooltip, so they do not hide it either.
+        if (District != District.None && District != District.Castle)
         {
             StaticTagFinder.TooltipManager.HideTooltip();
         }
@@ -112,7 +112,7 @@ public class UiMapDistrict : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
     private void ShowTooltip()
     {
         // Castle and unassigned areas never show a district tooltip.
-        if (District == District.Castle || District == District.NotAssigned)
+        if (District == District.Castle || District == District.None)
         {
             return;
         }

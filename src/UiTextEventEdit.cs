@@ -960,11 +960,11 @@ public class UiTextEventEdit : MonoBehaviour
                         bool isNodeSelected = _selectedNodes.Contains(uiNode);
                         if (uiNode.NodeData.NodeType == TextEventNodeType.Button)
                         {
-                            uiNode.SetState(isNodeSelected? NodeState.DialogLeftSelected :NodeState.DialogLeft);
+                            uiNode.SetState(isNodeSelected? NodeState.ButtonConnectedSelected :NodeState.Button);
                         }
                         else if (uiNode.NodeData.NodeType == TextEventNodeType.Narration)
                         {
-                            uiNode.SetState(isNodeSelected ? NodeState.DialogRightSelected : NodeState.DialogRight);
+                            uiNode.SetState(isNodeSelected ? NodeState.NarrationSelectedConnected : NodeState.Narration);
                         }
                         else if (uiNode.NodeData.NodeType == TextEventNodeType.Trade)
                         {

@@ -667,7 +667,7 @@ public class UiWindowBastion : UiInventoryWindow
     /// </summary>
     public void OnHoverStartsTab(BastionDetailsTab tab)
     {
-        if (tab != BastionDetailsTab.Garrison)
+        if (tab != BastionDetailsTab.Defenders)
         {
             _uiBastionDetailsTabs[tab].SetActive(!_isOpenAnimationPlaying && !_isCloseAnimationPlaying);
         }
@@ -679,7 +679,7 @@ public class UiWindowBastion : UiInventoryWindow
 
     public void OnHoverEndsTab(BastionDetailsTab tab)
     {
-        if (tab != BastionDetailsTab.Garrison)
+        if (tab != BastionDetailsTab.Defenders)
         {
             _uiBastionDetailsTabs[tab].SetActive(false);
         }

@@ -67,12 +67,12 @@ public class WoundChange : HealthChangesBase
     void AddBiographyEntry(Character character)
     {
         var level = character.Statistics.GetHitPointsStatistics();
-        if (character.Statistics.WasVeryWounded && level < Statistics.Wound3) //Visibility level VeryBad1
+        if (character.Statistics.WasVeryWounded && level < Statistics.Wounds3) //Visibility level VeryBad1
         {
             character.Statistics.WasVeryWounded = false;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.WoundsEnds, character);
         }
-        else if (level >= Statistics.Wound3 && !character.Statistics.WasVeryWounded) //Visibility level VeryBad1
+        else if (level >= Statistics.Wounds3 && !character.Statistics.WasVeryWounded) //Visibility level VeryBad1
         {
             character.Statistics.WasVeryWounded = true;
             StaticTagFinder.CharacterBiographyManager.AddNoteWithTag(BiographyTag.VeryWounded, character);
