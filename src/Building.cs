@@ -151,7 +151,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
     Transform buttonPlace = this.BuildingModel != null && BuildingModel.ButtonPlace != null ? BuildingModel.ButtonPlace : (!(this.InteractiveObjects[0].ButtonPlace == null) ? InteractiveObjects[0].ButtonPlace : InteractiveObjects[0].SimpleTransform);
     _uiPanel.Init(InteractiveObjects, buttonPlace);
     for (int index = 0; index < this.InteractiveObjects.Count; ++index)
-      this.InteractiveObjects[index].SetInteractionPanelRefAndButtonVisibility((IUiInteractionPanel) _uiPanel);
+      this.InteractiveObjects[index].SetInteractionPanelRefAndButtonVisibility(_uiPanel);
   }
 
   public void TryCutGrass()

@@ -27,6 +27,10 @@ namespace Elvivia.Windows
         protected bool _isOpen;
         protected Character _character;
         protected Character _previousCharacter;
+        /// <summary>
+        /// The window's character under the name the building windows use; the same field as _character.
+        /// </summary>
+        protected Character dgo { get { return _character; } set { _character = value; } }
         protected abstract void CloseThisWindow(Character character);
         protected abstract void OpenThisWindow(Character Character);
         protected abstract void RefreshThisWindow();
