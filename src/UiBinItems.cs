@@ -22,7 +22,7 @@ public class UiBinItems : MonoBehaviour
 
     public void DeleteItemDropField()
     {
-        UiEditorManager.TryToDeleteItem();
+        EditorSTF.UiEditorManager.TryToDeleteItem();
         // Listeners are notified even if nothing was deleted.
         OnItemDeleted?.Invoke();
     }

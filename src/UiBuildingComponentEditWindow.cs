@@ -274,7 +274,7 @@ public class UiBuildingComponentEditWindow : MonoBehaviour
 
     public void ChangeIconClick()
     {
-        UiEditorManager.UiInteractionIconSelectWindow.OpenWindow(this, _selectedComponent, _buildingData);
+        EditorSTF.UiEditorManager.UiInteractionIconSelectWindow.OpenWindow(this, _selectedComponent, _buildingData);
     }
 
     private void OpenSelectedTab()

@@ -67,7 +67,7 @@ public class UiMoveToWaypoint : UiMoveWaypoint
         base.DeleteClick();
 
         _labelSpeaker.SetDefaultHighlight();
-        WaypointsEditorController.RemoveNextWaypoint(_selectedSpeaker, _waypoint.Id);
+        EditorSTF.WaypointsEditorController.RemoveNextWaypoint(_selectedSpeaker, _waypoint.Id);
     }
 
     public override void UpdateValues()
