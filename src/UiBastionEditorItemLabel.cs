@@ -5,8 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using static EditorSTF;
-using static UiHighLightEditorUi;
-using static UnclassifiedTagFinders;
 
 public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPointerClickHandler
 {
@@ -250,22 +248,22 @@ public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPoi
 	{
 		if ( _uiValueEdit == null)
 		{
-			_uiValueEdit = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "Value", ValueHolder, null, null, ValueEditorEditType.BastionItem);
+			_uiValueEdit = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "Value", ValueHolder, null, null, ValueEditorEditType.BastionItem);
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "Value", _uiValueEdit );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "Value", _uiValueEdit );
 		}
 
 		if ( _uiAddValueToStrength == null )
 		{
 			// Both checkboxes are bound to the single AddValueToArmour flag. Strength means the
 			// flag is false.
-			_uiAddValueToStrength = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "AddValueToArmour", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
+			_uiAddValueToStrength = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "AddValueToArmour", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "AddValueToArmour", _uiAddValueToStrength );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "AddValueToArmour", _uiAddValueToStrength );
 		}
 
 		UiCheckboxEditorEdit strengthCheckbox = _uiAddValueToStrength as UiCheckboxEditorEdit;
@@ -275,11 +273,11 @@ public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPoi
 
 		if ( _uiAddValueToArmour == null )
 		{
-			_uiAddValueToArmour = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "AddValueToArmour", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
+			_uiAddValueToArmour = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "AddValueToArmour", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "AddValueToArmour", _uiAddValueToArmour );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "AddValueToArmour", _uiAddValueToArmour );
 		}
 
 		UiCheckboxEditorEdit armourCheckbox = _uiAddValueToArmour as UiCheckboxEditorEdit;
@@ -287,56 +285,56 @@ public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPoi
 
         if (_uiValueItemDependent == null)
         {
-            _uiValueItemDependent = UiValueEditorGenerator.GenerateSingleUiField(_bastionItem, "ValueIsItemDependent", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default);
+            _uiValueItemDependent = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_bastionItem, "ValueIsItemDependent", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionItem, "ValueIsItemDependent", _uiValueItemDependent);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionItem, "ValueIsItemDependent", _uiValueItemDependent);
         }
 
         if ( _uiStartAmount == null)
 		{
-			_uiStartAmount = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "StartAmount", AmountValuesHolder, null, null, ValueEditorEditType.BastionItem );
+			_uiStartAmount = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "StartAmount", AmountValuesHolder, null, null, ValueEditorEditType.BastionItem );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "StartAmount", _uiStartAmount );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "StartAmount", _uiStartAmount );
 		}
 
 		if ( _uiMaxAmount == null )
 		{
-			_uiMaxAmount = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MaxAmount", AmountValuesHolder, null, null, ValueEditorEditType.BastionItem );
+			_uiMaxAmount = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MaxAmount", AmountValuesHolder, null, null, ValueEditorEditType.BastionItem );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MaxAmount", _uiMaxAmount );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MaxAmount", _uiMaxAmount );
 		}
 
 		if ( _uiMultiplyMaxAmountByDefenders == null )
 		{
-			_uiMultiplyMaxAmountByDefenders = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MultiplyMaxAmountByDefenders", AdditionalCheckboxesHolder, OnMultiplyMxAmountByDefendersChanged, null, ValueEditorEditType.Default );
+			_uiMultiplyMaxAmountByDefenders = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MultiplyMaxAmountByDefenders", AdditionalCheckboxesHolder, OnMultiplyMxAmountByDefendersChanged, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MultiplyMaxAmountByDefenders", _uiMultiplyMaxAmountByDefenders );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MultiplyMaxAmountByDefenders", _uiMultiplyMaxAmountByDefenders );
 		}
 
 		if ( _uiCountWoundedDefenders == null )
 		{
-			_uiCountWoundedDefenders = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "CountWoundedDefenders", AdditionalCheckboxesHolder, null, null, ValueEditorEditType.Default );
+			_uiCountWoundedDefenders = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "CountWoundedDefenders", AdditionalCheckboxesHolder, null, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "CountWoundedDefenders", _uiCountWoundedDefenders );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "CountWoundedDefenders", _uiCountWoundedDefenders );
 		}
 
         if (_uiMaxAmountIsItemDependent == null)
         {
-            _uiMaxAmountIsItemDependent = UiValueEditorGenerator.GenerateSingleUiField(_bastionItem, "MaxAmountIsItemDependent", AdditionalCheckboxesHolder, null, null, ValueEditorEditType.Default);
+            _uiMaxAmountIsItemDependent = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_bastionItem, "MaxAmountIsItemDependent", AdditionalCheckboxesHolder, null, null, ValueEditorEditType.Default);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionItem, "MaxAmountIsItemDependent", _uiMaxAmountIsItemDependent);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionItem, "MaxAmountIsItemDependent", _uiMaxAmountIsItemDependent);
         }
     }
 
@@ -348,20 +346,20 @@ public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPoi
 	{
 		if ( _uiMultiplyMaxAmountByDefenders == null )
 		{
-			_uiMultiplyMaxAmountByDefenders = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MultiplyMaxAmountByDefenders", BaseCheckboxesHolder, OnMultiplyMxAmountByDefendersChanged, null, ValueEditorEditType.Default );
+			_uiMultiplyMaxAmountByDefenders = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MultiplyMaxAmountByDefenders", BaseCheckboxesHolder, OnMultiplyMxAmountByDefendersChanged, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MultiplyMaxAmountByDefenders", _uiMultiplyMaxAmountByDefenders );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MultiplyMaxAmountByDefenders", _uiMultiplyMaxAmountByDefenders );
 		}
 
 		if ( _uiCountWoundedDefenders == null )
 		{
-			_uiCountWoundedDefenders = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "CountWoundedDefenders", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
+			_uiCountWoundedDefenders = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "CountWoundedDefenders", BaseCheckboxesHolder, null, null, ValueEditorEditType.Default );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "CountWoundedDefenders", _uiCountWoundedDefenders );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "CountWoundedDefenders", _uiCountWoundedDefenders );
 		}
 
 		if ( _uiFeedValue == null)
@@ -416,20 +414,20 @@ public class UiBastionEditorItemLabel : MonoBehaviour, IEditorItemContaier, IPoi
 
 		if ( _uiStartAmount == null )
 		{
-			_uiStartAmount = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "StartAmount", ValueHolder, null, null, ValueEditorEditType.BastionItem );
+			_uiStartAmount = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "StartAmount", ValueHolder, null, null, ValueEditorEditType.BastionItem );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "StartAmount", _uiStartAmount );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "StartAmount", _uiStartAmount );
 		}
 
 		if ( _uiMaxAmount == null )
 		{
-			_uiMaxAmount = UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MaxAmount", ValueHolder, null, null, ValueEditorEditType.BastionItem );
+			_uiMaxAmount = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField ( _bastionItem, "MaxAmount", ValueHolder, null, null, ValueEditorEditType.BastionItem );
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MaxAmount", _uiMaxAmount );
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi ( _bastionItem, "MaxAmount", _uiMaxAmount );
 		}
 	}
 	

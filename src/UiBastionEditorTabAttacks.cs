@@ -141,11 +141,11 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
         // attack's bombardment.
         if (_uiBombardmentHours == null)
         {
-            _uiBombardmentHours = UiValueEditorGenerator.GenerateUiEdits(_selectedAttack.Bombardment, BombardmentHoursValuesHolder, null, null, ValueEditorEditType.Bastion, new string[]{"BastionBombardment"});
+            _uiBombardmentHours = EditorSTF.UiValueEditorGenerator.GenerateUiEdits(_selectedAttack.Bombardment, BombardmentHoursValuesHolder, null, null, ValueEditorEditType.Bastion, new string[]{"BastionBombardment"});
         }
         else
         {
-            UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack.Bombardment, _uiBombardmentHours, new string[] { "BastionBombardment" });
+            EditorSTF.UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack.Bombardment, _uiBombardmentHours, new string[] { "BastionBombardment" });
         }
     }
 
@@ -213,11 +213,11 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
         {
             // InitLabels is passed as the change callback so edits to main values redraw the
             // attack list labels.
-            _uiMainValues = UiValueEditorGenerator.GenerateUiEdits(_selectedAttack, MainValuesHolder, InitLabels, null, ValueEditorEditType.Bastion, new string[] { "BastionAttackMainValues" });
+            _uiMainValues = EditorSTF.UiValueEditorGenerator.GenerateUiEdits(_selectedAttack, MainValuesHolder, InitLabels, null, ValueEditorEditType.Bastion, new string[] { "BastionAttackMainValues" });
         }
         else
         {
-            UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack, _uiMainValues, new string[] { "BastionAttackMainValues" });
+            EditorSTF.UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack, _uiMainValues, new string[] { "BastionAttackMainValues" });
         }
     }
 
@@ -247,21 +247,21 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
         }
         if (_uiDelayModifier == null)
         {
-            _uiDelayModifier = UiValueEditorGenerator.GenerateSingleUiField(_selectedAttack, "DelayModifier", DayValuesHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+            _uiDelayModifier = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_selectedAttack, "DelayModifier", DayValuesHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
             (_uiDelayModifier.transform as RectTransform).SetWidth(_dayValueWidth);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedAttack, "DelayModifier", _uiDelayModifier);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedAttack, "DelayModifier", _uiDelayModifier);
         }
         if (_uiDay == null)
         {
-            _uiDay = UiValueEditorGenerator.GenerateSingleUiField(_selectedAttack, "Day", DayValuesHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+            _uiDay = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_selectedAttack, "Day", DayValuesHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
             (_uiDay.transform as RectTransform).SetWidth(_dayValueWidth);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedAttack, "Day", _uiDay);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedAttack, "Day", _uiDay);
         }
         // Only the field matching the current mode is editable: delay modifier when no exact day,
         // day when exact day is set.
@@ -311,19 +311,19 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
     {
         if (_uiMinDelay == null)
         {
-            _uiMinDelay = UiValueEditorGenerator.GenerateSingleUiField(_data, "MinDelayBetweenBattles", DelayModifiersHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+            _uiMinDelay = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_data, "MinDelayBetweenBattles", DelayModifiersHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "MinDelayBetweenBattles", _uiMinDelay);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "MinDelayBetweenBattles", _uiMinDelay);
         }
         if (_uiMaxDelay == null)
         {
-            _uiMaxDelay = UiValueEditorGenerator.GenerateSingleUiField(_data, "MaxDelayBetweenBattles", DelayModifiersHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+            _uiMaxDelay = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_data, "MaxDelayBetweenBattles", DelayModifiersHolder, InitLabels, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "MaxDelayBetweenBattles", _uiMaxDelay);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "MaxDelayBetweenBattles", _uiMaxDelay);
         }
 
         _uiMinDelay.FieldText.text = "Min";
@@ -336,20 +336,20 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
             NGPlusPanel.SetActive(true);
             if (_uiDelayRarelyModifier == null)
             {
-                _uiDelayRarelyModifier = UiValueEditorGenerator.GenerateSingleUiField(_data, "NGPlusRarelyModifier", NGPlusModifiersHolder, null, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+                _uiDelayRarelyModifier = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_data, "NGPlusRarelyModifier", NGPlusModifiersHolder, null, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "NGPlusRarelyModifier", _uiDelayRarelyModifier);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "NGPlusRarelyModifier", _uiDelayRarelyModifier);
             }
 
             if (_uiDelayOftenModifier == null)
             {
-                _uiDelayOftenModifier = UiValueEditorGenerator.GenerateSingleUiField(_data, "NGPlusOftenModifier", NGPlusModifiersHolder, null, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
+                _uiDelayOftenModifier = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_data, "NGPlusOftenModifier", NGPlusModifiersHolder, null, null, ValueEditorEditType.BastionAttackDelay) as UiValueInputFieldEditorEdit;
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "NGPlusOftenModifier", _uiDelayOftenModifier);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_data, "NGPlusOftenModifier", _uiDelayOftenModifier);
             }
             _uiDelayOftenModifier.FieldText.text = "Often";
             _uiDelayRarelyModifier.FieldText.text = "Rarely";
@@ -360,11 +360,11 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
             {
                 if (_uiBattlesNumber == null)
                 {
-                    _uiBattlesNumber = UiValueEditorGenerator.GenerateUiEdits(_selectedAttack, BattlesNumberHolder, null, null, ValueEditorEditType.Bastion, new string[] { "BastionBattleNgPlus" });
+                    _uiBattlesNumber = EditorSTF.UiValueEditorGenerator.GenerateUiEdits(_selectedAttack, BattlesNumberHolder, null, null, ValueEditorEditType.Bastion, new string[] { "BastionBattleNgPlus" });
                 }
                 else
                 {
-                    UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack, _uiBattlesNumber, new string[] { "BastionBattleNgPlus" });
+                    EditorSTF.UiValueEditorGenerator.UpdateValueEditorEdits(_selectedAttack, _uiBattlesNumber, new string[] { "BastionBattleNgPlus" });
                 }
             }
         }

@@ -165,11 +165,11 @@ public class UiBastionEditorTabBastionItems : UiBastionEditorTab
             {
                 // Renaming the category calls InitSubcategories so the list label shows the new
                 // name.
-                _uiCategoryNameInputInfo = UiValueEditorGenerator.GenerateSingleUiField(_selectedPack, _categoryFieldName, CategoryNameInputHolder, InitSubcategories, null, ValueEditorEditType.Bastion);
+                _uiCategoryNameInputInfo = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_selectedPack, _categoryFieldName, CategoryNameInputHolder, InitSubcategories, null, ValueEditorEditType.Bastion);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedPack, _categoryFieldName, _uiCategoryNameInputInfo);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_selectedPack, _categoryFieldName, _uiCategoryNameInputInfo);
             }
             MainPanel.SetActive(true);
         }

@@ -71,22 +71,22 @@ public class UiBastionStatusEdit : MonoBehaviour
         // requirement does not stack duplicate fields in the holders.
         if (_uiValueEdit == null)
         {
-            _uiValueEdit = UiValueEditorGenerator.GenerateSingleUiField(_bastionRequirement, "Value",
+            _uiValueEdit = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_bastionRequirement, "Value",
                 UiValueEditHolder);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionRequirement, "Value", _uiValueEdit);
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionRequirement, "Value", _uiValueEdit);
         }
 
         if (_uiDayPersistingEdit == null)
         {
-            _uiDayPersistingEdit = UiValueEditorGenerator.GenerateSingleUiField(_bastionRequirement,
+            _uiDayPersistingEdit = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_bastionRequirement,
                 "DaysOfStatusPersisting", DaysOfStatusPersistingHolder);
         }
         else
         {
-            UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionRequirement, "DaysOfStatusPersisting",
+            EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_bastionRequirement, "DaysOfStatusPersisting",
                 _uiDayPersistingEdit);
         }
     }

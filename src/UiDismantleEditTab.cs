@@ -38,7 +38,7 @@ public class UiDismantleEditTab : UiEditTab
 		if (_uiTimeInputField == null)
 		{
 			_uiTimeInputField =
-				UiValueEditorGenerator.GenerateSingleUiField(_dismantleComponent,
+				EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_dismantleComponent,
 					nameof(_dismantleComponent.DismantleTime), DismantleTimeInputHolder) as
 					UiValueInputFieldEditorEdit;
 			RectTransform rectTransform = _uiTimeInputField.transform as RectTransform;
@@ -46,7 +46,7 @@ public class UiDismantleEditTab : UiEditTab
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi(_dismantleComponent, nameof(_dismantleComponent.DismantleTime),
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_dismantleComponent, nameof(_dismantleComponent.DismantleTime),
 				_uiTimeInputField);
 		}
 

@@ -46,12 +46,12 @@ public class UiDormitoryEditTab : UiEditTab
 
 		if (_uiExpandedToggle == null)
 		{
-			_uiExpandedToggle = UiValueEditorGenerator.GenerateSingleUiField(_dormitoryComponent,
+			_uiExpandedToggle = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_dormitoryComponent,
 				nameof(DormitoryComponentData.CanBeExpanded), ExpandedToggleHolder, OnExpandedToggleStateChanged);
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi(_dormitoryComponent,
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_dormitoryComponent,
 				nameof(DormitoryComponentData.CanBeExpanded), _uiExpandedToggle);
 		}
 

@@ -34,12 +34,12 @@ public class UiEatingPlaceEditTab : UiEditTab
 
 		if (_uiShowButtonToggle == null)
 		{
-			_uiShowButtonToggle = UiValueEditorGenerator.GenerateSingleUiField(_eatingComponent,
+			_uiShowButtonToggle = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_eatingComponent,
 				nameof(_eatingComponent.ShowButtons), ShowButtonToggleHolder);
 		}
 		else
 		{
-			UiValueEditorGenerator.UpdateSingleValueEditorUi(_eatingComponent, nameof(_eatingComponent.ShowButtons),
+			EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_eatingComponent, nameof(_eatingComponent.ShowButtons),
 				_uiShowButtonToggle);
 		}
 

@@ -93,11 +93,11 @@ public class UiInteractiveProperties : MonoBehaviour
             // repeated Init calls do not stack duplicate fields in the holders.
             if (_uiInfiniteAmount == null)
             {
-                _uiInfiniteAmount = UiValueEditorGenerator.GenerateSingleUiField(_waterSourceData, "InfinityAmount", this.InfiniteAmountCheckmarkHolder, null, null, ValueEditorEditType.Default);
+                _uiInfiniteAmount = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_waterSourceData, "InfinityAmount", this.InfiniteAmountCheckmarkHolder, null, null, ValueEditorEditType.Default);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_waterSourceData, "InfinityAmount", this._uiInfiniteAmount);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_waterSourceData, "InfinityAmount", this._uiInfiniteAmount);
             }
             UiStartAmountInputField.text = _waterSourceData.StartAmount.ToString();
         }
@@ -107,11 +107,11 @@ public class UiInteractiveProperties : MonoBehaviour
             UiBurningTimeInputField.text = _corpsePileData.BurningTime.ToString();
             if (_uiEnableCrows == null)
             {
-                _uiEnableCrows = UiValueEditorGenerator.GenerateSingleUiField(_corpsePileData, "EnableCrows", this.EnableCrowsCheckmarkHolder, null, null, ValueEditorEditType.Default);
+                _uiEnableCrows = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_corpsePileData, "EnableCrows", this.EnableCrowsCheckmarkHolder, null, null, ValueEditorEditType.Default);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_corpsePileData, "EnableCrows", this._uiEnableCrows);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_corpsePileData, "EnableCrows", this._uiEnableCrows);
             }
             InitDistrictDropdown(_corpsePileData, CorpseDistrictDropdown);
         }
@@ -134,11 +134,11 @@ public class UiInteractiveProperties : MonoBehaviour
         {
             if (_uiNameDestinationEdit == null)
             {
-                _uiNameDestinationEdit = UiValueEditorGenerator.GenerateSingleUiField(_destinationData, "ObjectName", this.DestinationInputsHolder, null, null, ValueEditorEditType.Default);
+                _uiNameDestinationEdit = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_destinationData, "ObjectName", this.DestinationInputsHolder, null, null, ValueEditorEditType.Default);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_destinationData, "ObjectName", this._uiNameDestinationEdit);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_destinationData, "ObjectName", this._uiNameDestinationEdit);
             }
         }
 
@@ -146,11 +146,11 @@ public class UiInteractiveProperties : MonoBehaviour
         {
             if (_uiChangeItemInteractionTimeEdit == null)
             {
-                _uiChangeItemInteractionTimeEdit = UiValueEditorGenerator.GenerateSingleUiField(_changeItemData, "InteractionTime", this.ChangeItemInteractionTimeHolder, null, null, ValueEditorEditType.Default);
+                _uiChangeItemInteractionTimeEdit = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_changeItemData, "InteractionTime", this.ChangeItemInteractionTimeHolder, null, null, ValueEditorEditType.Default);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_changeItemData, "InteractionTime", this._uiChangeItemInteractionTimeEdit);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_changeItemData, "InteractionTime", this._uiChangeItemInteractionTimeEdit);
             }
             InitItemDropdown();
         }
@@ -159,11 +159,11 @@ public class UiInteractiveProperties : MonoBehaviour
         {
             if (_uiScavengeSpawnerCameraYRotation == null)
             {
-                _uiScavengeSpawnerCameraYRotation = UiValueEditorGenerator.GenerateSingleUiField(_scavengeSpawnerData, "CameraYRotation", this.ScavegeSpawnerCameraYRotationHolder, null, null, ValueEditorEditType.Default);
+                _uiScavengeSpawnerCameraYRotation = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_scavengeSpawnerData, "CameraYRotation", this.ScavegeSpawnerCameraYRotationHolder, null, null, ValueEditorEditType.Default);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_scavengeSpawnerData, "CameraYRotation", this._uiScavengeSpawnerCameraYRotation);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_scavengeSpawnerData, "CameraYRotation", this._uiScavengeSpawnerCameraYRotation);
             }
         }
     }

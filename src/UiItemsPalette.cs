@@ -18,7 +18,7 @@ public class UiItemsPalette : MonoBehaviour, IEditorItemContaier
     public Button DefaultItemsButton;
     public Button LootpackItemsButton;
     public Color SelectedButtonColor = Color.white;
-    public Color NotSelectedButtonColor = Color.gray;
+    public Color NotSelectedButtonColor = new Color(0.5f, 0.5f, 0.5f, 1f);
 
     public Transform ItemsHolder;
     public GridLayoutGroup GridGroup;

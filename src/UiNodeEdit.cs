@@ -126,12 +126,12 @@ public class UiNodeEdit : MonoBehaviour
             if (_uiDescriptionInfo == null)
             {
                 _uiDescriptionInfo =
-                    UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "Description",
+                    EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "Description",
                         DescriptionHolder, OnDescriptionChanged);
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "Description",
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "Description",
                     _uiDescriptionInfo);
             }
             LoadImages();
@@ -490,24 +490,24 @@ public class UiNodeEdit : MonoBehaviour
         {
             if (_uiHideCheckbox == null)
             {
-                _uiHideCheckbox = UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet",
+                _uiHideCheckbox = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet",
                     HideGrayOutCheckboxesHolder, OnHideCheckboxSet) as UiCheckboxEditorEdit;
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet", _uiHideCheckbox);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet", _uiHideCheckbox);
             }
 
             _uiHideCheckbox.FieldText.text = "Hide if not met";
             
             if (_uiGreyOutCheckbox == null)
             {
-                _uiGreyOutCheckbox = UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet",
+                _uiGreyOutCheckbox = EditorSTF.UiValueEditorGenerator.GenerateSingleUiField(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet",
                     HideGrayOutCheckboxesHolder, OnGreyOutCheckboxSet) as UiCheckboxEditorEdit;
             }
             else
             {
-                UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet", _uiGreyOutCheckbox);
+                EditorSTF.UiValueEditorGenerator.UpdateSingleValueEditorUi(_uiNode.NodeData, "IsHiddenIfRequirementsNotMet", _uiGreyOutCheckbox);
             }
 
             _uiGreyOutCheckbox.FieldText.text = "Grey out if not met";
