@@ -35,8 +35,6 @@ public class UiCraftingRecipe : MonoBehaviour, IEditorItemContaier, IPointerClic
     private EditorInventory _recipeInventory;
     private Image _backgroundImage;
 
-    public RecipeData Recipe => _recipe;
-
     private void Awake()
     {
         _backgroundImage = GetComponent<Image>();

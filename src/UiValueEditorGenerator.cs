@@ -6,9 +6,10 @@ using UnityEngine;
 /// <summary>
 /// Builds the editor's value fields by reflection. Each field gets the edit that fits its type: a
 /// checkbox for bool, a slider for int or float fields with a SiegeEditorSlider attribute, an
-/// input field for other int and float fields, and a tag field (or, failing that, an input field)
-/// for string. The edit is taken from EditPrefabs, preferring a prefab of the asked
-/// ValueEditorEditType and falling back to Default. Fields of other types get no edit.
+/// input field for other int and float fields, and for string a tag field, or an input field when
+/// a condition must be checked or no tag field exists. The edit is taken from EditPrefabs,
+/// preferring a prefab of the asked ValueEditorEditType and falling back to Default. Fields of
+/// other types get no edit.
 /// </summary>
 public class UiValueEditorGenerator : MonoBehaviour
 {
@@ -126,7 +127,7 @@ public class UiValueEditorGenerator : MonoBehaviour
 
     private UiValueEditorEdit CreateEdit(object obj, FieldInfo field, Transform holder, Action onEdit, Func<string, bool> onUpdate, ValueEditorEditType type)
     {
-        UiValueEditorEdit prefab = GetPrefabForField(field, type);
+        UiValueEditorEdit prefab = GetPrefabForField(field, type, onUpdate != null);
         if (prefab == null)
         {
             Debug.LogWarningFormat("No value edit for field {0} of type {1}", field.Name, field.FieldType);
@@ -138,7 +139,11 @@ public class UiValueEditorGenerator : MonoBehaviour
         return edit;
     }
 
-    private UiValueEditorEdit GetPrefabForField(FieldInfo field, ValueEditorEditType type)
+    /// <summary>
+    /// A string edit with a condition is an input field, because only the input field checks the
+    /// condition before writing.
+    /// </summary>
+    private UiValueEditorEdit GetPrefabForField(FieldInfo field, ValueEditorEditType type, bool hasCondition)
     {
         Type fieldType = field.FieldType;
 
@@ -163,8 +168,14 @@ public class UiValueEditorGenerator : MonoBehaviour
 
         if (fieldType == typeof(string))
         {
+            UiValueEditorEdit inputField = FindPrefab<UiValueInputFieldEditorEdit>(type);
             UiValueEditorEdit tagField = FindPrefab<UiTagInputFieldDisplay>(type);
-            return tagField != null ? tagField : FindPrefab<UiValueInputFieldEditorEdit>(type);
+            if (hasCondition && inputField != null)
+            {
+                return inputField;
+            }
+
+            return tagField != null ? tagField : inputField;
         }
 
         return null;
