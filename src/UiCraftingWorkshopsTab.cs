@@ -14,9 +14,15 @@ public class UiCraftingWorkshopsTab : UiEconomyEditorTab
     private readonly List<UiBuildingSelectItem> _uiBuildings = new List<UiBuildingSelectItem>();
     private BuildingBaseData _selectedBuilding;
 
+    /// <summary>
+    /// Before a mod is being edited there is nothing to list.
+    /// </summary>
     private void OnEnable()
     {
-        LoadWorkshops(true);
+        if (EditorSTF.MainController != null && EditorSTF.MainController.EditedData != null)
+        {
+            LoadWorkshops(true);
+        }
     }
 
     /// <summary>

@@ -28,7 +28,7 @@ namespace Elvivia.Windows
         protected Character _character;
         protected Character _previousCharacter;
         /// <summary>
-        /// The window's character under the name the building windows use; the same field as _character.
+        /// Another name for _character, used by the building windows.
         /// </summary>
         protected Character dgo { get { return _character; } set { _character = value; } }
         protected abstract void CloseThisWindow(Character character);
