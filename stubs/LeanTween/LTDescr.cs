@@ -48,6 +48,8 @@ public class LTDescr
 
     public LTDescr setEase(LeanTweenType easeType) { m_Ease = easeType; return this; }
 
+    public LTDescr setEaseInQuad() { return setEase(LeanTweenType.easeInQuad); }
+
     /// <summary>True: the tween runs on unscaled time, so it also plays while the game is paused.</summary>
     public LTDescr setIgnoreTimeScale(bool useUnScaledTime) { m_IgnoreTimeScale = useUnScaledTime; return this; }
 
@@ -109,6 +111,7 @@ public class LTDescr
         float u = 1f - t;
         switch (type)
         {
+            case LeanTweenType.easeInQuad: return t * t;
             case LeanTweenType.easeOutQuad: return 1f - u * u;
             case LeanTweenType.easeInCubic: return t * t * t;
             case LeanTweenType.easeInQuart: return t * t * t * t;

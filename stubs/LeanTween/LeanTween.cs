@@ -63,6 +63,13 @@ public static class LeanTween
         return Add(new LTDescr(NextId(), rectTrans, LTDescr.Kind.Float, read(), new Vector3(to, 0f, 0f), time, read, apply));
     }
 
+    /// <summary>Fades a canvas group's alpha to <paramref name="to"/> (what CanvasGroup.LeanAlpha starts).</summary>
+    internal static LTDescr alpha(CanvasGroup canvas, float to, float time)
+    {
+        return Add(new LTDescr(NextId(), canvas, LTDescr.Kind.Float, new Vector3(canvas.alpha, 0f, 0f), new Vector3(to, 0f, 0f), time,
+            () => new Vector3(canvas.alpha, 0f, 0f), v => canvas.alpha = v.x));
+    }
+
     /// <summary>Moves a UI rectangle's anchored position to <paramref name="to"/>.</summary>
     public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
     {

@@ -3,6 +3,7 @@
 public enum LeanTweenType
 {
     linear,
+    easeInQuad,
     easeOutQuad,
     easeInCubic,
     easeInQuart,
