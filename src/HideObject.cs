@@ -41,7 +41,7 @@ public class HideObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBalance
 			StaticTagFinder.GameModeManager.RegisterGameModeChangedAction(GameMode.Scavenge, true, new Action(this.OnScavengeStarted));
 			StaticTagFinder.GameModeManager.RegisterGameModeChangedAction(GameMode.Scavenge, false, new Action(this.OnScavengeEnded));
 			this._uiInteractionPanel = UiManager.Instance.InstantiateInteractionPanel();
-			this._uiInteractionPanel.Init(this, new Func<Transform>(this.GetButtonPlaceAndSetIfNeeded));
+			this._uiInteractionPanel.Init(this, this.GetButtonPlaceAndSetIfNeeded);
 			this._playableCharacters = StaticTagFinder.CharactersRefManager.GetPlayableCharacters();
 			if (StaticTagFinder.CharactersManager.IsInitialized)
 			{
