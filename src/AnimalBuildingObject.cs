@@ -437,7 +437,7 @@ public class AnimalBuildingObject : InteractiveObjectBase
 		_characterAction.CustomActionValue = quantitiy;
 		StaticTagFinder.UiAnimalBuilding.ForceHidePanel();
 		_workType = WorkType.Feeding;
-		_characterAction.StartWork(new Work(_workType, Progress, workTime), CharacterStateType.Interruptable);
+		_characterAction.StartWork(new Work(_workType, Progress, workTime, 1, CharacterInterruptableActivityType.Gathering), CharacterStateType.Interruptable);
 	}
 
 	/// <summary>
@@ -721,7 +721,7 @@ public class AnimalBuildingObject : InteractiveObjectBase
         _animalToBeKilled = manager;
         StaticTagFinder.UiAnimalBuilding.ForceHidePanel();
         _workType = WorkType.Killing;
-        _characterAction.StartWork(new Work(WorkType.Killing, Progress, 15), CharacterStateType.Interruptable);
+        _characterAction.StartWork(new Work(WorkType.Killing, Progress, 15, 1, CharacterInterruptableActivityType.Gathering), CharacterStateType.Interruptable);
     }
 
     public void AnimalDied(AiAgentManager manager)

@@ -78,7 +78,7 @@ public class AnimalObject : InteractiveObjectBase
             _interacting = true;
             AnimalAI.HoldAnimal();
             _characterAction.StartWork(new Work(WorkType, Progress, KillingTime, 1, CharacterInterruptableActivityType.Gathering,
-                affectsOtherWork: false, workAffectsSupport: true, doNotGoIdlePose: false, needLocationChecker: false, startFromFirstStep: true,
+                infinityWork: false, showBar: true, showCounter: false, interruptable: false, showProgress: true,
                 false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
 
             return true;
@@ -173,14 +173,14 @@ public class AnimalObject : InteractiveObjectBase
         {
             _workType = WorkType.Feeding;
             _characterAction.StartWork(new Work(_workType, Progress, 5, 1, CharacterInterruptableActivityType.Gathering,
-            affectsOtherWork: false, workAffectsSupport: true, doNotGoIdlePose: false, needLocationChecker: true, startFromFirstStep: true,
+            infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         }
         else if (workOption == 1)
         {
             _workType = WorkType.Killing;
             _characterAction.StartWork(new Work(_workType, Progress, 15, 1, CharacterInterruptableActivityType.Gathering,
-            affectsOtherWork: false, workAffectsSupport: true, doNotGoIdlePose: false, needLocationChecker: true, startFromFirstStep: true,
+            infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         }
 

@@ -40,7 +40,7 @@ public class CastleHideObject : InteractiveObjectBase
             _interacting = true;
             // Tick time float.MaxValue and int.MaxValue repeats mean the work never completes by
             // itself; it ends only when broken.
-            _characterAction.StartWork(new Work(_workType, Progress, float.MaxValue, int.MaxValue, CharacterInterruptableActivityType.Kneeling,true, interactiveData : InteractiveData != null ? InteractiveData.EnableAcceleration : false), CharacterStateType.Interruptable);
+            _characterAction.StartWork(new Work(_workType, Progress, float.MaxValue, int.MaxValue, CharacterInterruptableActivityType.Kneeling,true, enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false), CharacterStateType.Interruptable);
         }
 
         // Returns true even when already occupied, so a second character is not refused but does

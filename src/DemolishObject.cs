@@ -221,15 +221,15 @@ public class DemolishObject : InteractiveObjectBase
 						demolishTime, 
 						1, 
 						CharacterInterruptableActivityType.AfkShoveling, 
-						isAfk: false, 
-						canBeBroken: true, 
-						turnOffInitiativeMove: false,
-						allowEmotions: true,
-						considerStamina: true, 
-						isLockpick: false, 
-						emotionType: CharacterEmotionActivityType.NONE, 
-						multiplierDebuff: charactersSpeedMultiplierModifier, 
-						isAttackable: InteractiveData != null ? InteractiveData.EnableAcceleration : false
+						infinityWork: false, 
+						showBar: true, 
+						showCounter: false,
+						interruptable: true,
+						showProgress: true, 
+						forceBlockMovement: false, 
+						characterEmotionActivityType: CharacterEmotionActivityType.NONE, 
+						speedMultiplier: charactersSpeedMultiplierModifier, 
+						enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false
 					), CharacterStateType.Interruptable);
 				
 				// In scavenge mode the held item is saved and the tool equipped, unless the work

@@ -454,7 +454,7 @@ public class RatTrapObject : InteractiveObjectBase, IReadyToCollect
         SettingBait = true;
         _characterAction.TargetInteractive = this;
         _characterAction.StartWork(new Work(WorkType, Progress, 5, 1, CharacterInterruptableActivityType.Gathering,
-            affectsOtherWork: false, workAffectsSupport: true, doNotGoIdlePose: false, needLocationChecker: true, startFromFirstStep: true,
+            infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         SetInteractionVisibilityState(false);
         _interacting = true;

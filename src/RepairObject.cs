@@ -587,7 +587,7 @@ public class RepairObject : DestroyableBuilding
 	{
 		float charactersGivenBonus = _characterAction.Character.CharacterPerksModifier.BulidingRepairingSpeedMultiplier;
 		float time = 5f;
-		_characterAction.StartWork(new Work(WorkType.Repairing, 0f, time, 1, CharacterInterruptableActivityType.Gathering, stopWhenUnderAttack: false, showProgressBar: true, showWorkInInventory: false, mustBeCompleted: false, interruptable: true, lookOnObject: true, CharacterEmotionActivityType.NONE, charactersGivenBonus));
+		_characterAction.StartWork(new Work(WorkType.Repairing, 0f, time, 1, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: true, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, charactersGivenBonus));
 		_extinguishingFire = true;
 		_uiRepair.RefreshHealthBar();
 	}
@@ -599,7 +599,7 @@ public class RepairObject : DestroyableBuilding
 		float num = Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
 		// Work starts at Progress * total, so a paused repair resumes where it stopped instead of
 		// from zero.
-		_characterAction.StartWork(new Work(WorkType.Repairing, Progress * num, num, 1, CharacterInterruptableActivityType.Gathering, stopWhenUnderAttack: false, showProgressBar: false, showWorkInInventory: false, mustBeCompleted: false, interruptable: true, lookOnObject: true, CharacterEmotionActivityType.NONE, charactersGivenBonus, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
+		_characterAction.StartWork(new Work(WorkType.Repairing, Progress * num, num, 1, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, charactersGivenBonus, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
 		if (!AudioSource.isPlaying)
 		{
 			if (AudioSource.clip != StaticTagFinder.GlobalSoundList.BuildingIdleSound)
@@ -623,7 +623,7 @@ public class RepairObject : DestroyableBuilding
 		// The work time scales with the stage size: a 10% stage takes a tenth of the full
 		// RepairTime converted to real time.
 		float num2 = num / 100f * Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
-		_characterAction.StartWork(new Work(WorkType.Repairing, Progress, num2, 1000, CharacterInterruptableActivityType.Gathering, stopWhenUnderAttack: false, showProgressBar: false, showWorkInInventory: false, mustBeCompleted: false, interruptable: true, lookOnObject: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
+		_characterAction.StartWork(new Work(WorkType.Repairing, Progress, num2, 1000, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
 		if (!AudioSource.isPlaying)
 		{
 			if (AudioSource.clip != StaticTagFinder.GlobalSoundList.BuildingIdleSound)

@@ -119,15 +119,15 @@ public class RummageObject : InteractiveObjectBase
             var timeReductionByCastlesPerks = _characterAction.Character.CharacterPerksModifier.InteractionsMultiplier;
 
             var rummageWork = new Work(WorkType, Progress * realTimeInteractTimeInMinutes, realTimeInteractTimeInMinutes, 1, CharacterInterruptableActivityType.AfkShoveling,
-                shouldTranslateCharacter: false,
-                useBigActionText: true,
-                isBusy: false,
-                isInstant: false,
-                lockAnimation: true,
-                autoRelease: true,
-                emotion: CharacterEmotionActivityType.NONE,
-                speedMultiplayer: timeReductionByCastlesPerks,
-                enableAcceleration: InteractiveData != null ? InteractiveData.EnableAcceleration : false
+                infinityWork: false,
+                showBar: true,
+                showCounter: false,
+                interruptable: false,
+                showProgress: true,
+                forceBlockMovement: true,
+                characterEmotionActivityType: CharacterEmotionActivityType.NONE,
+                speedMultiplier: timeReductionByCastlesPerks,
+                enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false
             );
 
             // UpdateProgress keeps Progress in step with the bar so an interrupted dig resumes

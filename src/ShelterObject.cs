@@ -75,15 +75,15 @@ public class ShelterObject : InteractiveObjectBase
         characterAction.Character.CallOnCharacterStateChanged();
 
         characterAction.StartWork(new Work(_workType, Progress, 0, 0, CharacterInterruptableActivityType.DefaultInteraction,
-            shouldTranslateCharacter: true,
-            useBigActionText: false,
-            isBusy: false,
-            isInstant: false,
-            lockAnimation: false,
-            autoRelease: true,
-            emotion: CharacterEmotionActivityType.NONE,
-            speedMultiplayer: 1f,
-            enableAcceleration: InteractiveData != null ? InteractiveData.EnableAcceleration : false
+            infinityWork: true,
+            showBar: false,
+            showCounter: false,
+            interruptable: false,
+            showProgress: false,
+            forceBlockMovement: true,
+            characterEmotionActivityType: CharacterEmotionActivityType.NONE,
+            speedMultiplier: 1f,
+            enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false
             ), CharacterStateType.Interruptable);
         return _interacting;
     }

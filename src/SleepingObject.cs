@@ -193,18 +193,18 @@ public class SleepingObject : InteractiveObjectBase
             _interacting = true;
             _characterAction.TargetInteractive = this;
             Work work;
-			// 15 matches the minutes added per tick in FinishOneTick; int.MaxValue ticks with no
-			// auto release means sleep lasts until it is broken.
+			// 15 matches the minutes added per tick in FinishOneTick; int.MaxValue ticks
+			// mean sleep lasts until it is broken.
 			work = new Work(WorkType, Progress, 15f, int.MaxValue, CharacterInterruptableActivityType.LieDown,
-                shouldTranslateCharacter: false,
-                useBigActionText: true,
-                isBusy: false,
-                isInstant: false,
-                lockAnimation: false,
-                autoRelease: false,
-                emotion: CharacterEmotionActivityType.NONE,
-                speedMultiplayer: 1f,
-                enableAcceleration: InteractiveData != null ? InteractiveData.EnableAcceleration : false
+                infinityWork: false,
+                showBar: true,
+                showCounter: false,
+                interruptable: false,
+                showProgress: false,
+                forceBlockMovement: false,
+                characterEmotionActivityType: CharacterEmotionActivityType.NONE,
+                speedMultiplier: 1f,
+                enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false
                 );
             _characterAction.StartWork(work, CharacterStateType.Interruptable);
             SetInteractionVisibilityState(false);

@@ -318,18 +318,18 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
         float timeToBuild = Castle.GameMinutesToRealTime(_buildData.BuildTime);
         float buildingSpeedMultiplier = _characterAction.Character.CharacterPerksModifier.BulidingRepairingSpeedMultiplier;
         _characterAction.StartWork(new Work(_workType,
-            currentActivityTime: Progress * timeToBuild,
-            maximumActivityTime: timeToBuild,
-            priority: 1,
-            type: CharacterInterruptableActivityType.DefaultInteraction,
-            canBeInterruptedByEnemy: false,
-            proInteractive: true,
-            useSpecialCharacterAnimation: false,
-            workingInterruptable: true,
-            automaticTimeSubstracted: false,
-            emotionActivity: CharacterEmotionActivityType.NONE,
-            perkModifier: buildingSpeedMultiplier,
-            enableAcceleration: (this.InteractiveData != null ? this.InteractiveData.EnableAcceleration : false)));
+            progressTime: Progress * timeToBuild,
+            workTime: timeToBuild,
+            ticks: 1,
+            activityType: CharacterInterruptableActivityType.DefaultInteraction,
+            infinityWork: false,
+            showBar: true,
+            showCounter: false,
+            interruptable: true,
+            forceBlockMovement: false,
+            characterEmotionActivityType: CharacterEmotionActivityType.NONE,
+            speedMultiplier: buildingSpeedMultiplier,
+            enableSpeedUp: (this.InteractiveData != null ? this.InteractiveData.EnableAcceleration : false)));
 
         _characterAction.WorkType = _workType;
 
