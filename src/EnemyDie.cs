@@ -215,8 +215,8 @@ public class EnemyDie : AiDie, IDeadCharacter
 
         baseData.LayerMask = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayerInLayerMask;
 
-        var pile = StaticTagFinder.IODatabase.InstantiatePile(baseData, null, foundAtStart: false, pileType: PileType.EnemyBody);
-        pile.Inventory.AddItem(502);
+        var pile = StaticTagFinder.IODatabase.InstantiatePile(baseData, null, needToRegister: false, pileType: PileType.EnemyBody);
+        pile.Inventory.AddItem(502, 1);
 
         StaticTagFinder.IODatabase.RegisterPileToSaveSystem(pile);
         pile.gameObject.SetActive(true);

@@ -279,7 +279,7 @@ public class IODatabase : ScriptableObject
         Debug.LogFormat("[IODatabase] Added {0} PileObject with gameobject name = \"{1}\" to SaveGameTable.", pile.PileType, pile.gameObject.name);
     }
 
-    public PileObject InstantiateDeadAnimalPile(PileBaseData data, string name, Transform parent, bool needToRegister = true, PileType pileType = PileType.DeadAnimal)
+    public PileObject InstantiateDeadAnimalPile(PileBaseData data, string name, Transform parent = null, bool needToRegister = true, PileType pileType = PileType.DeadAnimal)
     {
         PileObject prefab = GetDeadAnimalPilePrefabByName(name);
         PileObject instance = Instantiate(prefab, data.Position.ToVector3(), data.Rotation.ToQuaternion(), parent);
@@ -287,7 +287,7 @@ public class IODatabase : ScriptableObject
         return instance;
     }
 
-    public PileObject InstantiatePile(PileBaseData data, Transform parent, bool needToRegister = true, PileType pileType = PileType.Default)
+    public PileObject InstantiatePile(PileBaseData data, Transform parent = null, bool needToRegister = true, PileType pileType = PileType.Default)
     {
         PileObject prefab = GetPilePrefabWithModelId(data.ModelId);
         PileObject instance = Instantiate(prefab, data.Position.ToVector3(), data.Rotation.ToQuaternion(), parent);

@@ -411,7 +411,7 @@ public class ScavengeManager : MonoBehaviour
         if (inventory.HasAnyItem())
         {
             PileBaseData pileData = character.GetCharacterPileBaseData;
-            PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(pileData, placedByPlayer: false, pileType: PileType.PlayerBody);
+            PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(pileData, needToRegister: false, pileType: PileType.PlayerBody);
             pileObject.SetTagOwnerText(character.NameTag);
             StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(inventory, pileObject.Inventory);
             StaticTagFinder.IODatabase.RegisterPileToSaveSystem(pileObject);
