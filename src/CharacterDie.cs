@@ -63,7 +63,7 @@ public class CharacterDie : FightTarget
             {
                 // Damage is applied as a negative HitPoints change. Godmode skips only this step,
                 // so blood and clash timing still happen.
-                this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -change), showInfo: false, multiplier: 1, applyStatusForPosition: attacker != null);
+                this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -change), forceSpeech: false, multiplier: 1, enemyAttacked: attacker != null);
             }
             this.Character.Action.FightingObject.LastAttackClashFrame = Time.frameCount;
             // The int Range excludes its upper bound, so this spawns 1 to 3 blood effects.

@@ -563,7 +563,7 @@ public class ConsoleController
     private void ApplyConcreteStatisticToCharacter(Statistic statistic, Character character, bool printDebugLog = true)
     {
         float accurateValueBeforeChange = character.Statistics.GetStatisticAccurateValue(statistic.Name);
-        character.Statistics.ChangeCharacterBaseStat(statistic, false, 1f, generateMessageInUnity: false);
+        character.Statistics.ChangeCharacterBaseStat(statistic, false, 1f, enemyAttacked: false);
 
         if (printDebugLog)
         {

@@ -198,7 +198,7 @@ public class ScavengeManager : MonoBehaviour
 
         if (character != null)
         {
-            BaseStatisticChange bsc = BaseStatisticChange.ScavengeExceededTimeStatChange;
+            Statistic bsc = BaseStatisticChange.ScavengeExceededTimeStatChange;
             character.Statistics.ChangeCharacterBaseStat(bsc);
         }
     }
