@@ -152,9 +152,9 @@ public class AlertManager : MonoBehaviour
         var startAlertLevel =
             (AlertLevel) StaticTagFinder.StartingGameSettingsManager.StartingGameSettings
                 .GetValueBySetting(StartingGameSettingsSettingType.ScavangeDifficulty,
-                    easy: AlertLevel.ZeroLevel,
-                    medium: AlertLevel.ZeroLevel,
-                    hard: AlertLevel.ZeroLevel);
+                    valueOnEasy: AlertLevel.ZeroLevel,
+                    valueOnAvg: AlertLevel.ZeroLevel,
+                    valueOnHard: AlertLevel.ZeroLevel);
         int startLevel = (int) startAlertLevel;
         foreach (var district in _adjacentDistricts)
         {
