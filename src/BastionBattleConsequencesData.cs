@@ -67,7 +67,7 @@ public class BastionBattleConsequencesData
 {
     public BastionBattleConsequenceType BattleResult;
     public BastionDefenderConsequence[] DefenderConsequences;
-    [SiegeEditorSlider(0, 100, stepSize: 5, useFloat: true)]
+    [SiegeEditorSlider(0, 100, granulation: 5, addPercentSymbol: true)]
     public float DeadSoldiers = 1f;
     [SiegeEditorGroup("BastionBattleResults")]
     [SiegeEditorRange(0, 100, false)]

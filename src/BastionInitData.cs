@@ -93,10 +93,10 @@ public class BastionInitData
     [SiegeEditorRange(-100, 0, false)]
     public float DailyPointsConsumptionPerDefender;
     [SiegeEditorGroup("BastionVictualling")]
-    [SiegeEditorSlider(0, 100, 5, useFloat: true)]
+    [SiegeEditorSlider(0, 100, 5, addPercentSymbol: true)]
     public float CriticalLevel;
     [SiegeEditorGroup("BastionVictualling")]
-    [SiegeEditorSlider(0, 100, 5, useFloat: true)]
+    [SiegeEditorSlider(0, 100, 5, addPercentSymbol: true)]
     public float AbundantLevel;
     [SiegeEditorGroup("BastionVictualling")]
     [SiegeEditorRange(1, 100, false)]
