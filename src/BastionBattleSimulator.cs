@@ -84,16 +84,16 @@ public class BastionBattleSimulator : MonoBehaviour
         Debug.Log("[Bastion] Init today battles summary");
 
         StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(
-            from: BattleReturnsInventory,
-            to: StaticTagFinder.InteractiveObjectManager.BastionBox.BeforeSendInventory,
-            inventoryInitData: null,
-            openInventories: false);
+            startInventory: BattleReturnsInventory,
+            targetInventory: StaticTagFinder.InteractiveObjectManager.BastionBox.BeforeSendInventory,
+            characterAction: null,
+            dropExcessItems: false);
 
         StaticTagFinder.BastionManager.BastionLog.BattleResultsData.AddRange(_todayBattleResults);
 
         StaticTagFinder.WindowsManager.UiWindowDaySummary.Init(
             summaryType: DaySummaryType.Battle,
-            battleData: GetMergedBastionTodayBattleResultsData());
+            battleResultData: GetMergedBastionTodayBattleResultsData());
 
         _waitingForSummary = false;
     }
@@ -181,8 +181,8 @@ public class BastionBattleSimulator : MonoBehaviour
         _enemyPowerAtBattleStart = StaticTagFinder.BastionManager.CurrentData.CurrentEnemyPower;
         _uiBattle.SetBattleState(BattleState.FirstBattleStarted, null, false);
         _uiBattle.StartDarkeningAnimation(
-            from: Castle.GetMinutesFromDayStartOnDay(),
-            to: Castle.GetMinutesFromDayStartOnDay(battleTickHour, 0));
+            startBattleInGameMinutes: Castle.GetMinutesFromDayStartOnDay(),
+            endBattleInGaneMinutes: Castle.GetMinutesFromDayStartOnDay(battleTickHour, 0));
 
         _uiBattle.SetBattleInfo(isFoodAttack ? BastionNotificationType.BattleHasStartedSiegeEngines : BastionNotificationType.BattleHasStarted);
 
@@ -223,9 +223,9 @@ public class BastionBattleSimulator : MonoBehaviour
         Debug.Log($"[Bastion] Consequence category:" + LastBastionConsequenceCategory);
 
         BastionBattleResultData bastionBattleResultData = _bastionManager.ResolveConsequences(
-            consequencesData: initData,
-            attackCategory: LastBastionConsequenceCategory,
-            finalAttack: lastTick);
+            consequences: initData,
+            consequencesCategory: LastBastionConsequenceCategory,
+            isFinalTodayBattle: lastTick);
 
         bastionBattleResultData.BattleId = CurrentAttackData.Id;
         bastionBattleResultData.BastionConsequenceCategory = LastBastionConsequenceCategory;
@@ -297,8 +297,8 @@ public class BastionBattleSimulator : MonoBehaviour
             // With ticks left, the darkening animation runs toward the next tick's hour.
             _uiBattle.SetBattleState(BattleState.OngoingBattle, bastionBattleResultData, true);
             _uiBattle.StartDarkeningAnimation(
-                from: Castle.GetMinutesFromDayStartOnDay(),
-                to: Castle.GetMinutesFromDayStartOnDay(GetNextBattleHour(), 0));
+                startBattleInGameMinutes: Castle.GetMinutesFromDayStartOnDay(),
+                endBattleInGaneMinutes: Castle.GetMinutesFromDayStartOnDay(GetNextBattleHour(), 0));
         }
 
         StaticTagFinder.TodoManager.TryActivateBastionCategoryTasks();

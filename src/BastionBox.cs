@@ -97,7 +97,7 @@ public class BastionBox : PileObject, ILoadBalancerTick
     {
         // Items are moved into the box inventory before they are counted and applied, then moved
         // back, so they end in BeforeSendInventory.
-        StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(from: BeforeSendInventory, to: Inventory, inventoryInitData: null, openInventories: false);
+        StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(startInventory: BeforeSendInventory, targetInventory: Inventory, characterAction: null, dropExcessItems: false);
         var items = new List<ItemInfo>();
 
         for (int i = 0; i < Inventory.Items.Count; i++)
@@ -113,7 +113,7 @@ public class BastionBox : PileObject, ILoadBalancerTick
         StaticTagFinder.BastionManager.AddItemsSentToday(items);
         
         StaticTagFinder.BastionManager.ApplyBastionBox(true, false);
-        StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(from: Inventory, to: BeforeSendInventory, inventoryInitData: null, openInventories: false);
+        StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(startInventory: Inventory, targetInventory: BeforeSendInventory, characterAction: null, dropExcessItems: false);
     }
 
     private void OpenBox()
@@ -166,7 +166,7 @@ public class BastionBox : PileObject, ILoadBalancerTick
     {
         if (_uiSend == null)
         {
-            _uiSend = UiManager.Instance.CreateUiSendToBastion(interactiveObject: this);
+            _uiSend = UiManager.Instance.CreateUiSendToBastion(bastionBox: this);
         }
 
         RefreshUiOnSendingAvailabilityChanged();

@@ -560,7 +560,7 @@ public class BastionData
         Debug.LogFormat("[Bastion] Changing enemy power: {0} -> {1}", enemyPowerBefore, calculatedEnemyPower);
     }
 
-    public void ChangeMorale(int change, bool capToMinLowMoraleValue)
+    public void ChangeMorale(int change, bool capToMinLowMoraleValue = false)
     {
         int moraleBefore = CurrentMorale;
 

@@ -29,7 +29,7 @@ public class _UiBastionEditor : MonoBehaviour
         EditorSTF.UiEditorManager.ScreenBlock.SetActive(true);
         EditorSTF.UiEditorManager.UiWindowBastion.UnlockUiFortificationsSection();
         EditorSTF.UiEditorManager.UiWindowBastion.UnlockUiVictuallingSection();
-        EditorSTF.UiEditorManager.UiWindowBastion.Init(this.BastionData, _data);
+        EditorSTF.UiEditorManager.UiWindowBastion.Init(this.BastionData, _data, null);
         EditorSTF.UiEditorManager.UiWindowBastion.OpenWindow();
         EditorSTF.UiEditorManager.UiBastionBattle.OnBastionPanelOpened();
     }
