@@ -20,7 +20,7 @@ public class GameStateManager : DontDestroyOnLoadStaticTagFinderObject
     /// <summary>
     /// On player lost game.
     /// </summary>
-    public void LostGame(EndGameReason endGameReason, bool isItLastBattle)
+    public void LostGame(EndGameReason endGameReason, bool isItLastBattle = false)
     {
         OnGameLost?.Invoke(endGameReason, isItLastBattle);
 
