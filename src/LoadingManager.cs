@@ -393,7 +393,7 @@ public class LoadingManager : MonoBehaviour
 		// active.
 		if (SceneManager.GetActiveScene().name == "SiegeMainScene" && StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.Ironmode)
 		{
-			StaticTagFinder.SaveGameSystem.RemoveSave(StaticTagFinder.SaveGameSystem.FileManager.GetCurrentlyLoadedGameDirectoryFolder);
+			StaticTagFinder.SaveGameSystem.RemoveSave(StaticTagFinder.SaveGameSystem.FileManager.GetCurrentlyLoadedGameDirectoryFolder, null, false);
 		}
 	}
 

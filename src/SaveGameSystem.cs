@@ -741,7 +741,7 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
     /// Only an existing, non-empty folder path is removed; with askQuestion the deletion waits for
     /// the player's confirmation.
     /// </summary>
-    public void RemoveSave(string saveFolderPath, System.Action onSaveRemoved, bool askQuestion)
+    public void RemoveSave(string saveFolderPath, System.Action onSaveRemoved, bool askQuestion = true)
     {
         if (!string.IsNullOrEmpty(saveFolderPath) && Directory.Exists(saveFolderPath)) 
         {
