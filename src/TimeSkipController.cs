@@ -119,7 +119,7 @@ public class TimeSkipController : MonoBehaviour, ILoadBalancerTick
 
     public void TimeSkipBtnClick()
     {
-        StaticTagFinder.AudioController.PlayInterfaceSound();
+        StaticTagFinder.AudioController.PlayCommonButtonClickSoundEffect();
         UiWindowDecision uiDecision = StaticTagFinder.WindowsManager.UiWindowGameDecision;
         uiDecision.Init(() => { OnTimeSkipClick(uiDecision); }, LanguageManager.Translate("TooltipSkipDay"));
         uiDecision.OpenWindow();
