@@ -181,13 +181,13 @@ namespace Elvivia.Windows
 
         public void CloseWindowClick()
         {
-            SetAsWasClosedByButtonClick();
+            SetAsWasClosedByButtonClick(true);
             CloseWindow(_character);
         }
 
         public void Upgrade()
         {
-            MaskThisWindow();
+            MaskThisWindow(true);
         }
 
         public void ShowWindow()
