@@ -17,7 +17,7 @@ public class PantryObject : InteractiveObjectBase
 
 	public override bool StartInteraction(CharacterAction characterAction, int actionNumber = 0)
 	{
-		StaticTagFinder.CommonInventory.OpenCommonInventory(init: true, resetPage: false);
+		StaticTagFinder.CommonInventory.OpenCommonInventory(breakWork: true, hideCloseButton: false);
 		characterAction.IsInteractingWithObject = false;
 		characterAction.TargetInteractive = null;
 		// Clears the target and returns false so the character never enters an interaction state

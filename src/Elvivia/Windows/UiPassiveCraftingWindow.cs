@@ -44,8 +44,8 @@ namespace Elvivia.Windows
             // would fail there.
             UnitsManager.OnUnitSelected += CloseWindowOnCharacterSelected;
             character.Action.OnWorkBreak += CloseWindowOnBreakWork;
-            // The common inventory is opened masked next to this window and keeps its filters.
-            StaticTagFinder.CommonInventory.OpenCommonInventory(mask: true, clearFilters: false);
+            // The common inventory is opened next to this window.
+            StaticTagFinder.CommonInventory.OpenCommonInventory(breakWork: true, hideCloseButton: false);
         }
 
         private void CheckIfHaveEnoughItems(Inventory inventory)
