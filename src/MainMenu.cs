@@ -103,7 +103,7 @@ public class MainMenu : MonoBehaviour
 	    else
 	    {
 	        // Only the confirm button is active, so the dialog works as a notice.
-	        StaticTagFinder.UiWindowDecision.Init(() => { }, "GuiSaveNoGameToContinue", falseButtonInteractable: false);
+	        StaticTagFinder.UiWindowDecision.Init(() => { }, "GuiSaveNoGameToContinue", acceptOnly: true);
 	    }
 	}
 	
