@@ -315,7 +315,7 @@ public class DemolishObject : InteractiveObjectBase
 		ItemComponentBase itemComponent;
 		if (itemToUse != null && itemToUse.HasComponent(ItemComponentType.Demolish, out itemComponent))
 		{
-			StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.ItemBroken, itemEq: itemToUse);
+			StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.ItemBroken, item: itemToUse);
 			_characterAction.Equipment.Backpack.RemoveOneItem(itemToUse);
 		}
 	

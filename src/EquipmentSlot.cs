@@ -63,7 +63,7 @@ public class EquipmentSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         if (_currentItem != null && _currentItem.HasComponent(ItemComponentType.RangedWeapon))
         {
             var ammoInBackpack = eq.Backpack.GetAllItemsWithComponent(ItemComponentType.Ammo,
-                checkOnlyOne: true, checkAndDestroyOnZero: false);
+                includeDuplicates: true, checkOnlyMainComponent: false);
         }
 
         _itemsToSelect = (eq.Backpack.GetAllItemsWithComponent(ItemComponentType.InHand, false, false));
@@ -125,10 +125,10 @@ public class EquipmentSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
         SlotAnimator.InitImageScaleAnimationOnPointerEnter();
         UiManager.Instance.UiItemToolTip.ShowItemTooltip(
             item: _currentItem,
-            isBag: false,
-            showUnequip: false,
-            showComparison: true,
-            showSecondComparison: false
+            showMouseHints: false,
+            debug: false,
+            isEquipmentTooltip: true,
+            slotBlocked: false
         );
     }
 
