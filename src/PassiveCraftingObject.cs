@@ -216,7 +216,7 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 		// collected.
 		_recipeInUse.ApplyRecipeOnInventory(Inventory);
 		_itemsReadyToCollect = true;
-		_uiInteractionPanel.SetCollectInteraction(state: false);
+		_uiInteractionPanel.SetCollectInteraction(itemsRotted: false);
 		StaticTagFinder.CommonInventory.SortStackItemsAndCallEvent();
 		StaticTagFinder.BuildingController.AddToLogOnCraftingFinished(Building.BuildingId, _recipeInUse.Output);
 	}
@@ -351,7 +351,7 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 		IsWorking = false;
 		_timeOfUsage = 0f;
 		_timeToAddPerMinute = 0f;
-		_uiInteractionPanel.SetCollectInteraction(state: false);
+		_uiInteractionPanel.SetCollectInteraction(itemsRotted: false);
 		MoveItemsToPileAndOpen(charAction);
 	}
 
@@ -477,7 +477,7 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 		}
 		if (ItemsReadyToCollect)
 		{
-			_uiInteractionPanel.SetCollectInteraction(state: false);
+			_uiInteractionPanel.SetCollectInteraction(itemsRotted: false);
 		}
 		else
 		{
@@ -576,7 +576,7 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 		// A destroyed building shows no collect button until OnBuildingRepaired.
 		if (_itemsReadyToCollect && !IsDestroyed())
 		{
-			_uiInteractionPanel.SetCollectInteraction(state: false);
+			_uiInteractionPanel.SetCollectInteraction(itemsRotted: false);
 		}
 	}
 
