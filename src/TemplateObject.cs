@@ -203,7 +203,7 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
         // place.
         if (UpgradedFromBuildingWithId != -1)
         {
-            Building oldBuilding = StaticTagFinder.IODatabase.SpawnBuildingWithId(UpgradedFromBuildingWithId, spawnModel: true, registerToManagers: true, addWorkpoints: true, addColliders: true);
+            Building oldBuilding = StaticTagFinder.IODatabase.SpawnBuildingWithId(UpgradedFromBuildingWithId, addComponents: true, initInteractionPanel: true, addToBuildingsBuilt: true, shouldBeSavedInGameTable: true);
             oldBuilding.transform.position = position;
             oldBuilding.transform.rotation = rotation;
         }
