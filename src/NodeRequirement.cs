@@ -152,7 +152,7 @@ public class NodeRequirement
             case NodeRequirementType.ItemOwned:
                 Inventory inv = StaticTagFinder.InventoryManager.GetInventoryBasedOnRequirementType(this.RequirementInventoryType);
 
-                return StaticTagFinder.TodoManager.CheckItemOwnedRequirement(inv, this.RequirementInventoryType, this.RelationshipOfOrder, this.NeededResources, currentUsedSupply: null);
+                return StaticTagFinder.TodoManager.CheckItemOwnedRequirement(inv, this.RequirementInventoryType, this.RelationshipOfOrder, this.NeededResources, task: null);
 
             case NodeRequirementType.BuildingBuilt:
                 return CheckBuildingBuiltRequirement();
