@@ -483,7 +483,7 @@ public class UiInteractionPanel : UiBaseObject, IPointerExitHandler
 
         // It is interactable only while a bed is free. With 4 beds and 3 characters using or sent
         // to them, 1 is free and it is enabled. With 4 and 4 it is disabled.
-        _dormitoryBedButton.SetButtonInteractable(totalBedCount - charactersCountInteractingWithBed > 0, setSameState: false);
+        _dormitoryBedButton.SetButtonInteractable(totalBedCount - charactersCountInteractingWithBed > 0, resetBackgroundSpriteToGray: false);
         _dormitoryBedButton.SetCount(charactersCountInteractingWithBed, totalBedCount);
     }
 
