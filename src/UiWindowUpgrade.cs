@@ -109,7 +109,7 @@ public class UiWindowUpgrade : Elvivia.Windows.UiBaseWindow
             SingleIngredient singleIng =
                 new SingleIngredient(requiredItems[j]);
             
-            newIngredientUi.SetItem(recipeData, singleIng, selectedItemId, j, writeOnly: true, isFuel: true);
+            newIngredientUi.SetItem(recipeData, singleIng, selectedItemId, j, setBlockedColor: true, isPreview: true);
             newIngredientUi.SetIngredientCount(requiredItems[j].Amount, mainInventory);
 
             // A single ingredient held in too small an amount disables the upgrade. An empty cost

@@ -65,7 +65,7 @@ public class UpgradeObject : InteractiveObjectBase
 
         UiWindowUpgrade upgradeWindow = StaticTagFinder.WindowsManager.UiWindowUpgrade;
         upgradeWindow.OpenWindow(characterAction.Character);
-        upgradeWindow.Init(this);
+        upgradeWindow.Init(this, false);
         return true;
     }
 
