@@ -956,7 +956,7 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
     {
         if (_consequenceEditorInventory == null)
         {
-            _consequenceEditorInventory = new EditorInventory(isSearchInventoryEnabled: true);
+            _consequenceEditorInventory = new EditorInventory(canBeActive: true);
             _consequenceEditorInventory.OnDoubleClickReceived += AddItem;
         }
 
