@@ -758,7 +758,7 @@ public class ConsoleController
             Rotation = new SiegeVector3(rot.x, rot.y, rot.z),
         };
 
-        StaticTagFinder.EnemyDB.InstantiateEenemySpawner(enemyData);
+        StaticTagFinder.EnemyDB.InstantiateEenemySpawner(enemyData, StaticTagFinder.EnemyController.EnemiesHolder);
 
         return string.Empty;
     }
