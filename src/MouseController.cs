@@ -155,7 +155,7 @@ public class MouseController : MonoBehaviour
             if (Physics.Raycast(ray, out var hit, _camRayLength, MaskConstans.NoCharacters))
             {
                 StaticTagFinder.UnitsManager.GetPath(hit.point,
-                    StaticTagFinder.UnitsManager.SelectedCharacter.transform.position, _path);
+                    StaticTagFinder.UnitsManager.SelectedCharacter.transform.position, _path, 1);
                 _werePathGeneratedThisFrame = true;
             }
         }
