@@ -473,7 +473,7 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				if (StaticTagFinder.TodoManager.IsInitialized)
 				{
 					StaticTagFinder.BastionManager.UnlockFortifications();
-					StaticTagFinder.TodoManager.TryActivateTrebuchetPileCreatedTasks();
+					StaticTagFinder.TodoManager.TryActivateTrebuchetPileCreatedTasks(false);
 				}
 				_todayAttackTaskAdded = true;
 			}
