@@ -140,7 +140,7 @@ public class UiAddNodeConsequenceContextMenu : UiContextMenu
                 string tooltipDescription = GetTooltipForConsequence(type);
                 if (!string.IsNullOrEmpty(tooltipDescription))
                 {
-                    button.gameObject.AddOrSetTextTooltip(tooltipDescription);
+                    button.gameObject.AddOrSetTextTooltip(tooltipDescription, false);
                 }
             }
         }
@@ -189,7 +189,7 @@ public class UiAddNodeConsequenceContextMenu : UiContextMenu
                 string tooltipDescription = GetTooltipForRequirement(type);
                 if (!string.IsNullOrEmpty(tooltipDescription))
                 {
-                    button.gameObject.AddOrSetTextTooltip(tooltipDescription);
+                    button.gameObject.AddOrSetTextTooltip(tooltipDescription, false);
                 }
             }
         }
