@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using static EditorSTF;
+using static AttributeConst;
 using TMPro;
 using UnityEngine;
 
