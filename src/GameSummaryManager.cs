@@ -563,7 +563,7 @@ public class GameSummaryManager : MonoBehaviour
     {
         obj.SetData(new object[]
         {
-            UiManager.Instance.UiEndGame.EndGameNotes.ToArray<string>(),
+            UiManager.Instance.UiEndGame.EndGameNotes.ToArray(),
             this
         });
     }
