@@ -28,7 +28,7 @@ namespace PrineRel
         /// Only alpha changes, and it is clamped to [0,1]. For example, 1.4 becomes 1 and -0.2
         /// becomes 0.
         /// </summary>
-        public static Color UpdateAlpha(Color color, float value)
+        public static Color UpdateAlpha(this Color color, float value)
         {
             value = Mathf.Clamp01(value);
             return new Color(color.r, color.g, color.b, value);
