@@ -51,7 +51,7 @@ namespace PrineRel
                 Mathf.Pow(y1 - y2, 2));
         }
 
-        public static bool IsPositionInsideCastle(Vector3 position)
+        public static bool IsPositionInsideCastle(this Vector3 position)
         {
             // Castle membership comes from the splat map district lookup, not from any geometry
             // test.
