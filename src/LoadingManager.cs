@@ -325,9 +325,8 @@ public class LoadingManager : MonoBehaviour
 				}
 			}
 
-			// Sorts by ascending Id so the lowest-Id spawner inside the castle is chosen;
-			// subtraction assumes Ids are small enough not to overflow.
-			spawnersList.Sort((x, y) => x.CharData.Id - y.CharData.Id);
+			// Sorts by ascending Id so the lowest-Id spawner inside the castle is chosen.
+			spawnersList.Sort((x, y) => x.CharData.Id.CompareTo(y.CharData.Id));
 			if (spawnersList.Count > 0)
 			{
 				spawnersList[0].Activate(TriggerEffectType.SetAsPlayable,0);
