@@ -51,4 +51,17 @@ public static class RectTransformExtensionMethods
         rectTransform.anchorMax = point;
         rectTransform.sizeDelta = size;
     }
+
+    /// <summary>
+    /// Moves the pivot to another normalised point of the rect while the rect stays where it is:
+    /// the position moves with the pivot. For example, a 100 wide rect whose pivot goes from x 0.5
+    /// to 1 is shifted 50 units right, so its corners do not move.
+    /// </summary>
+    public static void SetPivot(this RectTransform rectTransform, Vector2 pivot)
+    {
+        Vector2 shift = Vector2.Scale(pivot - rectTransform.pivot, rectTransform.rect.size);
+        Vector3 scale = rectTransform.localScale;
+        rectTransform.pivot = pivot;
+        rectTransform.anchoredPosition += new Vector2(shift.x * scale.x, shift.y * scale.y);
+    }
 }
