@@ -81,7 +81,7 @@ public class UiBattleTickLabel : MonoBehaviour
         {
             // The fields are generated once and refreshed afterwards, so the holder does not fill
             // with duplicates.
-            _uiBombardmentTime = UiValueEditorGenerator.GenerateUiEdits(_battleTick, 
+            _uiBombardmentTime = EditorSTF.UiValueEditorGenerator.GenerateUiEdits(_battleTick, 
                 SlidersHolder,
                 null, null,
                 ValueEditorEditType.Bastion,
@@ -89,7 +89,7 @@ public class UiBattleTickLabel : MonoBehaviour
         }
         else
         {
-            UiValueEditorGenerator.UpdateValueEditorEdits(_battleTick, _uiBombardmentTime, new[]{nameof(BastionBattleSettings)});
+            EditorSTF.UiValueEditorGenerator.UpdateValueEditorEdits(_battleTick, _uiBombardmentTime, new[]{nameof(BastionBattleSettings)});
         }
         // Override the attribute with only day settings
         var uiBombardmentTime = (UiValueSliderEditorEdit)_uiBombardmentTime[0]; 
