@@ -95,6 +95,9 @@ namespace UnityEngine
 		public static bool operator ==(Rect a, Rect b) => a._x == b._x && a._y == b._y && a._width == b._width && a._height == b._height;
 		public static bool operator !=(Rect a, Rect b) => !(a == b);
 
+		/// <summary>True when the two rectangles share some area (edges touching do not count).</summary>
+		public bool Overlaps(Rect other) => other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
+
 		public bool Equals(Rect other) => _x.Equals(other._x) && _y.Equals(other._y) && _width.Equals(other._width) && _height.Equals(other._height);
 
 		public override bool Equals(object other) => other is Rect r && Equals(r);

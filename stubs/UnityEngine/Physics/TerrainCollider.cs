@@ -1,7 +1,8 @@
-// Stand-in for the engine's UnityEngine.TerrainCollider. There is no height data here, so queries never hit it.
+// Stand-in for the engine's UnityEngine.TerrainCollider: keeps its terrain data; queries never hit it.
 namespace UnityEngine
 {
     public class TerrainCollider : Collider
     {
+        public TerrainData terrainData { get; set; }
     }
 }
