@@ -221,15 +221,15 @@ public class DemolishObject : InteractiveObjectBase
 						demolishTime, 
 						1, 
 						CharacterInterruptableActivityType.AfkShoveling, 
-						isAfk: false, 
-						canBeBroken: true, 
-						turnOffInitiativeMove: false,
-						allowEmotions: true,
-						considerStamina: true, 
-						isLockpick: false, 
-						emotionType: CharacterEmotionActivityType.NONE, 
-						multiplierDebuff: charactersSpeedMultiplierModifier, 
-						isAttackable: InteractiveData != null ? InteractiveData.EnableAcceleration : false
+						infinityWork: false, 
+						showBar: true, 
+						showCounter: false,
+						interruptable: true,
+						showProgress: true, 
+						forceBlockMovement: false, 
+						characterEmotionActivityType: CharacterEmotionActivityType.NONE, 
+						speedMultiplier: charactersSpeedMultiplierModifier, 
+						enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false
 					), CharacterStateType.Interruptable);
 				
 				// In scavenge mode the held item is saved and the tool equipped, unless the work
@@ -315,7 +315,7 @@ public class DemolishObject : InteractiveObjectBase
 		ItemComponentBase itemComponent;
 		if (itemToUse != null && itemToUse.HasComponent(ItemComponentType.Demolish, out itemComponent))
 		{
-			StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.ItemBroken, itemEq: itemToUse);
+			StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.ItemBroken, item: itemToUse);
 			_characterAction.Equipment.Backpack.RemoveOneItem(itemToUse);
 		}
 	

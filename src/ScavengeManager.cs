@@ -198,7 +198,7 @@ public class ScavengeManager : MonoBehaviour
 
         if (character != null)
         {
-            BaseStatisticChange bsc = BaseStatisticChange.ScavengeExceededTimeStatChange;
+            Statistic bsc = BaseStatisticChange.ScavengeExceededTimeStatChange;
             character.Statistics.ChangeCharacterBaseStat(bsc);
         }
     }
@@ -411,7 +411,7 @@ public class ScavengeManager : MonoBehaviour
         if (inventory.HasAnyItem())
         {
             PileBaseData pileData = character.GetCharacterPileBaseData;
-            PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(pileData, placedByPlayer: false, pileType: PileType.PlayerBody);
+            PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(pileData, needToRegister: false, pileType: PileType.PlayerBody);
             pileObject.SetTagOwnerText(character.NameTag);
             StaticTagFinder.InventoryManager.MoveAllItemsFromInventoryToInventory(inventory, pileObject.Inventory);
             StaticTagFinder.IODatabase.RegisterPileToSaveSystem(pileObject);

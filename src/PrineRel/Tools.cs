@@ -28,7 +28,7 @@ namespace PrineRel
         /// Only alpha changes, and it is clamped to [0,1]. For example, 1.4 becomes 1 and -0.2
         /// becomes 0.
         /// </summary>
-        public static Color UpdateAlpha(Color color, float value)
+        public static Color UpdateAlpha(this Color color, float value)
         {
             value = Mathf.Clamp01(value);
             return new Color(color.r, color.g, color.b, value);
@@ -51,7 +51,7 @@ namespace PrineRel
                 Mathf.Pow(y1 - y2, 2));
         }
 
-        public static bool IsPositionInsideCastle(Vector3 position)
+        public static bool IsPositionInsideCastle(this Vector3 position)
         {
             // Castle membership comes from the splat map district lookup, not from any geometry
             // test.
