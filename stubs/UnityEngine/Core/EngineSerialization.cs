@@ -62,7 +62,7 @@ namespace UnityEngine
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsSerializableType(t.GetGenericArguments()[0]);
             if (t.IsAbstract || t.IsInterface || typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.IsGenericType && t.Namespace != null && t.Namespace.StartsWith("System")) return false;
-            return t.IsSerializable || t.Assembly == s_Stubs && !t.Namespace.StartsWith("System");
+            return t.IsSerializable || t.Assembly == s_Stubs && (t.Namespace == null || !t.Namespace.StartsWith("System"));
         }
 
         /// <summary>Copies the serialized fields of <paramref name="src"/> into <paramref name="dst"/>.</summary>
