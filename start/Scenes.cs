@@ -10,21 +10,12 @@ namespace Start
 
         public static void Register()
         {
-            EngineHost.RegisterScene("MenuStart", MenuStart);
-            EngineHost.RegisterScene("IntroScene", IntroScene);
-            EngineHost.RegisterScene("SiegeMainScene", SiegeMainScene);
-            EngineHost.RegisterScene("Enviro", Enviro);
-            EngineHost.RegisterScene("SiegeEditor", SiegeEditor);
+            Prefabs.Register();
+            EngineHost.RegisterScene("MenuStart", MenuStartScene.Build);
+            EngineHost.RegisterScene("IntroScene", IntroScene.Build);
+            EngineHost.RegisterScene("SiegeMainScene", MainScene.Build);
+            EngineHost.RegisterScene("Enviro", EnviroScene.Build);
+            EngineHost.RegisterScene("SiegeEditor", EditorScene.Build);
         }
-
-        static void MenuStart() { }
-
-        static void IntroScene() { }
-
-        static void SiegeMainScene() { }
-
-        static void Enviro() { }
-
-        static void SiegeEditor() { }
     }
 }

@@ -23,6 +23,14 @@ namespace UnityEngine
         /// <summary>Registers a prefab that Resources.Load finds under <paramref name="path"/>.</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build) { Resources.s_Prefabs[path] = build; }
 
+        /// <summary>Builds a prefab: an object outside every scene whose scripts do not run; Instantiate copies it into the scene.</summary>
+        public static GameObject MakePrefab(Func<GameObject> build)
+        {
+            Resources.s_CreatingAsset++;
+            try { return build(); }
+            finally { Resources.s_CreatingAsset--; }
+        }
+
         /// <summary>Builds objects as a scene does: their Awake/OnEnable run once <paramref name="build"/> has returned.</summary>
         public static void Build(Action build) { EngineLoop.Deferred(build); }
 
