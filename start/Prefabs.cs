@@ -8,6 +8,9 @@ namespace Start
     {
         public static void Register()
         {
+            MenuPrefabs.Register();
+            GamePrefabs.Register();
+            EditorPrefabs.Register();
         }
     }
 }
