@@ -685,8 +685,8 @@ public class TrebuchetObject : InteractiveObjectBase
     public override void OnBuildingDestroyed()
     {
         // Clears the shared button list, so later refreshes find no attack buttons and return
-        // early.
-        _attackButtons.Clear();
+        // early. A building damaged at spawn gets here before its panel has handed the list over.
+        _attackButtons?.Clear();
         _unloadingButton = null;
 
         // Items are given back both for a loaded engine and one still unloading, whose coroutine
