@@ -46,7 +46,24 @@ namespace Start
 
         public static void Click(GameObject go)
         {
+            if (!(go.transform is RectTransform))
+            {
+                ClickInWorld(go);
+                return;
+            }
             if (!UiDevice.Click(go)) Console.Out.WriteLine("! the click changed nothing: " + (UiDevice.WhyNotClickable(go) ?? "nothing there handles a click or it is not interactable"));
+        }
+
+        /// <summary>A click on an object in the world: the pointer goes where the main camera sees it (its collider's
+        /// centre, else its position) and the left button goes down and up, as a mouse click there.</summary>
+        static void ClickInWorld(GameObject go)
+        {
+            Camera camera = Camera.main;
+            if (camera == null) { Console.Out.WriteLine("! no camera sees '" + go.name + "'"); return; }
+            Collider collider = go.GetComponent<Collider>();
+            Vector3 point = collider != null ? collider.bounds.center : go.transform.position;
+            EngineHost.SetMousePosition(camera.WorldToScreenPoint(point));
+            EngineHost.PressKey(KeyCode.Mouse0);
         }
 
         public static void Type(GameObject go, string text)
@@ -57,7 +74,9 @@ namespace Start
         public static string Describe(GameObject go)
         {
             var sb = new StringBuilder();
-            sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)").AppendLine();
+            sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)");
+            if (!(go.transform is RectTransform)) sb.Append(" at ").Append(go.transform.position.ToString());
+            sb.AppendLine();
             sb.Append(UiDevice.Describe(go));
             foreach (Component c in go.GetComponents<Component>())
                 sb.Append("  ").Append(c.GetType().Name).AppendLine(c is Behaviour b && !b.enabled ? " (disabled)" : "");

@@ -45,6 +45,9 @@ namespace Start
             guard.Highlighter = go.AddComponent<HighlightingSystem.Highlighter>();
             guard.Equipment = go.AddComponent<CharacterEquipment>();
             guard.Equipment.Animator = go.AddComponent<Animator>();
+            guard.Equipment.Animator.runtimeAnimatorController = Resources.Load<RuntimeAnimatorController>("Animations/Guard");
+            guard.MecanimController.Animator = guard.Equipment.Animator;
+            guard.MecanimController.IsItEnemy = true;
             CharacterLook(guard.Equipment);
             guard.FoV = Make.Child<EnemyFOV>(go.transform, "FoV");
             MainScene.WirePrefab(go, 2);

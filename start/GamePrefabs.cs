@@ -22,6 +22,7 @@ namespace Start
         public static void Register()
         {
             RegisterEquipment();
+            RegisterAnimations();
             Register("Terrain_Main", () => MainScene.Prefab("Terrain_Main", go =>
             {
                 var data = new TerrainData { size = new Vector3(4000f, 600f, 4000f) };

@@ -36,7 +36,12 @@ namespace Start
             InteractiveObjectManager iom = Manager<InteractiveObjectManager>("InteractiveObjectManager");
             Place(iom.gameObject.AddComponent<InteractiveObjectsVisibilityManager>());
             Manager<TodoManager>("ToDoManager");
-            Manager<FowManager>("FowManager");
+            // The fog-of-war grid: 128 cells a side, 31.25 units a cell, over the square from -2000 to 2000.
+            FowManager fow = Manager<FowManager>("FowManager");
+            fow.FowMaskResolution = 128;
+            fow.FowWorldScale = 0.00025f;
+            fow.ChunkGlobalSize = 31.25f;
+            fow.FowWorldOffset = new Vector2(2000f, 2000f);
             Manager<EquipmentCache>("Cache").Prefabs = GamePrefabs.EquipmentCachePrefabs();
             Manager<AlertManager>();
             GlobalEventController gec = Manager<GlobalEventController>();
@@ -51,7 +56,8 @@ namespace Start
             Manager<CastleExpeditionManager>();
             Manager<GameSummaryManager>();
             Manager<RootNodeManager>();
-            Manager<SpeechManager>();
+            SpeechManager speech = Manager<SpeechManager>();
+            speech.SpeechCanBeSpoken = speech.gameObject.AddComponent<SpeechCanBeSpoken>();
             Manager<AiSpeechManager>();
             Manager<NewDaySpeechesGenerator>();
             Manager<TimeController>();

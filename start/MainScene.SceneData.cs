@@ -53,6 +53,7 @@ namespace Start
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (s_UnsetFields.Contains(t.Name + "." + f.Name)) continue;
                     object value = f.GetValue(obj);
                     if (value == null)
                     {
@@ -69,7 +70,8 @@ namespace Start
         {
             if (type.IsArray && type.GetArrayRank() == 1) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-            if (IsPlainSerializable(type) && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
+            if (IsPlainSerializable(type))
+                return type.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(type) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             return null;
         }
 

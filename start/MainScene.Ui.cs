@@ -7,9 +7,50 @@ namespace Start
 {
     public static partial class MainScene
     {
+        /// <summary>
+        /// Names the button panels that the game puts over the world's objects after the object each one follows
+        /// ("BuildingWell", "Pile9", "BastionBox"), so that a typed line can point at one; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterFollowed : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (Transform child in transform)
+                {
+                    UiStickToObject stick = child.GetComponent<UiStickToObject>() ?? child.GetComponentInChildren<UiStickToObject>();
+                    if (stick == null || stick.ObjectToFollow == null) continue;
+                    Building building = stick.ObjectToFollow.GetComponentInParent<Building>();
+                    InteractiveObjectBase target = stick.ObjectToFollow.GetComponentInParent<InteractiveObjectBase>();
+                    string name = building != null ? building.BuildingBaseData?.Name ?? building.name
+                        : (target != null ? target.name : stick.ObjectToFollow.name).Replace("(Clone)", "");
+                    if (child.name != name) child.name = name;
+                }
+            }
+        }
+
         static T Panel<T>(Transform parent) where T : Component
         {
             return Place(Make.Child<T>(parent, typeof(T).Name));
+        }
+
+        /// <summary>A fade to black and back, with the time to wait in black.</summary>
+        static FadeParams Fade(bool giveControlBack)
+        {
+            var fade = (FadeParams)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(FadeParams));
+            fade.FadeIn = true;
+            fade.FadeOut = true;
+            fade.GiveControlToPlayerAtEnd = giveControlBack;
+            fade.FadeInTransitionTime = 0.5f;
+            fade.FadeOutTransitionTime = 0.5f;
+            fade.BeforeFadeOutTime = 0.5f;
+            return fade;
+        }
+
+        /// <summary>The windows start closed: opening one shows it (UiBaseObject.ChangeActivity).</summary>
+        static void HideWindows()
+        {
+            foreach (UiBaseWindow window in UiManager.Instance.GetComponentsInChildren<UiBaseWindow>(true))
+                window.gameObject.SetActive(false);
         }
 
         static void Ui()
@@ -18,6 +59,7 @@ namespace Start
             Transform root = canvas.transform;
             UiManager ui = Place(canvas.gameObject.AddComponent<UiManager>());
             ui.Canvas = canvas;
+            ui.ObjectButtonsHolder = Make.Child(root, "ObjectButtonsHolder", typeof(RectTransform), typeof(NamedAfterFollowed));
             Make.EventSystem();
             Panel<_UiWindowsManager>(root);
             Panel<UiWeather>(root);
@@ -25,10 +67,17 @@ namespace Start
             Panel<UiWindowBastion>(root);
             Panel<UiNotificationsManager>(root).NotificationsDB = Resources.Load<NotificationsDatabase>("NotificationsDatabase");
             Panel<UiSpeechBubbleManager>(root);
-            Panel<UiTextEventsManager>(root);
+            Place(IntroScene.TextEventWindow(root));
             Panel<UiSaveGameMarker>(root);
             Panel<TooltipManager>(root);
-            Panel<FadeController>(root);
+            FadeController fade = Panel<FadeController>(root);
+            fade.DeadCharacterOnScavenge = Fade(true);
+            fade.StayInCastleFade = Fade(true);
+            fade.StartNightChoices = Fade(false);
+            fade.ScavengeEnd = Fade(true);
+            fade.EndGame = Fade(false);
+            fade.SkipTimeFade = Fade(true);
+            fade.SkipTimeFade.TimeSkip = true;
             Panel<UiOptions>(root);
             Panel<UiLoadGameWindow>(root);
         }

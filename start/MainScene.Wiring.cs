@@ -16,6 +16,9 @@ namespace Start
     {
         static readonly Dictionary<Type, Component> s_Placed = new Dictionary<Type, Component>();
 
+        /// <summary>The prefabs made for references (one asset for each type and field name, as in the asset folders).</summary>
+        static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+
         /// <summary>Fields the game instantiates although their names do not say "Prefab".</summary>
         static readonly HashSet<string> s_PrefabFields = new HashSet<string>
         {
@@ -27,7 +30,7 @@ namespace Start
         static readonly HashSet<string> s_WorldTypes = new HashSet<string>
         {
             "Character", "InteractiveObjectBase", "Building", "TemplateObject", "RottingCorpse", "EnemyPatrolFight", "EnemySearchpoint",
-            "EnemyWaypoint", "BastionArrowProjectile", "TrebuchetProjectile", "AiSpeech", "CharacterSpeech", "SpeechCanBeSpoken",
+            "EnemyWaypoint", "BastionArrowProjectile", "TrebuchetProjectile", "AiSpeech", "CharacterSpeech",
         };
 
         static bool IsWorldType(Type type)
@@ -37,8 +40,11 @@ namespace Start
             return false;
         }
 
-        /// <summary>References left empty in the editor: an inventory's button belongs to the UI that shows it, not to the inventory.</summary>
-        static readonly HashSet<string> s_UnsetFields = new HashSet<string> { "Inventory.InventoryButton" };
+        /// <summary>
+        /// Fields the editor leaves as the scripts make them: an inventory's button belongs to the UI that shows it; the
+        /// fog-of-war grid is built by its manager (which runs in the editor too) with its sixteen viewer slots.
+        /// </summary>
+        static readonly HashSet<string> s_UnsetFields = new HashSet<string> { "Inventory.InventoryButton", "FowManager.MainGrid" };
 
         /// <summary>Marks <paramref name="c"/> as the scene's one object of its type: references of that type elsewhere point at it.</summary>
         public static T Place<T>(T c) where T : Component
@@ -86,7 +92,7 @@ namespace Start
         static object Referenced(Component owner, FieldInfo f, int depth, List<Type> chain, bool inPrefab, Transform linkRoot)
         {
             Type type = f.FieldType;
-            bool prefab = !inPrefab && IsPrefabField(f);
+            bool prefab = IsPrefabField(f);
             if (type == typeof(GameObject))
                 return prefab ? MakePrefabObject(f.Name, owner.transform is RectTransform, null) : Make.Child(owner.transform, f.Name);
             if (type == typeof(Transform))
@@ -113,12 +119,18 @@ namespace Start
             var next = new List<Type>(chain) { type };
             if (prefab)
             {
-                GameObject p = MakePrefabObject(f.Name, owner.transform is RectTransform || IsUiType(type), go =>
+                string key = type.FullName + "/" + f.Name;
+                GameObject p;
+                if (!s_Prefabs.TryGetValue(key, out p) || p == null)
                 {
-                    Component pc = go.GetComponent(type) ?? go.AddComponent(type);
-                    Dress(pc);
-                    Wire(pc, depth - 1, next, true, go.transform);
-                });
+                    p = MakePrefabObject(f.Name, owner.transform is RectTransform || IsUiType(type), go =>
+                    {
+                        Component pc = go.GetComponent(type) ?? go.AddComponent(type);
+                        Dress(pc);
+                        Wire(pc, depth - 1, next, true, go.transform);
+                    });
+                    s_Prefabs[key] = p;
+                }
                 return p.GetComponent(type);
             }
             GameObject child = IsUiType(type) ? Make.Child(owner.transform, f.Name, typeof(RectTransform)) : Make.Child(owner.transform, f.Name);

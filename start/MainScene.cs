@@ -1,9 +1,9 @@
 // The scene SiegeMainScene, the gameplay: its root objects, from the game's own classes. Areas:
-// MainScene.Managers.cs (the game systems), MainScene.Ui.cs (the canvas, HUD and windows),
+// MainScene.World.cs (the ground, the castle's extent and districts, the camera rig), MainScene.Managers.cs
+// (the game systems), MainScene.Ui.cs (the canvas, HUD and windows),
 // MainScene.SceneData.cs and MainScene.Wiring.cs (what the engine's editor saves with a scene).
 using System.Linq;
 using UnityEngine;
-using UnityEngine.PostProcessing;
 
 namespace Start
 {
@@ -21,31 +21,12 @@ namespace Start
             Terrain();
             Camera();
             Managers();
+            Castle();
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
+            HideWindows();
             Place(Make.Root<LoadingManager>("LoadingManager"));
         }
 
-        /// <summary>The ground: the terrain (its data is the asset Resources "Terrain_Main" holds), tagged MainTerrain.</summary>
-        static void Terrain()
-        {
-            TerrainData data = Resources.Load<Terrain>("Terrain_Main").terrainData;
-            GameObject go = Make.Root("MainTerrain", typeof(UnityEngine.Terrain), typeof(TerrainCollider));
-            go.tag = "MainTerrain";
-            go.transform.position = new Vector3(-2000f, 0f, -2000f);
-            go.GetComponent<Terrain>().terrainData = data;
-            go.GetComponent<TerrainCollider>().terrainData = data;
-        }
-
-        static void Camera()
-        {
-            GameObject go = Make.Root("MainCamera", typeof(UnityEngine.Camera), typeof(PostProcessingBehaviour), typeof(AudioListener));
-            go.tag = "MainCamera";
-            Place(go.GetComponent<UnityEngine.Camera>());
-            Place(go.GetComponent<AudioListener>());
-            CameraSystem cs = Place(Make.Root<CameraSystem>("CameraSystem"));
-            cs.Camera = go.GetComponent<UnityEngine.Camera>();
-            cs.AudioListener = go.GetComponent<AudioListener>();
-        }
     }
 }

@@ -33,8 +33,10 @@ namespace UnityEngine
         public AnimatorUpdateMode updateMode { get; set; }
         public bool fireEvents { get; set; } = true;
 
-        /// <summary>Nothing moves the object, so the root motion velocity is zero.</summary>
-        public Vector3 velocity { get { return Vector3.zero; } }
+        /// <summary>What the animation clips would give: the host's root-motion model (EngineHost.SetRootMotion), else zero.</summary>
+        internal static Func<Animator, Vector3> s_RootMotion;
+
+        public Vector3 velocity { get { return s_RootMotion != null && isActiveAndEnabled ? s_RootMotion(this) : Vector3.zero; } }
         public Vector3 angularVelocity { get { return Vector3.zero; } }
 
         public bool isInitialized { get { return runtimeAnimatorController != null && isActiveAndEnabled; } }

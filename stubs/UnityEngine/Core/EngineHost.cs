@@ -23,6 +23,9 @@ namespace UnityEngine
         /// <summary>Registers a prefab that Resources.Load finds under <paramref name="path"/>.</summary>
         public static void RegisterPrefab(string path, Func<GameObject> build) { Resources.s_Prefabs[path] = build; }
 
+        /// <summary>Registers how the animations move their objects: the root-motion velocity of an animator in its current state.</summary>
+        public static void SetRootMotion(Func<Animator, Vector3> velocity) { Animator.s_RootMotion = velocity; }
+
         /// <summary>Builds a prefab: an object outside every scene whose scripts do not run; Instantiate copies it into the scene.</summary>
         public static GameObject MakePrefab(Func<GameObject> build)
         {
@@ -86,6 +89,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Application.ResetDataPath();
+            Animator.s_RootMotion = null;
             foreach (Action a in s_ResetActions) a();
         }
 
