@@ -17,7 +17,7 @@ namespace Start
     public static class IntroScene
     {
         /// <summary>Length of the trailer, in seconds of game time.</summary>
-        public const double TrailerSeconds = 10.0;
+        public const double TrailerSeconds = 30.0;
 
         public static void Build()
         {

@@ -3,6 +3,7 @@
 //   click <object path>         pointer enter, down, up and click on the object, as a player's click
 //   type <object path> <text>   sets an input field's text and submits it
 //   key <KeyCode>               presses and releases a key (e.g. key Escape, key BackQuote)
+//   hold <KeyCode> <seconds>    holds a key or mouse button down that long (e.g. hold Mouse1 1.5)
 //   wait <seconds>              runs the game for that much game time
 //   show <object path>          prints the object's state, texts and components
 //   quit                        quits the game
@@ -60,6 +61,13 @@ namespace Start
                     return true;
                 case "key":
                     EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), rest, true));
+                    break;
+                case "hold":
+                    string[] held = rest.Split(' ');
+                    KeyCode heldKey = (KeyCode)Enum.Parse(typeof(KeyCode), held[0], true);
+                    EngineHost.SetKey(heldKey, true);
+                    EngineHost.RunFor(float.Parse(held[1], CultureInfo.InvariantCulture));
+                    EngineHost.SetKey(heldKey, false);
                     break;
                 case "show":
                     Console.Out.Write(Device.Describe(Device.FindObject(rest)));
