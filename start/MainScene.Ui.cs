@@ -33,6 +33,29 @@ namespace Start
             return Place(Make.Child<T>(parent, typeof(T).Name));
         }
 
+        static TooltipDictionary Tooltip<T>(TooltipModel model) where T : TooltipBehaviourBase
+        {
+            return new TooltipDictionary { TooltipModel = model, TooltipPrefab = UiPrefab<T>(model + "Tooltip") };
+        }
+
+        /// <summary>
+        /// Names the character cards (portraits) after their character's name as the player reads it ("Mira"), so that a
+        /// typed line can point at one; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterCharacter : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (Transform child in transform)
+                {
+                    UiCharacterCard card = child.GetComponent<UiCharacterCard>();
+                    if (card == null || card.Character == null) continue;
+                    string name = LanguageManager.Translate(card.Character.NameTag);
+                    if (child.name != name) child.name = name;
+                }
+            }
+        }
+
         /// <summary>A fade to black and back, with the time to wait in black.</summary>
         static FadeParams Fade(bool giveControlBack)
         {
@@ -69,7 +92,18 @@ namespace Start
             Panel<UiSpeechBubbleManager>(root);
             Place(IntroScene.TextEventWindow(root));
             Panel<UiSaveGameMarker>(root);
-            Panel<TooltipManager>(root);
+            TooltipManager tooltips = Panel<TooltipManager>(root);
+            tooltips.Canvas = canvas;
+            tooltips.TooltipsPrefabs = new[]
+            {
+                Tooltip<LabelTooltipBehaviour>(TooltipModel.Label),
+                Tooltip<LabelWithHeaderTooltipBehaviour>(TooltipModel.LabelWithHeader),
+                Tooltip<StatusIconTooltipBehaviour>(TooltipModel.StatusIcon),
+                Tooltip<NotificationTooltipBehaviour>(TooltipModel.Notification),
+                Tooltip<DistrictTooltipBehaviour>(TooltipModel.District),
+                Tooltip<CharacterProfessionTooltipBehaviour>(TooltipModel.CharacterNameProfessionPerks),
+                Tooltip<CharacterPerksInfoTooltipBehaviour>(TooltipModel.CharacterPerkInfo),
+            };
             FadeController fade = Panel<FadeController>(root);
             fade.DeadCharacterOnScavenge = Fade(true);
             fade.StayInCastleFade = Fade(true);

@@ -33,6 +33,18 @@ namespace Start
             "EnemyWaypoint", "BastionArrowProjectile", "TrebuchetProjectile", "AiSpeech", "CharacterSpeech",
         };
 
+        /// <summary>A UI prefab holding <typeparamref name="T"/>, its references wired as the editor's prefab has them.</summary>
+        public static T UiPrefab<T>(string name) where T : Component
+        {
+            GameObject p = MakePrefabObject(name, true, go =>
+            {
+                T c = go.AddComponent<T>();
+                Dress(c);
+                Wire(c, 5, new List<Type> { typeof(T) }, true, go.transform);
+            });
+            return p.GetComponent<T>();
+        }
+
         static bool IsWorldType(Type type)
         {
             for (Type t = type; t != null; t = t.BaseType)
@@ -136,6 +148,7 @@ namespace Start
             GameObject child = IsUiType(type) ? Make.Child(owner.transform, f.Name, typeof(RectTransform)) : Make.Child(owner.transform, f.Name);
             Component added = child.GetComponent(type) ?? child.AddComponent(type);
             Dress(added);
+            Listen(owner, f.Name, added as UnityEngine.UI.Button);
             Wire(added, depth - 1, next, inPrefab, linkRoot);
             return added;
         }
@@ -148,6 +161,23 @@ namespace Start
                 selectable.targetGraphic = c.GetComponent<UnityEngine.UI.Image>() ?? c.gameObject.AddComponent<UnityEngine.UI.Image>();
             var image = c.GetComponent<UnityEngine.UI.Image>();
             if (image != null && image.sprite == null) image.sprite = Resources.Load<Sprite>(c.gameObject.name);
+        }
+
+        /// <summary>
+        /// The click of a button field "XButton" calls the owner's method "XClick" or "XButtonClick" (public, no
+        /// arguments), as the persistent listener the editor stores with the button.
+        /// </summary>
+        static void Listen(Component owner, string field, UnityEngine.UI.Button button)
+        {
+            if (button == null || !field.EndsWith("Button")) return;
+            string stem = field.Substring(0, field.Length - "Button".Length);
+            foreach (string name in new[] { stem + "Click", field + "Click", stem + "Clicked", field + "Clicked" })
+            {
+                MethodInfo m = owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+                if (m == null) continue;
+                button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), owner, m));
+                return;
+            }
         }
 
         static bool IsUiType(Type type)

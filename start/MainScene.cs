@@ -25,6 +25,9 @@ namespace Start
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             HideWindows();
+            UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
+            portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
+            portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             Place(Make.Root<LoadingManager>("LoadingManager"));
         }
 
