@@ -60,7 +60,7 @@ public class UiWindowDecision : UiBaseWindow
     }
 
     public void Init(UnityEngine.Events.UnityAction acceptAction, string communiqueText, UnityEngine.Events.UnityAction cancelAction = null,
-        UiBaseWindow startWindow = null, bool open = false, bool acceptOnly = false, bool showToggle = false)
+        UiBaseWindow startWindow = null, bool open = true, bool acceptOnly = false, bool showToggle = false)
     {
 
         if (ToggleHolder != null) ToggleHolder.SetActive(showToggle);
