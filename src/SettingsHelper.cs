@@ -35,8 +35,9 @@ public static class SettingsHelper
 
 	public static string GetDataPath()
 	{
-		WindowsPrincipal pricipal = new WindowsPrincipal(WindowsIdentity.GetCurrent());
-		bool             hasAdministratorRight = pricipal.IsInRole(WindowsBuiltInRole.Administrator);
+		// The administrator check exists only on Windows; elsewhere the settings stay in the persistent data folder.
+		WindowsPrincipal pricipal = OperatingSystem.IsWindows() ? new WindowsPrincipal(WindowsIdentity.GetCurrent()) : null;
+		bool             hasAdministratorRight = pricipal != null && pricipal.IsInRole(WindowsBuiltInRole.Administrator);
 
 		if (hasAdministratorRight == true)
 		{
