@@ -206,8 +206,15 @@ public class UiOptions : UiBaseWindow
 
         bool scenMain = SceneManager.GetActiveScene().name == "SiegeMainScene";
         Blur.SetActive(scenMain);
+        // A decision window reopens the window it was asked from when it closes; a window still
+        // showing keeps its edits and its cancel snapshot.
+        bool alreadyShown = Holder.activeSelf;
         Holder.SetActive(true);
         KeyBindsHolder.SetActive(false);
+        if (alreadyShown)
+        {
+            return;
+        }
 
         GameSettingsManager.AddOrInvokePostLoadingAction(UpdateSettings);
 
