@@ -105,10 +105,9 @@ public class ControlsManager : DontDestroyOnLoadStaticTagFinderObject
     public void SaveKeys() { SiegeInput.SaveAllKeys(_tempKeys); }
 
     /// <summary>
-    /// Only refills when the working copy is empty, so edits already made are kept rather than
-    /// reverted.
+    /// Drops the edits in the working copy and takes the live bindings again.
     /// </summary>
-    public void RevertKeys() { InitTempKeys(); }
+    public void RevertKeys() { _tempKeys.Clear(); InitTempKeys(); }
 
     public Pair<KeyCode, KeyCode> GetKeyCode(SiegeKeyCode siegeKeyCode) { return _tempKeys[siegeKeyCode]; }
 

@@ -121,6 +121,7 @@ public class UiOptionsKeybindsManager : MonoBehaviour
 
     public void UnbindKey()
     {
+        StaticTagFinder.ControlsManager.SetKey(_lastEditing, KeyCode.None, _primary);
         OnUnbindRequested?.Invoke(_lastEditing, _primary);
     }
 
