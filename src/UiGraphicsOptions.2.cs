@@ -70,7 +70,7 @@ public class UiGraphicsOptions : UiOptionsCategory
 
     private void SetDropdown(UiDropdown dropdown, List<string> values, int selectedIndex, Action<int> onSelected)
     {
-        dropdown.Setup(values, onSelected, selectedIndex);
+        dropdown.Setup(values, onSelected, selectedIndex, true);
     }
 
     private void UpdateDropdown(UiDropdown dropdown, int selectedIndex)
