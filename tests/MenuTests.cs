@@ -1,0 +1,176 @@
+using System.IO;
+using Xunit;
+
+/// <summary>The main menu's jobs (J1-J7) as a player does them, and the rules they rest on.</summary>
+public class MenuTests
+{
+    static string Read(StartRun run, string file) { return File.ReadAllText(Path.Combine(run.DataDir, file)); }
+
+    /// <summary>The part of the output before the first wait, where the menu's own work happens.</summary>
+    static string BeforeWait(string output) { int i = output.IndexOf("> wait"); return i < 0 ? output : output.Substring(0, i); }
+
+    [Fact]
+    public void BootCreatesTheSharedServicesAndTheirFiles()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("show LongLivingObjectsHolder(Clone)\nshow ProjectDataHolder\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("child: GameManager", output);
+            Assert.Contains("child: OnboardingManager", output);
+            Assert.Contains("ProjectDataHolder (active)", output);
+            Assert.Contains("MasterVolume:10", Read(run, "settings.ini"));
+            Assert.Contains("Pause\tEscape\tNone", Read(run, "Saves/KeyBinds.ini"));
+            Assert.True(File.Exists(Path.Combine(run.DataDir, "Saves/GlobalData.siege")));
+        }
+    }
+
+    [Fact]
+    public void OptionsApplyWritesTheSettingsAndTheKeyBinds()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/Options\ntype Options/Sound/Master 3\nclick Options/Apply\nclick Decision/Yes\n"
+                + "click MainMenu/Buttons/Options\nclick Options/Keybinds\nclick Keybinds/List/Map/Primary\nkey K\nclick Keybinds/Apply\nclick Decision/Yes\n"
+                + "show MainMenu/Buttons\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("MasterVolume:3", Read(run, "settings.ini"));
+            Assert.Contains("Map\tK\tNone", Read(run, "Saves/KeyBinds.ini"));
+        }
+    }
+
+    [Fact]
+    public void OptionsCancelRestoresTheVolumeHeardWhileEditing()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/Options\ntype Options/Sound/Master 5\nclick Options/Cancel\nclick Decision/Yes\n"
+                + "click MainMenu/Buttons/Options\nshow Options/Sound/Master\nquit\n");
+            Assert.Contains("Master: Slider value=10", output);
+            Assert.Contains("MasterVolume:10", Read(run, "settings.ini"));
+        }
+    }
+
+    [Fact]
+    public void AKeyTakenFromAnotherActionLeavesItAndAnUnboundKeyIsSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/Options\nclick Options/Keybinds\nclick Keybinds/List/CameraUp/Primary\nkey A\n"
+                + "show Keybinds/List/CameraLeft/Secondary/Key\nclick Keybinds/List/Sleep/Primary\nclick Keybinds/Unbind\nclick Keybinds/Apply\nclick Decision/Yes\nquit\n");
+            Assert.Contains("Key: TextMeshProUGUI \"\"", output);
+            string binds = Read(run, "Saves/KeyBinds.ini");
+            Assert.Contains("CameraUp\tA\tW", binds);
+            Assert.Contains("CameraLeft\tLeftArrow\tNone", binds);
+            Assert.Contains("Sleep\tNone\tNone", binds);
+        }
+    }
+
+    [Fact]
+    public void KeyBindsCancelDropsTheEditFromLaterApplies()
+    {
+        using (var run = new StartRun())
+        {
+            run.Run("click MainMenu/Buttons/Options\nclick Options/Keybinds\nclick Keybinds/List/Map/Primary\nkey K\nclick Keybinds/Cancel\nclick Decision/Yes\n"
+                + "click Options/Keybinds\nclick Keybinds/List/Sleep/Primary\nkey J\nclick Keybinds/Apply\nclick Decision/Yes\nquit\n");
+            string binds = Read(run, "Saves/KeyBinds.ini");
+            Assert.Contains("Map\tM\tNone", binds);
+            Assert.Contains("Sleep\tJ\tNone", binds);
+        }
+    }
+
+    [Fact]
+    public void ChosenLanguageTranslatesTheMenuAfterARestart()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/Options\nclick Options/Other/Language\nclick Language/List/Polski\nshow Decision/Text\nclick Decision/Yes\n"
+                + "click Options/Apply\nclick Decision/Yes\nshow MainMenu/Buttons/NewGame\nquit\n");
+            Assert.Contains("after the game is restarted", output);
+            Assert.Contains("\"New game\"", output);
+            output = run.Run("show MainMenu/Buttons/NewGame\nquit\n");
+            Assert.Contains("\"Nowa gra\"", output);
+        }
+    }
+
+    [Fact]
+    public void NewGameStoryAsksForTheIntroBehindTheLoadingScreen()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/NewGame\nshow Scenarios/Basic\nclick Scenarios/Basic/Story\nshow LoadingScreen/Holder\n"
+                + "wait 3\nshow MainMenu\nshow LongLivingObjectsHolder(Clone)/GameManager\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("Basic/Quickstart: Button (not interactable)", output);
+            Assert.Contains("Holder/Hint: TextMeshProUGUI \"At night", output);
+            Assert.Contains("! no object at 'MainMenu'", output);
+            Assert.Contains("LongLivingObjectsHolder(Clone)/GameManager (active)", output);
+        }
+    }
+
+    [Fact]
+    public void ContinueAndLoadStartTheSavedGame()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteSavedGame(run.DataDir);
+            string output = run.Run("click MainMenu/Buttons/Continue\nshow LoadingScreen/Holder\nwait 3\nshow MainMenu\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("GameData LOADED: " + Path.Combine(run.DataDir, "Saves", "Game1", "1.siege"), output);
+            Assert.Contains("! no object at 'MainMenu'", output);
+            output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves/Game1\nclick Game1/Save/Load\nwait 3\nshow MainMenu\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("Game1/Save/Day: TMP_Dropdown value=0 caption=\"Day 1\"", output);
+            Assert.Contains("GameData LOADED", output);
+            Assert.Contains("! no object at 'MainMenu'", output);
+        }
+    }
+
+    [Fact]
+    public void LoadListShowsTheNewestGameFirstAndClosesWhenTheLastIsRemoved()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteSavedGame(run.DataDir);
+            GameData.WriteSavedGame(run.DataDir);
+            string output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves\nclick Game2/Save/Remove\nclick Decision/Yes\nshow UiLoadGameWindow/LoadGame\n"
+                + "click Game1/Save/Remove\nclick Decision/Yes\nshow UiLoadGameWindow/LoadGame\nshow MainMenu/Buttons\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.True(output.IndexOf("child: Game2") < output.IndexOf("child: Game1"));
+            Assert.Contains("Canvas/UiLoadGameWindow/LoadGame (active)", output);
+            Assert.Contains("Canvas/UiLoadGameWindow/LoadGame (inactive)", output);
+            Assert.Contains("Buttons/Load: Button (not interactable)", output);
+            Assert.False(Directory.Exists(Path.Combine(run.DataDir, "Saves", "Game1")));
+        }
+    }
+
+    [Fact]
+    public void CommunityScenariosListTheLocalScenarioAndStartIt()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteScenario(run.DataDir, "MyScenario");
+            File.WriteAllText(Path.Combine(run.DataDir, "PlayerPrefs.txt"), "IsFirstGameEverStarted\tint\t1\n");
+            string output = run.Run("click MainMenu/Buttons/NewGame\nclick Custom/CommunityScenarios\nshow ModSelector\nclick MyScenario/Open\nwait 3\nshow MainMenu\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("ModSelector/Local/List/MyScenario/Title: TextMeshProUGUI \"MyScenario\"", output);
+            Assert.Contains("child: Create (inactive)", output);
+            Assert.Contains("Loading mod from: " + Path.Combine(run.DataDir, "Mods", "MyScenario"), output);
+            Assert.Contains("! no object at 'MainMenu'", output);
+        }
+    }
+
+    [Fact]
+    public void CreditsReturnToTheMenuAndExitAsksFirst()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run("click MainMenu/Buttons/Credits\nwait 12\nshow Canvas/Credits\nclick MainMenu/Buttons/Exit\nshow Decision/Text\nclick Decision/No\n"
+                + "click MainMenu/Buttons/Exit\nclick Decision/Yes\nshow MainMenu\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("Canvas/Credits (inactive)", output);
+            Assert.Contains("Do you really want to quit the game?", output);
+            Assert.DoesNotContain("> show MainMenu", output);
+        }
+    }
+}

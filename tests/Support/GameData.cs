@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+/// <summary>
+/// Writes what the game itself writes into a data folder, through the game's own code: a saved game
+/// as a new game's first save makes it (the SaveGameSystem numbers a Game folder in the global data
+/// and saves day 1 with every table, the header row first, plus the base game's data in Mod/), and a
+/// local scenario as the scenario editor saves it (PDP/Mods/&lt;name&gt;).
+/// </summary>
+public static class GameData
+{
+    public static void WriteSavedGame(string dataDir)
+    {
+        InDataFolder(dataDir, () =>
+        {
+            SaveGameSystem saves = null;
+            EngineHost.Build(() =>
+            {
+                new GameObject("SceneLoader").AddComponent<SceneLoader>();
+                saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>();
+            });
+            GlobalDataSave.SetPathToFile(saves.FileManager.GetGlobalDataFilePath);
+            if (File.Exists(GlobalDataSave.PathToFile)) GlobalDataSave.LoadFromFile();
+            else GlobalDataSave.DeleteAll();
+            saves.InitDictionary();
+            saves.AddRow(SaveObjectType.ConsistentData, new ConsistentDataSaveGameRow());
+            Castle.Day = 1;
+            saves.FileManager.CreateAndSetNewSaveSessionDirectoryPath();
+            saves.SaveGame(string.Empty, SaveGameRow.CurrentVersion);
+        });
+    }
+
+    public static void WriteScenario(string dataDir, string name)
+    {
+        ModData scenario = SiegeModSaver.LoadBaseGameData();
+        scenario.MainModule.ModName = name;
+        scenario.MainModule.ScenarioTitle = name;
+        string folder = Path.Combine(dataDir, "Mods", name);
+        Directory.CreateDirectory(folder);
+        SiegeModSaver.SaveToFolder(scenario, folder);
+    }
+
+    static void InDataFolder(string dataDir, Action write)
+    {
+        string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        try
+        {
+            EngineHost.Reset();
+            Start.MenuPrefabs.Register();
+            write();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", old);
+            EngineHost.Reset();
+        }
+    }
+}
