@@ -1,0 +1,115 @@
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The gameplay scene's jobs (J9 and the jobs that run in it) as a player does them, and the rules they rest on.</summary>
+public class GameplayTests
+{
+    const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
+
+    static string Saves(StartRun run) { return Path.Combine(run.DataDir, "Saves", "Game1"); }
+
+    /// <summary>The position that show prints for a world object.</summary>
+    static Vector3 Position(string output, string path)
+    {
+        Match m = Regex.Matches(output, Regex.Escape(path) + @" \(active\) at \((-?[\d.]+), (-?[\d.]+), (-?[\d.]+)\)").Cast<Match>().Last();
+        float F(int i) { return float.Parse(m.Groups[i].Value, CultureInfo.InvariantCulture); }
+        return new Vector3(F(1), F(2), F(3));
+    }
+
+    [Fact]
+    public void NewGameBuildsTheCastleHidesTheLoadingScreenAndWritesTheFirstSave()
+    {
+        using (var run = new StartRun())
+        {
+            string output = NewGame.Start(run.DataDir, "Characters", "ObjectButtonsHolder", "LoadingScreen/Holder");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("child: Character(Clone)_CharacterName1", output);
+            Assert.Contains("ObjectButtonsHolder/BuildingWell/FrontButtonHolder", output);
+            Assert.Contains("LoadingScreen/Holder (inactive)", output);
+            Assert.True(File.Exists(Path.Combine(Saves(run), "1.siege")));
+            Assert.True(File.Exists(Path.Combine(Saves(run), "Mod", "Main.xml")));
+        }
+    }
+
+    [Fact]
+    public void TheNewGamesSaveReadsBackThroughTheSaveSystemWithItsDayAndCharacters()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string path = Path.Combine(Saves(run), "1.siege");
+            EngineHost.Reset();
+            Start.MenuPrefabs.Register();
+            SaveGameSystem saves = null;
+            EngineHost.Build(() => saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>());
+            saves.InitDictionary();
+
+            ConsistentDataSaveGameRow header = saves.GetConsistantData(path);
+            Assert.True(saves.LoadGameData(path, header.GameVersion, false));
+
+            Assert.Equal(1, header.Day);
+            Assert.Equal(1, header.GameNumber);
+            Assert.Equal(new[] { "CharacterName1", "CharacterName2", "CharacterName3" }, header.CharacterData.Select(c => c.Name).OrderBy(n => n));
+            var rows = saves.GetSaveGameTableOfType(SaveObjectType.Character).Rows.Cast<CharacterSaveGameRow>().ToList();
+            CharacterSaveGameRow mira = rows.Single(r => r.Name == "CharacterName2");
+            Assert.Equal(new[] { -1f, 0f, -5f }, mira.Position);
+            Assert.NotEmpty(saves.GetSaveGameTableOfType(SaveObjectType.BuildingObject).Rows);
+            EngineHost.Reset();
+        }
+    }
+
+    [Fact]
+    public void APlayerSelectsCharactersByKeyPortraitAndClickAndSendsOneAcrossTheYard()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "key Alpha2\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
+                + "click Characters/Character(Clone)_CharacterName3\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
+                + "click Mira/CharacterButton\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
+                + "show Characters/Character(Clone)_CharacterName2\nclick MainTerrain/Ground\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            string[] names = Regex.Matches(output, "CharacterNameText: TextMeshProUGUI \"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "Mira", "Otto", "Mira" }, names);
+            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (-1.00, 0.00, -5.00)", output);
+            Vector3 after = Position(output, "Characters/Character(Clone)_CharacterName2");
+            Assert.True(Vector3.Distance(after, new Vector3(0f, 0f, -0.5f)) < 1.5f, "Mira stands at " + after);
+        }
+    }
+
+    [Fact]
+    public void ACharacterSentToAPileWalksThereSearchesItAndOpensItsLoot()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "show Loaded Piles/Pile2\nclick Pile2/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nshow UiPile\n"
+                + "wait 15\nshow Characters/Character(Clone)_CharacterName1\nshow UiPile\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("CharacterName1 started interaction with Pile2", output);
+            Assert.Contains("_UiWindowsManager/UiPile (inactive)", output);
+            Assert.True(Vector3.Distance(Position(output, "Characters/Character(Clone)_CharacterName1"), Position(output, "Loaded Piles/Pile2")) < 4f);
+            Assert.Contains("_UiWindowsManager/UiPile (active)", output);
+            Assert.Matches("InventorySlotPrefab\\(Clone\\)/Amount: TextMeshProUGUI \"\\d+\"", output);
+        }
+    }
+
+    [Fact]
+    public void TheClockRunsTheDayToNightfallAndSpeedingUpGetsThereSooner()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string normal = run.Run(Continue + "wait 200\nshow TextEvent/Window\nwait 50\nshow TextEvent/Window\nquit\n");
+            string faster = run.Run(Continue + "click UiWeather/SpeedUpButton\nwait 130\nshow TextEvent/Window\nquit\n");
+            Assert.DoesNotContain("[Exception]", normal + faster);
+            string[] windows = Regex.Matches(normal + faster, @"TextEvent/Window \((\w+)\)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "inactive", "active", "active" }, windows);
+            Assert.Contains("Paragraph1: TextMeshProUGUI", faster);
+        }
+    }
+}

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+/// <summary>
+/// A new game as a player starts it, up to the castle and its first save: the start's own commands pick the story on
+/// the main menu, the intro's story ends as IntroController.FinishIntro ends it (its last narration offers no option to
+/// leave it yet), and SiegeMainScene builds the session and writes Saves/Game1/1.siege. It runs in an assembly context of
+/// its own, so the game's statics stay apart from the other tests; it returns what the game logged and what the listed
+/// objects show.
+/// </summary>
+public static class NewGame
+{
+    public static string Start(string dataDir, params string[] show)
+    {
+        string dir = AppContext.BaseDirectory;
+        var context = new OwnCopies(dir);
+        Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(NewGame).Assembly.Location)));
+        MethodInfo run = tests.GetType(typeof(NewGame).FullName).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static);
+        string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+        try { return (string)run.Invoke(null, new object[] { show }); }
+        finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
+    }
+
+    /// <summary>Fresh copies of the game, the engine stand-in, the start and these tests; the runtime's own assemblies are shared.</summary>
+    sealed class OwnCopies : AssemblyLoadContext
+    {
+        static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
+        readonly string _dir;
+
+        public OwnCopies(string dir) : base("new game") { _dir = dir; }
+
+        protected override Assembly Load(AssemblyName name)
+        {
+            return Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
+        }
+    }
+
+    static string RunHere(string[] show)
+    {
+        var log = new StringBuilder();
+        EngineHost.SetLogSink((type, text) => log.Append('[').Append(type).Append("] ").AppendLine(text));
+        global::Start.Scenes.Register();
+        SceneManager.LoadScene(global::Start.Scenes.First);
+        EngineHost.RunFrames(3);
+        global::Start.Program.Execute("click MainMenu/Buttons/NewGame");
+        global::Start.Program.Execute("click Scenarios/Basic/Story");
+        EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "IntroScene" && IntroController.IsIntro, 600);
+        StaticTagFinder.IntroController.FinishIntro();
+        EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingManager>() != null && !StaticTagFinder.LoadingScreen.IsOnScreen, 600);
+        EngineHost.RunFrames(30);
+        foreach (string path in show)
+            log.Append("> show ").AppendLine(path).Append(global::Start.Device.Describe(global::Start.Device.FindObject(path)));
+        EngineHost.Quit();
+        return log.ToString();
+    }
+}
