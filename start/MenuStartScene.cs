@@ -31,7 +31,8 @@ namespace Start
             Make.Root<MenuOptions>("MenuOptions");
             Instance("AudioController");
             Instance("_SfxManagerGlobalSoundList").name = "GlobalSoundList";
-            Make.Root<IntroController>("IntroController");
+            // IntroController is IntroScene's: a copy here would be a second listener of the intro's load
+            // (a later copy destroys itself but its Awake still subscribes).
 
             Canvas canvas = Make.Canvas("Canvas", "MainCanvas");
             Transform ui = canvas.transform;

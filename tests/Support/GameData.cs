@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -55,6 +56,10 @@ public static class GameData
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", old);
             EngineHost.Reset();
+            // The game's register of persistent objects (one a kind) outlives the engine's reset; the
+            // objects made here are gone, so later tests start as a fresh process would.
+            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            made.GetType().GetMethod("Clear").Invoke(made, null);
         }
     }
 }
