@@ -1,5 +1,4 @@
 // The scene IntroScene, the trailer and the intro story: its root objects, from the game's own classes.
-//   IntroController                       records the intro's choices in its GameData (persistent once loaded)
 //   Canvas/Trailer                        the trailer (TrailerVideoPlayer, VideoPlayer, AudioSource)
 //   Canvas/Trailer/Skip/Circle            fills while the right mouse button is held; full after 1 s skips
 //   Canvas/TextEvent                      the intro story's window (UiTextEventsManager, UiSketchTransition)
@@ -21,10 +20,9 @@ namespace Start
 
         public static void Build()
         {
-            // IntroController lives in this scene: its Awake subscribes to SceneLoader.OnIntroSceneLoaded,
-            // which runs before sceneLoaded is raised for this scene; it resets the time scale on each
-            // intro load and stays on (DontDestroyOnLoad) for the main scene to read its GameData.
-            Make.Root<IntroController>("IntroController");
+            // IntroController comes from MenuStart's persistent set: its Awake has subscribed to
+            // SceneLoader.OnIntroSceneLoaded long before this scene loads. A second copy here would be
+            // destroyed as a duplicate, yet its Awake would still subscribe and run the intro twice.
             Make.Root<RootNodeManager>("RootNodeManager");
             Make.EventSystem();
 
