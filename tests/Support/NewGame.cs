@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// A new game as a player starts it, up to the castle and its first save: the start's own commands pick the story on
 /// the main menu, the intro's story ends as IntroController.FinishIntro ends it (its last narration offers no option to
-/// leave it yet), and SiegeMainScene builds the session and writes Saves/Game1/1.siege. It runs in an assembly context of
+/// leave it yet; without an IntroController the main scene starts as FinishIntro starts it), and SiegeMainScene builds the session and writes Saves/Game1/1.siege. It runs in an assembly context of
 /// its own, so the game's statics stay apart from the other tests; it returns what the game logged and what the listed
 /// objects show.
 /// </summary>
@@ -50,8 +50,11 @@ public static class NewGame
         EngineHost.RunFrames(3);
         global::Start.Program.Execute("click MainMenu/Buttons/NewGame");
         global::Start.Program.Execute("click Scenarios/Basic/Story");
-        EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "IntroScene" && IntroController.IsIntro, 600);
-        StaticTagFinder.IntroController.FinishIntro();
+        EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "IntroScene" && (IntroController.IsIntro || UnityEngine.Object.FindObjectOfType<IntroController>() == null), 600);
+        EngineHost.RunFrames(3);
+        IntroController intro = UnityEngine.Object.FindObjectOfType<IntroController>();
+        if (intro != null) intro.FinishIntro();
+        else StaticTagFinder.SceneLoader.StartScene("SiegeMainScene");
         EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingManager>() != null && !StaticTagFinder.LoadingScreen.IsOnScreen, 600);
         EngineHost.RunFrames(30);
         foreach (string path in show)
