@@ -69,11 +69,32 @@ namespace Start
             return fade;
         }
 
-        /// <summary>The windows start closed: opening one shows it (UiBaseObject.ChangeActivity).</summary>
+        /// <summary>What some windows hold beyond single references: the workstation's two rows of buildings; the
+        /// tutorial's buttons turn its pages.</summary>
+        static void WindowContents()
+        {
+            UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
+            tutorial.ContinueButton.onClick.AddListener(tutorial.NextStep);
+            tutorial.BackButton.onClick.AddListener(tutorial.PreviousStep);
+            UiWindowWorkstation workstation = Object.FindObjectOfType<UiWindowWorkstation>();
+            workstation.RowsHolder = new[] { Make.Child(workstation.transform, "Row1").transform, Make.Child(workstation.transform, "Row2").transform };
+        }
+
+        /// <summary>
+        /// The windows start closed: opening one shows it (UiBaseObject.ChangeActivity; the trade window's Init). The
+        /// tutorial, options, economy summary and load windows show an inner panel instead, and the map listens for its key
+        /// while closed, so these stay active with their panels hidden.
+        /// </summary>
         static void HideWindows()
         {
             foreach (UiBaseWindow window in UiManager.Instance.GetComponentsInChildren<UiBaseWindow>(true))
-                window.gameObject.SetActive(false);
+            {
+                if (window is UiMap) continue;
+                string inner = window is UiTutorial ? "Panel" : window is UiOptions ? "Holder" : window is UiWindowEconomySummary || window is UiLoadGameWindow ? "Window" : null;
+                if (inner == null) window.gameObject.SetActive(false);
+                else ((GameObject)window.GetType().GetField(inner).GetValue(window)).SetActive(false);
+            }
+            Object.FindObjectOfType<UiWindowTrade>().gameObject.SetActive(false);
         }
 
         static void Ui()

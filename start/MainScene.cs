@@ -24,6 +24,7 @@ namespace Start
             Castle();
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
+            WindowContents();
             HideWindows();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
