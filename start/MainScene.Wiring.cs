@@ -92,7 +92,7 @@ namespace Start
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
                     if (f.IsDefined(typeof(HideInInspector), true) || s_UnsetFields.Contains(t.Name + "." + f.Name)) continue;
                     if (f.GetValue(c) as UnityEngine.Object != null) continue;
                     object value = Referenced(c, f, depth, chain, inPrefab, linkRoot);
