@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -44,21 +45,32 @@ public class GameplayTests
             string path = Path.Combine(Saves(run), "1.siege");
             EngineHost.Reset();
             Start.MenuPrefabs.Register();
-            SaveGameSystem saves = null;
-            EngineHost.Build(() => saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>());
-            saves.InitDictionary();
+            try
+            {
+                SaveGameSystem saves = null;
+                EngineHost.Build(() => saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>());
+                saves.InitDictionary();
 
-            ConsistentDataSaveGameRow header = saves.GetConsistantData(path);
-            Assert.True(saves.LoadGameData(path, header.GameVersion, false));
+                ConsistentDataSaveGameRow header = saves.GetConsistantData(path);
+                Assert.True(saves.LoadGameData(path, header.GameVersion, false));
 
-            Assert.Equal(1, header.Day);
-            Assert.Equal(1, header.GameNumber);
-            Assert.Equal(new[] { "CharacterName1", "CharacterName2", "CharacterName3" }, header.CharacterData.Select(c => c.Name).OrderBy(n => n));
-            var rows = saves.GetSaveGameTableOfType(SaveObjectType.Character).Rows.Cast<CharacterSaveGameRow>().ToList();
-            CharacterSaveGameRow mira = rows.Single(r => r.Name == "CharacterName2");
-            Assert.Equal(new[] { -1f, 0f, -5f }, mira.Position);
-            Assert.NotEmpty(saves.GetSaveGameTableOfType(SaveObjectType.BuildingObject).Rows);
-            EngineHost.Reset();
+                Assert.Equal(1, header.Day);
+                Assert.Equal(1, header.GameNumber);
+                Assert.Equal(new[] { "CharacterName1", "CharacterName2", "CharacterName3" }, header.CharacterData.Select(c => c.Name).OrderBy(n => n));
+                var rows = saves.GetSaveGameTableOfType(SaveObjectType.Character).Rows.Cast<CharacterSaveGameRow>().ToList();
+                CharacterSaveGameRow mira = rows.Single(r => r.Name == "CharacterName2");
+                Assert.Equal(new[] { -1f, 0f, -5f }, mira.Position);
+                Assert.NotEmpty(saves.GetSaveGameTableOfType(SaveObjectType.BuildingObject).Rows);
+            }
+            finally
+            {
+                // The objects made here go with the reset; the game's own registers of them are emptied too, so later
+                // tests start as a fresh process would.
+                EngineHost.Reset();
+                StaticTagFinder.NullAllReferences();
+                object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                made.GetType().GetMethod("Clear").Invoke(made, null);
+            }
         }
     }
 
