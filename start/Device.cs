@@ -58,7 +58,9 @@ namespace Start
         {
             var sb = new StringBuilder();
             sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)").AppendLine();
-            sb.Append(UiDevice.Describe(go));
+            string ui = UiDevice.Describe(go);
+            sb.Append(ui);
+            if (ui.Length > 0 && !ui.EndsWith("\n")) sb.AppendLine();
             foreach (Component c in go.GetComponents<Component>())
                 sb.Append("  ").Append(c.GetType().Name).AppendLine(c is Behaviour b && !b.enabled ? " (disabled)" : "");
             foreach (Transform child in go.transform)
