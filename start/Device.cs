@@ -77,7 +77,9 @@ namespace Start
             sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)");
             if (!(go.transform is RectTransform)) sb.Append(" at ").Append(go.transform.position.ToString());
             sb.AppendLine();
-            sb.Append(UiDevice.Describe(go));
+            string ui = UiDevice.Describe(go);
+            sb.Append(ui);
+            if (ui.Length > 0 && !ui.EndsWith("\n")) sb.AppendLine();
             foreach (Component c in go.GetComponents<Component>())
                 sb.Append("  ").Append(c.GetType().Name).AppendLine(c is Behaviour b && !b.enabled ? " (disabled)" : "");
             foreach (Transform child in go.transform)
