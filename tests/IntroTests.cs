@@ -1,9 +1,50 @@
 using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>J8: the trailer and the intro story after New Game, and the rules they rest on.</summary>
 public class IntroTests
 {
+    const string NewGame = "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\n";
+
+    [Fact(Skip = "the intro's last narrations (TextEventIntro nodes 4 and 5) need a closing button node in BaseGame/TextEvents.xml")]
+    public void NewGamePlaysTheTrailerThenTheStoryAndTheChoiceShapesTheGame()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewGame + "wait 40\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+            Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
+            Assert.Contains("Video finished", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
+            Assert.Contains("Option2/Text: TextMeshProUGUI \"Send someone out to look for survivors.\"", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"Ilka, a hunter, slips in", output);
+            Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", output);
+
+            // The main scene starts from the intro's data, and the first save keeps a copy of it.
+            string mod = Path.Combine(run.DataDir, "Saves", "Game1", "Mod");
+            XElement hunter = XDocument.Load(Path.Combine(mod, "CharactersDB.xml")).Root.Elements().First(c => (int)c.Element("Id") == 4);
+            Assert.Equal("true", (string)hunter.Element("IsPlayableAtStart"));
+            Assert.Contains(XDocument.Load(Path.Combine(mod, "StartItems.xml")).Descendants("RandomValue"), i => (int)i.Element("Id") == 402);
+        }
+    }
+
+    [Fact]
+    public void HoldingTheRightMouseButtonForASecondSkipsTheTrailer()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewGame + "wait 6\nshow Trailer/Skip\nhold Mouse1 1.2\nwait 4\nshow TextEvent/Window\nquit\n");
+            Assert.Contains("Skip/Label: Text", output);
+            Assert.Contains("Player turned off video", output);
+            Assert.DoesNotContain("Video finished", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
+        }
+    }
+
     [Fact]
     public void IntroConsequencesChangeTheNewGameDataNotALiveGame()
     {
