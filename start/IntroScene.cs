@@ -4,7 +4,6 @@
 //   Canvas/TextEvent                      the intro story's window (UiTextEventsManager, UiSketchTransition)
 //   Canvas/TextEvent/Window/Text          the narration: one Paragraph1, Paragraph2 ... a paragraph
 //   Canvas/TextEvent/Window/Options       the player's choices: Option1, Option2 ...
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
