@@ -38,7 +38,7 @@ public class IntroTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewGame + "wait 6\nshow Trailer/Skip\nhold Mouse1 1.2\nwait 4\nshow TextEvent/Window\nquit\n");
-            Assert.Contains("Skip/Label: Text", output);
+            Assert.Contains("Canvas/Trailer/Skip (active)", output);
             Assert.Contains("Player turned off video", output);
             Assert.DoesNotContain("Video finished", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
