@@ -2,6 +2,7 @@
 // MenuStart, runs the player loop and hands typed lines from standard input to the device:
 //   click <object path>         pointer enter, down, up and click on the object, as a player's click
 //   type <object path> <text>   sets an input field's text and submits it
+//   drag <object path> <path>   drags with the left button from the first object and drops on the second
 //   key <KeyCode>               presses and releases a key (e.g. key Escape, key BackQuote)
 //   hold <KeyCode> <seconds>    holds a key or mouse button down that long (e.g. hold Mouse1 1.5)
 //   wait <seconds>              runs the game for that much game time
@@ -74,6 +75,11 @@ namespace Start
                     return true;
                 case "click":
                     Device.Click(Device.FindObject(rest));
+                    break;
+                case "drag":
+                    string from, to;
+                    Device.SplitPathAndText(rest, out from, out to);
+                    if (!UnityEngine.EventSystems.UiDevice.Drag(Device.FindObject(from), Device.FindObject(to))) Console.Out.WriteLine("! nothing there can be dragged");
                     break;
                 case "type":
                     string path, text;

@@ -1,0 +1,80 @@
+// The scene SiegeMainScene: the bastion's HUD button, its supply window and its battle panel, laid out as the editor
+// has them. The window and the battle panel show and hide inner holders (UiHolder, BannersHolder, BarAndPointsHolder,
+// NotificationsHolder) rather than themselves, so their contents sit in those holders; the HUD button stays on the canvas.
+// The common inventory, which opens beside the bastion window, shows and hides its inner Window, and its own HUD
+// button sits beside that panel, so its root stays active.
+using System.Linq;
+using Elvivia.Windows;
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class MainScene
+    {
+        /// <summary>
+        /// Names the item slots under it after the item each one holds, as the player reads it ("Wood"), and an empty slot
+        /// "Empty", so that a typed line can point at one; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterItem : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (InventorySlot slot in GetComponentsInChildren<InventorySlot>(true))
+                {
+                    string name = slot.CurrentItem != null ? LanguageManager.Translate(slot.CurrentItem.Name) : "Empty";
+                    if (slot.name != name) slot.name = name;
+                }
+            }
+        }
+
+        static void Bastion()
+        {
+            UiWindowBastion window = (UiWindowBastion)s_Placed[typeof(UiWindowBastion)];
+            window.UiBastionButton.transform.SetParent(window.transform.parent, false);
+            Gather(window.BannersHolder, window.LeftBannerImage, window.RightBannerImage);
+            Transform[] keep = { window.UiHolder, window.BannersHolder, window.CloseButton.transform };
+            Gather(window.UiHolder, window.transform.Cast<Transform>().Where(t => !keep.Contains(t)).ToArray());
+            window.SendItemsButton.onClick.AddListener(window.SendToBastionClick);
+            window.BattleHistoryButton.onClick.AddListener(window.ShowBattleHistoryClick);
+            window.CloseButton.Button.onClick.AddListener(window.CloseWindowClick);
+            window.BastionBoxSlotsHolder.gameObject.AddComponent<NamedAfterItem>();
+            ShowsTab(window, window.HealthySoldiersImage, BastionDetailsTab.Defenders);
+            ShowsTab(window, window.DefendersCountText, BastionDetailsTab.Defenders);
+            ShowsTab(window, (Component)typeof(UiWindowBastion).GetField("_uiDefenseValueBar", Flags).GetValue(window), BastionDetailsTab.Fortifications);
+            ShowsTab(window, (Component)typeof(UiWindowBastion).GetField("_uiArmamentValueBar", Flags).GetValue(window), BastionDetailsTab.Armament);
+            ShowsTab(window, (Component)typeof(UiWindowBastion).GetField("_uiVictuallingValueBar", Flags).GetValue(window), BastionDetailsTab.Victualling);
+
+            UiBastionBattle battle = (UiBastionBattle)s_Placed[typeof(UiBastionBattle)];
+            Gather(battle.NotificationsHolder, battle.NotificationText, battle.NotificationImage, battle.NotificationBarImage, battle.NotificationsHolderImage);
+            Gather(battle.BarAndPointsHolder, battle.OurPointsText, battle.EnemyPointsText, battle.AdditionalPointsText, battle.EnemyAdditionalPointsText,
+                battle.OurPointsBarImage, battle.EnemyPointsBarImage, battle.OurPointsDarkenImage, battle.EnemyPointsDarkenImage, battle.LeftBarHighlight.transform,
+                battle.RightBarHighlight.transform, battle.OurPointsGlowHolder, battle.EnemyPowerGlowHolder, battle.BarCutterHolderTransform, battle.BarFlashImage,
+                battle.HiddenPowerImage, battle.NextBattleEnemyPowerTooltip);
+            Gather(battle.BarCutterHolderTransform, battle.BarCutter.transform);
+            Gather(battle.UiHolder.transform, battle.transform.Cast<Transform>().Where(t => t != battle.UiHolder.transform).ToArray());
+            battle.UiHolder.SetActive(false);
+
+            UiWindowCommonInventory common = ((_UiWindowsManager)s_Placed[typeof(_UiWindowsManager)]).UiWindowCommonInventory;
+            Gather(common.Window, common.HeaderText, common.CloseButton, common.TabsHolder, common.FrameImage);
+            common.Window.gameObject.SetActive(false);
+            common.gameObject.SetActive(true);
+            common.TabsHolder.gameObject.AddComponent<NamedAfterItem>();
+        }
+
+        const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
+
+        /// <summary>Hovering <paramref name="part"/> shows the window's details tab <paramref name="tab"/>.</summary>
+        static void ShowsTab(UiWindowBastion window, Component part, BastionDetailsTab tab)
+        {
+            UiBastionDetailsActivator activator = part.gameObject.AddComponent<UiBastionDetailsActivator>();
+            activator.UiWindowBastion = window;
+            activator.Tab = tab;
+        }
+
+        /// <summary>Puts the given objects under <paramref name="holder"/>.</summary>
+        static void Gather(Transform holder, params Component[] parts)
+        {
+            foreach (Component part in parts) part.transform.SetParent(holder, false);
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>The bastion's jobs (J24 supplying it and reading its state, J25 its battles) as a player does them, and the rules they rest on.</summary>
+public class BastionTests
+{
+    const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
+
+    /// <summary>The bastion's first open shows its three tutorials (two pages each); the player reads them through.</summary>
+    const string ReadTutorials = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n"
+        + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+
+    /// <summary>What the shown text objects at the end of <paramref name="path"/> read, in the order shown.</summary>
+    static string[] Texts(string output, string path)
+    {
+        return Regex.Matches(output, Regex.Escape(path) + ": TextMeshProUGUI \"([^\"]*)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    /// <summary>Each "show" of <paramref name="path"/>: whether it was active.</summary>
+    static string[] States(string output, string path)
+    {
+        return Regex.Matches(output, Regex.Escape(path) + @" \((\w+)\)\n").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    [Fact]
+    public void APlayerPutsWoodInTheBastionBoxSendsItWithACharacterAndReadsTheStrongerWalls()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "key B\nwait 2\n" + ReadTutorials + "show UiWindowBastion/UiHolder\n"
+                + "drag SlotsHolder/Wood BastionBoxSlotsHolder/Empty\nshow UiWindowBastion/UiHolder\nclick UiWindowBastion/UiHolder/SendItemsButton\nwait 15\n"
+                + "show UiWindowBastion/UiHolder\nclick UiBastionButton/Button\nwait 2\nshow UiWindowBastion/UiHolder\nshow UiGarrisonPrefab(Clone)\nshow OurPointsText\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(new[] { "active", "active", "inactive", "active" }, States(output, "MainCanvas/UiWindowBastion/UiHolder"));
+            // The walls: 30 points, 40 in the preview with ten wood in the box, 40 once a character has carried it over.
+            Assert.Equal(new[] { "30", "40", "40", "40" }, Texts(output, "_uiDefenseValueBar/ValueText"));
+            Assert.Equal(new[] { "10", "10" }, Texts(output, "BastionBoxSlotsHolder/Wood/Amount"));
+            Assert.Contains("CharacterName1 started interaction with BastionBox(Clone)", output);
+            // Sending is possible once something is in the box, and once a day.
+            Assert.Equal(new[] { " (not interactable)", "", "", " (not interactable)" },
+                Regex.Matches(output, @"UiHolder/SendItemsButton: Button(.*)\n").Cast<Match>().Select(m => m.Groups[1].Value).ToArray());
+            Assert.Equal(new[] { "15" }, Texts(output, "UiGarrisonPrefab(Clone)/ReadyToFightCountText"));
+            Assert.Equal(new[] { "Medium" }, Texts(output, "UiGarrisonPrefab(Clone)/MoraleText"));
+            Assert.Equal(new[] { "93" }, Texts(output, "OurPointsText"));
+        }
+    }
+}
