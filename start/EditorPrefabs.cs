@@ -1,5 +1,11 @@
-// Prefabs loaded from Resources by path: the scenario editor's prefabs.
+// Prefabs of the scenario editor: those loaded from Resources by path (Register), and the prefabs its
+// inspector fields point at (the properties below, built afresh for each editor scene).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -7,6 +13,330 @@ namespace Start
     {
         public static void Register()
         {
+        }
+
+        static readonly Dictionary<string, GameObject> s_Built = new Dictionary<string, GameObject>();
+
+        /// <summary>Forgets the prefabs of the last editor scene (called as the scene is built).</summary>
+        internal static void Clear() { s_Built.Clear(); }
+
+        /// <summary>The prefab of that name, built once a scene.</summary>
+        static T Get<T>(string name, Action<GameObject> build) where T : Component
+        {
+            GameObject go;
+            if (!s_Built.TryGetValue(name, out go) || go == null)
+            {
+                go = Make.UiPrefab(name, build);
+                s_Built[name] = go;
+            }
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>A prefab that is not a UI object (a world object).</summary>
+        static T GetWorld<T>(string name, Action<GameObject> build) where T : Component
+        {
+            GameObject go;
+            if (!s_Built.TryGetValue(name, out go) || go == null)
+            {
+                go = Make.Prefab(name, build);
+                s_Built[name] = go;
+            }
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>A text child (TextMeshPro, as the editor's windows use).</summary>
+        internal static TextMeshProUGUI Tmp(Transform parent, string name, string text = "")
+        {
+            var t = Make.Child<TextMeshProUGUI>(parent, name);
+            t.text = text;
+            return t;
+        }
+
+        /// <summary>A button inside a prefab whose click calls <paramref name="method"/> on <paramref name="target"/> (kept by Instantiate, as a persistent listener is).</summary>
+        internal static Button CallButton(Transform parent, string name, Component target, string method, string argument = null)
+        {
+            Button b = Make.Button(parent, name, null);
+            PersistentCall call = b.gameObject.AddComponent<PersistentCall>();
+            call.Target = target;
+            call.Method = method;
+            call.Argument = argument;
+            return b;
+        }
+
+        // ---- the prefabs the inspector fields point at ----
+
+        public static UiPileEditorButton PileEditorButton
+        {
+            get
+            {
+                return Get<UiPileEditorButton>("UiPileEditorButton", go =>
+                {
+                    var b = go.AddComponent<UiPileEditorButton>();
+                    FillInteractionButton(b);
+                    b.DefaultColor = Color.white;
+                    b.NotActiveOnStartColor = new Color(0.5f, 0.5f, 0.5f);
+                    b.PreviewOffset = (RectTransform)Make.Child(go.transform, "PreviewOffset").transform;
+                    b.UiItemsPreview = Make.Child<UiItemsPreview>(b.PreviewOffset, "ItemsPreview");
+                    b.UiItemsPreview.ItemsHolder = Make.Child(b.UiItemsPreview.transform, "Items").transform;
+                });
+            }
+        }
+
+        public static UiObjectEditorButton ObjectEditorButton
+        {
+            get
+            {
+                return Get<UiObjectEditorButton>("UiObjectEditorButton", go =>
+                {
+                    var b = go.AddComponent<UiObjectEditorButton>();
+                    FillInteractionButton(b);
+                    b.DefaultColor = Color.white;
+                    b.NotActiveOnStartColor = new Color(0.5f, 0.5f, 0.5f);
+                });
+            }
+        }
+
+        /// <summary>The parts of an interaction button its code reads: background, icon, the button, the progress image and the glow holder.</summary>
+        internal static void FillInteractionButton(UiInteractionButton b)
+        {
+            Transform t = b.transform;
+            b.BackgroundImage = Make.Child<Image>(t, "Background");
+            b.InteractionPanelBackground = b.BackgroundImage.gameObject;
+            b.Button = Make.Button(t, "Button", null);
+            b.IconImage = b.Button.GetComponent<Image>();
+            b.ProgressAnimationImage = Make.Child<Image>(t, "Progress");
+            b.ProgressAnimationImage.gameObject.SetActive(false);
+            b.ButtonGlowHolder = Make.Child(t, "Glow").transform;
+        }
+
+        public static UiItemEditContextMenu ItemEditContextMenu
+        {
+            get
+            {
+                return Get<UiItemEditContextMenu>("UiItemEditContextMenu", go =>
+                {
+                    var m = go.AddComponent<UiItemEditContextMenu>();
+                    CallButton(go.transform, "EditQuantity", m, "EditQuantityClick");
+                    CallButton(go.transform, "Properties", m, "PropertiesClick");
+                });
+            }
+        }
+
+        public static EnemyWaypoint Waypoint
+        {
+            get
+            {
+                return GetWorld<EnemyWaypoint>("Waypoint", go =>
+                {
+                    var w = go.AddComponent<EnemyWaypoint>();
+                    w.Placeholder = Make.Child<MeshRenderer>(go.transform, "Placeholder");
+                    go.AddComponent<BoxCollider>();
+                });
+            }
+        }
+
+        public static GameObject SearchPoint
+        {
+            get { return GetWorld<Transform>("SearchPoint", go => go.AddComponent<BoxCollider>()).gameObject; }
+        }
+
+        public static UiLine Line
+        {
+            get
+            {
+                return Get<UiLine>("UiLine", go =>
+                {
+                    go.AddComponent<Image>();
+                    go.AddComponent<UiLine>().LineImage = go.GetComponent<Image>();
+                });
+            }
+        }
+
+        public static UiPath Path
+        {
+            get { return Get<UiPath>("UiPath", go => go.AddComponent<UiPath>()); }
+        }
+        /// <summary>A TextMeshPro input field with its text area (the kind the editor's windows use).</summary>
+        internal static TMP_InputField TmpInput(Transform parent, string name)
+        {
+            var f = Make.Child<TMP_InputField>(parent, name);
+            return f;
+        }
+
+        /// <summary>An input field inside a prefab whose end of editing calls <paramref name="method"/>(text) on <paramref name="target"/>.</summary>
+        internal static TMP_InputField CallInput(Transform parent, string name, Component target, string method)
+        {
+            TMP_InputField f = TmpInput(parent, name);
+            PersistentCall call = f.gameObject.AddComponent<PersistentCall>();
+            call.Target = target;
+            call.Method = method;
+            return f;
+        }
+
+        public static UiEditorOptionsToggle OptionsToggle
+        {
+            get
+            {
+                return Get<UiEditorOptionsToggle>("UiEditorOptionsToggle", go =>
+                {
+                    var t = go.AddComponent<UiEditorOptionsToggle>();
+                    t.Button = CallButton(go.transform, "Button", t, "ToggleClick");
+                    t.CheckMark = Make.Child(t.Button.transform, "CheckMark", typeof(Image));
+                    t.ToolTipHolder = Make.Child(go.transform, "Tooltip");
+                    t.ToolTipHolder.SetActive(false);
+                    t.TooltipText = Make.Label(t.ToolTipHolder.transform, "Text", "");
+                    t.ToggleName = Make.Label(go.transform, "Name", "");
+                });
+            }
+        }
+
+        public static UiEditorObjectPaletteItem PaletteItem
+        {
+            get
+            {
+                return Get<UiEditorObjectPaletteItem>("UiEditorObjectPaletteItem", go =>
+                {
+                    var i = go.AddComponent<UiEditorObjectPaletteItem>();
+                    i.Button = Make.Button(go.transform, "Button", null);
+                    i.Icon = Make.Child<Image>(i.Button.transform, "Icon");
+                    i.NameText = Tmp(i.Button.transform, "Name");
+                });
+            }
+        }
+
+        public static UiEditorObjectPaletteHeader PaletteHeader
+        {
+            get
+            {
+                return Get<UiEditorObjectPaletteHeader>("UiEditorObjectPaletteHeader", go =>
+                {
+                    var h = go.AddComponent<UiEditorObjectPaletteHeader>();
+                    h.LabelText = Tmp(go.transform, "Label");
+                    CallButton(go.transform, "HideOrShow", h, "HideOrShowLabelClick");
+                });
+            }
+        }
+
+        public static UiObjectLayerButton ObjectLayerButton
+        {
+            get
+            {
+                return Get<UiObjectLayerButton>("UiObjectLayerButton", go =>
+                {
+                    var b = go.AddComponent<UiObjectLayerButton>();
+                    b.Button = CallButton(go.transform, "Button", b, "OnClick");
+                    b.ButtonText = Tmp(b.Button.transform, "Text");
+                });
+            }
+        }
+
+        public static GameObject ScreenBlock
+        {
+            get { return Get<RectTransform>("UiEditorBlock", go => go.AddComponent<Image>()).gameObject; }
+        }
+
+        public static UiBaseEditorObjectsOptions BaseObjectsOptions
+        {
+            get
+            {
+                return Get<UiBaseEditorObjectsOptions>("UiBaseEditorObjectsOptions", go =>
+                {
+                    var o = go.AddComponent<UiBaseEditorObjectsOptions>();
+                    o.OkColor = Color.white;
+                    o.ErrorColor = Color.red;
+                    string[] fields = { "UpdateXPos", "UpdateYPos", "UpdateZPos", "UpdateXRot", "UpdateYRot", "UpdateZRot", "UpdateXScale", "UpdateYScale", "UpdateZScale" };
+                    o.InputFields = new TMP_InputField[fields.Length];
+                    for (int i = 0; i < fields.Length; i++) o.InputFields[i] = CallInput(go.transform, fields[i].Substring("Update".Length), o, fields[i]);
+                    o.SpawnerButton = CallButton(go.transform, "MakeTemplate", o, "MakeTemplateClick").gameObject;
+                    CallButton(go.transform, "Delete", o, "DeleteClick");
+                    CallButton(go.transform, "Center", o, "CenterClick");
+                    CallButton(go.transform, "MapMark", o, "MapMarkClick");
+                    CallButton(go.transform, "Copy", o, "CopyClick");
+                    CallButton(go.transform, "NodeTrigger", o, "NodeTriggerClick");
+                    CallButton(go.transform, "HideObject", o, "HideObjectClick");
+                    CallButton(go.transform, "HideButton", o, "HideButtonClick");
+                    o.LayersHolder = Make.Child(go.transform, "Layers");
+                    o.LayersText = Tmp(o.LayersHolder.transform, "Text", "Layers");
+                    o.UiObjectLayerButtonsHolder = (RectTransform)Make.Child(o.LayersHolder.transform, "Buttons").transform;
+                    o.UiObjectLayerButtonPrefab = ObjectLayerButton;
+                });
+            }
+        }
+
+        public static UiHierarchyLabel HierarchyLabel
+        {
+            get
+            {
+                return Get<UiHierarchyLabel>("UiHierarchyLabel", go =>
+                {
+                    var l = go.AddComponent<UiHierarchyLabel>();
+                    l.LabelText = Tmp(go.transform, "Label");
+                    l.InputsHolder = Make.Child(go.transform, "Items").transform;
+                    l.GridLayoutGroupInputsHolder = l.InputsHolder.gameObject.AddComponent<GridLayoutGroup>();
+                    CallButton(go.transform, "HideOrShow", l, "HideOrShowLabelClick");
+                    l.UiHierarchyLabelItemPrefab = HierarchyLabelItem;
+                    l.UiPileHierarchyLabelItemPrefab = PileHierarchyLabelItem;
+                });
+            }
+        }
+
+        static void FillLabelItem(UiHierarchyLabelItem i)
+        {
+            i.Background = i.gameObject.AddComponent<Image>();
+            i.Name = Tmp(i.transform, "Name");
+            i.Button = CallButton(i.transform, "Select", i, "SelectSpeakerClick");
+        }
+
+        public static UiHierarchyLabelItem HierarchyLabelItem
+        {
+            get { return Get<UiHierarchyLabelItem>("UiHierarchyLabelItem", go => FillLabelItem(go.AddComponent<UiHierarchyLabelItem>())); }
+        }
+
+        public static UiPileHierarchyLabelItem PileHierarchyLabelItem
+        {
+            get
+            {
+                return Get<UiPileHierarchyLabelItem>("UiPileHierarchyLabelItem", go =>
+                {
+                    var i = go.AddComponent<UiPileHierarchyLabelItem>();
+                    FillLabelItem(i);
+                    i.MiniaturesHolder = Make.Child(go.transform, "Miniatures").transform;
+                });
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the engine's editor stores as a button's persistent listener: the target object and the
+    /// method to call. Being serialized fields, they are copied (and pointed at the copy) by
+    /// Instantiate, so a button in a prefab calls the method of its own instance.
+    /// </summary>
+    public class PersistentCall : MonoBehaviour
+    {
+        public Component Target;
+        public string Method;
+        public string Argument;
+
+        void Awake()
+        {
+            Button button = GetComponent<Button>();
+            if (button != null) button.onClick.AddListener(() => Call(Argument));
+            TMP_InputField field = GetComponent<TMP_InputField>();
+            if (field != null) field.onEndEdit.AddListener(Call);
+            Toggle toggle = GetComponent<Toggle>();
+            if (toggle != null) toggle.onValueChanged.AddListener(on => Call(on ? "true" : "false"));
+        }
+
+        /// <summary>Calls the method, with no argument or with <paramref name="argument"/> turned into its parameter's type (int, bool, string ...).</summary>
+        void Call(string argument)
+        {
+            MethodInfo m = null;
+            foreach (MethodInfo candidate in Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                if (candidate.Name == Method && candidate.GetParameters().Length == (argument == null ? 0 : 1)) { m = candidate; break; }
+            if (m == null) throw new MissingMethodException(Target.GetType().Name, Method);
+            object[] args = argument == null ? new object[0] : new[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
+            try { m.Invoke(Target, args); }
+            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
     }
 }

@@ -1,12 +1,109 @@
-// The scene SiegeEditor, the scenario editor: its root objects, from the game's own classes.
+// The scene SiegeEditor, the scenario editor: its root objects, from the game's own classes. The
+// controllers and the camera are here; the canvas and its windows are in EditorScene.<Area>.cs.
+using RuntimeGizmos;
 using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.PostProcessing;
+using UnityEngine.UI.Extensions;
 
 namespace Start
 {
-    public static class EditorScene
+    public static partial class EditorScene
     {
         public static void Build()
         {
+            EditorPrefabs.Clear();
+            Camera camera = BuildCamera();
+            SiegeEditorMainController main = BuildControllers(camera);
+            BuildCanvas(main);
         }
+
+        /// <summary>The editor's camera: tagged MainCamera, with the post-processing profile OpenMod turns depth of field off in, and the free-look script.</summary>
+        static Camera BuildCamera()
+        {
+            GameObject go = Make.Root("Main Camera", typeof(Camera), typeof(PostProcessingBehaviour), typeof(EditorFreeCamera));
+            go.tag = "MainCamera";
+            go.transform.position = new Vector3(0f, 60f, -60f);
+            go.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+            go.GetComponent<PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
+            return go.GetComponent<Camera>();
+        }
+
+        static SiegeEditorMainController BuildControllers(Camera camera)
+        {
+            GameObject root = Make.Root("EditorControllers");
+            Transform t = root.transform;
+
+            var main = Make.Child<SiegeEditorMainController>(t, "MainController");
+            main.BuildingPrefabs = new System.Collections.Generic.List<Building>();
+            main.SiegeDemoChecker = Make.Child<SiegeEditorDemoChecker>(t, "DemoChecker");
+            main.SiegeDemoChecker.GameObjectsToActivate = new GameObject[0];
+
+            var objects = Make.Child<ObjectsEditorController>(t, "ObjectsEditorController");
+            objects.MoveBuildingController = Make.Child<EditorMoveBuildingController>(t, "MoveBuildingController");
+            objects.MoveBuildingController.MoveUpDownSpeed = 1f;
+            objects.Triggers = new System.Collections.Generic.List<ExpeditionTrigger>();
+            objects.UiDefaultEditorButton = EditorPrefabs.PileEditorButton;
+            main.ObjectsEditorController = objects;
+
+            var selector = Make.Child<ObjectSelector>(t, "ObjectSelector");
+            selector.ObjectsEditorController = objects;
+            selector.EditorMoveBuildingController = objects.MoveBuildingController;
+            selector.DefaultHighlightColor = Color.white;
+            selector.SelectedHighlightColor = Color.green;
+            selector.ConnectedHighlightColor = new Color(0f, 1f, 1f);
+            selector.BlockedHighlightColor = Color.red;
+            selector.PreDeletedHighlightColor = Color.red;
+            selector.PreSelectedHighlightColor = Color.yellow;
+            selector.PreRemovedHighlightColor = new Color(1f, 0f, 1f);
+            selector.PreAddedHighlightColor = Color.blue;
+            selector.ReferencedObjectHighlightColor = new Color(0f, 1f, 1f);
+
+            var delete = Make.Child<DeleteObjectsController>(t, "DeleteObjectsController");
+            delete.ObjectsController = objects;
+
+            Make.Child<EditorItemsController>(t, "EditorItemsController").UiItemEditContextMenuPrefab = EditorPrefabs.ItemEditContextMenu;
+            var waypoints = Make.Child<WaypointsEditorController>(t, "WaypointsEditorController");
+            waypoints.WaypointPrefab = EditorPrefabs.Waypoint;
+            waypoints.SearchPointPrefab = EditorPrefabs.SearchPoint;
+            waypoints.UiLinePrefab = EditorPrefabs.Line;
+            waypoints.UiPathPrefab = EditorPrefabs.Path;
+            waypoints.SelectedWaypointMaterial = new Material((Shader)null) { name = "SelectedWaypoint" };
+            waypoints.DefaultWaypointMaterial = new Material((Shader)null) { name = "DefaultWaypoint" };
+            Make.Child<EnemyEditorController>(t, "EnemyEditorController").UiLinePrefab = EditorPrefabs.Line;
+            Make.Child<PropertiesPanelController>(t, "PropertiesPanelController");
+            Make.Child<CursorEditorController>(t, "CursorEditorController");
+            Make.Child<EditorCameraGizmoController>(t, "CameraGizmoController").Cam1 = camera.GetComponent<EditorFreeCamera>();
+            Make.Child<TransformGizmo>(t, "TransformGizmo");
+            Make.Child<ScrollLockManager>(t, "ScrollLockManager");
+            Make.Child<MouseHoveredSceneEditorPanelManager>(t, "MouseHoveredPanelManager");
+            Make.Child<SiegeEditorOptions>(t, "EditorOptions");
+            Make.Child<EditorHotkeysController>(t, "HotkeysController").HideUiHotkey = KeyCode.F12;
+            Make.Child<SelectionBox>(t, "SelectionBox");
+
+            var navmesh = Make.Child<NavmeshController>(t, "NavmeshController");
+            navmesh.DynamicNavmesh = true;
+            navmesh.NavMeshSurface = navmesh.gameObject.AddComponent<NavMeshSurface>();
+            var navView = Make.Child<NavmeshVisualisationController>(t, "NavmeshVisualisationController");
+            navView.NavmeshController = navmesh;
+            navView.VisualisationCube = Make.Child<MeshFilter>(navView.transform, "VisualisationCube");
+            navView.VisualisationCube.gameObject.SetActive(false);
+            Make.Child<NavmeshVisualisation>(t, "NavmeshVisualisation").Material = new Material((Shader)null) { name = "Navmesh" };
+
+            // The gameplay's character managers: the editor shows the scenario's characters as previews.
+            Make.Child<CharactersRefManager>(t, "CharactersRefManager");
+            var characters = Make.Child<CharactersManager>(t, "CharactersManager");
+            characters.IsEditorMode = true;
+            characters.CharactersHolder = characters.transform;
+            characters.SlotsHolder = characters.transform;
+
+            var layers = Make.Child<LayerEditorController>(t, "LayerEditorController");
+            layers.SelectedLayer = 1;
+            layer = layers;
+            return main;
+        }
+
+        /// <summary>The layer controller; its layer select widget lives on the canvas.</summary>
+        static LayerEditorController layer;
     }
 }
