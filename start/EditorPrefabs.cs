@@ -13,6 +13,8 @@ namespace Start
     {
         public static void Register()
         {
+            // The spot a character stands at to work on an object, added to objects that have fewer than four.
+            EngineHost.RegisterPrefab("PalettePrefabs/WorkPoint", () => new GameObject("WorkPoint"));
         }
 
         static readonly Dictionary<string, GameObject> s_Built = new Dictionary<string, GameObject>();
@@ -120,24 +122,6 @@ namespace Start
                     CallButton(go.transform, "Properties", m, "PropertiesClick");
                 });
             }
-        }
-
-        public static EnemyWaypoint Waypoint
-        {
-            get
-            {
-                return GetWorld<EnemyWaypoint>("Waypoint", go =>
-                {
-                    var w = go.AddComponent<EnemyWaypoint>();
-                    w.Placeholder = Make.Child<MeshRenderer>(go.transform, "Placeholder");
-                    go.AddComponent<BoxCollider>();
-                });
-            }
-        }
-
-        public static GameObject SearchPoint
-        {
-            get { return GetWorld<Transform>("SearchPoint", go => go.AddComponent<BoxCollider>()).gameObject; }
         }
 
         public static UiLine Line

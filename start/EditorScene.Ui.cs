@@ -213,6 +213,7 @@ namespace Start
             map.AllLayers = new[] { map.Layer0, map.Layer1, map.Layer2 };
             map.UiMapButton = ui.UiMapButton;
             map.UiSecondMapButton = ui.UiMapButton;
+            MainScene.Wire(map, 3);
         }
 
         /// <summary>The editor menu (Save, Save As, Test, Publish, Exit, Quit, Back) and its Save As and Publish windows.</summary>

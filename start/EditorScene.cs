@@ -10,7 +10,13 @@ namespace Start
 {
     public static partial class EditorScene
     {
+        /// <summary>Builds the scene as the engine's editor saved it: every serialized list and plain serializable object present, empty where nothing was set.</summary>
         public static void Build()
+        {
+            MainScene.AsSaved(BuildObjects);
+        }
+
+        static void BuildObjects()
         {
             EditorPrefabs.Clear();
             Camera camera = BuildCamera();
@@ -64,8 +70,8 @@ namespace Start
 
             Make.Child<EditorItemsController>(t, "EditorItemsController").UiItemEditContextMenuPrefab = EditorPrefabs.ItemEditContextMenu;
             var waypoints = Make.Child<WaypointsEditorController>(t, "WaypointsEditorController");
-            waypoints.WaypointPrefab = EditorPrefabs.Waypoint;
-            waypoints.SearchPointPrefab = EditorPrefabs.SearchPoint;
+            waypoints.WaypointPrefab = GamePrefabs.EnemyWaypoint();
+            waypoints.SearchPointPrefab = GamePrefabs.EnemySearchpoint().gameObject;
             waypoints.UiLinePrefab = EditorPrefabs.Line;
             waypoints.UiPathPrefab = EditorPrefabs.Path;
             waypoints.SelectedWaypointMaterial = new Material((Shader)null) { name = "SelectedWaypoint" };
@@ -90,10 +96,16 @@ namespace Start
             navView.VisualisationCube.gameObject.SetActive(false);
             Make.Child<NavmeshVisualisation>(t, "NavmeshVisualisation").Material = new Material((Shader)null) { name = "Navmesh" };
 
-            // The gameplay's character managers: the editor shows the scenario's characters as previews.
+            // The gameplay's managers that the editor's objects register with: the castle's objects, and the
+            // characters (shown as previews).
+            Make.Child<CastleObjectsController>(t, "CastleObjectsController");
+            var cache = Make.Child<EquipmentCache>(t, "EquipmentCache");
+            cache.gameObject.tag = "Cache";
+            cache.Prefabs = GamePrefabs.EquipmentCachePrefabs();
             Make.Child<CharactersRefManager>(t, "CharactersRefManager");
             var characters = Make.Child<CharactersManager>(t, "CharactersManager");
             characters.IsEditorMode = true;
+            characters.CharacterPrefab = GamePrefabs.Character().GetComponent<Character>();
             characters.CharactersHolder = characters.transform;
             characters.SlotsHolder = characters.transform;
 
