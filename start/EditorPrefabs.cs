@@ -288,6 +288,74 @@ namespace Start
                 });
             }
         }
+        public static UiRootNodeLabelItem RootNodeLabelItem
+        {
+            get
+            {
+                return Get<UiRootNodeLabelItem>("UiRootNodeLabelItem", go =>
+                {
+                    var l = go.AddComponent<UiRootNodeLabelItem>();
+                    l.SelectedColor = Color.white;
+                    l.NotSelectedColor = new Color(0.5f, 0.5f, 0.5f);
+                    l.BorderImage = go.AddComponent<Image>();
+                    l.Button = CallButton(go.transform, "Select", l, "SelectClick");
+                    l.NameText = Tmp(l.Button.transform, "Name");
+                    CallButton(go.transform, "Delete", l, "DeleteClick");
+                });
+            }
+        }
+
+        /// <summary>A node card of the text event graph: its texts, marks, frame and the input and output insets a link is drawn between.</summary>
+        public static T Node<T>(string name) where T : UiNodeItemBase
+        {
+            return Get<T>(name, go =>
+            {
+                ((RectTransform)go.transform).sizeDelta = new Vector2(220f, 120f);
+                var n = go.AddComponent<T>();
+                n.BackgroundImage = go.AddComponent<Image>();
+                n.TitleText = Tmp(go.transform, "Title");
+                n.DescriptionText = Tmp(go.transform, "Description");
+                n.RequirementsMark = Make.Child(go.transform, "RequirementsMark");
+                n.ConsequencesMark = Make.Child(go.transform, "ConsequencesMark");
+                n.MusicMark = Make.Child(go.transform, "MusicMark");
+                n.SoundMark = Make.Child(go.transform, "SoundMark");
+                n.SelectedFrame = Make.Child(go.transform, "SelectedFrame", typeof(Image));
+                n.SelectedFrame.SetActive(false);
+                n.BaseInsetColor = Color.white;
+                n.HiddenConnectionsInsetColor = new Color(0.5f, 0.5f, 0.5f);
+                n.EndInsetColor = Color.red;
+                n.UiInputNodeInset = Inset(go.transform, "Input", n, NodeInsetType.Input);
+                n.UiOutputNodeInset = Inset(go.transform, "Output", n, NodeInsetType.Output);
+            });
+        }
+
+        static UiNodeInset Inset(Transform parent, string name, UiNodeItemBase node, NodeInsetType type)
+        {
+            var inset = Make.Child<UiNodeInset>(parent, name);
+            inset.InsetType = type;
+            inset.UiNode = node;
+            inset.Background = inset.gameObject.AddComponent<Image>();
+            CallButton(inset.transform, "Connect", inset, "OnClick");
+            return inset;
+        }
+
+        public static UiNodeItemContextMenu NodeContextMenu
+        {
+            get
+            {
+                return Get<UiNodeItemContextMenu>("UiNodeItemContextMenu", go =>
+                {
+                    var m = go.AddComponent<UiNodeItemContextMenu>();
+                    m.ButtonsHolder = Make.Child(go.transform, "Buttons").transform;
+                    m.UiItemContextMenuButtonPrefab = Get<UiItemContextMenuButton>("UiItemContextMenuButton", b =>
+                    {
+                        var c = b.AddComponent<UiItemContextMenuButton>();
+                        c.Button = Make.Button(b.transform, "Button", null);
+                        c.Text = Tmp(c.Button.transform, "Text");
+                    });
+                });
+            }
+        }
     }
 
     /// <summary>

@@ -28,6 +28,13 @@ namespace Start
             BuildHeader(ui, t);
             BuildSceneEditing(ui, t);
             ui.MainUi = Make.Child(t, "MainUi");
+            Transform mainUi = ui.MainUi.transform;
+            BuildCharacters(ui, mainUi, main);
+            BuildEconomy(ui, mainUi);
+            BuildTextEvents(ui, mainUi);
+            BuildTasks(ui, mainUi);
+            BuildBastion(ui, mainUi);
+            BuildGeneralSettings(ui, mainUi);
             ui.MainUi.SetActive(false);
             ui.ScreenBlock = Make.Child(t, "ScreenBlock", typeof(Image));
             ui.ScreenBlock.SetActive(false);

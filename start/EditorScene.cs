@@ -96,9 +96,10 @@ namespace Start
             navView.VisualisationCube.gameObject.SetActive(false);
             Make.Child<NavmeshVisualisation>(t, "NavmeshVisualisation").Material = new Material((Shader)null) { name = "Navmesh" };
 
-            // The gameplay's managers that the editor's objects register with: the castle's objects, and the
-            // characters (shown as previews).
+            // The gameplay's managers that the editor's objects use: the castle's objects, the districts
+            // map, the equipment, and the characters (shown as previews).
             Make.Child<CastleObjectsController>(t, "CastleObjectsController");
+            MainScene.Wire(Make.Child<SplatMapManager>(t, "SplatMapManager"), 1);
             var cache = Make.Child<EquipmentCache>(t, "EquipmentCache");
             cache.gameObject.tag = "Cache";
             cache.Prefabs = GamePrefabs.EquipmentCachePrefabs();

@@ -1,0 +1,93 @@
+// The scenario editor's other tabs, each a window under Editor/MainUi with its header of tab buttons:
+//   Editor/MainUi/Characters (UiModEditorCharacter)      Header: PlayerCharacters, NPCs, Enemies
+//   Editor/MainUi/Economy (_UiEconomyEditor)             Tabs: one button a tab
+//   Editor/MainUi/Tasks (UiTaskListEditor)
+//   Editor/MainUi/Bastion (_UiBastionEditor)             Header: Preview, MainProperties, BastionItems, BattleSettings, Attacks
+//   Editor/MainUi/GeneralSettings (UiEditorGeneralSettings) Header: Main, Areas, Characters, Animals
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Start
+{
+    public static partial class EditorScene
+    {
+        static readonly Color s_Selected = Color.white;
+        static readonly Color s_NotSelected = new Color(0.5f, 0.5f, 0.5f);
+
+        static void BuildCharacters(UiEditorManager ui, Transform mainUi, SiegeEditorMainController main)
+        {
+            var characters = Make.Child<UiModEditorCharacter>(mainUi, "Characters");
+            ui.UiModEditorCharacter = characters;
+            characters.UiTabs = new List<UiCharactersEditorTab>();
+            var header = Make.Child<UiCharactersHeader>(mainUi, "CharactersHeader");
+            characters.UiCharactersHeader = header;
+            header.SelectedColor = s_Selected;
+            header.NotSelectedColor = s_NotSelected;
+            header.UiPlayerCharactersButton = Make.Button(header.transform, "PlayerCharacters", header.PlayerCharactersClick);
+            header.UiNPCsButton = Make.Button(header.transform, "NPCs", header.NPCsClick);
+            header.UiEnemiesButton = Make.Button(header.transform, "Enemies", header.EnemiesClick);
+            header.gameObject.SetActive(false);
+
+            var look = Make.Child<CharacterEditorLookController>(characters.transform, "Look");
+            main.CharactersLookController = look;
+            look.UiEdit = Make.Child<UiCharacterLookEdit>(look.transform, "LookEdit");
+            look.UiEdit.gameObject.SetActive(false);
+            characters.gameObject.SetActive(false);
+        }
+
+        static void BuildEconomy(UiEditorManager ui, Transform mainUi)
+        {
+            var economy = Make.Child<_UiEconomyEditor>(mainUi, "Economy");
+            ui._UiEconomyEditor = economy;
+            economy.UiTabs = new List<UiEconomyEditorTab>();
+            economy.UiTabButtonsHolder = Make.Child(mainUi, "EconomyTabs");
+            economy.UiTabButtonsHolder.SetActive(false);
+            economy.ItemsPaletteHolder = Make.Child(economy.transform, "ItemsPalette").transform;
+            economy.gameObject.SetActive(false);
+        }
+
+        static void BuildTasks(UiEditorManager ui, Transform mainUi)
+        {
+            var tasks = Make.Child<UiTaskListEditor>(mainUi, "Tasks");
+            ui.UiTodoEditor = tasks;
+            tasks.gameObject.SetActive(false);
+        }
+
+        static void BuildBastion(UiEditorManager ui, Transform mainUi)
+        {
+            var bastion = Make.Child<_UiBastionEditor>(mainUi, "Bastion");
+            ui._UiBastionEditor = bastion;
+            bastion.UiTabs = new List<UiBastionEditorTab>();
+            var header = Make.Child<UiBastionHeader>(mainUi, "BastionHeader");
+            bastion.UiBastionHeader = header;
+            header.SelectedColor = s_Selected;
+            header.NotSelectedColor = s_NotSelected;
+            header.UiPreviewButton = Make.Button(header.transform, "Preview", header.OnPreviewClick);
+            header.UiMainProperitesButton = Make.Button(header.transform, "MainProperties", header.MainPropertiesClick);
+            header.UiBastionItemsButton = Make.Button(header.transform, "BastionItems", header.BastionItemsClick);
+            header.UiBattleSettingsButton = Make.Button(header.transform, "BattleSettings", header.BattleSettingsClick);
+            header.UiAttacksButton = Make.Button(header.transform, "Attacks", header.AttacksClick);
+            header.gameObject.SetActive(false);
+            bastion.ItemsPaletteHolder = Make.Child(bastion.transform, "ItemsPalette").transform;
+            bastion.gameObject.SetActive(false);
+        }
+
+        static void BuildGeneralSettings(UiEditorManager ui, Transform mainUi)
+        {
+            var settings = Make.Child<UiEditorGeneralSettings>(mainUi, "GeneralSettings");
+            ui.UiEditorGeneralSettings = settings;
+            settings.UiTabs = new List<UiGeneralSettingsEditorTab>();
+            var header = Make.Child<UiGeneralSettingsHeader>(mainUi, "GeneralSettingsHeader");
+            settings.UiHeader = header;
+            header.SelectedColor = s_Selected;
+            header.NotSelectedColor = s_NotSelected;
+            header.UiMainTabButton = Make.Button(header.transform, "Main", header.MainTabButtonClick);
+            header.UiAreasButton = Make.Button(header.transform, "Areas", header.AreasTabButtonClick);
+            header.UiCharactersButton = Make.Button(header.transform, "Characters", header.CharactersTabButtonClick);
+            header.UiAnimalsButton = Make.Button(header.transform, "Animals", header.AnimalsTabButtonClick);
+            header.gameObject.SetActive(false);
+            settings.gameObject.SetActive(false);
+        }
+    }
+}
