@@ -356,6 +356,136 @@ namespace Start
                 });
             }
         }
+        /// <summary>The palette of items (or lootpacks) the economy and bastion windows show: a tile an item, and the tile that adds a new item.</summary>
+        public static UiItemsPalette ItemsPalette
+        {
+            get
+            {
+                return Get<UiItemsPalette>("Palette", go =>
+                {
+                    var p = go.AddComponent<UiItemsPalette>();
+                    p.DefaultItemsButton = Make.Button(go.transform, "DefaultItems", null);
+                    p.LootpackItemsButton = Make.Button(go.transform, "Lootpacks", null);
+                    p.ItemsHolder = Make.Child(go.transform, "Items").transform;
+                    p.GridGroup = p.ItemsHolder.gameObject.AddComponent<GridLayoutGroup>();
+                    p.ItemsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Item";
+                    p.UiEditorItemPrefab = EditorItem("UiEditorItem", false);
+                    p.UiLootpackItemPrefab = EditorItem("UiLootpackItem", false);
+                    p.UiNewItemPrefab = EditorItem("UiNewItem", true);
+                });
+            }
+        }
+
+        /// <summary>An item tile: its icon, amounts and lootpack numbers; the new item tile has the button that adds an item.</summary>
+        static UiEditorItem EditorItem(string name, bool newItem)
+        {
+            return Get<UiEditorItem>(name, go =>
+            {
+                var i = go.AddComponent<UiEditorItem>();
+                i.Background = go.AddComponent<Image>();
+                i.Icon = Make.Child<Image>(go.transform, "Icon");
+                i.Amount = Make.Label(go.transform, "Amount", "");
+                i.RandomAmountHolder = Make.Child(go.transform, "RandomAmount");
+                i.MinAmount = Make.Label(i.RandomAmountHolder.transform, "Min", "");
+                i.MaxAmount = Make.Label(i.RandomAmountHolder.transform, "Max", "");
+                i.LootpackNumber = Make.Label(go.transform, "LootpackNumber", "");
+                i.LootpackCount = Make.Label(go.transform, "LootpackCount", "");
+                i.ItemMaterial = new Material((Shader)null) { name = "Item" };
+                i.RandomValues = new List<RandomValue>();
+                if (newItem) CallButton(go.transform, "NewItem", i, "CreateNewItemClick");
+            });
+        }
+
+        /// <summary>The field edits UiValueEditorGenerator picks from: checkbox, slider, number field, tag field.</summary>
+        public static List<UiValueEditorEdit> ValueEdits
+        {
+            get
+            {
+                return new List<UiValueEditorEdit>
+                {
+                    Get<UiCheckboxEditorEdit>("UiCheckboxEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiCheckboxEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.TextHolder = (RectTransform)e.FieldText.transform;
+                        e.InteractableColor = Color.white;
+                        e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
+                        e.CheckboxOnButton = CallButton(go.transform, "On", e, "ToggleClick");
+                        e.CheckboxOffButton = CallButton(go.transform, "Off", e, "ToggleClick");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiValueSliderEditorEdit>("UiValueSliderEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiValueSliderEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.Slider = Make.Child<Slider>(go.transform, "Slider");
+                        PersistentCall call = e.Slider.gameObject.AddComponent<PersistentCall>();
+                        call.Target = e;
+                        call.Method = "SetValue";
+                        e.PerkValue = Tmp(go.transform, "Value");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiValueInputFieldEditorEdit>("UiValueInputFieldEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiValueInputFieldEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.InteractableColor = Color.white;
+                        e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
+                        e.InputField = CallInput(go.transform, "Input", e, "OnEndEdit");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiTagInputFieldDisplay>("UiTagInputFieldDisplay", go => TagField(go.AddComponent<UiTagInputFieldDisplay>())),
+                };
+            }
+        }
+
+        /// <summary>A tag field: the tag typed in (OnEdit on end of editing) and its translated text shown beside it.</summary>
+        static void TagField(UiTagInputFieldDisplay e)
+        {
+            Transform t = e.transform;
+            e.FieldText = Tmp(t, "Label");
+            e.InputField = CallInput(t, "Input", e, "OnEdit");
+            e.DisplayedText = Tmp(t, "Text");
+            e.gameObject.AddComponent<NamedByLabel>().Label = e.FieldText;
+        }
+
+        public static UiTagInputFieldDisplay TagInputFieldDisplay
+        {
+            get { return Get<UiTagInputFieldDisplay>("UiTagInputFieldDisplay", go => TagField(go.AddComponent<UiTagInputFieldDisplay>())); }
+        }
+
+        public static UiTagInputFieldBuildingDisplay TagInputFieldBuildingDisplay
+        {
+            get { return Get<UiTagInputFieldBuildingDisplay>("UiTagInputFieldBuildingDisplay", go => TagField(go.AddComponent<UiTagInputFieldBuildingDisplay>())); }
+        }
+
+        public static UiMultipleInputFieldEditorEdit MultipleInputFieldEdit
+        {
+            get
+            {
+                return Get<UiMultipleInputFieldEditorEdit>("UiMultipleInputFieldEditorEdit", go =>
+                {
+                    var e = go.AddComponent<UiMultipleInputFieldEditorEdit>();
+                    e.HeaderText = Tmp(go.transform, "Header");
+                    e.InputFieldsHolder = Make.Child(go.transform, "Inputs").transform;
+                    go.AddComponent<NamedByLabel>().Label = e.HeaderText;
+                });
+            }
+        }
+    }
+
+    /// <summary>
+    /// Names the object after its label (the field it edits), so that a typed line can point at a
+    /// generated field edit; the game never reads these names.
+    /// </summary>
+    public class NamedByLabel : MonoBehaviour
+    {
+        public TMP_Text Label;
+
+        void LateUpdate()
+        {
+            if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
+        }
     }
 
     /// <summary>
@@ -375,6 +505,8 @@ namespace Start
             if (button != null) button.onClick.AddListener(() => Call(Argument));
             TMP_InputField field = GetComponent<TMP_InputField>();
             if (field != null) field.onEndEdit.AddListener(Call);
+            Slider slider = GetComponent<Slider>();
+            if (slider != null) slider.onValueChanged.AddListener(v => Call(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
             Toggle toggle = GetComponent<Toggle>();
             if (toggle != null) toggle.onValueChanged.AddListener(on => Call(on ? "true" : "false"));
         }

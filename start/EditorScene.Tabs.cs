@@ -1,6 +1,5 @@
 // The scenario editor's other tabs, each a window under Editor/MainUi with its header of tab buttons:
 //   Editor/MainUi/Characters (UiModEditorCharacter)      Header: PlayerCharacters, NPCs, Enemies
-//   Editor/MainUi/Economy (_UiEconomyEditor)             Tabs: one button a tab
 //   Editor/MainUi/Tasks (UiTaskListEditor)
 //   Editor/MainUi/Bastion (_UiBastionEditor)             Header: Preview, MainProperties, BastionItems, BattleSettings, Attacks
 //   Editor/MainUi/GeneralSettings (UiEditorGeneralSettings) Header: Main, Areas, Characters, Animals
@@ -34,17 +33,6 @@ namespace Start
             look.UiEdit = Make.Child<UiCharacterLookEdit>(look.transform, "LookEdit");
             look.UiEdit.gameObject.SetActive(false);
             characters.gameObject.SetActive(false);
-        }
-
-        static void BuildEconomy(UiEditorManager ui, Transform mainUi)
-        {
-            var economy = Make.Child<_UiEconomyEditor>(mainUi, "Economy");
-            ui._UiEconomyEditor = economy;
-            economy.UiTabs = new List<UiEconomyEditorTab>();
-            economy.UiTabButtonsHolder = Make.Child(mainUi, "EconomyTabs");
-            economy.UiTabButtonsHolder.SetActive(false);
-            economy.ItemsPaletteHolder = Make.Child(economy.transform, "ItemsPalette").transform;
-            economy.gameObject.SetActive(false);
         }
 
         static void BuildTasks(UiEditorManager ui, Transform mainUi)

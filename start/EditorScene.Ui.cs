@@ -27,6 +27,9 @@ namespace Start
 
             BuildHeader(ui, t);
             BuildSceneEditing(ui, t);
+            ui.UiTagInputFieldDisplayPrefab = EditorPrefabs.TagInputFieldDisplay;
+            ui.UiTagInputFieldBuildingDisplayPrefab = EditorPrefabs.TagInputFieldBuildingDisplay;
+            ui.UiObjectButtonPrefab = EditorPrefabs.ObjectEditorButton;
             ui.MainUi = Make.Child(t, "MainUi");
             Transform mainUi = ui.MainUi.transform;
             BuildCharacters(ui, mainUi, main);
@@ -43,6 +46,16 @@ namespace Start
             ui.UiTerrainEditHolder = Make.Child(t, "TerrainEdit");
             ui.UiTerrainEditHolder.SetActive(false);
             BuildMenu(ui, t);
+            MainScene.Wire(Make.Child<TooltipManager>(canvas.transform, "Tooltips"), 2);
+
+            // The shared windows and drag images, made as the inspector fields name them; the windows start hidden.
+            MainScene.Wire(ui, 3);
+            foreach (Component window in new Component[]
+            {
+                ui.UiInteractionIconSelectWindow, ui.UiRecipeDescriptionEditWindow, ui.UiTextEventSketchSelectWindow, ui.UiBastionIconSelectWindow,
+                ui.UiItemIconSelectWindow, ui.UiNodeTriggerEditorWindow, ui.UiMapMarkEditorWindow, ui.UiItemManage, ui.UiWindowBastion, ui.UiBastionBattle,
+            })
+                window.gameObject.SetActive(false);
         }
 
         /// <summary>The header: the scenario's name, the list of editor tabs, the menu button and the scene edit mode switch.</summary>

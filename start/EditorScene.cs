@@ -86,6 +86,9 @@ namespace Start
             Make.Child<SiegeEditorOptions>(t, "EditorOptions");
             Make.Child<EditorHotkeysController>(t, "HotkeysController").HideUiHotkey = KeyCode.F12;
             Make.Child<SelectionBox>(t, "SelectionBox");
+            var generator = Make.Child<UiValueEditorGenerator>(t, "ValueEditorGenerator");
+            generator.EditPrefabs = EditorPrefabs.ValueEdits;
+            generator.UiMultipleInputFieldEditorEditPrefab = EditorPrefabs.MultipleInputFieldEdit;
 
             var navmesh = Make.Child<NavmeshController>(t, "NavmeshController");
             navmesh.DynamicNavmesh = true;
