@@ -396,6 +396,44 @@ namespace Start
             });
         }
 
+        /// <summary>A task of the task list: Select, Delete, MoveUp, MoveDown, its label and day/night marks.</summary>
+        public static UiEditorSelectableElementTaskList TaskListItem
+        {
+            get
+            {
+                return Get<UiEditorSelectableElementTaskList>("UiEditorTodoElementItem", go =>
+                {
+                    var i = go.AddComponent<UiEditorSelectableElementTaskList>();
+                    i.SelectedColor = Color.white;
+                    i.NotSelectedColor = new Color(0.5f, 0.5f, 0.5f);
+                    i.Button = CallButton(go.transform, "Select", i, "SelectClick");
+                    i.LabelText = Tmp(i.Button.transform, "Label");
+                    CallButton(go.transform, "Delete", i, "DeleteClick");
+                    i.MoveUpButton = CallButton(go.transform, "MoveUp", i, "MoveUpClick");
+                    i.MoveDownButton = CallButton(go.transform, "MoveDown", i, "MoveDownClick");
+                    i.SelectionImage = Make.Child(go.transform, "Selection", typeof(Image));
+                    i.DayImage = Make.Child<Image>(go.transform, "Day");
+                    i.NightImage = Make.Child<Image>(go.transform, "Night");
+                    i.DayNightImage = Make.Child<Image>(go.transform, "DayNight");
+                });
+            }
+        }
+
+        /// <summary>A button made at run time with its text; it is named after that text.</summary>
+        public static Button NamedButton
+        {
+            get
+            {
+                return Get<Button>("Button", go =>
+                {
+                    go.AddComponent<Image>();
+                    var b = go.AddComponent<Button>();
+                    b.targetGraphic = go.GetComponent<Image>();
+                    go.AddComponent<NamedByLabel>().Label = Tmp(go.transform, "Text");
+                });
+            }
+        }
+
         /// <summary>The field edits UiValueEditorGenerator picks from: checkbox, slider, number field, tag field.</summary>
         public static List<UiValueEditorEdit> ValueEdits
         {
@@ -485,6 +523,29 @@ namespace Start
         void LateUpdate()
         {
             if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
+        }
+    }
+
+    /// <summary>
+    /// Names the children that hold a given component by their order (Task1, Task2 ...), leaving
+    /// other children (an Add button kept last) as they are; the game never reads these names.
+    /// </summary>
+    public class NumberedByType : MonoBehaviour
+    {
+        [NonSerialized] Type _type;
+        [NonSerialized] string _prefix;
+
+        public void Add<T>(string prefix) where T : Component
+        {
+            _type = typeof(T);
+            _prefix = prefix;
+        }
+
+        void LateUpdate()
+        {
+            int n = 0;
+            foreach (Transform child in transform)
+                if (child.GetComponent(_type) != null) child.name = _prefix + (++n);
         }
     }
 

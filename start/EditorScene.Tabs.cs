@@ -39,7 +39,54 @@ namespace Start
         {
             var tasks = Make.Child<UiTaskListEditor>(mainUi, "Tasks");
             ui.UiTodoEditor = tasks;
+            Transform t = tasks.transform;
+            tasks.TaskSelectScrollRect = Make.Child<ScrollRect>(t, "List");
+            tasks.TodoElementItemsHolder = tasks.TaskSelectScrollRect.transform;
+            tasks.TaskSelectScrollRect.content = (RectTransform)tasks.TodoElementItemsHolder;
+            tasks.TodoElementItemsHolder.gameObject.AddComponent<NumberedByType>().Add<UiEditorSelectableElementTaskList>("Task");
+            tasks.UiAddNewTodoElementButton = Make.Button(Make.Child(tasks.TodoElementItemsHolder, "AddTask").transform, "Add", tasks.AddTodoElement);
+            tasks.UiEditorTodoElementItemPrefab = EditorPrefabs.TaskListItem;
+            tasks.BrowserInputField = Input(t, "Search", null);
+            tasks.BrowserInputField.onValueChanged.AddListener(tasks.UpdateOnInputValueChanged);
+            tasks.UiBackToCastleToggle = PropToggle(t, "BackToCastle");
+            tasks.UiBastionTasksEditorHolder = Make.Child(t, "BastionSections").transform;
+            tasks.UiBastionTasksEditorHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Section";
+
+            var edit = Make.Child<UiTodoElementEdit>(t, "Task");
+            tasks.UiTodoElementEdit = edit;
+            Transform e = edit.transform;
+            edit.ActivationRequirementsInputField = Input(e, "ActivationExpression", edit.UpdateActivationSpecialExpression);
+            edit.DeactivationRequirementsInputField = Input(e, "DeactivationExpression", edit.UpdateDeactivationSpecialExpression);
+            edit.AddActivationRequirementButton = Make.Button(e, "AddActivationRequirement", edit.AddActivationTaskRequirementClick);
+            edit.AddDeactivationRequirementButton = Make.Button(e, "AddDeactivationRequirement", edit.AddDeactivationTaskRequirementClick);
+            edit.AddNewChildTaskButtonHolder = Make.Button(e, "AddChildTask", edit.AddNewChildTask).gameObject;
+            edit.ActivationScrollRect = Make.Child<ScrollRect>(e, "Activation");
+            edit.ActivationRequirementsHolder = edit.ActivationScrollRect.transform;
+            edit.DeactivationScrollRect = Make.Child<ScrollRect>(e, "Deactivation");
+            edit.DeactivationRequirementsHolder = edit.DeactivationScrollRect.transform;
+            MainScene.Wire(edit, 3);
+
+            var menu = Make.Child<UiAddTaskRequirementContextMenu>(t, "AddRequirement");
+            tasks.UiAddTaskRequirementContextMenu = menu;
+            menu.RequimentButtonsHolder = (RectTransform)Make.Child(menu.transform, "Requirements").transform;
+            menu.ButtonPrefab = EditorPrefabs.NamedButton;
+            // Left active: its Init looks the new buttons' texts up among active children before it shows itself.
+            Make.Button(menu.transform, "Close", () => menu.gameObject.SetActive(false));
+            MainScene.Wire(tasks, 3);
             tasks.gameObject.SetActive(false);
+        }
+
+        /// <summary>A checkbox of the editor (check mark, name, tooltip) whose click toggles it.</summary>
+        static UiCharacterPropToggle PropToggle(Transform parent, string name)
+        {
+            var toggle = Make.Child<UiCharacterPropToggle>(parent, name);
+            Make.Button(toggle.transform, "Toggle", toggle.ToggleClick);
+            toggle.CheckMark = Make.Child(toggle.transform, "CheckMark", typeof(Image));
+            toggle.PropNameText = Make.Label(toggle.transform, "Name", name);
+            toggle.ToolTipHolder = Make.Child(toggle.transform, "Tooltip");
+            toggle.TooltipText = Make.Label(toggle.ToolTipHolder.transform, "Text", "");
+            toggle.ToolTipHolder.SetActive(false);
+            return toggle;
         }
 
         static void BuildBastion(UiEditorManager ui, Transform mainUi)

@@ -99,8 +99,9 @@ namespace Start
         static InputField Input(Transform parent, string name, UnityEngine.Events.UnityAction<string> onEndEdit)
         {
             var f = Make.Child<InputField>(parent, name);
+            f.targetGraphic = f.gameObject.AddComponent<Image>();
             f.textComponent = Make.Child<Text>(f.transform, "Text");
-            f.onEndEdit.AddListener(onEndEdit);
+            if (onEndEdit != null) f.onEndEdit.AddListener(onEndEdit);
             return f;
         }
 
