@@ -93,26 +93,71 @@ namespace Start
         {
             var bastion = Make.Child<_UiBastionEditor>(mainUi, "Bastion");
             ui._UiBastionEditor = bastion;
-            bastion.UiTabs = new List<UiBastionEditorTab>();
+            Transform t = bastion.transform;
             var header = Make.Child<UiBastionHeader>(mainUi, "BastionHeader");
             bastion.UiBastionHeader = header;
             header.SelectedColor = s_Selected;
             header.NotSelectedColor = s_NotSelected;
+            header.UiInteractionPreviewButton = Make.Child<UiInteractionButton>(header.transform, "PreviewIcon");
+            EditorPrefabs.FillInteractionButton(header.UiInteractionPreviewButton);
             header.UiPreviewButton = Make.Button(header.transform, "Preview", header.OnPreviewClick);
             header.UiMainProperitesButton = Make.Button(header.transform, "MainProperties", header.MainPropertiesClick);
             header.UiBastionItemsButton = Make.Button(header.transform, "BastionItems", header.BastionItemsClick);
             header.UiBattleSettingsButton = Make.Button(header.transform, "BattleSettings", header.BattleSettingsClick);
             header.UiAttacksButton = Make.Button(header.transform, "Attacks", header.AttacksClick);
             header.gameObject.SetActive(false);
-            bastion.ItemsPaletteHolder = Make.Child(bastion.transform, "ItemsPalette").transform;
+            bastion.ItemsPaletteHolder = Make.Child(t, "ItemsPalette").transform;
+            bastion.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
+
+            var main = BastionTab<UiBastionEditorTabMainProperties>(t, "MainProperties", BastionEditorTab.MainProperites);
+            var items = BastionTab<UiBastionEditorTabBastionItems>(t, "BastionItems", BastionEditorTab.BastionItems);
+            items.UiTabButtons = TabButtons<BastionItemsTab>(items.transform, items.SelectTabClick);
+            items.AddNewSubcategoryButtonHolder = Make.Button(items.transform, "AddSubcategory", items.AddNewSubcategoryClick).transform;
+            items.AddNewButtonHolder = Make.Button(items.transform, "AddItem", items.AddNewItem).transform;
+            Make.Button(items.transform, "ChangeIcon", items.ChangeIconClick);
+            var battle = BastionTab<UiBastionEditorTabBattleSettings>(t, "BattleSettings", BastionEditorTab.BattleSettings);
+            battle.UiTabButtons = TabButtons<BastionBattleConsequenceType>(battle.transform, battle.SelectTabClick);
+            battle.AddLossButtonHolder = Make.Button(battle.transform, "AddLoss", battle.AddLossClick).gameObject;
+            battle.AddNewBombardmentButtonHolder = Make.Button(battle.transform, "AddBombardment", battle.AddBombardmentClick).transform;
+            var attacks = BastionTab<UiBastionEditorTabAttacks>(t, "Attacks", BastionEditorTab.Attacks);
+            attacks.AddNewAttackButtonHolder = Make.Button(attacks.transform, "AddAttack", attacks.AddAttackClick).transform;
+            attacks.AddBattleTickButtonHolder = Make.Button(attacks.transform, "AddBattleTick", attacks.AddBattleTick).transform;
+            attacks.AttackSelectLabelsHolder = Make.Child(attacks.transform, "AttackList").transform;
+            attacks.AttackSelectLabelsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Attack";
+            bastion.UiTabs = new List<UiBastionEditorTab> { main, items, battle, attacks };
+            foreach (UiBastionEditorTab tab in bastion.UiTabs)
+            {
+                MainScene.Wire(tab, 3);
+                tab.gameObject.SetActive(false);
+            }
             bastion.gameObject.SetActive(false);
+        }
+
+        static T BastionTab<T>(Transform parent, string name, BastionEditorTab which) where T : UiBastionEditorTab
+        {
+            T tab = Make.Child<T>(parent, name);
+            tab.Tab = which;
+            return tab;
+        }
+
+        /// <summary>A row of tab buttons, one a value of <typeparamref name="E"/> in its order; the n-th calls <paramref name="select"/>(n).</summary>
+        static List<Button> TabButtons<E>(Transform parent, UnityEngine.Events.UnityAction<int> select)
+        {
+            var buttons = new List<Button>();
+            Transform row = Make.Child(parent, "Tabs").transform;
+            foreach (E value in System.Enum.GetValues(typeof(E)))
+            {
+                int index = buttons.Count;
+                buttons.Add(Make.Button(row, value.ToString(), () => select(index)));
+            }
+            return buttons;
         }
 
         static void BuildGeneralSettings(UiEditorManager ui, Transform mainUi)
         {
             var settings = Make.Child<UiEditorGeneralSettings>(mainUi, "GeneralSettings");
             ui.UiEditorGeneralSettings = settings;
-            settings.UiTabs = new List<UiGeneralSettingsEditorTab>();
+            Transform t = settings.transform;
             var header = Make.Child<UiGeneralSettingsHeader>(mainUi, "GeneralSettingsHeader");
             settings.UiHeader = header;
             header.SelectedColor = s_Selected;
@@ -122,7 +167,30 @@ namespace Start
             header.UiCharactersButton = Make.Button(header.transform, "Characters", header.CharactersTabButtonClick);
             header.UiAnimalsButton = Make.Button(header.transform, "Animals", header.AnimalsTabButtonClick);
             header.gameObject.SetActive(false);
+
+            var main = SettingsTab<UiGeneralSettingsEditorTabMain>(t, "Main", GeneralSettingsEditorTab.Main);
+            var areas = SettingsTab<UiGeneralSettingsEditorAreasTab>(t, "Areas", GeneralSettingsEditorTab.Areas);
+            var characters = SettingsTab<UiGeneralSettingsEditorCharactersTab>(t, "Characters", GeneralSettingsEditorTab.Characters);
+            var animals = SettingsTab<UiGeneralSettingsEditorAnimalsTab>(t, "Animals", GeneralSettingsEditorTab.Animals);
+            animals.SelectedColor = s_Selected;
+            animals.NotSelectedColor = s_NotSelected;
+            animals.PigsButton = Make.Button(animals.transform, "Pigs", animals.PigsButtonClick);
+            animals.ChickensButton = Make.Button(animals.transform, "Chickens", animals.ChickensButtonClick);
+            animals.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
+            settings.UiTabs = new List<UiGeneralSettingsEditorTab> { main, areas, characters, animals };
+            foreach (UiGeneralSettingsEditorTab tab in settings.UiTabs)
+            {
+                MainScene.Wire(tab, 3);
+                tab.gameObject.SetActive(false);
+            }
             settings.gameObject.SetActive(false);
+        }
+
+        static T SettingsTab<T>(Transform parent, string name, GeneralSettingsEditorTab which) where T : UiGeneralSettingsEditorTab
+        {
+            T tab = Make.Child<T>(parent, name);
+            tab.Tab = which;
+            return tab;
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Start
             MainScene.Wire(Make.Child<TooltipManager>(canvas.transform, "Tooltips"), 2);
 
             // The shared windows and drag images, made as the inspector fields name them; the windows start hidden.
-            MainScene.Wire(ui, 3);
+            MainScene.Wire(ui, 6);
             foreach (Component window in new Component[]
             {
                 ui.UiInteractionIconSelectWindow, ui.UiRecipeDescriptionEditWindow, ui.UiTextEventSketchSelectWindow, ui.UiBastionIconSelectWindow,
