@@ -2,7 +2,6 @@
 // inspector fields point at (the properties below, built afresh for each editor scene).
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,10 +57,7 @@ namespace Start
         internal static Button CallButton(Transform parent, string name, Component target, string method, string argument = null)
         {
             Button b = Make.Button(parent, name, null);
-            PersistentCall call = b.gameObject.AddComponent<PersistentCall>();
-            call.Target = target;
-            call.Method = method;
-            call.Argument = argument;
+            PersistentCall.Add(b, "onClick", target, method, argument);
             return b;
         }
 
@@ -151,9 +147,7 @@ namespace Start
         internal static TMP_InputField CallInput(Transform parent, string name, Component target, string method)
         {
             TMP_InputField f = TmpInput(parent, name);
-            PersistentCall call = f.gameObject.AddComponent<PersistentCall>();
-            call.Target = target;
-            call.Method = method;
+            PersistentCall.Add(f, "onEndEdit", target, method);
             return f;
         }
 
@@ -457,9 +451,7 @@ namespace Start
                         var e = go.AddComponent<UiValueSliderEditorEdit>();
                         e.FieldText = Tmp(go.transform, "Label");
                         e.Slider = Make.Child<Slider>(go.transform, "Slider");
-                        PersistentCall call = e.Slider.gameObject.AddComponent<PersistentCall>();
-                        call.Target = e;
-                        call.Method = "SetValue";
+                        PersistentCall.Add(e.Slider, "onValueChanged", e, "SetValue");
                         e.PerkValue = Tmp(go.transform, "Value");
                         go.AddComponent<NamedByLabel>().Label = e.FieldText;
                     }),
@@ -546,42 +538,6 @@ namespace Start
             int n = 0;
             foreach (Transform child in transform)
                 if (child.GetComponent(_type) != null) child.name = _prefix + (++n);
-        }
-    }
-
-    /// <summary>
-    /// What the engine's editor stores as a button's persistent listener: the target object and the
-    /// method to call. Being serialized fields, they are copied (and pointed at the copy) by
-    /// Instantiate, so a button in a prefab calls the method of its own instance.
-    /// </summary>
-    public class PersistentCall : MonoBehaviour
-    {
-        public Component Target;
-        public string Method;
-        public string Argument;
-
-        void Awake()
-        {
-            Button button = GetComponent<Button>();
-            if (button != null) button.onClick.AddListener(() => Call(Argument));
-            TMP_InputField field = GetComponent<TMP_InputField>();
-            if (field != null) field.onEndEdit.AddListener(Call);
-            Slider slider = GetComponent<Slider>();
-            if (slider != null) slider.onValueChanged.AddListener(v => Call(v.ToString(System.Globalization.CultureInfo.InvariantCulture)));
-            Toggle toggle = GetComponent<Toggle>();
-            if (toggle != null) toggle.onValueChanged.AddListener(on => Call(on ? "true" : "false"));
-        }
-
-        /// <summary>Calls the method, with no argument or with <paramref name="argument"/> turned into its parameter's type (int, bool, string ...).</summary>
-        void Call(string argument)
-        {
-            MethodInfo m = null;
-            foreach (MethodInfo candidate in Target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
-                if (candidate.Name == Method && candidate.GetParameters().Length == (argument == null ? 0 : 1)) { m = candidate; break; }
-            if (m == null) throw new MissingMethodException(Target.GetType().Name, Method);
-            object[] args = argument == null ? new object[0] : new[] { Convert.ChangeType(argument, m.GetParameters()[0].ParameterType, System.Globalization.CultureInfo.InvariantCulture) };
-            try { m.Invoke(Target, args); }
-            catch (TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
         }
     }
 }
