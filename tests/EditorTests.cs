@@ -1,31 +1,126 @@
-using System;
 using System.IO;
-using System.Linq;
-using UnityEngine;
-using UnityEngine.SceneManagement;
+using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The scenario editor (jobs J34-J43): its scene is opened as the new-scenario window opens it, then clicked as a player does.</summary>
+/// <summary>The scenario editor's jobs (J34-J43) as a player does them, and the rules they rest on.</summary>
 public class EditorTests
 {
-    /// <summary>One data folder for these tests: the mod saver keeps the path of its Mods folder once read.</summary>
-    static readonly string s_DataDir = Path.Combine(Path.GetTempPath(), "game-editor-test-" + Guid.NewGuid().ToString("N"));
-
-    static string ModsDir { get { return Path.Combine(s_DataDir, "Mods"); } }
-
-    /// <summary>Opens the editor on <paramref name="creation"/>, as UiEditorNewScenarioWindow and UiModButton do.</summary>
-    static void OpenEditor(ScenarioCreationData creation)
+    /// <summary>Main menu, Editor, Create: a new scenario from the Basic story template, then the editor scene.</summary>
+    static string NewScenario(string name)
     {
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", s_DataDir);
-        EngineHost.Reset();
-        if (Directory.Exists(ModsDir)) Directory.Delete(ModsDir, true);
-        Start.Scenes.Register();
-        SiegeEditorMainController.ScenarioCreationData = creation;
-        SceneManager.LoadScene("SiegeEditor");
-        EngineHost.RunFrames(3);
+        return "click MainMenu/Buttons/Editor\nclick ModSelector/Create\ntype NewScenario/Name " + name + "\ntype NewScenario/Author Ann\n"
+            + "type NewScenario/TemplateType Basic story\nclick NewScenario/Create\nwait 2\n";
     }
 
-    static void Do(string line) { Start.Program.Execute(line); }
+    const string Save = "click Editor/Header/Menu\nclick Editor/Menu/Save\n";
+
+    static string Part(StartRun run, string scenario, string file) { return File.ReadAllText(Path.Combine(run.DataDir, "Mods", scenario, file)); }
+
+    static int Count(string text, string element) { return Regex.Matches(text, "<" + element + ">").Count; }
+
+    [Fact]
+    public void NewScenarioOpensSavesItsPartsAndOpensAgainFromTheList()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Keep") + "show Editor/Header/ScenarioName\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+            string folder = Path.Combine(run.DataDir, "Mods", "Keep");
+            Assert.Equal(20, Directory.GetFiles(folder, "*.xml").Length);
+            ModData saved;
+            Assert.True(SiegeModSaver.TryToLoadModWithPath(folder, out saved));
+            Assert.Equal("Ann", saved.MainModule.ModAuthor);
+            Assert.Empty(saved.TodoSystemData.ToDoElements);
+
+            output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+        }
+    }
+
+    [Fact]
+    public void SaveAsOverAnExistingScenarioWaitsForTheConfirmation()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteScenario(run.DataDir, "Old");
+            string output = run.Run(NewScenario("New") + "click Editor/Header/Menu\nclick Editor/Menu/SaveAs\ntype Editor/SaveAs/Name Old\n"
+                + "click Editor/SaveAs/Save\nshow Decision\nquit\n");
+            Assert.Contains("Decision (active)", output);
+            Assert.DoesNotContain("<ModAuthor>Ann</ModAuthor>", Part(run, "Old", "Main.xml"));
+            Assert.False(Directory.Exists(Path.Combine(run.DataDir, "Mods", "New")));
+
+            output = run.Run(NewScenario("New") + "click Editor/Header/Menu\nclick Editor/Menu/SaveAs\ntype Editor/SaveAs/Name Old\n"
+                + "click Editor/SaveAs/Save\nclick Decision/Yes\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("<ModAuthor>Ann</ModAuthor>", Part(run, "Old", "Main.xml"));
+        }
+    }
+
+    [Fact]
+    public void TextEventIsAddedAndTestPlayedInPlace()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Events") + "type Editor/Header/Tabs Text events\nclick Editor/MainUi/TextEvents/New\n"
+                + "click Editor/MainUi/TextEvents/List/Event1/Select\nclick Editor/MainUi/TextEvents/Edit/Test\nshow Editor/TestPlay\n"
+                + "click Editor/TestPlay/BackToEditor\n" + Save + "quit\n");
+            Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
+            Assert.Contains("TestPlay/BackToEditor: Button", output);
+            Assert.Equal(8, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
+        }
+    }
+
+    [Fact]
+    public void NewItemIsNamedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
+                + "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\nclick Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
+                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("<Name>ItemSword</Name>", Part(run, "Items", "ItemDatabase.xml"));
+        }
+    }
+
+    [Fact]
+    public void TaskIsAddedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Tasks") + "type Editor/Header/Tabs Tasks\nclick Editor/MainUi/Tasks/List/AddTask/Add\n"
+                + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(1, Count(Part(run, "Tasks", "TaskList.xml"), "TodoElement"));
+        }
+    }
+
+    [Fact]
+    public void BastionAttackIsAddedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Bastion") + "type Editor/Header/Tabs Bastion\nclick Editor/MainUi/BastionHeader/Attacks\n"
+                + "click Editor/MainUi/Bastion/Attacks/AddAttack\nshow Editor/MainUi/Bastion/Attacks/AttackList\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("AttackList/Attack3", output);
+            Assert.Equal(3, Count(Part(run, "Bastion", "Bastion.xml"), "BastionAttack"));
+        }
+    }
+
+    [Fact]
+    public void GeneralSettingIsEditedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Settings") + "type Editor/Header/Tabs General settings\n"
+                + "type \"Editor/MainUi/GeneralSettings/Main/TimeVarsHolder/Daytime hour realtime length (s)/Input\" 20\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("<DayGameHourInSeconds>20</DayGameHourInSeconds>", Part(run, "Settings", "ModGeneralSettings.xml"));
+        }
+    }
 
     [Fact]
     public void CopyOfModDataSharesNothingWithTheOriginal()
@@ -40,6 +135,6 @@ public class EditorTests
         Assert.NotEqual(copy.ItemPropertiesData[0].Id, original.ItemPropertiesData[0].Id);
         Assert.NotEmpty(original.CharactersData);
         Assert.NotEqual(copy.InteractivesModule.PlacedSmallInteractivesData[0].Position.x, original.InteractivesModule.PlacedSmallInteractivesData[0].Position.x);
-        Assert.Equal(original.InteractivesModule.PlacedSmallInteractivesData.Select(x => x.GetType()), copy.InteractivesModule.PlacedSmallInteractivesData.Select(x => x.GetType()));
+        Assert.Equal(original.InteractivesModule.PlacedSmallInteractivesData.ConvertAll(x => x.GetType()), copy.InteractivesModule.PlacedSmallInteractivesData.ConvertAll(x => x.GetType()));
     }
 }
