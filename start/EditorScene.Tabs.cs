@@ -18,7 +18,7 @@ namespace Start
         {
             var characters = Make.Child<UiModEditorCharacter>(mainUi, "Characters");
             ui.UiModEditorCharacter = characters;
-            characters.UiTabs = new List<UiCharactersEditorTab>();
+            Transform t = characters.transform;
             var header = Make.Child<UiCharactersHeader>(mainUi, "CharactersHeader");
             characters.UiCharactersHeader = header;
             header.SelectedColor = s_Selected;
@@ -28,11 +28,76 @@ namespace Start
             header.UiEnemiesButton = Make.Button(header.transform, "Enemies", header.EnemiesClick);
             header.gameObject.SetActive(false);
 
-            var look = Make.Child<CharacterEditorLookController>(characters.transform, "Look");
+            var players = Make.Child<UiPlayerCharactersEditorTab>(t, "PlayerCharacters");
+            players.Tab = CharactersEditorTab.PlayerCharacters;
+            Transform p = players.transform;
+            players.NextButton = Make.Button(p, "Next", players.NextCharacterClick);
+            players.PreviousButton = Make.Button(p, "Previous", players.PreviousCharacterClick);
+            Make.Button(p, "New", players.CreateNewCharacterClick);
+            Make.Button(p, "Delete", players.DeleteCharacterClick);
+            Make.Button(p, "EditLook", players.OpenCharacterLookEdit);
+            players.MaleToggle = Make.Child<Toggle>(p, "Male");
+            players.FemaleToggle = Make.Child<Toggle>(p, "Female");
+            var portrait = Make.Child<UiPortraitSelector>(p, "Portrait");
+            players.UiPortraitSelector = portrait;
+            portrait.UiModEditorCharacter = characters;
+            portrait.NextButton = Make.Button(portrait.transform, "Next", portrait.NextPortraitClick);
+            portrait.PreviousButton = Make.Button(portrait.transform, "Previous", portrait.PreviousPortraitClick);
+            portrait.Portrait = Make.Child<Image>(portrait.transform, "Image");
+            MainScene.Wire(portrait, 2);
+
+            var npcs = Make.Child<UiNPCsEditorTab>(t, "NPCs");
+            npcs.Tab = CharactersEditorTab.NPCs;
+            Make.Button(npcs.transform, "New", npcs.AddNewNpcClick);
+            Make.Button(npcs.transform, "Delete", npcs.DeleteSelectedNpcClick);
+            Make.Button(npcs.transform, "EditLook", npcs.EditLookClick);
+            npcs.MaleToggle = Make.Child<Toggle>(npcs.transform, "Male");
+            npcs.FemaleToggle = Make.Child<Toggle>(npcs.transform, "Female");
+            npcs.NPCLabelsHolder = Make.Child(npcs.transform, "List").transform;
+            npcs.NPCLabelsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "NPC";
+            var enemies = Make.Child<UiEnemiesEditorTab>(t, "Enemies");
+            enemies.Tab = CharactersEditorTab.Enemies;
+            characters.UiTabs = new List<UiCharactersEditorTab> { players, npcs, enemies };
+            foreach (UiCharactersEditorTab tab in characters.UiTabs)
+            {
+                MainScene.Wire(tab, 3);
+                tab.gameObject.SetActive(false);
+            }
+
+            // The 3D look editor: a stage with the dressed model, the equipment pieces laid out beside it, and its window.
+            var look = Make.Child<CharacterEditorLookController>(t, "Look");
             main.CharactersLookController = look;
-            look.UiEdit = Make.Child<UiCharacterLookEdit>(look.transform, "LookEdit");
-            look.UiEdit.gameObject.SetActive(false);
+            Transform stage = Make.Root("CharacterLookStage").transform;
+            stage.position = new Vector3(0f, -500f, 0f);
+            look.ShowPlace = Make.Child(stage, "ShowPlace").transform;
+            look.PreviewCharTransform = Make.Child(look.ShowPlace, "Model").transform;
+            look.CharacterToBeEdited = look.PreviewCharTransform.gameObject.AddComponent<CharacterEquipment>();
+            look.CharacterToBeEdited.Animator = look.PreviewCharTransform.gameObject.AddComponent<Animator>();
+            GamePrefabsLook(look.CharacterToBeEdited);
+            look.CameraTransform = Make.Child(stage, "Camera").transform;
+            look.CameraLookPoint = Make.Child(stage, "CameraLookPoint").transform;
+            look.CameraLookPoint.localPosition = new Vector3(0f, 2f, -6f);
+            look.EqPartsTransform = Make.Child(stage, "EqParts").transform;
+            look.EqPartsTransform.localPosition = new Vector3(-10f, 0f, 5f);
+            look.EqPartsTransform2 = Make.Child(stage, "EqParts2").transform;
+            look.EqPartsTransform2.localPosition = new Vector3(10f, 0f, 5f);
+            var edit = Make.Child<UiCharacterLookEdit>(ui.transform, "LookEdit");
+            look.UiEdit = edit;
+            edit.Name = EditorPrefabs.Tmp(edit.transform, "Name");
+            edit.UiEqSelectItemHolder = Make.Child(edit.transform, "Slots").transform;
+            Make.Button(edit.transform, "Save", edit.SaveLookClick);
+            Make.Button(edit.transform, "Back", edit.BackToEditClick);
+            Make.Button(edit.transform, "RotateLeft", () => edit.RotateViaButton(false));
+            Make.Button(edit.transform, "RotateRight", () => edit.RotateViaButton(true));
+            MainScene.Wire(edit, 3);
+            edit.gameObject.SetActive(false);
             characters.gameObject.SetActive(false);
+        }
+
+        /// <summary>The body, head and rig a character wears under its equipment, as the gameplay's character prefab has them.</summary>
+        static void GamePrefabsLook(CharacterEquipment look)
+        {
+            typeof(GamePrefabs).GetMethod("CharacterLook", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] { look });
         }
 
         static void BuildTasks(UiEditorManager ui, Transform mainUi)

@@ -111,6 +111,24 @@ public class EditorTests
     }
 
     [Fact]
+    public void NewCharacterIsAddedAndItsLookSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("People") + "type Editor/Header/Tabs Characters\nclick Editor/MainUi/Characters/PlayerCharacters/New\n"
+                + "click Editor/MainUi/Characters/PlayerCharacters/EditLook\nclick Editor/LookEdit/Save\n"
+                + "show Editor/MainUi/Characters/PlayerCharacters/CharacterNameText\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("\"new name (ID: 0)\"", output);
+            string characters = Part(run, "People", "CharactersDB.xml");
+            Assert.Equal(CharacterCount + 1, Count(characters, "CharacterBaseData"));
+            Assert.Contains("<Name>new name</Name>", characters);
+        }
+    }
+
+    static int CharacterCount { get { return Count(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "BaseGame", "CharactersDB.xml")), "CharacterBaseData"); } }
+
+    [Fact]
     public void GeneralSettingIsEditedAndSaved()
     {
         using (var run = new StartRun())
