@@ -140,6 +140,7 @@ namespace Start
         internal static TMP_InputField TmpInput(Transform parent, string name)
         {
             var f = Make.Child<TMP_InputField>(parent, name);
+            f.targetGraphic = f.gameObject.AddComponent<Image>();
             return f;
         }
 
@@ -178,6 +179,7 @@ namespace Start
                     i.Button = Make.Button(go.transform, "Button", null);
                     i.Icon = Make.Child<Image>(i.Button.transform, "Icon");
                     i.NameText = Tmp(i.Button.transform, "Name");
+                    go.AddComponent<NamedByLabel>().Label = i.NameText;
                 });
             }
         }
@@ -191,6 +193,7 @@ namespace Start
                     var h = go.AddComponent<UiEditorObjectPaletteHeader>();
                     h.LabelText = Tmp(go.transform, "Label");
                     CallButton(go.transform, "HideOrShow", h, "HideOrShowLabelClick");
+                    go.AddComponent<NamedByLabel>().Label = h.LabelText;
                 });
             }
         }
@@ -254,6 +257,7 @@ namespace Start
                     CallButton(go.transform, "HideOrShow", l, "HideOrShowLabelClick");
                     l.UiHierarchyLabelItemPrefab = HierarchyLabelItem;
                     l.UiPileHierarchyLabelItemPrefab = PileHierarchyLabelItem;
+                    go.AddComponent<NamedByLabel>().Label = l.LabelText;
                 });
             }
         }
@@ -263,6 +267,7 @@ namespace Start
             i.Background = i.gameObject.AddComponent<Image>();
             i.Name = Tmp(i.transform, "Name");
             i.Button = CallButton(i.transform, "Select", i, "SelectSpeakerClick");
+            i.gameObject.AddComponent<NamedByLabel>().Label = i.Name;
         }
 
         public static UiHierarchyLabelItem HierarchyLabelItem

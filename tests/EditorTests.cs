@@ -59,6 +59,23 @@ public class EditorTests
     }
 
     [Fact]
+    public void PlacedBuildingIsMovedAndAnotherDeleted()
+    {
+        using (var run = new StartRun())
+        {
+            const string buildings = "Editor/Properties/Labels/Buildings/Items/";
+            string output = run.Run(NewScenario("Scene") + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
+                + "type Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/XPos 5\n"
+                + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.DoesNotContain("[13] Rubble", output.Substring(output.IndexOf("> show")));
+            string placed = Part(run, "Scene", "Interactives.xml");
+            Assert.DoesNotContain("<Id>13</Id>", placed);
+            Assert.Contains("<Id>1</Id>\n      <Position>\n        <x>5</x>", placed.Replace("\r", ""));
+        }
+    }
+
+    [Fact]
     public void TextEventIsAddedAndTestPlayedInPlace()
     {
         using (var run = new StartRun())
