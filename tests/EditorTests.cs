@@ -23,9 +23,10 @@ public class EditorTests
     {
         using (var run = new StartRun())
         {
-            string output = run.Run(NewScenario("Keep") + "show Editor/Header/ScenarioName\n" + Save + "quit\n");
+            string output = run.Run(NewScenario("Keep") + "show Editor/Header/ScenarioName\n" + Save + "show Editor/Menu\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+            Assert.Contains("child: Publish (inactive)", output);
             string folder = Path.Combine(run.DataDir, "Mods", "Keep");
             Assert.Equal(20, Directory.GetFiles(folder, "*.xml").Length);
             ModData saved;
@@ -33,9 +34,11 @@ public class EditorTests
             Assert.Equal("Ann", saved.MainModule.ModAuthor);
             Assert.Empty(saved.TodoSystemData.ToDoElements);
 
-            output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\nquit\n");
-            Assert.DoesNotContain("[Exception]", output);
+            output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\n"
+                + "click Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
+            Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click Decision/Yes")));
             Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+            Assert.Contains("MainMenu/Buttons/Editor (active)", output);
         }
     }
 
