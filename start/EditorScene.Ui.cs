@@ -1,5 +1,14 @@
-// The scenario editor's canvas: the header (scenario name, tab list, menu button), the scene editing
-// panels, the map, and the editor menu with its Save As and Publish windows.
+// The scenario editor's canvas (Canvas, tagged MainCanvas; UiEditorManager on Canvas/Editor):
+//   Editor/Header/ScenarioName, Tabs (the tab list: Scene, Characters, Items and crafting, Text events,
+//                 Tasks, Bastion, General settings), Menu, SceneEditMode
+//   Editor/PaletteNavigation/Enemies, Characters, TextEvents, Piles, CastleObjects, ScavengeObjects
+//   Editor/Palette/Objects/<group>, <object>/Button   the objects to place; Delete, AddWaypoints, AddSearchPoints, BakeNavmesh
+//   Editor/Properties/Labels/<group>/Items/<object>/Select   the placed objects; ObjectProperties: the selected one's
+//                 position, rotation and scale fields (XPos ...), Delete, Center, Copy ...
+//   Editor/ViewOptions, SceneOptions, MapButton, Map
+//   Editor/Menu/Save, SaveAs, Test, Publish (hidden while the platform is signed out), Exit, Quit, Back
+//   Editor/SaveAs/Name, Save, Close        Editor/Publish/...
+//   the tabs' windows under Editor/MainUi (EditorScene.TextEvents.cs, .Economy.cs, .Tabs.cs)
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -26,7 +35,7 @@ namespace Start
             Transform t = editor.transform;
 
             BuildHeader(ui, t);
-            BuildSceneEditing(ui, t);
+            BuildSceneEditing(ui, t, main.transform.parent.GetComponentInChildren<LayerEditorController>());
             ui.UiTagInputFieldDisplayPrefab = EditorPrefabs.TagInputFieldDisplay;
             ui.UiTagInputFieldBuildingDisplayPrefab = EditorPrefabs.TagInputFieldBuildingDisplay;
             ui.UiObjectButtonPrefab = EditorPrefabs.ObjectEditorButton;
@@ -83,7 +92,7 @@ namespace Start
     public static partial class EditorScene
     {
         /// <summary>The scene editing panels: the object palette and its navigation, the properties panel, the view options, the map and the layer buttons.</summary>
-        static void BuildSceneEditing(UiEditorManager ui, Transform t)
+        static void BuildSceneEditing(UiEditorManager ui, Transform t, LayerEditorController layer)
         {
             ui.GameViewButtonsHolder = Make.Child(t, "GameViewButtons").transform;
             ui.WaypointLinesHolder = Make.Child(t, "WaypointLines").transform;

@@ -115,11 +115,7 @@ namespace Start
 
             var layers = Make.Child<LayerEditorController>(t, "LayerEditorController");
             layers.SelectedLayer = 1;
-            layer = layers;
             return main;
         }
-
-        /// <summary>The layer controller; its layer select widget lives on the canvas.</summary>
-        static LayerEditorController layer;
     }
 }
