@@ -5,7 +5,6 @@
 //   Canvas/TextEvent                      the intro story's window (UiTextEventsManager, UiSketchTransition)
 //   Canvas/TextEvent/Window/Text          the narration: one Paragraph1, Paragraph2 ... a paragraph
 //   Canvas/TextEvent/Window/Options       the player's choices: Option1, Option2 ...
-using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Video;
@@ -17,7 +16,7 @@ namespace Start
     public static class IntroScene
     {
         /// <summary>Length of the trailer, in seconds of game time.</summary>
-        public const double TrailerSeconds = 10.0;
+        public const double TrailerSeconds = 30.0;
 
         public static void Build()
         {

@@ -7,9 +7,94 @@ namespace Start
 {
     public static partial class MainScene
     {
+        /// <summary>
+        /// Names the button panels that the game puts over the world's objects after the object each one follows
+        /// ("BuildingWell", "Pile9", "BastionBox"), so that a typed line can point at one; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterFollowed : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (Transform child in transform)
+                {
+                    UiStickToObject stick = child.GetComponent<UiStickToObject>() ?? child.GetComponentInChildren<UiStickToObject>();
+                    if (stick == null || stick.ObjectToFollow == null) continue;
+                    Building building = stick.ObjectToFollow.GetComponentInParent<Building>();
+                    InteractiveObjectBase target = stick.ObjectToFollow.GetComponentInParent<InteractiveObjectBase>();
+                    string name = building != null ? building.BuildingBaseData?.Name ?? building.name
+                        : (target != null ? target.name : stick.ObjectToFollow.name).Replace("(Clone)", "");
+                    if (child.name != name) child.name = name;
+                }
+            }
+        }
+
         static T Panel<T>(Transform parent) where T : Component
         {
             return Place(Make.Child<T>(parent, typeof(T).Name));
+        }
+
+        static TooltipDictionary Tooltip<T>(TooltipModel model) where T : TooltipBehaviourBase
+        {
+            return new TooltipDictionary { TooltipModel = model, TooltipPrefab = UiPrefab<T>(model + "Tooltip") };
+        }
+
+        /// <summary>
+        /// Names the character cards (portraits) after their character's name as the player reads it ("Mira"), so that a
+        /// typed line can point at one; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterCharacter : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (Transform child in transform)
+                {
+                    UiCharacterCard card = child.GetComponent<UiCharacterCard>();
+                    if (card == null || card.Character == null) continue;
+                    string name = LanguageManager.Translate(card.Character.NameTag);
+                    if (child.name != name) child.name = name;
+                }
+            }
+        }
+
+        /// <summary>A fade to black and back, with the time to wait in black.</summary>
+        static FadeParams Fade(bool giveControlBack)
+        {
+            var fade = (FadeParams)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(FadeParams));
+            fade.FadeIn = true;
+            fade.FadeOut = true;
+            fade.GiveControlToPlayerAtEnd = giveControlBack;
+            fade.FadeInTransitionTime = 0.5f;
+            fade.FadeOutTransitionTime = 0.5f;
+            fade.BeforeFadeOutTime = 0.5f;
+            return fade;
+        }
+
+        /// <summary>What some windows hold beyond single references: the workstation's two rows of buildings; the
+        /// tutorial's buttons turn its pages.</summary>
+        static void WindowContents()
+        {
+            UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
+            tutorial.ContinueButton.onClick.AddListener(tutorial.NextStep);
+            tutorial.BackButton.onClick.AddListener(tutorial.PreviousStep);
+            UiWindowWorkstation workstation = Object.FindObjectOfType<UiWindowWorkstation>();
+            workstation.RowsHolder = new[] { Make.Child(workstation.transform, "Row1").transform, Make.Child(workstation.transform, "Row2").transform };
+        }
+
+        /// <summary>
+        /// The windows start closed: opening one shows it (UiBaseObject.ChangeActivity; the trade window's Init). The
+        /// tutorial, options, economy summary and load windows show an inner panel instead, and the map listens for its key
+        /// while closed, so these stay active with their panels hidden.
+        /// </summary>
+        static void HideWindows()
+        {
+            foreach (UiBaseWindow window in UiManager.Instance.GetComponentsInChildren<UiBaseWindow>(true))
+            {
+                if (window is UiMap) continue;
+                string inner = window is UiTutorial ? "Panel" : window is UiOptions ? "Holder" : window is UiWindowEconomySummary || window is UiLoadGameWindow ? "Window" : null;
+                if (inner == null) window.gameObject.SetActive(false);
+                else ((GameObject)window.GetType().GetField(inner).GetValue(window)).SetActive(false);
+            }
+            Object.FindObjectOfType<UiWindowTrade>().gameObject.SetActive(false);
         }
 
         static void Ui()
@@ -18,6 +103,7 @@ namespace Start
             Transform root = canvas.transform;
             UiManager ui = Place(canvas.gameObject.AddComponent<UiManager>());
             ui.Canvas = canvas;
+            ui.ObjectButtonsHolder = Make.Child(root, "ObjectButtonsHolder", typeof(RectTransform), typeof(NamedAfterFollowed));
             Make.EventSystem();
             Panel<_UiWindowsManager>(root);
             Panel<UiWeather>(root);
@@ -25,10 +111,28 @@ namespace Start
             Panel<UiWindowBastion>(root);
             Panel<UiNotificationsManager>(root).NotificationsDB = Resources.Load<NotificationsDatabase>("NotificationsDatabase");
             Panel<UiSpeechBubbleManager>(root);
-            Panel<UiTextEventsManager>(root);
+            Place(IntroScene.TextEventWindow(root));
             Panel<UiSaveGameMarker>(root);
-            Panel<TooltipManager>(root);
-            Panel<FadeController>(root);
+            TooltipManager tooltips = Panel<TooltipManager>(root);
+            tooltips.Canvas = canvas;
+            tooltips.TooltipsPrefabs = new[]
+            {
+                Tooltip<LabelTooltipBehaviour>(TooltipModel.Label),
+                Tooltip<LabelWithHeaderTooltipBehaviour>(TooltipModel.LabelWithHeader),
+                Tooltip<StatusIconTooltipBehaviour>(TooltipModel.StatusIcon),
+                Tooltip<NotificationTooltipBehaviour>(TooltipModel.Notification),
+                Tooltip<DistrictTooltipBehaviour>(TooltipModel.District),
+                Tooltip<CharacterProfessionTooltipBehaviour>(TooltipModel.CharacterNameProfessionPerks),
+                Tooltip<CharacterPerksInfoTooltipBehaviour>(TooltipModel.CharacterPerkInfo),
+            };
+            FadeController fade = Panel<FadeController>(root);
+            fade.DeadCharacterOnScavenge = Fade(true);
+            fade.StayInCastleFade = Fade(true);
+            fade.StartNightChoices = Fade(false);
+            fade.ScavengeEnd = Fade(true);
+            fade.EndGame = Fade(false);
+            fade.SkipTimeFade = Fade(true);
+            fade.SkipTimeFade.TimeSkip = true;
             Panel<UiOptions>(root);
             Panel<UiLoadGameWindow>(root);
         }

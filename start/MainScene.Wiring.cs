@@ -16,6 +16,9 @@ namespace Start
     {
         static readonly Dictionary<Type, Component> s_Placed = new Dictionary<Type, Component>();
 
+        /// <summary>The prefabs made for references (one asset for each type and field name, as in the asset folders).</summary>
+        static readonly Dictionary<string, GameObject> s_Prefabs = new Dictionary<string, GameObject>();
+
         /// <summary>Fields the game instantiates although their names do not say "Prefab".</summary>
         static readonly HashSet<string> s_PrefabFields = new HashSet<string>
         {
@@ -27,8 +30,20 @@ namespace Start
         static readonly HashSet<string> s_WorldTypes = new HashSet<string>
         {
             "Character", "InteractiveObjectBase", "Building", "TemplateObject", "RottingCorpse", "EnemyPatrolFight", "EnemySearchpoint",
-            "EnemyWaypoint", "BastionArrowProjectile", "TrebuchetProjectile", "AiSpeech", "CharacterSpeech", "SpeechCanBeSpoken",
+            "EnemyWaypoint", "BastionArrowProjectile", "TrebuchetProjectile", "AiSpeech", "CharacterSpeech",
         };
+
+        /// <summary>A UI prefab holding <typeparamref name="T"/>, its references wired as the editor's prefab has them.</summary>
+        public static T UiPrefab<T>(string name) where T : Component
+        {
+            GameObject p = MakePrefabObject(name, true, go =>
+            {
+                T c = go.AddComponent<T>();
+                Dress(c);
+                Wire(c, 5, new List<Type> { typeof(T) }, true, go.transform);
+            });
+            return p.GetComponent<T>();
+        }
 
         static bool IsWorldType(Type type)
         {
@@ -37,8 +52,11 @@ namespace Start
             return false;
         }
 
-        /// <summary>References left empty in the editor: an inventory's button belongs to the UI that shows it, not to the inventory.</summary>
-        static readonly HashSet<string> s_UnsetFields = new HashSet<string> { "Inventory.InventoryButton" };
+        /// <summary>
+        /// Fields the editor leaves as the scripts make them: an inventory's button belongs to the UI that shows it; the
+        /// fog-of-war grid is built by its manager (which runs in the editor too) with its sixteen viewer slots.
+        /// </summary>
+        static readonly HashSet<string> s_UnsetFields = new HashSet<string> { "Inventory.InventoryButton", "FowManager.MainGrid" };
 
         /// <summary>Marks <paramref name="c"/> as the scene's one object of its type: references of that type elsewhere point at it.</summary>
         public static T Place<T>(T c) where T : Component
@@ -74,7 +92,7 @@ namespace Start
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true))) continue;
                     if (f.IsDefined(typeof(HideInInspector), true) || s_UnsetFields.Contains(t.Name + "." + f.Name)) continue;
                     if (f.GetValue(c) as UnityEngine.Object != null) continue;
                     object value = Referenced(c, f, depth, chain, inPrefab, linkRoot);
@@ -86,7 +104,7 @@ namespace Start
         static object Referenced(Component owner, FieldInfo f, int depth, List<Type> chain, bool inPrefab, Transform linkRoot)
         {
             Type type = f.FieldType;
-            bool prefab = !inPrefab && IsPrefabField(f);
+            bool prefab = IsPrefabField(f);
             if (type == typeof(GameObject))
                 return prefab ? MakePrefabObject(f.Name, owner.transform is RectTransform, null) : Make.Child(owner.transform, f.Name);
             if (type == typeof(Transform))
@@ -113,17 +131,24 @@ namespace Start
             var next = new List<Type>(chain) { type };
             if (prefab)
             {
-                GameObject p = MakePrefabObject(f.Name, owner.transform is RectTransform || IsUiType(type), go =>
+                string key = type.FullName + "/" + f.Name;
+                GameObject p;
+                if (!s_Prefabs.TryGetValue(key, out p) || p == null)
                 {
-                    Component pc = go.GetComponent(type) ?? go.AddComponent(type);
-                    Dress(pc);
-                    Wire(pc, depth - 1, next, true, go.transform);
-                });
+                    p = MakePrefabObject(f.Name, owner.transform is RectTransform || IsUiType(type), go =>
+                    {
+                        Component pc = go.GetComponent(type) ?? go.AddComponent(type);
+                        Dress(pc);
+                        Wire(pc, depth - 1, next, true, go.transform);
+                    });
+                    s_Prefabs[key] = p;
+                }
                 return p.GetComponent(type);
             }
             GameObject child = IsUiType(type) ? Make.Child(owner.transform, f.Name, typeof(RectTransform)) : Make.Child(owner.transform, f.Name);
             Component added = child.GetComponent(type) ?? child.AddComponent(type);
             Dress(added);
+            Listen(owner, f.Name, added as UnityEngine.UI.Button);
             Wire(added, depth - 1, next, inPrefab, linkRoot);
             return added;
         }
@@ -136,6 +161,23 @@ namespace Start
                 selectable.targetGraphic = c.GetComponent<UnityEngine.UI.Image>() ?? c.gameObject.AddComponent<UnityEngine.UI.Image>();
             var image = c.GetComponent<UnityEngine.UI.Image>();
             if (image != null && image.sprite == null) image.sprite = Resources.Load<Sprite>(c.gameObject.name);
+        }
+
+        /// <summary>
+        /// The click of a button field "XButton" calls the owner's method "XClick" or "XButtonClick" (public, no
+        /// arguments), as the persistent listener the editor stores with the button.
+        /// </summary>
+        static void Listen(Component owner, string field, UnityEngine.UI.Button button)
+        {
+            if (button == null || !field.EndsWith("Button")) return;
+            string stem = field.Substring(0, field.Length - "Button".Length);
+            foreach (string name in new[] { stem + "Click", field + "Click", stem + "Clicked", field + "Clicked" })
+            {
+                MethodInfo m = owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
+                if (m == null) continue;
+                button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), owner, m));
+                return;
+            }
         }
 
         static bool IsUiType(Type type)
