@@ -10,7 +10,7 @@ public class IntroTests
 {
     const string NewGame = "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\n";
 
-    [Fact(Skip = "the intro's last narrations (TextEventIntro nodes 4 and 5) need a closing button node in BaseGame/TextEvents.xml")]
+    [Fact]
     public void NewGamePlaysTheTrailerThenTheStoryAndTheChoiceShapesTheGame()
     {
         using (var run = new StartRun())
