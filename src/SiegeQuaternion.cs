@@ -2,25 +2,15 @@ using System;
 
 /// <summary>
 /// Rotation as the XML data and the save rows keep it: the four quaternion components x, y, z, w.
-/// ExtensionMethods converts it to and from Quaternion.
+/// A value, like SiegeVector3. ExtensionMethods converts it to and from Quaternion.
 /// </summary>
 [Serializable]
-public class SiegeQuaternion
+public struct SiegeQuaternion
 {
     public float x;
     public float y;
     public float z;
-    /// <summary>
-    /// A new SiegeQuaternion starts as the identity rotation (w = 1), not as all zeros.
-    /// </summary>
-    public float w = 1f;
-
-    /// <summary>
-    /// Needed by XmlSerializer.
-    /// </summary>
-    public SiegeQuaternion()
-    {
-    }
+    public float w;
 
     public SiegeQuaternion(float x, float y, float z, float w)
     {

@@ -1,23 +1,16 @@
 using System;
 
 /// <summary>
-/// Position or scale as the XML data and the save rows keep it: three plain floats. A class, so
-/// copies share it unless a new one is built from the components. ExtensionMethods converts it to
-/// and from Vector3.
+/// Position or scale as the XML data and the save rows keep it: three plain floats. A value, so a
+/// data object that was never given one holds the zero vector. ExtensionMethods converts it to and
+/// from Vector3.
 /// </summary>
 [Serializable]
-public class SiegeVector3
+public struct SiegeVector3
 {
     public float x;
     public float y;
     public float z;
-
-    /// <summary>
-    /// Needed by XmlSerializer; the components start at zero.
-    /// </summary>
-    public SiegeVector3()
-    {
-    }
 
     public SiegeVector3(float x, float y, float z)
     {
