@@ -1,5 +1,10 @@
-// Prefabs loaded from Resources by path: the scenario editor's prefabs.
+// Prefabs of the scenario editor: those loaded from Resources by path (Register), and the prefabs its
+// inspector fields point at (the properties below, built afresh for each editor scene).
+using System;
+using System.Collections.Generic;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -7,6 +12,537 @@ namespace Start
     {
         public static void Register()
         {
+            // The spot a character stands at to work on an object, added to objects that have fewer than four.
+            EngineHost.RegisterPrefab("PalettePrefabs/WorkPoint", () => new GameObject("WorkPoint"));
+        }
+
+        static readonly Dictionary<string, GameObject> s_Built = new Dictionary<string, GameObject>();
+
+        /// <summary>Forgets the prefabs of the last editor scene (called as the scene is built).</summary>
+        internal static void Clear() { s_Built.Clear(); }
+
+        /// <summary>The prefab of that name, built once a scene.</summary>
+        static T Get<T>(string name, Action<GameObject> build) where T : Component
+        {
+            GameObject go;
+            if (!s_Built.TryGetValue(name, out go) || go == null)
+            {
+                go = Make.UiPrefab(name, build);
+                s_Built[name] = go;
+            }
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>A prefab that is not a UI object (a world object).</summary>
+        static T GetWorld<T>(string name, Action<GameObject> build) where T : Component
+        {
+            GameObject go;
+            if (!s_Built.TryGetValue(name, out go) || go == null)
+            {
+                go = Make.Prefab(name, build);
+                s_Built[name] = go;
+            }
+            return go.GetComponent<T>();
+        }
+
+        /// <summary>A text child (TextMeshPro, as the editor's windows use).</summary>
+        internal static TextMeshProUGUI Tmp(Transform parent, string name, string text = "")
+        {
+            var t = Make.Child<TextMeshProUGUI>(parent, name);
+            t.text = text;
+            return t;
+        }
+
+        /// <summary>A button inside a prefab whose click calls <paramref name="method"/> on <paramref name="target"/> (kept by Instantiate, as a persistent listener is).</summary>
+        internal static Button CallButton(Transform parent, string name, Component target, string method, string argument = null)
+        {
+            Button b = Make.Button(parent, name, null);
+            PersistentCall.Add(b, "onClick", target, method, argument);
+            return b;
+        }
+
+        // ---- the prefabs the inspector fields point at ----
+
+        public static UiPileEditorButton PileEditorButton
+        {
+            get
+            {
+                return Get<UiPileEditorButton>("UiPileEditorButton", go =>
+                {
+                    var b = go.AddComponent<UiPileEditorButton>();
+                    FillInteractionButton(b);
+                    b.DefaultColor = Color.white;
+                    b.NotActiveOnStartColor = new Color(0.5f, 0.5f, 0.5f);
+                    b.PreviewOffset = (RectTransform)Make.Child(go.transform, "PreviewOffset").transform;
+                    b.UiItemsPreview = Make.Child<UiItemsPreview>(b.PreviewOffset, "ItemsPreview");
+                    b.UiItemsPreview.ItemsHolder = Make.Child(b.UiItemsPreview.transform, "Items").transform;
+                });
+            }
+        }
+
+        public static UiObjectEditorButton ObjectEditorButton
+        {
+            get
+            {
+                return Get<UiObjectEditorButton>("UiObjectEditorButton", go =>
+                {
+                    var b = go.AddComponent<UiObjectEditorButton>();
+                    FillInteractionButton(b);
+                    b.DefaultColor = Color.white;
+                    b.NotActiveOnStartColor = new Color(0.5f, 0.5f, 0.5f);
+                });
+            }
+        }
+
+        /// <summary>The parts of an interaction button its code reads: background, icon, the button, the progress image and the glow holder.</summary>
+        internal static void FillInteractionButton(UiInteractionButton b)
+        {
+            Transform t = b.transform;
+            b.BackgroundImage = Make.Child<Image>(t, "Background");
+            b.InteractionPanelBackground = b.BackgroundImage.gameObject;
+            b.Button = Make.Button(t, "Button", null);
+            b.IconImage = b.Button.GetComponent<Image>();
+            b.ProgressAnimationImage = Make.Child<Image>(t, "Progress");
+            b.ProgressAnimationImage.gameObject.SetActive(false);
+            b.ButtonGlowHolder = Make.Child(t, "Glow").transform;
+        }
+
+        public static UiItemEditContextMenu ItemEditContextMenu
+        {
+            get
+            {
+                return Get<UiItemEditContextMenu>("UiItemEditContextMenu", go =>
+                {
+                    var m = go.AddComponent<UiItemEditContextMenu>();
+                    CallButton(go.transform, "EditQuantity", m, "EditQuantityClick");
+                    CallButton(go.transform, "Properties", m, "PropertiesClick");
+                });
+            }
+        }
+
+        public static UiLine Line
+        {
+            get
+            {
+                return Get<UiLine>("UiLine", go =>
+                {
+                    go.AddComponent<Image>();
+                    go.AddComponent<UiLine>().LineImage = go.GetComponent<Image>();
+                });
+            }
+        }
+
+        public static UiPath Path
+        {
+            get { return Get<UiPath>("UiPath", go => go.AddComponent<UiPath>()); }
+        }
+        /// <summary>A TextMeshPro input field with its text area (the kind the editor's windows use).</summary>
+        internal static TMP_InputField TmpInput(Transform parent, string name)
+        {
+            var f = Make.Child<TMP_InputField>(parent, name);
+            f.targetGraphic = f.gameObject.AddComponent<Image>();
+            return f;
+        }
+
+        /// <summary>An input field inside a prefab whose end of editing calls <paramref name="method"/>(text) on <paramref name="target"/>.</summary>
+        internal static TMP_InputField CallInput(Transform parent, string name, Component target, string method)
+        {
+            TMP_InputField f = TmpInput(parent, name);
+            PersistentCall.Add(f, "onEndEdit", target, method);
+            return f;
+        }
+
+        public static UiEditorOptionsToggle OptionsToggle
+        {
+            get
+            {
+                return Get<UiEditorOptionsToggle>("UiEditorOptionsToggle", go =>
+                {
+                    var t = go.AddComponent<UiEditorOptionsToggle>();
+                    t.Button = CallButton(go.transform, "Button", t, "ToggleClick");
+                    t.CheckMark = Make.Child(t.Button.transform, "CheckMark", typeof(Image));
+                    t.ToolTipHolder = Make.Child(go.transform, "Tooltip");
+                    t.ToolTipHolder.SetActive(false);
+                    t.TooltipText = Make.Label(t.ToolTipHolder.transform, "Text", "");
+                    t.ToggleName = Make.Label(go.transform, "Name", "");
+                });
+            }
+        }
+
+        public static UiEditorObjectPaletteItem PaletteItem
+        {
+            get
+            {
+                return Get<UiEditorObjectPaletteItem>("UiEditorObjectPaletteItem", go =>
+                {
+                    var i = go.AddComponent<UiEditorObjectPaletteItem>();
+                    i.Button = Make.Button(go.transform, "Button", null);
+                    i.Icon = Make.Child<Image>(i.Button.transform, "Icon");
+                    i.NameText = Tmp(i.Button.transform, "Name");
+                    go.AddComponent<NamedByLabel>().Label = i.NameText;
+                });
+            }
+        }
+
+        public static UiEditorObjectPaletteHeader PaletteHeader
+        {
+            get
+            {
+                return Get<UiEditorObjectPaletteHeader>("UiEditorObjectPaletteHeader", go =>
+                {
+                    var h = go.AddComponent<UiEditorObjectPaletteHeader>();
+                    h.LabelText = Tmp(go.transform, "Label");
+                    CallButton(go.transform, "HideOrShow", h, "HideOrShowLabelClick");
+                    go.AddComponent<NamedByLabel>().Label = h.LabelText;
+                });
+            }
+        }
+
+        public static UiObjectLayerButton ObjectLayerButton
+        {
+            get
+            {
+                return Get<UiObjectLayerButton>("UiObjectLayerButton", go =>
+                {
+                    var b = go.AddComponent<UiObjectLayerButton>();
+                    b.Button = CallButton(go.transform, "Button", b, "OnClick");
+                    b.ButtonText = Tmp(b.Button.transform, "Text");
+                });
+            }
+        }
+
+        public static GameObject ScreenBlock
+        {
+            get { return Get<RectTransform>("UiEditorBlock", go => go.AddComponent<Image>()).gameObject; }
+        }
+
+        public static UiBaseEditorObjectsOptions BaseObjectsOptions
+        {
+            get
+            {
+                return Get<UiBaseEditorObjectsOptions>("UiBaseEditorObjectsOptions", go =>
+                {
+                    var o = go.AddComponent<UiBaseEditorObjectsOptions>();
+                    o.OkColor = Color.white;
+                    o.ErrorColor = Color.red;
+                    string[] fields = { "UpdateXPos", "UpdateYPos", "UpdateZPos", "UpdateXRot", "UpdateYRot", "UpdateZRot", "UpdateXScale", "UpdateYScale", "UpdateZScale" };
+                    o.InputFields = new TMP_InputField[fields.Length];
+                    for (int i = 0; i < fields.Length; i++) o.InputFields[i] = CallInput(go.transform, fields[i].Substring("Update".Length), o, fields[i]);
+                    o.SpawnerButton = CallButton(go.transform, "MakeTemplate", o, "MakeTemplateClick").gameObject;
+                    CallButton(go.transform, "Delete", o, "DeleteClick");
+                    CallButton(go.transform, "Center", o, "CenterClick");
+                    CallButton(go.transform, "MapMark", o, "MapMarkClick");
+                    CallButton(go.transform, "Copy", o, "CopyClick");
+                    CallButton(go.transform, "NodeTrigger", o, "NodeTriggerClick");
+                    CallButton(go.transform, "HideObject", o, "HideObjectClick");
+                    CallButton(go.transform, "HideButton", o, "HideButtonClick");
+                    o.LayersHolder = Make.Child(go.transform, "Layers");
+                    o.LayersText = Tmp(o.LayersHolder.transform, "Text", "Layers");
+                    o.UiObjectLayerButtonsHolder = (RectTransform)Make.Child(o.LayersHolder.transform, "Buttons").transform;
+                    o.UiObjectLayerButtonPrefab = ObjectLayerButton;
+                });
+            }
+        }
+
+        public static UiHierarchyLabel HierarchyLabel
+        {
+            get
+            {
+                return Get<UiHierarchyLabel>("UiHierarchyLabel", go =>
+                {
+                    var l = go.AddComponent<UiHierarchyLabel>();
+                    l.LabelText = Tmp(go.transform, "Label");
+                    l.InputsHolder = Make.Child(go.transform, "Items").transform;
+                    l.GridLayoutGroupInputsHolder = l.InputsHolder.gameObject.AddComponent<GridLayoutGroup>();
+                    CallButton(go.transform, "HideOrShow", l, "HideOrShowLabelClick");
+                    l.UiHierarchyLabelItemPrefab = HierarchyLabelItem;
+                    l.UiPileHierarchyLabelItemPrefab = PileHierarchyLabelItem;
+                    go.AddComponent<NamedByLabel>().Label = l.LabelText;
+                });
+            }
+        }
+
+        static void FillLabelItem(UiHierarchyLabelItem i)
+        {
+            i.Background = i.gameObject.AddComponent<Image>();
+            i.Name = Tmp(i.transform, "Name");
+            i.Button = CallButton(i.transform, "Select", i, "SelectSpeakerClick");
+            i.gameObject.AddComponent<NamedByLabel>().Label = i.Name;
+        }
+
+        public static UiHierarchyLabelItem HierarchyLabelItem
+        {
+            get { return Get<UiHierarchyLabelItem>("UiHierarchyLabelItem", go => FillLabelItem(go.AddComponent<UiHierarchyLabelItem>())); }
+        }
+
+        public static UiPileHierarchyLabelItem PileHierarchyLabelItem
+        {
+            get
+            {
+                return Get<UiPileHierarchyLabelItem>("UiPileHierarchyLabelItem", go =>
+                {
+                    var i = go.AddComponent<UiPileHierarchyLabelItem>();
+                    FillLabelItem(i);
+                    i.MiniaturesHolder = Make.Child(go.transform, "Miniatures").transform;
+                });
+            }
+        }
+        public static UiRootNodeLabelItem RootNodeLabelItem
+        {
+            get
+            {
+                return Get<UiRootNodeLabelItem>("UiRootNodeLabelItem", go =>
+                {
+                    var l = go.AddComponent<UiRootNodeLabelItem>();
+                    l.SelectedColor = Color.white;
+                    l.NotSelectedColor = new Color(0.5f, 0.5f, 0.5f);
+                    l.BorderImage = go.AddComponent<Image>();
+                    l.Button = CallButton(go.transform, "Select", l, "SelectClick");
+                    l.NameText = Tmp(l.Button.transform, "Name");
+                    CallButton(go.transform, "Delete", l, "DeleteClick");
+                });
+            }
+        }
+
+        /// <summary>A node card of the text event graph: its texts, marks, frame and the input and output insets a link is drawn between.</summary>
+        public static T Node<T>(string name) where T : UiNodeItemBase
+        {
+            return Get<T>(name, go =>
+            {
+                ((RectTransform)go.transform).sizeDelta = new Vector2(220f, 120f);
+                var n = go.AddComponent<T>();
+                n.BackgroundImage = go.AddComponent<Image>();
+                n.TitleText = Tmp(go.transform, "Title");
+                n.DescriptionText = Tmp(go.transform, "Description");
+                n.RequirementsMark = Make.Child(go.transform, "RequirementsMark");
+                n.ConsequencesMark = Make.Child(go.transform, "ConsequencesMark");
+                n.MusicMark = Make.Child(go.transform, "MusicMark");
+                n.SoundMark = Make.Child(go.transform, "SoundMark");
+                n.SelectedFrame = Make.Child(go.transform, "SelectedFrame", typeof(Image));
+                n.SelectedFrame.SetActive(false);
+                n.BaseInsetColor = Color.white;
+                n.HiddenConnectionsInsetColor = new Color(0.5f, 0.5f, 0.5f);
+                n.EndInsetColor = Color.red;
+                n.UiInputNodeInset = Inset(go.transform, "Input", n, NodeInsetType.Input);
+                n.UiOutputNodeInset = Inset(go.transform, "Output", n, NodeInsetType.Output);
+            });
+        }
+
+        static UiNodeInset Inset(Transform parent, string name, UiNodeItemBase node, NodeInsetType type)
+        {
+            var inset = Make.Child<UiNodeInset>(parent, name);
+            inset.InsetType = type;
+            inset.UiNode = node;
+            inset.Background = inset.gameObject.AddComponent<Image>();
+            CallButton(inset.transform, "Connect", inset, "OnClick");
+            return inset;
+        }
+
+        public static UiNodeItemContextMenu NodeContextMenu
+        {
+            get
+            {
+                return Get<UiNodeItemContextMenu>("UiNodeItemContextMenu", go =>
+                {
+                    var m = go.AddComponent<UiNodeItemContextMenu>();
+                    m.ButtonsHolder = Make.Child(go.transform, "Buttons").transform;
+                    m.UiItemContextMenuButtonPrefab = Get<UiItemContextMenuButton>("UiItemContextMenuButton", b =>
+                    {
+                        var c = b.AddComponent<UiItemContextMenuButton>();
+                        c.Button = Make.Button(b.transform, "Button", null);
+                        c.Text = Tmp(c.Button.transform, "Text");
+                    });
+                });
+            }
+        }
+        /// <summary>The palette of items (or lootpacks) the economy and bastion windows show: a tile an item, and the tile that adds a new item.</summary>
+        public static UiItemsPalette ItemsPalette
+        {
+            get
+            {
+                return Get<UiItemsPalette>("Palette", go =>
+                {
+                    var p = go.AddComponent<UiItemsPalette>();
+                    p.DefaultItemsButton = Make.Button(go.transform, "DefaultItems", null);
+                    p.LootpackItemsButton = Make.Button(go.transform, "Lootpacks", null);
+                    p.ItemsHolder = Make.Child(go.transform, "Items").transform;
+                    p.GridGroup = p.ItemsHolder.gameObject.AddComponent<GridLayoutGroup>();
+                    p.ItemsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Item";
+                    p.UiEditorItemPrefab = EditorItem("UiEditorItem", false);
+                    p.UiLootpackItemPrefab = EditorItem("UiLootpackItem", false);
+                    p.UiNewItemPrefab = EditorItem("UiNewItem", true);
+                });
+            }
+        }
+
+        /// <summary>An item tile: its icon, amounts and lootpack numbers; the new item tile has the button that adds an item.</summary>
+        static UiEditorItem EditorItem(string name, bool newItem)
+        {
+            return Get<UiEditorItem>(name, go =>
+            {
+                var i = go.AddComponent<UiEditorItem>();
+                i.Background = go.AddComponent<Image>();
+                i.Icon = Make.Child<Image>(go.transform, "Icon");
+                i.Amount = Make.Label(go.transform, "Amount", "");
+                i.RandomAmountHolder = Make.Child(go.transform, "RandomAmount");
+                i.MinAmount = Make.Label(i.RandomAmountHolder.transform, "Min", "");
+                i.MaxAmount = Make.Label(i.RandomAmountHolder.transform, "Max", "");
+                i.LootpackNumber = Make.Label(go.transform, "LootpackNumber", "");
+                i.LootpackCount = Make.Label(go.transform, "LootpackCount", "");
+                i.ItemMaterial = new Material((Shader)null) { name = "Item" };
+                i.RandomValues = new List<RandomValue>();
+                if (newItem) CallButton(go.transform, "NewItem", i, "CreateNewItemClick");
+            });
+        }
+
+        /// <summary>A task of the task list: Select, Delete, MoveUp, MoveDown, its label and day/night marks.</summary>
+        public static UiEditorSelectableElementTaskList TaskListItem
+        {
+            get
+            {
+                return Get<UiEditorSelectableElementTaskList>("UiEditorTodoElementItem", go =>
+                {
+                    var i = go.AddComponent<UiEditorSelectableElementTaskList>();
+                    i.SelectedColor = Color.white;
+                    i.NotSelectedColor = new Color(0.5f, 0.5f, 0.5f);
+                    i.Button = CallButton(go.transform, "Select", i, "SelectClick");
+                    i.LabelText = Tmp(i.Button.transform, "Label");
+                    CallButton(go.transform, "Delete", i, "DeleteClick");
+                    i.MoveUpButton = CallButton(go.transform, "MoveUp", i, "MoveUpClick");
+                    i.MoveDownButton = CallButton(go.transform, "MoveDown", i, "MoveDownClick");
+                    i.SelectionImage = Make.Child(go.transform, "Selection", typeof(Image));
+                    i.DayImage = Make.Child<Image>(go.transform, "Day");
+                    i.NightImage = Make.Child<Image>(go.transform, "Night");
+                    i.DayNightImage = Make.Child<Image>(go.transform, "DayNight");
+                });
+            }
+        }
+
+        /// <summary>A button made at run time with its text; it is named after that text.</summary>
+        public static Button NamedButton
+        {
+            get
+            {
+                return Get<Button>("Button", go =>
+                {
+                    go.AddComponent<Image>();
+                    var b = go.AddComponent<Button>();
+                    b.targetGraphic = go.GetComponent<Image>();
+                    go.AddComponent<NamedByLabel>().Label = Tmp(go.transform, "Text");
+                });
+            }
+        }
+
+        /// <summary>The field edits UiValueEditorGenerator picks from: checkbox, slider, number field, tag field.</summary>
+        public static List<UiValueEditorEdit> ValueEdits
+        {
+            get
+            {
+                return new List<UiValueEditorEdit>
+                {
+                    Get<UiCheckboxEditorEdit>("UiCheckboxEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiCheckboxEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.TextHolder = (RectTransform)e.FieldText.transform;
+                        e.InteractableColor = Color.white;
+                        e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
+                        e.CheckboxOnButton = CallButton(go.transform, "On", e, "ToggleClick");
+                        e.CheckboxOffButton = CallButton(go.transform, "Off", e, "ToggleClick");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiValueSliderEditorEdit>("UiValueSliderEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiValueSliderEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.Slider = Make.Child<Slider>(go.transform, "Slider");
+                        PersistentCall.Add(e.Slider, "onValueChanged", e, "SetValue");
+                        e.PerkValue = Tmp(go.transform, "Value");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiValueInputFieldEditorEdit>("UiValueInputFieldEditorEdit", go =>
+                    {
+                        var e = go.AddComponent<UiValueInputFieldEditorEdit>();
+                        e.FieldText = Tmp(go.transform, "Label");
+                        e.InteractableColor = Color.white;
+                        e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
+                        e.InputField = CallInput(go.transform, "Input", e, "OnEndEdit");
+                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
+                    }),
+                    Get<UiTagInputFieldDisplay>("UiTagInputFieldDisplay", go => TagField(go.AddComponent<UiTagInputFieldDisplay>())),
+                };
+            }
+        }
+
+        /// <summary>A tag field: the tag typed in (OnEdit on end of editing) and its translated text shown beside it.</summary>
+        static void TagField(UiTagInputFieldDisplay e)
+        {
+            Transform t = e.transform;
+            e.FieldText = Tmp(t, "Label");
+            e.InputField = CallInput(t, "Input", e, "OnEdit");
+            e.DisplayedText = Tmp(t, "Text");
+            e.gameObject.AddComponent<NamedByLabel>().Label = e.FieldText;
+        }
+
+        public static UiTagInputFieldDisplay TagInputFieldDisplay
+        {
+            get { return Get<UiTagInputFieldDisplay>("UiTagInputFieldDisplay", go => TagField(go.AddComponent<UiTagInputFieldDisplay>())); }
+        }
+
+        public static UiTagInputFieldBuildingDisplay TagInputFieldBuildingDisplay
+        {
+            get { return Get<UiTagInputFieldBuildingDisplay>("UiTagInputFieldBuildingDisplay", go => TagField(go.AddComponent<UiTagInputFieldBuildingDisplay>())); }
+        }
+
+        public static UiMultipleInputFieldEditorEdit MultipleInputFieldEdit
+        {
+            get
+            {
+                return Get<UiMultipleInputFieldEditorEdit>("UiMultipleInputFieldEditorEdit", go =>
+                {
+                    var e = go.AddComponent<UiMultipleInputFieldEditorEdit>();
+                    e.HeaderText = Tmp(go.transform, "Header");
+                    e.InputFieldsHolder = Make.Child(go.transform, "Inputs").transform;
+                    go.AddComponent<NamedByLabel>().Label = e.HeaderText;
+                });
+            }
+        }
+    }
+
+    /// <summary>
+    /// Names the object after its label (the field it edits), so that a typed line can point at a
+    /// generated field edit; the game never reads these names.
+    /// </summary>
+    public class NamedByLabel : MonoBehaviour
+    {
+        public TMP_Text Label;
+
+        void LateUpdate()
+        {
+            if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
+        }
+    }
+
+    /// <summary>
+    /// Names the children that hold a given component by their order (Task1, Task2 ...), leaving
+    /// other children (an Add button kept last) as they are; the game never reads these names.
+    /// </summary>
+    public class NumberedByType : MonoBehaviour
+    {
+        [NonSerialized] Type _type;
+        [NonSerialized] string _prefix;
+
+        public void Add<T>(string prefix) where T : Component
+        {
+            _type = typeof(T);
+            _prefix = prefix;
+        }
+
+        void LateUpdate()
+        {
+            int n = 0;
+            foreach (Transform child in transform)
+                if (child.GetComponent(_type) != null) child.name = _prefix + (++n);
         }
     }
 }
