@@ -134,6 +134,7 @@ public class BastionBattleSimulator : MonoBehaviour
         
         // Runs once per merged summary, and the picked description index is recorded as used.
         mergedBattleResult.ResultDescriptionIndex = StaticTagFinder.BastionManager.GetFreeBattleSummaryDescriptionAndAddToUsed(mergedBattleResult.BattleResult);
+        StaticTagFinder.BastionManager.BattleSummaryResults.Add(mergedBattleResult);
 
         return mergedBattleResult;
     }

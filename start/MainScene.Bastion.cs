@@ -2,7 +2,8 @@
 // has them. The window and the battle panel show and hide inner holders (UiHolder, BannersHolder, BarAndPointsHolder,
 // NotificationsHolder) rather than themselves, so their contents sit in those holders; the HUD button stays on the canvas.
 // The common inventory, which opens beside the bastion window, shows and hides its inner Window, and its own HUD
-// button sits beside that panel, so its root stays active.
+// button sits beside that panel, so its root stays active (its tabs stay where they are). The bastion box's slots are named
+// after their items, the common inventory's tabs after their item categories.
 using System.Linq;
 using Elvivia.Windows;
 using UnityEngine;
@@ -24,6 +25,19 @@ namespace Start
                     string name = slot.CurrentItem != null ? LanguageManager.Translate(slot.CurrentItem.Name) : "Empty";
                     if (slot.name != name) slot.name = name;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Names the common inventory's tabs after the item category each one holds ("WoodResources"), so that a typed line can
+        /// point at a tab's slots; the game never reads these names.
+        /// </summary>
+        public sealed class NamedAfterCategory : MonoBehaviour
+        {
+            void LateUpdate()
+            {
+                foreach (UiCommonInventoryTab tab in GetComponentsInChildren<UiCommonInventoryTab>(true))
+                    if (tab.name != tab.ItemCategory.ToString()) tab.name = tab.ItemCategory.ToString();
             }
         }
 
@@ -55,10 +69,9 @@ namespace Start
             battle.UiHolder.SetActive(false);
 
             UiWindowCommonInventory common = ((_UiWindowsManager)s_Placed[typeof(_UiWindowsManager)]).UiWindowCommonInventory;
-            Gather(common.Window, common.HeaderText, common.CloseButton, common.TabsHolder, common.FrameImage);
             common.Window.gameObject.SetActive(false);
             common.gameObject.SetActive(true);
-            common.TabsHolder.gameObject.AddComponent<NamedAfterItem>();
+            common.TabsHolder.gameObject.AddComponent<NamedAfterCategory>();
         }
 
         const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;

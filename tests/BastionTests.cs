@@ -30,7 +30,7 @@ public class BastionTests
         {
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + "key B\nwait 2\n" + ReadTutorials + "show UiWindowBastion/UiHolder\n"
-                + "drag SlotsHolder/Wood BastionBoxSlotsHolder/Empty\nshow UiWindowBastion/UiHolder\nclick UiWindowBastion/UiHolder/SendItemsButton\nwait 15\n"
+                + "drag WoodResources/TabRowHolder/UiTabRowPrefab(Clone)/SlotsHolder/SlotPrefab(Clone) BastionBoxSlotsHolder/Empty\nshow UiWindowBastion/UiHolder\nclick UiWindowBastion/UiHolder/SendItemsButton\nwait 15\n"
                 + "show UiWindowBastion/UiHolder\nclick UiBastionButton/Button\nwait 2\nshow UiWindowBastion/UiHolder\nshow UiGarrisonPrefab(Clone)\nshow OurPointsText\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Equal(new[] { "active", "active", "inactive", "active" }, States(output, "MainCanvas/UiWindowBastion/UiHolder"));
@@ -44,6 +44,40 @@ public class BastionTests
             Assert.Equal(new[] { "15" }, Texts(output, "UiGarrisonPrefab(Clone)/ReadyToFightCountText"));
             Assert.Equal(new[] { "Medium" }, Texts(output, "UiGarrisonPrefab(Clone)/MoraleText"));
             Assert.Equal(new[] { "93" }, Texts(output, "OurPointsText"));
+        }
+    }
+
+    /// <summary>A typed line of the developer console (the -debugConsole launch argument).</summary>
+    static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
+
+    [Fact]
+    public void OnTheFirstAttacksDayTheBattlePlaysInTicksEndsInASummaryAndJoinsTheBattleHistory()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            // The console sets the day before the attack and the clock to the minute before dawn: the next minute starts day 3.
+            string output = run.Run(Continue + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
+                + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
+                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\nwait 40\nshow UiBastionBattle/UiHolder\nwait 40\n"
+                + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
+                + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
+                + "show UiWindowDaySummary/BattlePanelHolder\nquit\n", "-debugConsole");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
+            Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
+            // Two hours before the first tick (10:00) the battle starts: both sides' points show, ours 83 against the enemy's 30.
+            string[] ours = Texts(output, "BarAndPointsHolder/OurPointsText");
+            Assert.Equal(new[] { "30", "30" }, Texts(output, "BarAndPointsHolder/EnemyPointsText"));
+            // 53 points ahead is a big victory, though the walls take some damage; an enemy at 30 (at most 50) flees, which ends
+            // the day's battle at its first tick.
+            Assert.Equal("83", ours[0]);
+            Assert.InRange(int.Parse(ours[1]), 70, 82);
+            Assert.Contains("[Bastion] Battle result: BigVictory", output);
+            Assert.Single(Regex.Matches(output, "Battle tick finished"));
+            Assert.Equal(new[] { "active", "active" }, States(output, "MainCanvas/_UiWindowsManager/UiWindowDaySummary/BattlePanelHolder"));
+            Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
+            Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
         }
     }
 }
