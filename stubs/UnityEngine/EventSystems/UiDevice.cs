@@ -173,10 +173,12 @@ namespace UnityEngine.EventSystems
             {
                 MovePointer(data, go);
                 handled = Press(data, go);
-                handled |= Release(data, go);
-                GameObject pressed = data.lastPress;
+                // judged at the press: a control that hides or disables itself when clicked was still clicked
+                GameObject pressed = data.pointerPress;
                 Selectable control = pressed != null ? pressed.GetComponent<Selectable>() : null;
-                if (control != null && !control.IsInteractable())
+                bool interactable = control == null || control.IsInteractable();
+                handled |= Release(data, go);
+                if (!interactable)
                 {
                     Debug.LogWarning("Click: '" + pressed.name + "' is not interactable");
                     handled = false;
