@@ -88,6 +88,29 @@ public class ConsoleTests
             Assert.Contains("navmesh (active)", output);
             Assert.Contains("Text2: Text \"cap: 60\"", output);
             Assert.Contains("MainCanvas/UiConsole/Panel (inactive)", output);
+
+            // Without the launch argument neither the back-quote key nor a hotkey reaches the console.
+            string plain = run.Run(Continue + "key BackQuote\nwait 1\nkey G\nshow UiConsole/Panel\nquit\n");
+            Assert.Contains("MainCanvas/UiConsole/Panel (inactive)", plain);
+            Assert.DoesNotContain("Command console", plain);
         }
+    }
+
+    [Fact]
+    public void CommandsRefuseWrongArgumentsBeforeTouchingTheGame()
+    {
+        UnityEngine.EngineHost.Reset();
+        var console = new ConsoleController();
+        Assert.Equal("Unknown command", console.ForwardCommand("teleport"));
+        Assert.Equal("Format error", console.ForwardCommand("additem"));
+        Assert.Equal("Parse error: wrong <ID> value.", console.ForwardCommand("rmitem iron"));
+        Assert.Equal("Argument error: can't change hour to <25>, because it's greater than hours in day.", console.ForwardCommand("CH_TIME hour 25"));
+        Assert.Equal("<day> value should be positive.", console.ForwardCommand("ch_time day 0"));
+        Assert.Equal("Argument error: <week> not found. Try <day|hour> instead.", console.ForwardCommand("ch_time week 1"));
+        Assert.Equal("Argument error: can't set all statistics to <101>.", console.ForwardCommand("ch_stat 101"));
+        Assert.Equal("Parse error: try <true|false> instead.", console.ForwardCommand("c_god yes"));
+        Assert.Equal("Format error", console.ForwardCommand("timescale fast"));
+        Assert.Equal("Nothing found.", console.GetAvailableCommands("zz"));
+        Assert.Equal(33, console.GetAvailableCommands("").Split(new[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries).Length);
     }
 }
