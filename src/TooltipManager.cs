@@ -262,6 +262,17 @@ public class TooltipManager : MonoBehaviour, ITooltipManager, IDisposable {
 	/// </summary>
 	public float FpsOverPlaytime { get; private set; }
 	public int Cycles { get; private set; }
+
+	/// <summary>
+	/// One sample a minute: the FPS counter's current average is added up for the summary.
+	/// </summary>
+	public void CheckFPSAnalytics() {
+		if (StaticTagFinder.FPSCounter == null) {
+			return;
+		}
+		FpsOverPlaytime += StaticTagFinder.FPSCounter.AverageFrames;
+		Cycles++;
+	}
 	
 	public void AverageFPSAnalyticsSend() {
 		if(Cycles <= 3) {
