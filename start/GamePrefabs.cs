@@ -30,6 +30,7 @@ namespace Start
                 go.AddComponent<TerrainCollider>().terrainData = data;
             }));
             RegisterEnemies();
+            RegisterBastion();
             Register("Gameplay/Enviro/Layer0", () => MainScene.Prefab("Layer0", go =>
             {
                 go.AddComponent<RenderMapTest>().MapNameToSave = "Layer0";

@@ -3,7 +3,8 @@
 // NotificationsHolder) rather than themselves, so their contents sit in those holders; the HUD button stays on the canvas.
 // The common inventory, which opens beside the bastion window, shows and hides its inner Window, and its own HUD
 // button sits beside that panel, so its root stays active (its tabs stay where they are). The bastion box's slots are named
-// after their items, the common inventory's tabs after their item categories.
+// after their items, the common inventory's tabs after their item categories. The enemy trebuchets' projectiles, the
+// decoy stones' target and the HUD button that sends the characters to cover belong to TrebuchetAttack.
 using System.Linq;
 using Elvivia.Windows;
 using UnityEngine;
@@ -67,6 +68,25 @@ namespace Start
             Gather(battle.BarCutterHolderTransform, battle.BarCutter.transform);
             Gather(battle.UiHolder.transform, battle.transform.Cast<Transform>().Where(t => t != battle.UiHolder.transform).ToArray());
             battle.UiHolder.SetActive(false);
+
+            TrebuchetAttack trebuchets = (TrebuchetAttack)s_Placed[typeof(TrebuchetAttack)];
+            trebuchets.StonePrefab = GamePrefabs.TrebuchetProjectile("StoneProjectile", ProjectileType.Stone);
+            trebuchets.CorpsePrefab = GamePrefabs.TrebuchetProjectile("CorpseProjectile", ProjectileType.Corpse);
+            trebuchets.ImportantCorpsePrefab = GamePrefabs.TrebuchetProjectile("ImportantCorpseProjectile", ProjectileType.ImportantCorpse);
+            trebuchets.ArrowProjectilePrefab = GamePrefabs.ArrowProjectile();
+            trebuchets.CorpseObjectPrefab = Resources.Load<RottingCorpse>("Gameplay/Interactives/CorpseAurochs");
+            trebuchets.ImportantCorpseObjectPrefab = Resources.Load<RottingCorpse>("Gameplay/Interactives/CorpseSingle");
+            // The decoy stones fall on the fields north of the walls.
+            GameObject decoys = Make.Root("FakeTrebuchetTarget", typeof(MeshRenderer));
+            decoys.transform.position = new Vector3(0f, 0f, 100f);
+            decoys.transform.localScale = new Vector3(80f, 1f, 30f);
+            FakeTrebuchetTarget decoy = decoys.AddComponent<FakeTrebuchetTarget>();
+            decoy.Mesh = decoys.GetComponent<MeshRenderer>();
+            trebuchets.FakeTrebuchetTargets = new System.Collections.Generic.List<FakeTrebuchetTarget> { decoy };
+            // The call to take cover sits on the HUD; it shows while stones may fall.
+            trebuchets.UiHideCharactersButton.transform.SetParent(window.transform.parent, false);
+            trebuchets.UiHideCharactersButton.onClick.AddListener(trebuchets.OrderAllCharactersToHide);
+            trebuchets.UiHideCharactersButton.gameObject.SetActive(false);
 
             UiWindowCommonInventory common = ((_UiWindowsManager)s_Placed[typeof(_UiWindowsManager)]).UiWindowCommonInventory;
             common.Window.gameObject.SetActive(false);

@@ -51,7 +51,7 @@ public class BastionTests
     static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
 
     [Fact]
-    public void OnTheFirstAttacksDayTheBattlePlaysInTicksEndsInASummaryAndJoinsTheBattleHistory()
+    public void OnTheFirstAttacksDayStonesFallTheCharactersTakeCoverTheBattlePlaysInTicksEndsInASummaryAndJoinsTheHistory()
     {
         using (var run = new StartRun())
         {
@@ -59,20 +59,26 @@ public class BastionTests
             // The console sets the day before the attack and the clock to the minute before dawn: the next minute starts day 3.
             string output = run.Run(Continue + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
                 + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
-                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\nwait 40\nshow UiBastionBattle/UiHolder\nwait 40\n"
+                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\nclick MainCanvas/UiHideCharactersButton\n"
+                + "wait 40\nshow UiBastionBattle/UiHolder\nwait 40\n"
                 + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
                 + "show UiWindowDaySummary/BattlePanelHolder\nquit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
             Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
+            // The new day: twenty defenders eat and drink twenty points each of food and water.
+            Assert.Matches(@"Victualling food daily change: 20 Changed from \d+ to \d+", output);
+            // Stones may fall: the three characters take cover in the castle's three hideouts, and a stone is thrown.
+            Assert.Equal(3, Regex.Matches(output, @"CharacterName\d started interaction with CastleHide\(Clone\)").Count);
+            Assert.Contains("[Notifications] new event: TrebuchetStone", output);
             // Two hours before the first tick (10:00) the battle starts: both sides' points show, ours 83 against the enemy's 30.
-            string[] ours = Texts(output, "BarAndPointsHolder/OurPointsText");
-            Assert.Equal(new[] { "30", "30" }, Texts(output, "BarAndPointsHolder/EnemyPointsText"));
-            // 53 points ahead is a big victory, though the walls take some damage; an enemy at 30 (at most 50) flees, which ends
-            // the day's battle at its first tick.
-            Assert.Equal("83", ours[0]);
+            string[] ours = Texts(output, "BarAndPointsHolder/OurPointsText"), theirs = Texts(output, "BarAndPointsHolder/EnemyPointsText");
+            Assert.Equal(new[] { "83", "30" }, new[] { ours[0], theirs[0] });
+            // 53 points ahead is a big victory, though the walls or the soldiers take some damage (and the enemy loses as much);
+            // an enemy at 30 (at most 50) flees, which ends the day's battle at its first tick.
             Assert.InRange(int.Parse(ours[1]), 70, 82);
+            Assert.InRange(int.Parse(theirs[1]), 17, 30);
             Assert.Contains("[Bastion] Battle result: BigVictory", output);
             Assert.Single(Regex.Matches(output, "Battle tick finished"));
             Assert.Equal(new[] { "active", "active" }, States(output, "MainCanvas/_UiWindowsManager/UiWindowDaySummary/BattlePanelHolder"));

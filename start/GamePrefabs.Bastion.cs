@@ -1,0 +1,53 @@
+// Prefabs of the bastion's battles: the castle hideouts (InteractiveObjectsDB.json names them) where characters kneel
+// under bombardment, and the enemy trebuchet's projectiles (stones, corpses, arrows) that TrebuchetAttack throws.
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class GamePrefabs
+    {
+        static void RegisterBastion()
+        {
+            Register("Gameplay/Interactives/CastleHide", () => MainScene.Prefab("CastleHide", go =>
+            {
+                CastleHideObject hide = SmallInteractive<CastleHideObject>(go);
+                hide.SceneModel = Make.Child(go.transform, "SceneModel", typeof(MeshRenderer));
+            }));
+        }
+
+        /// <summary>
+        /// A thrown stone or body: it flies under its own movement, holds the fragments, dust and sound that its hit
+        /// leaves behind, and a collider and body so that it meets what it falls on.
+        /// </summary>
+        public static TrebuchetProjectile TrebuchetProjectile(string name, ProjectileType type)
+        {
+            return MainScene.Prefab(name, go =>
+            {
+                TrebuchetProjectile projectile = go.AddComponent<TrebuchetProjectile>();
+                projectile.ProjectileType = type;
+                projectile.ProjectileMovement = go.AddComponent<ProjectileMovement>();
+                projectile.Rigidbody = go.AddComponent<Rigidbody>();
+                go.AddComponent<SphereCollider>().radius = 2f;
+                projectile.FlyingSoundAudioSource = go.AddComponent<AudioSource>();
+                projectile.RockFragmentsRendererEmiter = Make.Child(go.transform, "Model", typeof(MeshRenderer)).GetComponent<MeshRenderer>();
+                projectile.RockFragmentsParent = Make.Child(go.transform, "RockFragments");
+                projectile.RockFragmentsParticleSystem = Make.Child<ParticleSystem>(go.transform, "RockFragmentsParticles");
+                projectile.DustCloudParticleSystem = Make.Child<ParticleSystem>(go.transform, "DustCloud");
+                projectile.DustTrailParticleSystem = Make.Child<ParticleSystem>(go.transform, "DustTrail");
+                projectile.SoundObject = MainScene.Prefab(name + "HitSound", s => s.AddComponent<AudioSource>()).GetComponent<AudioSource>();
+            }).GetComponent<TrebuchetProjectile>();
+        }
+
+        /// <summary>An arrow of a volley: its body, the model it shows and its sound.</summary>
+        public static BastionArrowProjectile ArrowProjectile()
+        {
+            return MainScene.Prefab("ArrowProjectile", go =>
+            {
+                BastionArrowProjectile arrow = go.AddComponent<BastionArrowProjectile>();
+                arrow.Rigidbody = go.AddComponent<Rigidbody>();
+                arrow.AudioSource = go.AddComponent<AudioSource>();
+                arrow.ObjectBody = Make.Child(go.transform, "Body", typeof(MeshRenderer));
+            }).GetComponent<BastionArrowProjectile>();
+        }
+    }
+}
