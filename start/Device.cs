@@ -44,26 +44,26 @@ namespace Start
             text = space < 0 ? "" : rest.Substring(space + 1);
         }
 
-        public static void Click(GameObject go)
+        public static void Click(GameObject go, bool right = false)
         {
             if (!(go.transform is RectTransform))
             {
-                ClickInWorld(go);
+                ClickInWorld(go, right);
                 return;
             }
-            if (!UiDevice.Click(go)) Console.Out.WriteLine("! the click changed nothing: " + (UiDevice.WhyNotClickable(go) ?? "nothing there handles a click or it is not interactable"));
+            if (!UiDevice.Click(go, right ? PointerEventData.InputButton.Right : PointerEventData.InputButton.Left)) Console.Out.WriteLine("! the click changed nothing: " + (UiDevice.WhyNotClickable(go) ?? "nothing there handles a click or it is not interactable"));
         }
 
         /// <summary>A click on an object in the world: the pointer goes where the main camera sees it (its collider's
-        /// centre, else its position) and the left button goes down and up, as a mouse click there.</summary>
-        static void ClickInWorld(GameObject go)
+        /// centre, else its position) and the button (left, or right) goes down and up, as a mouse click there.</summary>
+        static void ClickInWorld(GameObject go, bool right)
         {
             Camera camera = Camera.main;
             if (camera == null) { Console.Out.WriteLine("! no camera sees '" + go.name + "'"); return; }
             Collider collider = go.GetComponent<Collider>();
             Vector3 point = collider != null ? collider.bounds.center : go.transform.position;
             EngineHost.SetMousePosition(camera.WorldToScreenPoint(point));
-            EngineHost.PressKey(KeyCode.Mouse0);
+            EngineHost.PressKey(right ? KeyCode.Mouse1 : KeyCode.Mouse0);
         }
 
         public static void Type(GameObject go, string text)

@@ -115,12 +115,14 @@ namespace Start
             return obj;
         }
 
-        /// <summary>Bodies to burn: the corpse that rots (and draws crows) and the spot to burn it from.</summary>
+        /// <summary>Bodies to burn: the corpse that rots (and draws crows) and the spot to burn it from; its burn button shows
+        /// from the start, but for the hanged man's, which the gallows' event shows.</summary>
         static void Corpse(GameObject go)
         {
             BurnCorpseObject burn = SmallInteractive<BurnCorpseObject>(go);
             burn.RottingCorpse = go.AddComponent<RottingCorpse>();
             burn.RottingCorpse.BurnCorpseObject = burn;
+            burn.RottingCorpse.InitUiAtStart = go.name != "CorpseHangman";
             burn.RottingCorpse.Model = Make.Child(go.transform, "Model", typeof(MeshRenderer));
             burn.RottingCorpse.CrowSpawnerPrefab = Resources.Load<CrowSpawner>("Gameplay/Interactives/CrowSpawner");
             MainScene.Wire(burn.RottingCorpse, 2);

@@ -26,6 +26,7 @@ namespace Start
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
             HideWindows();
+            Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

@@ -1,6 +1,8 @@
 // The start: the host's part of the engine. It registers the game's scenes (Scenes.cs), loads
 // MenuStart, runs the player loop and hands typed lines from standard input to the device:
 //   click <object path>         pointer enter, down, up and click on the object, as a player's click
+//   rclick <object path>        the same with the right mouse button
+//   drag <from path> <to path>  presses on the first object, drags it onto the second and lets go there
 //   type <object path> <text>   sets an input field's text and submits it
 //   key <KeyCode>               presses and releases a key (e.g. key Escape, key BackQuote)
 //   hold <KeyCode> <seconds>    holds a key or mouse button down that long (e.g. hold Mouse1 1.5)
@@ -73,7 +75,13 @@ namespace Start
                     Console.Out.Write(Device.Describe(Device.FindObject(rest)));
                     return true;
                 case "click":
-                    Device.Click(Device.FindObject(rest));
+                case "rclick":
+                    Device.Click(Device.FindObject(rest), verb == "rclick");
+                    break;
+                case "drag":
+                    string from, to;
+                    Device.SplitPathAndText(rest, out from, out to);
+                    if (!UnityEngine.EventSystems.UiDevice.Drag(Device.FindObject(from), Device.FindObject(to))) Console.Out.WriteLine("! nothing there can be dragged");
                     break;
                 case "type":
                     string path, text;

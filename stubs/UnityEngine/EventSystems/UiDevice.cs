@@ -2,7 +2,9 @@
 // "show" lines arrive here. A click (and a drag, and the scroll wheel) goes through ExecuteEvents as
 // the engine's input module would send a real mouse action; typing selects an input field, types the
 // text and submits it; Describe prints the state of the UI components under an object. The pointer data it keeps is what the input
-// modules report (GetLastPointerEventData, IsPointerOverGameObject) and what RaycastAll returns.
+// modules report (GetLastPointerEventData, IsPointerOverGameObject) and what RaycastAll returns. A click spans frames in Input
+// as a real one does: a frame runs with the button going down over the object before the press is sent, the next frame sees
+// it come up with the pointer still there, and the pointer leaves the object after that.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -19,6 +21,11 @@ namespace UnityEngine.EventSystems
         static GameObject s_LastPress;
         static float s_LastClickTime = float.NegativeInfinity;
         static int s_LastClickCount;
+
+        /// <summary>The pointer left over the object of the last click, and the frames it still stays there.</summary>
+        static PointerEventData s_Resting;
+        static int s_RestFrames;
+        static readonly Action s_RestTick = RestTick;
 
         /// <summary>The component kinds that Type can type into, in order: the first one found on the object wins.</summary>
         static readonly List<KeyValuePair<Type, Func<Component, string, bool>>> s_Typers = new List<KeyValuePair<Type, Func<Component, string, bool>>>();
@@ -55,6 +62,7 @@ namespace UnityEngine.EventSystems
             s_LastPress = null;
             s_LastClickTime = float.NegativeInfinity;
             s_LastClickCount = 0;
+            s_Resting = null;
         }
 
         // ---- the pointer, as the event system and input modules see it ----
@@ -152,7 +160,8 @@ namespace UnityEngine.EventSystems
         /// <summary>A left mouse click on <paramref name="go"/>, as the engine's input module sends it:
         /// pointer enter, down (to the first handler up the hierarchy; a selectable there takes the
         /// selection, otherwise the selection is cleared), up, click (when press and release found the
-        /// same handler), then the pointer leaves. Returns false when nothing handled the press or click, when
+        /// same handler); in Input the button goes down in a frame run before the press is sent and comes up
+        /// in the next frame, the pointer over the object in both; it leaves the object after them. Returns false when nothing handled the press or click, when
         /// the control that took it is not interactable, or when the object cannot be clicked (inactive, or
         /// under a CanvasGroup that lets raycasts through). Two clicks on the same object less than 0.3 s
         /// (unscaled time) apart make a double click (clickCount 2), as with a real mouse.</summary>
@@ -168,10 +177,13 @@ namespace UnityEngine.EventSystems
                 return false;
             }
             PointerEventData data = NewPointer(go, button);
+            KeyCode key = KeyCode.Mouse0 + (int)button;
             bool handled = false;
             try
             {
                 MovePointer(data, go);
+                Input.Set(key, true);
+                EngineLoop.Step(EngineHost.FrameSeconds);
                 handled = Press(data, go);
                 handled |= Release(data, go);
                 GameObject pressed = data.lastPress;
@@ -184,10 +196,26 @@ namespace UnityEngine.EventSystems
             }
             finally
             {
-                // the pointer leaves the object
-                MovePointer(data, null);
+                // the next frame sees the button come up over the object; the pointer leaves it the frame after
+                Input.Set(key, false);
+                s_Resting = data;
+                s_RestFrames = 1;
+                if (!EngineLoop.s_FrameStartActions.Contains(s_RestTick)) EngineLoop.s_FrameStartActions.Add(s_RestTick);
             }
             return handled;
+        }
+
+        /// <summary>At each frame's start: the pointer left by a click leaves its object once the click's release frame has run.</summary>
+        static void RestTick()
+        {
+            if (s_Resting != null && s_RestFrames-- <= 0) Leave();
+        }
+
+        static void Leave()
+        {
+            PointerEventData resting = s_Resting;
+            s_Resting = null;
+            if (resting != null) MovePointer(resting, null);
         }
 
         /// <summary>A left-button drag from <paramref name="from"/> to <paramref name="to"/>, as the engine's
@@ -272,6 +300,7 @@ namespace UnityEngine.EventSystems
 
         static PointerEventData NewPointer(GameObject go, PointerEventData.InputButton button)
         {
+            Leave();
             int id = button == PointerEventData.InputButton.Left ? PointerInputModule.kMouseLeftId
                 : button == PointerEventData.InputButton.Right ? PointerInputModule.kMouseRightId : PointerInputModule.kMouseMiddleId;
             Vector2 at = ScreenPoint(go);
