@@ -1,0 +1,189 @@
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// <summary>The scenario editor's jobs (J34-J43) as a player does them, and the rules they rest on.</summary>
+public class EditorTests
+{
+    /// <summary>Main menu, Editor, Create: a new scenario from the Basic story template, then the editor scene.</summary>
+    static string NewScenario(string name)
+    {
+        return "click MainMenu/Buttons/Editor\nclick ModSelector/Create\ntype NewScenario/Name " + name + "\ntype NewScenario/Author Ann\n"
+            + "type NewScenario/TemplateType Basic story\nclick NewScenario/Create\nwait 2\n";
+    }
+
+    const string Save = "click Editor/Header/Menu\nclick Editor/Menu/Save\n";
+
+    static string Part(StartRun run, string scenario, string file) { return File.ReadAllText(Path.Combine(run.DataDir, "Mods", scenario, file)); }
+
+    static int Count(string text, string element) { return Regex.Matches(text, "<" + element + ">").Count; }
+
+    /// <summary>
+    /// The exceptions in the output, less those of the Enviro scene's sun and fog: loaded beside the
+    /// editor they look for the gameplay's clock and load balancer, which the editor has none of.
+    /// </summary>
+    static string[] EditorExceptions(string output)
+    {
+        return Regex.Matches(output, @"\[Exception\][^\n]*(\n   at [^\n]*)*").Cast<Match>().Select(m => m.Value)
+            .Where(e => !e.Contains("at SunMovement.") && !e.Contains("at FogLoop.")).ToArray();
+    }
+
+    [Fact]
+    public void NewScenarioOpensSavesItsPartsAndOpensAgainFromTheList()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Keep") + "show Editor/Header/ScenarioName\n" + Save + "show Editor/Menu\nquit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+            Assert.Contains("child: Publish (inactive)", output);
+            string folder = Path.Combine(run.DataDir, "Mods", "Keep");
+            Assert.Equal(20, Directory.GetFiles(folder, "*.xml").Length);
+            ModData saved;
+            Assert.True(SiegeModSaver.TryToLoadModWithPath(folder, out saved));
+            Assert.Equal("Ann", saved.MainModule.ModAuthor);
+            Assert.Empty(saved.TodoSystemData.ToDoElements);
+
+            output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\n"
+                + "click Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
+            Assert.Empty(EditorExceptions(output.Substring(0, output.IndexOf("> click Decision/Yes"))));
+            Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+            Assert.Contains("MainMenu/Buttons/Editor (active)", output);
+        }
+    }
+
+    [Fact]
+    public void SaveAsOverAnExistingScenarioWaitsForTheConfirmation()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteScenario(run.DataDir, "Old");
+            string output = run.Run(NewScenario("New") + "click Editor/Header/Menu\nclick Editor/Menu/SaveAs\ntype Editor/SaveAs/Name Old\n"
+                + "click Editor/SaveAs/Save\nshow Decision\nquit\n");
+            Assert.Contains("Decision (active)", output);
+            Assert.DoesNotContain("<ModAuthor>Ann</ModAuthor>", Part(run, "Old", "Main.xml"));
+            Assert.False(Directory.Exists(Path.Combine(run.DataDir, "Mods", "New")));
+
+            output = run.Run(NewScenario("New") + "click Editor/Header/Menu\nclick Editor/Menu/SaveAs\ntype Editor/SaveAs/Name Old\n"
+                + "click Editor/SaveAs/Save\nclick Decision/Yes\nquit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("<ModAuthor>Ann</ModAuthor>", Part(run, "Old", "Main.xml"));
+        }
+    }
+
+    [Fact]
+    public void PlacedBuildingIsMovedAndAnotherDeleted()
+    {
+        using (var run = new StartRun())
+        {
+            const string buildings = "Editor/Properties/Labels/Buildings/Items/";
+            string output = run.Run(NewScenario("Scene") + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
+                + "type Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/XPos 5\n"
+                + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.DoesNotContain("[13] Rubble", output.Substring(output.IndexOf("> show")));
+            string placed = Part(run, "Scene", "Interactives.xml");
+            Assert.DoesNotContain("<Id>13</Id>", placed);
+            Assert.Contains("<Id>1</Id>\n      <Position>\n        <x>5</x>", placed.Replace("\r", ""));
+        }
+    }
+
+    [Fact]
+    public void TextEventIsAddedAndTestPlayedInPlace()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Events") + "type Editor/Header/Tabs Text events\nclick Editor/MainUi/TextEvents/New\n"
+                + "click Editor/MainUi/TextEvents/List/Event1/Select\nclick Editor/MainUi/TextEvents/Edit/Test\nshow Editor/TestPlay\n"
+                + "click Editor/TestPlay/BackToEditor\n" + Save + "quit\n");
+            Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
+            Assert.Contains("TestPlay/BackToEditor: Button", output);
+            Assert.Equal(8, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
+        }
+    }
+
+    [Fact]
+    public void NewItemIsNamedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
+                + "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\nclick Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
+                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("<Name>ItemSword</Name>", Part(run, "Items", "ItemDatabase.xml"));
+        }
+    }
+
+    [Fact]
+    public void TaskIsAddedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Tasks") + "type Editor/Header/Tabs Tasks\nclick Editor/MainUi/Tasks/List/AddTask/Add\n"
+                + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Equal(1, Count(Part(run, "Tasks", "TaskList.xml"), "TodoElement"));
+        }
+    }
+
+    [Fact]
+    public void BastionAttackIsAddedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Bastion") + "type Editor/Header/Tabs Bastion\nclick Editor/MainUi/BastionHeader/Attacks\n"
+                + "click Editor/MainUi/Bastion/Attacks/AddAttack\nshow Editor/MainUi/Bastion/Attacks/AttackList\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("AttackList/Attack3", output);
+            Assert.Equal(3, Count(Part(run, "Bastion", "Bastion.xml"), "BastionAttack"));
+        }
+    }
+
+    [Fact]
+    public void NewCharacterIsAddedAndItsLookSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("People") + "type Editor/Header/Tabs Characters\nclick Editor/MainUi/Characters/PlayerCharacters/New\n"
+                + "click Editor/MainUi/Characters/PlayerCharacters/EditLook\nclick Editor/LookEdit/Save\n"
+                + "show Editor/MainUi/Characters/PlayerCharacters/CharacterNameText\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("\"new name (ID: 0)\"", output);
+            string characters = Part(run, "People", "CharactersDB.xml");
+            Assert.Equal(CharacterCount + 1, Count(characters, "CharacterBaseData"));
+            Assert.Contains("<Name>new name</Name>", characters);
+        }
+    }
+
+    static int CharacterCount { get { return Count(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "BaseGame", "CharactersDB.xml")), "CharacterBaseData"); } }
+
+    [Fact]
+    public void GeneralSettingIsEditedAndSaved()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(NewScenario("Settings") + "type Editor/Header/Tabs General settings\n"
+                + "type \"Editor/MainUi/GeneralSettings/Main/TimeVarsHolder/Daytime hour realtime length (s)/Input\" 20\n" + Save + "quit\n");
+            Assert.Empty(EditorExceptions(output));
+            Assert.Contains("<DayGameHourInSeconds>20</DayGameHourInSeconds>", Part(run, "Settings", "ModGeneralSettings.xml"));
+        }
+    }
+
+    [Fact]
+    public void CopyOfModDataSharesNothingWithTheOriginal()
+    {
+        ModData original = SiegeModSaver.LoadBaseGameData(true);
+        ModData copy = SiegeModSaver.GetCopyOfModData(original);
+
+        copy.ItemPropertiesData[0].Id += 1000;
+        copy.CharactersData.Clear();
+        copy.InteractivesModule.PlacedSmallInteractivesData[0].Position.x += 5f;
+
+        Assert.NotEqual(copy.ItemPropertiesData[0].Id, original.ItemPropertiesData[0].Id);
+        Assert.NotEmpty(original.CharactersData);
+        Assert.NotEqual(copy.InteractivesModule.PlacedSmallInteractivesData[0].Position.x, original.InteractivesModule.PlacedSmallInteractivesData[0].Position.x);
+        Assert.Equal(original.InteractivesModule.PlacedSmallInteractivesData.ConvertAll(x => x.GetType()), copy.InteractivesModule.PlacedSmallInteractivesData.ConvertAll(x => x.GetType()));
+    }
+}
