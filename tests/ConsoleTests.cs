@@ -16,7 +16,7 @@ public class ConsoleTests
     /// <summary>The amounts the common inventory's first slot shows, one for each show of it.</summary>
     static string[] FirstSlotAmounts(string output)
     {
-        return Regex.Matches(output, @"> show UiWindowCommonInventory/TabsHolder\n(?:.*\n)*?.*SlotPrefab\(Clone\)/Amount: TextMeshProUGUI ""(\d+)""")
+        return Regex.Matches(output, @"> show UiWindowCommonInventory/Window/TabsHolder\n(?:.*\n)*?.*SlotsHolder/[^/\n]+/Amount: TextMeshProUGUI ""(\d+)""")
             .Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
     }
 
@@ -31,7 +31,7 @@ public class ConsoleTests
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string show = "show UiWindowCommonInventory/TabsHolder\n";
+            string show = "show UiWindowCommonInventory/Window/TabsHolder\n";
             string output = run.Run(Continue + show + "key BackQuote\nwait 1\nshow UiConsole/Panel\n"
                 + Command("additem 5 7") + show + Command("rmitem 5 2") + show + Command("additem 99") + Command("additem 510 5")
                 + Command("items") + Command("buildings") + Command("sp_b 9") + Command("c_god true") + Command("c_god")

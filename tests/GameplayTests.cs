@@ -106,7 +106,7 @@ public class GameplayTests
             Assert.Contains("_UiWindowsManager/UiPile (inactive)", output);
             Assert.True(Vector3.Distance(Position(output, "Characters/Character(Clone)_CharacterName1"), Position(output, "Loaded Piles/Pile2")) < 4f);
             Assert.Contains("_UiWindowsManager/UiPile (active)", output);
-            Assert.Matches("InventorySlotPrefab\\(Clone\\)/Amount: TextMeshProUGUI \"\\d+\"", output);
+            Assert.Matches("SlotsHolder/\\w+/Amount: TextMeshProUGUI \"\\d+\"", output);
         }
     }
 
