@@ -1,10 +1,8 @@
 // The scene SiegeMainScene: the bastion's HUD button, its supply window and its battle panel, laid out as the editor
 // has them. The window and the battle panel show and hide inner holders (UiHolder, BannersHolder, BarAndPointsHolder,
 // NotificationsHolder) rather than themselves, so their contents sit in those holders; the HUD button stays on the canvas.
-// The common inventory, which opens beside the bastion window, shows and hides its inner Window, and its own HUD
-// button sits beside that panel, so its root stays active (its tabs stay where they are). The bastion box's slots are named
-// after their items, the common inventory's tabs after their item categories. The enemy trebuchets' projectiles, the
-// decoy stones' target and the HUD button that sends the characters to cover belong to TrebuchetAttack.
+// The bastion box's slots are named after their items. The enemy trebuchets' projectiles, the decoy stones' target and the
+// HUD button that sends the characters to cover belong to TrebuchetAttack.
 using System.Linq;
 using Elvivia.Windows;
 using UnityEngine;
@@ -13,35 +11,6 @@ namespace Start
 {
     public static partial class MainScene
     {
-        /// <summary>
-        /// Names the item slots under it after the item each one holds, as the player reads it ("Wood"), and an empty slot
-        /// "Empty", so that a typed line can point at one; the game never reads these names.
-        /// </summary>
-        public sealed class NamedAfterItem : MonoBehaviour
-        {
-            void LateUpdate()
-            {
-                foreach (InventorySlot slot in GetComponentsInChildren<InventorySlot>(true))
-                {
-                    string name = slot.CurrentItem != null ? LanguageManager.Translate(slot.CurrentItem.Name) : "Empty";
-                    if (slot.name != name) slot.name = name;
-                }
-            }
-        }
-
-        /// <summary>
-        /// Names the common inventory's tabs after the item category each one holds ("WoodResources"), so that a typed line can
-        /// point at a tab's slots; the game never reads these names.
-        /// </summary>
-        public sealed class NamedAfterCategory : MonoBehaviour
-        {
-            void LateUpdate()
-            {
-                foreach (UiCommonInventoryTab tab in GetComponentsInChildren<UiCommonInventoryTab>(true))
-                    if (tab.name != tab.ItemCategory.ToString()) tab.name = tab.ItemCategory.ToString();
-            }
-        }
-
         static void Bastion()
         {
             UiWindowBastion window = (UiWindowBastion)s_Placed[typeof(UiWindowBastion)];
@@ -88,10 +57,6 @@ namespace Start
             trebuchets.UiHideCharactersButton.onClick.AddListener(trebuchets.OrderAllCharactersToHide);
             trebuchets.UiHideCharactersButton.gameObject.SetActive(false);
 
-            UiWindowCommonInventory common = ((_UiWindowsManager)s_Placed[typeof(_UiWindowsManager)]).UiWindowCommonInventory;
-            common.Window.gameObject.SetActive(false);
-            common.gameObject.SetActive(true);
-            common.TabsHolder.gameObject.AddComponent<NamedAfterCategory>();
         }
 
         const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;

@@ -27,6 +27,7 @@ namespace Start
             WindowContents();
             DeveloperConsole();
             HideWindows();
+            Inventories();
             Bastion();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

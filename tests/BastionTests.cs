@@ -30,7 +30,7 @@ public class BastionTests
         {
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + "key B\nwait 2\n" + ReadTutorials + "show UiWindowBastion/UiHolder\n"
-                + "drag WoodResources/TabRowHolder/UiTabRowPrefab(Clone)/SlotsHolder/SlotPrefab(Clone) BastionBoxSlotsHolder/Empty\nshow UiWindowBastion/UiHolder\nclick UiWindowBastion/UiHolder/SendItemsButton\nwait 15\n"
+                + "drag SlotsHolder/Wood BastionBoxSlotsHolder/Slot0\nshow UiWindowBastion/UiHolder\nclick UiWindowBastion/UiHolder/SendItemsButton\nwait 15\n"
                 + "show UiWindowBastion/UiHolder\nclick UiBastionButton/Button\nwait 2\nshow UiWindowBastion/UiHolder\nshow UiGarrisonPrefab(Clone)\nshow OurPointsText\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Equal(new[] { "active", "active", "inactive", "active" }, States(output, "MainCanvas/UiWindowBastion/UiHolder"));
