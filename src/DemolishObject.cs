@@ -247,14 +247,14 @@ public class DemolishObject : InteractiveObjectBase
 		return false;
 	}
 	/// <summary>
-	/// When a tool is required, the first demolish item in the backpack is used; with none, the
-	/// character cannot work.
+	/// When a tool is required, the first demolish item in the common inventory (in the castle, as
+	/// the button's state is checked) or in the backpack is used; with none, the character cannot work.
 	/// </summary>
 	private Item GetItemToUseForDemolish(CharacterEquipmentOld eq, out bool canWork)
 	{
 		if (BuildingDemolishComponent.IsItemToDemolishNeeded)
 		{
-			List<Item> items = eq.Backpack.GetAllItemsWithComponent(ItemComponentType.Demolish, true, false);
+			List<Item> items = (StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE) ? StaticTagFinder.CommonInventory.Inventory : eq.Backpack).GetAllItemsWithComponent(ItemComponentType.Demolish, true, false);
 			if (items.Count > 0)
 			{
 				canWork = true;
@@ -316,7 +316,7 @@ public class DemolishObject : InteractiveObjectBase
 		if (itemToUse != null && itemToUse.HasComponent(ItemComponentType.Demolish, out itemComponent))
 		{
 			StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.ItemBroken, item: itemToUse);
-			_characterAction.Equipment.Backpack.RemoveOneItem(itemToUse);
+			itemToUse.InInventory.RemoveOneItem(itemToUse);
 		}
 	
 		if (_uiInteractionPanel != null)

@@ -66,6 +66,13 @@ namespace Start
             EngineHost.PressKey(KeyCode.Mouse0);
         }
 
+        /// <summary>Moves the pointer to where the main camera sees a world object, as a click there does, without the click.</summary>
+        public static void Point(GameObject go)
+        {
+            Collider collider = go.GetComponent<Collider>();
+            EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position));
+        }
+
         public static void Type(GameObject go, string text)
         {
             if (!UiDevice.Type(go, text)) Console.Out.WriteLine("! nothing there takes typed text");
@@ -76,6 +83,8 @@ namespace Start
             var sb = new StringBuilder();
             sb.Append(Path(go.transform)).Append(go.activeInHierarchy ? " (active)" : " (inactive)");
             if (!(go.transform is RectTransform)) sb.Append(" at ").Append(go.transform.position.ToString());
+            int turned = Mathf.RoundToInt(go.transform.eulerAngles.y) % 360;
+            if (!(go.transform is RectTransform) && turned != 0) sb.Append(" turned ").Append(turned);
             sb.AppendLine();
             string ui = UiDevice.Describe(go);
             sb.Append(ui);

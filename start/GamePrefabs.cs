@@ -23,6 +23,7 @@ namespace Start
         {
             RegisterEquipment();
             RegisterAnimations();
+            RegisterBuilding();
             Register("Terrain_Main", () => MainScene.Prefab("Terrain_Main", go =>
             {
                 var data = new TerrainData { size = new Vector3(4000f, 600f, 4000f) };
@@ -157,6 +158,7 @@ namespace Start
             model.BuildingCollider = collider.AddComponent<BuildingCollider>();
             model.BuildingCollider.BoxCollider = collider.GetComponent<BoxCollider>();
             collider.SetActive(false);
+            BuildingBody(go, model.BuildingCollider.BoxCollider);
             var dormitory = model as DormitoryBuildingModel;
             if (dormitory != null)
             {

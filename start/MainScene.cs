@@ -26,6 +26,7 @@ namespace Start
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
             DeveloperConsole();
+            BuildingContent();
             HideWindows();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

@@ -1,0 +1,143 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J13 (build or upgrade a building), J14 (repair buildings) and J15 (dismantle buildings, demolish obstacles) as a
+/// player does them in the castle, and the rules they rest on.
+/// </summary>
+public class BuildingTests
+{
+    const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
+    const string Workbench = "click ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 8\n";
+    const string CloseWorkbench = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nkey Escape\n";
+    const string Template = "BuildingForge - template";
+    const string Upgrade = "click BuildingForge/RightButtonsHolder/UiItemsButtonPrefabSmall(Clone)/Button\nwait 5\nshow UiWindowUpgrade\n";
+
+    static string Typed(string command)
+    {
+        return "key BackQuote\ntype UiConsole/Panel/InputField " + command + "\nkey Return\nkey BackQuote\n";
+    }
+
+    /// <summary>The text that follows the typed line <paramref name="command"/> up to the next typed line.</summary>
+    static string After(string output, string command, int occurrence = 0)
+    {
+        string[] parts = Regex.Split(output, "^> ", RegexOptions.Multiline);
+        return parts.Where(p => p.StartsWith(command + "\n")).ElementAt(occurrence);
+    }
+
+    static string[] Amounts(string shown)
+    {
+        return Regex.Matches(shown, @"AmountText: TextMeshProUGUI ""(\d+/\d+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+    }
+
+    [Fact]
+    public void AForgeIsPlacedWhereItFitsTurnedBuiltOverTimeAndUpgradedInPlace()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + Workbench + "show UiWindowWorkstation/IngredientsHolder\n"
+                + "click SlotsHolder/BuildingForge/EnabledButton\nclick UiWindowWorkstation/BuildButton\n"
+                + "point MainTerrain/Ground\nclick MainTerrain/Ground\nshow " + Template + "\n"
+                + "point ScavengeSpawner(Clone)\nscroll 0.9\nshow " + Template + "\nclick ScavengeSpawner(Clone)\n"
+                + "wait 10\nshow " + Template + "\nwait 50\nshow ObjectButtonsHolder/BuildingForge\n"
+                + Upgrade + "key Escape\n" + Typed("additem 2 2") + Upgrade
+                + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow " + Template + "\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n",
+                "-debugConsole");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(new[] { "10/4", "6/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
+
+            // The ghost follows the pointer; over the fireplace the click is refused and the ghost stays to be placed.
+            string refused = After(output, "show " + Template);
+            Assert.Contains(Template + " (active) at (0.00, 0.00, -0.50)\n", refused);
+            Assert.DoesNotContain("PlacingBuilding to Castle", After(output, "click MainTerrain/Ground"));
+            Assert.Contains(Template + " (active) at (0.00, 0.00, -39.99) turned 90", After(output, "show " + Template, 1));
+            Assert.Contains("PlacingBuilding to Castle", After(output, "click ScavengeSpawner(Clone)"));
+
+            // The character builds it over time, then the forge stands there with its upgrade button.
+            Assert.Contains("started interaction with " + Template, After(output, "wait 10"));
+            Assert.Contains(Template + " (active)", After(output, "show " + Template, 2));
+            Assert.Contains("setting building with id: 4  NAME: BuildingForge", output);
+            Assert.Contains("BuildingForge/RightButtonsHolder/UiItemsButtonPrefabSmall(Clone)/Button: Button", After(output, "show ObjectButtonsHolder/BuildingForge"));
+
+            // Its stone went into the forge: the upgrade waits for more, then the next tier is built in its place.
+            string shortOfStone = After(output, "show UiWindowUpgrade"), enough = After(output, "show UiWindowUpgrade", 1);
+            Assert.Equal(new[] { "2/4", "2/2" }, Amounts(shortOfStone));
+            Assert.Contains("UpgradeButton: Button (not interactable)", shortOfStone);
+            Assert.Equal(new[] { "4/4", "2/2" }, Amounts(enough));
+            Assert.Contains("UpgradeButton: Button\n", enough);
+            Assert.Contains(Template + " (active) at (0.00, 0.00, -39.99) turned 90", After(output, "show " + Template, 3));
+            Assert.Contains("setting building with id: 5  NAME: BuildingForge", output);
+            string upgraded = After(output, "show ObjectButtonsHolder/BuildingForge", 1);
+            Assert.Contains("BuildingForge (active)", upgraded);
+            Assert.DoesNotContain("UiItemsButtonPrefabSmall", upgraded);
+        }
+    }
+
+    [Fact]
+    public void RepairingTheDamagedTrebuchetSpendsStoneForEachTenthUntilItRunsOut()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            const string Repair = "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n";
+            string output = run.Run(Continue + "show BuildingTrebuchet/UiHealthBar\n" + Repair + "show BuildingTrebuchet/UiHealthBar\n"
+                + Workbench + "show UiWindowWorkstation/IngredientsHolder\n" + CloseWorkbench + Repair + Typed("additem 2 2") + Repair
+                + "show ObjectButtonsHolder/BuildingTrebuchet\nquit\n", "-debugConsole");
+            Assert.DoesNotContain("[Exception]", output);
+            string[] bars = Regex.Matches(output, @"BuildingTrebuchet/UiHealthBar \((\w+)\)\n(?:.*\n)*?UiHealthBar/Bar: Image fillAmount=([\d.]+)")
+                .Cast<Match>().Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
+            // Above half health each tenth costs two stones: the six in store take it from 60% to 90%.
+            Assert.Equal(new[] { "active 0.6", "active 0.9" }, bars);
+            Assert.Equal(new[] { "10/4", "0/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
+            string[] repairs = Regex.Split(output, "^> click BuildingTrebuchet/", RegexOptions.Multiline).Skip(1).ToArray();
+            Assert.DoesNotContain("started interaction with BuildingTrebuchet", repairs[1]);
+            Assert.Contains("started interaction with BuildingTrebuchet", repairs[2]);
+            // Repaired, the trebuchet shows its own button again in place of the repair button and the health bar.
+            string repaired = After(output, "show ObjectButtonsHolder/BuildingTrebuchet");
+            Assert.Contains("BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button", repaired);
+            Assert.DoesNotContain("UiHealthBar", repaired);
+        }
+    }
+
+    [Fact]
+    public void ADismantledBuildingGivesBackMaterialsAndTheRubbleIsClearedWithTheShovel()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "click BuildingRatTrap/RightButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 10\n"
+                + "show UiWindowDismantle/ItemsHolder\nclick UiWindowDismantle/UpgradeButton\nshow MainCanvas/Decision\nclick MainCanvas/Decision/Yes\n"
+                + "wait 15\n" + Workbench + "show UiWindowWorkstation/IngredientsHolder\n" + CloseWorkbench
+                + "click BuildingRubble/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 160\nshow Loaded Buildings\nshow UiPile/SlotsHolder\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("ItemsHolder/UiItemPrefab(Clone)/AmountText: TextMeshProUGUI \"1\"", output);
+            Assert.Contains("Decision/Text: TextMeshProUGUI \"Are you sure?\"", output);
+            // The rat trap is gone and its wood is back in store (10 + 1).
+            Assert.Contains("BuildingObject with id \"7\"", After(output, "wait 15"));
+            Assert.Equal(new[] { "11/4", "6/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
+            // The shovel in store clears the rubble and breaks; the rubble leaves a pile of stone and wood, opened at once.
+            string cleared = After(output, "wait 160");
+            Assert.Contains("started interaction with BuildingRubble", cleared);
+            Assert.Contains("Removing stack of 1 Shovel", cleared);
+            Assert.DoesNotContain("child: BuildingRubble", After(output, "show Loaded Buildings"));
+            Assert.Contains("UiPile/SlotsHolder (active)", output);
+            Assert.Equal(2, Regex.Matches(After(output, "show UiPile/SlotsHolder"), @"/Amount: TextMeshProUGUI ""\d+""").Count);
+        }
+    }
+
+    [Fact]
+    public void EveryStepOfARepairCostsMaterialsWhateverTheBuildingsHealth()
+    {
+        // A partial repair charges each step the cost of the first stage whose percent reaches the building's health.
+        EngineHost.Reset();
+        ModData data = SiegeModSaver.LoadBaseGameData(true);
+        var repairs = data.BuildingsData.SelectMany(b => b.Components.OfType<RepairComponentData>().Select(r => new { b.Name, Repair = r })).ToList();
+        Assert.NotEmpty(repairs);
+        foreach (var r in repairs)
+            for (int health = 0; health < 100; health += r.Repair.MinimumRepairSize)
+                Assert.True(r.Repair.GetCostForRepairOneStage(health).Count > 0, r.Name + " repairs for nothing at " + health + "%");
+    }
+}
