@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -139,5 +140,71 @@ public class BuildingTests
         foreach (var r in repairs)
             for (int health = 0; health < 100; health += r.Repair.MinimumRepairSize)
                 Assert.True(r.Repair.GetCostForRepairOneStage(health).Count > 0, r.Name + " repairs for nothing at " + health + "%");
+    }
+
+    [Fact]
+    public void ABurningBuildingIsPutOutByTheCharacterSentToIt()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string[] states = OwnCopies.Run(run.DataDir, nameof(PutOutTheWorkbench)).Split(' ');
+            // It burns away a little health each game minute, until a character puts the fire out; then it stays as it is.
+            Assert.Equal("True", states[0]);
+            Assert.True(float.Parse(states[1], CultureInfo.InvariantCulture) < 100f);
+            Assert.Equal("False", states[2]);
+            Assert.Equal(states[3], states[4]);
+        }
+    }
+
+    /// <summary>In a continued game the workbench catches fire, as when a bombardment's arrow hits it (J25); its button
+    /// sends the selected character to put the fire out. Returns: burning, health, burning, health, health a while later.</summary>
+    static string PutOutTheWorkbench()
+    {
+        Start.Scenes.Register();
+        UnityEngine.SceneManagement.SceneManager.LoadScene(Start.Scenes.First);
+        EngineHost.RunFrames(3);
+        Start.Program.Execute("click MainMenu/Buttons/Continue");
+        EngineHost.RunFor(6f);
+        RepairObject workbench = Object.FindObjectsOfType<RepairObject>().First(r => r.Building.BuildingId == 19);
+        workbench.SetBuildingDestroyed();
+        workbench.TryStartFire();
+        EngineHost.RunFor(10f);
+        string burning = workbench.IsOnFire + " " + workbench.HealthPercent.ToString(CultureInfo.InvariantCulture);
+        Start.Device.Click(workbench.GetInteractionPanel().GetFrontButton().Button.gameObject);
+        EngineHost.RunFor(15f);
+        string putOut = workbench.IsOnFire + " " + workbench.HealthPercent.ToString(CultureInfo.InvariantCulture);
+        EngineHost.RunFor(10f);
+        string later = workbench.HealthPercent.ToString(CultureInfo.InvariantCulture);
+        EngineHost.Quit();
+        return burning + " " + putOut + " " + later;
+    }
+
+    /// <summary>Fresh copies of the game, the engine stand-in, the start and these tests, so a game booted here keeps its
+    /// statics apart from the other tests (as NewGame does).</summary>
+    sealed class OwnCopies : System.Runtime.Loader.AssemblyLoadContext
+    {
+        static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
+
+        OwnCopies() : base("building") { }
+
+        protected override System.Reflection.Assembly Load(System.Reflection.AssemblyName name)
+        {
+            return System.Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(System.IO.Path.Combine(System.AppContext.BaseDirectory, name.Name + ".dll")) : null;
+        }
+
+        /// <summary>Runs the static method <paramref name="method"/> of these tests in fresh copies, in the data folder given.</summary>
+        public static string Run(string dataDir, string method)
+        {
+            var copies = new OwnCopies();
+            System.Reflection.Assembly tests = copies.LoadFromAssemblyPath(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Game.Tests.dll"));
+            string old = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+            try
+            {
+                return (string)tests.GetType(nameof(BuildingTests)).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+            }
+            finally { System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
+        }
     }
 }
