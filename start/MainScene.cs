@@ -28,6 +28,7 @@ namespace Start
             DeveloperConsole();
             BuildingContent();
             HideWindows();
+            Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
