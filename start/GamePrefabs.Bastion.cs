@@ -1,5 +1,6 @@
 // Prefabs of the bastion's battles: the castle hideouts (InteractiveObjectsDB.json names them) where characters kneel
-// under bombardment, and the enemy trebuchet's projectiles (stones, corpses, arrows) that TrebuchetAttack throws.
+// under bombardment, the player's trebuchet model, and the enemy trebuchet's projectiles (stones, corpses, arrows) that
+// TrebuchetAttack throws.
 using UnityEngine;
 
 namespace Start
@@ -13,6 +14,22 @@ namespace Start
                 CastleHideObject hide = SmallInteractive<CastleHideObject>(go);
                 hide.SceneModel = Make.Child(go.transform, "SceneModel", typeof(MeshRenderer));
             }));
+        }
+
+        /// <summary>
+        /// The player's trebuchet: its animator (loading and the three throws), the stone it holds once loaded and the points
+        /// that aim a throw.
+        /// </summary>
+        static BuildingModel TrebuchetModel(GameObject go)
+        {
+            TrebuchetBuildingModel model = go.AddComponent<TrebuchetBuildingModel>();
+            model.Animator = go.AddComponent<Animator>();
+            model.ShootObject = Make.Child(go.transform, "ShootObject", typeof(MeshRenderer));
+            model.ProjectileSpawn = Make.Child(go.transform, "ProjectileSpawn").transform;
+            model.ProjectileSpawn.localPosition = new Vector3(0f, 8f, 0f);
+            model.ProjectileDirection = Make.Child(go.transform, "ProjectileDirection").transform;
+            model.ProjectileDirection.localPosition = new Vector3(0f, 20f, 30f);
+            return model;
         }
 
         /// <summary>

@@ -147,7 +147,7 @@ namespace Start
         /// <summary>A building's model: its work point (where a character stands to work), the button anchor and the placing collider.</summary>
         static void BuildingModel(GameObject go, string name)
         {
-            BuildingModel model = name == "BuildingDormitory" ? go.AddComponent<DormitoryBuildingModel>() : go.AddComponent<BuildingModel>();
+            BuildingModel model = name == "BuildingDormitory" ? go.AddComponent<DormitoryBuildingModel>() : name == "BuildingTrebuchet" ? TrebuchetModel(go) : go.AddComponent<BuildingModel>();
             model.Path = "Buildings/" + name;
             model.IconPath = "GUI_Icon_" + name.Substring("Building".Length);
             Transform workPoint = Make.Child(go.transform, "WorkPoint").transform;

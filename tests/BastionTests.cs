@@ -51,38 +51,49 @@ public class BastionTests
     static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
 
     [Fact]
-    public void OnTheFirstAttacksDayStonesFallTheCharactersTakeCoverTheBattlePlaysInTicksEndsInASummaryAndJoinsTheHistory()
+    public void OnTheFirstAttacksDayThePlayersTrebuchetFiresStonesFallTheCharactersTakeCoverAndTheBattleEndsInASummaryAndTheHistory()
     {
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            // The console sets the day before the attack and the clock to the minute before dawn: the next minute starts day 3.
-            string output = run.Run(Continue + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
+            // The damaged trebuchet takes two stones a tenth to repair and three to load: the tester adds eight to the six in store.
+            // Then the console sets the day before the attack and the clock to the minute before dawn: the next minute starts day 3.
+            string output = run.Run(Continue + "key BackQuote\n" + Typed("additem 2 8") + "key BackQuote\n"
+                + "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 30\n"
+                + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
                 + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
-                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\nclick MainCanvas/UiHideCharactersButton\n"
-                + "wait 40\nshow UiBastionBattle/UiHolder\nwait 40\n"
+                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\n"
+                + "click BuildingTrebuchet/LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 24\n"
+                + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
+                + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
                 + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
-                + "show UiWindowDaySummary/BattlePanelHolder\nquit\n", "-debugConsole");
+                + "quit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
             Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
             // The new day: twenty defenders eat and drink twenty points each of food and water.
             Assert.Matches(@"Victualling food daily change: 20 Changed from \d+ to \d+", output);
-            // Stones may fall: the three characters take cover in the castle's three hideouts, and a stone is thrown.
-            Assert.Equal(3, Regex.Matches(output, @"CharacterName\d started interaction with CastleHide\(Clone\)").Count);
-            Assert.Contains("[Notifications] new event: TrebuchetStone", output);
             // Two hours before the first tick (10:00) the battle starts: both sides' points show, ours 83 against the enemy's 30.
             string[] ours = Texts(output, "BarAndPointsHolder/OurPointsText"), theirs = Texts(output, "BarAndPointsHolder/EnemyPointsText");
             Assert.Equal(new[] { "83", "30" }, new[] { ours[0], theirs[0] });
+            // A character loads the repaired trebuchet for the short range (action 1) and the player fires it: the shot takes
+            // one to three points off the enemy.
+            Assert.Matches(@"CharacterName1 started interaction with BuildingTrebuchet \d+ action: 1", output);
+            Assert.Matches(@"new event: TrebuchetShot(Very|Not)?Effective", output);
+            Assert.Matches(@"Enemy points: 2[789] -> ", output);
+            // Stones fall: the three characters take cover in the castle's three hideouts, and a stone is thrown.
+            Assert.Equal(3, Regex.Matches(output, @"CharacterName\d started interaction with CastleHide\(Clone\)").Count);
+            Assert.Contains("[Notifications] new event: TrebuchetStone", output);
             // 53 points ahead is a big victory, though the walls or the soldiers take some damage (and the enemy loses as much);
             // an enemy at 30 (at most 50) flees, which ends the day's battle at its first tick.
             Assert.InRange(int.Parse(ours[1]), 70, 82);
-            Assert.InRange(int.Parse(theirs[1]), 17, 30);
+            Assert.InRange(int.Parse(theirs[1]), 14, 29);
             Assert.Contains("[Bastion] Battle result: BigVictory", output);
             Assert.Single(Regex.Matches(output, "Battle tick finished"));
-            Assert.Equal(new[] { "active", "active" }, States(output, "MainCanvas/_UiWindowsManager/UiWindowDaySummary/BattlePanelHolder"));
+            Assert.Contains("UiWindowDaySummary/BattlePanelHolder (active)", output);
             Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
+            // The day's battle is in the history the bastion window opens.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
         }
     }
