@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// <summary>The bastion's jobs (J24 supplying it and reading its state, J25 its battles) as a player does them, and the rules they rest on.</summary>
@@ -96,5 +97,38 @@ public class BastionTests
             // The day's battle is in the history the bastion window opens.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
         }
+    }
+
+    /// <summary>
+    /// A battle tick's result is the defence less the attack: 20 or more ahead (BigVictoryThreshold) a big victory, level or
+    /// ahead a small one, more than 20 behind (BigLossThreshold) a big loss, otherwise a small loss; the tick takes the
+    /// consequences written for that result. The defence here is the healthy defenders alone.
+    /// </summary>
+    [Theory]
+    [InlineData(50, BastionBattleConsequenceType.BigVictory)]
+    [InlineData(49, BastionBattleConsequenceType.SmallVictory)]
+    [InlineData(30, BastionBattleConsequenceType.SmallVictory)]
+    [InlineData(29, BastionBattleConsequenceType.SmallLoss)]
+    [InlineData(10, BastionBattleConsequenceType.SmallLoss)]
+    [InlineData(9, BastionBattleConsequenceType.BigLoss)]
+    public void ABattleTickAgainstAnAttackOf30IsWonOrLostByTheDefenceItMeets(int defenders, BastionBattleConsequenceType result)
+    {
+        EngineHost.Reset();
+        BastionBattleSimulator simulator = new GameObject("BattleSimulator").AddComponent<BastionBattleSimulator>();
+        var init = new BastionInitData { BigVictoryThreshold = 20, BigLossThreshold = -20, BattleConsequences = new System.Collections.Generic.List<BastionBattleConsequencesData>() };
+        foreach (BastionBattleConsequenceType type in new[] { BastionBattleConsequenceType.BigVictory, BastionBattleConsequenceType.SmallVictory, BastionBattleConsequenceType.SmallLoss, BastionBattleConsequenceType.BigLoss })
+            init.BattleConsequences.Add(new BastionBattleConsequencesData { BattleResult = type });
+        simulator.SetData(init);
+        var bastion = new BastionData
+        {
+            Defenders = Enumerable.Range(0, defenders).Select(i => new BastionDefender()).ToList(),
+            FortificationsItemPacks = new BastionItemPackInGame[0],
+            ArmamentItemPacks = new BastionItemPackInGame[0],
+            VictuallingItemPacks = new BastionItemPackInGame[0],
+        };
+        // The day's bastion, as InitTodayBattle hands it to the simulator.
+        typeof(BastionBattleSimulator).GetField("_currentData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(simulator, bastion);
+        Assert.Equal(result, simulator.StartBattle(bastion, 30f).BattleResult);
+        EngineHost.Reset();
     }
 }
