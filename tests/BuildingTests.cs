@@ -12,14 +12,11 @@ public class BuildingTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
     const string Workbench = "click ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 8\n";
-    const string CloseWorkbench = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nkey Escape\n";
     const string Template = "BuildingForge - template";
     const string Upgrade = "click BuildingForge/RightButtonsHolder/UiItemsButtonPrefabSmall(Clone)/Button\nwait 5\nshow UiWindowUpgrade\n";
-
-    static string Typed(string command)
-    {
-        return "key BackQuote\ntype UiConsole/Panel/InputField " + command + "\nkey Return\nkey BackQuote\n";
-    }
+    /// <summary>The selected character searches the pile in the yard; its loot (3 or 4 stones, some wood) goes to the storage.</summary>
+    const string TakeThePilesStone = "click Pile2/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 20\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 2\n";
+    const string ShowStorage = "key I\nshow Window/TabsHolder\nkey I\n";
 
     /// <summary>The text that follows the typed line <paramref name="command"/> up to the next typed line.</summary>
     static string After(string output, string command, int occurrence = 0)
@@ -44,9 +41,8 @@ public class BuildingTests
                 + "point MainTerrain/Ground\nclick MainTerrain/Ground\nshow " + Template + "\n"
                 + "point ScavengeSpawner(Clone)\nscroll 0.9\nshow " + Template + "\nclick ScavengeSpawner(Clone)\n"
                 + "wait 10\nshow " + Template + "\nwait 50\nshow ObjectButtonsHolder/BuildingForge\n"
-                + Upgrade + "key Escape\n" + Typed("additem 2 2") + Upgrade
-                + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow " + Template + "\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n",
-                "-debugConsole");
+                + Upgrade + "key Escape\n" + TakeThePilesStone + Upgrade
+                + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow " + Template + "\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Equal(new[] { "10/4", "6/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
 
@@ -63,11 +59,12 @@ public class BuildingTests
             Assert.Contains("setting building with id: 4  NAME: BuildingForge", output);
             Assert.Contains("BuildingForge/RightButtonsHolder/UiItemsButtonPrefabSmall(Clone)/Button: Button", After(output, "show ObjectButtonsHolder/BuildingForge"));
 
-            // Its stone went into the forge: the upgrade waits for more, then the next tier is built in its place.
+            // Its stone went into the forge: the upgrade waits for the pile's, then the next tier is built in its place.
             string shortOfStone = After(output, "show UiWindowUpgrade"), enough = After(output, "show UiWindowUpgrade", 1);
             Assert.Equal(new[] { "2/4", "2/2" }, Amounts(shortOfStone));
             Assert.Contains("UpgradeButton: Button (not interactable)", shortOfStone);
-            Assert.Equal(new[] { "4/4", "2/2" }, Amounts(enough));
+            Assert.Matches("^[56]/4$", Amounts(enough)[0]);
+            Assert.Equal("2/2", Amounts(enough)[1]);
             Assert.Contains("UpgradeButton: Button\n", enough);
             Assert.Contains(Template + " (active) at (0.00, 0.00, -39.99) turned 90", After(output, "show " + Template, 3));
             Assert.Contains("setting building with id: 5  NAME: BuildingForge", output);
@@ -84,15 +81,15 @@ public class BuildingTests
         {
             NewGame.Start(run.DataDir);
             const string Repair = "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n";
-            string output = run.Run(Continue + "show BuildingTrebuchet/UiHealthBar\n" + Repair + "show BuildingTrebuchet/UiHealthBar\n"
-                + Workbench + "show UiWindowWorkstation/IngredientsHolder\n" + CloseWorkbench + Repair + Typed("additem 2 2") + Repair
-                + "show ObjectButtonsHolder/BuildingTrebuchet\nquit\n", "-debugConsole");
+            string output = run.Run(Continue + "show BuildingTrebuchet/UiHealthBar\n" + ShowStorage + Repair + "show BuildingTrebuchet/UiHealthBar\n"
+                + ShowStorage + Repair + TakeThePilesStone + Repair + "show ObjectButtonsHolder/BuildingTrebuchet\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             string[] bars = Regex.Matches(output, @"BuildingTrebuchet/UiHealthBar \((\w+)\)\n(?:.*\n)*?UiHealthBar/Bar: Image fillAmount=([\d.]+)")
                 .Cast<Match>().Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
-            // Above half health each tenth costs two stones: the six in store take it from 60% to 90%.
+            // Above half health each tenth costs two stones: the six in store take it from 60% to 90%, and none are left.
             Assert.Equal(new[] { "active 0.6", "active 0.9" }, bars);
-            Assert.Equal(new[] { "10/4", "0/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
+            Assert.Contains("SlotsHolder/Stone/Amount: TextMeshProUGUI \"6\"", After(output, "show Window/TabsHolder"));
+            Assert.DoesNotContain("SlotsHolder/Stone/", After(output, "show Window/TabsHolder", 1));
             string[] repairs = Regex.Split(output, "^> click BuildingTrebuchet/", RegexOptions.Multiline).Skip(1).ToArray();
             Assert.DoesNotContain("started interaction with BuildingTrebuchet", repairs[1]);
             Assert.Contains("started interaction with BuildingTrebuchet", repairs[2]);
@@ -111,21 +108,21 @@ public class BuildingTests
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + "click BuildingRatTrap/RightButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 10\n"
                 + "show UiWindowDismantle/ItemsHolder\nclick UiWindowDismantle/UpgradeButton\nshow MainCanvas/Decision\nclick MainCanvas/Decision/Yes\n"
-                + "wait 15\n" + Workbench + "show UiWindowWorkstation/IngredientsHolder\n" + CloseWorkbench
+                + "wait 15\n" + ShowStorage
                 + "click BuildingRubble/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 160\nshow Loaded Buildings\nshow UiPile/SlotsHolder\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("ItemsHolder/UiItemPrefab(Clone)/AmountText: TextMeshProUGUI \"1\"", output);
             Assert.Contains("Decision/Text: TextMeshProUGUI \"Are you sure?\"", output);
             // The rat trap is gone and its wood is back in store (10 + 1).
             Assert.Contains("BuildingObject with id \"7\"", After(output, "wait 15"));
-            Assert.Equal(new[] { "11/4", "6/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
+            Assert.Contains("SlotsHolder/Wood/Amount: TextMeshProUGUI \"11\"", After(output, "show Window/TabsHolder"));
             // The shovel in store clears the rubble and breaks; the rubble leaves a pile of stone and wood, opened at once.
             string cleared = After(output, "wait 160");
             Assert.Contains("started interaction with BuildingRubble", cleared);
             Assert.Contains("Removing stack of 1 Shovel", cleared);
             Assert.DoesNotContain("child: BuildingRubble", After(output, "show Loaded Buildings"));
             Assert.Contains("UiPile/SlotsHolder (active)", output);
-            Assert.Equal(2, Regex.Matches(After(output, "show UiPile/SlotsHolder"), @"/Amount: TextMeshProUGUI ""\d+""").Count);
+            Assert.Matches("SlotsHolder/Stone/Amount: TextMeshProUGUI \"\\d+\"(.|\n)*SlotsHolder/Wood/Amount: TextMeshProUGUI \"\\d+\"", After(output, "show UiPile/SlotsHolder"));
         }
     }
 
