@@ -4,7 +4,6 @@
 // The bastion box's slots are named after their items. The enemy trebuchets' projectiles, the decoy stones' target and the
 // HUD button that sends the characters to cover belong to TrebuchetAttack.
 using System.Linq;
-using Elvivia.Windows;
 using UnityEngine;
 
 namespace Start
@@ -56,7 +55,6 @@ namespace Start
             trebuchets.UiHideCharactersButton.transform.SetParent(window.transform.parent, false);
             trebuchets.UiHideCharactersButton.onClick.AddListener(trebuchets.OrderAllCharactersToHide);
             trebuchets.UiHideCharactersButton.gameObject.SetActive(false);
-
         }
 
         const System.Reflection.BindingFlags Flags = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic;
