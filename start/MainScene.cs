@@ -25,6 +25,7 @@ namespace Start
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
+            DayCycle();
             HideWindows();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

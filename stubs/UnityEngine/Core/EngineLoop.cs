@@ -416,10 +416,20 @@ namespace UnityEngine
         {
             foreach (MonoBehaviour mb in s_Active.ToArray())
             {
-                if (mb.m_Started || !mb.m_OnEnableCalled || mb.m_Destroyed) continue;
+                if (mb.m_Started || !mb.m_OnEnableCalled || mb.m_Destroyed || DestroyPending(mb)) continue;
                 mb.m_Started = true;
                 Call(mb, "Start");
             }
+        }
+
+        /// <summary>A behaviour whose object (or an object above it) is to be destroyed at the end of this frame gets no
+        /// Start, as a duplicate that destroys itself in Awake never starts.</summary>
+        static bool DestroyPending(MonoBehaviour mb)
+        {
+            if (mb.m_DestroyQueued) return true;
+            for (Transform t = mb.transform; t != null; t = t.parent)
+                if (t.gameObject.m_DestroyQueued) return true;
+            return false;
         }
 
         /// <summary>Runs one frame of the player loop.</summary>
