@@ -56,6 +56,14 @@ namespace Start
 
         static void DayCycle()
         {
+            // The characters' needs: the hourly and daily changes of hunger, thirst and fatigue, with the daily course of
+            // sickness and wounds.
+            BaseStatisticChange needs = Place(Make.Root<BaseStatisticChange>("BaseStatisticChange"));
+            needs.SicknessChange = needs.gameObject.AddComponent<SicknessChange>();
+            needs.WoundChange = needs.gameObject.AddComponent<WoundChange>();
+            // What a character leaves when it dies.
+            GamePrefabs.CharacterBody(Object.FindObjectOfType<CharactersManager>().CharacterPrefab);
+
             UiWindowNightChoices night = Object.FindObjectOfType<UiWindowNightChoices>();
             night.UiCharacterButtonPrefab = NightChoicesRow();
             night.CharacterButtonsHolder.gameObject.AddComponent<NamedAfterNightCharacter>();
@@ -103,8 +111,12 @@ namespace Start
             portrait.Bio.onClick.AddListener(portrait.ShowBio);
             portrait.BioNewEntry.onClick.AddListener(portrait.ShowBio);
 
-            // The day summary; its end-of-demo panel shows only when a demo ends.
-            Object.FindObjectOfType<UiWindowDaySummary>().FinishDemoPanel.gameObject.SetActive(false);
+            // The day summary: Start new day with its text (hidden while the battle history is read); its end-of-demo panel
+            // shows only when a demo ends.
+            UiWindowDaySummary summary = Object.FindObjectOfType<UiWindowDaySummary>();
+            summary.UiStartNewDayButtonTexts = new[] { Make.Child<TMPro.TextMeshProUGUI>(summary.StartNewDayButton.transform, "Text") };
+            summary.StartNewDayButtonObjects = new[] { summary.StartNewDayButton.gameObject };
+            summary.FinishDemoPanel.gameObject.SetActive(false);
 
             EndGame();
 

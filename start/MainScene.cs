@@ -26,7 +26,10 @@ namespace Start
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
             DayCycle();
+            DeveloperConsole();
+            BuildingContent();
             HideWindows();
+            Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

@@ -14,6 +14,109 @@ public class DayCycleTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
 
+    /// <summary>The end of day one: the clock run sped up to nightfall, the end-of-day story closed, its tutorials read.</summary>
+    const string ToTheFirstNight = Continue + "click UiWeather/SpeedUpButton\nwait 130\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 3\n"
+        + "click TextEvent/Window/Options/Option1\nwait 3\n" + ReadTutorial + ReadTutorial;
+
+    /// <summary>A tutorial's two pages, read.</summary>
+    const string ReadTutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+
+    static string Saves(StartRun run) { return Path.Combine(run.DataDir, "Saves", "Game1"); }
+
+    [Fact]
+    public void CharactersDrinkEatBuildABedReadTheirBiographyAndTheirNeedsChangeByTheNextMorning()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "click BuildingPantry/EatingButtons/Holder1/ItemWater/Button\nwait 20\nclick Mira/CharacterButton\n"
+                + "click BuildingFireplace/EatingButtons/Holder1/ItemBread/Button\nwait 20\nclick Otto/CharacterButton\n"
+                + "click BuildingDormitory/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 15\n" + ReadTutorial + "click UiWindowDormitory/CraftButton\nwait 30\n"
+                + "show BuildingDormitory/LeftButtonsHolder\nclick UiCharacterPanel/BioNewEntry\nshow UiWindowCharacterBio\nkey Escape\n"
+                + ToTheFirstNight.Substring(Continue.Length) + "click CharacterButtonsHolder/Otto/Scavenge\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
+                + "show CharacterButtonsHolder/Bran/SleepInBed\nclick UiWindowNightChoices/StartNightButton\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 3\n"
+                + "click TextEvent/Window/Options/Option1\nwait 3\nclick UiWindowDaySummary/StartNewDayButton\nwait 1\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("CharacterName1 started interaction with BuildingPantry", output);
+            Assert.Contains("Removing stack of 1 Water", output);
+            Assert.Contains("CharacterName2 started interaction with BuildingFireplace", output);
+            Assert.Contains("Removing stack of 1 Bread", output);
+            Assert.Contains("LeftButtonsHolder/UiInteractionCountButtonPrefabSmall(Clone)/CountText: TextMeshProUGUI \"0/1\"", output);
+            Assert.Contains("UiWindowCharacterBio/Name: TextMeshProUGUI \"Otto\"", output);
+            Assert.Contains("UiCharacterNotePrefab(Clone)/Text: TextMeshProUGUI \"A merchant who knows the price of everything.\"", output);
+            Assert.Contains("Bran/SleepInBed (active)\nSleepInBed: Toggle isOn=True", output);
+
+            // Name hunger thirst fatigue hit-points health, at the start of day one and of day two.
+            int[] Stats(string[] saved, string name) { return saved.Single(c => c.StartsWith(name + " ")).Split(' ').Skip(1).Select(int.Parse).ToArray(); }
+            string[] day1 = Session.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "1.siege"));
+            string[] day2 = Session.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "2.siege"));
+            int[] bran1 = Stats(day1, "CharacterName1"), mira1 = Stats(day1, "CharacterName2"), otto1 = Stats(day1, "CharacterName3");
+            int[] bran2 = Stats(day2, "CharacterName1"), mira2 = Stats(day2, "CharacterName2"), otto2 = Stats(day2, "CharacterName3");
+            // Otto, who had nothing, is hungrier and thirstier; the drink and the bread count; Bran slept in the bed.
+            Assert.True(otto2[0] < otto1[0] && otto2[1] < otto1[1], string.Join(" ", day1.Concat(day2)));
+            Assert.True(bran2[1] - bran1[1] > mira2[1] - mira1[1], string.Join(" ", day1.Concat(day2)));
+            Assert.True(mira2[0] - mira1[0] > otto2[0] - otto1[0], string.Join(" ", day1.Concat(day2)));
+            Assert.Equal(100, bran2[2]);
+        }
+    }
+
+    [Fact]
+    public void TheNightEndsInADaySummaryAStartedDayIsSavedAndATimeSkipRunsToTheNextNight()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/StartNightButtonText\nclick CharacterButtonsHolder/Otto/Scavenge\n"
+                + "click CharacterButtonsHolder/Otto/SleepOnGround\nshow UiWindowNightChoices/StartNightButtonText\nclick UiWindowNightChoices/StartNightButton\nwait 5\n"
+                + "click TextEvent/Window/Options/Option1\nwait 3\nclick TextEvent/Window/Options/Option1\nwait 3\nshow UiWindowDaySummary\n"
+                + "click UiWindowDaySummary/StartNewDayButton\nwait 1\nshow UiWeather/TimeSkipButton\nwait 55\nshow UiWeather/TimeSkipButton\n"
+                + "click UiWeather/TimeSkipButton\nclick Decision/Yes\nwait 10\nshow UiWindowNightChoices\nshow UiWeather/DayText\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"Night falls.", output);
+            Assert.Contains("StartNightButtonText: TextMeshProUGUI \"Send the scavenger\"", output);
+            Assert.Contains("StartNightButtonText: TextMeshProUGUI \"Begin the night\"", output);
+            Assert.Contains("_UiWindowsManager/UiWindowDaySummary (active)", output);
+            Assert.Contains("CalmSummaryHeaderText: TextMeshProUGUI \"The night was calm\"", output);
+            Assert.Contains("StartNewDayButton/Text: TextMeshProUGUI \"Start new day\"", output);
+            Assert.True(File.Exists(Path.Combine(Saves(run), "2.siege")));
+            string[] skip = Regex.Matches(output, @"UiWeather/TimeSkipButton \((\w+)\)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(new[] { "inactive", "active" }, skip);
+            Assert.Contains("init time skip", output);
+            Assert.Contains("_UiWindowsManager/UiWindowNightChoices (active)", output);
+            Assert.Contains("DayText: TextMeshProUGUI \"Day 2\"", output);
+        }
+    }
+
+    [Fact]
+    public void AtNightEveryoneGetsAJobAndTheChosenScavengerSetsOutFromTheSpawnPointPickedOnTheMap()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/CharacterButtonsHolder\nclick CharacterButtonsHolder/Mira/Scavenge\n"
+                + "show CharacterButtonsHolder/Otto\nshow UiWindowNightChoices/StartNightButton\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\nclick ScavengerPanel/Back\nshow UiWindowNightChoices/ScavengerPanel\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "show UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRect\n"
+                + "click MapImageRect/Spawn2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+            Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click ScavengerPanel/StartScavenge")));
+            // The biggest backpack goes scavenging, the others sleep on the ground; no one can scout yet (the first attack is
+            // known) and there is no bed.
+            Assert.Contains("CharacterButtonsHolder/Otto/Scavenge: Toggle isOn=True", output);
+            Assert.Contains("CharacterButtonsHolder/Mira/SleepOnGround: Toggle isOn=True", output);
+            Assert.Contains("CharacterButtonsHolder/Bran/Scout: Toggle isOn=False (not interactable)", output);
+            Assert.Contains("CharacterButtonsHolder/Bran/SleepInBed/_label: TextMeshProUGUI \"Sleep in bed (0/0)\"", output);
+            // One scavenger only: choosing Mira leaves Otto without a job, and the night cannot start until he has one.
+            Assert.Contains("Otto/Scavenge: Toggle isOn=False", output);
+            Assert.Contains("\nStartNightButton: Button (not interactable)", output);
+            Assert.Contains("#### INVENTORY ACTIVE: Backpack, owner: CharacterName2", output);
+            Assert.Contains("UiWindowNightChoices/ScavengerPanel (inactive)", output);
+            Assert.Matches("MapImageRect/Spawn0: Button(.|\\n)*MapImageRect/Spawn2: Button", output);
+            Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
+            Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
+            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 0.00, -60.00)", output);
+        }
+    }
+
     [Fact]
     public void WhenTheLastCharacterFallsAnIronmanGameIsLostItsSaveGoesAndTheSummaryLeadsBackToAWorkingMenu()
     {
@@ -26,6 +129,8 @@ public class DayCycleTests
             string menu = output.Substring(output.IndexOf("> click UiGameSummaryPanel/BackToMenuButton"));
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.Length - menu.Length));
             Assert.Matches("> saves\\nGame1: 1.siege\\n(.|\\n)*> saves\\n> show", output);
+            Assert.Contains("CharacterName3 was killed", output);
+            Assert.Contains("Note: BioDeathByFight added.", output);
             Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The game is lost: all your people are dead.\"", output);
             Assert.Matches("LabelText: TextMeshProUGUI \"Survivors lost\"\\n.*ThisGameText: TextMeshProUGUI \"3/3\"", output);
             Assert.DoesNotContain("at UiDropdown", menu);
@@ -42,15 +147,26 @@ public class DayCycleTests
     /// </summary>
     static class Session
     {
+        /// <summary>Each character of a saved day, as the save system reads it back: "Name hunger thirst fatigue hit-points health".</summary>
+        public static string[] SavedCharacters(string dataDir, string save)
+        {
+            return ((string)InOwnCopies(dataDir, nameof(CharactersHere), save)).Split('\n');
+        }
+
         public static string Run(string dataDir, string script)
+        {
+            return (string)InOwnCopies(dataDir, nameof(RunHere), script);
+        }
+
+        static object InOwnCopies(string dataDir, string method, string argument)
         {
             string dir = AppContext.BaseDirectory;
             var context = new OwnCopies(dir);
             Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(Session).Assembly.Location)));
-            MethodInfo run = tests.GetType(typeof(Session).FullName).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static);
+            MethodInfo run = tests.GetType(typeof(Session).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
             string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            try { return (string)run.Invoke(null, new object[] { script }); }
+            try { return run.Invoke(null, new object[] { argument }); }
             finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
         }
 
@@ -65,6 +181,17 @@ public class DayCycleTests
             {
                 return Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
             }
+        }
+
+        static string CharactersHere(string save)
+        {
+            global::Start.MenuPrefabs.Register();
+            SaveGameSystem saves = null;
+            EngineHost.Build(() => saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>());
+            saves.InitDictionary();
+            saves.LoadGameData(save, saves.GetConsistantData(save).GameVersion, false);
+            return string.Join("\n", saves.GetSaveGameTableOfType(SaveObjectType.Character).Rows.Cast<CharacterSaveGameRow>().OrderBy(r => r.Name)
+                .Select(r => string.Join(" ", r.Name, r.Hunger, r.Thirst, r.Fatigue, r.HitPoints, r.Health)));
         }
 
         static string RunHere(string script)
