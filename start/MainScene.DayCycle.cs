@@ -145,6 +145,9 @@ namespace Start
             Button goOn = Make.Button(end.GameEndOptionsPanel.transform, "Continue", end.ContinueClick);
             end.ContinueButtonText.transform.SetParent(goOn.transform, false);
             Make.Label(Make.Button(end.EndOptionsHolder, "Continue", end.ContinueClick).transform, "Text", LanguageManager.Translate("GuiGameSummary"));
+            // The chronicle's notes (two layouts in turn, as the game alternates them) and the spacers around its end.
+            end.UiGameSummaryNotePrefabs = new[] { UiPrefab<UiGameSummaryNote>("UiGameSummaryNotePrefab") };
+            end.EndScrollSpacer = (RectTransform)Make.UiPrefab("EndScrollSpacer", go => { }).transform;
             end.MainPanel.SetActive(false);
 
             UiGameSummaryPanel summary = end.UiGameSummaryPanel;

@@ -48,8 +48,8 @@ public class DayCycleTests
 
             // Name hunger thirst fatigue hit-points health, at the start of day one and of day two.
             int[] Stats(string[] saved, string name) { return saved.Single(c => c.StartsWith(name + " ")).Split(' ').Skip(1).Select(int.Parse).ToArray(); }
-            string[] day1 = Session.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "1.siege"));
-            string[] day2 = Session.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "2.siege"));
+            string[] day1 = InProcess.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "1.siege"));
+            string[] day2 = InProcess.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "2.siege"));
             int[] bran1 = Stats(day1, "CharacterName1"), mira1 = Stats(day1, "CharacterName2"), otto1 = Stats(day1, "CharacterName3");
             int[] bran2 = Stats(day2, "CharacterName1"), mira2 = Stats(day2, "CharacterName2"), otto2 = Stats(day2, "CharacterName3");
             // Otto, who had nothing, is hungrier and thirstier; the drink and the bread count; Bran slept in the bed.
@@ -122,7 +122,7 @@ public class DayCycleTests
     {
         using (var run = new StartRun())
         {
-            string output = Session.Run(run.DataDir, "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\nironman\nwait 40\n"
+            string output = InProcess.Run(run.DataDir, "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\nironman\nwait 40\n"
                 + "click TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\nsaves\nwound all\nwait 5\nsaves\n"
                 + "show UiEndGame/MainPanel\nclick GameEndOptionsPanel/Continue\nwait 1\nshow UiGameSummaryPanel/CastleLabelsHolder\n"
                 + "click UiGameSummaryPanel/BackToMenuButton\nwait 5\nclick MainMenu/Buttons/Options\nshow Options/Graphics/Preset\n");
@@ -138,14 +138,32 @@ public class DayCycleTests
         }
     }
 
+    [Fact]
+    public void AWonGameTellsItsChronicleADeathIncludedBeforeTheSummary()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = InProcess.Run(run.DataDir, Continue + "wound one\nwait 3\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
+                + "show UiGameSummaryPanel\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The siege is over. You survived.\"", output);
+            Assert.Contains("NotesHolder/UiGameSummaryDayLabelPrefab(Clone)/Text: TextMeshProUGUI \"Day 1\"", output);
+            Assert.Contains("NotesHolder/UiGameSummaryNotePrefab(Clone)/Text: TextMeshProUGUI \"Bran died of wounds.\"", output);
+            Assert.Contains("UiGameSummaryPanel/BackToMenuAfterWinButton: Button", output);
+            Assert.Contains("UiGameSummaryPanel/CreditsButton: Button", output);
+            Assert.Contains("child: LoadGameButton (inactive)", output);
+        }
+    }
+
     /// <summary>
-    /// A session played in this process (in an assembly context of its own, as NewGame's), for what a player cannot do
+    /// A game played in this process (in an assembly context of its own, as NewGame's), for what a player cannot do
     /// in a short run: "ironman" plays the chosen game in ironman mode (the custom game's settings that offer it start on
-    /// another map), "wound all" deals every playable character two blows that take all their hit points (the game's
-    /// rules then decide what follows), "saves" lists the game folders and their days; the other lines are the start's
-    /// commands.
+    /// another map), "wound all" and "wound one" deal every playable character, or the first, two blows that take all
+    /// their hit points (the game's rules then decide what follows), "win" ends the game won as a story flagged as the
+    /// game's end does, "saves" lists the game folders and their days; the other lines are the start's commands.
     /// </summary>
-    static class Session
+    static class InProcess
     {
         /// <summary>Each character of a saved day, as the save system reads it back: "Name hunger thirst fatigue hit-points health".</summary>
         public static string[] SavedCharacters(string dataDir, string save)
@@ -162,8 +180,8 @@ public class DayCycleTests
         {
             string dir = AppContext.BaseDirectory;
             var context = new OwnCopies(dir);
-            Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(Session).Assembly.Location)));
-            MethodInfo run = tests.GetType(typeof(Session).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
+            Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(InProcess).Assembly.Location)));
+            MethodInfo run = tests.GetType(typeof(InProcess).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
             string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
             try { return run.Invoke(null, new object[] { argument }); }
@@ -175,7 +193,7 @@ public class DayCycleTests
             static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
             readonly string _dir;
 
-            public OwnCopies(string dir) : base("session") { _dir = dir; }
+            public OwnCopies(string dir) : base("in process") { _dir = dir; }
 
             protected override Assembly Load(AssemblyName name)
             {
@@ -227,6 +245,14 @@ public class DayCycleTests
                     foreach (string game in Directory.GetDirectories(saves).OrderBy(d => d))
                         log.Append(Path.GetFileName(game)).Append(": ").AppendLine(string.Join(" ", Directory.GetFiles(game, "*.siege").Select(Path.GetFileName)));
                 }
+                else if (line == "wound one")
+                {
+                    Character c = StaticTagFinder.CharactersRefManager.GetPlayableCharacters()[0];
+                    c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
+                    c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
+                }
+                else if (line == "win")
+                    StaticTagFinder.GameStateManager.WonGame(EndGameReason.Win);
                 else if (line == "ironman")
                     StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SetIronmode(true);
                 else if (line.StartsWith("show "))
