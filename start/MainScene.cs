@@ -25,6 +25,7 @@ namespace Start
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
+            DayCycle();
             DeveloperConsole();
             BuildingContent();
             HideWindows();
