@@ -118,7 +118,7 @@ public class LoadingManager : MonoBehaviour
 	{
 		if (StaticTagFinder.LoadingScreen != null)
 		{
-			StaticTagFinder.LoadingScreen.Hide();
+			StaticTagFinder.LoadingScreen.Hide(null);
 		}
 	}
 

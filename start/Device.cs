@@ -66,9 +66,15 @@ namespace Start
             EngineHost.PressKey(right ? KeyCode.Mouse1 : KeyCode.Mouse0);
         }
 
-        /// <summary>Moves the pointer to where the main camera sees a world object, as a click there does, without the click.</summary>
+        /// <summary>Moves the pointer to where the main camera sees a world object, as a click there does, without the click;
+        /// over a UI object the mouse comes to rest (a hover) until the next click, drag or point.</summary>
         public static void Point(GameObject go)
         {
+            if (go.transform is RectTransform)
+            {
+                if (!UiDevice.Point(go)) Console.Out.WriteLine("! nothing there can be pointed at: " + UiDevice.WhyNotClickable(go));
+                return;
+            }
             Collider collider = go.GetComponent<Collider>();
             EngineHost.SetMousePosition(Camera.main.WorldToScreenPoint(collider != null ? collider.bounds.center : go.transform.position));
         }

@@ -31,6 +31,7 @@ namespace Start
                 go.AddComponent<TerrainCollider>().terrainData = data;
             }));
             RegisterEnemies();
+            RegisterSpeeches();
             Register("Gameplay/Enviro/Layer0", () => MainScene.Prefab("Layer0", go =>
             {
                 go.AddComponent<RenderMapTest>().MapNameToSave = "Layer0";

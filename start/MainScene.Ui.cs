@@ -9,7 +9,7 @@ namespace Start
     {
         /// <summary>
         /// Names the button panels that the game puts over the world's objects after the object each one follows
-        /// ("BuildingWell", "Pile9", "BastionBox"), so that a typed line can point at one; the game never reads these names.
+        /// ("BuildingWell", "Pile9", "BastionBox", a text event's "TextEvent2001"), so that a typed line can point at one; the game never reads these names.
         /// </summary>
         public sealed class NamedAfterFollowed : MonoBehaviour
         {
@@ -23,6 +23,8 @@ namespace Start
                     InteractiveObjectBase target = stick.ObjectToFollow.GetComponentInParent<InteractiveObjectBase>();
                     string name = building != null ? building.BuildingBaseData?.Name ?? building.name
                         : (target != null ? target.name : stick.ObjectToFollow.name).Replace("(Clone)", "");
+                    ExpeditionTrigger textEvent = target as ExpeditionTrigger;
+                    if (textEvent != null && textEvent.Data != null) name = "TextEvent" + textEvent.Data.Id;
                     if (child.name != name) child.name = name;
                 }
             }

@@ -27,6 +27,7 @@ namespace Start
             WindowContents();
             DeveloperConsole();
             BuildingContent();
+            StoryContents();
             HideWindows();
             Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();

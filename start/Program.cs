@@ -6,7 +6,7 @@
 //   type <object path> <text>   sets an input field's text and submits it
 //   key <KeyCode>               presses and releases a key (e.g. key Escape, key BackQuote)
 //   hold <KeyCode> <seconds>    holds a key or mouse button down that long (e.g. hold Mouse1 1.5)
-//   point <object path>         moves the pointer to where the camera sees a world object, without a click
+//   point <object path>         moves the pointer to where the camera sees a world object, or rests it over a UI object (a hover), without a click
 //   scroll <amount>             turns the mouse wheel for one frame (e.g. scroll 0.9; negative: the other way)
 //   wait <seconds>              runs the game for that much game time
 //   show <object path>          prints the object's state, texts and components

@@ -9,7 +9,7 @@ using UnityEngine.SceneManagement;
 /// <summary>
 /// A new game as a player starts it, up to the castle and its first save: the start's own commands pick the story on
 /// the main menu, the intro's story ends as IntroController.FinishIntro ends it (its last narration offers no option to
-/// leave it yet; without an IntroController the main scene starts as FinishIntro starts it), and SiegeMainScene builds the session and writes Saves/Game1/1.siege. It runs in an assembly context of
+/// leave it yet; without an IntroController the main scene starts as FinishIntro starts it), and SiegeMainScene builds the session and writes Saves/Game1/1.siege; the player then pages through the start tutorials. It runs in an assembly context of
 /// its own, so the game's statics stay apart from the other tests; it returns what the game logged and what the listed
 /// objects show.
 /// </summary>
@@ -57,6 +57,9 @@ public static class NewGame
         else StaticTagFinder.SceneLoader.StartScene("SiegeMainScene");
         EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingManager>() != null && !StaticTagFinder.LoadingScreen.IsOnScreen, 600);
         EngineHost.RunFrames(30);
+        // The start tutorials (GameStart, then SecondCharacter) pause the game until the player pages through them.
+        for (int i = 0; i < 8 && StaticTagFinder.WindowsManager.UiTutorial.IsTutorialActive(); i++)
+            global::Start.Program.Execute("click UiTutorial/ContinueButton");
         foreach (string path in show)
             log.Append("> show ").AppendLine(path).Append(global::Start.Device.Describe(global::Start.Device.FindObject(path)));
         EngineHost.Quit();

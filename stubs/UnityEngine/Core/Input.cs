@@ -1,6 +1,7 @@
 // Stand-in for the engine's UnityEngine.Input: the device. The host (EngineHost) feeds it key presses,
 // mouse buttons, the pointer position, axes and typed characters; a press is held for one frame
-// (GetKeyDown and GetKey true) and released on the next (GetKeyUp true).
+// (GetKeyDown and GetKey true) and released on the next (GetKeyUp true). The mouse starts at rest in the middle
+// of the screen, away from the edges where the camera scrolls.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -15,7 +16,7 @@ namespace UnityEngine
         static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
         static string s_QueuedString = "";
 
-        public static Vector3 mousePosition { get; internal set; }
+        public static Vector3 mousePosition { get; internal set; } = ScreenMiddle();
         public static Vector2 mouseScrollDelta { get; internal set; }
         public static string inputString { get; private set; } = "";
         public static bool anyKey { get { return s_Held.Count > 0; } }
@@ -77,11 +78,13 @@ namespace UnityEngine
             s_QueuedString = "";
         }
 
+        static Vector3 ScreenMiddle() { return new Vector3(Screen.width / 2f, Screen.height / 2f, 0f); }
+
         internal static void Reset()
         {
             s_Held.Clear(); s_Down.Clear(); s_Up.Clear(); s_Queued.Clear(); s_ReleaseNext.Clear(); s_Axes.Clear();
             s_QueuedString = inputString = "";
-            mousePosition = Vector3.zero;
+            mousePosition = ScreenMiddle();
             mouseScrollDelta = Vector2.zero;
         }
     }

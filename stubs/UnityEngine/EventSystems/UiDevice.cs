@@ -300,6 +300,23 @@ namespace UnityEngine.EventSystems
             }
         }
 
+        /// <summary>The mouse comes to rest over <paramref name="go"/> (a hover): the pointer enters it and stays there until
+        /// the next click, drag, scroll or point. Returns false when the object cannot be pointed at.</summary>
+        public static bool Point(GameObject go)
+        {
+            string why = WhyNotClickable(go);
+            if (why != null)
+            {
+                Debug.LogWarning("Point: " + why);
+                return false;
+            }
+            PointerEventData data = NewPointer(go, PointerEventData.InputButton.Left);
+            MovePointer(data, go);
+            s_Resting = data;
+            s_RestFrames = int.MaxValue;
+            return true;
+        }
+
         static PointerEventData NewPointer(GameObject go, PointerEventData.InputButton button)
         {
             Leave();

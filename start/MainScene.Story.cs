@@ -1,0 +1,60 @@
+// The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
+// the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
+// tutorial buttons and the buttons of the finished-tutorials list.
+using TMPro;
+using UnityEngine;
+
+namespace Start
+{
+    public static partial class MainScene
+    {
+        /// <summary>Builds the story's scene content after the wiring.</summary>
+        static void StoryContents()
+        {
+            Transform canvas = UiManager.Instance.Canvas.transform;
+
+            // The task list is a HUD panel of the main canvas.
+            TodoManager todo = Object.FindObjectOfType<TodoManager>();
+            GameObject guessed = todo.UiWindow.gameObject;
+            todo.UiWindow = Wire(Make.Child<UiTodoWindowController>(canvas, "UiTodoWindow"));
+            Object.DestroyImmediate(guessed);
+
+            // The trade window: the two offers are the trade's own containers, and each area takes the items dropped on it.
+            UiWindowTrade trade = Object.FindObjectOfType<UiWindowTrade>();
+            trade.PlayerOfferUnlimitedInventory.Inventory.ItemPlace = ItemContainer.TradePlayerOffer;
+            trade.PlayerOfferUnlimitedInventory.Inventory.Slots = 12;
+            trade.TraderOfferUnlimitedInventory.Inventory.ItemPlace = ItemContainer.TraderOffer;
+            trade.TraderOfferUnlimitedInventory.Inventory.Slots = 12;
+            DropPlace(trade.PlayerBackpackSlotsHolder, ItemContainer.Backpack);
+            DropPlace(trade.PlayerOfferSlotsHolder, ItemContainer.TradePlayerOffer);
+            DropPlace(trade.TraderOfferSlotsHolder, ItemContainer.TraderOffer);
+            DropPlace(trade.TraderStackSlotsHolder, ItemContainer.TraderStack);
+            trade.gameObject.AddComponent<NamedAfterItem>();
+
+            // The game menu lists the finished tutorials and resets them; each listed tutorial opens again on a click.
+            UiWindowGameMenu menu = Object.FindObjectOfType<UiWindowGameMenu>();
+            Make.Button(menu.transform, "DoneTutorials", menu.DoneTutorialsClick);
+            Make.Button(menu.transform, "ResetTutorials", menu.ResetTutorialClicked);
+            UiWindowDoneTutorials done = Object.FindObjectOfType<UiWindowDoneTutorials>();
+            done.SingleButtonRef = DoneTutorialButton();
+        }
+
+        static void DropPlace(Transform area, ItemContainer place)
+        {
+            area.gameObject.AddComponent<TradeDropPlace>().ItemPlace = place;
+        }
+
+        /// <summary>A row of the finished-tutorials list: its title and the button that shows the tutorial again.</summary>
+        static UiDoneTutorialsSingleTutorialButton DoneTutorialButton()
+        {
+            GameObject p = Make.UiPrefab("TutorialButton", go =>
+            {
+                var row = go.AddComponent<UiDoneTutorialsSingleTutorialButton>();
+                row.Label = Make.Child<TextMeshProUGUI>(go.transform, "Label");
+                EditorPrefabs.CallButton(go.transform, "Button", row, "ShowTutorial");
+                FillSerializedDefaults(go, true);
+            });
+            return p.GetComponent<UiDoneTutorialsSingleTutorialButton>();
+        }
+    }
+}

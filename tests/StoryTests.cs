@@ -1,0 +1,234 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// J22 (story text events), J23 (trade), J28 (tasks), J29 (tutorials and onboarding) and J31 (HUD feedback) as a player
+/// meets them, and the rules they rest on.
+/// </summary>
+public class StoryTests
+{
+    const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
+
+    /// <summary>A new story up to the castle, with the intro's "Stay together" (the choice that brings the trader).</summary>
+    const string StayTogether = "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\nwait 40\n"
+        + "click TextEvent/Window/Options/Option1\nwait 3\nclick TextEvent/Window/Options/Option1\nwait 15\n";
+
+    const string PageOn = "click UiTutorial/ContinueButton\n";
+
+    static string Button(string followed) { return "ObjectButtonsHolder/" + followed + "/FrontButtonHolder/UiButtonPrefab(Clone)/Button"; }
+
+    /// <summary>What the typed line <paramref name="command"/> (its n-th, from 0) printed, up to the next typed line.</summary>
+    static string After(string output, string command, int nth = 0)
+    {
+        return Regex.Split(output, "^> ", RegexOptions.Multiline).Where(p => p.StartsWith(command + "\n")).ElementAt(nth);
+    }
+
+    [Fact]
+    public void ANewStoryTeachesItsStartShowsTheTasksAndPlaysTheAbandonedHouse()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(StayTogether + "show UiTutorial\n" + PageOn + "show UiTutorial\nclick UiTutorial/BackButton\nshow UiTutorial\n"
+                + PageOn + PageOn + "show UiTutorial\n" + PageOn + PageOn + "show UiTutorial\nshow UiTodoWindow\n"
+                + "point " + Button("TextEvent2001") + "\nwait 1\nshow TooltipManager/TooltipsHolder\n"
+                + "click " + Button("TextEvent2001") + "\nwait 40\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\n"
+                + "click TextEvent/Window/Options/Option1\nwait 3\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 8\n"
+                + "show TextEvent/Window\nshow UiPile/SlotsHolder\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 1\nshow ObjectButtonsHolder\n"
+                + "key Escape\nclick UiWindowGameMenu/DoneTutorials\nclick UiWindowDoneTutorials/ButtonsHolder/TutorialButton(Clone)/Button\nshow UiTutorial\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+
+            // The start tutorial pops up as the castle appears; its pages turn both ways; the second-character one follows.
+            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial"));
+            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"Tasks\"", After(output, "show UiTutorial", 1));
+            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 2));
+            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"More hands\"", After(output, "show UiTutorial", 3));
+            Assert.Contains("child: Panel (inactive)", After(output, "show UiTutorial", 4));
+            // The first task is on the list; the house's button names what it does.
+            Assert.Contains("TasksHolder/UiTodoElementPrefab(Clone)/Text: TextMeshProUGUI \"Build a forge at the workbench.\"", output);
+            Assert.Contains("LabelTooltip(Clone)/MainTextComponent: TextMeshProUGUI \"Investigate\"", output);
+
+            // The house: forcing the door needs a melee weapon, which no one carries; searching finds cloth and grain.
+            string house = After(output, "show TextEvent/Window");
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"The door of the house hangs open.", house);
+            Assert.Contains("Window/Options/Option2: Button (not interactable)", house);
+            Assert.Contains("Option2/Text: TextMeshProUGUI \"Force the locked cellar door.\"", house);
+            Assert.DoesNotContain("ExpeditionHouseForceDoorResult", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"You find some cloth and a sack of grain.\"", After(output, "show TextEvent/Window", 1));
+            Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", After(output, "show TextEvent/Window", 1));
+            // Continue closes the story; what was found waits to be taken; the house's button is gone (its trigger ends with the event).
+            Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 2));
+            Assert.Contains("SlotsHolder/Cloth/Amount: TextMeshProUGUI \"2\"", output);
+            Assert.Contains("SlotsHolder/Grain/Amount: TextMeshProUGUI \"2\"", output);
+            string buttons = After(output, "show ObjectButtonsHolder");
+            Assert.DoesNotContain("child: TextEvent2001\n", buttons);
+            Assert.Contains("child: TextEvent2003\n", buttons);
+
+            // A finished tutorial opens again from the game menu's list.
+            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 5));
+        }
+    }
+
+    [Fact]
+    public void TheTraderOpensTheBarterWindowAnswersAnOfferAndLeavesWithHisGoods()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn
+                + "click " + Button("TextEvent2003") + "\nwait 30\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 1\nshow UiWindowTrade\n"
+                + "drag UiWindowTrade/TraderStackSlotsHolder/Bread UiWindowTrade/TraderOfferSlotsHolder\nshow UiWindowTrade\n"
+                + "click UiWindowTrade/LeaveButton\nwait 1\nshow UiWindowTrade\nshow TextEvent/Window\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"A trader knocks at the gate", After(output, "show TextEvent/Window"));
+
+            // The barter window: the trader's stock (his second stack, with the sword, came with the story), nothing offered yet.
+            string open = After(output, "show UiWindowTrade");
+            Assert.Contains("TraderNameText: TextMeshProUGUI \"Wandering trader\"", open);
+            Assert.Contains("TraderStackSlotsHolder/Sword/", open);
+            Assert.Contains("TraderStackSlotsHolder/Bread/", open);
+            Assert.Contains("DealButton: Button (not interactable)", open);
+
+            // Asking for bread and offering nothing: the trader refuses and Deal stays off.
+            string asked = After(output, "show UiWindowTrade", 1);
+            Assert.Contains("TraderOfferSlotsHolder/Bread/", asked);
+            Assert.DoesNotContain("TraderStackSlotsHolder/Bread/", asked);
+            Assert.Contains("ReactionText: TextMeshProUGUI \"That's not even close.\"", asked);
+            Assert.Contains("DealButton: Button (not interactable)", asked);
+
+            // Leave: the bread goes back to the trader, the window and the story close.
+            string left = After(output, "show UiWindowTrade", 2);
+            Assert.Contains("UiWindowTrade (inactive)", left);
+            Assert.Contains("TraderStackSlotsHolder/Bread/", left);
+            Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 1));
+        }
+    }
+
+    [Fact]
+    public void NightfallAsksAboutTheLastBreadAndContinueEndsTheStory()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "click UiWeather/SpeedUpButton\nwait 130\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 2\n"
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 1\nshow TextEvent/Window\nquit\n");
+            string evening = After(output, "show TextEvent/Window");
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"Night falls. The others look at the last loaf of bread.\"", evening);
+            Assert.Contains("Option1/Text: TextMeshProUGUI \"Share the bread with the soldiers on the walls.\"", evening);
+            Assert.Contains("Option2/Text: TextMeshProUGUI \"Keep it for yourselves.\"", evening);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"The soldiers thank you. Their spirits rise.\"", After(output, "show TextEvent/Window", 1));
+            Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 2));
+        }
+    }
+
+    [Fact]
+    public void TheHudSpeaksNotifiesExplainsAndSumsUpTheEconomy()
+    {
+        using (var run = new StartRun())
+        {
+            NewGame.Start(run.DataDir);
+            string output = run.Run(Continue + "point UiWeather/UiSpeedUpButtonTooltip\nwait 1\nshow TooltipManager/TooltipsHolder\n"
+                + "click TarKiln/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 30\nshow UiNotificationsManager/NotificationsHolder\n"
+                + "point UiNotificationsManager/NotificationsHolder/UiNotificationButtonPrefab(Clone)/UiTooltip\nwait 1\nshow TooltipManager/TooltipsHolder\n"
+                + "rclick UiNotificationsManager/NotificationsHolder/UiNotificationButtonPrefab(Clone)\nwait 2\nshow UiNotificationsManager/NotificationsHolder\n"
+                + "key N\nshow UiWindowEconomySummary\nclick UiWindowEconomySummary/ItemsTab\nshow UiWindowEconomySummary\nkey N\nshow UiWindowEconomySummary/Window\n"
+                + "click " + Button("Pile2") + "\nwait 3\nshow SpeechBubblesHolder\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("LabelTooltip(Clone)/MainTextComponent: TextMeshProUGUI \"Speed up\"", After(output, "show TooltipManager/TooltipsHolder"));
+
+            // Starting work on a pile, the character says so in a bubble.
+            Assert.Matches("SpeechBubblePrefab\\(Clone\\)/Text: TextMeshProUGUI \"(Let's see what's in here\\.|Maybe there is something useful in this\\.)\"",
+                After(output, "show SpeechBubblesHolder"));
+
+            // The tar is ready: a notification appears, tells what happened when pointed at, and goes on a right-click.
+            Assert.Contains("child: UiNotificationButtonPrefab(Clone)", After(output, "show UiNotificationsManager/NotificationsHolder"));
+            Assert.Contains("\"Tar is ready.\"", After(output, "show TooltipManager/TooltipsHolder", 1));
+            Assert.DoesNotContain("child: UiNotificationButtonPrefab(Clone)", After(output, "show UiNotificationsManager/NotificationsHolder", 1));
+
+            // N opens the economy summary on its warehouses; the items tab switches it; N closes it.
+            string summary = After(output, "show UiWindowEconomySummary");
+            Assert.Contains("WarehouseName: TextMeshProUGUI \"Workbench I\"", summary);
+            Assert.Contains("child: ItemsPanel (inactive)", summary);
+            Assert.Contains("child: ItemsPanel\n", After(output, "show UiWindowEconomySummary", 1));
+            Assert.Contains("child: WarehousesPanel (inactive)", After(output, "show UiWindowEconomySummary", 1));
+            Assert.Contains("Window (inactive)", After(output, "show UiWindowEconomySummary/Window"));
+        }
+    }
+
+    [Fact]
+    public void AFinishedTutorialIsRememberedPerContextUntilTheTutorialsAreReset()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "story-" + Guid.NewGuid().ToString("N") + ".siege");
+        string old = GlobalDataSave.PathToFile;
+        GlobalDataSave.SetPathToFile(file);
+        GlobalDataSave.DeleteAll();
+        try
+        {
+            EngineHost.Reset();
+            TutorialsManager tutorials = null;
+            EngineHost.Build(() => tutorials = new GameObject("TutorialsManager").AddComponent<TutorialsManager>());
+            var done = typeof(TutorialsManager).GetMethod("HasPlayerDoneTutorial", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            Func<TutorialContext, bool> isDone = c => (bool)done.Invoke(tutorials, new object[] { c });
+
+            tutorials.TutorialFinished(TutorialContext.GameStart);
+            tutorials.TutorialFinished(TutorialContext.TrebuchetBattle);
+            Assert.True(isDone(TutorialContext.GameStart));
+            Assert.True(isDone(TutorialContext.TrebuchetBattle));
+            Assert.False(isDone(TutorialContext.Pile));
+
+            TutorialsManager.ResetTutorial();
+            Assert.False(isDone(TutorialContext.GameStart));
+            Assert.False(isDone(TutorialContext.TrebuchetBattle));
+        }
+        finally
+        {
+            EngineHost.Reset();
+            GlobalDataSave.SetPathToFile(old);
+            GlobalDataSave.DeleteAll();
+            File.Delete(file);
+        }
+    }
+
+    [Fact]
+    public void OnboardingFinishesOnTheSixthDayAndNotBefore()
+    {
+        string file = Path.Combine(Path.GetTempPath(), "story-" + Guid.NewGuid().ToString("N") + ".siege");
+        string old = GlobalDataSave.PathToFile;
+        int day = Castle.Day;
+        GlobalDataSave.SetPathToFile(file);
+        GlobalDataSave.DeleteAll();
+        try
+        {
+            EngineHost.Reset();
+            Start.MenuPrefabs.Register();
+            OnboardingManager onboarding = null;
+            EngineHost.Build(() =>
+            {
+                new GameObject("SceneLoader").AddComponent<SceneLoader>();
+                new GameObject("CoreLoop").AddComponent<CoreLoop>();
+                onboarding = new GameObject("OnboardingManager").AddComponent<OnboardingManager>();
+            });
+            Castle.Day = 5;
+            onboarding.TryFinishOnboarding();
+            Assert.False(onboarding.EverFinishedOnboarding);
+            Castle.Day = 6;
+            onboarding.TryFinishOnboarding();
+            Assert.True(onboarding.EverFinishedOnboarding);
+        }
+        finally
+        {
+            Castle.Day = day;
+            // The objects made here go with the reset; the game's register of persistent objects and its cached lookups are
+            // emptied too, so later tests start as a fresh process would.
+            EngineHost.Reset();
+            StaticTagFinder.NullAllReferences();
+            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            made.GetType().GetMethod("Clear").Invoke(made, null);
+            GlobalDataSave.SetPathToFile(old);
+            GlobalDataSave.DeleteAll();
+            File.Delete(file);
+        }
+    }
+}
