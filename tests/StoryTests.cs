@@ -107,6 +107,27 @@ public class StoryTests
     }
 
     [Fact]
+    public void BuildingTheForgeFinishesTheFirstTaskAndTheSecondFollows()
+    {
+        using (var run = new StartRun())
+        {
+            string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn + "show UiTodoWindow\nclick " + Button("BuildingWorkbench") + "\nwait 8\n"
+                + PageOn + PageOn + "click SlotsHolder/BuildingForge/EnabledButton\nclick UiWindowWorkstation/BuildButton\n"
+                + "point ScavengeSpawner(Clone)\nclick ScavengeSpawner(Clone)\nwait 60\nshow UiTodoWindow\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("TasksHolder/UiTodoElementPrefab(Clone)/Text: TextMeshProUGUI \"Build a forge at the workbench.\"", After(output, "show UiTodoWindow"));
+
+            // The forge stands: the first task is done and leaves the list; the second (store 10 water) follows it, shown
+            // until the storage holds ten (the start's random supplies may hold them already).
+            string built = output.Substring(output.IndexOf("setting building with id: 4", StringComparison.Ordinal));
+            Assert.Contains("Activating task: 2", built);
+            string after = After(output, "show UiTodoWindow", 1);
+            Assert.DoesNotContain("Build a forge", after);
+            Assert.True(after.Contains("Text: TextMeshProUGUI \"Store 10 water.\"") || built.Contains("Instant deactivating task after activating: 2"), after);
+        }
+    }
+
+    [Fact]
     public void NightfallAsksAboutTheLastBreadAndContinueEndsTheStory()
     {
         using (var run = new StartRun())
