@@ -28,6 +28,7 @@ namespace Start
             DeveloperConsole();
             BuildingContent();
             StoryContents();
+            DayCycle();
             HideWindows();
             Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
