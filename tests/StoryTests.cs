@@ -128,19 +128,33 @@ public class StoryTests
     }
 
     [Fact]
-    public void NightfallAsksAboutTheLastBreadAndContinueEndsTheStory()
+    public void TheDayEndsWithAStoryAndTheNextBeginsWithAnotherAndANewTask()
     {
         using (var run = new StartRun())
         {
-            NewGame.Start(run.DataDir);
-            string output = run.Run(Continue + "click UiWeather/SpeedUpButton\nwait 130\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 2\n"
-                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 1\nshow TextEvent/Window\nquit\n");
+            string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn + "click UiWeather/SpeedUpButton\nwait 130\nshow TextEvent/Window\n"
+                + "click TextEvent/Window/Options/Option1\nwait 2\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 2\nshow TextEvent/Window\n"
+                + PageOn + PageOn + PageOn + PageOn + "click CharacterButtonsHolder/Otto/SleepOnGround\nclick UiWindowNightChoices/StartNightButton\nwait 60\n"
+                + "click UiWindowDaySummary/StartNewDayButton\nwait 5\nshow TextEvent/Window\nshow UiTodoWindow\nclick TextEvent/Window/Options/Option1\nwait 2\n"
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 2\nshow TextEvent/Window\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+
+            // Nightfall: the bread story; the choice's result; Continue closes it and the night's plan follows.
             string evening = After(output, "show TextEvent/Window");
             Assert.Contains("Paragraph1: TextMeshProUGUI \"Night falls. The others look at the last loaf of bread.\"", evening);
             Assert.Contains("Option1/Text: TextMeshProUGUI \"Share the bread with the soldiers on the walls.\"", evening);
             Assert.Contains("Option2/Text: TextMeshProUGUI \"Keep it for yourselves.\"", evening);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"The soldiers thank you. Their spirits rise.\"", After(output, "show TextEvent/Window", 1));
             Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 2));
+
+            // The second morning: its story opens, and the task of searching the house joins the list.
+            string morning = After(output, "show TextEvent/Window", 3);
+            Assert.Contains("Changing from day 1 to day 2", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"At dawn a soldier from the walls brings news of the enemy camp.\"", morning);
+            Assert.Contains("Option1/Text: TextMeshProUGUI \"Listen.\"", morning);
+            Assert.Contains("Text: TextMeshProUGUI \"Search the abandoned house at night.\"", After(output, "show UiTodoWindow"));
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"Now you know a little more about the enemy's plans.\"", After(output, "show TextEvent/Window", 4));
+            Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 5));
         }
     }
 
