@@ -32,6 +32,7 @@ namespace Start
             }));
             RegisterEnemies();
             RegisterBastion();
+            RegisterSpeeches();
             Register("Gameplay/Enviro/Layer0", () => MainScene.Prefab("Layer0", go =>
             {
                 go.AddComponent<RenderMapTest>().MapNameToSave = "Layer0";

@@ -25,9 +25,10 @@ namespace Start
             Ui();
             foreach (Component c in s_Placed.Values.ToArray()) Wire(c);
             WindowContents();
-            DayCycle();
             DeveloperConsole();
             BuildingContent();
+            StoryContents();
+            DayCycle();
             HideWindows();
             Inventories();
             Bastion();
