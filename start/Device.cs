@@ -66,6 +66,11 @@ namespace Start
             EngineHost.PressKey(KeyCode.Mouse0);
         }
 
+        public static void Drag(GameObject from, GameObject to)
+        {
+            if (!UiDevice.Drag(from, to)) Console.Out.WriteLine("! nothing was dragged from '" + from.name + "'");
+        }
+
         public static void Type(GameObject go, string text)
         {
             if (!UiDevice.Type(go, text)) Console.Out.WriteLine("! nothing there takes typed text");

@@ -27,6 +27,7 @@ namespace Start
             WindowContents();
             DeveloperConsole();
             HideWindows();
+            Production();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

@@ -2,6 +2,7 @@
 // MenuStart, runs the player loop and hands typed lines from standard input to the device:
 //   click <object path>         pointer enter, down, up and click on the object, as a player's click
 //   type <object path> <text>   sets an input field's text and submits it
+//   drag <object path> <path>   drags the first object and drops it on the second (e.g. an item onto a slot)
 //   key <KeyCode>               presses and releases a key (e.g. key Escape, key BackQuote)
 //   hold <KeyCode> <seconds>    holds a key or mouse button down that long (e.g. hold Mouse1 1.5)
 //   wait <seconds>              runs the game for that much game time
@@ -74,6 +75,11 @@ namespace Start
                     return true;
                 case "click":
                     Device.Click(Device.FindObject(rest));
+                    break;
+                case "drag":
+                    string from, to;
+                    Device.SplitPathAndText(rest, out from, out to);
+                    Device.Drag(Device.FindObject(from), Device.FindObject(to));
                     break;
                 case "type":
                     string path, text;
