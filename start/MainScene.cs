@@ -27,6 +27,7 @@ namespace Start
             WindowContents();
             DeveloperConsole();
             HideWindows();
+            Inventories();
             Production();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();

@@ -13,7 +13,7 @@ public class ProductionTests
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
     const string Tutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
     const string TakeAll = "click UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\n";
-    const string Stock = "show UiWindowCommonInventory/TabsHolder\n";
+    const string Stock = "show UiWindowCommonInventory/Window/TabsHolder\n";
 
     static string Console(string command)
     {
@@ -24,10 +24,11 @@ public class ProductionTests
 
     static string Craft(string recipe) { return "click UiWindowCraftingObject/RecipesHolder/" + recipe + "/EnabledButton\n"; }
 
-    /// <summary>The amounts of an item that the slots under <paramref name="holder"/> show, in the order of the output.</summary>
+    /// <summary>The amounts that the slots of an item under <paramref name="holder"/> show (a slot is named after its
+    /// item), in the order of the output; an item that does not stack shows "".</summary>
     static string[] Amounts(string output, string holder, string item)
     {
-        return Regex.Matches(output, Regex.Escape(holder) + @"/[^/:\n]+: InventorySlot " + Regex.Escape(item) + @" x(\d+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+        return Regex.Matches(output, Regex.Escape(holder + "/" + item) + @"/Amount: TextMeshProUGUI ""(\d*)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
     }
 
     static string Last(string[] amounts) { return amounts.Length == 0 ? null : amounts[amounts.Length - 1]; }
@@ -86,9 +87,9 @@ public class ProductionTests
             string well = Use("BuildingWell") + "wait 15\n" + Tutorial + "show UiWindowWaterSource\n" + Stock + "click UiWindowWaterSource/TakeAllButton\n" + Stock + "wait 2\n";
             string pen = Use("BuildingPigsty") + "wait 15\n" + Tutorial + "show UiAnimalBuilding/_panel/_animalInfosHolder\n";
             string output = run.Run(Continue + well + Console("ch_w 4") + "wait 45\n" + well
-                + Use("BuildingRatTrap") + "wait 15\n" + Tutorial + "drag SlotsHolder/SlotPrefab(Clone)/Grain UiWindowRatTrap/SlotsHolder/InventorySlotPrefab(Clone)\n"
+                + Use("BuildingRatTrap") + "wait 15\n" + Tutorial + "drag UiTabRowPrefab(Clone)/SlotsHolder/Grain UiWindowRatTrap/SlotsHolder/Slot0\n"
                 + "show UiWindowRatTrap\nclick UiWindowRatTrap/MainButton\nwait 10\n"
-                + pen + "drag SlotsHolder/SlotPrefab(Clone)/Grain _slotsParent/InventorySlotPrefab(Clone)\nclick UiAnimalBuilding/_panel/_feedButton\nwait 10\n"
+                + pen + "drag UiTabRowPrefab(Clone)/SlotsHolder/Grain _slotsParent/Slot0\nclick UiAnimalBuilding/_panel/_feedButton\nwait 10\n"
                 + pen + "click _animalInfosHolder/Boris/KillButton\nshow Decision\nclick Decision/Yes\nwait 15\n"
                 + Use("DeadPig") + "wait 15\nshow UiPile\n" + TakeAll
                 + Console("ch_time hour 5 58") + "wait 10\nclick TextEvent/Window/Options/Option1\nwait 2\nclick TextEvent/Window/Options/Option1\nwait 2\n"
@@ -104,13 +105,16 @@ public class ProductionTests
             Assert.InRange(inWell[1], 1, 2);
             Assert.Equal(inWell, new[] { stored[1] - stored[0], stored[3] - stored[2], stored[5] - stored[4] });
 
-            // One grain baits the trap, the rest feeds the two pigs (starved: the new game's first save is written before their
-            // hunger is set); a pig slaughtered while starving leaves rotten meat.
+            // One grain baits the trap, the rest (the new game's food is partly random) feeds the two pigs, starved when the game
+            // is continued (its first save is written before their hunger is set). A pig slaughtered while starving leaves
+            // rotten meat, one fed above that raw meat.
             Assert.Equal(new[] { "1" }, Amounts(output, "UiWindowRatTrap/SlotsHolder", "Grain"));
             string[] states = Regex.Matches(output, @"_animalInfosHolder/\w+/_animalStatusText: TextMeshProUGUI ""([\w ]+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-            Assert.Equal(new[] { "Starved", "Starved", "Starving", "Starving" }, states);
+            Assert.Equal(new[] { "Starved", "Starved" }, states.Take(2));
+            Assert.Equal(2, states.Skip(2).Count(state => state == states[2] && state != "Starved"));
             Assert.Contains("Decision/Text: TextMeshProUGUI \"Slaughter this animal?\"", output);
-            Assert.Equal(new[] { "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
+            if (states[2] == "Starving") Assert.Equal(new[] { "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
+            else Assert.Equal(new[] { "4" }, Amounts(output, "UiPile/SlotsHolder", "Raw meat"));
 
             // The next morning the trap holds rats, taken into the stores that the pantry shows.
             Assert.InRange(int.Parse(Amounts(output, "UiPile/SlotsHolder", "Rat").Single()), 1, 3);
