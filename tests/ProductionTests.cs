@@ -6,7 +6,8 @@ using Xunit;
 
 /// <summary>
 /// J16 (crafting at a workshop, drying unattended, the tar kiln) and J17 (the well, the rat trap, the pantry, the pigsty)
-/// as a player does them. The dryer is put up and the night is skipped with the developer console (-debugConsole).
+/// as a player does them. The scrap that a bow's binding may take instead of cloth is added, and the night skipped, with the
+/// developer console (-debugConsole).
 /// </summary>
 public class ProductionTests
 {
@@ -41,11 +42,13 @@ public class ProductionTests
             NewGame.Start(run.DataDir);
             string bench = Use("BuildingWorkbench", "RightButtonsHolder/UiButtonPrefabSmall(Clone)") + "wait 15\n";
             string dryer = Use("BuildingDryer") + "wait 5\n";
-            string output = run.Run(Continue + Console("additem 3 2") + Console("sp_b 6")
+            string output = run.Run(Continue + Console("additem 3 2")
+                + Use("BuildingWorkbench") + "wait 8\n" + Tutorial + "click SlotsHolder/BuildingDryer/EnabledButton\nclick UiWindowWorkstation/BuildButton\n"
+                + "point ScavengeSpawner(Clone)\nclick ScavengeSpawner(Clone)\nwait 40\n"
                 + bench + Tutorial + Craft("Bow") + "show UiWindowCraftingObject/IngredientSlotsHolder\n"
                 + "click IngredientSlotsHolder/Cloth/ExpandButton\nclick Cloth/UiIngredientSelector/IngredientsHolder/Scrap/EnabledButton\n"
                 + "show UiWindowCraftingObject/IngredientSlotsHolder\nclick UiWindowCraftingObject/CraftButton\nshow Decision\nclick Decision/Yes\nwait 30\n"
-                + bench + Craft("Bow") + "click UiWorkshopOutput/AddButton\nshow UiWindowCraftingObject/IngredientSlotsHolder\nclick UiWindowCraftingObject/CraftButton\nwait 40\n"
+                + bench + Craft("Bow") + "click UiWindowCraftingObject/CraftButton\nwait 30\n"
                 + Use("TarKiln") + "wait 30\n"
                 + dryer + Tutorial + Craft("Dried meat") + "click UiWorkshopOutput/AddButton\nclick UiWindowCraftingObject/CraftButton\nwait 5\n"
                 + dryer + "show UiWindowBreakPassiveCrafting/InfoText\nclick UiWindowBreakPassiveCrafting/StopButton\nwait 5\nshow UiPile\n" + TakeAll
@@ -53,18 +56,20 @@ public class ProductionTests
                 + Use("BuildingPantry") + "wait 15\n" + Stock + "key Escape\n" + Console("ch_time hour 5 58") + "wait 10\nquit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
 
-            // The binding takes cloth, the first alternative in stock; scrap, picked instead, is asked about and used.
-            Assert.Equal(new[] { "3/1", "3/2" }, Regex.Matches(output, @"IngredientSlotsHolder/Cloth/AmountText: TextMeshProUGUI ""([\d/]+)""").Cast<Match>().Select(m => m.Groups[1].Value));
+            // The dryer, built at the workbench, took three wood and a cloth. A bow's binding takes cloth, the first alternative
+            // in stock; scrap, picked instead, is asked about and used.
+            Assert.Contains("IngredientSlotsHolder/Wood/AmountText: TextMeshProUGUI \"7/3\"", output);
+            Assert.Contains("IngredientSlotsHolder/Cloth/AmountText: TextMeshProUGUI \"2/1\"", output);
             Assert.Contains("IngredientSlotsHolder/Scrap/AmountText: TextMeshProUGUI \"2/2\"", output);
             Assert.Contains("Decision/Text: TextMeshProUGUI \"This material is worse than the usual one. Craft with it anyway?\"", output);
             Assert.Contains("InfoText: TextMeshProUGUI \"In progress: Dried meat (2)\"", output);
             Assert.Equal(new[] { "2" }, Amounts(output, "UiPile/SlotsHolder", "Raw meat"));
             Assert.Equal(new[] { "1" }, Amounts(output, "UiPile/SlotsHolder", "Dried meat"));
 
-            // Three bows (one bound with scrap, two with cloth) from nine of the ten wood; one resin became tar. (The meat
-            // and the bread are left aside: the characters eat by themselves as the day goes by.)
+            // Two bows (one bound with scrap, one with cloth) from six of the seven wood left; one resin became tar. (The
+            // food is left aside: the characters eat by themselves as the day goes by.)
             const string slots = "UiTabRowPrefab(Clone)/SlotsHolder";
-            Assert.Equal(3, Amounts(output, slots, "Bow").Length);
+            Assert.Equal(2, Amounts(output, slots, "Bow").Length);
             Assert.Empty(Amounts(output, slots, "Scrap"));
             Assert.Equal(new[] { "1", "1", "1", "1" }, new[] { "Wood", "Cloth", "Tar", "Resin" }.Select(i => Last(Amounts(output, slots, i))));
 
@@ -72,7 +77,7 @@ public class ProductionTests
             XElement[] buildings = XDocument.Load(Path.Combine(run.DataDir, "Saves", "Game1", "Crafting.xml")).Root.Element("Buildings").Elements("Building").ToArray();
             XElement workbench = buildings.Single(b => (string)b.Element("Id") == "19"), dryerLog = buildings.Single(b => (string)b.Element("Id") == "6");
             Assert.Equal("2", (string)workbench.Element("StartedUsings"));
-            Assert.Equal(new[] { "402:3" }, workbench.Descendants("ItemInfo").Select(i => i.Element("Id").Value + ":" + i.Element("Amount").Value));
+            Assert.Equal(new[] { "402:2" }, workbench.Descendants("ItemInfo").Select(i => i.Element("Id").Value + ":" + i.Element("Amount").Value));
             Assert.Equal("2", (string)dryerLog.Element("StartedUsings"));
             Assert.Equal(new[] { "106:1" }, dryerLog.Descendants("ItemInfo").Select(i => i.Element("Id").Value + ":" + i.Element("Amount").Value));
         }
