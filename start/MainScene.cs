@@ -32,6 +32,7 @@ namespace Start
             HideWindows();
             Inventories();
             Bastion();
+            Production();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
