@@ -75,6 +75,7 @@ namespace Start
                 action.SleepOnGround.SleepInPlace = true;
                 action.FightingObject = go.AddComponent<FightingObject>();
                 action.EatingObject = go.AddComponent<EatingObject>();
+                CharacterAtNight(go);
                 MainScene.WirePrefab(go, 2);
             });
         }

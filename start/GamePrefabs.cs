@@ -31,9 +31,11 @@ namespace Start
                 go.AddComponent<TerrainCollider>().terrainData = data;
             }));
             RegisterEnemies();
+            RegisterNight();
             Register("Gameplay/Enviro/Layer0", () => MainScene.Prefab("Layer0", go =>
             {
                 go.AddComponent<RenderMapTest>().MapNameToSave = "Layer0";
+                HidingSpots(go);
             }));
             Register("Gameplay/Enviro/SleepPoints", () => MainScene.Prefab("SleepPoints", go =>
             {
@@ -79,13 +81,14 @@ namespace Start
             throw new System.MissingFieldException(target.GetType().Name, name);
         }
 
-        /// <summary>A loot pile: its model, the spot where a character searches it and its inventory.</summary>
+        /// <summary>A loot pile: its model, the icon the scenario editor shows for it, the spot where a character searches it and its inventory.</summary>
         static void Pile(GameObject go, int modelId)
         {
             PileObject pile = go.AddComponent<PileObject>();
             pile.Data = go.AddComponent<PileDataContainer>();
             pile.Data.ModelId = modelId;
             pile.Data.PrefabName = go.name;
+            pile.Data.EditorIcon = Resources.Load<Sprite>("GUI_Icon_Pile" + modelId);
             pile.Inventory = go.AddComponent<Inventory>();
             pile.Inventory.ItemPlace = ItemContainer.Pile;
             pile.Inventory.Slots = 12;
@@ -156,6 +159,7 @@ namespace Start
             model.SpawnPoint = Make.Child(go.transform, "SpawnPoint").transform;
             model.ButtonPlace = Make.Child(go.transform, "ButtonPlace").transform;
             model.ButtonPlace.localPosition = new Vector3(0f, 4f, 0f);
+            if (name == "BuildingShelter") ShelterRoof(go);
             GameObject collider = Make.Child(go.transform, "BuildingCollider", typeof(BoxCollider));
             model.BuildingCollider = collider.AddComponent<BuildingCollider>();
             model.BuildingCollider.BoxCollider = collider.GetComponent<BoxCollider>();

@@ -27,6 +27,7 @@ namespace Start
             WindowContents();
             DeveloperConsole();
             BuildingContent();
+            Night();
             HideWindows();
             Inventories();
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();

@@ -146,7 +146,8 @@ namespace UnityEngine.AI
             m_Velocity = m_Desired = Vector3.zero;
             if (m_Corners == null || isStopped || dt <= 0f) return;
             Vector3 start = Position, p = start;
-            float budget = Math.Min(speed * dt, Remaining(p) - stoppingDistance);
+            // A millimetre past the stopping distance, so the agent ends within it (remainingDistance <= stoppingDistance).
+            float budget = Math.Min(speed * dt, Remaining(p) - stoppingDistance + 1e-3f);
             while (budget > 0f)
             {
                 Vector3 target = m_Corners[m_Next];
