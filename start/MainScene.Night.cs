@@ -92,7 +92,7 @@ namespace Start
         }
 
         /// <summary>
-        /// The map window as its prefab lays it out: the holder that opening shows, the mask, the image holder (the
+        /// The map window as its prefab lays it out: the holder that opening shows with its mask and the image holder (the
         /// night-choices window borrows it), the part that turns with the camera, and the parchment itself with the
         /// districts, the three layers of marks and the click catcher (a double click zooms). The close, zoom and
         /// compass-rose buttons call their handlers; the HUD's map buttons show only during a scavenge. The marks'
@@ -103,7 +103,7 @@ namespace Start
         {
             map.MapHolder.SetActive(false);
             map.MaskRect.SetParent(map.MapHolder.transform, false);
-            map.MapImageHolder.SetParent(map.MaskRect, false);
+            map.MapImageHolder.SetParent(map.MapHolder.transform, false);
             map.MapImageRotationRect.SetParent(map.MapImageHolder, false);
             map.MapImageRect.SetParent(map.MapImageRotationRect, false);
             map.Map.transform.SetParent(map.MapImageRect, false);
@@ -165,7 +165,8 @@ namespace Start
         /// <summary>
         /// Names the map's marks after what they mark, the scavenge points with their number ("ScavengeSpawner2"), the
         /// player's mark "Player", so that a typed line can point at one, and tells a show line what the player sees of
-        /// the map: its width (zoomed in or out), its turn and the marks shown with their places on the parchment. The
+        /// the map: the parchment (the layer's map), its width (zoomed in or out), its turn and the marks shown with their
+        /// places on it. The
         /// game never reads these names.
         /// </summary>
         public sealed class MapMarksNamed : MonoBehaviour
@@ -181,7 +182,8 @@ namespace Start
                 var marks = new System.Collections.Generic.List<string>();
                 foreach (UiMapMark mark in GetComponentsInChildren<UiMapMark>())
                     marks.Add(mark.name + " at (" + Mathf.RoundToInt(mark.RectTransform.anchoredPosition.x) + ", " + Mathf.RoundToInt(mark.RectTransform.anchoredPosition.y) + ")");
-                return "map " + Mathf.RoundToInt(map.MapImageRect.sizeDelta.x) + " wide, turned " + Mathf.RoundToInt(map.MapImageRotationRect.localEulerAngles.z)
+                return "parchment " + (map.Map.sprite != null ? map.Map.sprite.name : "none") + ", " + Mathf.RoundToInt(map.MapImageRect.sizeDelta.x)
+                    + " wide, turned " + Mathf.RoundToInt(map.MapImageRotationRect.localEulerAngles.z)
                     + "; marks: " + string.Join(", ", marks);
             }
 

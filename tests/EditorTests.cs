@@ -19,14 +19,10 @@ public class EditorTests
 
     static int Count(string text, string element) { return Regex.Matches(text, "<" + element + ">").Count; }
 
-    /// <summary>
-    /// The exceptions in the output, less those of the Enviro scene's sun and fog: loaded beside the
-    /// editor they look for the gameplay's clock and load balancer, which the editor has none of.
-    /// </summary>
+    /// <summary>The exceptions in the output.</summary>
     static string[] EditorExceptions(string output)
     {
-        return Regex.Matches(output, @"\[Exception\][^\n]*(\n   at [^\n]*)*").Cast<Match>().Select(m => m.Value)
-            .Where(e => !e.Contains("at SunMovement.") && !e.Contains("at FogLoop.")).ToArray();
+        return Regex.Matches(output, @"\[Exception\][^\n]*(\n   at [^\n]*)*").Cast<Match>().Select(m => m.Value).ToArray();
     }
 
     [Fact]

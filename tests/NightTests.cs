@@ -96,21 +96,21 @@ public class NightTests
             // By day the map key does nothing and the map's HUD button is hidden.
             Assert.Contains("UiMap/MapHolder (inactive)", day);
             Assert.Contains("UiMap/UiMapButton (inactive)", day);
-            string[] maps = Regex.Matches(output.Substring(day.Length), @"MapHolder: map .*").Cast<Match>().Select(m => m.Value).ToArray();
+            string[] maps = Regex.Matches(output.Substring(day.Length), @"MapHolder: parchment .*").Cast<Match>().Select(m => m.Value).ToArray();
             // The HUD button opens the map zoomed in on the scavenger (the player's mark on the southern gate) with the
             // three gates and the text event's spot; zoomed out it shows the districts instead of the small marks.
             Assert.Contains("UiMap/UiMapButton (active)", output);
             Assert.Contains("marks: ScavengeSpawner0 at (119, -151), ScavengeSpawner1 at (252, -64), ScavengeSpawner2 at (252, -168), TextEventButton at (230, -85), Player at (252, -168)", maps[0]);
-            Assert.StartsWith("MapHolder: map 3072 wide, turned 0", maps[0]);
-            Assert.Equal("MapHolder: map 1408 wide, turned 0; marks: Player at (115, -77)", maps[1]);
+            Assert.StartsWith("MapHolder: parchment Layer0, 3072 wide, turned 0", maps[0]);
+            Assert.Equal("MapHolder: parchment Layer0, 1408 wide, turned 0; marks: Player at (115, -77)", maps[1]);
             Assert.Contains("MapDistrictsController/Marketplace/DistrictName: TextMeshProUGUI \"Marketplace\"", output);
             // A district tells what its piles hold and how alert it is.
             Assert.Contains("DistrictTooltip(Clone)/HeaderText: TextMeshProUGUI \"Marketplace\"", output);
             Assert.Matches("DistrictTooltip\\(Clone\\)/(Plenty|Average|Few)Text: TextMeshProUGUI \"<color=#\\w+>(Plenty|Average|Few):</color> [A-Z]", output);
             Assert.DoesNotContain("GuiCategory", output);
             // A double click zooms in again; the compass rose turns the map with the camera (yaw 0, north at 120 degrees).
-            Assert.StartsWith("MapHolder: map 3072 wide, turned 0", maps[2]);
-            Assert.StartsWith("MapHolder: map 3072 wide, turned 240", maps[3]);
+            Assert.StartsWith("MapHolder: parchment Layer0, 3072 wide, turned 0", maps[2]);
+            Assert.StartsWith("MapHolder: parchment Layer0, 3072 wide, turned 240", maps[3]);
             // The map key closes and opens it; the close button closes it.
             Assert.Equal(new[] { "inactive", "active", "active", "active", "active", "inactive", "active", "inactive" }, States(output, "UiMap/MapHolder"));
         }
@@ -132,7 +132,10 @@ public class NightTests
             Assert.True(sun[1].Key > 30 && sun[1].Value == "on", sun[1].ToString());
             Assert.Equal("off", sun[2].Value);
             Assert.True(sun[3].Key < 0 && sun[3].Value == "off", sun[3].ToString());
-            // Clouds dim the day's light to two thirds; the scavenge's night is clear.
+            // The weather is drawn again every 320 minutes of the day; clouds dim the day's light to two thirds; the
+            // scavenge's night is clear.
+            Assert.Matches(@"\[Weather\] Setting random weather \w+ at 11:20", output);
+            Assert.Matches(@"\[Weather\] Setting random weather \w+ at 16:40", output);
             string[] light = Regex.Matches(output, @"TimeController: weather (\w+), daylight ([\d.]+)").Cast<Match>().Select(m => m.Groups[1].Value + " " + m.Groups[2].Value).ToArray();
             Assert.Contains(light[0], new[] { "Cloudy 0.67", "Sunny 1.00" });
             Assert.Equal("ClearSky 1.00", light[1]);
