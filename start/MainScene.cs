@@ -29,6 +29,7 @@ namespace Start
             BuildingContent();
             StoryContents();
             DayCycle();
+            Night();
             HideWindows();
             Inventories();
             Bastion();
