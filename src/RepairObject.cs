@@ -491,6 +491,11 @@ public class RepairObject : DestroyableBuilding
 		{
 			Building.ChangeModel(Building.ModelPath, Building.transform, this);
 		}
+		else
+		{
+			// Without a damaged model the building was hidden; repaired, it shows again.
+			base.gameObject.SetActive(value: true);
+		}
 		_uiInteractionPanel.RebuildRepairButtons(Building, this);
 		_uiInteractionPanel.InstantCollapseButtons();
 		for (int i = 0; i < Building.InteractiveObjects.Count; i++)

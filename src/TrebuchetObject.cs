@@ -109,6 +109,8 @@ public class TrebuchetObject : InteractiveObjectBase
             StaticTagFinder.BastionManager.BattleSimulator.OnBattleFinished += OnBattleFinished;
             StaticTagFinder.CommonInventory.Inventory.OnInventoryStateChanged += OnInventoryStateChanged;
             StaticTagFinder.BastionManager.OnScoutingLevelChanged += RefreshGreenButtons;
+            // A loaded game fills the store before this start, so its change came unheard: read the store as it is now.
+            OnInventoryStateChanged(StaticTagFinder.InventoryManager.GetProperInventoryForActualMode());
         }
 
         AudioSource = GetComponent<AudioSource>();

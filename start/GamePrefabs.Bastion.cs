@@ -16,6 +16,16 @@ namespace Start
             }));
         }
 
+        /// <summary>A building's shell as the enemy's arrows meet it (tagged Building, on the layer of the buildings they may set on fire).</summary>
+        static void ArrowTarget(GameObject model)
+        {
+            BoxCollider shell = Make.Child(model.transform, "Shell", typeof(BoxCollider)).GetComponent<BoxCollider>();
+            shell.gameObject.tag = TagNames.Building;
+            shell.gameObject.layer = 22;
+            shell.center = new Vector3(0f, BuildingSize.y / 2f, 0f);
+            shell.size = BuildingSize;
+        }
+
         /// <summary>
         /// The player's trebuchet: its animator (loading and the three throws), the stone it holds once loaded and the points
         /// that aim a throw.

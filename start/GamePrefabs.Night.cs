@@ -76,7 +76,7 @@ namespace Start
 
         /// <summary>Where the town's hiding spots stand (barrels and carts a scavenger crouches in): beside the way from the
         /// southern scavenge point to the market, and by the guards' round.</summary>
-        public static readonly Vector3[] HidingSpotPositions = { new Vector3(145f, 0f, -42f), new Vector3(128f, 0f, -8f) };
+        public static readonly Vector3[] HidingSpotPositions = { new Vector3(145f, MainScene.GroundHeight, -42f), new Vector3(128f, MainScene.GroundHeight, -8f) };
 
         /// <summary>The hiding spots of the environment's layer: each a HideObject with its model, the spot where the
         /// character crouches and its button's anchor.</summary>

@@ -42,7 +42,7 @@ namespace Start
             Register("Gameplay/Enviro/SleepPoints", () => MainScene.Prefab("SleepPoints", go =>
             {
                 for (int i = 0; i < 4; i++)
-                    Make.Child(go.transform, "SleepPoint" + i).transform.localPosition = new Vector3(-30f + 4f * i, 0f, 30f);
+                    Make.Child(go.transform, "SleepPoint" + i).transform.localPosition = new Vector3(-30f + 4f * i, MainScene.GroundHeight, 30f);
             }));
             for (int id = 1; id <= PileModels; id++)
             {
@@ -167,6 +167,7 @@ namespace Start
             model.BuildingCollider.BoxCollider = collider.GetComponent<BoxCollider>();
             collider.SetActive(false);
             BuildingBody(go, model.BuildingCollider.BoxCollider);
+            ArrowTarget(go);
             var dormitory = model as DormitoryBuildingModel;
             if (dormitory != null)
             {

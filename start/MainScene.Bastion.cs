@@ -46,11 +46,25 @@ namespace Start
             trebuchets.ImportantCorpseObjectPrefab = Resources.Load<RottingCorpse>("Gameplay/Interactives/CorpseSingle");
             // The decoy stones fall on the fields north of the walls.
             GameObject decoys = Make.Root("FakeTrebuchetTarget", typeof(MeshRenderer));
-            decoys.transform.position = new Vector3(0f, 0f, 100f);
+            decoys.transform.position = new Vector3(0f, GroundHeight, 100f);
             decoys.transform.localScale = new Vector3(80f, 1f, 30f);
             FakeTrebuchetTarget decoy = decoys.AddComponent<FakeTrebuchetTarget>();
             decoy.Mesh = decoys.GetComponent<MeshRenderer>();
             trebuchets.FakeTrebuchetTargets = new System.Collections.Generic.List<FakeTrebuchetTarget> { decoy };
+            // The fields themselves: what the decoy stones' aim meets there, other than the ground.
+            BoxCollider fields = Make.Root("Fields").AddComponent<BoxCollider>();
+            fields.transform.position = decoys.transform.position;
+            fields.size = new Vector3(80f, 2f, 30f);
+            // The part of the castle the enemy's engines reach, where their stones and arrows seek buildings: east of the keep.
+            Transform dangerZone = Object.FindObjectOfType<InteractiveObjectManager>().DangerZoneMesh.transform;
+            dangerZone.position = new Vector3(CastleSize.x / 4f + 2.5f, GroundHeight, 0f);
+            dangerZone.localScale = new Vector3(CastleSize.x / 2f - 5f, CastleSize.y, CastleSize.z);
+            // The enemy's arrows fly 150 units a second; the castle's north wall (a model, layer 15) takes some of a volley.
+            trebuchets.ArrowSpeedMultiplier = 150f;
+            GameObject wall = Make.Root("NorthWall");
+            wall.layer = 15;
+            wall.transform.position = new Vector3(0f, GroundHeight + 5f, CastleSize.z / 2f);
+            wall.AddComponent<BoxCollider>().size = new Vector3(CastleSize.x, 10f, 2f);
             // The call to take cover sits on the HUD; it shows while stones may fall.
             trebuchets.UiHideCharactersButton.transform.SetParent(window.transform.parent, false);
             trebuchets.UiHideCharactersButton.onClick.AddListener(trebuchets.OrderAllCharactersToHide);

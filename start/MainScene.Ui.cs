@@ -19,7 +19,8 @@ namespace Start
                 {
                     UiStickToObject stick = child.GetComponent<UiStickToObject>() ?? child.GetComponentInChildren<UiStickToObject>();
                     if (stick == null || stick.ObjectToFollow == null) continue;
-                    Building building = stick.ObjectToFollow.GetComponentInParent<Building>();
+                    // A damaged building without a damaged model is hidden, its repair panel still follows it.
+                    Building building = System.Linq.Enumerable.FirstOrDefault(stick.ObjectToFollow.GetComponentsInParent<Building>(true));
                     InteractiveObjectBase target = stick.ObjectToFollow.GetComponentInParent<InteractiveObjectBase>();
                     string name = building != null ? building.BuildingBaseData?.Name ?? building.name
                         : (target != null ? target.name : stick.ObjectToFollow.name).Replace("(Clone)", "");

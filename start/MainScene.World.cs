@@ -1,5 +1,6 @@
 // The scene SiegeMainScene: the world around the game systems. The base game's places (src/Resources/BaseGame)
-// lie around the origin: the castle within 60 units of it, the town's streets from 80 to 220 units east.
+// lie around the origin: the castle within 60 units of it, the town's streets from 80 to 220 units east. The ground
+// lies at the height the game's code takes for it (GroundHeight).
 using UnityEngine;
 using UnityEngine.PostProcessing;
 
@@ -7,8 +8,11 @@ namespace Start
 {
     public static partial class MainScene
     {
-        /// <summary>The castle's extent, centred on the origin.</summary>
-        public static readonly Vector3 CastleSize = new Vector3(120f, 60f, 120f);
+        /// <summary>The castle's extent, centred on the origin; it reaches over the point 60 units above the ground where the enemy trebuchets take their aim.</summary>
+        public static readonly Vector3 CastleSize = new Vector3(120f, 160f, 120f);
+
+        /// <summary>The ground's height: the enemy trebuchets' stones end their fall at 500, their stone piles and corpses lie at 500.</summary>
+        public const float GroundHeight = 500f;
 
         const int TerrainLayer = 14;
         const int ClickOnPeopleLayer = 25;
@@ -23,10 +27,11 @@ namespace Start
             GameObject go = Make.Root("MainTerrain", typeof(UnityEngine.Terrain), typeof(TerrainCollider));
             go.tag = "MainTerrain";
             go.layer = TerrainLayer;
-            go.transform.position = new Vector3(-data.size.x / 2f, 0f, -data.size.z / 2f);
+            go.transform.position = new Vector3(-data.size.x / 2f, GroundHeight, -data.size.z / 2f);
             go.GetComponent<Terrain>().terrainData = data;
             go.GetComponent<TerrainCollider>().terrainData = data;
             GameObject ground = Make.Child(go.transform, "Ground");
+            ground.tag = "MainTerrain";
             ground.layer = TerrainLayer;
             BoxCollider box = ground.AddComponent<BoxCollider>();
             box.center = new Vector3(data.size.x / 2f, -0.5f, data.size.z / 2f);
@@ -40,8 +45,8 @@ namespace Start
             GameObject go = Make.Root("MainCamera", typeof(UnityEngine.Camera), typeof(PostProcessingBehaviour), typeof(AudioListener));
             go.tag = "MainCamera";
             go.GetComponent<PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
-            go.transform.position = new Vector3(0f, 200f, -200f);
-            go.transform.LookAt(Vector3.zero);
+            go.transform.position = new Vector3(0f, GroundHeight + 200f, -200f);
+            go.transform.LookAt(Vector3.up * GroundHeight);
             Place(go.GetComponent<UnityEngine.Camera>());
             Place(go.GetComponent<AudioListener>());
             CameraSystem cs = Place(Make.Root<CameraSystem>("CameraSystem"));
@@ -49,6 +54,7 @@ namespace Start
             cs.AudioListener = go.GetComponent<AudioListener>();
             cs.WeatherAudioSource = go.AddComponent<AudioSource>();
             cs.CameraMoveHolder = Make.Child(cs.transform, "CameraMoveHolder").transform;
+            cs.CameraMoveHolder.position = Vector3.up * GroundHeight;
             cs.CameraRotateHolder = Make.Child(cs.CameraMoveHolder, "CameraRotateHolder").transform;
             cs.CameraZoomHolder = Make.Child(cs.CameraRotateHolder, "CameraZoomHolder").transform;
             cs.CameraZoomHolder.localPosition = new Vector3(0f, 200f, -200f);
@@ -67,9 +73,14 @@ namespace Start
             CastleCollider castle = Object.FindObjectOfType<CastleCollider>();
             castle.BoxCollider = castle.gameObject.AddComponent<BoxCollider>();
             castle.BoxCollider.size = CastleSize;
+            castle.BoxCollider.center = Vector3.up * GroundHeight;
             castle.BoxCollider.isTrigger = true;
-            castle.BoxColliderForTrebucheHit = castle.gameObject.AddComponent<BoxCollider>();
+            // The ground the enemy trebuchets aim at; their aim passes through it (layer Ignore Raycast).
+            GameObject hitArea = Make.Child(castle.transform, "TrebuchetHitArea");
+            hitArea.layer = 2;
+            castle.BoxColliderForTrebucheHit = hitArea.AddComponent<BoxCollider>();
             castle.BoxColliderForTrebucheHit.size = new Vector3(CastleSize.x, 1f, CastleSize.z);
+            castle.BoxColliderForTrebucheHit.center = Vector3.up * GroundHeight;
             castle.BoxColliderForTrebucheHit.isTrigger = true;
 
             SplatMapManager splat = Object.FindObjectOfType<SplatMapManager>();

@@ -48,11 +48,14 @@ public class BastionTests
         }
     }
 
+    /// <summary>After a battle's summary the day's text event asks twice to go on.</summary>
+    const string TextEvent = "wait 2\nclick TextEvent/Window/Options/Option1\nwait 2\nclick TextEvent/Window/Options/Option1\nwait 2\n";
+
     /// <summary>A typed line of the developer console (the -debugConsole launch argument).</summary>
     static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
 
     [Fact]
-    public void OnTheFirstAttacksDayThePlayersTrebuchetFiresStonesFallTheCharactersTakeCoverAndTheBattleEndsInASummaryAndTheHistory()
+    public void OnAttackDaysThePlayersTrebuchetFiresStonesAndArrowsFallTheCharactersTakeCoverPutOutAFireAndTheBattlesEndInSummariesAndTheHistory()
     {
         using (var run = new StartRun())
         {
@@ -68,6 +71,18 @@ public class BastionTests
                 + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
                 + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
+                + TextEvent
+                // The stone left the workbench in need of repair: the tester adds wood and stone, the player has it repaired.
+                + "key BackQuote\n" + Typed("additem 1 20") + Typed("additem 2 20") + "key BackQuote\n"
+                + "click ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 40\n"
+                + "show ObjectButtonsHolder/BuildingWorkbench\n"
+                // The next attack is on day 7: the arrows' day.
+                + "key BackQuote\n" + Typed("ch_time day 6") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\n"
+                + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n"
+                + "wait 60\nshow UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n" + TextEvent
+                // An arrow set the workbench on fire: the player sends a character to put it out.
+                + "show BuildingWorkbench/UiHealthBar\nclick ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n"
+                + "show BuildingWorkbench/UiHealthBar\nwait 10\nshow BuildingWorkbench/UiHealthBar\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
                 + "quit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
@@ -91,11 +106,32 @@ public class BastionTests
             Assert.InRange(int.Parse(ours[1]), 70, 82);
             Assert.InRange(int.Parse(theirs[1]), 14, 29);
             Assert.Contains("[Bastion] Battle result: BigVictory", output);
-            Assert.Single(Regex.Matches(output, "Battle tick finished"));
+            Assert.Single(Regex.Matches(output.Substring(0, output.IndexOf("ch_time day 6")), "Battle tick finished"));
             Assert.Contains("UiWindowDaySummary/BattlePanelHolder (active)", output);
             Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
+            // The stones reach the ground: one aims at the workbench, the one building of the zone they reach that they can
+            // damage, others leave piles of stone; the repaired workbench shows its own button again.
+            Assert.Contains("[TrebuchetAttack] Choosen building to hit by stone: BuildingWorkbench", output);
+            Assert.Contains("[TASK SYSTEM] Building health changed. Building ID: 19", output);
+            Assert.Contains("Ground has been hitted by stone.", output);
+            Assert.Contains("[IODatabase] Added TrebuchetStone PileObject", output);
+            Assert.Equal(2, Regex.Matches(output, @"CharacterName\d started interaction with BuildingWorkbench \d+ action: 0").Count);
+            Assert.Contains("BuildingWorkbench/FrontButtonHolder/UiButtonPrefab(Clone)/Button: Button", output);
+            // On day 7 arrows fall; the one aimed at the workbench sets it on fire. Put out, it burns no further.
+            Assert.Contains("[TrebuchetAttack] Bombardment type: Arrows", output);
+            Assert.Contains("Building arrow hit: BuildingWorkbench", output);
+            Assert.Contains("[Notifications] new event: BuildingOnFire", output);
+            Assert.Equal(2, Regex.Matches(output, "UiWindowDaySummary/BattlePanelHolder \\(active\\)").Count);
+            string[] health = Regex.Matches(output, @"\nUiHealthBar/Bar: Image fillAmount=([\d.]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+            Assert.Equal(3, health.Length);
+            Assert.True(float.Parse(health[0], System.Globalization.CultureInfo.InvariantCulture) < 1f, health[0]);
+            Assert.Equal(health[1], health[2]);
             // The day's battle is in the history the bastion window opens.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
+
+            // The player continues from day 7's save: once the battle starts, the loaded trebuchet's attack buttons show.
+            output = run.Run(Continue + "wait 45\nshow BuildingTrebuchet/LeftButtonsHolder\nquit\n");
+            Assert.Contains("LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button: Button", output);
         }
     }
 

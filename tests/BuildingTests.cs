@@ -48,9 +48,9 @@ public class BuildingTests
 
             // The ghost follows the pointer; over the fireplace the click is refused and the ghost stays to be placed.
             string refused = After(output, "show " + Template);
-            Assert.Contains(Template + " (active) at (0.00, 0.00, -0.50)\n", refused);
+            Assert.Contains(Template + " (active) at (0.00, 500.00, -0.50)\n", refused);
             Assert.DoesNotContain("PlacingBuilding to Castle", After(output, "click MainTerrain/Ground"));
-            Assert.Contains(Template + " (active) at (0.00, 0.00, -39.99) turned 90", After(output, "show " + Template, 1));
+            Assert.Contains(Template + " (active) at (0.00, 500.00, -40.01) turned 90", After(output, "show " + Template, 1));
             Assert.Contains("PlacingBuilding to Castle", After(output, "click ScavengeSpawner(Clone)"));
 
             // The character builds it over time, then the forge stands there with its upgrade button.
@@ -66,7 +66,7 @@ public class BuildingTests
             Assert.Matches("^[56]/4$", Amounts(enough)[0]);
             Assert.Equal("2/2", Amounts(enough)[1]);
             Assert.Contains("UpgradeButton: Button\n", enough);
-            Assert.Contains(Template + " (active) at (0.00, 0.00, -39.99) turned 90", After(output, "show " + Template, 3));
+            Assert.Contains(Template + " (active) at (0.00, 500.00, -40.01) turned 90", After(output, "show " + Template, 3));
             Assert.Contains("setting building with id: 5  NAME: BuildingForge", output);
             string upgraded = After(output, "show ObjectButtonsHolder/BuildingForge", 1);
             Assert.Contains("BuildingForge (active)", upgraded);

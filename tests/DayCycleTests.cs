@@ -113,7 +113,7 @@ public class DayCycleTests
             Assert.Matches("MapImageRect/Spawn0: Button(.|\\n)*MapImageRect/Spawn2: Button", output);
             Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
             Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
-            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 0.00, -60.00)", output);
+            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 500.00, -60.00)", output);
         }
     }
 

@@ -59,7 +59,7 @@ public class GameplayTests
                 Assert.Equal(new[] { "CharacterName1", "CharacterName2", "CharacterName3" }, header.CharacterData.Select(c => c.Name).OrderBy(n => n));
                 var rows = saves.GetSaveGameTableOfType(SaveObjectType.Character).Rows.Cast<CharacterSaveGameRow>().ToList();
                 CharacterSaveGameRow mira = rows.Single(r => r.Name == "CharacterName2");
-                Assert.Equal(new[] { -1f, 0f, -5f }, mira.Position);
+                Assert.Equal(new[] { -1f, 500f, -5f }, mira.Position);
                 Assert.NotEmpty(saves.GetSaveGameTableOfType(SaveObjectType.BuildingObject).Rows);
             }
             finally
@@ -87,9 +87,9 @@ public class GameplayTests
             Assert.DoesNotContain("[Exception]", output);
             string[] names = Regex.Matches(output, "CharacterNameText: TextMeshProUGUI \"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "Mira", "Otto", "Mira" }, names);
-            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (-1.00, 0.00, -5.00)", output);
+            Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (-1.00, 500.00, -5.00)", output);
             Vector3 after = Position(output, "Characters/Character(Clone)_CharacterName2");
-            Assert.True(Vector3.Distance(after, new Vector3(0f, 0f, -0.5f)) < 1.5f, "Mira stands at " + after);
+            Assert.True(Vector3.Distance(after, new Vector3(0f, 500f, -0.5f)) < 1.5f, "Mira stands at " + after);
         }
     }
 

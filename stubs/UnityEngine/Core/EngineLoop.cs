@@ -450,6 +450,7 @@ namespace UnityEngine
             while (Time.NextFixedStep())
             {
                 ForEachActive("FixedUpdate", true);
+                Rigidbody.Step();
                 ContactMessages.Step();
                 ResumeCoroutines(Phase.Fixed);
             }

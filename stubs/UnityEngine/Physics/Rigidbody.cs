@@ -1,11 +1,29 @@
 // Stand-in for the engine's UnityEngine.Rigidbody: its values are kept and forces change its velocity
-// as their mode says, but nothing is simulated (the body does not move by itself).
+// as their mode says; after each fixed step's FixedUpdate a body that is not kinematic moves by its
+// velocity. Gravity, drag and the pushes of collisions are not simulated.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
 
     public class Rigidbody : Component
     {
+        static readonly List<Rigidbody> s_All = new List<Rigidbody>();
+
+        static Rigidbody() { EngineHost.AddResetAction(() => s_All.Clear()); }
+
+        public Rigidbody() { s_All.Add(this); }
+
+        /// <summary>Moves each body that is not kinematic, on an active object, by its velocity over one fixed step.</summary>
+        internal static void Step()
+        {
+            s_All.RemoveAll(b => b.m_Destroyed);
+            foreach (Rigidbody b in s_All.ToArray())
+                if (!b.isKinematic && b.velocity != Vector3.zero && !b.m_Destroyed && b.gameObject.activeInHierarchy)
+                    b.transform.position += b.velocity * Time.fixedDeltaTime;
+        }
+
         public Vector3 velocity { get; set; }
 
         public Vector3 angularVelocity { get; set; }
