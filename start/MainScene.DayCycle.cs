@@ -27,17 +27,6 @@ namespace Start
             }
         }
 
-        /// <summary>Names a spawn point's mark on the night map after its spawner ("Spawn1"), so that a typed line can point
-        /// at it; the game never reads these names.</summary>
-        public sealed class NamedAfterSpawner : MonoBehaviour
-        {
-            void Start()
-            {
-                ScavengeSpawner spawner = GetComponent<UiScavengeMapMark>().ScavengeSpawner;
-                if (spawner != null) name = "Spawn" + spawner.InteractiveData.ObjectID;
-            }
-        }
-
         /// <summary>Names the eating buttons of a building's panel after the food each one offers ("ItemBread"), so that a
         /// typed line can point at one; the game never reads these names.</summary>
         public sealed class NamedAfterFood : MonoBehaviour
@@ -74,23 +63,9 @@ namespace Start
             Button back = Make.Button(night.ScavengerPanel.transform, "Back", night.BackClick);
             night.BackButtonText.transform.SetParent(back.transform, false);
 
-            // The night map (the map's image holder, which the window borrows, holds the image) and its spawn points: a click
-            // selects one.
-            UiMap map = Object.FindObjectOfType<UiMap>();
-            map.MapImageRect.SetParent(map.MapImageHolder, false);
-            map.UiScavengeMapMarkPrefab = MakePrefabObject("UiScavengeMapMarkPrefab", true, m =>
-            {
-                UiScavengeMapMark mark = m.AddComponent<UiScavengeMapMark>();
-                mark.RectTransform = (RectTransform)m.transform;
-                mark.BackgroundImage = m.AddComponent<Image>();
-                Button button = m.AddComponent<Button>();
-                button.targetGraphic = mark.BackgroundImage;
-                PersistentCall.Add(button, "onClick", mark, "SelectClick");
-                mark.IconImage = Make.Child<Image>(m.transform, "Icon");
-                mark.UiTextTooltip = m.AddComponent<UiTextTooltip>();
-                mark.Highlight = Make.Child(m.transform, "Highlight");
-                m.AddComponent<NamedAfterSpawner>();
-            }).GetComponent<UiScavengeMapMark>();
+            // The night map: the map's image holder (the parchment with its marks, Night() lays it out), which the window
+            // borrows; its spawn points' marks are named as the map's own (a click selects one).
+            night.MapHolder.gameObject.AddComponent<MapMarksNamed>();
 
             // A building's panel holds its eating place's buttons, one a food, in holders of their own.
             UiInteractionPanel panel = UiManager.Instance.UiInteractionPanelPrefab;

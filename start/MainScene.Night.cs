@@ -154,7 +154,7 @@ namespace Start
                     scavenge.Highlight = Make.Child(go.transform, "Highlight");
                     Button button = go.AddComponent<Button>();
                     button.targetGraphic = mark.BackgroundImage;
-                    button.onClick.AddListener(scavenge.SelectClick);
+                    PersistentCall.Add(button, "onClick", scavenge, "SelectClick");
                 }
                 var player = mark as UiPlayerMapMark;
                 if (player != null) player.ArrowPivot = (RectTransform)Make.Child(go.transform, "ArrowPivot").transform;
@@ -164,9 +164,9 @@ namespace Start
 
         /// <summary>
         /// Names the map's marks after what they mark, the scavenge points with their number ("ScavengeSpawner2"), the
-        /// player's mark "Player", so that a typed line can point at one, and tells a show line what the player sees of
-        /// the map: the parchment (the layer's map), its width (zoomed in or out), its turn and the marks shown with their
-        /// places on it. The
+        /// player's mark "Player", so that a typed line can point at one (on the map and in the night-choices window,
+        /// which borrows the map's image holder), and tells a show line what the player sees of the map: the parchment
+        /// (the layer's map), its width (zoomed in or out), its turn and the marks shown with their places on it. The
         /// game never reads these names.
         /// </summary>
         public sealed class MapMarksNamed : MonoBehaviour
@@ -178,7 +178,7 @@ namespace Start
 
             string Describe()
             {
-                UiMap map = GetComponentInParent<UiMap>();
+                UiMap map = UiManager.Instance.UiMap;
                 var marks = new System.Collections.Generic.List<string>();
                 foreach (UiMapMark mark in GetComponentsInChildren<UiMapMark>())
                     marks.Add(mark.name + " at (" + Mathf.RoundToInt(mark.RectTransform.anchoredPosition.x) + ", " + Mathf.RoundToInt(mark.RectTransform.anchoredPosition.y) + ")");

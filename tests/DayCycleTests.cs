@@ -96,8 +96,8 @@ public class DayCycleTests
             string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/CharacterButtonsHolder\nclick CharacterButtonsHolder/Mira/Scavenge\n"
                 + "show CharacterButtonsHolder/Otto\nshow UiWindowNightChoices/StartNightButton\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
                 + "click UiWindowNightChoices/StartNightButton\nwait 1\nclick ScavengerPanel/Back\nshow UiWindowNightChoices/ScavengerPanel\n"
-                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "show UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRect\n"
-                + "click MapImageRect/Spawn2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "show UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRotationRect/MapImageRect\n"
+                + "click MapImageRect/ScavengeSpawner2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click ScavengerPanel/StartScavenge")));
             // The biggest backpack goes scavenging, the others sleep on the ground; no one can scout yet (the first attack is
             // known) and there is no bed.
@@ -110,7 +110,7 @@ public class DayCycleTests
             Assert.Contains("\nStartNightButton: Button (not interactable)", output);
             Assert.Contains("#### INVENTORY ACTIVE: Backpack, owner: CharacterName2", output);
             Assert.Contains("UiWindowNightChoices/ScavengerPanel (inactive)", output);
-            Assert.Matches("MapImageRect/Spawn0: Button(.|\\n)*MapImageRect/Spawn2: Button", output);
+            Assert.Matches("MapImageRect/ScavengeSpawner0: Button(.|\\n)*MapImageRect/ScavengeSpawner2: Button", output);
             Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
             Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
             Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 0.00, -60.00)", output);
