@@ -56,6 +56,7 @@ namespace Start
             UiWindowNightChoices night = Object.FindObjectOfType<UiWindowNightChoices>();
             night.UiCharacterButtonPrefab = NightChoicesRow();
             night.CharacterButtonsHolder.gameObject.AddComponent<NamedAfterNightCharacter>();
+            night.PlayerBackpackSlotsHolder.gameObject.AddComponent<NamedAfterItem>();
             night.StartNightButton.onClick.AddListener(night.GoClick);
             // The scavenger's panel: Start (to the chosen spawn point) and Back (to the characters), each with its text.
             Button start = Make.Button(night.ScavengerPanel.transform, "StartScavenge", night.StartScavengeClick);

@@ -96,7 +96,8 @@ public class DayCycleTests
             string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/CharacterButtonsHolder\nclick CharacterButtonsHolder/Mira/Scavenge\n"
                 + "show CharacterButtonsHolder/Otto\nshow UiWindowNightChoices/StartNightButton\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
                 + "click UiWindowNightChoices/StartNightButton\nwait 1\nclick ScavengerPanel/Back\nshow UiWindowNightChoices/ScavengerPanel\n"
-                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "show UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRotationRect/MapImageRect\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "click UiTabRowPrefab(Clone)/SlotsHolder/Wood\nwait 1\n"
+                + "show UiWindowNightChoices/PlayerBackpackSlotsHolder\nshow UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRotationRect/MapImageRect\n"
                 + "click MapImageRect/ScavengeSpawner2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click ScavengerPanel/StartScavenge")));
             // The biggest backpack goes scavenging, the others sleep on the ground; no one can scout yet (the first attack is
@@ -110,6 +111,8 @@ public class DayCycleTests
             Assert.Contains("\nStartNightButton: Button (not interactable)", output);
             Assert.Contains("#### INVENTORY ACTIVE: Backpack, owner: CharacterName2", output);
             Assert.Contains("UiWindowNightChoices/ScavengerPanel (inactive)", output);
+            // The scavenger's backpack is filled from the storage, a click a piece.
+            Assert.Contains("PlayerBackpackSlotsHolder/Wood/Amount: TextMeshProUGUI \"1\"", output);
             Assert.Matches("MapImageRect/ScavengeSpawner0: Button(.|\\n)*MapImageRect/ScavengeSpawner2: Button", output);
             Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
             Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
