@@ -147,9 +147,12 @@ public class DayCycleTests
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string output = InProcess.Run(run.DataDir, Continue + "wound one\nwait 3\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
+            string output = InProcess.Run(run.DataDir, Continue + "morale\nwound one\nwait 3\nmorale\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
                 + "show UiGameSummaryPanel\n");
             Assert.DoesNotContain("[Exception]", output);
+            // A friend's death saddens the survivors.
+            Assert.Equal(new[] { "CharacterName1 0, CharacterName2 0, CharacterName3 0", "CharacterName2 -2, CharacterName3 -2" },
+                Regex.Matches(output, "morale: (.*)").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The siege is over. You survived.\"", output);
             Assert.Contains("NotesHolder/UiGameSummaryDayLabelPrefab(Clone)/Text: TextMeshProUGUI \"Day 1\"", output);
             Assert.Contains("NotesHolder/UiGameSummaryNotePrefab(Clone)/Text: TextMeshProUGUI \"Bran died of wounds.\"", output);
@@ -164,7 +167,7 @@ public class DayCycleTests
     /// in a short run: "ironman" plays the chosen game in ironman mode (the custom game's settings that offer it start on
     /// another map), "wound all" and "wound one" deal every playable character, or the first, two blows that take all
     /// their hit points (the game's rules then decide what follows), "win" ends the game won as a story flagged as the
-    /// game's end does, "saves" lists the game folders and their days; the other lines are the start's commands.
+    /// game's end does, "morale" lists the playable characters' morale, "saves" lists the game folders and their days; the other lines are the start's commands.
     /// </summary>
     static class InProcess
     {
@@ -254,6 +257,9 @@ public class DayCycleTests
                     c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
                     c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
                 }
+                else if (line == "morale")
+                    log.Append("morale: ").AppendLine(string.Join(", ", StaticTagFinder.CharactersRefManager.GetPlayableCharacters().OrderBy(c => c.NameTag)
+                        .Select(c => c.NameTag + " " + c.Statistics.Morale.ToString(System.Globalization.CultureInfo.InvariantCulture))));
                 else if (line == "win")
                     StaticTagFinder.GameStateManager.WonGame(EndGameReason.Win);
                 else if (line == "ironman")
