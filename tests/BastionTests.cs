@@ -48,6 +48,9 @@ public class BastionTests
         }
     }
 
+    /// <summary>A story's page read and its first option taken.</summary>
+    const string Story = "click TextEvent/Window/Options/Option1\nwait 3\n";
+
     /// <summary>A typed line of the developer console (the -debugConsole launch argument).</summary>
     static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
 
@@ -69,7 +72,9 @@ public class BastionTests
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
                 + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
-                + "quit\n", "-debugConsole");
+                + "click UiWindowDaySummary/CloseWindowButton\nkey B\nkey BackQuote\n" + Typed("ch_time hour 21 59") + "key BackQuote\nwait 3\n" + Story + Story + ReadTutorials + Story + Story
+                + ReadTutorials + "click CharacterButtonsHolder/Bran/Scout\nshow CharacterButtonsHolder/Bran/Scout\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 5\nquit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
             Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
@@ -96,6 +101,10 @@ public class BastionTests
             Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
             // The day's battle is in the history the bastion window opens.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
+            // With the first attack over, the next one is unknown: that night a scout raises the scouting level, which
+            // tells the next attack's day.
+            Assert.Contains("\nScout: Toggle isOn=True\nScout/_label: TextMeshProUGUI \"Scout (1/2)\"", output);
+            Assert.Contains("[Notifications] new event: BastionScoutingSuccess", output);
         }
     }
 
