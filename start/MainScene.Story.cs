@@ -1,6 +1,6 @@
 // The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
 // the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
-// tutorial buttons and the buttons of the finished-tutorials list.
+// tutorial buttons, the buttons of the finished-tutorials list and the tutorial's page inside its panel.
 using TMPro;
 using UnityEngine;
 
@@ -30,6 +30,8 @@ namespace Start
             DropPlace(trade.TraderOfferSlotsHolder, ItemContainer.TraderOffer);
             DropPlace(trade.TraderStackSlotsHolder, ItemContainer.TraderStack);
             trade.gameObject.AddComponent<NamedAfterItem>();
+            // The offers' and the stock's slots carry the tag by which the input controller knows the pointer is over a slot.
+            trade.UnlimitedSlotPrefab.gameObject.tag = "UiInventorySlot";
 
             // The game menu lists the finished tutorials and resets them; each listed tutorial opens again on a click.
             UiWindowGameMenu menu = Object.FindObjectOfType<UiWindowGameMenu>();
@@ -37,6 +39,12 @@ namespace Start
             Make.Button(menu.transform, "ResetTutorials", menu.ResetTutorialClicked);
             UiWindowDoneTutorials done = Object.FindObjectOfType<UiWindowDoneTutorials>();
             done.SingleButtonRef = DoneTutorialButton();
+
+            // The tutorial's page (its texts, picture and the buttons that turn it) lies in its panel, hidden with it when no
+            // tutorial runs.
+            UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
+            foreach (Component part in new Component[] { tutorial.Header, tutorial.Content, tutorial.Image, tutorial.ContinueButton, tutorial.BackButton })
+                part.transform.SetParent(tutorial.Panel.transform, false);
         }
 
         static void DropPlace(Transform area, ItemContainer place)

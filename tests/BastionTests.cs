@@ -9,8 +9,8 @@ public class BastionTests
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
 
     /// <summary>The bastion's first open shows its three tutorials (two pages each); the player reads them through.</summary>
-    const string ReadTutorials = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n"
-        + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string ReadTutorials = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
+        + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
 
     /// <summary>What the shown text objects at the end of <paramref name="path"/> read, in the order shown.</summary>
     static string[] Texts(string output, string path)
@@ -63,7 +63,7 @@ public class BastionTests
                 + "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 30\n"
                 + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
                 + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
-                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\n"
+                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nshow UiBastionBattle/UiHolder\n"
                 + "click BuildingTrebuchet/LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 24\n"
                 + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"

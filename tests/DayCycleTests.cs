@@ -19,7 +19,7 @@ public class DayCycleTests
         + "click TextEvent/Window/Options/Option1\nwait 3\n" + ReadTutorial + ReadTutorial;
 
     /// <summary>A tutorial's two pages, read.</summary>
-    const string ReadTutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string ReadTutorial = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
 
     static string Saves(StartRun run) { return Path.Combine(run.DataDir, "Saves", "Game1"); }
 

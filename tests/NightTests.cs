@@ -16,7 +16,7 @@ using Xunit;
 /// </summary>
 public class NightTests
 {
-    const string CloseTutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string CloseTutorial = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
 
     static string[] States(string output, string path)
     {

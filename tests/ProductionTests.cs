@@ -12,7 +12,7 @@ using Xunit;
 public class ProductionTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
-    const string Tutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string Tutorial = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
     const string TakeAll = "click UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\n";
     const string Stock = "show UiWindowCommonInventory/Window/TabsHolder\n";
 

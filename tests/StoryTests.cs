@@ -17,7 +17,9 @@ public class StoryTests
     const string StayTogether = "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\nwait 40\n"
         + "click TextEvent/Window/Options/Option1\nwait 3\nclick TextEvent/Window/Options/Option1\nwait 15\n";
 
-    const string PageOn = "click UiTutorial/ContinueButton\n";
+    const string Bran = "Characters/Character(Clone)_CharacterName1";
+
+    const string PageOn = "click UiTutorial/Panel/ContinueButton\n";
 
     static string Button(string followed) { return "ObjectButtonsHolder/" + followed + "/FrontButtonHolder/UiButtonPrefab(Clone)/Button"; }
 
@@ -32,20 +34,20 @@ public class StoryTests
     {
         using (var run = new StartRun())
         {
-            string output = run.Run(StayTogether + "show UiTutorial\n" + PageOn + "show UiTutorial\nclick UiTutorial/BackButton\nshow UiTutorial\n"
+            string output = run.Run(StayTogether + "show UiTutorial\n" + PageOn + "show UiTutorial\nclick UiTutorial/Panel/BackButton\nshow UiTutorial\n"
                 + PageOn + PageOn + "show UiTutorial\n" + PageOn + PageOn + "show UiTutorial\nshow UiTodoWindow\n"
                 + "point " + Button("TextEvent2001") + "\nwait 1\nshow TooltipManager/TooltipsHolder\n"
-                + "click " + Button("TextEvent2001") + "\nwait 40\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\n"
+                + "click " + Button("TextEvent2001") + "\nwait 40\nshow " + Bran + "\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\n"
                 + "click TextEvent/Window/Options/Option1\nwait 3\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 8\n"
-                + "show TextEvent/Window\nshow UiPile/SlotsHolder\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 1\nshow ObjectButtonsHolder\n"
+                + "show TextEvent/Window\nshow " + Bran + "\nshow UiPile/SlotsHolder\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 1\nshow ObjectButtonsHolder\n"
                 + "key Escape\nclick UiWindowGameMenu/DoneTutorials\nclick UiWindowDoneTutorials/ButtonsHolder/TutorialButton(Clone)/Button\nshow UiTutorial\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
 
             // The start tutorial pops up as the castle appears; its pages turn both ways; the second-character one follows.
-            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial"));
-            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"Tasks\"", After(output, "show UiTutorial", 1));
-            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 2));
-            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"More hands\"", After(output, "show UiTutorial", 3));
+            Assert.Contains("Panel/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial"));
+            Assert.Contains("Panel/Header: TextMeshProUGUI \"Tasks\"", After(output, "show UiTutorial", 1));
+            Assert.Contains("Panel/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 2));
+            Assert.Contains("Panel/Header: TextMeshProUGUI \"More hands\"", After(output, "show UiTutorial", 3));
             Assert.Contains("child: Panel (inactive)", After(output, "show UiTutorial", 4));
             // The first task is on the list; the house's button names what it does.
             Assert.Contains("TasksHolder/UiTodoElementPrefab(Clone)/Text: TextMeshProUGUI \"Build a forge at the workbench.\"", output);
@@ -59,6 +61,9 @@ public class StoryTests
             Assert.DoesNotContain("ExpeditionHouseForceDoorResult", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"You find some cloth and a sack of grain.\"", After(output, "show TextEvent/Window", 1));
             Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", After(output, "show TextEvent/Window", 1));
+            // The search sent Bran out to the house in the town; its story brings him back to the castle gate with the find.
+            Assert.Matches("_CharacterName1 \\(active\\) at \\(1[12]\\d\\.", After(output, "show " + Bran));
+            Assert.Contains("_CharacterName1 (active) at (6.00, 0.00, -46.00)", After(output, "show " + Bran, 1));
             // Continue closes the story; what was found waits to be taken; the house's button is gone (its trigger ends with the event).
             Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 2));
             Assert.Contains("SlotsHolder/Cloth/Amount: TextMeshProUGUI \"2\"", output);
@@ -68,7 +73,7 @@ public class StoryTests
             Assert.Contains("child: TextEvent2003\n", buttons);
 
             // A finished tutorial opens again from the game menu's list.
-            Assert.Contains("UiTutorial/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 5));
+            Assert.Contains("Panel/Header: TextMeshProUGUI \"The siege begins\"", After(output, "show UiTutorial", 5));
         }
     }
 
@@ -107,15 +112,23 @@ public class StoryTests
     }
 
     [Fact]
-    public void BuildingTheForgeFinishesTheFirstTaskAndTheSecondFollows()
+    public void BuildingTheForgeFinishesTheFirstTaskTheSecondFollowsAndATraderComesToTheGateToBarterAtNight()
     {
         using (var run = new StartRun())
         {
-            string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn + "show UiTodoWindow\nclick " + Button("BuildingWorkbench") + "\nwait 8\n"
+            string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn + "show UiTodoWindow\nshow ObjectButtonsHolder\nclick " + Button("BuildingWorkbench") + "\nwait 8\n"
                 + PageOn + PageOn + "click SlotsHolder/BuildingForge/EnabledButton\nclick UiWindowWorkstation/BuildButton\n"
-                + "point ScavengeSpawner(Clone)\nclick ScavengeSpawner(Clone)\nwait 60\nshow UiTodoWindow\nquit\n");
+                + "point ScavengeSpawner(Clone)\nclick ScavengeSpawner(Clone)\nwait 60\nshow UiTodoWindow\nshow ObjectButtonsHolder\n"
+                + "click UiWeather/SpeedUpButton\nwait 130\nclick TextEvent/Window/Options/Option1\nwait 3\nclick TextEvent/Window/Options/Option1\nwait 3\n"
+                + PageOn + PageOn + PageOn + PageOn + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + PageOn + PageOn
+                + "click UiTabRowPrefab(Clone)/SlotsHolder/Cloth\nclick UiTabRowPrefab(Clone)/SlotsHolder/Cloth\nclick ScavengerPanel/StartScavenge\nwait 5\n" + PageOn + PageOn
+                + "click " + Button("TextEvent2006") + "\nwait 20\nclick TextEvent/Window/Options/Option1\nwait 1\nshow UiWindowTrade\n"
+                + "click UiWindowTrade/PlayerBackpackSlotsHolder/Cloth\nwait 1\nclick UiWindowTrade/TraderStackSlotsHolder/Water\nwait 1\n"
+                + "click UiWindowTrade/TraderStackSlotsHolder/Arrows\nwait 1\nshow UiWindowTrade\nclick UiWindowTrade/DealButton\nwait 1\n"
+                + "key I\nshow UiWindowCharacterBackpack/SlotsHolder\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("TasksHolder/UiTodoElementPrefab(Clone)/Text: TextMeshProUGUI \"Build a forge at the workbench.\"", After(output, "show UiTodoWindow"));
+            Assert.DoesNotContain("child: TextEvent2006", After(output, "show ObjectButtonsHolder"));
 
             // The forge stands: the first task is done and leaves the list; the second (store 10 water) follows it, shown
             // until the storage holds ten (the start's random supplies may hold them already).
@@ -124,6 +137,27 @@ public class StoryTests
             string after = After(output, "show UiTodoWindow", 1);
             Assert.DoesNotContain("Build a forge", after);
             Assert.True(after.Contains("Text: TextMeshProUGUI \"Store 10 water.\"") || built.Contains("Instant deactivating task after activating: 2"), after);
+            // The finished task fires its world trigger: the trader's spot by the gate comes into the world.
+            Assert.Contains("[TRIGGER SYSTEM] Try activate trigger. Effect: Activate, expression: 0, expression met: True", built);
+            Assert.Contains("child: TextEvent2006\n", After(output, "show ObjectButtonsHolder", 1));
+
+            // At night the scavenger carries the storage's three cloths (a double click) to the trader by the gate: one cloth
+            // for a water and an arrow is a fair deal.
+            string open = After(output, "show UiWindowTrade");
+            Assert.Contains("CharacterNameText: TextMeshProUGUI \"Otto\"", open);
+            Assert.Contains("PlayerBackpackSlotsHolder/Cloth/Amount: TextMeshProUGUI \"3\"", open);
+            string offered = After(output, "show UiWindowTrade", 1);
+            Assert.Contains("PlayerOfferSlotsHolder/Cloth/Amount: TextMeshProUGUI \"1\"", offered);
+            Assert.Contains("TraderOfferSlotsHolder/Water/Amount: TextMeshProUGUI \"1\"", offered);
+            Assert.Contains("TraderOfferSlotsHolder/Arrows/Amount: TextMeshProUGUI \"1\"", offered);
+            Assert.Contains("ReactionText: TextMeshProUGUI \"Deal.\"", offered);
+            Assert.Contains("DealButton: Button\n", offered);
+            // Deal: the cloth goes to the trader's stock, the water and the arrow into the backpack.
+            Assert.Contains("item ItemCloth  inv: TraderStack", After(output, "click UiWindowTrade/DealButton"));
+            string backpack = After(output, "show UiWindowCharacterBackpack/SlotsHolder");
+            Assert.Contains("SlotsHolder/Cloth/Amount: TextMeshProUGUI \"2\"", backpack);
+            Assert.Contains("SlotsHolder/Water/Amount: TextMeshProUGUI \"1\"", backpack);
+            Assert.Contains("SlotsHolder/Arrows/Amount: TextMeshProUGUI \"1\"", backpack);
         }
     }
 

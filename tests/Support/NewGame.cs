@@ -59,7 +59,7 @@ public static class NewGame
         EngineHost.RunFrames(30);
         // The start tutorials (GameStart, then SecondCharacter) pause the game until the player pages through them.
         for (int i = 0; i < 8 && StaticTagFinder.WindowsManager.UiTutorial.IsTutorialActive(); i++)
-            global::Start.Program.Execute("click UiTutorial/ContinueButton");
+            global::Start.Program.Execute("click UiTutorial/Panel/ContinueButton");
         foreach (string path in show)
             log.Append("> show ").AppendLine(path).Append(global::Start.Device.Describe(global::Start.Device.FindObject(path)));
         EngineHost.Quit();
