@@ -1,6 +1,7 @@
 // The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
 // the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
-// tutorial buttons, the buttons of the finished-tutorials list and the tutorial's page inside its panel.
+// tutorial buttons, the buttons of the finished-tutorials list, the tutorial's page and the economy summary's tabs inside
+// their windows.
 using TMPro;
 using UnityEngine;
 
@@ -45,6 +46,11 @@ namespace Start
             UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
             foreach (Component part in new Component[] { tutorial.Header, tutorial.Content, tutorial.Image, tutorial.ContinueButton, tutorial.BackButton })
                 part.transform.SetParent(tutorial.Panel.transform, false);
+
+            // The economy summary's tabs and panels lie in its window, hidden with it; the HUD button that opens it stays out.
+            UiWindowEconomySummary economy = Object.FindObjectOfType<UiWindowEconomySummary>();
+            foreach (Component part in new Component[] { economy.WarehousesPanel, economy.ItemsPanel, economy.RecipesPanel, economy.WarehousesTab, economy.ItemsTab, economy.RecipesTab })
+                part.transform.SetParent(economy.Window.transform, false);
         }
 
         static void DropPlace(Transform area, ItemContainer place)

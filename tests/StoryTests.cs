@@ -198,13 +198,16 @@ public class StoryTests
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string output = run.Run(Continue + "point UiWeather/UiSpeedUpButtonTooltip\nwait 1\nshow TooltipManager/TooltipsHolder\n"
+            string output = run.Run(Continue + PageOn + "point UiWeather/UiSpeedUpButtonTooltip\nwait 1\nshow TooltipManager/TooltipsHolder\n"
                 + "click TarKiln/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 30\nshow UiNotificationsManager/NotificationsHolder\n"
                 + "point UiNotificationsManager/NotificationsHolder/UiNotificationButtonPrefab(Clone)/UiTooltip\nwait 1\nshow TooltipManager/TooltipsHolder\n"
                 + "rclick UiNotificationsManager/NotificationsHolder/UiNotificationButtonPrefab(Clone)\nwait 2\nshow UiNotificationsManager/NotificationsHolder\n"
-                + "key N\nshow UiWindowEconomySummary\nclick UiWindowEconomySummary/ItemsTab\nshow UiWindowEconomySummary\nkey N\nshow UiWindowEconomySummary/Window\n"
+                + "key N\nshow UiWindowEconomySummary/Window\nclick Window/ItemsTab\nshow UiWindowEconomySummary/Window\nclick Window/RecipesTab\nshow UiWindowEconomySummary/Window\n"
+                + "key N\nshow UiWindowEconomySummary\nclick Window/ItemsTab\n"
                 + "click " + Button("Pile2") + "\nwait 3\nshow SpeechBubblesHolder\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
+            // No tutorial runs in a continued game whose tutorials were read: the tutorial's page, Continue with it, is hidden.
+            Assert.Contains("the click changed nothing: 'ContinueButton' is not active", After(output, PageOn.Trim()));
             Assert.Contains("LabelTooltip(Clone)/MainTextComponent: TextMeshProUGUI \"Speed up\"", After(output, "show TooltipManager/TooltipsHolder"));
 
             // Starting work on a pile, the character says so in a bubble.
@@ -216,13 +219,21 @@ public class StoryTests
             Assert.Contains("\"Tar is ready.\"", After(output, "show TooltipManager/TooltipsHolder", 1));
             Assert.DoesNotContain("child: UiNotificationButtonPrefab(Clone)", After(output, "show UiNotificationsManager/NotificationsHolder", 1));
 
-            // N opens the economy summary on its warehouses; the items tab switches it; N closes it.
-            string summary = After(output, "show UiWindowEconomySummary");
+            // N opens the economy summary on its warehouses (what each workshop there can make); the items tab lists the items
+            // by category, the recipes tab what can be made; N closes it, and its tabs go with it.
+            string summary = After(output, "show UiWindowEconomySummary/Window");
             Assert.Contains("WarehouseName: TextMeshProUGUI \"Workbench I\"", summary);
+            Assert.Contains("UiEconomySummaryWarehousesSingleRecipeRef(Clone)/Tier: TextMeshProUGUI \"I\"", summary);
             Assert.Contains("child: ItemsPanel (inactive)", summary);
-            Assert.Contains("child: ItemsPanel\n", After(output, "show UiWindowEconomySummary", 1));
-            Assert.Contains("child: WarehousesPanel (inactive)", After(output, "show UiWindowEconomySummary", 1));
-            Assert.Contains("Window (inactive)", After(output, "show UiWindowEconomySummary/Window"));
+            string items = After(output, "show UiWindowEconomySummary/Window", 1);
+            Assert.Contains("child: ItemsPanel\n", items);
+            Assert.Contains("child: WarehousesPanel (inactive)", items);
+            Assert.Contains("UiEconomySummarySingleItemsCategoryRef(Clone)/CategoryName: TextMeshProUGUI \"Arms and armour\"", items);
+            string recipes = After(output, "show UiWindowEconomySummary/Window", 2);
+            Assert.Contains("child: RecipesPanel\n", recipes);
+            Assert.Contains("UiEconomySummaryCraftingSingleRecipeRef(Clone)/Tier: TextMeshProUGUI \"I\"", recipes);
+            Assert.Contains("child: Window (inactive)", After(output, "show UiWindowEconomySummary"));
+            Assert.Contains("the click changed nothing", After(output, "click Window/ItemsTab", 1));
         }
     }
 
