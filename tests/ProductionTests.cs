@@ -6,8 +6,8 @@ using Xunit;
 
 /// <summary>
 /// J16 (crafting at a workshop, drying unattended, the tar kiln) and J17 (the well, the rat trap, the pantry, the pigsty)
-/// as a player does them. The scrap that a bow's binding may take instead of cloth is added, and the night skipped, with the
-/// developer console (-debugConsole).
+/// as a player does them. The scrap that a bow's binding may take instead of cloth and the pigs' rotten meat are added, and
+/// the night skipped, with the developer console (-debugConsole).
 /// </summary>
 public class ProductionTests
 {
@@ -84,7 +84,7 @@ public class ProductionTests
     }
 
     [Fact]
-    public void TheWellFillsInTheRainAndEachMorningTheTrapCatchesOvernightAndThePenIsFedAndSlaughtered()
+    public void TheWellFillsInTheRainAndEachMorningTheTrapCatchesOvernightAndThePigsAreFedSlaughteredOrStarveOvernight()
     {
         using (var run = new StartRun())
         {
@@ -94,11 +94,12 @@ public class ProductionTests
             string output = run.Run(Continue + well + Console("ch_w 4") + "wait 45\n" + well
                 + Use("BuildingRatTrap") + "wait 15\n" + Tutorial + "drag UiTabRowPrefab(Clone)/SlotsHolder/Grain UiWindowRatTrap/SlotsHolder/Slot0\n"
                 + "show UiWindowRatTrap\nclick UiWindowRatTrap/MainButton\nwait 10\n"
-                + pen + "drag UiTabRowPrefab(Clone)/SlotsHolder/Grain _slotsParent/Slot0\nclick UiAnimalBuilding/_panel/_feedButton\nwait 10\n"
+                + Console("additem 103 2") + pen + "drag \"UiTabRowPrefab(Clone)/SlotsHolder/Rotten meat\" _slotsParent/Slot0\nclick UiAnimalBuilding/_panel/_feedButton\nwait 10\n"
                 + pen + "click _animalInfosHolder/Boris/KillButton\nshow Decision\nclick Decision/Yes\nwait 15\n"
                 + Use("DeadPig") + "wait 15\nshow UiPile\n" + TakeAll
                 + Console("ch_time hour 5 58") + "wait 10\nclick TextEvent/Window/Options/Option1\nwait 2\nclick TextEvent/Window/Options/Option1\nwait 2\n"
                 + "click UiWindowDaySummary/StartNewDayButton\nwait 2\n" + Tutorial
+                + Use("DeadPig") + "wait 15\nshow UiPile\n" + TakeAll + "show ObjectButtonsHolder/BuildingPigsty\n"
                 + Use("BuildingRatTrap") + "wait 15\nshow UiPile\n" + TakeAll + well + Use("BuildingPantry") + "wait 15\n" + Stock + "quit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
 
@@ -110,16 +111,16 @@ public class ProductionTests
             Assert.InRange(inWell[1], 1, 2);
             Assert.Equal(inWell, new[] { stored[1] - stored[0], stored[3] - stored[2], stored[5] - stored[4] });
 
-            // One grain baits the trap, the rest (the new game's food is partly random) feeds the two pigs, starved when the game
-            // is continued (its first save is written before their hunger is set). A pig slaughtered while starving leaves
-            // rotten meat, one fed above that raw meat.
+            // One grain baits the trap. The two pigs, starved when the game is continued (its first save is written before
+            // their hunger is set), share the rotten meat they are fed: both starving now. One is slaughtered and leaves rotten
+            // meat; the other, a day hungrier next morning, has died of hunger and left the same, and the empty pen's button
+            // is disabled.
             Assert.Equal(new[] { "1" }, Amounts(output, "UiWindowRatTrap/SlotsHolder", "Grain"));
             string[] states = Regex.Matches(output, @"_animalInfosHolder/\w+/_animalStatusText: TextMeshProUGUI ""([\w ]+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-            Assert.Equal(new[] { "Starved", "Starved" }, states.Take(2));
-            Assert.Equal(2, states.Skip(2).Count(state => state == states[2] && state != "Starved"));
+            Assert.Equal(new[] { "Starved", "Starved", "Starving", "Starving" }, states);
             Assert.Contains("Decision/Text: TextMeshProUGUI \"Slaughter this animal?\"", output);
-            if (states[2] == "Starving") Assert.Equal(new[] { "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
-            else Assert.Equal(new[] { "4" }, Amounts(output, "UiPile/SlotsHolder", "Raw meat"));
+            Assert.Equal(new[] { "3", "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
+            Assert.Contains("BuildingPigsty/FrontButtonHolder/UiButtonPrefab(Clone)/Button: Button (not interactable)", output);
 
             // The next morning the trap holds rats, taken into the stores that the pantry shows.
             Assert.InRange(int.Parse(Amounts(output, "UiPile/SlotsHolder", "Rat").Single()), 1, 3);
