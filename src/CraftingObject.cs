@@ -373,9 +373,6 @@ public class CraftingObject : InteractiveObjectBase
         // Get items selected to start crafting
         List<ItemInfo> ingredients = itemRecipe.GetSelectedIngredients(ticks);
 
-        // Reset production time, since it's going to be calculated
-        itemRecipe.ProductionTime = 0;
-
         // Check if run crafting second time or resumed
         if (resumedWork || inv != null && inv.HaveEveryItemFromList(ingredients))
         {

@@ -48,8 +48,8 @@ public class ProductionTests
                 + bench + Tutorial + Craft("Bow") + "show UiWindowCraftingObject/IngredientSlotsHolder\n"
                 + "click IngredientSlotsHolder/Cloth/ExpandButton\nclick Cloth/UiIngredientSelector/IngredientsHolder/Scrap/EnabledButton\n"
                 + "show UiWindowCraftingObject/IngredientSlotsHolder\nclick UiWindowCraftingObject/CraftButton\nshow Decision\nclick Decision/Yes\nwait 30\n"
-                + bench + Craft("Bow") + "click UiWindowCraftingObject/CraftButton\nwait 30\n"
-                + Use("TarKiln") + "wait 30\n"
+                + bench + Craft("Bow") + "click UiWindowCraftingObject/CraftButton\nwait 1\nkey Backspace\n"
+                + Use("TarKiln") + "wait 30\n" + bench + "wait 10\n"
                 + dryer + Tutorial + Craft("Dried meat") + "click UiWorkshopOutput/AddButton\nclick UiWindowCraftingObject/CraftButton\nwait 5\n"
                 + dryer + "show UiWindowBreakPassiveCrafting/InfoText\nclick UiWindowBreakPassiveCrafting/StopButton\nwait 5\nshow UiPile\n" + TakeAll
                 + dryer + Craft("Dried meat") + "click UiWindowCraftingObject/CraftButton\nwait 80\n" + dryer + "show UiPile\n" + TakeAll
@@ -66,8 +66,11 @@ public class ProductionTests
             Assert.Equal(new[] { "2" }, Amounts(output, "UiPile/SlotsHolder", "Raw meat"));
             Assert.Equal(new[] { "1" }, Amounts(output, "UiPile/SlotsHolder", "Dried meat"));
 
-            // Two bows (one bound with scrap, one with cloth) from six of the seven wood left; one resin became tar. (The
-            // food is left aside: the characters eat by themselves as the day goes by.)
+            // Two bows (one bound with scrap, one with cloth) from six of the seven wood left, the second cancelled midway
+            // (the character went to turn one resin into tar) and resumed with what it had taken. (The food is left aside: the
+            // characters eat by themselves as the day goes by.)
+            Assert.Contains("Set work paused True on BuildingWorkbench", output);
+            Assert.Contains("Set work paused False on BuildingWorkbench", output);
             const string slots = "UiTabRowPrefab(Clone)/SlotsHolder";
             Assert.Equal(2, Amounts(output, slots, "Bow").Length);
             Assert.Empty(Amounts(output, slots, "Scrap"));
