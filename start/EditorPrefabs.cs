@@ -284,9 +284,26 @@ namespace Start
                     var i = go.AddComponent<UiPileHierarchyLabelItem>();
                     FillLabelItem(i);
                     i.MiniaturesHolder = Make.Child(go.transform, "Miniatures").transform;
+                    i.UiMiniaturePrefab = MiniaturePileItem;
                 });
             }
         }
+        /// <summary>A pile's item shown small in its hierarchy row: the icon, the lootpack number and the amount.</summary>
+        public static UiMiniaturePileItem MiniaturePileItem
+        {
+            get
+            {
+                return Get<UiMiniaturePileItem>("UiMiniaturePileItem", go =>
+                {
+                    var m = go.AddComponent<UiMiniaturePileItem>();
+                    m.BackgroundImage = go.AddComponent<Image>();
+                    m.Image = Make.Child<Image>(go.transform, "Icon");
+                    m.Text = Tmp(go.transform, "Lootpack");
+                    m.MiniText = Tmp(go.transform, "Amount");
+                });
+            }
+        }
+
         public static UiRootNodeLabelItem RootNodeLabelItem
         {
             get

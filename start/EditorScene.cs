@@ -19,9 +19,57 @@ namespace Start
         static void BuildObjects()
         {
             EditorPrefabs.Clear();
+            BuildGround();
             Camera camera = BuildCamera();
             SiegeEditorMainController main = BuildControllers(camera);
             BuildCanvas(main);
+        }
+
+        /// <summary>
+        /// The ground the placed objects stand on, on the terrain layer that the ray of a moved object meets: the terrain's
+        /// extent, and over it the castle (Ground/Castle) and the marketplace (Ground/Marketplace), where a click puts a
+        /// moved object at the district's centre.
+        /// </summary>
+        static void BuildGround()
+        {
+            Vector3 size = Resources.Load<Terrain>("Terrain_Main").terrainData.size;
+            GameObject ground = Make.Root("Ground");
+            GroundPatch(ground, Vector3.zero, size.x, size.z);
+            GroundPatch(Make.Child(ground.transform, "Castle"), Vector3.zero, MainScene.CastleSize.x, MainScene.CastleSize.z);
+            GroundPatch(Make.Child(ground.transform, "Marketplace"), new Vector3(MarketFrom + (MarketTo - MarketFrom) / 2f, 0f, 0f), MarketTo - MarketFrom, MainScene.CastleSize.z);
+        }
+
+        const float MarketFrom = 80f, MarketTo = 220f;
+
+        static void GroundPatch(GameObject go, Vector3 centre, float width, float depth)
+        {
+            go.layer = 14;
+            go.transform.position = centre;
+            BoxCollider box = go.AddComponent<BoxCollider>();
+            box.center = new Vector3(0f, -0.5f, 0f);
+            box.size = new Vector3(width, 1f, depth);
+        }
+
+        /// <summary>The district map, as the gameplay's: the castle around the origin, the marketplace east of it (enemies may stand only outside the castle).</summary>
+        static void BuildDistricts(SplatMapManager splat)
+        {
+            Color castle = new Color(1f, 0f, 0f, 1f), market = new Color(0f, 1f, 0f, 1f);
+            splat.SplatMapColorsData = new System.Collections.Generic.List<SplatMapColorData>
+            {
+                new SplatMapColorData { Color = castle, District = District.Castle },
+                new SplatMapColorData { Color = market, District = District.Marketplace },
+            };
+            const int size = 704;
+            var map = new Texture2D(size, size) { name = "SplatMap" };
+            var pixels = new Color[size * size];
+            for (int x = 0; x < size; x++)
+            {
+                float worldX = OtherConstants.MapWorldBordersX.x + (OtherConstants.MapWorldBordersX.y - OtherConstants.MapWorldBordersX.x) * (x + 0.5f) / size;
+                Color c = Mathf.Abs(worldX) <= MainScene.CastleSize.x / 2f ? castle : worldX >= MarketFrom && worldX <= MarketTo ? market : Color.clear;
+                for (int y = 0; y < size; y++) pixels[y * size + x] = c;
+            }
+            map.SetPixels(pixels);
+            splat.SplatMapTexture = map;
         }
 
         /// <summary>The editor's camera: tagged MainCamera, with the post-processing profile OpenMod turns depth of field off in, and the free-look script.</summary>
@@ -102,7 +150,9 @@ namespace Start
             // The gameplay's managers that the editor's objects use: the castle's objects, the districts
             // map, the equipment, and the characters (shown as previews).
             Make.Child<CastleObjectsController>(t, "CastleObjectsController");
-            MainScene.Wire(Make.Child<SplatMapManager>(t, "SplatMapManager"), 1);
+            var splat = Make.Child<SplatMapManager>(t, "SplatMapManager");
+            MainScene.Wire(splat, 1);
+            BuildDistricts(splat);
             var cache = Make.Child<EquipmentCache>(t, "EquipmentCache");
             cache.gameObject.tag = "Cache";
             cache.Prefabs = GamePrefabs.EquipmentCachePrefabs();

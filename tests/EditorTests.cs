@@ -6,11 +6,11 @@ using Xunit;
 /// <summary>The scenario editor's jobs (J34-J43) as a player does them, and the rules they rest on.</summary>
 public class EditorTests
 {
-    /// <summary>Main menu, Editor, Create: a new scenario from the Basic story template, then the editor scene.</summary>
-    static string NewScenario(string name)
+    /// <summary>Main menu, Editor, Create: a new scenario from the given template (Basic story unless named), then the editor scene.</summary>
+    static string NewScenario(string name, string template = "Basic story")
     {
         return "click MainMenu/Buttons/Editor\nclick ModSelector/Create\ntype NewScenario/Name " + name + "\ntype NewScenario/Author Ann\n"
-            + "type NewScenario/TemplateType Basic story\nclick NewScenario/Create\nwait 2\n";
+            + "type NewScenario/TemplateType " + template + "\nclick NewScenario/Create\nwait 2\n";
     }
 
     const string Save = "click Editor/Header/Menu\nclick Editor/Menu/Save\n";
@@ -41,10 +41,15 @@ public class EditorTests
             Assert.Equal("Ann", saved.MainModule.ModAuthor);
             Assert.Empty(saved.TodoSystemData.ToDoElements);
 
+            // Opened again, test-played (the intro, then the castle with the button back to the editor) and left.
             output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\n"
-                + "click Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
-            Assert.Empty(EditorExceptions(output.Substring(0, output.IndexOf("> click Decision/Yes"))));
-            Assert.Contains("ScenarioName: InputField text=\"Keep\"", output);
+                + "click Editor/Header/Menu\nclick Editor/Menu/Test\nwait 6\nhold Mouse1 1.2\nwait 4\nclick TextEvent/Window/Options/Option2\nwait 5\n"
+                + "click TextEvent/Window/Options/Option1\nwait 10\nshow UiWeather/DayText\nclick MainCanvas/BackToEditorButtonPrefab(Clone)\nwait 2\n"
+                + "show Editor/Header/ScenarioName\nclick Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
+            // A scene left behind tears down with faults of its own (OnDestroy); none may come from the editor or the play.
+            Assert.DoesNotContain(EditorExceptions(output), e => !e.Contains(".OnDestroy()"));
+            Assert.Equal(2, Regex.Matches(output, "ScenarioName: InputField text=\"Keep\"").Count);
+            Assert.Contains("DayText: TextMeshProUGUI \"Day 1\"", output);
             Assert.Contains("MainMenu/Buttons/Editor (active)", output);
         }
     }
@@ -62,23 +67,36 @@ public class EditorTests
             Assert.False(Directory.Exists(Path.Combine(run.DataDir, "Mods", "New")));
 
             output = run.Run(NewScenario("New") + "click Editor/Header/Menu\nclick Editor/Menu/SaveAs\ntype Editor/SaveAs/Name Old\n"
-                + "click Editor/SaveAs/Save\nclick Decision/Yes\nquit\n");
-            Assert.Empty(EditorExceptions(output));
+                + "click Editor/SaveAs/Save\nclick Decision/Yes\nclick Editor/Header/Menu\nclick Editor/Menu/Quit\nclick Decision/Yes\nquit\n");
+            Assert.Empty(EditorExceptions(output.Substring(0, output.IndexOf("> click Editor/Menu/Quit"))));
             Assert.Contains("<ModAuthor>Ann</ModAuthor>", Part(run, "Old", "Main.xml"));
+            Assert.DoesNotContain("> quit", output);
         }
     }
 
     [Fact]
-    public void PlacedBuildingIsMovedAndAnotherDeleted()
+    public void ObjectsArePlacedFromThePaletteAndABuildingIsMovedAndAnotherDeleted()
     {
         using (var run = new StartRun())
         {
-            const string buildings = "Editor/Properties/Labels/Buildings/Items/";
-            string output = run.Run(NewScenario("Scene") + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
+            // The whole base game: its piles are listed; a pile is set down in the castle, a guard and a waypoint in the
+            // marketplace (enemies may not stand in the castle).
+            const string buildings = "Editor/Properties/Labels/Buildings/Items/", palette = "Editor/Palette/Objects/";
+            string output = run.Run(NewScenario("Scene", "Full content") + "click Editor/PaletteNavigation/Piles\nshow Editor/Properties/Labels/Piles\n"
+                + "click " + palette + "Pile1/Button\npoint Ground/Castle\nclick Ground/Castle\n"
+                + "click Editor/PaletteNavigation/Enemies\nclick " + palette + "Guard1/Button\npoint Ground/Marketplace\nclick Ground/Marketplace\n"
+                + "click " + palette + "Waypoint/Button\nclick Ground/Marketplace\n"
+                + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
                 + "type Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/XPos 5\n"
                 + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
-            Assert.DoesNotContain("[13] Rubble", output.Substring(output.IndexOf("> show")));
+            Assert.Equal(Count(Base("Piles.xml"), "PileBaseData"), Regex.Matches(output, @"Piles/Items/\[\d+\][^/]*/Select: Button").Count);
+            Assert.Equal(Count(Base("Piles.xml"), "PileBaseData") + 1, Count(Part(run, "Scene", "Piles.xml"), "PileBaseData"));
+            string enemies = Part(run, "Scene", "Enemies.xml");
+            Assert.Equal(Count(Base("Enemies.xml"), "EnemyBaseData") + 1, Count(enemies, "EnemyBaseData"));
+            Assert.Matches(@"<EnemyType>Guard</EnemyType>\s*<Id>3</Id>\s*<Position>\s*<x>1[45]\d", enemies);
+            Assert.Equal(Count(Base("Enemies.xml"), "WaypointBaseData") + 1, Count(enemies, "WaypointBaseData"));
+            Assert.DoesNotContain("[13] Rubble", output.Substring(output.IndexOf("> show Editor/Properties/Labels/Buildings")));
             string placed = Part(run, "Scene", "Interactives.xml");
             Assert.DoesNotContain("<Id>13</Id>", placed);
             Assert.Contains("<Id>1</Id>\n      <Position>\n        <x>5</x>", placed.Replace("\r", ""));
@@ -153,7 +171,10 @@ public class EditorTests
         }
     }
 
-    static int CharacterCount { get { return Count(File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "BaseGame", "CharactersDB.xml")), "CharacterBaseData"); } }
+    static int CharacterCount { get { return Count(Base("CharactersDB.xml"), "CharacterBaseData"); } }
+
+    /// <summary>A part of the base game (the Full content template).</summary>
+    static string Base(string file) { return File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "Resources", "BaseGame", file)); }
 
     [Fact]
     public void GeneralSettingIsEditedAndSaved()
