@@ -216,6 +216,10 @@ namespace Start
             panel.UiScrollRectObjectProperties.ContentHolder = Make.Child(panel.UiScrollRectObjectProperties.transform, "Content").transform;
             ui.UiEditorBaseOptionsPanelPrefab = EditorPrefabs.BaseObjectsOptions;
             panel.UiHierarchyLabelPrefab = EditorPrefabs.HierarchyLabel;
+            // The selected object's sections (an enemy's alert levels and waypoints, a pile's contents, a waypoint's links ...).
+            MainScene.Wire(panel, 6);
+            UiEnemyAlertLevelButton alertLevel = panel.UiEnemyLabelPrefab.UiEnemyAlertLevelPrefab.UiButtonPrefab;
+            PersistentCall.Add(alertLevel.Button, "onClick", alertLevel, "OnClick");
         }
 
         /// <summary>The map preview and the header button that opens it.</summary>

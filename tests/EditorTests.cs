@@ -80,12 +80,14 @@ public class EditorTests
         using (var run = new StartRun())
         {
             // The whole base game: its piles are listed; a pile is set down in the castle, a guard and a waypoint in the
-            // marketplace (enemies may not stand in the castle).
+            // marketplace (enemies may not stand in the castle); a guard of the base game no longer comes at alert level 0.
             const string buildings = "Editor/Properties/Labels/Buildings/Items/", palette = "Editor/Palette/Objects/";
             string output = run.Run(NewScenario("Scene", "Full content") + "click Editor/PaletteNavigation/Piles\nshow Editor/Properties/Labels/Piles\n"
                 + "click " + palette + "Pile1/Button\npoint Ground/Castle\nclick Ground/Castle\n"
                 + "click Editor/PaletteNavigation/Enemies\nclick " + palette + "Guard1/Button\npoint Ground/Marketplace\nclick Ground/Marketplace\n"
                 + "click " + palette + "Waypoint/Button\nclick Ground/Marketplace\n"
+                + "click Editor/Properties/Labels/Enemies/Items/[1] Guard    0  1  2  3  4  /Select\n"
+                + "click Editor/Properties/ObjectProperties/Content/UiEnemyLabelPrefab(Clone)/InputsHolder/UiEnemyAlertLevelPrefab(Clone)/AlertLevelButtonsHolder/UiButtonPrefab(Clone)/Button\n"
                 + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
                 + "type Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/XPos 5\n"
                 + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
@@ -96,6 +98,7 @@ public class EditorTests
             Assert.Equal(Count(Base("Enemies.xml"), "EnemyBaseData") + 1, Count(enemies, "EnemyBaseData"));
             Assert.Matches(@"<EnemyType>Guard</EnemyType>\s*<Id>3</Id>\s*<Position>\s*<x>1[45]\d", enemies);
             Assert.Equal(Count(Base("Enemies.xml"), "WaypointBaseData") + 1, Count(enemies, "WaypointBaseData"));
+            Assert.Matches(@"(?s)<EnemyType>Guard</EnemyType>\s*<Id>1</Id>.*?<AlertLevels>\s*<boolean>false</boolean>", enemies);
             Assert.DoesNotContain("[13] Rubble", output.Substring(output.IndexOf("> show Editor/Properties/Labels/Buildings")));
             string placed = Part(run, "Scene", "Interactives.xml");
             Assert.DoesNotContain("<Id>13</Id>", placed);
