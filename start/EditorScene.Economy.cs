@@ -28,6 +28,8 @@ namespace Start
                 Tab<UiTradersEditTab>(economy, "Traders", EconomyTab.Traders),
             };
             foreach (UiEconomyEditorTab tab in economy.UiTabs) MainScene.Wire(tab, 3);
+            // A lootpack's list shows whether it is selected by its background image.
+            economy.GetComponentInChildren<UiLootPackEditTab>(true).UiLootpackListPrefab.gameObject.AddComponent<Image>();
             foreach (UiEconomyEditorTab tab in economy.UiTabs) tab.gameObject.SetActive(false);
             economy.UiTabButtonsHolder.SetActive(false);
             economy.gameObject.SetActive(false);

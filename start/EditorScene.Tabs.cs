@@ -133,9 +133,10 @@ namespace Start
 
             var menu = Make.Child<UiAddTaskRequirementContextMenu>(t, "AddRequirement");
             tasks.UiAddTaskRequirementContextMenu = menu;
-            menu.RequimentButtonsHolder = (RectTransform)Make.Child(menu.transform, "Requirements").transform;
+            // The requirement buttons lie beside the menu (it closes itself at the next mouse release, and its first Init
+            // looks the new buttons' texts up among active objects): Editor/MainUi/Tasks/Requirements/<requirement>.
+            menu.RequimentButtonsHolder = (RectTransform)Make.Child(t, "Requirements").transform;
             menu.ButtonPrefab = EditorPrefabs.NamedButton;
-            // Left active: its Init looks the new buttons' texts up among active children before it shows itself.
             Make.Button(menu.transform, "Close", () => menu.gameObject.SetActive(false));
             MainScene.Wire(tasks, 3);
             tasks.gameObject.SetActive(false);

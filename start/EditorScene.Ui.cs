@@ -55,10 +55,21 @@ namespace Start
             ui.UiTerrainEditHolder = Make.Child(t, "TerrainEdit");
             ui.UiTerrainEditHolder.SetActive(false);
             BuildMenu(ui, t);
-            MainScene.Wire(Make.Child<TooltipManager>(canvas.transform, "Tooltips"), 2);
+            TooltipManager tooltips = MainScene.Wire(Make.Child<TooltipManager>(canvas.transform, "Tooltips"), 2);
+            tooltips.TooltipsPrefabs = new[]
+            {
+                new TooltipDictionary { TooltipModel = TooltipModel.Label, TooltipPrefab = MainScene.UiPrefab<LabelTooltipBehaviour>("LabelTooltip") },
+                new TooltipDictionary { TooltipModel = TooltipModel.LabelWithHeader, TooltipPrefab = MainScene.UiPrefab<LabelWithHeaderTooltipBehaviour>("LabelWithHeaderTooltip") },
+            };
 
             // The shared windows and drag images, made as the inspector fields name them; the windows start hidden.
             MainScene.Wire(ui, 6);
+            UiTriggerEffectInput effect = ui.UiNodeTriggerEditorWindow.UiTriggerEffectInputPrefab;
+            effect.NameText = EditorPrefabs.Tmp(effect.transform, "Name");
+            UiNodeTriggerEditorWindow trigger = ui.UiNodeTriggerEditorWindow;
+            trigger.AddActivationRequirementButton.onClick.AddListener(trigger.AddActivationTaskRequirementClick);
+            trigger.UiAddTaskRequirementContextMenu.ButtonPrefab = EditorPrefabs.NamedButton;
+            trigger.UiAddTaskRequirementContextMenu.RequimentButtonsHolder = (RectTransform)Make.Child(trigger.transform, "Requirements").transform;
             foreach (Component window in new Component[]
             {
                 ui.UiInteractionIconSelectWindow, ui.UiRecipeDescriptionEditWindow, ui.UiTextEventSketchSelectWindow, ui.UiBastionIconSelectWindow,

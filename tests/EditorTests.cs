@@ -80,10 +80,13 @@ public class EditorTests
         using (var run = new StartRun())
         {
             // The whole base game: its piles are listed; a pile is set down in the castle, a guard and a waypoint in the
-            // marketplace (enemies may not stand in the castle); a guard of the base game no longer comes at alert level 0.
+            // marketplace (enemies may not stand in the castle); a pile's triggers wait for a day of play; a guard of the
+            // base game no longer comes at alert level 0.
             const string buildings = "Editor/Properties/Labels/Buildings/Items/", palette = "Editor/Palette/Objects/";
             string output = run.Run(NewScenario("Scene", "Full content") + "click Editor/PaletteNavigation/Piles\nshow Editor/Properties/Labels/Piles\n"
                 + "click " + palette + "Pile1/Button\npoint Ground/Castle\nclick Ground/Castle\n"
+                + "click Editor/Properties/Labels/Piles/Items/[5] [K]/Select\nclick Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/NodeTrigger\n"
+                + "click Editor/UiNodeTriggerEditorWindow/AddActivationRequirementButton\nclick Editor/UiNodeTriggerEditorWindow/Requirements/Day of gameplay\n"
                 + "click Editor/PaletteNavigation/Enemies\nclick " + palette + "Guard1/Button\npoint Ground/Marketplace\nclick Ground/Marketplace\n"
                 + "click " + palette + "Waypoint/Button\nclick Ground/Marketplace\n"
                 + "click Editor/Properties/Labels/Enemies/Items/[1] Guard    0  1  2  3  4  /Select\n"
@@ -93,7 +96,9 @@ public class EditorTests
                 + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Equal(Count(Base("Piles.xml"), "PileBaseData"), Regex.Matches(output, @"Piles/Items/\[\d+\][^/]*/Select: Button").Count);
-            Assert.Equal(Count(Base("Piles.xml"), "PileBaseData") + 1, Count(Part(run, "Scene", "Piles.xml"), "PileBaseData"));
+            string piles = Part(run, "Scene", "Piles.xml");
+            Assert.Equal(Count(Base("Piles.xml"), "PileBaseData") + 1, Count(piles, "PileBaseData"));
+            Assert.Contains("<TodoRequirementType>DayOfGameplay</TodoRequirementType>", piles);
             string enemies = Part(run, "Scene", "Enemies.xml");
             Assert.Equal(Count(Base("Enemies.xml"), "EnemyBaseData") + 1, Count(enemies, "EnemyBaseData"));
             Assert.Matches(@"<EnemyType>Guard</EnemyType>\s*<Id>3</Id>\s*<Position>\s*<x>1[45]\d", enemies);
@@ -127,7 +132,7 @@ public class EditorTests
         {
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
                 + "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\nclick Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
-                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\n" + Save + "quit\n");
+                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/EconomyTabs/Lootpacks\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Contains("<Name>ItemSword</Name>", Part(run, "Items", "ItemDatabase.xml"));
         }
@@ -139,9 +144,12 @@ public class EditorTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewScenario("Tasks") + "type Editor/Header/Tabs Tasks\nclick Editor/MainUi/Tasks/List/AddTask/Add\n"
-                + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n" + Save + "quit\n");
+                + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n"
+                + "click Editor/MainUi/Tasks/Task/AddActivationRequirement\nclick Editor/MainUi/Tasks/Requirements/Day of gameplay\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
-            Assert.Equal(1, Count(Part(run, "Tasks", "TaskList.xml"), "TodoElement"));
+            string tasks = Part(run, "Tasks", "TaskList.xml");
+            Assert.Equal(1, Count(tasks, "TodoElement"));
+            Assert.Contains("<TodoRequirementType>DayOfGameplay</TodoRequirementType>", tasks);
         }
     }
 
