@@ -3,6 +3,7 @@
 //   Editor/MainUi/Economy/ItemsPalette/Palette          every item of the scenario: Items/Item1, Item2 ... (a click edits it; the last is the new item tile, its NewItem button adds one)
 //   Editor/MainUi/Economy/Items/Properties              the edited item: Name, Description and the other fields, CreateNewItem, Delete, ChangeIcon
 //   Editor/MainUi/Economy/Workshops, CommonInventory, Lootpacks, Traders   the other tabs' panels
+//   Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow   the first building's components; BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone) opens the menu of new ones (FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component1 ...)
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,9 +28,14 @@ namespace Start
                 Tab<UiLootPackEditTab>(economy, "Lootpacks", EconomyTab.Lootpacks),
                 Tab<UiTradersEditTab>(economy, "Traders", EconomyTab.Traders),
             };
-            foreach (UiEconomyEditorTab tab in economy.UiTabs) MainScene.Wire(tab, 3);
+            foreach (UiEconomyEditorTab tab in economy.UiTabs) MainScene.Wire(tab, 5);
             // A lootpack's list shows whether it is selected by its background image.
             economy.GetComponentInChildren<UiLootPackEditTab>(true).UiLootpackListPrefab.gameObject.AddComponent<Image>();
+            // An entry of the menu of new building components adds its component.
+            // Its entries are named Component1, Component2 ... in their order (the building types').
+            UiNewComponentContextMenu components = economy.GetComponentInChildren<UiCraftingWorkshopsTab>(true).UiBuildingComponentEditWindow.ContextMenuPrefab;
+            PersistentCall.Add(components.UiButtonPrefab.Button, "onClick", components.UiButtonPrefab, "SelectComponent");
+            components.ButtonsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Component";
             foreach (UiEconomyEditorTab tab in economy.UiTabs) tab.gameObject.SetActive(false);
             economy.UiTabButtonsHolder.SetActive(false);
             economy.gameObject.SetActive(false);

@@ -126,15 +126,20 @@ public class EditorTests
     }
 
     [Fact]
-    public void NewItemIsNamedAndSaved()
+    public void NewItemIsNamedAndTheFireplaceGetsAWorkshop()
     {
         using (var run = new StartRun())
         {
+            const string components = "Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow/";
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
                 + "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\nclick Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
-                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/EconomyTabs/Lootpacks\n" + Save + "quit\n");
+                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/EconomyTabs/Lootpacks\n"
+                + "click Editor/MainUi/EconomyTabs/Workshops\nclick " + components + "BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)\n"
+                + "click " + components + "FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component2/Button\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Contains("<Name>ItemSword</Name>", Part(run, "Items", "ItemDatabase.xml"));
+            const string workshop = "xsi:type=\"WorkshopComponentData\"";
+            Assert.Equal(Regex.Matches(Base("BuildingsDatabase.xml"), workshop).Count + 1, Regex.Matches(Part(run, "Items", "BuildingsDatabase.xml"), workshop).Count);
         }
     }
 
