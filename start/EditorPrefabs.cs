@@ -368,6 +368,7 @@ namespace Start
                         var c = b.AddComponent<UiItemContextMenuButton>();
                         c.Button = Make.Button(b.transform, "Button", null);
                         c.Text = Tmp(c.Button.transform, "Text");
+                        b.AddComponent<NamedByLabel>().Label = c.Text;
                     });
                 });
             }

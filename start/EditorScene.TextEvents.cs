@@ -5,6 +5,7 @@
 //                                                  Test, NewNode, NewTradeNode, Copy, Unlink, Delete, ZoomIn, ZoomOut
 //   Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1, Node2 ... the root node, the any node, then the event's nodes
 //   Editor/MainUi/TextEvents/Edit/NodeEdit, RootNodeEdit, AnyNodeEdit   the selected node's properties
+//   Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/<entry>/Button   a node's menu (a right click on it): Copy event ...
 //   Editor/TestPlay                                the test run's text-event window, with BackToEditor and Reset
 using UnityEngine;
 using UnityEngine.UI;

@@ -112,16 +112,18 @@ public class EditorTests
     }
 
     [Fact]
-    public void TextEventIsAddedAndTestPlayedInPlace()
+    public void TextEventIsAddedTestPlayedInPlaceAndCopied()
     {
         using (var run = new StartRun())
         {
             string output = run.Run(NewScenario("Events") + "type Editor/Header/Tabs Text events\nclick Editor/MainUi/TextEvents/New\n"
                 + "click Editor/MainUi/TextEvents/List/Event1/Select\nclick Editor/MainUi/TextEvents/Edit/Test\nshow Editor/TestPlay\n"
-                + "click Editor/TestPlay/BackToEditor\n" + Save + "quit\n");
+                + "click Editor/TestPlay/BackToEditor\nrclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1\n"
+                + "click Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/Copy event/Button\n" + Save + "quit\n");
             Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
             Assert.Contains("TestPlay/BackToEditor: Button", output);
-            Assert.Equal(8, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
+            Assert.Empty(EditorExceptions(output));
+            Assert.Equal(9, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
         }
     }
 
