@@ -28,7 +28,6 @@ namespace Start
             Make.EventSystem();
 
             Canvas canvas = Make.Canvas("Canvas", null);
-            canvas.gameObject.AddComponent<_UiWindowsManager>().IsInMainMenu = true;
             TextEventWindow(canvas.transform);
             Trailer(canvas.transform);
         }

@@ -28,6 +28,7 @@ namespace Start
             DeveloperConsole();
             BuildingContent();
             StoryContents();
+            GameMenu();
             DayCycle();
             Night();
             HideWindows();

@@ -15,7 +15,7 @@ public class IntroTests
     {
         using (var run = new StartRun())
         {
-            string output = run.Run(NewGame + "wait 40\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
+            string output = run.Run(NewGame + "wait 40\nkey Escape\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
                 + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
             Assert.Contains("Video finished", output);

@@ -145,6 +145,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void AnOldFormatSaveIsUpgradedWhenThePlayerAgreesAndThenLoads()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteSavedGame(run.DataDir, FormatterVersion.v13_0);
+            string output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves/Game1\nclick Game1/Old/Upgrade\nshow Decision/Text\nclick Decision/Yes\nwait 3\nshow MainMenu\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("Game1/Old/Day: TextMeshProUGUI \"Day 1\"", output);
+            Assert.Contains("GameData LOADED", output);
+            Assert.Contains("! no object at 'MainMenu'", output);
+            using (var save = new BinaryReader(File.OpenRead(Path.Combine(run.DataDir, "Saves", "Game1", "1.siege"))))
+                Assert.Equal((int)FormatterVersion.v14_0, save.ReadInt32());
+        }
+    }
+
+    [Fact]
     public void CommunityScenariosListTheLocalScenarioAndStartIt()
     {
         using (var run = new StartRun())

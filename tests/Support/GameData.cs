@@ -11,7 +11,8 @@ using UnityEngine;
 /// </summary>
 public static class GameData
 {
-    public static void WriteSavedGame(string dataDir)
+    /// <summary>A saved game's first day; an older <paramref name="version"/> writes it as an older game did.</summary>
+    public static void WriteSavedGame(string dataDir, FormatterVersion version = SaveGameRow.CurrentVersion)
     {
         InDataFolder(dataDir, () =>
         {
@@ -28,7 +29,7 @@ public static class GameData
             saves.AddRow(SaveObjectType.ConsistentData, new ConsistentDataSaveGameRow());
             Castle.Day = 1;
             saves.FileManager.CreateAndSetNewSaveSessionDirectoryPath();
-            saves.SaveGame(string.Empty, SaveGameRow.CurrentVersion);
+            saves.SaveGame(string.Empty, version);
         });
     }
 
