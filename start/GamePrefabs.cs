@@ -34,6 +34,7 @@ namespace Start
             RegisterBastion();
             RegisterSpeeches();
             RegisterNight();
+            RegisterLayers();
             Register("Gameplay/Enviro/Layer0", () => MainScene.Prefab("Layer0", go =>
             {
                 go.AddComponent<RenderMapTest>().MapNameToSave = "Layer0";

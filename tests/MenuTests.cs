@@ -109,6 +109,25 @@ public class MenuTests
     }
 
     [Fact]
+    public void ACustomGameStartsWithTheChosenSurvivorsSettingsAndPlaceAndIsSavedAsSuch()
+    {
+        using (var run = new StartRun())
+        {
+            GameData.WriteProgress(run.DataDir, 1, 4);
+            string output = run.Run("click MainMenu/Buttons/NewGame\nshow Scenarios/Challenges\nclick Custom/NewGamePlus\nclick Characters/TripleRow(Clone)/Character1\n"
+                + "click Characters/DoubleRow(Clone)/Character4\ntype NewGame/Settings/Difficulty 2\nclick NewGame/Settings/Ironmode\nclick NewGame/Settings/Apply\n"
+                + "click SelectMap/Marks/Spawn2\nclick SelectMap/Start\nwait 40\nclick TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Contains("Challenges/Defender: Button\n", output);
+            Assert.Contains("BattlesDifficulty: Hard", output);
+            Assert.Contains("character 0: 1\ncharacter 1: 4\nIronmode: True", output);
+            Assert.Contains("Selected game layer: 2", output);
+            output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves/Game1\nquit\n");
+            Assert.Contains("Game1/Save/Header: TextMeshProUGUI \"Game 1 - Base game [Custom game, Ironman]", output);
+        }
+    }
+
+    [Fact]
     public void ContinueAndLoadStartTheSavedGame()
     {
         using (var run = new StartRun())
@@ -161,18 +180,25 @@ public class MenuTests
     }
 
     [Fact]
-    public void CommunityScenariosListTheLocalScenarioAndStartIt()
+    public void CommunityScenariosListTheLocalScenarioWhichPlaysAsAModdedGameAndCanBeRemoved()
     {
         using (var run = new StartRun())
         {
             GameData.WriteScenario(run.DataDir, "MyScenario");
             File.WriteAllText(Path.Combine(run.DataDir, "PlayerPrefs.txt"), "IsFirstGameEverStarted\tint\t1\n");
-            string output = run.Run("click MainMenu/Buttons/NewGame\nclick Custom/CommunityScenarios\nshow ModSelector\nclick MyScenario/Open\nwait 3\nshow MainMenu\nquit\n");
-            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            string output = run.Run("click MainMenu/Buttons/NewGame\nclick Custom/CommunityScenarios\nshow ModSelector\nclick MyScenario/Open\nwait 40\n"
+                + "click TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("ModSelector/Local/List/MyScenario/Title: TextMeshProUGUI \"MyScenario\"", output);
             Assert.Contains("child: Create (inactive)", output);
             Assert.Contains("Loading mod from: " + Path.Combine(run.DataDir, "Mods", "MyScenario"), output);
-            Assert.Contains("! no object at 'MainMenu'", output);
+            Assert.Contains("Game SAVED: " + Path.Combine(run.DataDir, "Saves", "Game1", "1.siege"), output);
+            // The game is the scenario's: its save says so, and the scenario can go once played.
+            output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves/Game1\nclick LoadGame/Close\nclick MainMenu/Buttons/NewGame\n"
+                + "click Custom/CommunityScenarios\nclick MyScenario/Remove\nclick Decision/Yes\nshow ModSelector\nquit\n");
+            Assert.Contains("Game1/Save/Header: TextMeshProUGUI \"Game 1 - MyScenario [Mod]", output);
+            Assert.Contains("ModSelector/Empty: TextMeshProUGUI \"There are no scenarios yet.\"", output);
+            Assert.False(Directory.Exists(Path.Combine(run.DataDir, "Mods", "MyScenario")));
         }
     }
 

@@ -6,8 +6,8 @@ using UnityEngine;
 /// <summary>
 /// Writes what the game itself writes into a data folder, through the game's own code: a saved game
 /// as a new game's first save makes it (the SaveGameSystem numbers a Game folder in the global data
-/// and saves day 1 with every table, the header row first, plus the base game's data in Mod/), and a
-/// local scenario as the scenario editor saves it (PDP/Mods/&lt;name&gt;).
+/// and saves day 1 with every table, the header row first, plus the base game's data in Mod/), a player's
+/// progress across games in the global data, and a local scenario as the scenario editor saves it (PDP/Mods/&lt;name&gt;).
 /// </summary>
 public static class GameData
 {
@@ -16,15 +16,7 @@ public static class GameData
     {
         InDataFolder(dataDir, () =>
         {
-            SaveGameSystem saves = null;
-            EngineHost.Build(() =>
-            {
-                new GameObject("SceneLoader").AddComponent<SceneLoader>();
-                saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>();
-            });
-            GlobalDataSave.SetPathToFile(saves.FileManager.GetGlobalDataFilePath);
-            if (File.Exists(GlobalDataSave.PathToFile)) GlobalDataSave.LoadFromFile();
-            else GlobalDataSave.DeleteAll();
+            SaveGameSystem saves = OpenGlobalData();
             saves.InitDictionary();
             saves.AddRow(SaveObjectType.ConsistentData, new ConsistentDataSaveGameRow());
             Castle.Day = 1;
@@ -33,13 +25,43 @@ public static class GameData
         });
     }
 
+    /// <summary>What a player has reached across games, as the game keeps it in the global data: the onboarding
+    /// finished (a game played to day 6, which unlocks the challenges and the custom game) and the given characters unlocked.</summary>
+    public static void WriteProgress(string dataDir, params uint[] unlockedCharacters)
+    {
+        InDataFolder(dataDir, () =>
+        {
+            OpenGlobalData();
+            GlobalDataSave.SetInt("EverFinishedOnboarding", 1);
+            foreach (uint id in unlockedCharacters)
+                GlobalDataSave.SetString("UnlockedCharacters", GlobalDataSave.GetString("UnlockedCharacters", "") + ";" + id);
+        });
+    }
+
+    /// <summary>The save system of the data folder, and its global data read from there (or begun empty).</summary>
+    static SaveGameSystem OpenGlobalData()
+    {
+        SaveGameSystem saves = null;
+        EngineHost.Build(() =>
+        {
+            new GameObject("SceneLoader").AddComponent<SceneLoader>();
+            saves = new GameObject("SaveGameSystem").AddComponent<SaveGameSystem>();
+        });
+        GlobalDataSave.SetPathToFile(saves.FileManager.GetGlobalDataFilePath);
+        if (File.Exists(GlobalDataSave.PathToFile)) GlobalDataSave.LoadFromFile();
+        else GlobalDataSave.DeleteAll();
+        return saves;
+    }
+
     public static void WriteScenario(string dataDir, string name)
     {
         ModData scenario = SiegeModSaver.LoadBaseGameData();
         scenario.MainModule.ModName = name;
         scenario.MainModule.ScenarioTitle = name;
         string folder = Path.Combine(dataDir, "Mods", name);
-        Directory.CreateDirectory(folder);
+        // The editor makes a new scenario's folder with its three picture folders, then writes the parts.
+        foreach (string pictures in new[] { SiegeModSaver.CUSTOM_PORTRAITS_FOLDER_NAME, SiegeModSaver.CUSTOM_ICONS_FOLDER_NAME, SiegeModSaver.CUSTOM_STORY_BACKGROUNDS_FOLDER_NAME })
+            Directory.CreateDirectory(Path.Combine(folder, pictures));
         SiegeModSaver.SaveToFolder(scenario, folder);
     }
 
