@@ -1,4 +1,5 @@
-// The scene SiegeMainScene: the game menu's own buttons (Esc opens it): resume, load, options, back to the main menu, exit.
+// The scene SiegeMainScene: the game menu's own buttons (Esc opens it): resume, load, options, back to the main menu, exit;
+// the load window's rows are the main menu's (a game folder with its day list, Load and Remove).
 using UnityEngine;
 
 namespace Start
@@ -16,6 +17,7 @@ namespace Start
             Make.Button(menu.transform, "OptionsButton", menu.OptionsClick);
             Make.Button(menu.transform, "MainMenuButton", menu.MainMenuClick);
             Make.Button(menu.transform, "ExitButton", menu.ExitGameClick);
+            Object.FindObjectOfType<UiLoadGameWindow>().UiSingleSavedItemPrefab = MenuStartScene.SavedGameRow().GetComponent<UiSingleSavedItem>();
         }
     }
 }

@@ -423,7 +423,7 @@ namespace Start
 
         /// <summary>One saved game: the current-version view (day list, party, load and remove) and the
         /// view for saves that cannot be loaded as they are (remove, upgrade).</summary>
-        static GameObject SavedGameRow()
+        internal static GameObject SavedGameRow()
         {
             return Make.UiPrefab("SavedGame", go =>
             {

@@ -129,18 +129,19 @@ public class GameplayTests
     const string ToDawn = "key BackQuote\ntype UiConsole/Panel/InputField ch_time hour 5 59\nkey Return\nkey BackQuote\nwait 2\n";
 
     [Fact]
-    public void TheGameMenuLeadsBackToAWorkingMenuWhereAnEarlierDayLoadsAndPlaysOnInABranch()
+    public void TheGameMenuLeadsBackToAWorkingMenuAndLoadsAnEarlierDayWhichPlaysOnInABranch()
     {
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + "key Escape\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\nclick MainMenu/Buttons/Options\n"
                 + "show Options/Graphics/Preset\nclick Options/Cancel\nclick MainMenu/Buttons/Continue\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
-            output += run.Run("click MainMenu/Buttons/Load\ntype Game1/Save/Day Day 1\nclick Game1/Save/Load\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
+            Assert.Contains("Game SAVED: " + Path.Combine(Saves(run), "2.siege"), output);
+            // Continue takes the latest day; the game menu's load window offers the earlier one.
+            output += run.Run(Continue + "key Escape\nclick UiWindowGameMenu/LoadButton\ntype Game1/Save/Day Day 1\nclick Game1/Save/Load\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Matches("Options/Graphics/Preset.*\\(active\\)", output);
-            Assert.Contains("GameData LOADED: " + Path.Combine(Saves(run), "1.siege"), output);
-            Assert.Contains("Game SAVED: " + Path.Combine(Saves(run), "2.siege"), output);
+            Assert.Matches("GameData LOADED: .*2\\.siege(.|\\n)*GameData LOADED: .*1\\.siege", output);
             // Day 2 saved again, from the loaded day 1, starts branch 2 of the game: a copy of day 1 and the new day 2.
             Assert.True(File.Exists(Path.Combine(run.DataDir, "Saves", "Game1_2", "1.siege")));
             Assert.Contains("Game SAVED: " + Path.Combine(run.DataDir, "Saves", "Game1_2", "2.siege"), output);
