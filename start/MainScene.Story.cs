@@ -1,6 +1,7 @@
 // The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
 // the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
-// tutorial buttons and the buttons of the finished-tutorials list.
+// tutorial buttons, the buttons of the finished-tutorials list, the tutorial's page and the economy summary's tabs inside
+// their windows.
 using TMPro;
 using UnityEngine;
 
@@ -30,6 +31,8 @@ namespace Start
             DropPlace(trade.TraderOfferSlotsHolder, ItemContainer.TraderOffer);
             DropPlace(trade.TraderStackSlotsHolder, ItemContainer.TraderStack);
             trade.gameObject.AddComponent<NamedAfterItem>();
+            // The offers' and the stock's slots carry the tag by which the input controller knows the pointer is over a slot.
+            trade.UnlimitedSlotPrefab.gameObject.tag = "UiInventorySlot";
 
             // The game menu lists the finished tutorials and resets them; each listed tutorial opens again on a click.
             UiWindowGameMenu menu = Object.FindObjectOfType<UiWindowGameMenu>();
@@ -37,6 +40,17 @@ namespace Start
             Make.Button(menu.transform, "ResetTutorials", menu.ResetTutorialClicked);
             UiWindowDoneTutorials done = Object.FindObjectOfType<UiWindowDoneTutorials>();
             done.SingleButtonRef = DoneTutorialButton();
+
+            // The tutorial's page (its texts, picture and the buttons that turn it) lies in its panel, hidden with it when no
+            // tutorial runs.
+            UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
+            foreach (Component part in new Component[] { tutorial.Header, tutorial.Content, tutorial.Image, tutorial.ContinueButton, tutorial.BackButton })
+                part.transform.SetParent(tutorial.Panel.transform, false);
+
+            // The economy summary's tabs and panels lie in its window, hidden with it; the HUD button that opens it stays out.
+            UiWindowEconomySummary economy = Object.FindObjectOfType<UiWindowEconomySummary>();
+            foreach (Component part in new Component[] { economy.WarehousesPanel, economy.ItemsPanel, economy.RecipesPanel, economy.WarehousesTab, economy.ItemsTab, economy.RecipesTab })
+                part.transform.SetParent(economy.Window.transform, false);
         }
 
         static void DropPlace(Transform area, ItemContainer place)

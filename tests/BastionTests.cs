@@ -9,8 +9,8 @@ public class BastionTests
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
 
     /// <summary>The bastion's first open shows its three tutorials (two pages each); the player reads them through.</summary>
-    const string ReadTutorials = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n"
-        + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string ReadTutorials = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
+        + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
 
     /// <summary>What the shown text objects at the end of <paramref name="path"/> read, in the order shown.</summary>
     static string[] Texts(string output, string path)
@@ -50,6 +50,8 @@ public class BastionTests
 
     /// <summary>After a battle's summary the day's text event asks twice to go on.</summary>
     const string TextEvent = "wait 2\nclick TextEvent/Window/Options/Option1\nwait 2\nclick TextEvent/Window/Options/Option1\nwait 2\n";
+    /// <summary>A story's page read and its first option taken.</summary>
+    const string Story = "click TextEvent/Window/Options/Option1\nwait 3\n";
 
     /// <summary>A typed line of the developer console (the -debugConsole launch argument).</summary>
     static string Typed(string command) { return "type UiConsole/Panel/InputField " + command + "\nkey Return\n"; }
@@ -66,7 +68,7 @@ public class BastionTests
                 + "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 30\n"
                 + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
                 + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
-                + "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\nshow UiBastionBattle/UiHolder\n"
+                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nshow UiBastionBattle/UiHolder\n"
                 + "click BuildingTrebuchet/LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 24\n"
                 + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
@@ -78,13 +80,15 @@ public class BastionTests
                 + "show ObjectButtonsHolder/BuildingWorkbench\n"
                 // The next attack is on day 7: the arrows' day.
                 + "key BackQuote\n" + Typed("ch_time day 6") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\n"
-                + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nclick UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n"
+                + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
                 + "wait 60\nshow UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n" + TextEvent
                 // An arrow set the workbench on fire: the player sends a character to put it out.
                 + "show BuildingWorkbench/UiHealthBar\nclick ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n"
                 + "show BuildingWorkbench/UiHealthBar\nwait 10\nshow BuildingWorkbench/UiHealthBar\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
-                + "quit\n", "-debugConsole");
+                + "click UiWindowDaySummary/CloseWindowButton\nkey B\nkey BackQuote\n" + Typed("ch_time hour 21 59") + "key BackQuote\nwait 3\n" + Story + Story + ReadTutorials + Story + Story
+                + ReadTutorials + "click CharacterButtonsHolder/Bran/Scout\nshow CharacterButtonsHolder/Bran/Scout\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 5\nquit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
             Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
@@ -128,6 +132,10 @@ public class BastionTests
             Assert.Equal(health[1], health[2]);
             // The day's battle is in the history the bastion window opens.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
+            // With the attack over, the next one is unknown: that night a scout raises the scouting level, which
+            // tells the next attack's day.
+            Assert.Contains("\nScout: Toggle isOn=True\nScout/_label: TextMeshProUGUI \"Scout (1/2)\"", output);
+            Assert.Contains("[Notifications] new event: BastionScoutingSuccess", output);
 
             // The player continues from day 7's save: once the battle starts, the loaded trebuchet's attack buttons show.
             output = run.Run(Continue + "wait 45\nshow BuildingTrebuchet/LeftButtonsHolder\nquit\n");

@@ -19,7 +19,7 @@ public class DayCycleTests
         + "click TextEvent/Window/Options/Option1\nwait 3\n" + ReadTutorial + ReadTutorial;
 
     /// <summary>A tutorial's two pages, read.</summary>
-    const string ReadTutorial = "click UiTutorial/ContinueButton\nclick UiTutorial/ContinueButton\n";
+    const string ReadTutorial = "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n";
 
     static string Saves(StartRun run) { return Path.Combine(run.DataDir, "Saves", "Game1"); }
 
@@ -96,8 +96,9 @@ public class DayCycleTests
             string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/CharacterButtonsHolder\nclick CharacterButtonsHolder/Mira/Scavenge\n"
                 + "show CharacterButtonsHolder/Otto\nshow UiWindowNightChoices/StartNightButton\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
                 + "click UiWindowNightChoices/StartNightButton\nwait 1\nclick ScavengerPanel/Back\nshow UiWindowNightChoices/ScavengerPanel\n"
-                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "show UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRect\n"
-                + "click MapImageRect/Spawn2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "click UiTabRowPrefab(Clone)/SlotsHolder/Wood\nwait 1\n"
+                + "show UiWindowNightChoices/PlayerBackpackSlotsHolder\nshow UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRotationRect/MapImageRect\n"
+                + "click MapImageRect/ScavengeSpawner2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click ScavengerPanel/StartScavenge")));
             // The biggest backpack goes scavenging, the others sleep on the ground; no one can scout yet (the first attack is
             // known) and there is no bed.
@@ -110,7 +111,9 @@ public class DayCycleTests
             Assert.Contains("\nStartNightButton: Button (not interactable)", output);
             Assert.Contains("#### INVENTORY ACTIVE: Backpack, owner: CharacterName2", output);
             Assert.Contains("UiWindowNightChoices/ScavengerPanel (inactive)", output);
-            Assert.Matches("MapImageRect/Spawn0: Button(.|\\n)*MapImageRect/Spawn2: Button", output);
+            // The scavenger's backpack is filled from the storage, a click a piece.
+            Assert.Contains("PlayerBackpackSlotsHolder/Wood/Amount: TextMeshProUGUI \"1\"", output);
+            Assert.Matches("MapImageRect/ScavengeSpawner0: Button(.|\\n)*MapImageRect/ScavengeSpawner2: Button", output);
             Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
             Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
             Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 500.00, -60.00)", output);
@@ -144,9 +147,12 @@ public class DayCycleTests
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string output = InProcess.Run(run.DataDir, Continue + "wound one\nwait 3\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
+            string output = InProcess.Run(run.DataDir, Continue + "morale\nwound one\nwait 3\nmorale\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
                 + "show UiGameSummaryPanel\n");
             Assert.DoesNotContain("[Exception]", output);
+            // A friend's death saddens the survivors.
+            Assert.Equal(new[] { "CharacterName1 0, CharacterName2 0, CharacterName3 0", "CharacterName2 -2, CharacterName3 -2" },
+                Regex.Matches(output, "morale: (.*)").Cast<Match>().Select(m => m.Groups[1].Value));
             Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The siege is over. You survived.\"", output);
             Assert.Contains("NotesHolder/UiGameSummaryDayLabelPrefab(Clone)/Text: TextMeshProUGUI \"Day 1\"", output);
             Assert.Contains("NotesHolder/UiGameSummaryNotePrefab(Clone)/Text: TextMeshProUGUI \"Bran died of wounds.\"", output);
@@ -161,7 +167,7 @@ public class DayCycleTests
     /// in a short run: "ironman" plays the chosen game in ironman mode (the custom game's settings that offer it start on
     /// another map), "wound all" and "wound one" deal every playable character, or the first, two blows that take all
     /// their hit points (the game's rules then decide what follows), "win" ends the game won as a story flagged as the
-    /// game's end does, "saves" lists the game folders and their days; the other lines are the start's commands.
+    /// game's end does, "morale" lists the playable characters' morale, "saves" lists the game folders and their days; the other lines are the start's commands.
     /// </summary>
     static class InProcess
     {
@@ -251,6 +257,9 @@ public class DayCycleTests
                     c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
                     c.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.HitPoints, -200));
                 }
+                else if (line == "morale")
+                    log.Append("morale: ").AppendLine(string.Join(", ", StaticTagFinder.CharactersRefManager.GetPlayableCharacters().OrderBy(c => c.NameTag)
+                        .Select(c => c.NameTag + " " + c.Statistics.Morale.ToString(System.Globalization.CultureInfo.InvariantCulture))));
                 else if (line == "win")
                     StaticTagFinder.GameStateManager.WonGame(EndGameReason.Win);
                 else if (line == "ironman")
