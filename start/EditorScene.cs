@@ -34,9 +34,9 @@ namespace Start
         {
             Vector3 size = Resources.Load<Terrain>("Terrain_Main").terrainData.size;
             GameObject ground = Make.Root("Ground");
-            GroundPatch(ground, Vector3.zero, size.x, size.z);
-            GroundPatch(Make.Child(ground.transform, "Castle"), Vector3.zero, MainScene.CastleSize.x, MainScene.CastleSize.z);
-            GroundPatch(Make.Child(ground.transform, "Marketplace"), new Vector3(MarketFrom + (MarketTo - MarketFrom) / 2f, 0f, 0f), MarketTo - MarketFrom, MainScene.CastleSize.z);
+            GroundPatch(ground, Vector3.up * MainScene.GroundHeight, size.x, size.z);
+            GroundPatch(Make.Child(ground.transform, "Castle"), Vector3.up * MainScene.GroundHeight, MainScene.CastleSize.x, MainScene.CastleSize.z);
+            GroundPatch(Make.Child(ground.transform, "Marketplace"), new Vector3(MarketFrom + (MarketTo - MarketFrom) / 2f, MainScene.GroundHeight, 0f), MarketTo - MarketFrom, MainScene.CastleSize.z);
         }
 
         const float MarketFrom = 80f, MarketTo = 220f;
@@ -77,7 +77,7 @@ namespace Start
         {
             GameObject go = Make.Root("Main Camera", typeof(Camera), typeof(PostProcessingBehaviour), typeof(EditorFreeCamera));
             go.tag = "MainCamera";
-            go.transform.position = new Vector3(0f, 60f, -60f);
+            go.transform.position = new Vector3(0f, MainScene.GroundHeight + 60f, -60f);
             go.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
             go.GetComponent<PostProcessingBehaviour>().profile = ScriptableObject.CreateInstance<PostProcessingProfile>();
             return go.GetComponent<Camera>();

@@ -64,7 +64,8 @@ public class BastionTests
             NewGame.Start(run.DataDir);
             // The damaged trebuchet takes two stones a tenth to repair and three to load: the tester adds eight to the six in store.
             // Then the console sets the day before the attack and the clock to the minute before dawn: the next minute starts day 3.
-            string output = run.Run(Continue + "key BackQuote\n" + Typed("additem 2 8") + "key BackQuote\n"
+            // Stones land where they will and wound whom they meet; the tester keeps the characters from dying of it (c_god).
+            string output = run.Run(Continue + "key BackQuote\n" + Typed("additem 2 8") + Typed("c_god true") + "key BackQuote\n"
                 + "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 30\n"
                 + "key BackQuote\n" + Typed("ch_time day 2") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\nshow UiWeather/DayText\n"
                 + "show UiWindowDaySummary/IncomingBattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\nwait 30\n"
@@ -78,8 +79,8 @@ public class BastionTests
                 + "key BackQuote\n" + Typed("additem 1 20") + Typed("additem 2 20") + "key BackQuote\n"
                 + "click ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 40\n"
                 + "show ObjectButtonsHolder/BuildingWorkbench\n"
-                // The next attack is on day 7: the arrows' day.
-                + "key BackQuote\n" + Typed("ch_time day 6") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\n"
+                // The next attack is on day 7: the arrows' day. The days between pass on the console, the characters fed and rested.
+                + "key BackQuote\n" + Typed("ch_stat") + Typed("ch_time day 6") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\n"
                 + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
                 + "wait 60\nshow UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n" + TextEvent
                 // An arrow set the workbench on fire: the player sends a character to put it out.
