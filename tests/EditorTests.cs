@@ -123,7 +123,7 @@ public class EditorTests
             Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
             Assert.Contains("TestPlay/BackToEditor: Button", output);
             Assert.Empty(EditorExceptions(output));
-            Assert.Equal(9, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
+            Assert.Equal(Count(Base("TextEvents.xml"), "TextEventBaseData") + 2, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
         }
     }
 
