@@ -4,7 +4,9 @@
 //   Editor/PaletteNavigation/Enemies, Characters, TextEvents, Piles, CastleObjects, ScavengeObjects
 //   Editor/Palette/Objects/<group>, <object>/Button   the objects to place; Delete, AddWaypoints, AddSearchPoints, BakeNavmesh
 //   Editor/Properties/Labels/<group>/Items/<object>/Select   the placed objects; ObjectProperties: the selected one's
-//                 position, rotation and scale fields (XPos ...), Delete, Center, Copy ...
+//                 position, rotation and scale fields (XPos ...), Delete, Center, Copy, MapMark, NodeTrigger ...;
+//                 ObjectProperties/Content: its sections (an enemy's alert levels, a pile's contents, a waypoint's links ...)
+//   Editor/UiNodeTriggerEditorWindow   the selected object's triggers: AddActivationRequirementButton, then Requirements/<requirement>
 //   Editor/ViewOptions, SceneOptions, MapButton, Map
 //   Editor/Menu/Save, SaveAs, Test, Publish (hidden while the platform is signed out), Exit, Quit, Back
 //   Editor/SaveAs/Name, Save, Close        Editor/Publish/...

@@ -1,5 +1,6 @@
 // The scene SiegeEditor, the scenario editor: its root objects, from the game's own classes. The
-// controllers and the camera are here; the canvas and its windows are in EditorScene.<Area>.cs.
+// controllers, the camera and the ground (Ground, Ground/Castle, Ground/Marketplace: a click there sets down
+// the object being placed) are here; the canvas and its windows are in EditorScene.<Area>.cs.
 using RuntimeGizmos;
 using UnityEngine;
 using UnityEngine.AI;
