@@ -25,6 +25,8 @@ public class UiValueSliderEditorEdit : UiValueEditorEdit
         _granulation = _sliderAttribute.Granulation;
         _addPercentSymbol = _sliderAttribute.AddPercentSymbol;
         _type = _field.FieldType;
+        Slider.minValue = _sliderAttribute.RangeMin;
+        Slider.maxValue = _sliderAttribute.RangeMax / _granulation;
         if (_type == typeof(int))
         {
             var value = (int) _field.GetValue(_obj);
@@ -37,9 +39,6 @@ public class UiValueSliderEditorEdit : UiValueEditorEdit
             Slider.value = value / _granulation;
             PerkValue.text = value.ToString() + (_addPercentSymbol ? "%" : string.Empty);
         }
-
-        Slider.minValue = _sliderAttribute.RangeMin;
-        Slider.maxValue = _sliderAttribute.RangeMax / _granulation;
     }
 
     public void OverrideSliderAttribute(SiegeEditorSliderAttribute sliderAttribute)

@@ -202,7 +202,11 @@ public class EditorTests
             string output = run.Run(NewScenario("Settings") + "type Editor/Header/Tabs General settings\n"
                 + "type \"Editor/MainUi/GeneralSettings/Main/TimeVarsHolder/Daytime hour realtime length (s)/Input\" 20\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
-            Assert.Contains("<DayGameHourInSeconds>20</DayGameHourInSeconds>", Part(run, "Settings", "ModGeneralSettings.xml"));
+            string settings = Part(run, "Settings", "ModGeneralSettings.xml");
+            Assert.Contains("<DayGameHourInSeconds>20</DayGameHourInSeconds>", settings);
+            // The hour sliders the tab shows keep the hours they show.
+            Assert.Contains("<DayStartHour>6</DayStartHour>", settings);
+            Assert.Contains("<NightStartHour>22</NightStartHour>", settings);
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the engine's UnityEngine.UI.Slider: a value between minValue and maxValue (rounded
-// when wholeNumbers); a change raises onValueChanged. The handle and fill are not moved.
+// when wholeNumbers); a change of the value raises onValueChanged (a change of the range only clamps it). The handle and fill are not moved.
 using System;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
@@ -31,13 +31,13 @@ namespace UnityEngine.UI
         public float minValue
         {
             get { return m_MinValue; }
-            set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value); }
+            set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, false); }
         }
 
         public float maxValue
         {
             get { return m_MaxValue; }
-            set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value); }
+            set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, false); }
         }
 
         public bool wholeNumbers
