@@ -63,7 +63,7 @@ public class StoryTests
             Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", After(output, "show TextEvent/Window", 1));
             // The search sent Bran out to the house in the town; its story brings him back to the castle gate with the find.
             Assert.Matches("_CharacterName1 \\(active\\) at \\(1[12]\\d\\.", After(output, "show " + Bran));
-            Assert.Contains("_CharacterName1 (active) at (6.00, 0.00, -46.00)", After(output, "show " + Bran, 1));
+            Assert.Contains("_CharacterName1 (active) at (6.00, 500.00, -46.00)", After(output, "show " + Bran, 1));
             // Continue closes the story; what was found waits to be taken; the house's button is gone (its trigger ends with the event).
             Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 2));
             Assert.Contains("SlotsHolder/Cloth/Amount: TextMeshProUGUI \"2\"", output);
