@@ -148,7 +148,7 @@ public class DayCycleTests
         {
             NewGame.Start(run.DataDir);
             string output = InProcess.Run(run.DataDir, Continue + "morale\nwound one\nwait 3\nmorale\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
-                + "show UiGameSummaryPanel\n");
+                + "show UiGameSummaryPanel\nclick UiGameSummaryPanel/CreditsButton\nwait 2\nshow UiCreditsPrefab(Clone)\nwait 15\nshow MainMenu/Buttons\n");
             Assert.DoesNotContain("[Exception]", output);
             // A friend's death saddens the survivors.
             Assert.Equal(new[] { "CharacterName1 0, CharacterName2 0, CharacterName3 0", "CharacterName2 -2, CharacterName3 -2" },
@@ -159,6 +159,9 @@ public class DayCycleTests
             Assert.Contains("UiGameSummaryPanel/BackToMenuAfterWinButton: Button", output);
             Assert.Contains("UiGameSummaryPanel/CreditsButton: Button", output);
             Assert.Contains("child: LoadGameButton (inactive)", output);
+            // The credits roll over the summary, then the game goes back to the menu.
+            Assert.Contains("UiGameSummaryPanel/RightPanel/UiCreditsPrefab(Clone) (active)", output);
+            Assert.Contains("Canvas/MainMenu/Buttons (active)", output);
         }
     }
 
