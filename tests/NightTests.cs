@@ -273,7 +273,7 @@ public class NightTests
             EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingManager>() != null && !StaticTagFinder.LoadingScreen.IsOnScreen, 3000);
             Execute("wait 3", output);
             // The start tutorials pause the game until the player pages through them.
-            for (int i = 0; i < 8 && StaticTagFinder.WindowsManager.UiTutorial.IsTutorialActive(); i++) Execute("click UiTutorial/ContinueButton", output);
+            for (int i = 0; i < 8 && StaticTagFinder.WindowsManager.UiTutorial.IsTutorialActive(); i++) Execute("click UiTutorial/Panel/ContinueButton", output);
             foreach (string typed in script.Split('\n'))
             {
                 string line = typed.Trim();
