@@ -127,6 +127,7 @@ namespace Start
         static void Corpse(GameObject go)
         {
             BurnCorpseObject burn = SmallInteractive<BurnCorpseObject>(go);
+            burn.EditorClickCollider = Make.Child(go.transform, "EditorClickCollider", typeof(BoxCollider)).GetComponent<BoxCollider>();
             burn.RottingCorpse = go.AddComponent<RottingCorpse>();
             burn.RottingCorpse.BurnCorpseObject = burn;
             burn.RottingCorpse.InitUiAtStart = go.name != "CorpseHangman";

@@ -93,6 +93,13 @@ public class ConsoleTests
             string plain = run.Run(Continue + "key BackQuote\nwait 1\nkey G\nshow UiConsole/Panel\nquit\n");
             Assert.Contains("MainCanvas/UiConsole/Panel (inactive)", plain);
             Assert.DoesNotContain("Command console", plain);
+
+            // A character wounded to death leaves a body (shown after its dying); the day that starts later is saved all the same.
+            string death = run.Run(Continue + "key BackQuote\n" + Command("ch_stat HitPoints -200") + Command("ch_stat HitPoints -200")
+                + "key BackQuote\nwait 4\nkey BackQuote\n" + Command("ch_time hour 5 59") + "key BackQuote\nwait 3\nquit\n", "-debugConsole");
+            Assert.Contains("CharacterName1 was killed", death);
+            Assert.Matches(@"Game SAVED: .*Game1[/\\]2\.siege", death);
+            Assert.DoesNotContain("[Exception]", death);
         }
     }
 
