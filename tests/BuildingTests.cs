@@ -145,7 +145,7 @@ public class BuildingTests
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string[] states = OwnCopies.Run(run.DataDir, nameof(PutOutTheWorkbench)).Split(' ');
+            string[] states = ((string)FreshCopies.Run(run.DataDir, typeof(BuildingTests), nameof(PutOutTheWorkbench))).Split(' ');
             // It burns away a little health each game minute, until a character puts the fire out; then it stays as it is.
             Assert.Equal("True", states[0]);
             Assert.True(float.Parse(states[1], CultureInfo.InvariantCulture) < 100f);
@@ -175,33 +175,5 @@ public class BuildingTests
         string later = workbench.HealthPercent.ToString(CultureInfo.InvariantCulture);
         EngineHost.Quit();
         return burning + " " + putOut + " " + later;
-    }
-
-    /// <summary>Fresh copies of the game, the engine stand-in, the start and these tests, so a game booted here keeps its
-    /// statics apart from the other tests (as NewGame does).</summary>
-    sealed class OwnCopies : System.Runtime.Loader.AssemblyLoadContext
-    {
-        static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
-
-        OwnCopies() : base("building") { }
-
-        protected override System.Reflection.Assembly Load(System.Reflection.AssemblyName name)
-        {
-            return System.Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(System.IO.Path.Combine(System.AppContext.BaseDirectory, name.Name + ".dll")) : null;
-        }
-
-        /// <summary>Runs the static method <paramref name="method"/> of these tests in fresh copies, in the data folder given.</summary>
-        public static string Run(string dataDir, string method)
-        {
-            var copies = new OwnCopies();
-            System.Reflection.Assembly tests = copies.LoadFromAssemblyPath(System.IO.Path.Combine(System.AppContext.BaseDirectory, "Game.Tests.dll"));
-            string old = System.Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-            System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            try
-            {
-                return (string)tests.GetType(nameof(BuildingTests)).GetMethod(method, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
-            }
-            finally { System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
-        }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -177,37 +176,12 @@ public class DayCycleTests
         /// <summary>Each character of a saved day, as the save system reads it back: "Name hunger thirst fatigue hit-points health".</summary>
         public static string[] SavedCharacters(string dataDir, string save)
         {
-            return ((string)InOwnCopies(dataDir, nameof(CharactersHere), save)).Split('\n');
+            return ((string)FreshCopies.Run(dataDir, typeof(InProcess), nameof(CharactersHere), save)).Split('\n');
         }
 
         public static string Run(string dataDir, string script)
         {
-            return (string)InOwnCopies(dataDir, nameof(RunHere), script);
-        }
-
-        static object InOwnCopies(string dataDir, string method, string argument)
-        {
-            string dir = AppContext.BaseDirectory;
-            var context = new OwnCopies(dir);
-            Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(InProcess).Assembly.Location)));
-            MethodInfo run = tests.GetType(typeof(InProcess).FullName).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Static);
-            string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            try { return run.Invoke(null, new object[] { argument }); }
-            finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
-        }
-
-        sealed class OwnCopies : AssemblyLoadContext
-        {
-            static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
-            readonly string _dir;
-
-            public OwnCopies(string dir) : base("in process") { _dir = dir; }
-
-            protected override Assembly Load(AssemblyName name)
-            {
-                return Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
-            }
+            return (string)FreshCopies.Run(dataDir, typeof(InProcess), nameof(RunHere), script);
         }
 
         static string CharactersHere(string save)

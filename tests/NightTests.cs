@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 using System.Text;
 using System.Text.RegularExpressions;
 using UnityEngine;
@@ -225,32 +224,7 @@ public class NightTests
     {
         public static string Play(string dataDir, string script)
         {
-            string dir = AppContext.BaseDirectory;
-            var context = new OwnCopies(dir);
-            Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(Night).Assembly.Location)));
-            MethodInfo play = tests.GetType(typeof(Night).FullName).GetMethod(nameof(PlayHere), BindingFlags.NonPublic | BindingFlags.Static);
-            string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-            TextWriter console = Console.Out;
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-            try { return (string)play.Invoke(null, new object[] { script }); }
-            finally
-            {
-                Environment.SetEnvironmentVariable("GAME_DATA_DIR", old);
-                Console.SetOut(console);
-            }
-        }
-
-        sealed class OwnCopies : AssemblyLoadContext
-        {
-            static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
-            readonly string _dir;
-
-            public OwnCopies(string dir) : base("night") { _dir = dir; }
-
-            protected override Assembly Load(AssemblyName name)
-            {
-                return Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
-            }
+            return (string)FreshCopies.Run(dataDir, typeof(Night), nameof(PlayHere), script);
         }
 
         static void Execute(string line, StringWriter output)

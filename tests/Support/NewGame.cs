@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Loader;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -17,28 +16,7 @@ public static class NewGame
 {
     public static string Start(string dataDir, params string[] show)
     {
-        string dir = AppContext.BaseDirectory;
-        var context = new OwnCopies(dir);
-        Assembly tests = context.LoadFromAssemblyPath(Path.Combine(dir, Path.GetFileName(typeof(NewGame).Assembly.Location)));
-        MethodInfo run = tests.GetType(typeof(NewGame).FullName).GetMethod(nameof(RunHere), BindingFlags.NonPublic | BindingFlags.Static);
-        string old = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
-        Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-        try { return (string)run.Invoke(null, new object[] { show }); }
-        finally { Environment.SetEnvironmentVariable("GAME_DATA_DIR", old); }
-    }
-
-    /// <summary>Fresh copies of the game, the engine stand-in, the start and these tests; the runtime's own assemblies are shared.</summary>
-    sealed class OwnCopies : AssemblyLoadContext
-    {
-        static readonly string[] Own = { "Game", "Stubs", "Start", "Game.Tests" };
-        readonly string _dir;
-
-        public OwnCopies(string dir) : base("new game") { _dir = dir; }
-
-        protected override Assembly Load(AssemblyName name)
-        {
-            return Array.IndexOf(Own, name.Name) >= 0 ? LoadFromAssemblyPath(Path.Combine(_dir, name.Name + ".dll")) : null;
-        }
+        return (string)FreshCopies.Run(dataDir, typeof(NewGame), nameof(RunHere), (object)show);
     }
 
     static string RunHere(string[] show)
