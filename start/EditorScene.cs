@@ -37,10 +37,8 @@ namespace Start
             GameObject ground = Make.Root("Ground");
             GroundPatch(ground, Vector3.up * MainScene.GroundHeight, size.x, size.z);
             GroundPatch(Make.Child(ground.transform, "Castle"), Vector3.up * MainScene.GroundHeight, MainScene.CastleSize.x, MainScene.CastleSize.z);
-            GroundPatch(Make.Child(ground.transform, "Marketplace"), new Vector3(MarketFrom + (MarketTo - MarketFrom) / 2f, MainScene.GroundHeight, 0f), MarketTo - MarketFrom, MainScene.CastleSize.z);
+            GroundPatch(Make.Child(ground.transform, "Marketplace"), new Vector3(MainScene.MarketFrom + (MainScene.MarketTo - MainScene.MarketFrom) / 2f, MainScene.GroundHeight, 0f), MainScene.MarketTo - MainScene.MarketFrom, MainScene.CastleSize.z);
         }
-
-        const float MarketFrom = 80f, MarketTo = 220f;
 
         static void GroundPatch(GameObject go, Vector3 centre, float width, float depth)
         {
@@ -49,28 +47,6 @@ namespace Start
             BoxCollider box = go.AddComponent<BoxCollider>();
             box.center = new Vector3(0f, -0.5f, 0f);
             box.size = new Vector3(width, 1f, depth);
-        }
-
-        /// <summary>The district map, as the gameplay's: the castle around the origin, the marketplace east of it (enemies may stand only outside the castle).</summary>
-        static void BuildDistricts(SplatMapManager splat)
-        {
-            Color castle = new Color(1f, 0f, 0f, 1f), market = new Color(0f, 1f, 0f, 1f);
-            splat.SplatMapColorsData = new System.Collections.Generic.List<SplatMapColorData>
-            {
-                new SplatMapColorData { Color = castle, District = District.Castle },
-                new SplatMapColorData { Color = market, District = District.Marketplace },
-            };
-            const int size = 704;
-            var map = new Texture2D(size, size) { name = "SplatMap" };
-            var pixels = new Color[size * size];
-            for (int x = 0; x < size; x++)
-            {
-                float worldX = OtherConstants.MapWorldBordersX.x + (OtherConstants.MapWorldBordersX.y - OtherConstants.MapWorldBordersX.x) * (x + 0.5f) / size;
-                Color c = Mathf.Abs(worldX) <= MainScene.CastleSize.x / 2f ? castle : worldX >= MarketFrom && worldX <= MarketTo ? market : Color.clear;
-                for (int y = 0; y < size; y++) pixels[y * size + x] = c;
-            }
-            map.SetPixels(pixels);
-            splat.SplatMapTexture = map;
         }
 
         /// <summary>The editor's camera: tagged MainCamera, with the post-processing profile OpenMod turns depth of field off in, and the free-look script.</summary>
@@ -153,7 +129,7 @@ namespace Start
             Make.Child<CastleObjectsController>(t, "CastleObjectsController");
             var splat = Make.Child<SplatMapManager>(t, "SplatMapManager");
             MainScene.Wire(splat, 1);
-            BuildDistricts(splat);
+            MainScene.BuildDistricts(splat);
             var cache = Make.Child<EquipmentCache>(t, "EquipmentCache");
             cache.gameObject.tag = "Cache";
             cache.Prefabs = GamePrefabs.EquipmentCachePrefabs();

@@ -83,7 +83,15 @@ namespace Start
             castle.BoxColliderForTrebucheHit.center = Vector3.up * GroundHeight;
             castle.BoxColliderForTrebucheHit.isTrigger = true;
 
-            SplatMapManager splat = Object.FindObjectOfType<SplatMapManager>();
+            BuildDistricts(Object.FindObjectOfType<SplatMapManager>());
+        }
+
+        /// <summary>The east and west ends of the marketplace, east of the castle.</summary>
+        internal const float MarketFrom = 80f, MarketTo = 220f;
+
+        /// <summary>The district map: the castle around the origin, the marketplace east of it.</summary>
+        internal static void BuildDistricts(SplatMapManager splat)
+        {
             Color castleColour = new Color(1f, 0f, 0f, 1f), marketColour = new Color(0f, 1f, 0f, 1f);
             splat.SplatMapColorsData = new System.Collections.Generic.List<SplatMapColorData>
             {
@@ -96,7 +104,7 @@ namespace Start
             for (int x = 0; x < size; x++)
             {
                 float worldX = OtherConstants.MapWorldBordersX.x + (OtherConstants.MapWorldBordersX.y - OtherConstants.MapWorldBordersX.x) * (x + 0.5f) / size;
-                Color c = Mathf.Abs(worldX) <= CastleSize.x / 2f ? castleColour : worldX >= 80f && worldX <= 220f ? marketColour : Color.clear;
+                Color c = Mathf.Abs(worldX) <= CastleSize.x / 2f ? castleColour : worldX >= MarketFrom && worldX <= MarketTo ? marketColour : Color.clear;
                 for (int y = 0; y < size; y++) pixels[y * size + x] = c;
             }
             map.SetPixels(pixels);
