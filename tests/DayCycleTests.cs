@@ -78,6 +78,10 @@ public class DayCycleTests
             Assert.Contains("CalmSummaryHeaderText: TextMeshProUGUI \"The night was calm\"", output);
             Assert.Contains("StartNewDayButton/Text: TextMeshProUGUI \"Start new day\"", output);
             Assert.True(File.Exists(Path.Combine(Saves(run), "2.siege")));
+            // The day's save holds the player's log, as far as it went, of the session that continued the game from day 1.
+            Assert.DoesNotContain("Problem during copying logs", output);
+            string copy = File.ReadAllText(Path.Combine(Saves(run), "2 - session 1 - from day 1.txt"));
+            Assert.True(copy.Length > 0 && File.ReadAllText(Path.Combine(run.DataDir, "output_log.txt")).StartsWith(copy));
             string[] skip = Regex.Matches(output, @"UiWeather/TimeSkipButton \((\w+)\)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "inactive", "active" }, skip);
             Assert.Contains("init time skip", output);

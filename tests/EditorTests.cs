@@ -41,14 +41,19 @@ public class EditorTests
             Assert.Equal("Ann", saved.MainModule.ModAuthor);
             Assert.Empty(saved.TodoSystemData.ToDoElements);
 
-            // Opened again, test-played (the intro, then the castle with the button back to the editor) and left.
+            // Opened again with a picture in its Custom Portraits (the last portrait, shown at the picture's size, then
+            // the first character's own portrait again), test-played (the intro, then the castle with the button back to the editor) and left.
+            File.WriteAllBytes(Path.Combine(folder, SiegeModSaver.CUSTOM_PORTRAITS_FOLDER_NAME, "face.png"), new UnityEngine.Texture2D(37, 23).EncodeToPNG());
             output = run.Run("click MainMenu/Buttons/Editor\nclick ModSelector/Local/List/Keep/Open\nwait 2\nshow Editor/Header/ScenarioName\n"
+                + "type Editor/Header/Tabs Characters\nclick Editor/MainUi/Characters/PlayerCharacters/Portrait/Previous\nshow Editor/MainUi/Characters/PlayerCharacters/Portrait/Image\n"
+                + "click Editor/MainUi/Characters/PlayerCharacters/Portrait/Next\n"
                 + "click Editor/Header/Menu\nclick Editor/Menu/Test\nwait 6\nhold Mouse1 1.2\nwait 4\nclick TextEvent/Window/Options/Option2\nwait 5\n"
                 + "click TextEvent/Window/Options/Option1\nwait 10\nshow UiWeather/DayText\nclick MainCanvas/BackToEditorButtonPrefab(Clone)\nwait 2\n"
                 + "show Editor/Header/ScenarioName\nclick Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
             // A scene left behind tears down with faults of its own (OnDestroy); none may come from the editor or the play.
             Assert.DoesNotContain(EditorExceptions(output), e => !e.Contains(".OnDestroy()"));
             Assert.Equal(2, Regex.Matches(output, "ScenarioName: InputField text=\"Keep\"").Count);
+            Assert.Contains("Image: Image sprite=\"face.png\" 37x23", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 1\"", output);
             Assert.Contains("MainMenu/Buttons/Editor (active)", output);
         }

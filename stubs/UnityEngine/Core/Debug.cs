@@ -1,6 +1,8 @@
-// Stand-in for the engine's UnityEngine.Debug: messages go to the console with their level.
+// Stand-in for the engine's UnityEngine.Debug: messages go to the console with their level, and to the
+// player's log, output_log.txt in the data folder, which is started fresh at launch as the engine does.
 // Lines and rays are not drawn.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -14,10 +16,28 @@ namespace UnityEngine
             Console.Out.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + message);
         };
 
+        static StreamWriter s_LogFile;
+        static string s_LogPath;
+
+        /// <summary>Adds the line to the player's log of the data folder, started fresh when the process first writes there;
+        /// the log stays readable (and copyable) while it is open.</summary>
+        static void WriteLogFile(LogType type, string text)
+        {
+            string path = Path.Combine(Application.persistentDataPath, "output_log.txt");
+            if (path != s_LogPath)
+            {
+                if (s_LogFile != null) s_LogFile.Dispose();
+                s_LogPath = path;
+                s_LogFile = new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite | FileShare.Delete)) { AutoFlush = true };
+            }
+            s_LogFile.WriteLine((type == LogType.Log ? "" : "[" + type + "] ") + text);
+        }
+
         internal static void Write(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
             s_Sink(type, text);
+            WriteLogFile(type, text);
             Application.RaiseLog(text, type);
         }
 

@@ -551,7 +551,9 @@ namespace UnityEngine.EventSystems
             AddDescriber<Dropdown>(d => "Dropdown value=" + d.value + " caption=" + Quote(d.options.Count > 0 ? d.options[Mathf.Clamp(d.value, 0, d.options.Count - 1)].text : "")
                 + " options=[" + string.Join(", ", d.options.ConvertAll(o => o.text)) + "]" + (d.IsShown ? " (open)" : "") + Flag(d));
             AddDescriber<InputField>(f => "InputField text=" + Quote(f.text) + (f.isFocused ? " (focused)" : "") + Flag(f));
-            AddDescriber<Image>(i => i.type == Image.Type.Filled ? "Image fillAmount=" + i.fillAmount : null);
+            // A sprite made from a picture file (a named texture) shows the picture's name and the sprite's size.
+            AddDescriber<Image>(i => i.type == Image.Type.Filled ? "Image fillAmount=" + i.fillAmount
+                : i.sprite != null && !string.IsNullOrEmpty(i.sprite.texture.name) ? "Image sprite=" + Quote(i.sprite.texture.name) + " " + i.sprite.rect.width + "x" + i.sprite.rect.height : null);
             AddDescriber<CanvasGroup>(g => g.alpha == 1f && g.interactable && g.blocksRaycasts ? null
                 : "CanvasGroup alpha=" + g.alpha + (g.interactable ? "" : " not interactable") + (g.blocksRaycasts ? "" : " no raycasts"));
         }

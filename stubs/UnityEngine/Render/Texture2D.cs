@@ -1,7 +1,8 @@
 // Stand-in for the engine's UnityEngine.Texture2D: a real pixel array (row 0 at the bottom, as in the
-// engine) with GetPixel(s)/SetPixels, raw data, Resize, and PNG encoding and decoding (PngCodec). Apply
-// uploads nothing; ReadPixels has no rendered picture to read, so it leaves the pixels as they are.
+// engine) with GetPixel(s)/SetPixels, raw data, Resize, and PNG encoding and image decoding through SkiaSharp.
+// Apply uploads nothing; ReadPixels has no rendered picture to read, so it leaves the pixels as they are.
 using System;
+using SkiaSharp;
 
 namespace UnityEngine
 {
@@ -221,19 +222,40 @@ namespace UnityEngine
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps) { }
 
         /// <summary>A PNG file (8-bit RGBA) of the pixels.</summary>
-        public byte[] EncodeToPNG() { return PngCodec.Encode(m_Width, m_Height, Pixels); }
+        public byte[] EncodeToPNG()
+        {
+            Color[] p = Pixels;
+            byte[] rgba = new byte[p.Length * 4];
+            for (int i = 0; i < p.Length; i++)
+            {
+                // The picture's top row is the texture's last.
+                Color32 c = p[(m_Height - 1 - i / m_Width) * m_Width + i % m_Width];
+                rgba[i * 4] = c.r; rgba[i * 4 + 1] = c.g; rgba[i * 4 + 2] = c.b; rgba[i * 4 + 3] = c.a;
+            }
+            using (SKImage image = SKImage.FromPixelCopy(new SKImageInfo(m_Width, m_Height, SKColorType.Rgba8888, SKAlphaType.Unpremul), rgba))
+            using (SKData png = image.Encode(SKEncodedImageFormat.Png, 100))
+                return png.ToArray();
+        }
 
-        /// <summary>Reads a PNG (the kind EncodeToPNG writes, and other plain 8-bit ones): the texture takes its
-        /// size and pixels. Data it cannot read leaves the texture as it was and returns false.</summary>
+        /// <summary>Reads a PNG or JPG: the texture takes its size and pixels. Data it cannot read leaves the texture as it
+        /// was and returns false.</summary>
         public bool LoadImage(byte[] data)
         {
-            int w, h;
-            Color[] pixels;
-            if (!PngCodec.TryDecode(data, out w, out h, out pixels)) return false;
-            m_Width = w;
-            m_Height = h;
-            m_Pixels = pixels;
-            return true;
+            SKImageInfo info = SKBitmap.DecodeBounds(data);
+            if (info.Width <= 0 || info.Height <= 0) return false;
+            using (SKBitmap bitmap = SKBitmap.Decode(data, new SKImageInfo(info.Width, info.Height, SKColorType.Rgba8888, SKAlphaType.Unpremul)))
+            {
+                if (bitmap == null) return false;
+                byte[] rgba = bitmap.Bytes;
+                Color[] pixels = new Color[info.Width * info.Height];
+                for (int i = 0; i < pixels.Length; i++)
+                    // The picture's top row becomes the texture's last.
+                    pixels[(info.Height - 1 - i / info.Width) * info.Width + i % info.Width] = new Color32(rgba[i * 4], rgba[i * 4 + 1], rgba[i * 4 + 2], rgba[i * 4 + 3]);
+                m_Width = info.Width;
+                m_Height = info.Height;
+                m_Pixels = pixels;
+                return true;
+            }
         }
     }
 }
