@@ -134,7 +134,6 @@ public class BastionBattleSimulator : MonoBehaviour
         
         // Runs once per merged summary, and the picked description index is recorded as used.
         mergedBattleResult.ResultDescriptionIndex = StaticTagFinder.BastionManager.GetFreeBattleSummaryDescriptionAndAddToUsed(mergedBattleResult.BattleResult);
-        StaticTagFinder.BastionManager.BattleSummaryResults.Add(mergedBattleResult);
 
         return mergedBattleResult;
     }
@@ -172,9 +171,9 @@ public class BastionBattleSimulator : MonoBehaviour
     private void InitPreBattle(int battleTickHour)
     {
         Debug.Log("[Bastion] First battle starting");
-        BastionAttack firstAttackData = _bastionManager.InitData.GetNextAttack(null);
-        // Only an attack whose bombardment id is -2 or higher is shown as the food variant; a null
-        // next attack is treated as a normal one.
+        BastionAttack firstAttackData = CurrentAttackData;
+        // Only an attack whose bombardment id is -2 or higher is shown as the food variant; today's
+        // attack is read, as TrebuchetAttack schedules its bombardment.
         bool isFoodAttack = firstAttackData != null && firstAttackData.Bombardment.BombardmentId >= -2;
 
         BattleAudioSource.Play();

@@ -81,12 +81,14 @@ public class BastionTests
                 + "show ObjectButtonsHolder/BuildingWorkbench\n"
                 // The next attack is on day 7: the arrows' day. The days between pass on the console, the characters fed and rested.
                 + "key BackQuote\n" + Typed("ch_stat") + Typed("ch_time day 6") + Typed("ch_time hour 5 59") + "key BackQuote\nwait 3\n"
-                + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nclick UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
-                + "wait 60\nshow UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n" + TextEvent
+                + "click UiWindowDaySummary/StartNewDayButton\nwait 45\nshow UiTutorial/Panel/Header\nshow UiBastionBattle/UiHolder\nshow MainCanvas/UiHideCharactersButton\n"
+                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\n"
+                + "wait 75\nshow UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n" + TextEvent
                 // An arrow set the workbench on fire: the player sends a character to put it out.
                 + "show BuildingWorkbench/UiHealthBar\nclick ObjectButtonsHolder/BuildingWorkbench/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n"
                 + "show BuildingWorkbench/UiHealthBar\nwait 10\nshow BuildingWorkbench/UiHealthBar\n"
                 + "key B\nwait 2\n" + ReadTutorials + "click UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/CloseWindowButton\n"
+                + "show UiWindowDaySummary/NextBattleButton\nshow UiWindowDaySummary/PreviousBattleButton\n"
                 + "click UiWindowDaySummary/CloseWindowButton\nkey B\nkey BackQuote\n" + Typed("ch_time hour 21 59") + "key BackQuote\nwait 3\n" + Story + Story + ReadTutorials + Story + Story
                 + ReadTutorials + "click CharacterButtonsHolder/Bran/Scout\nshow CharacterButtonsHolder/Bran/Scout\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
                 + "click UiWindowNightChoices/StartNightButton\nwait 5\nquit\n", "-debugConsole");
@@ -126,20 +128,34 @@ public class BastionTests
             Assert.Contains("[TrebuchetAttack] Bombardment type: Arrows", output);
             Assert.Contains("Building arrow hit: BuildingWorkbench", output);
             Assert.Contains("[Notifications] new event: BuildingOnFire", output);
+            // The take-cover button and the battle's notice follow each day's own bombardment, stones on day 3, arrows on day 7;
+            // with one battle in the history, day 7's brings the second battle's tutorial.
+            string[] notices = Texts(output, "NotificationsHolder/NotificationText");
+            Assert.Equal(new[] { "BastionNotificationBattleHasStartedSiegeEngines", "BastionNotificationBattleHasStartedSiegeEngines" }, new[] { notices[0], notices[2] });
+            Assert.Equal(new[] { "active" }, States(output, "MainCanvas/UiHideCharactersButton"));
+            Assert.Contains("Header: TextMeshProUGUI \"Another attack\"", output);
             Assert.Equal(2, Regex.Matches(output, "UiWindowDaySummary/BattlePanelHolder \\(active\\)").Count);
             string[] health = Regex.Matches(output, @"\nUiHealthBar/Bar: Image fillAmount=([\d.]+)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(3, health.Length);
             Assert.True(float.Parse(health[0], System.Globalization.CultureInfo.InvariantCulture) < 1f, health[0]);
             Assert.Equal(health[1], health[2]);
-            // The day's battle is in the history the bastion window opens.
+            // The day's battle is in the history the bastion window opens, after day 3's: each battle once.
             Assert.Contains("UiWindowDaySummary/CloseWindowButton (active)", output);
+            Assert.Equal(new[] { "inactive" }, States(output, "UiWindowDaySummary/NextBattleButton"));
+            Assert.Equal(new[] { "active" }, States(output, "UiWindowDaySummary/PreviousBattleButton"));
             // With the attack over, the next one is unknown: that night a scout raises the scouting level, which
             // tells the next attack's day.
             Assert.Contains("\nScout: Toggle isOn=True\nScout/_label: TextMeshProUGUI \"Scout (1/2)\"", output);
             Assert.Contains("[Notifications] new event: BastionScoutingSuccess", output);
 
-            // The player continues from day 7's save: once the battle starts, the loaded trebuchet's attack buttons show.
-            output = run.Run(Continue + "wait 45\nshow BuildingTrebuchet/LeftButtonsHolder\nquit\n");
+            // The player continues from day 7's save: its history holds day 3's battle once. Once the battle starts, the loaded
+            // trebuchet's attack buttons show.
+            output = run.Run(Continue + "key B\nwait 2\nclick UiWindowBastion/UiHolder/BattleHistoryButton\nshow UiWindowDaySummary/BattlePanelHolder\n"
+                + "show UiWindowDaySummary/NextBattleButton\nshow UiWindowDaySummary/PreviousBattleButton\nclick UiWindowDaySummary/CloseWindowButton\nkey B\n"
+                + "wait 45\nshow BuildingTrebuchet/LeftButtonsHolder\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(new[] { "active" }, States(output, "UiWindowDaySummary/BattlePanelHolder"));
+            Assert.Equal(new[] { "inactive", "inactive" }, new[] { States(output, "UiWindowDaySummary/NextBattleButton")[0], States(output, "UiWindowDaySummary/PreviousBattleButton")[0] });
             Assert.Contains("LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button: Button", output);
         }
     }
