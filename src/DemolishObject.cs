@@ -346,8 +346,11 @@ public class DemolishObject : InteractiveObjectBase
 			// inventory is cleared.
 			pile.Inventory.Items.Clear();
 			pile.GenerateRewards(pile.Data.RandomizeBoundaries);
-			_characterAction.TargetInteractive = pile;
-			pile.StartInstantInteraction(_characterAction);
+			// The clearing work ends before the pile opens, as for every pile opened at once, so the
+			// break in FinishWork does not close the pile again.
+			CharacterAction characterAction = _characterAction;
+			_characterAction.BreakWork();
+			pile.StartInstantInteraction(characterAction);
 		}
 
 	}

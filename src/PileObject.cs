@@ -538,13 +538,18 @@ public class PileObject : InteractiveObjectBase, IEditorPaletteObject
 
     /// <summary>
     /// Skips the timed search and opens the window at once, without starting work or subscribing to
-    /// the progress bar.
+    /// the progress bar. A pile made from a prefab without InitData (the rubble a demolished obstacle
+    /// leaves) takes its model's interaction sound here, as InitData gives it.
     /// </summary>
     public void StartInstantInteraction(CharacterAction charAction)
     {
         _characterAction = charAction;
         _characterAction.TargetInteractive = this;
         _interacting = true;
+        if (_playableInteractionSound == null)
+        {
+            _playableInteractionSound = StaticTagFinder.IODatabase.GetInteractionSoundBasedOnPileModel(Data.ModelId);
+        }
         FinishWork(charAction);
     }
 

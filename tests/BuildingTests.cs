@@ -30,6 +30,12 @@ public class BuildingTests
         return Regex.Matches(shown, @"AmountText: TextMeshProUGUI ""(\d+/\d+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
     }
 
+    /// <summary>The stone a shown storage or pile holds.</summary>
+    static int Stone(string shown)
+    {
+        return int.Parse(Regex.Match(shown, "SlotsHolder/Stone/Amount: TextMeshProUGUI \"(\\d+)\"").Groups[1].Value);
+    }
+
     [Fact]
     public void AForgeIsPlacedWhereItFitsTurnedBuiltOverTimeAndUpgradedInPlace()
     {
@@ -109,8 +115,11 @@ public class BuildingTests
             string output = run.Run(Continue + "click BuildingRatTrap/RightButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 10\n"
                 + "show UiWindowDismantle/ItemsHolder\nclick UiWindowDismantle/UpgradeButton\nshow MainCanvas/Decision\nclick MainCanvas/Decision/Yes\n"
                 + "wait 15\n" + ShowStorage
-                + "click BuildingRubble/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 160\nshow Loaded Buildings\nshow UiPile/SlotsHolder\nquit\n");
+                + "click BuildingRubble/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 160\nshow Loaded Buildings\nshow UiPile/SlotsHolder\n"
+                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 2\n"
+                + "show UiPile\nshow ObjectButtonsHolder/BuildingWorkbench\n" + ShowStorage + "quit\n");
             Assert.DoesNotContain("[Exception]", output);
+            Assert.DoesNotContain("Catched exception", output);
             Assert.Contains("ItemsHolder/UiItemPrefab(Clone)/AmountText: TextMeshProUGUI \"1\"", output);
             Assert.Contains("Decision/Text: TextMeshProUGUI \"Are you sure?\"", output);
             // The rat trap is gone and its wood is back in store (10 + 1).
@@ -123,6 +132,11 @@ public class BuildingTests
             Assert.DoesNotContain("child: BuildingRubble", After(output, "show Loaded Buildings"));
             Assert.Contains("UiPile/SlotsHolder (active)", output);
             Assert.Matches("SlotsHolder/Stone/Amount: TextMeshProUGUI \"\\d+\"(.|\n)*SlotsHolder/Wood/Amount: TextMeshProUGUI \"\\d+\"", After(output, "show UiPile/SlotsHolder"));
+            // The player reads the guards' tutorial that shows over it and takes all: the pile's stone joins the storage's, the
+            // window closes and the building buttons show again.
+            Assert.Equal(Stone(After(output, "show Window/TabsHolder")) + Stone(After(output, "show UiPile/SlotsHolder")), Stone(After(output, "show Window/TabsHolder", 1)));
+            Assert.Contains("UiPile (inactive)", After(output, "show UiPile"));
+            Assert.Contains("ObjectButtonsHolder/BuildingWorkbench (active)", After(output, "show ObjectButtonsHolder/BuildingWorkbench"));
         }
     }
 
