@@ -413,6 +413,78 @@ namespace Start
             });
         }
 
+        /// <summary>A building of the economy tab's list, named after the name it shows; Select opens it.</summary>
+        public static UiBuildingSelectItem BuildingSelectItem
+        {
+            get
+            {
+                return Get<UiBuildingSelectItem>("UiBuildingSelectItem", go =>
+                {
+                    var i = go.AddComponent<UiBuildingSelectItem>();
+                    i.TargetGraphic = go.AddComponent<Image>();
+                    i.ModelImage = Make.Child<Image>(go.transform, "ModelImage");
+                    i.Text = Tmp(go.transform, "Text");
+                    CallButton(go.transform, "Select", i, "SelectBuilding");
+                    go.AddComponent<NamedByLabel>().Label = i.Text;
+                });
+            }
+        }
+
+        /// <summary>A tab of a building's components, named after its component: Button opens it, DeleteButton deletes it.</summary>
+        public static UiBuildingComponentTabButton ComponentTabButton
+        {
+            get
+            {
+                return Get<UiBuildingComponentTabButton>("UiBuildingComponentTabButton", go =>
+                {
+                    var b = go.AddComponent<UiBuildingComponentTabButton>();
+                    b.SelectedColor = Color.white;
+                    b.NotSelectedColor = new Color(0.5f, 0.5f, 0.5f);
+                    b.Button = CallButton(go.transform, "Button", b, "SelectComponentClick");
+                    b.ButtonName = Tmp(go.transform, "ButtonName");
+                    b.DeleteButton = CallButton(go.transform, "DeleteButton", b, "DeleteThisComponentClick");
+                    go.AddComponent<NamedByLabel>().Label = b.ButtonName;
+                });
+            }
+        }
+
+        /// <summary>A lootpack's tab, named after the lootpack: Button selects it, MoveUpButton and MoveDownButton move it.</summary>
+        public static UiLootpackTab LootpackTab
+        {
+            get
+            {
+                return Get<UiLootpackTab>("UiLootpackTab", go =>
+                {
+                    var t = go.AddComponent<UiLootpackTab>();
+                    t.TabName = Tmp(go.transform, "TabName");
+                    t.Button = CallButton(go.transform, "Button", t, "SelectClick");
+                    t.SelectionImage = Make.Child<Image>(go.transform, "SelectionImage");
+                    t.MoveUpButton = CallButton(go.transform, "MoveUpButton", t, "MoveUpClick");
+                    t.MoveDownButton = CallButton(go.transform, "MoveDownButton", t, "MoveDownClick");
+                    go.AddComponent<NamedByLabel>().Label = t.TabName;
+                });
+            }
+        }
+
+        /// <summary>A slot of the look editor, named after its slot (LookEdit/Slots/Face): Next and Previous step through the slot's parts.</summary>
+        public static UiEqSelectItem EqSelectItem
+        {
+            get
+            {
+                return Get<UiEqSelectItem>("UiEqSelectItem", go =>
+                {
+                    var i = go.AddComponent<UiEqSelectItem>();
+                    i.SlotName = Tmp(go.transform, "SlotName");
+                    i.PrefabName = Tmp(go.transform, "PrefabName");
+                    i.SelectButton = Make.Button(go.transform, "SelectButton", null);
+                    i.Mask = Make.Child(go.transform, "Mask");
+                    CallButton(go.transform, "Next", i, "NextEqItemClick");
+                    CallButton(go.transform, "Previous", i, "PreviousItemClick");
+                    go.AddComponent<NamedByLabel>().Label = i.SlotName;
+                });
+            }
+        }
+
         /// <summary>A task of the task list: Select, Delete, MoveUp, MoveDown, its label and day/night marks.</summary>
         public static UiEditorSelectableElementTaskList TaskListItem
         {
@@ -458,17 +530,7 @@ namespace Start
             {
                 return new List<UiValueEditorEdit>
                 {
-                    Get<UiCheckboxEditorEdit>("UiCheckboxEditorEdit", go =>
-                    {
-                        var e = go.AddComponent<UiCheckboxEditorEdit>();
-                        e.FieldText = Tmp(go.transform, "Label");
-                        e.TextHolder = (RectTransform)e.FieldText.transform;
-                        e.InteractableColor = Color.white;
-                        e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
-                        e.CheckboxOnButton = CallButton(go.transform, "On", e, "ToggleClick");
-                        e.CheckboxOffButton = CallButton(go.transform, "Off", e, "ToggleClick");
-                        go.AddComponent<NamedByLabel>().Label = e.FieldText;
-                    }),
+                    Get<UiCheckboxEditorEdit>("UiCheckboxEditorEdit", go => Checkbox(go.AddComponent<UiCheckboxEditorEdit>())),
                     Get<UiValueSliderEditorEdit>("UiValueSliderEditorEdit", go =>
                     {
                         var e = go.AddComponent<UiValueSliderEditorEdit>();
@@ -490,6 +552,24 @@ namespace Start
                     Get<UiTagInputFieldDisplay>("UiTagInputFieldDisplay", go => TagField(go.AddComponent<UiTagInputFieldDisplay>())),
                 };
             }
+        }
+
+        /// <summary>A checkbox: its label and the On and Off buttons, either of which calls ToggleClick; it is named after its label.</summary>
+        static void Checkbox(UiCheckboxEditorEdit e)
+        {
+            e.FieldText = Tmp(e.transform, "Label");
+            e.TextHolder = (RectTransform)e.FieldText.transform;
+            e.InteractableColor = Color.white;
+            e.NotInteractableColor = new Color(0.5f, 0.5f, 0.5f);
+            e.CheckboxOnButton = CallButton(e.transform, "On", e, "ToggleClick");
+            e.CheckboxOffButton = CallButton(e.transform, "Off", e, "ToggleClick");
+            e.gameObject.AddComponent<NamedByLabel>().Label = e.FieldText;
+        }
+
+        /// <summary>An item's checkbox that adds or removes a component (Properties/NewComponents/Demolish/Off).</summary>
+        public static UiAvailableComponentToggle ComponentToggle
+        {
+            get { return Get<UiAvailableComponentToggle>("UiAvailableComponentToggle", go => Checkbox(go.AddComponent<UiAvailableComponentToggle>())); }
         }
 
         /// <summary>A tag field: the tag typed in (OnEdit on end of editing) and its translated text shown beside it.</summary>

@@ -1,9 +1,14 @@
 // The scenario editor's items and economy tab (J37):
 //   Editor/MainUi/EconomyTabs/Workshops, CommonInventory, Items, Lootpacks, Traders   the tab buttons
 //   Editor/MainUi/Economy/ItemsPalette/Palette          every item of the scenario: Items/Item1, Item2 ... (a click edits it; the last is the new item tile, its NewItem button adds one)
-//   Editor/MainUi/Economy/Items/Properties              the edited item: Name, Description and the other fields, CreateNewItem, Delete, ChangeIcon
+//   Editor/MainUi/Economy/Items/Properties              the edited item: Name, Description and the other fields, CreateNewItem, Delete, ChangeIcon;
+//                                                       NewComponents/<component>/On, Off adds or removes a component
 //   Editor/MainUi/Economy/Workshops, CommonInventory, Lootpacks, Traders   the other tabs' panels
-//   Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow   the first building's components; BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone) opens the menu of new ones (FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component1 ...)
+//   Editor/MainUi/Economy/Workshops/BuildingsHolder/<building>/Select   selects a building (named as the list shows it)
+//   Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow   the selected building's components: BehindButtonsHolder/<component>/Button
+//                 opens one (ActiveCrafting: Recipes/RecipesHolder/Recipe1 ...); BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)
+//                 opens the menu of new ones (FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component1 ...)
+//   Editor/MainUi/Economy/Lootpacks/TabsHolder/<lootpack>/Button   selects a lootpack
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -29,11 +34,22 @@ namespace Start
                 Tab<UiTradersEditTab>(economy, "Traders", EconomyTab.Traders),
             };
             foreach (UiEconomyEditorTab tab in economy.UiTabs) MainScene.Wire(tab, 5);
-            // A lootpack's list shows whether it is selected by its background image.
+            // The rows the tabs make are named after what they show, and their buttons call the rows' methods.
+            UiCraftingWorkshopsTab workshops = economy.GetComponentInChildren<UiCraftingWorkshopsTab>(true);
+            workshops.UiBuildingSelectItemPrefab = EditorPrefabs.BuildingSelectItem;
+            workshops.UiBuildingComponentEditWindow.UiButtonPrefab = EditorPrefabs.ComponentTabButton;
+            economy.GetComponentInChildren<UiLootPackEditTab>(true).UiTabPrefab = EditorPrefabs.LootpackTab;
+            workshops.UiBuildingComponentEditWindow.ComponentTabs = new UiEditTab[] { RecipesTab(workshops.UiBuildingComponentEditWindow) };
+            // A lootpack's list and a trader's stack and multiplier show whether they are selected by their background image;
+            // a trader's row selects it.
             economy.GetComponentInChildren<UiLootPackEditTab>(true).UiLootpackListPrefab.gameObject.AddComponent<Image>();
+            UiTradersEditTab traders = economy.GetComponentInChildren<UiTradersEditTab>(true);
+            traders.UiTraderStackListPrefab.gameObject.AddComponent<Image>();
+            traders.UiTraderMultiplierListPrefab.gameObject.AddComponent<Image>();
+            PersistentCall.Add(traders.UiEditorSelectableElementTraderPrefab.Button, "onClick", traders.UiEditorSelectableElementTraderPrefab, "SelectClick");
             // An entry of the menu of new building components adds its component.
             // Its entries are named Component1, Component2 ... in their order (the building types').
-            UiNewComponentContextMenu components = economy.GetComponentInChildren<UiCraftingWorkshopsTab>(true).UiBuildingComponentEditWindow.ContextMenuPrefab;
+            UiNewComponentContextMenu components = workshops.UiBuildingComponentEditWindow.ContextMenuPrefab;
             PersistentCall.Add(components.UiButtonPrefab.Button, "onClick", components.UiButtonPrefab, "SelectComponent");
             components.ButtonsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Component";
             foreach (UiEconomyEditorTab tab in economy.UiTabs) tab.gameObject.SetActive(false);
@@ -52,6 +68,22 @@ namespace Start
             return tab;
         }
 
+        /// <summary>
+        /// The tab of a building's ActiveCrafting component: its recipes (Recipes/RecipesHolder/Recipe1 ...), each with its
+        /// ingredients and outputs and its production time (UiProductionTimeActiveCraftingInputField).
+        /// </summary>
+        static UiCraftingEditTab RecipesTab(UiBuildingComponentEditWindow window)
+        {
+            var tab = Make.Child<UiCraftingEditTab>(window.transform, "Recipes");
+            tab.BuildingType = BuildingType.ActiveCrafting;
+            tab.UiCraftingRecipePrefab = MainScene.UiPrefab<UiCraftingRecipe>("UiCraftingRecipe");
+            PersistentCall.Add(tab.UiCraftingRecipePrefab.UiProductionTimeActiveCraftingInputField, "onEndEdit", tab.UiCraftingRecipePrefab, "UpdateProductionTime");
+            MainScene.Wire(tab, 4);
+            tab.RecipesHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Recipe";
+            tab.gameObject.SetActive(false);
+            return tab;
+        }
+
         /// <summary>The items tab with the item properties window and its buttons.</summary>
         static UiCraftingItemsTab ItemsTab(_UiEconomyEditor economy)
         {
@@ -67,6 +99,7 @@ namespace Start
             window.ComponentsHolder = Make.Child(w, "Components").transform;
             window.NewComponentsHolder = Make.Child(w, "NewComponents").transform;
             window._uiSingleComponents = new List<UiSingleComponent>();
+            window.UiComponentTogglePrefab = EditorPrefabs.ComponentToggle;
             Make.Button(w, "ChangeIcon", window.ChangeIconClick);
             Make.Button(w, "CreateNewItem", window.CreateNewItemClick);
             Make.Button(w, "Delete", window.DeleteItemClick);

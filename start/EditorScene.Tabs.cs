@@ -38,6 +38,7 @@ namespace Start
             Make.Button(p, "EditLook", players.OpenCharacterLookEdit);
             players.MaleToggle = Make.Child<Toggle>(p, "Male");
             players.FemaleToggle = Make.Child<Toggle>(p, "Female");
+            GenderGroup(players.MaleToggle, players.FemaleToggle);
             var portrait = Make.Child<UiPortraitSelector>(p, "Portrait");
             players.UiPortraitSelector = portrait;
             portrait.UiModEditorCharacter = characters;
@@ -53,6 +54,7 @@ namespace Start
             Make.Button(npcs.transform, "EditLook", npcs.EditLookClick);
             npcs.MaleToggle = Make.Child<Toggle>(npcs.transform, "Male");
             npcs.FemaleToggle = Make.Child<Toggle>(npcs.transform, "Female");
+            GenderGroup(npcs.MaleToggle, npcs.FemaleToggle);
             npcs.NPCLabelsHolder = Make.Child(npcs.transform, "List").transform;
             npcs.NPCLabelsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "NPC";
             var enemies = Make.Child<UiEnemiesEditorTab>(t, "Enemies");
@@ -85,6 +87,7 @@ namespace Start
             look.UiEdit = edit;
             edit.Name = EditorPrefabs.Tmp(edit.transform, "Name");
             edit.UiEqSelectItemHolder = Make.Child(edit.transform, "Slots").transform;
+            edit.UiEqSelectItemPrefab = EditorPrefabs.EqSelectItem;
             Make.Button(edit.transform, "Save", edit.SaveLookClick);
             Make.Button(edit.transform, "Back", edit.BackToEditClick);
             Make.Button(edit.transform, "RotateLeft", () => edit.RotateViaButton(false));
@@ -92,6 +95,12 @@ namespace Start
             MainScene.Wire(edit, 3);
             edit.gameObject.SetActive(false);
             characters.gameObject.SetActive(false);
+        }
+
+        /// <summary>The Male and Female toggles of a character, in one group (turning one on turns the other off).</summary>
+        static void GenderGroup(Toggle male, Toggle female)
+        {
+            male.group = female.group = Make.Child<ToggleGroup>(male.transform.parent, "Gender");
         }
 
         /// <summary>The body, head and rig a character wears under its equipment, as the gameplay's character prefab has them.</summary>

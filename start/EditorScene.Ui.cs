@@ -66,6 +66,17 @@ namespace Start
 
             // The shared windows and drag images, made as the inspector fields name them; the windows start hidden.
             MainScene.Wire(ui, 6);
+            // The amount window: the slider shows its amount, Accept adds it, ChangeMode switches to a random range typed in
+            // RandomItemPanel/MinAmountTextField and MaxAmountTextField.
+            UiEditorItemManage manage = ui.UiItemManage;
+            manage.Slider.onValueChanged.AddListener(manage.SliderSetAmount);
+            Make.Button(manage.transform, "Accept", manage.Accept);
+            Make.Button(manage.transform, "Decline", manage.Decline);
+            Make.Button(manage.transform, "ChangeMode", manage.ChangeMode);
+            manage.MinAmountTextField.transform.SetParent(manage.RandomItemPanel.transform, false);
+            manage.MaxAmountTextField.transform.SetParent(manage.RandomItemPanel.transform, false);
+            manage.MinAmountTextField.onEndEdit.AddListener(manage.UpdateInputRandomFieldMinValue);
+            manage.MaxAmountTextField.onEndEdit.AddListener(manage.UpdateInputRandomFieldMaxValue);
             UiTriggerEffectInput effect = ui.UiNodeTriggerEditorWindow.UiTriggerEffectInputPrefab;
             effect.NameText = EditorPrefabs.Tmp(effect.transform, "Name");
             UiNodeTriggerEditorWindow trigger = ui.UiNodeTriggerEditorWindow;

@@ -128,20 +128,30 @@ public class EditorTests
     }
 
     [Fact]
-    public void NewItemIsNamedAndTheFireplaceGetsAWorkshop()
+    public void ItemLootpackAndBuildingsAreEditedAndSaved()
     {
         using (var run = new StartRun())
         {
-            const string components = "Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow/";
+            // The new item gets the Demolish component; a lootpack's list gets 7 wood from the amount window; the
+            // fireplace gets a workshop, and a recipe of the upgraded forge (further down the list) a new time.
+            const string components = "Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow/", wood = "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\n";
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
-                + "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\nclick Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
-                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/EconomyTabs/Lootpacks\n"
+                + wood + "click Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
+                + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/Economy/Items/Properties/NewComponents/Demolish/Off\n"
+                + "click Editor/MainUi/EconomyTabs/Lootpacks\nclick Editor/MainUi/Economy/Lootpacks/TabsHolder/LootpackMaterials/Button\n"
+                + "click Editor/MainUi/Economy/Lootpacks/ListsHolder/UiLootpackListPrefab(Clone)\n" + wood + wood
+                + "type Editor/UiItemManage/Slider 7\nclick Editor/UiItemManage/Accept\n"
                 + "click Editor/MainUi/EconomyTabs/Workshops\nclick " + components + "BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)\n"
-                + "click " + components + "FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component2/Button\n" + Save + "quit\n");
+                + "click " + components + "FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component2/Button\n"
+                + "click Editor/MainUi/Economy/Workshops/BuildingsHolder/Forge II/Select\nclick " + components + "BehindButtonsHolder/ActiveCrafting/Button\n"
+                + "type " + components + "Recipes/RecipesHolder/Recipe2/UiProductionTimeActiveCraftingInputField 77\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
-            Assert.Contains("<Name>ItemSword</Name>", Part(run, "Items", "ItemDatabase.xml"));
+            Assert.Matches("(?s)<Name>ItemSword</Name>((?!</ItemPropertiesBaseData>).)*\"ItemComponentDemolish\"", Part(run, "Items", "ItemDatabase.xml"));
+            Assert.Matches(@"(?s)<Name>LootpackMaterials</Name>((?!</LootpackList>).)*<Id>1</Id>\s*<Min>7</Min>\s*<Max>7</Max>", Part(run, "Items", "Lootpacks.xml"));
+            string buildings = Part(run, "Items", "BuildingsDatabase.xml");
             const string workshop = "xsi:type=\"WorkshopComponentData\"";
-            Assert.Equal(Regex.Matches(Base("BuildingsDatabase.xml"), workshop).Count + 1, Regex.Matches(Part(run, "Items", "BuildingsDatabase.xml"), workshop).Count);
+            Assert.Equal(Regex.Matches(Base("BuildingsDatabase.xml"), workshop).Count + 1, Regex.Matches(buildings, workshop).Count);
+            Assert.Matches("(?s)<Id>5</Id>((?!</BuildingBaseData>).)*<ProductionTime>77</ProductionTime>", buildings);
         }
     }
 
@@ -178,14 +188,18 @@ public class EditorTests
     {
         using (var run = new StartRun())
         {
-            string output = run.Run(NewScenario("People") + "type Editor/Header/Tabs Characters\nclick Editor/MainUi/Characters/PlayerCharacters/New\n"
-                + "click Editor/MainUi/Characters/PlayerCharacters/EditLook\nclick Editor/LookEdit/Save\n"
-                + "show Editor/MainUi/Characters/PlayerCharacters/CharacterNameText\n" + Save + "quit\n");
+            // Female turns Male off (one group); back to Male, the weapon slot's next part is the shovel.
+            const string tab = "Editor/MainUi/Characters/PlayerCharacters/";
+            string output = run.Run(NewScenario("People") + "type Editor/Header/Tabs Characters\nclick " + tab + "New\n"
+                + "click " + tab + "Female\nshow " + tab + "Male\nclick " + tab + "Male\n"
+                + "click " + tab + "EditLook\nclick Editor/LookEdit/Slots/Weapon/Next\nclick Editor/LookEdit/Save\n"
+                + "show " + tab + "CharacterNameText\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
+            Assert.Contains("\nMale: Toggle isOn=False", output);
             Assert.Contains("\"new name (ID: 0)\"", output);
             string characters = Part(run, "People", "CharactersDB.xml");
             Assert.Equal(CharacterCount + 1, Count(characters, "CharacterBaseData"));
-            Assert.Contains("<Name>new name</Name>", characters);
+            Assert.Contains("<string>prefab_shovel</string>", Regex.Match(characters, "(?s)<CharacterBaseData>((?!<CharacterBaseData>).)*<Name>new name</Name>").Value);
         }
     }
 
