@@ -93,6 +93,15 @@ namespace Start
             summary.UiStartNewDayButtonTexts = new[] { Make.Child<TMPro.TextMeshProUGUI>(summary.StartNewDayButton.transform, "Text") };
             summary.StartNewDayButtonObjects = new[] { summary.StartNewDayButton.gameObject };
             summary.FinishDemoPanel.gameObject.SetActive(false);
+            // Each panel's texts lie in its holder, which the summary shows for its kind of night (the battle's panel also
+            // holds the result's image, counters, damaged items and log).
+            Under(summary.CalmPanelHolder, summary.CalmSummaryHeaderText, summary.CalmSummaryDescriptionText);
+            Under(summary.IncomingBattlePanelHolder, summary.IncomingBattleSummaryHeaderText, summary.IncomingBattleSummaryDescriptionText);
+            Under(summary.AlertLevelRaisedPanelHolder, summary.AlertLevelSummaryHeaderText, summary.AlertLevelSummaryDescriptionText);
+            Under(summary.CharacterDiedPanelHolder, summary.CharacterDiedSummaryHeaderText, summary.CharacterDiedSummaryDescriptionText);
+            Under(summary.ScavengeKillPanelHolder, summary.ScavengeKillSummaryHeaderText, summary.ScavengeKillSummaryDescriptionText);
+            Under(summary.BattlePanelHolder, summary.BattleSummaryHeaderText, summary.BattleSummaryDescriptionText, summary.BattleSummaryDestroyedItemsHeaderText,
+                summary.BattleResultImage, summary.BattleCountersHolder, summary.ItemsHolder, summary.BattleLogText, summary.BattleLogsHolder);
 
             EndGame();
 
@@ -132,6 +141,12 @@ namespace Start
             SummaryButton(summary.BackToMenuWinButtonGO, "BackToMenuAfterWinButton", "GuiMainMenu", summary.BackToMenuClick);
             SummaryButton(summary.CreditsButtonGO, "CreditsButton", "GuiCredits", summary.CreditsClick);
             summary.gameObject.SetActive(false);
+        }
+
+        /// <summary>Puts <paramref name="parts"/> in <paramref name="holder"/>, where the editor's hierarchy has them.</summary>
+        static void Under(GameObject holder, params Component[] parts)
+        {
+            foreach (Component part in parts) part.transform.SetParent(holder.transform, false);
         }
 
         static void SummaryButton(GameObject go, string name, string term, UnityEngine.Events.UnityAction onClick)

@@ -1,7 +1,10 @@
 // The scene SiegeMainScene: the item windows as the editor saves them (the common inventory, the pile and
-// vegetable windows, the amount window, the item context menu) and the tags the slots carry.
+// vegetable windows, the amount window, the item context menu, the scavenger's equipment slot and backpack button) and the
+// tags the slots carry.
+using System.Reflection;
 using Elvivia.Windows;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Start
 {
@@ -9,11 +12,15 @@ namespace Start
     {
         /// <summary>
         /// Names the item slots under a window after the item they show as the player reads it ("Bread"), an empty
-        /// slot "Slot" and its number, and the context menu's buttons after their label ("Use"), so that a typed
-        /// line can point at one; the game never reads these names.
+        /// slot "Slot" and its number, the context menu's buttons after their label ("Use"), and the entries of the
+        /// equipment slot's list after their item ("Torch") or "Fist", so that a typed line can point at one; the game
+        /// never reads these names.
         /// </summary>
         public sealed class NamedAfterItem : MonoBehaviour
         {
+            static readonly FieldInfo s_EntryItem = typeof(UiEquipmentItemSelect).GetField("_item", BindingFlags.Instance | BindingFlags.NonPublic);
+            static readonly FieldInfo s_EntryFist = typeof(UiEquipmentItemSelect).GetField("_isFist", BindingFlags.Instance | BindingFlags.NonPublic);
+
             void LateUpdate()
             {
                 foreach (InventorySlot slot in GetComponentsInChildren<InventorySlot>())
@@ -23,6 +30,11 @@ namespace Start
                 }
                 foreach (UiItemContextMenuButton button in GetComponentsInChildren<UiItemContextMenuButton>())
                     if (button.name != button.Text.text) button.name = button.Text.text;
+                foreach (UiEquipmentItemSelect entry in GetComponentsInChildren<UiEquipmentItemSelect>())
+                {
+                    string name = (bool)s_EntryFist.GetValue(entry) ? "Fist" : LanguageManager.Translate(((Item)s_EntryItem.GetValue(entry)).Name);
+                    if (entry.name != name) entry.name = name;
+                }
             }
         }
 
@@ -63,8 +75,21 @@ namespace Start
             foreach (UiContextMenuBase contextMenu in Object.FindObjectsOfType<UiContextMenuBase>())
                 contextMenu.gameObject.SetActive(false);
             UiItemContextMenu menu = Object.FindObjectOfType<UiItemContextMenu>(true);
-            foreach (Component named in new Component[] { common, windows.UiPile, windows.UiWindowVegetables, windows.UiWindowCharacterBackpack, menu })
+            UiCharacterInventory hud = UiManager.Instance.UiCharacterInventory;
+            foreach (Component named in new Component[] { common, windows.UiPile, windows.UiWindowVegetables, windows.UiWindowCharacterBackpack, menu, hud.EqItemsSelectHolder })
                 named.gameObject.AddComponent<NamedAfterItem>();
+
+            // The scavenger's HUD: the backpack button opens the backpack; an entry of the equipment slot's list is a button
+            // that equips its item (or the fist), the listener the editor stores with the entry.
+            hud.UiBackpackButton.Button.onClick.AddListener(hud.BackpackButtonClick);
+            UiEquipmentItemSelect entry = UiManager.Instance.EquipmentSlotPrefab.UiEquipmentItemSelectPrefab;
+            EngineHost.MakePrefab(() =>
+            {
+                Button button = entry.gameObject.AddComponent<Button>();
+                Dress(button);
+                PersistentCall.Add(button, "onClick", entry, "OnClick");
+                return entry.gameObject;
+            });
         }
     }
 }

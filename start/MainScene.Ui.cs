@@ -73,7 +73,8 @@ namespace Start
         }
 
         /// <summary>What some windows hold beyond single references: the workstation's two rows of buildings; the
-        /// tutorial's buttons turn its pages.</summary>
+        /// tutorial's buttons turn its pages; the weather's icons lie in the holder among whose children the clock shows
+        /// today's.</summary>
         static void WindowContents()
         {
             UiTutorial tutorial = Object.FindObjectOfType<UiTutorial>();
@@ -81,6 +82,9 @@ namespace Start
             tutorial.BackButton.onClick.AddListener(tutorial.PreviousStep);
             UiWindowWorkstation workstation = Object.FindObjectOfType<UiWindowWorkstation>();
             workstation.RowsHolder = new[] { Make.Child(workstation.transform, "Row1").transform, Make.Child(workstation.transform, "Row2").transform };
+            UiWeather weather = Object.FindObjectOfType<UiWeather>();
+            Under(weather.WeatherGrahpicsHolder.gameObject, weather.Dry.transform, weather.Sunny.transform, weather.Cloudy.transform, weather.Rain.transform,
+                weather.Storm.transform, weather.ClearSky.transform);
         }
 
         /// <summary>
@@ -136,7 +140,7 @@ namespace Start
             fade.EndGame = Fade(false);
             fade.SkipTimeFade = Fade(true);
             fade.SkipTimeFade.TimeSkip = true;
-            Panel<UiOptions>(root);
+            Place(MenuStartScene.Options(root));
             Panel<UiLoadGameWindow>(root);
         }
     }

@@ -140,7 +140,8 @@ namespace Start
 
         // ---- options ----
 
-        static void Options(Transform ui)
+        /// <summary>The options window; the gameplay scene's is built by this too.</summary>
+        internal static UiOptions Options(Transform ui)
         {
             UiOptions options = Make.Child<UiOptions>(ui, "UiOptions");
             options.Blur = Hidden(Make.Child(options.transform, "Blur"));
@@ -180,6 +181,7 @@ namespace Start
             Button(keybinds.transform, "Apply", "GuiApply", manager.Apply);
             Button(keybinds.transform, "Cancel", "GuiCancel", manager.Cancel);
             Button(keybinds.transform, "Defaults", "GuiRestoreButtonsToDefault", manager.RestoreDefaults);
+            return options;
         }
 
         /// <summary>The game's dropdown: a button that opens the list, the chosen option's label, and the

@@ -73,7 +73,7 @@ public class BastionTests
                 + "click BuildingTrebuchet/LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 24\n"
                 + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
-                + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
+                + "show UiWindowDaySummary/BattlePanelHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
                 + TextEvent
                 // The stone left the workbench in need of repair: the tester adds wood and stone, the player has it repaired.
                 + "key BackQuote\n" + Typed("additem 1 20") + Typed("additem 2 20") + "key BackQuote\n"
@@ -113,7 +113,7 @@ public class BastionTests
             Assert.Contains("[Bastion] Battle result: BigVictory", output);
             Assert.Single(Regex.Matches(output.Substring(0, output.IndexOf("ch_time day 6")), "Battle tick finished"));
             Assert.Contains("UiWindowDaySummary/BattlePanelHolder (active)", output);
-            Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
+            Assert.Matches(@"BattlePanelHolder/ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);
             // The stones reach the ground: one aims at the workbench, the one building of the zone they reach that they can
             // damage, others leave piles of stone; the repaired workbench shows its own button again.
             Assert.Contains("[TrebuchetAttack] Choosen building to hit by stone: BuildingWorkbench", output);

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The day's end (J26), the night's plan (J20), the characters' needs and deaths (J18) and the game's end (J32).</summary>
+/// <summary>The day's end (J26), the night's plan (J20), the scavenger's hand and backpack (J12), the characters' needs and deaths (J18) and the game's end (J32).</summary>
 public class DayCycleTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";
@@ -75,7 +75,11 @@ public class DayCycleTests
             Assert.Contains("StartNightButtonText: TextMeshProUGUI \"Send the scavenger\"", output);
             Assert.Contains("StartNightButtonText: TextMeshProUGUI \"Begin the night\"", output);
             Assert.Contains("_UiWindowsManager/UiWindowDaySummary (active)", output);
-            Assert.Contains("CalmSummaryHeaderText: TextMeshProUGUI \"The night was calm\"", output);
+            // A calm night's summary shows the calm panel's texts only.
+            Assert.Contains("UiWindowDaySummary/CalmPanelHolder/CalmSummaryHeaderText: TextMeshProUGUI \"The night was calm\"", output);
+            Assert.DoesNotContain("IncomingBattleSummaryHeaderText", output);
+            Assert.DoesNotContain("AlertLevelSummaryHeaderText", output);
+            Assert.DoesNotContain("BattleLogText", output);
             Assert.Contains("StartNewDayButton/Text: TextMeshProUGUI \"Start new day\"", output);
             Assert.True(File.Exists(Path.Combine(Saves(run), "2.siege")));
             string[] skip = Regex.Matches(output, @"UiWeather/TimeSkipButton \((\w+)\)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
@@ -95,9 +99,13 @@ public class DayCycleTests
             string output = run.Run(ToTheFirstNight + "show UiWindowNightChoices/CharacterButtonsHolder\nclick CharacterButtonsHolder/Mira/Scavenge\n"
                 + "show CharacterButtonsHolder/Otto\nshow UiWindowNightChoices/StartNightButton\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
                 + "click UiWindowNightChoices/StartNightButton\nwait 1\nclick ScavengerPanel/Back\nshow UiWindowNightChoices/ScavengerPanel\n"
-                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "click UiTabRowPrefab(Clone)/SlotsHolder/Wood\nwait 1\n"
+                + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + ReadTutorial + "click UiTabRowPrefab(Clone)/SlotsHolder/Wood\n"
+                + "click UiTabRowPrefab(Clone)/SlotsHolder/Torch\nclick UiTabRowPrefab(Clone)/SlotsHolder/Club\nwait 1\n"
                 + "show UiWindowNightChoices/PlayerBackpackSlotsHolder\nshow UiWindowNightChoices/MapHolder/MapImageHolder/MapImageRotationRect/MapImageRect\n"
-                + "click MapImageRect/ScavengeSpawner2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+                + "click MapImageRect/ScavengeSpawner2\nclick ScavengerPanel/StartScavenge\nwait 5\nshow Characters/Character(Clone)_CharacterName2\n" + ReadTutorial
+                + "click EqSlotHolder/EquipmentSlotPrefab(Clone)\nshow UiCharacterInventory/EqItemsSelectHolder\nclick EqItemsSelectHolder/Fist\nwait 1\n"
+                + "click EqSlotHolder/EquipmentSlotPrefab(Clone)\nshow UiCharacterInventory/EqItemsSelectHolder\n"
+                + "click UiCharacterInventory/UiBackpackButton/Button\nwait 1\nshow UiWindowCharacterBackpack/SlotsHolder\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> click ScavengerPanel/StartScavenge")));
             // The biggest backpack goes scavenging, the others sleep on the ground; no one can scout yet (the first attack is
             // known) and there is no bed.
@@ -116,6 +124,13 @@ public class DayCycleTests
             Assert.Contains("Game mode changed from: NightChoices to Scavenge", output);
             Assert.Contains("Sight range changed from 200 to 100. Character: CharacterName2", output);
             Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (150.00, 500.00, -60.00)", output);
+            // At night the equipment slot lists the backpack's hand items and, while one is in hand, the fist; the fist
+            // chosen, the hand is empty and the list offers both items. The HUD's backpack button opens the backpack.
+            string[] lists = Regex.Split(output, "\n> show UiCharacterInventory/EqItemsSelectHolder\n").Skip(1).Select(x => x.Split("\n> ")[0]).ToArray();
+            Assert.Contains("EqItemsSelectHolder/Fist: Button", lists[0]);
+            Assert.Contains("EqItemsSelectHolder/Torch: Button\nEqItemsSelectHolder/Club: Button", lists[1]);
+            Assert.DoesNotContain("Fist", lists[1]);
+            Assert.Contains("UiWindowCharacterBackpack/SlotsHolder (active)\nSlotsHolder/Wood", output);
         }
     }
 

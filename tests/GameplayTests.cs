@@ -129,17 +129,26 @@ public class GameplayTests
     const string ToDawn = "key BackQuote\ntype UiConsole/Panel/InputField ch_time hour 5 59\nkey Return\nkey BackQuote\nwait 2\n";
 
     [Fact]
-    public void TheGameMenuLeadsBackToAWorkingMenuAndLoadsAnEarlierDayWhichPlaysOnInABranch()
+    public void TheGameMenuKeepsChangedOptionsLeadsBackToAWorkingMenuAndLoadsAnEarlierDayWhichPlaysOnInABranch()
     {
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string output = run.Run(Continue + "key Escape\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\nclick MainMenu/Buttons/Options\n"
+            // The game menu's options: a volume applied, then a key bind; closing the options goes back to the game menu.
+            string output = run.Run(Continue + "key Escape\nclick UiWindowGameMenu/OptionsButton\ntype Options/Sound/Master 4\nclick Options/Apply\nclick Decision/Yes\n"
+                + "click UiWindowGameMenu/OptionsButton\nclick Options/Keybinds\nclick Keybinds/List/Map/Primary\nkey K\nclick Keybinds/Apply\nclick Decision/Yes\n"
+                + "click Options/Cancel\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\nclick MainMenu/Buttons/Options\n"
                 + "show Options/Graphics/Preset\nclick Options/Cancel\nclick MainMenu/Buttons/Continue\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
             Assert.Contains("Game SAVED: " + Path.Combine(Saves(run), "2.siege"), output);
-            // Continue takes the latest day; the game menu's load window offers the earlier one.
-            output += run.Run(Continue + "key Escape\nclick UiWindowGameMenu/LoadButton\ntype Game1/Save/Day Day 1\nclick Game1/Save/Load\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
+            // After a restart the game menu's options show both kept; Continue takes the latest day; the game menu's load
+            // window offers the earlier one.
+            output += run.Run(Continue + "key Escape\nclick UiWindowGameMenu/OptionsButton\nshow Options/Sound/Master\nclick Options/Keybinds\n"
+                + "show Keybinds/List/Map/Primary\nclick Keybinds/Cancel\nclick Options/Cancel\n"
+                + "click UiWindowGameMenu/LoadButton\ntype Game1/Save/Day Day 1\nclick Game1/Save/Load\nwait 6\n" + ToDawn + "quit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
+            Assert.DoesNotContain("! the click changed nothing", output);
+            Assert.Contains("Master: Slider value=4 [0..10]", output);
+            Assert.Contains("Primary/Key: TextMeshProUGUI \"K\"", output);
             Assert.Matches("Options/Graphics/Preset.*\\(active\\)", output);
             Assert.Matches("GameData LOADED: .*2\\.siege(.|\\n)*GameData LOADED: .*1\\.siege", output);
             // Day 2 saved again, from the loaded day 1, starts branch 2 of the game: a copy of day 1 and the new day 2.

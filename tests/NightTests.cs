@@ -120,8 +120,9 @@ public class NightTests
     {
         using (var run = new StartRun())
         {
-            string output = Night.Play(run.DataDir, "show Sun\nshow TimeController\nshow FowManager\nclick UiWeather/SpeedUpButton\nwait 50\nshow Sun\n"
-                + "wait 50\nshow Sun\nwait 30\nnight CharacterName2 2\nwait 4\n" + CloseTutorial + "wait 5\nshow Sun\nshow TimeController\nshow FowManager\nquit\n");
+            string output = Night.Play(run.DataDir, "show Sun\nshow TimeController\nshow UiWeather/WeatherGrahpicsHolder\nshow FowManager\nclick UiWeather/SpeedUpButton\n"
+                + "wait 50\nshow Sun\nwait 50\nshow Sun\nwait 30\nnight CharacterName2 2\nwait 4\n" + CloseTutorial + "wait 5\nshow Sun\nshow TimeController\n"
+                + "show UiWeather/WeatherGrahpicsHolder\nshow FowManager\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             var sun = Regex.Matches(output, @"Sun: sun (-?\d+) degrees above the horizon, light (\w+)").Cast<Match>()
                 .Select(m => new KeyValuePair<int, string>(int.Parse(m.Groups[1].Value), m.Groups[2].Value)).ToArray();
@@ -139,6 +140,10 @@ public class NightTests
             Assert.Contains(light[0], new[] { "Cloudy 0.67", "Sunny 1.00" });
             Assert.Equal("ClearSky 1.00", light[1]);
             Assert.Contains("[WEATHER] Changing to clear sky weather on scavenge started", output);
+            // The clock shows the weather's icon only.
+            string[] icons = Regex.Split(output, "\n> show UiWeather/WeatherGrahpicsHolder\n").Skip(1)
+                .Select(x => string.Join(" ", Regex.Matches(x.Split("\n> ")[0], @"(?m)^  child: (\w+)$").Cast<Match>().Select(m => m.Groups[1].Value))).ToArray();
+            Assert.Equal(light.Select(l => l.Split(' ')[0]), icons);
             // At night only the scavenger sees: the fog of war covers far more of the map than by day.
             int[] seen = Regex.Matches(output, @"FowManager: fog of war colour .*?, (\d+) of 16384 cells seen").Cast<Match>().Select(m => int.Parse(m.Groups[1].Value)).ToArray();
             Assert.Equal(2, seen.Length);
