@@ -35,7 +35,8 @@ public class ConsoleTests
             string output = run.Run(Continue + show + "key BackQuote\nwait 1\nshow UiConsole/Panel\n"
                 + Command("additem 5 7") + show + Command("rmitem 5 2") + show + Command("additem 99") + Command("additem 510 5")
                 + Command("items") + Command("buildings") + Command("sp_b 9") + Command("c_god true") + Command("c_god")
-                + Command("ch_stat 30") + Command("ch_alert 5") + Command("ch_alert 4") + Command("ch_time day 3") + "show UiWeather/DayText\n"
+                + Command("ch_stat 30") + Command("ch_stat Thirst -20 CharacterName1") + Command("ch_stat Thirst -20 Bran")
+                + Command("ch_alert 5") + Command("ch_alert 4") + Command("ch_time day 3") + "show UiWeather/DayText\n"
                 + Command("timescale 0") + Command("ch_time hour 21 45") + "wait 10\nshow TextEvent/Window\n"
                 + Command("timescale") + "wait 10\nshow TextEvent/Window\n"
                 + "type " + Field + " sp\nkey Tab\nkey UpArrow\nkey UpArrow\nkey DownArrow\nshow " + Field + "\n"
@@ -50,6 +51,9 @@ public class ConsoleTests
             Assert.Contains("setting building with id: 9", output);
             Assert.Contains("c_god : current state is <True>.", output);
             Assert.Contains("Applied Statistic \"Thirst\" for CharacterName3. Before/After: 100/30.", output);
+            // A name is the character's name term; the NPC at the gate has none and is passed over.
+            Assert.Contains("Applied Statistic \"Thirst\" for CharacterName1. Before/After: 30/10.", output);
+            Assert.Contains("ch_stat Thirst -20 Bran : Argument error: there is no character with name: <Bran>.", output);
             Assert.Contains("ch_alert 5 : Value is outside requested borders", output);
             Assert.Contains("ch_alert 4 : success.", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);

@@ -1,6 +1,7 @@
 // Stand-in for the engine's serializer: which fields of an object are serialized (public or
 // [SerializeField], not [NonSerialized], static, const or readonly, of a serializable type), and
-// Instantiate's copy of them, with references inside the copied hierarchy pointed at the copies.
+// Instantiate's copy of them (a null string becomes the empty string), with references inside the copied hierarchy
+// pointed at the copies.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -73,9 +74,10 @@ namespace UnityEngine
             if (src is Behaviour sb && dst is Behaviour db) db.SetEnabledSilently(sb.enabled);
         }
 
+        /// <summary>A copy of a serialized value; a null string is copied as the empty string, as the engine serializes it.</summary>
         static object CopyValue(object value, Type declared, IDictionary<Object, Object> map, int depth)
         {
-            if (value == null) return null;
+            if (value == null) return declared == typeof(string) ? string.Empty : null;
             if (value is Object uo)
             {
                 Object mapped;
