@@ -23,7 +23,10 @@ namespace Start
             // IntroController lives in this scene: its Awake subscribes to SceneLoader.OnIntroSceneLoaded,
             // which runs before sceneLoaded is raised for this scene; it resets the time scale on each
             // intro load and stays on (DontDestroyOnLoad) for the main scene to read its GameData.
-            Make.Root<IntroController>("IntroController");
+            // A later intro keeps that one and gets no copy (the copy would destroy itself but still
+            // subscribe, and the intro would play twice); the time scale is reset as the copy's Awake would.
+            if (Object.FindObjectOfType<IntroController>() == null) Make.Root<IntroController>("IntroController");
+            else Time.timeScale = 1f;
             Make.Root<RootNodeManager>("RootNodeManager");
             Make.EventSystem();
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,13 +17,18 @@ public class IntroTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewGame + "wait 40\nkey Escape\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
-                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\n"
+                + string.Concat(Enumerable.Repeat("click UiTutorial/Panel/ContinueButton\n", 4))
+                + "key Escape\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\n" + NewGame + "wait 6\nshow Trailer/Skip\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
             Assert.Contains("Video finished", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
             Assert.Contains("Option2/Text: TextMeshProUGUI \"Send someone out to look for survivors.\"", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"Ilka, a hunter, slips in", output);
             Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", output);
+            // A second new game in the session plays the trailer once.
+            Assert.Equal(2, Regex.Matches(output, "Video is playing").Count);
+            Assert.Contains("Canvas/Trailer/Skip (active)", output);
 
             // The main scene starts from the intro's data, and the first save keeps a copy of it.
             string mod = Path.Combine(run.DataDir, "Saves", "Game1", "Mod");
