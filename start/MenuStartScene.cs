@@ -135,6 +135,19 @@ namespace Start
                     label.MainTextComponent = Make.Child<TextMeshProUGUI>(go.transform, "Text");
                     MenuPrefabs.SetField(label, "_layoutElement", go.AddComponent<LayoutElement>());
                 }).GetComponent<TooltipBehaviourBase>() },
+                new TooltipDictionary { TooltipModel = TooltipModel.CharacterNameProfessionPerks, TooltipPrefab = Make.UiPrefab("CharacterTooltip", go =>
+                {
+                    CharacterProfessionTooltipBehaviour character = go.AddComponent<CharacterProfessionTooltipBehaviour>();
+                    character.Header = Make.Child<TextMeshProUGUI>(go.transform, "Header");
+                    character.Profession = Make.Child<TextMeshProUGUI>(go.transform, "Profession");
+                    character.PerksHolder = (RectTransform)Make.Child(go.transform, "Perks").transform;
+                    character.UiPerkPrefab = Make.UiPrefab("Perk", p =>
+                    {
+                        UiPerkHorizontalInfo perk = p.AddComponent<UiPerkHorizontalInfo>();
+                        perk.IconImage = Make.Child<Image>(p.transform, "Icon");
+                        perk.PerkInfo = Make.Child<TextMeshProUGUI>(p.transform, "Text");
+                    }).GetComponent<UiPerkHorizontalInfo>();
+                }).GetComponent<TooltipBehaviourBase>() },
             };
         }
 
@@ -282,6 +295,7 @@ namespace Start
             Label(window.Ironmode.transform, "Text", "GuiNewGameDifficultyIronMode");
             window.CharactersGrid = CharactersGrid(settings.transform);
             window.StartGame = Button(settings.transform, "Apply", "GuiApply", window.Apply);
+            window.StartGame.interactable = false;
             window.StartGame.gameObject.AddComponent<UiTextTooltip>();
             Button(settings.transform, "Back", "GuiBack", window.ShowNewGameTypeChooseWindow);
         }

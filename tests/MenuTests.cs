@@ -114,11 +114,16 @@ public class MenuTests
         using (var run = new StartRun())
         {
             GameData.WriteProgress(run.DataDir, 1, 4);
-            string output = run.Run("click MainMenu/Buttons/NewGame\nshow Scenarios/Challenges\nclick Custom/NewGamePlus\nclick Characters/TripleRow(Clone)/Character1\n"
+            string output = run.Run("click MainMenu/Buttons/NewGame\nshow Scenarios/Challenges\nclick Custom/NewGamePlus\nclick NewGame/Settings/Apply\npoint NewGame/Settings/Apply\nwait 1\n"
+                + "show Tooltips\npoint Characters/TripleRow(Clone)/Character1\nwait 1\nshow Tooltips\nclick Characters/TripleRow(Clone)/Character1\n"
                 + "click Characters/DoubleRow(Clone)/Character4\ntype NewGame/Settings/Difficulty 2\nclick NewGame/Settings/Ironmode\nclick NewGame/Settings/Apply\n"
                 + "click SelectMap/Marks/Spawn2\nclick SelectMap/Start\nwait 40\nclick TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("Challenges/Defender: Button\n", output);
+            // Apply waits for a survivor and says so; a survivor shows its name, profession and perks.
+            Assert.Contains("Tooltips/LabelTooltip(Clone)/Text: TextMeshProUGUI \"Choose at least one survivor.\"", output);
+            Assert.Contains("Tooltips/CharacterTooltip(Clone)/Header: TextMeshProUGUI \"Bran\"", output);
+            Assert.Contains("Tooltips/CharacterTooltip(Clone)/Profession: TextMeshProUGUI \"Soldier\"", output);
             Assert.Contains("BattlesDifficulty: Hard", output);
             Assert.Contains("character 0: 1\ncharacter 1: 4\nIronmode: True", output);
             Assert.Contains("Selected game layer: 2", output);
