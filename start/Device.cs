@@ -10,10 +10,10 @@ namespace Start
 {
     public static class Device
     {
-        /// <summary>Finds a live object by its path ("Canvas/Menu/NewGame"), the last parts matching, active ones first.</summary>
+        /// <summary>Finds a live object by its path ("Canvas/Menu/NewGame", quoted if it has spaces), the last parts matching, active ones first.</summary>
         public static GameObject FindObject(string path)
         {
-            string[] parts = path.Trim().Trim('/').Split('/');
+            string[] parts = path.Trim().Trim('"').Trim('/').Split('/');
             GameObject[] all = Resources.FindObjectsOfTypeAll(typeof(GameObject)).Cast<GameObject>()
                 .Where(g => g.scene.IsValid() && Matches(g.transform, parts)).ToArray();
             GameObject found = all.FirstOrDefault(g => g.activeInHierarchy) ?? all.FirstOrDefault();

@@ -42,7 +42,7 @@ public class BuildingTests
                 + "point ScavengeSpawner(Clone)\nscroll 0.9\nshow " + Template + "\nclick ScavengeSpawner(Clone)\n"
                 + "wait 10\nshow " + Template + "\nwait 50\nshow ObjectButtonsHolder/BuildingForge\n"
                 + Upgrade + "key Escape\n" + TakeThePilesStone + Upgrade
-                + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow " + Template + "\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n");
+                + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow \"" + Template + "\"\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Equal(new[] { "10/4", "6/4" }, Amounts(After(output, "show UiWindowWorkstation/IngredientsHolder")));
 
@@ -66,7 +66,8 @@ public class BuildingTests
             Assert.Matches("^[56]/4$", Amounts(enough)[0]);
             Assert.Equal("2/2", Amounts(enough)[1]);
             Assert.Contains("UpgradeButton: Button\n", enough);
-            Assert.Contains(Template + " (active) at (0.00, 500.00, -40.01) turned 90", After(output, "show " + Template, 3));
+            // A path with spaces may be quoted.
+            Assert.Contains(Template + " (active) at (0.00, 500.00, -40.01) turned 90", After(output, "show \"" + Template + "\""));
             Assert.Contains("setting building with id: 5  NAME: BuildingForge", output);
             string upgraded = After(output, "show ObjectButtonsHolder/BuildingForge", 1);
             Assert.Contains("BuildingForge (active)", upgraded);
