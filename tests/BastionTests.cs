@@ -45,6 +45,8 @@ public class BastionTests
             Assert.Equal(new[] { "15" }, Texts(output, "UiGarrisonPrefab(Clone)/ReadyToFightCountText"));
             Assert.Equal(new[] { "Medium" }, Texts(output, "UiGarrisonPrefab(Clone)/MoraleText"));
             Assert.Equal(new[] { "93" }, Texts(output, "OurPointsText"));
+            // The bastion's problems are named.
+            Assert.Contains("BastionIssuesHolder/UiBastionIssuePrefab(Clone)/Text: TextMeshProUGUI \"The soldiers are short of food.\"", output);
         }
     }
 
@@ -73,7 +75,8 @@ public class BastionTests
                 + "click BuildingTrebuchet/LeftButtonsHolder/UiButtonPrefabSmall(Clone)/Button\nwait 24\n"
                 + "click BuildingTrebuchet/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 3\nclick MainCanvas/UiHideCharactersButton\n"
                 + "wait 20\nshow UiBastionBattle/UiHolder\nwait 40\n"
-                + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/ItemsHolder\nclick UiWindowDaySummary/StartNewDayButton\n"
+                + "show UiWindowDaySummary/BattlePanelHolder\nshow UiWindowDaySummary/BattleSummaryHeaderText\nshow UiWindowDaySummary/ItemsHolder\n"
+                + "click UiWindowDaySummary/StartNewDayButton\n"
                 + TextEvent
                 // The stone left the workbench in need of repair: the tester adds wood and stone, the player has it repaired.
                 + "key BackQuote\n" + Typed("additem 1 20") + Typed("additem 2 20") + "key BackQuote\n"
@@ -93,8 +96,8 @@ public class BastionTests
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 3\"", output);
             Assert.Contains("UiWindowDaySummary/IncomingBattlePanelHolder (active)", output);
-            // The new day: twenty defenders eat and drink twenty points each of food and water.
-            Assert.Matches(@"Victualling food daily change: 20 Changed from \d+ to \d+", output);
+            // The new day: twenty defenders use twenty points of food and twenty of water (the data keeps the use per defender as -1).
+            Assert.Matches(@"Victualling food daily change: -20 Changed from \d+ to \d+", output);
             // Two hours before the first tick (10:00) the battle starts: both sides' points show, ours 83 against the enemy's 30.
             string[] ours = Texts(output, "BarAndPointsHolder/OurPointsText"), theirs = Texts(output, "BarAndPointsHolder/EnemyPointsText");
             Assert.Equal(new[] { "83", "30" }, new[] { ours[0], theirs[0] });
@@ -111,6 +114,8 @@ public class BastionTests
             Assert.InRange(int.Parse(ours[1]), 70, 82);
             Assert.InRange(int.Parse(theirs[1]), 14, 29);
             Assert.Contains("[Bastion] Battle result: BigVictory", output);
+            Assert.Contains("NotificationsHolder/NotificationText: TextMeshProUGUI \"The enemy fled from the walls.\"", output);
+            Assert.Contains("BattleSummaryHeaderText: TextMeshProUGUI \"A great victory\"", output);
             Assert.Single(Regex.Matches(output.Substring(0, output.IndexOf("ch_time day 6")), "Battle tick finished"));
             Assert.Contains("UiWindowDaySummary/BattlePanelHolder (active)", output);
             Assert.Matches(@"ItemsHolder/UiBastionDetailsItemPrefab\(Clone\)/AmountText: TextMeshProUGUI ""-\d+""", output);

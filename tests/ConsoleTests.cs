@@ -33,7 +33,7 @@ public class ConsoleTests
             NewGame.Start(run.DataDir);
             string show = "show UiWindowCommonInventory/Window/TabsHolder\n";
             string output = run.Run(Continue + show + "key BackQuote\nwait 1\nshow UiConsole/Panel\n"
-                + Command("additem 5 7") + show + Command("rmitem 5 2") + show + Command("additem 99") + Command("additem 510 5")
+                + Command("additem 1 7") + show + Command("rmitem 1 2") + show + Command("additem 99") + Command("additem 510 5")
                 + Command("items") + Command("buildings") + Command("sp_b 9") + Command("c_god true") + Command("c_god")
                 + Command("ch_stat 30") + Command("ch_alert 5") + Command("ch_alert 4") + Command("ch_time day 3") + "show UiWeather/DayText\n"
                 + Command("timescale 0") + Command("ch_time hour 21 45") + "wait 10\nshow TextEvent/Window\n"
@@ -42,7 +42,7 @@ public class ConsoleTests
                 + Command("help") + Command("c_god false") + "show UiConsole/Panel/OldMessages\nkey BackQuote\nshow UiConsole/Panel\nquit\n",
                 "-debugConsole");
             Assert.Equal(new[] { "active", "inactive" }, WindowStates(output, "MainCanvas/UiConsole/Panel"));
-            Assert.Equal(new[] { "2", "9", "7" }, FirstSlotAmounts(output));
+            Assert.Equal(new[] { "10", "17", "15" }, FirstSlotAmounts(output));
             Assert.Contains("additem 99 : Argument error: item with ID <99> doesn't exist in database.", output);
             Assert.Contains("AddAchievment: ACH_ITEMS_OWNED_VALUABLES", output);
             Assert.Contains("Iron: 5;", output);

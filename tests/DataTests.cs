@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,5 +37,16 @@ public class DataTests
         TextEventBaseData intro = data.TextEventsData.Find(x => x.Id == layer0.InitialTextEventId);
         Assert.NotNull(intro);
         Assert.Contains(intro.Nodes, x => x.Id == intro.FirstNodeIds[0]);
+
+        // The story has an end, a survivor to unlock, and starts with nobody chosen: its survivors join through triggers.
+        Assert.Contains(data.TextEventsData, x => x.EndGame);
+        Assert.Contains(data.TextEventsData.SelectMany(x => x.Nodes).SelectMany(x => x.NodeConsequences),
+            x => x.NodeConsequenceType == NodeConsequenceType.UnlockNGPlusCharacter && x.RewardCharacters.Count > 0);
+        Assert.DoesNotContain(data.CharactersData, x => x.IsPlayableAtStart);
+        // The meal that key 0 looks for is food; every item's category has a name in the economy summary.
+        Assert.Equal(ItemCategory.Food, data.ItemPropertiesData.Single(x => x.Id == SpecialItemsIds.Meal).ItemCategory);
+        Assert.DoesNotContain(data.ItemPropertiesData, x => MapDistrictsController.GetTooltipTagForCategory(x.ItemCategory) == string.Empty);
+        // The bastion's daily use per defender as the editor keeps it (-100..0).
+        Assert.Equal(-1f, data.BastionData.DailyPointsConsumptionPerDefender);
     }
 }

@@ -29,7 +29,7 @@ public class DayCycleTests
         {
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + "click BuildingPantry/EatingButtons/Holder1/ItemWater/Button\nwait 20\nclick Mira/CharacterButton\n"
-                + "click BuildingFireplace/EatingButtons/Holder1/ItemBread/Button\nwait 20\nclick Otto/CharacterButton\n"
+                + "click BuildingFireplace/EatingButtons/Holder1/ItemBread/Button\nwait 20\nclick Bran/CharacterButton\nkey Alpha0\nwait 20\nclick Otto/CharacterButton\n"
                 + "click BuildingDormitory/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 15\n" + ReadTutorial + "click UiWindowDormitory/CraftButton\nwait 30\n"
                 + "show BuildingDormitory/LeftButtonsHolder\nclick UiCharacterPanel/BioNewEntry\nshow UiWindowCharacterBio\nkey Escape\n"
                 + ToTheFirstNight.Substring(Continue.Length) + "click CharacterButtonsHolder/Otto/Scavenge\nclick CharacterButtonsHolder/Otto/SleepOnGround\n"
@@ -40,6 +40,9 @@ public class DayCycleTests
             Assert.Contains("Removing stack of 1 Water", output);
             Assert.Contains("CharacterName2 started interaction with BuildingFireplace", output);
             Assert.Contains("Removing stack of 1 Bread", output);
+            // Key 0 sends the selected character to the fireplace to eat a meal from the storage.
+            Assert.Contains("CharacterName1 started interaction with BuildingFireplace", output);
+            Assert.Contains("Removing stack of 1 Meal", output);
             Assert.Contains("LeftButtonsHolder/UiInteractionCountButtonPrefabSmall(Clone)/CountText: TextMeshProUGUI \"0/1\"", output);
             Assert.Contains("UiWindowCharacterBio/Name: TextMeshProUGUI \"Otto\"", output);
             Assert.Contains("UiCharacterNotePrefab(Clone)/Text: TextMeshProUGUI \"A merchant who knows the price of everything.\"", output);
@@ -51,10 +54,11 @@ public class DayCycleTests
             string[] day2 = InProcess.SavedCharacters(run.DataDir, Path.Combine(Saves(run), "2.siege"));
             int[] bran1 = Stats(day1, "CharacterName1"), mira1 = Stats(day1, "CharacterName2"), otto1 = Stats(day1, "CharacterName3");
             int[] bran2 = Stats(day2, "CharacterName1"), mira2 = Stats(day2, "CharacterName2"), otto2 = Stats(day2, "CharacterName3");
-            // Otto, who had nothing, is hungrier and thirstier; the drink and the bread count; Bran slept in the bed.
+            // Otto, who had nothing, is hungrier and thirstier; the drink, the bread and the meal count; Bran slept in the bed.
             Assert.True(otto2[0] < otto1[0] && otto2[1] < otto1[1], string.Join(" ", day1.Concat(day2)));
             Assert.True(bran2[1] - bran1[1] > mira2[1] - mira1[1], string.Join(" ", day1.Concat(day2)));
             Assert.True(mira2[0] - mira1[0] > otto2[0] - otto1[0], string.Join(" ", day1.Concat(day2)));
+            Assert.True(bran2[0] - bran1[0] > otto2[0] - otto1[0], string.Join(" ", day1.Concat(day2)));
             Assert.Equal(100, bran2[2]);
         }
     }
@@ -132,7 +136,7 @@ public class DayCycleTests
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.Length - menu.Length));
             Assert.Matches("> saves\\nGame1: 1.siege\\n(.|\\n)*> saves\\n> show", output);
             Assert.Contains("CharacterName3 was killed", output);
-            Assert.Contains("Note: BioDeathByFight added.", output);
+            Assert.Contains(" was killed in a fight. added.", output);
             Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The game is lost: all your people are dead.\"", output);
             Assert.Matches("LabelText: TextMeshProUGUI \"Survivors lost\"\\n.*ThisGameText: TextMeshProUGUI \"3/3\"", output);
             Assert.DoesNotContain("at UiDropdown", menu);
@@ -141,26 +145,38 @@ public class DayCycleTests
     }
 
     [Fact]
-    public void AWonGameTellsItsChronicleADeathIncludedBeforeTheSummary()
+    public void TheStoryIsWonOnItsTenthMorningAndTellsItsChronicleADeathIncludedBeforeTheSummary()
     {
         using (var run = new StartRun())
         {
             NewGame.Start(run.DataDir);
-            string output = InProcess.Run(run.DataDir, Continue + "morale\nwound one\nwait 3\nmorale\nwin\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
-                + "show UiGameSummaryPanel\nclick UiGameSummaryPanel/CreditsButton\nwait 2\nshow UiCreditsPrefab(Clone)\nwait 15\nshow MainMenu/Buttons\n");
+            // The console skips to the minute before the tenth morning, whose story ends the siege.
+            string output = InProcess.Run(run.DataDir, Continue + "morale\nwound one\nwait 3\nmorale\nconsole ch_time day 9\nconsole ch_time hour 5 59\nwait 3\nshow UiWeather/DayText\n"
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 5\nshow UiEndGame/MainPanel\nclick EndOptionsHolder/Continue\nwait 1\n"
+                + "show UiGameSummaryPanel\nclick UiGameSummaryPanel/CreditsButton\nwait 2\nshow UiCreditsPrefab(Clone)\nwait 15\nshow MainMenu/Buttons\n"
+                + "click MainMenu/Buttons/NewGame\nshow Scenarios/Challenges\n");
             Assert.DoesNotContain("[Exception]", output);
             // A friend's death saddens the survivors.
             Assert.Equal(new[] { "CharacterName1 0, CharacterName2 0, CharacterName3 0", "CharacterName2 -2, CharacterName3 -2" },
                 Regex.Matches(output, "morale: (.*)").Cast<Match>().Select(m => m.Groups[1].Value));
+            // The tenth morning's story: the siege is lifted; its Continue wins the game.
+            Assert.Contains("DayText: TextMeshProUGUI \"Day 10\"", output);
+            Assert.Contains("Paragraph1: TextMeshProUGUI \"On the tenth morning horns sound from the hills", output);
             Assert.Contains("MainPanel/DescriptionText: TextMeshProUGUI \"The siege is over. You survived.\"", output);
-            Assert.Contains("NotesHolder/UiGameSummaryDayLabelPrefab(Clone)/Text: TextMeshProUGUI \"Day 1\"", output);
-            Assert.Contains("NotesHolder/UiGameSummaryNotePrefab(Clone)/Text: TextMeshProUGUI \"Bran died of wounds.\"", output);
+            // The chronicle: Bran's death on day 1, the lifted siege on day 10.
+            string chronicle = output.Substring(output.IndexOf("> show UiEndGame/MainPanel"));
+            Assert.Matches("DayLabelPrefab\\(Clone\\)/Text: TextMeshProUGUI \"Day 1\"\\n.*NotePrefab\\(Clone\\)/Text: TextMeshProUGUI \"Bran died of wounds.\"\\n"
+                + ".*DayLabelPrefab\\(Clone\\)/Text: TextMeshProUGUI \"Day 10\"\\n.*NotePrefab\\(Clone\\)/Text: TextMeshProUGUI \"The siege was lifted.\"", chronicle);
             Assert.Contains("UiGameSummaryPanel/BackToMenuAfterWinButton: Button", output);
             Assert.Contains("UiGameSummaryPanel/CreditsButton: Button", output);
             Assert.Contains("child: LoadGameButton (inactive)", output);
-            // The credits roll over the summary, then the game goes back to the menu.
+            // The story's end unlocked Ilka for new games.
+            Assert.Matches("LabelText: TextMeshProUGUI \"Survivors met\"\\n.*ThisGameText: TextMeshProUGUI \"1/4\"", output);
+            // The credits roll over the summary, then the game goes back to the menu, where the unlocked survivor opens the
+            // Survivalist challenge (the game passed day 6, which opens the challenges).
             Assert.Contains("UiGameSummaryPanel/RightPanel/UiCreditsPrefab(Clone) (active)", output);
             Assert.Contains("Canvas/MainMenu/Buttons (active)", output);
+            Assert.Contains("Challenges/Survivalist: Button\n", output);
         }
     }
 
@@ -168,8 +184,8 @@ public class DayCycleTests
     /// A game played in this process (in an assembly context of its own, as NewGame's), for what a player cannot do
     /// in a short run: "ironman" plays the chosen game in ironman mode (the custom game's settings that offer it start on
     /// another map), "wound all" and "wound one" deal every playable character, or the first, two blows that take all
-    /// their hit points (the game's rules then decide what follows), "win" ends the game won as a story flagged as the
-    /// game's end does, "morale" lists the playable characters' morale, "saves" lists the game folders and their days; the other lines are the start's commands.
+    /// their hit points (the game's rules then decide what follows), "console &lt;command&gt;" runs a command of the game's
+    /// developer console (which the -debugConsole launch argument opens to a player), "morale" lists the playable characters' morale, "saves" lists the game folders and their days; the other lines are the start's commands.
     /// </summary>
     static class InProcess
     {
@@ -237,8 +253,8 @@ public class DayCycleTests
                 else if (line == "morale")
                     log.Append("morale: ").AppendLine(string.Join(", ", StaticTagFinder.CharactersRefManager.GetPlayableCharacters().OrderBy(c => c.NameTag)
                         .Select(c => c.NameTag + " " + c.Statistics.Morale.ToString(System.Globalization.CultureInfo.InvariantCulture))));
-                else if (line == "win")
-                    StaticTagFinder.GameStateManager.WonGame(EndGameReason.Win);
+                else if (line.StartsWith("console "))
+                    log.Append(new ConsoleController().ForwardCommand(line.Substring(8))).AppendLine();
                 else if (line == "ironman")
                     StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SetIronmode(true);
                 else if (line.StartsWith("show "))

@@ -170,6 +170,8 @@ public class EditorTests
             Assert.Empty(EditorExceptions(output));
             Assert.Contains("AttackList/Attack3", output);
             Assert.Equal(3, Count(Part(run, "Bastion", "Bastion.xml"), "BastionAttack"));
+            // The daily use per defender is kept as the tab allows it (-100..0), so opening the tab leaves it as it was.
+            Assert.Contains("<DailyPointsConsumptionPerDefender>-1</DailyPointsConsumptionPerDefender>", Part(run, "Bastion", "Bastion.xml"));
         }
     }
 

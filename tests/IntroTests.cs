@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
@@ -16,7 +15,7 @@ public class IntroTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewGame + "wait 40\nkey Escape\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
-                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nshow Characters\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
             Assert.Contains("Video finished", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
@@ -24,10 +23,12 @@ public class IntroTests
             Assert.Contains("Paragraph1: TextMeshProUGUI \"Ilka, a hunter, slips in", output);
             Assert.Contains("Option1/Text: TextMeshProUGUI \"Continue\"", output);
 
+            // The story's three survivors are in the castle, and the hunter the scout brought joins them.
+            string characters = output.Substring(output.IndexOf("> show Characters"));
+            foreach (string name in new[] { "CharacterName1", "CharacterName2", "CharacterName3", "CharacterName4" })
+                Assert.Contains("child: Character(Clone)_" + name + "\n", characters);
             // The main scene starts from the intro's data, and the first save keeps a copy of it.
             string mod = Path.Combine(run.DataDir, "Saves", "Game1", "Mod");
-            XElement hunter = XDocument.Load(Path.Combine(mod, "CharactersDB.xml")).Root.Elements().First(c => (int)c.Element("Id") == 4);
-            Assert.Equal("true", (string)hunter.Element("IsPlayableAtStart"));
             Assert.Contains(XDocument.Load(Path.Combine(mod, "StartItems.xml")).Descendants("RandomValue"), i => (int)i.Element("Id") == 402);
         }
     }

@@ -1,4 +1,6 @@
 using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>The main menu's jobs (J1-J7) as a player does them, and the rules they rest on.</summary>
@@ -57,8 +59,11 @@ public class MenuTests
         using (var run = new StartRun())
         {
             string output = run.Run("click MainMenu/Buttons/Options\nclick Options/Keybinds\nclick Keybinds/List/CameraUp/Primary\nkey A\n"
-                + "show Keybinds/List/CameraLeft/Secondary/Key\nclick Keybinds/List/Sleep/Primary\nclick Keybinds/Unbind\nclick Keybinds/Apply\nclick Decision/Yes\nquit\n");
+                + "show Keybinds/List/CameraLeft/Secondary/Key\nshow Keybinds/List/CameraLeft/Primary/Key\nclick Keybinds/List/Sleep/Primary\nclick Keybinds/Unbind\n"
+                + "click Keybinds/Apply\nclick Decision/Yes\nquit\n");
             Assert.Contains("Key: TextMeshProUGUI \"\"", output);
+            // A key with a name of more than one word shows that name.
+            Assert.Contains("Key: TextMeshProUGUI \"Left arrow\"", output);
             string binds = Read(run, "Saves/KeyBinds.ini");
             Assert.Contains("CameraUp\tA\tW", binds);
             Assert.Contains("CameraLeft\tLeftArrow\tNone", binds);
@@ -109,22 +114,36 @@ public class MenuTests
     }
 
     [Fact]
-    public void ACustomGameStartsWithTheChosenSurvivorsSettingsAndPlaceAndIsSavedAsSuch()
+    public void ACustomGameStartsWithTheChosenSurvivorsSettingsAndPlaceAndIsSavedAsSuchAndAChallengeWithTheSurvivorsItNames()
     {
         using (var run = new StartRun())
         {
             GameData.WriteProgress(run.DataDir, 1, 4);
             string output = run.Run("click MainMenu/Buttons/NewGame\nshow Scenarios/Challenges\nclick Custom/NewGamePlus\nclick Characters/TripleRow(Clone)/Character1\n"
                 + "click Characters/DoubleRow(Clone)/Character4\ntype NewGame/Settings/Difficulty 2\nclick NewGame/Settings/Ironmode\nclick NewGame/Settings/Apply\n"
-                + "click SelectMap/Marks/Spawn2\nclick SelectMap/Start\nwait 40\nclick TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\nquit\n");
+                + "click SelectMap/Marks/Spawn2\nclick SelectMap/Start\nwait 40\nclick TextEvent/Window/Options/Option1\nwait 5\nclick TextEvent/Window/Options/Option1\nwait 10\n"
+                + "show Characters\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("Challenges/Defender: Button\n", output);
             Assert.Contains("BattlesDifficulty: Hard", output);
             Assert.Contains("character 0: 1\ncharacter 1: 4\nIronmode: True", output);
             Assert.Contains("Selected game layer: 2", output);
+            Assert.Equal(new[] { "1", "4" }, Survivors(output));
             output = run.Run("click MainMenu/Buttons/Load\nshow LoadGame/Saves/Game1\nquit\n");
             Assert.Contains("Game1/Save/Header: TextMeshProUGUI \"Game 1 - Base game [Custom game, Ironman]", output);
+            // The Defender challenge plays the story's intro in the castle; sending the scout there brings no one, and the
+            // challenge starts with the two survivors it names.
+            output = run.Run("click MainMenu/Buttons/NewGame\nclick Challenges/Defender\nwait 40\nclick TextEvent/Window/Options/Option2\nwait 5\n"
+                + "click TextEvent/Window/Options/Option1\nwait 10\nshow Characters\nquit\n");
+            Assert.DoesNotContain("[Exception]", output);
+            Assert.Equal(new[] { "1", "2" }, Survivors(output));
         }
+    }
+
+    /// <summary>The numbers of the survivors that a shown Characters holder holds.</summary>
+    static string[] Survivors(string output)
+    {
+        return Regex.Matches(output, @"child: Character\(Clone\)_CharacterName(\d)").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
     }
 
     [Fact]

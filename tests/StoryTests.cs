@@ -78,36 +78,48 @@ public class StoryTests
     }
 
     [Fact]
-    public void TheTraderOpensTheBarterWindowAnswersAnOfferAndLeavesWithHisGoods()
+    public void TheTraderOutsideTheGateMeetsTheScavengerAtNightRefusesAnEmptyOfferAndTradesBreadForCloth()
     {
         using (var run = new StartRun())
         {
+            // The first night: the scavenger carries the storage's three cloths (a double click) out of the gate to the trader.
             string output = run.Run(StayTogether + PageOn + PageOn + PageOn + PageOn
+                + "click UiWeather/SpeedUpButton\nwait 130\nclick TextEvent/Window/Options/Option1\nwait 3\nclick TextEvent/Window/Options/Option1\nwait 3\n"
+                + PageOn + PageOn + PageOn + PageOn + "click UiWindowNightChoices/StartNightButton\nwait 1\n" + PageOn + PageOn
+                + "click UiTabRowPrefab(Clone)/SlotsHolder/Cloth\nclick UiTabRowPrefab(Clone)/SlotsHolder/Cloth\nclick ScavengerPanel/StartScavenge\nwait 5\n" + PageOn + PageOn
                 + "click " + Button("TextEvent2003") + "\nwait 30\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 1\nshow UiWindowTrade\n"
-                + "drag UiWindowTrade/TraderStackSlotsHolder/Bread UiWindowTrade/TraderOfferSlotsHolder\nshow UiWindowTrade\n"
-                + "click UiWindowTrade/LeaveButton\nwait 1\nshow UiWindowTrade\nshow TextEvent/Window\nquit\n");
+                + "click UiWindowTrade/TraderStackSlotsHolder/Bread\nwait 1\nshow UiWindowTrade\n"
+                + "click UiWindowTrade/PlayerBackpackSlotsHolder/Cloth\nwait 1\nclick UiWindowTrade/PlayerBackpackSlotsHolder/Cloth\nwait 1\nshow UiWindowTrade\n"
+                + "click UiWindowTrade/DealButton\nwait 1\nkey I\nshow UiWindowCharacterBackpack/SlotsHolder\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"A trader knocks at the gate", After(output, "show TextEvent/Window"));
 
-            // The barter window: the trader's stock (his second stack, with the sword, came with the story), nothing offered yet.
+            // The barter window: the trader's stock (his second stack, with the sword, came with the story), the scavenger's
+            // backpack, nothing offered yet.
             string open = After(output, "show UiWindowTrade");
             Assert.Contains("TraderNameText: TextMeshProUGUI \"Wandering trader\"", open);
+            Assert.Contains("CharacterNameText: TextMeshProUGUI \"Otto\"", open);
+            Assert.Contains("PlayerBackpackSlotsHolder/Cloth/Amount: TextMeshProUGUI \"3\"", open);
             Assert.Contains("TraderStackSlotsHolder/Sword/", open);
             Assert.Contains("TraderStackSlotsHolder/Bread/", open);
             Assert.Contains("DealButton: Button (not interactable)", open);
 
-            // Asking for bread and offering nothing: the trader refuses and Deal stays off.
+            // Asking for a bread and offering nothing: the trader refuses and Deal stays off.
             string asked = After(output, "show UiWindowTrade", 1);
-            Assert.Contains("TraderOfferSlotsHolder/Bread/", asked);
-            Assert.DoesNotContain("TraderStackSlotsHolder/Bread/", asked);
+            Assert.Contains("TraderOfferSlotsHolder/Bread/Amount: TextMeshProUGUI \"1\"", asked);
             Assert.Contains("ReactionText: TextMeshProUGUI \"That's not even close.\"", asked);
             Assert.Contains("DealButton: Button (not interactable)", asked);
 
-            // Leave: the bread goes back to the trader, the window and the story close.
-            string left = After(output, "show UiWindowTrade", 2);
-            Assert.Contains("UiWindowTrade (inactive)", left);
-            Assert.Contains("TraderStackSlotsHolder/Bread/", left);
-            Assert.Contains("MainCanvas/TextEvent/Window (inactive)", After(output, "show TextEvent/Window", 1));
+            // Two cloths for the bread: a fair deal.
+            string offered = After(output, "show UiWindowTrade", 2);
+            Assert.Contains("PlayerOfferSlotsHolder/Cloth/Amount: TextMeshProUGUI \"2\"", offered);
+            Assert.Contains("ReactionText: TextMeshProUGUI \"Deal.\"", offered);
+            Assert.Contains("DealButton: Button\n", offered);
+            // Deal: the cloth goes to the trader's stock, the bread into the backpack.
+            Assert.Contains("item ItemCloth  inv: TraderStack", After(output, "click UiWindowTrade/DealButton"));
+            string backpack = After(output, "show UiWindowCharacterBackpack/SlotsHolder");
+            Assert.Contains("SlotsHolder/Cloth/Amount: TextMeshProUGUI \"1\"", backpack);
+            Assert.Contains("SlotsHolder/Bread/Amount: TextMeshProUGUI \"1\"", backpack);
         }
     }
 
@@ -229,9 +241,13 @@ public class StoryTests
             Assert.Contains("child: ItemsPanel\n", items);
             Assert.Contains("child: WarehousesPanel (inactive)", items);
             Assert.Contains("UiEconomySummarySingleItemsCategoryRef(Clone)/CategoryName: TextMeshProUGUI \"Arms and armour\"", items);
+            // Every category has a name: iron stands with the building materials, resin with the wood, tar with the other items.
+            Assert.Contains("UiEconomySummarySingleItemsCategoryRef(Clone)/CategoryName: TextMeshProUGUI \"Building materials\"", items);
+            Assert.DoesNotContain("CategoryName: TextMeshProUGUI \"\"", items);
             string recipes = After(output, "show UiWindowEconomySummary/Window", 2);
             Assert.Contains("child: RecipesPanel\n", recipes);
             Assert.Contains("UiEconomySummaryCraftingSingleRecipeRef(Clone)/Tier: TextMeshProUGUI \"I\"", recipes);
+            Assert.DoesNotContain("CategoryName: TextMeshProUGUI \"\"", recipes);
             Assert.Contains("child: Window (inactive)", After(output, "show UiWindowEconomySummary"));
             Assert.Contains("the click changed nothing", After(output, "click Window/ItemsTab", 1));
         }

@@ -7,8 +7,8 @@ using UnityEngine.SceneManagement;
 
 /// <summary>
 /// A new game as a player starts it, up to the castle and its first save: the start's own commands pick the story on
-/// the main menu, the intro's story ends as IntroController.FinishIntro ends it (its last narration offers no option to
-/// leave it yet; without an IntroController the main scene starts as FinishIntro starts it), and SiegeMainScene builds the session and writes Saves/Game1/1.siege; the player then pages through the start tutorials. It runs in an assembly context of
+/// the main menu, the intro's story begins after the trailer and ends at its first narration as
+/// IntroController.FinishIntro ends it (without an IntroController the main scene starts as FinishIntro starts it), and SiegeMainScene builds the session and writes Saves/Game1/1.siege; the player then pages through the start tutorials. It runs in an assembly context of
 /// its own, so the game's statics stay apart from the other tests; it returns what the game logged and what the listed
 /// objects show.
 /// </summary>
@@ -31,7 +31,12 @@ public static class NewGame
         EngineHost.RunUntil(() => SceneManager.GetActiveScene().name == "IntroScene" && (IntroController.IsIntro || UnityEngine.Object.FindObjectOfType<IntroController>() == null), 600);
         EngineHost.RunFrames(3);
         IntroController intro = UnityEngine.Object.FindObjectOfType<IntroController>();
-        if (intro != null) intro.FinishIntro();
+        if (intro != null)
+        {
+            // The intro's story begins after the trailer; its first narration is what the new game's castle learns of it.
+            EngineHost.RunUntil(() => intro.GetAllActivatedNodes().Count > 0, 1500);
+            intro.FinishIntro();
+        }
         else StaticTagFinder.SceneLoader.StartScene("SiegeMainScene");
         EngineHost.RunUntil(() => UnityEngine.Object.FindObjectOfType<LoadingManager>() != null && !StaticTagFinder.LoadingScreen.IsOnScreen, 600);
         EngineHost.RunFrames(30);
