@@ -17,7 +17,7 @@ public class IntroTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewGame + "wait 40\nkey Escape\nshow TextEvent/Window\nclick TextEvent/Window/Options/Option2\nwait 5\n"
-                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\n"
+                + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\nshow Characters\n"
                 + string.Concat(Enumerable.Repeat("click UiTutorial/Panel/ContinueButton\n", 4))
                 + "key Escape\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\n" + NewGame + "wait 6\nshow Trailer/Skip\nquit\n");
             Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
@@ -30,10 +30,12 @@ public class IntroTests
             Assert.Equal(2, Regex.Matches(output, "Video is playing").Count);
             Assert.Contains("Canvas/Trailer/Skip (active)", output);
 
+            // The story's three survivors are in the castle, and the hunter the scout brought joins them.
+            string characters = output.Substring(output.IndexOf("> show Characters"));
+            foreach (string name in new[] { "CharacterName1", "CharacterName2", "CharacterName3", "CharacterName4" })
+                Assert.Contains("child: Character(Clone)_" + name + "\n", characters);
             // The main scene starts from the intro's data, and the first save keeps a copy of it.
             string mod = Path.Combine(run.DataDir, "Saves", "Game1", "Mod");
-            XElement hunter = XDocument.Load(Path.Combine(mod, "CharactersDB.xml")).Root.Elements().First(c => (int)c.Element("Id") == 4);
-            Assert.Equal("true", (string)hunter.Element("IsPlayableAtStart"));
             Assert.Contains(XDocument.Load(Path.Combine(mod, "StartItems.xml")).Descendants("RandomValue"), i => (int)i.Element("Id") == 402);
         }
     }
