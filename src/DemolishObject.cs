@@ -343,9 +343,10 @@ public class DemolishObject : InteractiveObjectBase
 			pile.DemolishObjectId = Id;
 
 			// Rewards are generated only from the demolish pile items, after the prefab's
-			// inventory is cleared.
+			// inventory is cleared, and once: the pile's Start does not roll them again.
 			pile.Inventory.Items.Clear();
 			pile.GenerateRewards(pile.Data.RandomizeBoundaries);
+			pile.GenerateItems = false;
 			// The clearing work ends before the pile opens, as for every pile opened at once, so the
 			// break in FinishWork does not close the pile again.
 			CharacterAction characterAction = _characterAction;

@@ -569,8 +569,11 @@ public class PileObject : InteractiveObjectBase, IEditorPaletteObject
         {
             TryStopButtonGlow();
             // The first interaction stops the flash for good, and the flag is stored on the level
-            // data.
-            PileBaseData.FlashUntilFirstInteraction = false;
+            // data, which a pile made without InitData (the rubble a demolished obstacle leaves) lacks.
+            if (PileBaseData != null)
+            {
+                PileBaseData.FlashUntilFirstInteraction = false;
+            }
             _characterAction = characterAction;
             _interacting = true;
 

@@ -117,7 +117,9 @@ public class BuildingTests
                 + "show UiWindowDismantle/ItemsHolder\nclick UiWindowDismantle/UpgradeButton\nshow MainCanvas/Decision\nclick MainCanvas/Decision/Yes\n"
                 + "wait 15\n" + ShowStorage
                 + "click BuildingRubble/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 160\nshow Loaded Buildings\nshow UiPile/SlotsHolder\n"
-                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nclick UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 2\n"
+                + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nkey Escape\nwait 2\nshow UiPile\n"
+                + "click ObjectButtonsHolder/Pile7/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 5\nshow UiPile/SlotsHolder\n"
+                + "click UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 2\n"
                 + "show UiPile\nshow ObjectButtonsHolder/BuildingWorkbench\n" + ShowStorage + "quit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.DoesNotContain("Catched exception", output);
@@ -133,10 +135,17 @@ public class BuildingTests
             Assert.DoesNotContain("child: BuildingRubble", After(output, "show Loaded Buildings"));
             Assert.Contains("UiPile/SlotsHolder (active)", output);
             Assert.Matches("SlotsHolder/Stone/Amount: TextMeshProUGUI \"\\d+\"(.|\n)*SlotsHolder/Wood/Amount: TextMeshProUGUI \"\\d+\"", After(output, "show UiPile/SlotsHolder"));
-            // The player reads the guards' tutorial that shows over it and takes all: the pile's stone joins the storage's, the
-            // window closes and the building buttons show again.
-            Assert.Equal(Stone(After(output, "show Window/TabsHolder")) + Stone(After(output, "show UiPile/SlotsHolder")), Stone(After(output, "show Window/TabsHolder", 1)));
+            // Its loot is rolled once from the rubble's pile items: 2 or 3 stones, 1 or 2 wood.
+            string pile = After(output, "show UiPile/SlotsHolder");
+            Assert.InRange(Stone(pile), 2, 3);
+            Assert.Matches("SlotsHolder/Wood/Amount: TextMeshProUGUI \"[12]\"", pile);
+            // The player reads the guards' tutorial that shows over it and closes the window; the pile's button opens it again
+            // with the same loot, and the player takes all: the pile's stone joins the storage's, the window closes and the
+            // building buttons show again.
             Assert.Contains("UiPile (inactive)", After(output, "show UiPile"));
+            Assert.Equal(pile, After(output, "show UiPile/SlotsHolder", 1));
+            Assert.Equal(Stone(After(output, "show Window/TabsHolder")) + Stone(pile), Stone(After(output, "show Window/TabsHolder", 1)));
+            Assert.Contains("UiPile (inactive)", After(output, "show UiPile", 1));
             Assert.Contains("ObjectButtonsHolder/BuildingWorkbench (active)", After(output, "show ObjectButtonsHolder/BuildingWorkbench"));
         }
     }
