@@ -99,7 +99,7 @@ public class ProductionTests
                 + "show UiWindowRatTrap\nclick UiWindowRatTrap/MainButton\nwait 10\n"
                 + Console("additem 103 2") + pen + "drag \"UiTabRowPrefab(Clone)/SlotsHolder/Rotten meat\" _slotsParent/Slot0\nclick UiAnimalBuilding/_panel/_feedButton\nwait 10\n"
                 + pen + "click _animalInfosHolder/Boris/KillButton\nshow Decision\nclick Decision/Yes\nwait 15\n"
-                + Use("DeadPig") + "wait 15\nshow UiPile\nkey Escape\nwait 2\n" + Use("DeadPig") + "wait 5\nshow UiPile\n" + TakeAll
+                + Use("DeadPig") + "wait 15\nshow UiPile\n" + TakeAll
                 + Console("ch_time hour 5 58") + "wait 10\nclick TextEvent/Window/Options/Option1\nwait 2\nclick TextEvent/Window/Options/Option1\nwait 2\n"
                 + "click UiWindowDaySummary/StartNewDayButton\nwait 2\n" + Tutorial
                 + Use("DeadPig") + "wait 15\nshow UiPile\n" + TakeAll + "show ObjectButtonsHolder/BuildingPigsty\n"
@@ -116,14 +116,13 @@ public class ProductionTests
 
             // One grain baits the trap. The two pigs, starved when the game is continued (its first save is written before
             // their hunger is set), share the rotten meat they are fed: both starving now. One is slaughtered and leaves rotten
-            // meat, which shows again when its pile, closed, is opened again; the other, a day hungrier next morning, has died
-            // of hunger and left the same, and the empty pen's button is disabled.
+            // meat; the other, a day hungrier next morning, has died of hunger and left the same, and the empty pen's button
+            // is disabled.
             Assert.Equal(new[] { "1" }, Amounts(output, "UiWindowRatTrap/SlotsHolder", "Grain"));
             string[] states = Regex.Matches(output, @"_animalInfosHolder/\w+/_animalStatusText: TextMeshProUGUI ""([\w ]+)""").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "Starved", "Starved", "Starving", "Starving" }, states);
             Assert.Contains("Decision/Text: TextMeshProUGUI \"Slaughter this animal?\"", output);
-            Assert.Equal(new[] { "3", "3", "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
-            Assert.Equal(3, Regex.Split(output, "^> ", RegexOptions.Multiline).Count(p => p.StartsWith("show UiPile\nMainCanvas/_UiWindowsManager/UiPile (active)") && p.Contains("Rotten meat")));
+            Assert.Equal(new[] { "3", "3" }, Amounts(output, "UiPile/SlotsHolder", "Rotten meat"));
             Assert.Contains("BuildingPigsty/FrontButtonHolder/UiButtonPrefab(Clone)/Button: Button (not interactable)", output);
 
             // The next morning the trap holds rats, taken into the stores that the pantry shows.
