@@ -466,7 +466,7 @@ namespace Start
             }
         }
 
-        /// <summary>A slot of the look editor, named after its slot (LookEdit/Slots/Face): Next and Previous step through the slot's parts.</summary>
+        /// <summary>A slot of the look editor, named after its slot (LookEdit/Slots/Face): Next and Previous step through the slot's parts, SelectButton shows the part.</summary>
         public static UiEqSelectItem EqSelectItem
         {
             get
@@ -476,7 +476,7 @@ namespace Start
                     var i = go.AddComponent<UiEqSelectItem>();
                     i.SlotName = Tmp(go.transform, "SlotName");
                     i.PrefabName = Tmp(go.transform, "PrefabName");
-                    i.SelectButton = Make.Button(go.transform, "SelectButton", null);
+                    i.SelectButton = CallButton(go.transform, "SelectButton", i, "ShowPreviewClick");
                     i.Mask = Make.Child(go.transform, "Mask");
                     CallButton(go.transform, "Next", i, "NextEqItemClick");
                     CallButton(go.transform, "Previous", i, "PreviousItemClick");
@@ -592,6 +592,7 @@ namespace Start
             get { return Get<UiTagInputFieldBuildingDisplay>("UiTagInputFieldBuildingDisplay", go => TagField(go.AddComponent<UiTagInputFieldBuildingDisplay>())); }
         }
 
+        /// <summary>A row of number fields under one header (Water/ProductionLabelsHolder/Rain/Inputs/Input1, Input2).</summary>
         public static UiMultipleInputFieldEditorEdit MultipleInputFieldEdit
         {
             get
@@ -601,6 +602,7 @@ namespace Start
                     var e = go.AddComponent<UiMultipleInputFieldEditorEdit>();
                     e.HeaderText = Tmp(go.transform, "Header");
                     e.InputFieldsHolder = Make.Child(go.transform, "Inputs").transform;
+                    e.InputFieldsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Input";
                     go.AddComponent<NamedByLabel>().Label = e.HeaderText;
                 });
             }
@@ -618,6 +620,19 @@ namespace Start
         void LateUpdate()
         {
             if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
+        }
+    }
+
+    /// <summary>
+    /// Names an item row (a recipe's ingredient, a component's cost) after the item it shows as the player reads it
+    /// ("Wood"), so that a typed line can point at one; the game never reads these names.
+    /// </summary>
+    public class NamedByItem : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            Item item = GetComponent<UiEditorItem>().GetItem();
+            if (item != null) name = LanguageManager.Translate(item.Name).Replace('/', '-');
         }
     }
 

@@ -6,9 +6,9 @@
 //   Editor/MainUi/Economy/Workshops, CommonInventory, Lootpacks, Traders   the other tabs' panels
 //   Editor/MainUi/Economy/Workshops/BuildingsHolder/<building>/Select   selects a building (named as the list shows it)
 //   Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow   the selected building's components: BehindButtonsHolder/<component>/Button
-//                 opens one (ActiveCrafting: Recipes/RecipesHolder/Recipe1 ...); BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)
+//                 opens one (its tab: EditorScene.Buildings.cs); BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)
 //                 opens the menu of new ones (FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component1 ...)
-//   Editor/MainUi/Economy/Lootpacks/TabsHolder/<lootpack>/Button   selects a lootpack
+//   Editor/MainUi/Economy/Lootpacks/TabsHolder/<lootpack>/Button   selects a lootpack; ListsHolder/#<lootpack id>-<n> its lists
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -38,23 +38,41 @@ namespace Start
             UiCraftingWorkshopsTab workshops = economy.GetComponentInChildren<UiCraftingWorkshopsTab>(true);
             workshops.UiBuildingSelectItemPrefab = EditorPrefabs.BuildingSelectItem;
             workshops.UiBuildingComponentEditWindow.UiButtonPrefab = EditorPrefabs.ComponentTabButton;
-            economy.GetComponentInChildren<UiLootPackEditTab>(true).UiTabPrefab = EditorPrefabs.LootpackTab;
-            workshops.UiBuildingComponentEditWindow.ComponentTabs = new UiEditTab[] { RecipesTab(workshops.UiBuildingComponentEditWindow) };
-            // A lootpack's list and a trader's stack and multiplier show whether they are selected by their background image;
-            // a trader's row selects it.
-            economy.GetComponentInChildren<UiLootPackEditTab>(true).UiLootpackListPrefab.gameObject.AddComponent<Image>();
+            UiLootPackEditTab lootpacks = economy.GetComponentInChildren<UiLootPackEditTab>(true);
+            lootpacks.UiTabPrefab = EditorPrefabs.LootpackTab;
+            workshops.UiBuildingComponentEditWindow.ComponentTabs = ComponentTabs(workshops.UiBuildingComponentEditWindow);
+            // A lootpack's list and a trader's stack and multiplier show whether they are selected by their background image
+            // and are named after the number they show (ListsHolder/#1-2, StacksHolder/#1); a trader's row selects it and is
+            // named after its label ("[1] Wandering trader"); an item's component is named after its component.
+            Once<Image>(lootpacks.UiLootpackListPrefab);
+            Once<NamedByLabel>(lootpacks.UiLootpackListPrefab).Label = lootpacks.UiLootpackListPrefab.IndexText;
             UiTradersEditTab traders = economy.GetComponentInChildren<UiTradersEditTab>(true);
-            traders.UiTraderStackListPrefab.gameObject.AddComponent<Image>();
-            traders.UiTraderMultiplierListPrefab.gameObject.AddComponent<Image>();
+            foreach (UiItemList list in new UiItemList[] { traders.UiTraderStackListPrefab, traders.UiTraderMultiplierListPrefab })
+            {
+                Once<Image>(list);
+                Once<NamedByLabel>(list).Label = list.IndexText;
+            }
             PersistentCall.Add(traders.UiEditorSelectableElementTraderPrefab.Button, "onClick", traders.UiEditorSelectableElementTraderPrefab, "SelectClick");
+            Once<NamedByLabel>(traders.UiEditorSelectableElementTraderPrefab).Label = traders.UiEditorSelectableElementTraderPrefab.LabelText;
+            UiSingleComponent component = economy.GetComponentInChildren<UiEditorItemPropertiesWindow>(true).UiSingleComponentPrefab;
+            Once<NamedByLabel>(component).Label = component.ComponentName;
             // An entry of the menu of new building components adds its component.
             // Its entries are named Component1, Component2 ... in their order (the building types').
             UiNewComponentContextMenu components = workshops.UiBuildingComponentEditWindow.ContextMenuPrefab;
             PersistentCall.Add(components.UiButtonPrefab.Button, "onClick", components.UiButtonPrefab, "SelectComponent");
-            components.ButtonsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Component";
+            Once<IntroScene.NumberedChildren>(components.ButtonsHolder).Prefix = "Component";
             foreach (UiEconomyEditorTab tab in economy.UiTabs) tab.gameObject.SetActive(false);
             economy.UiTabButtonsHolder.SetActive(false);
             economy.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// The component <typeparamref name="T"/> of a prefab that the wiring made: such a prefab is kept from one editor scene to
+        /// the next, so what the start adds to it is added the first time only, as the prefab holds it.
+        /// </summary>
+        static T Once<T>(Component prefab) where T : Component
+        {
+            return prefab.GetComponent<T>() ?? prefab.gameObject.AddComponent<T>();
         }
 
         /// <summary>A tab of the economy window and its button in the tab bar (the window listens to the button).</summary>
@@ -65,22 +83,6 @@ namespace Start
             tab.SelectedColor = s_Selected;
             tab.NotSelectedColor = s_NotSelected;
             tab.UiTabButton = Make.Button(economy.UiTabButtonsHolder.transform, name, null);
-            return tab;
-        }
-
-        /// <summary>
-        /// The tab of a building's ActiveCrafting component: its recipes (Recipes/RecipesHolder/Recipe1 ...), each with its
-        /// ingredients and outputs and its production time (UiProductionTimeActiveCraftingInputField).
-        /// </summary>
-        static UiCraftingEditTab RecipesTab(UiBuildingComponentEditWindow window)
-        {
-            var tab = Make.Child<UiCraftingEditTab>(window.transform, "Recipes");
-            tab.BuildingType = BuildingType.ActiveCrafting;
-            tab.UiCraftingRecipePrefab = MainScene.UiPrefab<UiCraftingRecipe>("UiCraftingRecipe");
-            PersistentCall.Add(tab.UiCraftingRecipePrefab.UiProductionTimeActiveCraftingInputField, "onEndEdit", tab.UiCraftingRecipePrefab, "UpdateProductionTime");
-            MainScene.Wire(tab, 4);
-            tab.RecipesHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Recipe";
-            tab.gameObject.SetActive(false);
             return tab;
         }
 

@@ -49,6 +49,7 @@ public class EditorTests
                 + "click Editor/MainUi/Characters/PlayerCharacters/Portrait/Next\n"
                 + "click Editor/Header/Menu\nclick Editor/Menu/Test\nwait 6\nhold Mouse1 1.2\nwait 4\nclick TextEvent/Window/Options/Option2\nwait 5\n"
                 + "click TextEvent/Window/Options/Option1\nwait 10\nshow UiWeather/DayText\nclick MainCanvas/BackToEditorButtonPrefab(Clone)\nwait 2\n"
+                + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Traders\nshow \"Editor/MainUi/Economy/Traders/TradersSelectableHolder/[1] Wandering trader/Button\"\n"
                 + "show Editor/Header/ScenarioName\nclick Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
             // A scene left behind tears down with faults of its own (OnDestroy); none may come from the editor or the play.
             Assert.DoesNotContain(EditorExceptions(output), e => !e.Contains(".OnDestroy()"));
@@ -56,6 +57,8 @@ public class EditorTests
             Assert.Contains("Image: Image sprite=\"face.png\" 37x23", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 1\"", output);
             Assert.Contains("MainMenu/Buttons/Editor (active)", output);
+            // The prefabs the start made for the editor scene before the play hold what it gave them once (a trader's row one listener).
+            Assert.Single(Regex.Matches(Regex.Match(output, @"Wandering trader/Button \(active\)\n((?!>).*\n)*").Value, "PersistentCall"));
         }
     }
 
@@ -138,18 +141,23 @@ public class EditorTests
         using (var run = new StartRun())
         {
             // The new item gets the Demolish component; a lootpack's list gets 7 wood from the amount window; the
-            // fireplace gets a workshop, and a recipe of the upgraded forge (further down the list) a new time.
+            // fireplace gets a workshop that builds the shelter, and the upgraded forge (further down the list) a recipe's new
+            // time and iron and a new repair time.
             const string components = "Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow/", wood = "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\n";
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
                 + wood + "click Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
                 + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/Economy/Items/Properties/NewComponents/Demolish/Off\n"
                 + "click Editor/MainUi/EconomyTabs/Lootpacks\nclick Editor/MainUi/Economy/Lootpacks/TabsHolder/LootpackMaterials/Button\n"
-                + "click Editor/MainUi/Economy/Lootpacks/ListsHolder/UiLootpackListPrefab(Clone)\n" + wood + wood
+                + "click Editor/MainUi/Economy/Lootpacks/ListsHolder/#2-1\n" + wood + wood
                 + "type Editor/UiItemManage/Slider 7\nclick Editor/UiItemManage/Accept\n"
                 + "click Editor/MainUi/EconomyTabs/Workshops\nclick " + components + "BehindButtonsHolder/UiAddBuildingComponentButtonPrefab(Clone)\n"
                 + "click " + components + "FrontButtonsHolder/ContextMenuPrefab(Clone)/ButtonsHolder/Component2/Button\n"
+                + "click " + components + "Workshop/ContentHolder/AddNew/AddNewBuildingButton\n"
+                + "type " + components + "Workshop/ContentHolder/UiAddNewConstructionPrefab(Clone)/AvailableBuildingsDropdown [12] Shelter\n"
                 + "click Editor/MainUi/Economy/Workshops/BuildingsHolder/Forge II/Select\nclick " + components + "BehindButtonsHolder/ActiveCrafting/Button\n"
-                + "type " + components + "Recipes/RecipesHolder/Recipe2/UiProductionTimeActiveCraftingInputField 77\n" + Save + "quit\n");
+                + "type " + components + "Recipes/RecipesHolder/Recipe2/UiProductionTimeActiveCraftingInputField 77\n"
+                + "type " + components + "Recipes/RecipesHolder/Recipe2/IngredientsHolder/Iron/UiInputField 9\n"
+                + "click " + components + "BehindButtonsHolder/Repair/Button\ntype " + components + "Repair/UiRepairTimeInputField 25\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Matches("(?s)<Name>ItemSword</Name>((?!</ItemPropertiesBaseData>).)*\"ItemComponentDemolish\"", Part(run, "Items", "ItemDatabase.xml"));
             Assert.Matches(@"(?s)<Name>LootpackMaterials</Name>((?!</LootpackList>).)*<Id>1</Id>\s*<Min>7</Min>\s*<Max>7</Max>", Part(run, "Items", "Lootpacks.xml"));
@@ -157,6 +165,8 @@ public class EditorTests
             const string workshop = "xsi:type=\"WorkshopComponentData\"";
             Assert.Equal(Regex.Matches(Base("BuildingsDatabase.xml"), workshop).Count + 1, Regex.Matches(buildings, workshop).Count);
             Assert.Matches("(?s)<Id>5</Id>((?!</BuildingBaseData>).)*<ProductionTime>77</ProductionTime>", buildings);
+            Assert.Matches(@"(?s)<Id>1</Id>\s*<Description>((?!</BuildingBaseData>).)*<WorkshopBuildingData>\s*<Id>12</Id>", buildings);
+            Assert.Matches(@"(?s)<Id>5</Id>\s*<Description>((?!</BuildingBaseData>).)*<Id>5</Id>\s*<Amount>9</Amount>((?!</BuildingBaseData>).)*<RepairTime>25</RepairTime>", buildings);
         }
     }
 
