@@ -50,8 +50,11 @@ public class EditorTests
                 + "click Editor/Header/Menu\nclick Editor/Menu/Test\nwait 6\nhold Mouse1 1.2\nwait 4\nclick TextEvent/Window/Options/Option2\nwait 5\n"
                 + "click TextEvent/Window/Options/Option1\nwait 10\nshow UiWeather/DayText\nclick MainCanvas/BackToEditorButtonPrefab(Clone)\nwait 2\n"
                 + "show Editor/Header/ScenarioName\nclick Editor/Header/Menu\nclick Editor/Menu/Exit\nclick Decision/Yes\nwait 2\nshow MainMenu/Buttons/Editor\nquit\n");
-            // A scene left behind tears down with faults of its own (OnDestroy); none may come from the editor or the play.
-            Assert.DoesNotContain(EditorExceptions(output), e => !e.Contains(".OnDestroy()"));
+            // The way back: the game empties StaticTagFinder's caches before it loads the editor, so OnDestroy handlers of the
+            // play look anew for managers that go with the same unload and fail (the game's own faults). Nothing else may fail.
+            int back = output.IndexOf("> click MainCanvas/BackToEditorButtonPrefab(Clone)"), backEnd = output.IndexOf("> wait 2", back);
+            Assert.Empty(EditorExceptions(output.Remove(back, backEnd - back)));
+            Assert.DoesNotContain(EditorExceptions(output.Substring(back, backEnd - back)), e => !e.Contains(".OnDestroy()"));
             Assert.Equal(2, Regex.Matches(output, "ScenarioName: InputField text=\"Keep\"").Count);
             Assert.Contains("Image: Image sprite=\"face.png\" 37x23", output);
             Assert.Contains("DayText: TextMeshProUGUI \"Day 1\"", output);

@@ -20,7 +20,7 @@ public class IntroTests
                 + "show TextEvent/Window\nclick TextEvent/Window/Options/Option1\nwait 10\n"
                 + string.Concat(Enumerable.Repeat("click UiTutorial/Panel/ContinueButton\n", 4))
                 + "key Escape\nclick UiWindowGameMenu/MainMenuButton\nclick Decision/Yes\nwait 3\n" + NewGame + "wait 6\nshow Trailer/Skip\nquit\n");
-            Assert.DoesNotContain("[Exception]", output.Substring(0, output.IndexOf("> wait 10")));
+            Assert.DoesNotContain("[Exception]", output);
             Assert.Contains("Video finished", output);
             Assert.Contains("Paragraph1: TextMeshProUGUI \"The enemy army has surrounded the city.", output);
             Assert.Contains("Option2/Text: TextMeshProUGUI \"Send someone out to look for survivors.\"", output);
