@@ -135,7 +135,7 @@ public class BastionTests
             // The take-cover button and the battle's notice follow each day's own bombardment, stones on day 3, arrows on day 7;
             // with one battle in the history, day 7's brings the second battle's tutorial.
             string[] notices = Texts(output, "NotificationsHolder/NotificationText");
-            Assert.Equal(new[] { "BastionNotificationBattleHasStartedSiegeEngines", "BastionNotificationBattleHasStartedSiegeEngines" }, new[] { notices[0], notices[2] });
+            Assert.Equal(new[] { "The enemy attacks the walls with siege engines.", "The enemy attacks the walls with siege engines." }, new[] { notices[0], notices[2] });
             Assert.Equal(new[] { "active" }, States(output, "MainCanvas/UiHideCharactersButton"));
             Assert.Contains("Header: TextMeshProUGUI \"Another attack\"", output);
             Assert.Equal(2, Regex.Matches(output, "UiWindowDaySummary/BattlePanelHolder \\(active\\)").Count);
