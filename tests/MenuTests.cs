@@ -130,6 +130,7 @@ public class MenuTests
             Assert.Contains("Tooltips/LabelTooltip(Clone)/Text: TextMeshProUGUI \"Choose at least one survivor.\"", output);
             Assert.Contains("Tooltips/CharacterTooltip(Clone)/Header: TextMeshProUGUI \"Bran\"", output);
             Assert.Contains("Tooltips/CharacterTooltip(Clone)/Profession: TextMeshProUGUI \"Soldier\"", output);
+            Assert.Contains(">Fighting <b>+</b>", output);
             Assert.Contains("BattlesDifficulty: Hard", output);
             Assert.Contains("character 0: 1\ncharacter 1: 4\nIronmode: True", output);
             Assert.Contains("Selected game layer: 2", output);
