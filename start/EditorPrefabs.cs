@@ -508,6 +508,157 @@ namespace Start
             }
         }
 
+        /// <summary>
+        /// The window that edits a task's requirement (Editor/TaskRequirementWindow(Clone)): a panel for each kind of
+        /// requirement, named after its field, with its controls (DayOfGameplayPanel/DayOfGameplayInputField,
+        /// DayOfGameplayPanel/DayOfGameplayRelationshipToggles/Exactly ...), the add buttons last in their lists
+        /// (TextEventsPanel/NodeSelectsHolder/AddNewNode/AddNewNodeButton), RemoveAfterActivationHolder and Close;
+        /// the prefabs of its rows are wired as their fields name them.
+        /// </summary>
+        public static UiTodoRequirementEditWindow TodoRequirementEditWindow
+        {
+            get
+            {
+                return Get<UiTodoRequirementEditWindow>("TaskRequirementWindow", go =>
+                {
+                    var w = go.AddComponent<UiTodoRequirementEditWindow>();
+                    Transform t = go.transform;
+                    w.UiEditorBlockPrefab = ScreenBlock;
+                    w.BlockEditorCamera = true;
+
+                    w.TextEventsPanel = Make.Child(t, "TextEventsPanel");
+                    w.TextEventScrollRect = List(w.TextEventsPanel.transform, "NodeSelectsHolder", out w.NodeSelectsHolder);
+                    w.NodeSelectsHolder.gameObject.AddComponent<NumberedByType>().Add<UiNodeSelect>("Node");
+                    w.AddNewNodeButton = CallButton(Make.Child(w.NodeSelectsHolder, "AddNewNode").transform, "AddNewNodeButton", w, "AddNewNodeData");
+
+                    w.ItemOwnedPanel = Make.Child(t, "ItemOwnedPanel");
+                    Transform items = w.ItemOwnedPanel.transform;
+                    w.InventoryDropdown = TmpDropdown(items, "InventoryDropdown");
+                    w.ItemsOwnedRelationshipOfOrderToggles = RelationshipToggles(items, "ItemsOwnedRelationshipOfOrderToggles", w, "RelationShipButtonClick");
+                    w.AddItemsToTaskDescriptionCheckboxHolder = Make.Child(items, "AddItemsToTaskDescriptionCheckboxHolder").transform;
+                    w.PaletteItemsItemOwnedHolder = Make.Child(items, "PaletteItemsItemOwnedHolder").transform;
+                    w.NeededItemsItemOwnedHolder = Make.Child(items, "NeededItemsItemOwnedHolder").transform;
+                    w.UiItemsPalettePrefab = ItemsPalette;
+                    w.ItemEquippedPanel = Make.Child(t, "ItemEquippedPanel");
+                    w.EquippedItemIdInputFieldHolder = Make.Child(w.ItemEquippedPanel.transform, "EquippedItemIdInputFieldHolder").transform;
+                    w.FirstTimeEquippedCheckBoxHolder = Make.Child(w.ItemEquippedPanel.transform, "FirstTimeEquippedCheckBoxHolder").transform;
+                    w.PileCollectedPanel = Make.Child(t, "PileCollectedPanel");
+                    w.PileIdInputFieldHolder = Make.Child(w.PileCollectedPanel.transform, "PileIdInputFieldHolder").transform;
+
+                    w.OtherTasksCompletedPanel = Make.Child(t, "OtherTasksCompletedPanel");
+                    w.OtherTaskCompletedScrollRect = List(w.OtherTasksCompletedPanel.transform, "OtherTasksCompletedHolder", out w.OtherTasksCompletedHolder);
+                    w.OtherTasksCompletedHolder.gameObject.AddComponent<NumberedByType>().Add<UiOtherTaskSelect>("Task");
+                    w.AddNewOtherTaskCompletedButton = CallButton(Make.Child(w.OtherTasksCompletedHolder, "AddNewOtherTask").transform, "AddNewOtherTaskCompletedButton", w, "AddNewOtherTaskClick");
+                    w.OtherTasksActivePanel = Make.Child(t, "OtherTasksActivePanel");
+                    w.OtherTaskActiveScrollRect = List(w.OtherTasksActivePanel.transform, "OtherTasksActiveHolder", out w.OtherTasksActiveHolder);
+                    w.OtherTasksActiveHolder.gameObject.AddComponent<NumberedByType>().Add<UiOtherTaskSelect>("Task");
+                    w.AddNewOtherTaskActiveButton = CallButton(Make.Child(w.OtherTasksActiveHolder, "AddNewOtherTask").transform, "AddNewOtherTaskActiveButton", w, "AddNewOtherTaskClick");
+
+                    w.BuildingBuiltPanel = Make.Child(t, "BuildingBuiltPanel");
+                    w.BuildingSelectDropdown = TmpDropdown(w.BuildingBuiltPanel.transform, "BuildingSelectDropdown");
+                    w.BuildingUnderConstructionPanel = Make.Child(t, "BuildingUnderConstructionPanel");
+                    w.BuildingUnderConstructionDropdown = TmpDropdown(w.BuildingUnderConstructionPanel.transform, "BuildingUnderConstructionDropdown");
+                    w.BuildingDamagePanel = Make.Child(t, "BuildingDamagePanel");
+                    Transform damage = w.BuildingDamagePanel.transform;
+                    w.BuildingDamageSelectDropdown = TmpDropdown(damage, "BuildingDamageSelectDropdown");
+                    w.UiBuildingDamagePercentInputField = CallInput(damage, "UiBuildingDamagePercentInputField", w, "UpdateBuildingDamagePercent");
+                    w.BuildingDamageRealtionshipToggles = RelationshipToggles(damage, "BuildingDamageRealtionshipToggles", w, "RelationShipBuildingDamageToggleClick");
+
+                    w.CharacterStatusPanel = Make.Child(t, "CharacterStatusPanel");
+                    w.CharacterStatusesScrollRect = List(w.CharacterStatusPanel.transform, "CharacterStatusesHolder", out w.CharacterStatusesHolder);
+                    w.CharacterStatusesHolder.gameObject.AddComponent<NumberedByType>().Add<UiCharacterStatusSelect>("Character");
+                    w.AnimalStatusPanel = Make.Child(t, "AnimalStatusPanel");
+                    w.AnimalStatusScrollRect = List(w.AnimalStatusPanel.transform, "UiAnimalStatusSelectItemsHolder", out w.UiAnimalStatusSelectItemsHolder);
+                    w.UiAnimalStatusSelectItemsHolder.gameObject.AddComponent<NumberedByType>().Add<UiAnimalStatusSelectItem>("Animal");
+                    w.UiAnimalStatusSelectItemPrefab = AnimalStatusSelectItem;
+
+                    w.DayOfGameplayPanel = Make.Child(t, "DayOfGameplayPanel");
+                    w.DayOfGameplayInputField = CallInput(w.DayOfGameplayPanel.transform, "DayOfGameplayInputField", w, "UpdateDayOfGameplayField");
+                    w.DayOfGameplayRelationshipToggles = RelationshipToggles(w.DayOfGameplayPanel.transform, "DayOfGameplayRelationshipToggles", w, "SetDayRelationshipOfOrder");
+                    w.BedOwnedPanel = Make.Child(t, "BedOwnedPanel");
+                    w.BedInputField = CallInput(w.BedOwnedPanel.transform, "BedInputField", w, "UpdateBedsInputField");
+                    w.BedRelationshipToggles = RelationshipToggles(w.BedOwnedPanel.transform, "BedRelationshipToggles", w, "SetBedRelationshipOfOrder");
+
+                    w.BastionBattlePanel = Make.Child(t, "BastionBattlePanel");
+                    w.BastionBattleTickDropdown = TmpDropdown(w.BastionBattlePanel.transform, "BastionBattleTickDropdown");
+                    w.BattleFinishedPanel = Make.Child(t, "BattleFinishedPanel");
+                    w.BastionBattleDropdown = TmpDropdown(w.BattleFinishedPanel.transform, "BastionBattleDropdown");
+                    w.BattleFinishedYesterdayConditionHolder = Make.Child(w.BattleFinishedPanel.transform, "BattleFinishedYesterdayConditionHolder").transform;
+                    w.TrebuchetPanel = Make.Child(t, "TrebuchetPanel");
+                    w.TrebuchetAttackHeader = Tmp(w.TrebuchetPanel.transform, "TrebuchetAttackHeader");
+                    w.TrebuchetAttackTypeCheckBoxHolder = Make.Child(w.TrebuchetPanel.transform, "TrebuchetAttackTypeCheckBoxHolder").transform;
+                    w.CharacterInTheCurrentPlayerRoosterPanel = Make.Child(t, "CharacterInTheCurrentPlayerRoosterPanel");
+                    w.SpecialCharacterScrollRect = List(w.CharacterInTheCurrentPlayerRoosterPanel.transform, "SpecialCharactersHolder", out w.SpecialCharactersHolder);
+                    w.SpecialCharactersHolder.gameObject.AddComponent<NumberedByType>().Add<UiSpecialCharacter>("Character");
+                    w.BastionStatusPanel = Make.Child(t, "BastionStatusPanel");
+                    w.BastionStatusHolder = Make.Child(w.BastionStatusPanel.transform, "BastionStatusHolder").transform;
+                    w.LayersPanel = Make.Child(t, "LayersPanel");
+                    w.LayerDropdownsHolder = Make.Child(w.LayersPanel.transform, "LayerDropdownsHolder").transform;
+                    w.LayerDropdownsHolder.gameObject.AddComponent<NumberedByType>().Add<UiOtherTaskSelect>("Layer");
+                    w.AddNewLayerButton = CallButton(Make.Child(w.LayerDropdownsHolder, "AddNewLayer").transform, "AddNewLayerButton", w, "AddNewLayerClick");
+
+                    w.RemoveAfterActivationHolder = Make.Child(t, "RemoveAfterActivationHolder").transform;
+                    CallButton(t, "Close", w, "CloseWindow");
+                    MainScene.WirePrefab(go, 5);
+                });
+            }
+        }
+
+        /// <summary>A row of an animal status requirement: the animal, its value (UiInputField), the relation toggles, AddButton and RemoveButton.</summary>
+        public static UiAnimalStatusSelectItem AnimalStatusSelectItem
+        {
+            get
+            {
+                return Get<UiAnimalStatusSelectItem>("UiAnimalStatusSelectItem", go =>
+                {
+                    var i = go.AddComponent<UiAnimalStatusSelectItem>();
+                    i.UiDropdown = TmpDropdown(go.transform, "UiDropdown");
+                    i.UiInputField = CallInput(go.transform, "UiInputField", i, "UpdateValue");
+                    i.RelationshipOfOrderToggles = RelationshipToggles(go.transform, "RelationshipOfOrderToggles", i, "RelationshipToggleChanged");
+                    i.AddButton = CallButton(go.transform, "AddButton", i, "AddClick");
+                    i.RemoveButton = CallButton(go.transform, "RemoveButton", i, "RemoveClick");
+                });
+            }
+        }
+
+        /// <summary>A scrolled list whose content is the holder its rows are made in.</summary>
+        static ScrollRect List(Transform parent, string name, out Transform holder)
+        {
+            var scroll = Make.Child<ScrollRect>(parent, name);
+            holder = scroll.transform;
+            scroll.content = (RectTransform)holder;
+            return scroll;
+        }
+
+        /// <summary>A TextMeshPro dropdown (the kind the editor's windows use).</summary>
+        static TMP_Dropdown TmpDropdown(Transform parent, string name)
+        {
+            var d = Make.Child<TMP_Dropdown>(parent, name);
+            d.targetGraphic = d.gameObject.AddComponent<Image>();
+            return d;
+        }
+
+        /// <summary>
+        /// One toggle a relation (HigherThanOrExactly, LowerThan, Exactly, Any) in one group; turning the n-th on or off calls
+        /// <paramref name="method"/>(n), which keeps the one turned on. The group lets all be off, as the code turns them all off
+        /// before it turns the stored one on.
+        /// </summary>
+        static Toggle[] RelationshipToggles(Transform parent, string name, Component target, string method)
+        {
+            var group = Make.Child<ToggleGroup>(parent, name);
+            group.allowSwitchOff = true;
+            string[] relations = Enum.GetNames(typeof(RelationshipOfOrder));
+            var toggles = new Toggle[relations.Length];
+            for (int n = 0; n < relations.Length; n++)
+            {
+                toggles[n] = Make.Child<Toggle>(group.transform, relations[n]);
+                toggles[n].targetGraphic = toggles[n].gameObject.AddComponent<Image>();
+                toggles[n].group = group;
+                PersistentCall.Add(toggles[n], "onValueChanged", target, method, n.ToString());
+            }
+            return toggles;
+        }
+
         /// <summary>A button made at run time with its text; it is named after that text.</summary>
         public static Button NamedButton
         {
@@ -643,16 +794,19 @@ namespace Start
     public class NumberedByType : MonoBehaviour
     {
         [NonSerialized] Type _type;
-        [NonSerialized] string _prefix;
+        [SerializeField] string _typeName;
+        [SerializeField] string _prefix;
 
         public void Add<T>(string prefix) where T : Component
         {
             _type = typeof(T);
+            _typeName = _type.AssemblyQualifiedName;
             _prefix = prefix;
         }
 
         void LateUpdate()
         {
+            if (_type == null) _type = Type.GetType(_typeName);
             int n = 0;
             foreach (Transform child in transform)
                 if (child.GetComponent(_type) != null) child.name = _prefix + (++n);

@@ -1,8 +1,10 @@
 // The scenario editor's other tabs, each a window under Editor/MainUi with its header of tab buttons:
 //   Editor/MainUi/Characters (UiModEditorCharacter)      Header: PlayerCharacters, NPCs, Enemies
-//   Editor/MainUi/Tasks (UiTaskListEditor)
+//   Editor/MainUi/Tasks (UiTaskListEditor)             a task's requirement rows Task/Activation/Requirement1 ...: EditButton opens
+//                 Editor/TaskRequirementWindow(Clone) (its panels: EditorPrefabs.TodoRequirementEditWindow)
 //   Editor/MainUi/Bastion (_UiBastionEditor)             Header: Preview, MainProperties, BastionItems, BattleSettings, Attacks
-//   Editor/MainUi/GeneralSettings (UiEditorGeneralSettings) Header: Main, Areas, Characters, Animals
+//   Editor/MainUi/GeneralSettings (UiEditorGeneralSettings) Header: Main, Areas, Characters, Animals;
+//                 Main/LayerSettingsHolder/Layer1/{SpawnPointIdInputField, TextEventIdInputField}
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -138,7 +140,13 @@ namespace Start
             edit.ActivationRequirementsHolder = edit.ActivationScrollRect.transform;
             edit.DeactivationScrollRect = Make.Child<ScrollRect>(e, "Deactivation");
             edit.DeactivationRequirementsHolder = edit.DeactivationScrollRect.transform;
+            edit.ActivationRequirementsHolder.gameObject.AddComponent<NumberedByType>().Add<UiRequirementLabelItem>("Requirement");
+            edit.DeactivationRequirementsHolder.gameObject.AddComponent<NumberedByType>().Add<UiRequirementLabelItem>("Requirement");
             MainScene.Wire(edit, 3);
+            // A requirement's row (Activation/Requirement1): EditButton opens the requirement window (EditorPrefabs.TodoRequirementEditWindow).
+            UiRequirementLabelItem requirement = edit.UiRequirementLabelItemPrefab;
+            PersistentCall.Add(requirement.EditButton, "onClick", requirement, "EditClick");
+            ui.UiRequirementEditWindowPrefab = EditorPrefabs.TodoRequirementEditWindow;
 
             var menu = Make.Child<UiAddTaskRequirementContextMenu>(t, "AddRequirement");
             tasks.UiAddTaskRequirementContextMenu = menu;
@@ -148,6 +156,8 @@ namespace Start
             menu.ButtonPrefab = EditorPrefabs.NamedButton;
             Make.Button(menu.transform, "Close", () => menu.gameObject.SetActive(false));
             MainScene.Wire(tasks, 3);
+            // A supply section's use-in-game checkbox (BastionSections/Section1/UiUseInGameToggle/Toggle).
+            OnceButton(tasks.UiTaskListBastionSectionEditorPrefab.UiUseInGameToggle, "Toggle", "ToggleClick");
             tasks.gameObject.SetActive(false);
         }
 
@@ -156,6 +166,10 @@ namespace Start
         {
             var toggle = Make.Child<UiCharacterPropToggle>(parent, name);
             Make.Button(toggle.transform, "Toggle", toggle.ToggleClick);
+            // The tooltip shows while the pointer is over the checkbox.
+            var hover = toggle.gameObject.AddComponent<ButtonEventListener>();
+            hover.OnPointerEnter += () => toggle.TooltipSetActive(true);
+            hover.OnPointerExit += () => toggle.TooltipSetActive(false);
             toggle.CheckMark = Make.Child(toggle.transform, "CheckMark", typeof(Image));
             toggle.PropNameText = Make.Label(toggle.transform, "Name", name);
             toggle.ToolTipHolder = Make.Child(toggle.transform, "Tooltip");
@@ -190,6 +204,12 @@ namespace Start
             items.AddNewSubcategoryButtonHolder = Make.Button(items.transform, "AddSubcategory", items.AddNewSubcategoryClick).transform;
             items.AddNewButtonHolder = Make.Button(items.transform, "AddItem", items.AddNewItem).transform;
             Make.Button(items.transform, "ChangeIcon", items.ChangeIconClick);
+            // The icon window ChangeIcon opens: Accept takes the chosen icon, Cancel closes it (Editor/UiBastionIconSelectWindow).
+            var icons = Make.Child<UiBastionIconSelectWindow>(ui.transform, "UiBastionIconSelectWindow");
+            ui.UiBastionIconSelectWindow = icons;
+            Make.Button(icons.transform, "Accept", icons.AcceptClick);
+            Make.Button(icons.transform, "Cancel", icons.CancelClick);
+            MainScene.Wire(icons, 5);
             var battle = BastionTab<UiBastionEditorTabBattleSettings>(t, "BattleSettings", BastionEditorTab.BattleSettings);
             battle.UiTabButtons = TabButtons<BastionBattleConsequenceType>(battle.transform, battle.SelectTabClick);
             battle.AddLossButtonHolder = Make.Button(battle.transform, "AddLoss", battle.AddLossClick).gameObject;
@@ -258,6 +278,11 @@ namespace Start
                 MainScene.Wire(tab, 3);
                 tab.gameObject.SetActive(false);
             }
+            // A layer's row (Main/LayerSettingsHolder/Layer1): the ids of the spawn point and the text event the layer starts with.
+            UiLayerSettings layer = main.UiLayerSettingsPrefab;
+            PersistentCall.Add(layer.SpawnPointIdInputField, "onEndEdit", layer, "UpdateSpawnPointId");
+            PersistentCall.Add(layer.TextEventIdInputField, "onEndEdit", layer, "UpdateTextEventId");
+            main.LayerSettingsHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Layer";
             settings.gameObject.SetActive(false);
         }
 

@@ -180,11 +180,15 @@ public class EditorTests
         {
             string output = run.Run(NewScenario("Tasks") + "type Editor/Header/Tabs Tasks\nclick Editor/MainUi/Tasks/List/AddTask/Add\n"
                 + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n"
-                + "click Editor/MainUi/Tasks/Task/AddActivationRequirement\nclick Editor/MainUi/Tasks/Requirements/Day of gameplay\n" + Save + "quit\n");
+                + "click Editor/MainUi/Tasks/Task/AddActivationRequirement\nclick Editor/MainUi/Tasks/Requirements/Day of gameplay\n"
+                + "click Editor/MainUi/Tasks/Task/Activation/Requirement1/EditButton\ntype Editor/TaskRequirementWindow(Clone)/DayOfGameplayPanel/DayOfGameplayInputField 7\n"
+                + "click Editor/TaskRequirementWindow(Clone)/DayOfGameplayPanel/DayOfGameplayRelationshipToggles/Exactly\nclick Editor/TaskRequirementWindow(Clone)/Close\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             string tasks = Part(run, "Tasks", "TaskList.xml");
             Assert.Equal(1, Count(tasks, "TodoElement"));
             Assert.Contains("<TodoRequirementType>DayOfGameplay</TodoRequirementType>", tasks);
+            // The requirement window sets the day and its relation.
+            Assert.Matches(@"<RelationshipOfOrder>Exactly</RelationshipOfOrder>((?!</TodoRequirement>)[\s\S])*<Day>7</Day>", tasks);
         }
     }
 
@@ -234,10 +238,13 @@ public class EditorTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewScenario("Settings") + "type Editor/Header/Tabs General settings\n"
-                + "type \"Editor/MainUi/GeneralSettings/Main/TimeVarsHolder/Daytime hour realtime length (s)/Input\" 20\n" + Save + "quit\n");
+                + "type \"Editor/MainUi/GeneralSettings/Main/TimeVarsHolder/Daytime hour realtime length (s)/Input\" 20\n"
+                + "type Editor/MainUi/GeneralSettings/Main/LayerSettingsHolder/Layer1/SpawnPointIdInputField 42\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             string settings = Part(run, "Settings", "ModGeneralSettings.xml");
             Assert.Contains("<DayGameHourInSeconds>20</DayGameHourInSeconds>", settings);
+            // The first layer's row sets the spawn point the layer starts with.
+            Assert.Contains("<InitialSpawnPointId>42</InitialSpawnPointId>", settings);
             // The hour sliders the tab shows keep the hours they show.
             Assert.Contains("<DayStartHour>6</DayStartHour>", settings);
             Assert.Contains("<NightStartHour>22</NightStartHour>", settings);
