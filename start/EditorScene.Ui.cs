@@ -5,7 +5,8 @@
 //   Editor/Palette/Objects/<group>, <object>/Button   the objects to place; Delete, AddWaypoints, AddSearchPoints, BakeNavmesh
 //   Editor/Properties/Labels/<group>/Items/<object>/Select   the placed objects; ObjectProperties: the selected one's
 //                 position, rotation and scale fields (XPos ...), Delete, Center, Copy, MapMark, NodeTrigger ...;
-//                 ObjectProperties/Content: its sections (an enemy's alert levels, a pile's contents, a waypoint's links ...)
+//                 ObjectProperties/Content: its sections (an enemy's alert levels, a pile's contents, a waypoint's links,
+//                 an interactive object's CorpsePilePanel/UiBurningTimeInputField ...)
 //   Editor/UiNodeTriggerEditorWindow   the selected object's triggers: AddActivationRequirementButton, then Requirements/<requirement>
 //   Editor/ViewOptions, SceneOptions, MapButton, Map
 //   Editor/Menu/Save, SaveAs, Test, Publish (hidden while the platform is signed out), Exit, Quit, Back
@@ -83,6 +84,12 @@ namespace Start
             trigger.AddActivationRequirementButton.onClick.AddListener(trigger.AddActivationTaskRequirementClick);
             trigger.UiAddTaskRequirementContextMenu.ButtonPrefab = EditorPrefabs.NamedButton;
             trigger.UiAddTaskRequirementContextMenu.RequimentButtonsHolder = (RectTransform)Make.Child(trigger.transform, "Requirements").transform;
+            // A map mark's row (UiMapMarkEditorWindow/LabelsHolder/UiMapMarkLabelPrefab(Clone)): its text is typed in
+            // UiTagInputFieldDisplay/InputField, ChangeIcon opens the icon window, DeleteButton removes the mark.
+            UiMapMarkLabel mark = ui.UiMapMarkEditorWindow.UiMapMarkLabelPrefab;
+            OnceButton(mark, "ChangeIcon", "ChangeIconClick");
+            PersistentCall.Add(mark.DeleteButton, "onClick", mark, "DeleteClick");
+            PersistentCall.Add(mark.UiTagInputFieldDisplay.InputField, "onEndEdit", mark.UiTagInputFieldDisplay, "OnEdit");
             foreach (Component window in new Component[]
             {
                 ui.UiInteractionIconSelectWindow, ui.UiRecipeDescriptionEditWindow, ui.UiTextEventSketchSelectWindow, ui.UiBastionIconSelectWindow,
@@ -244,6 +251,42 @@ namespace Start
             MainScene.Wire(panel, 6);
             UiEnemyAlertLevelButton alertLevel = panel.UiEnemyLabelPrefab.UiEnemyAlertLevelPrefab.UiButtonPrefab;
             PersistentCall.Add(alertLevel.Button, "onClick", alertLevel, "OnClick");
+            // An enemy's and a waypoint's chance to go to a waypoint (MoveTo rows' PercentInput), a waypoint's stand times
+            // (UiStandOptionsPrefab(Clone)/MinInputField, MaxInputField).
+            UiMoveToEnemy moveToEnemy = panel.UiEnemyLabelPrefab.UiMoveToEnemyPrefab;
+            PersistentCall.Add(moveToEnemy.PercentInput, "onEndEdit", moveToEnemy, "OnPercentInputFieldEndEdit");
+            UiMoveToWaypoint moveToWaypoint = panel.UiWaypointLabelPrefab.UiMoveToPrefab;
+            PersistentCall.Add(moveToWaypoint.PercentInput, "onEndEdit", moveToWaypoint, "OnPercentInputFieldEndEdit");
+            UiStandOptionsInput stand = panel.UiWaypointLabelPrefab.UiStandOptionsPrefab;
+            PersistentCall.Add(stand.MinInputField, "onEndEdit", stand, "UpdateMinStandTime");
+            PersistentCall.Add(stand.MaxInputField, "onEndEdit", stand, "UpdateMaxStandTime");
+            BuildInteractiveProperties(panel.UiInteractiveObjectLabelPrefab.UiInteractivePropertiesPrefab);
+        }
+
+        /// <summary>
+        /// An interactive object's sections, each its fields in its panel (shown for the object's kind):
+        /// WaterPanel/UiStartAmountInputField, CorpsePilePanel/UiBurningTimeInputField, HangmanPanel/UiHangmanMinTimeInputField
+        /// and UiHangmanMaxTimeInputField, DemolishPanel/UiInteractionTimeInputField; the fields' end of editing sets the value.
+        /// </summary>
+        static void BuildInteractiveProperties(UiInteractiveProperties p)
+        {
+            var sections = new Dictionary<GameObject, Component[]>
+            {
+                { p.WaterPanel, new Component[] { p.UiStartAmountInputField, p.InfiniteAmountCheckmarkHolder } },
+                { p.CorpsePilePanel, new Component[] { p.UiBurningTimeInputField, p.EnableCrowsCheckmarkHolder, p.CorpseDistrictDropdown } },
+                { p.HangmanPanel, new Component[] { p.UiHangmanMinTimeInputField, p.UiHangmanMaxTimeInputField, p.HangmanDistrictDropdown } },
+                { p.DemolishPanel, new Component[] { p.UiInteractionTimeInputField, p.RequireItemDropdown, p.DemolishDistrictDropdown } },
+                { p.DestinationObjectPanel, new Component[] { p.DestinationInputsHolder } },
+                { p.ChangeItemObjectPanel, new Component[] { p.ChangeItemInteractionTimeHolder, p.ChangeItemStartDropdown, p.ChangeItemEndDropdown } },
+                { p.ScavengeSpawnerPanel, new Component[] { p.ScavegeSpawnerCameraYRotationHolder } },
+            };
+            foreach (var section in sections)
+                foreach (Component c in section.Value) c.transform.SetParent(section.Key.transform, false);
+            PersistentCall.Add(p.UiStartAmountInputField, "onEndEdit", p, "TryChangeStartAmount");
+            PersistentCall.Add(p.UiBurningTimeInputField, "onEndEdit", p, "UpdateBurningTime");
+            PersistentCall.Add(p.UiHangmanMinTimeInputField, "onEndEdit", p, "UpdateMinTimeHangman");
+            PersistentCall.Add(p.UiHangmanMaxTimeInputField, "onEndEdit", p, "UpdateMaxTimeHangman");
+            PersistentCall.Add(p.UiInteractionTimeInputField, "onEndEdit", p, "UpdateInteractionTimeMultiplier");
         }
 
         /// <summary>The map preview and the header button that opens it.</summary>

@@ -104,7 +104,9 @@ public class EditorTests
                 + "click Editor/Properties/ObjectProperties/Content/UiEnemyLabelPrefab(Clone)/InputsHolder/UiEnemyAlertLevelPrefab(Clone)/AlertLevelButtonsHolder/UiButtonPrefab(Clone)/Button\n"
                 + "click Editor/PaletteNavigation/CastleObjects\nclick " + buildings + "[1] Fireplace/Select\n"
                 + "type Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/XPos 5\n"
-                + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n" + Save + "quit\n");
+                + "click " + buildings + "[13] Rubble/Select\nkey Delete\nclick Decision/Yes\nshow Editor/Properties/Labels/Buildings\n"
+                + "click Editor/PaletteNavigation/ScavengeObjects\nclick \"Editor/Properties/Labels/Corpses/Items/[9] CorpseSingle/Select\"\n"
+                + "type CorpsePilePanel/UiBurningTimeInputField 72.5\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Equal(Count(Base("Piles.xml"), "PileBaseData"), Regex.Matches(output, @"Piles/Items/\[\d+\][^/]*/Select: Button").Count);
             string piles = Part(run, "Scene", "Piles.xml");
@@ -119,6 +121,8 @@ public class EditorTests
             string placed = Part(run, "Scene", "Interactives.xml");
             Assert.DoesNotContain("<Id>13</Id>", placed);
             Assert.Contains("<Id>1</Id>\n      <Position>\n        <x>5</x>", placed.Replace("\r", ""));
+            // The corpse pile's burning time, typed in its section of the object's properties.
+            Assert.Contains("<BurningTime>72.5</BurningTime>", placed);
         }
     }
 
