@@ -4,6 +4,8 @@ using System;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Start
@@ -165,6 +167,11 @@ namespace Start
                     t.ToolTipHolder.SetActive(false);
                     t.TooltipText = Make.Label(t.ToolTipHolder.transform, "Text", "");
                     t.ToggleName = Make.Label(go.transform, "Name", "");
+                    // The tooltip shows while the pointer is over the toggle.
+                    var hover = go.AddComponent<PointerTrigger>();
+                    PersistentCall.Add(hover, "onPointerEnter", t, "TooltipSetActive", "true");
+                    PersistentCall.Add(hover, "onPointerExit", t, "TooltipSetActive", "false");
+                    go.AddComponent<NamedByText>().Label = t.ToggleName;
                 });
             }
         }
@@ -228,6 +235,8 @@ namespace Start
                     string[] fields = { "UpdateXPos", "UpdateYPos", "UpdateZPos", "UpdateXRot", "UpdateYRot", "UpdateZRot", "UpdateXScale", "UpdateYScale", "UpdateZScale" };
                     o.InputFields = new TMP_InputField[fields.Length];
                     for (int i = 0; i < fields.Length; i++) o.InputFields[i] = CallInput(go.transform, fields[i].Substring("Update".Length), o, fields[i]);
+                    // A rotation is set without the transform's event; the end of editing raises it once.
+                    for (int i = 3; i < 6; i++) PersistentCall.Add(o.InputFields[i], "onEndEdit", o, "OnRotationInputFieldEndEdit");
                     o.SpawnerButton = CallButton(go.transform, "MakeTemplate", o, "MakeTemplateClick").gameObject;
                     CallButton(go.transform, "Delete", o, "DeleteClick");
                     CallButton(go.transform, "Center", o, "CenterClick");
@@ -621,6 +630,34 @@ namespace Start
         {
             if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
         }
+    }
+
+    /// <summary>
+    /// Names the object after a text it shows (an options toggle after its name, SceneOptions/Options/Piles); the game
+    /// never reads these names.
+    /// </summary>
+    public class NamedByText : MonoBehaviour
+    {
+        public Text Label;
+
+        void LateUpdate()
+        {
+            if (Label != null && !string.IsNullOrEmpty(Label.text)) name = Label.text.Replace('/', '-');
+        }
+    }
+
+    /// <summary>
+    /// The pointer entering and leaving the object, as the PointerEnter and PointerExit entries of the engine's
+    /// EventTrigger raise them (a tooltip shown while the pointer is over its control).
+    /// </summary>
+    public class PointerTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
+    {
+        public UnityEvent onPointerEnter = new UnityEvent();
+        public UnityEvent onPointerExit = new UnityEvent();
+
+        public void OnPointerEnter(PointerEventData eventData) { onPointerEnter.Invoke(); }
+
+        public void OnPointerExit(PointerEventData eventData) { onPointerExit.Invoke(); }
     }
 
     /// <summary>
