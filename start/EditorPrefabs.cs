@@ -399,18 +399,45 @@ namespace Start
             return Get<UiEditorItem>(name, go =>
             {
                 var i = go.AddComponent<UiEditorItem>();
-                i.Background = go.AddComponent<Image>();
-                i.Icon = Make.Child<Image>(go.transform, "Icon");
-                i.Amount = Make.Label(go.transform, "Amount", "");
-                i.RandomAmountHolder = Make.Child(go.transform, "RandomAmount");
-                i.MinAmount = Make.Label(i.RandomAmountHolder.transform, "Min", "");
-                i.MaxAmount = Make.Label(i.RandomAmountHolder.transform, "Max", "");
-                i.LootpackNumber = Make.Label(go.transform, "LootpackNumber", "");
-                i.LootpackCount = Make.Label(go.transform, "LootpackCount", "");
-                i.ItemMaterial = new Material((Shader)null) { name = "Item" };
-                i.RandomValues = new List<RandomValue>();
+                FillEditorItem(i);
                 if (newItem) CallButton(go.transform, "NewItem", i, "CreateNewItemClick");
             });
+        }
+
+        /// <summary>The parts of an item tile its code reads: background, icon, amount texts and lootpack numbers.</summary>
+        static void FillEditorItem(UiEditorItem i)
+        {
+            GameObject go = i.gameObject;
+            i.Background = go.AddComponent<Image>();
+            i.Icon = Make.Child<Image>(go.transform, "Icon");
+            i.Amount = Make.Label(go.transform, "Amount", "");
+            i.RandomAmountHolder = Make.Child(go.transform, "RandomAmount");
+            i.MinAmount = Make.Label(i.RandomAmountHolder.transform, "Min", "");
+            i.MaxAmount = Make.Label(i.RandomAmountHolder.transform, "Max", "");
+            i.LootpackNumber = Make.Label(go.transform, "LootpackNumber", "");
+            i.LootpackCount = Make.Label(go.transform, "LootpackCount", "");
+            i.ItemMaterial = new Material((Shader)null) { name = "Item" };
+            i.RandomValues = new List<RandomValue>();
+        }
+
+        /// <summary>
+        /// An item of a rummage or rat trap draw list, named after its item: QuantityInputField sets its amount,
+        /// ChanceInputField its chance in percent, DeleteButton removes it.
+        /// </summary>
+        public static UiEditorItemChance EditorItemChance
+        {
+            get
+            {
+                return Get<UiEditorItemChance>("UiEditorItemChance", go =>
+                {
+                    var i = go.AddComponent<UiEditorItemChance>();
+                    FillEditorItem(i);
+                    i.QuantityInputField = CallInput(go.transform, "QuantityInputField", i, "UpdateItemAmount");
+                    i.ChanceInputField = CallInput(go.transform, "ChanceInputField", i, "UpdateChance");
+                    CallButton(go.transform, "DeleteButton", i, "DeleteButtonClick");
+                    go.AddComponent<NamedByItem>();
+                });
+            }
         }
 
         /// <summary>A building of the economy tab's list, named after the name it shows; Select opens it.</summary>
@@ -633,6 +660,19 @@ namespace Start
         {
             Item item = GetComponent<UiEditorItem>().GetItem();
             if (item != null) name = LanguageManager.Translate(item.Name).Replace('/', '-');
+        }
+    }
+
+    /// <summary>
+    /// Names an icon tile of the icon windows after the icon it shows (GUI_Icon_Craft), so that a typed line can point at
+    /// one; the game never reads these names.
+    /// </summary>
+    public class NamedByIconPath : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            string path = GetComponent<UiItemIconSelect>().Path;
+            if (!string.IsNullOrEmpty(path)) name = path.Replace('/', '-');
         }
     }
 

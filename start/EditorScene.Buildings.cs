@@ -3,8 +3,10 @@
 // Upgrade, Repair ...; ActiveCrafting is Recipes, PassiveCrafting PassiveRecipes) and holds the fields its code reads, named
 // after them (Dormitory/UiSleepLimitInputField; the generated fields after their label, e.g. Main/NameInputHolder/Name/Input).
 // Rows are named after what they show: Recipes/RecipesHolder/Recipe1/IngredientsHolder/Wood/{UiInputField, CloseButton},
+// Recipes/RecipesHolder/Recipe1/{MoveUpButton, MoveDownButton, DeleteButton, EditDescriptionButton},
 // Workshop/ContentHolder/<building>/{ProductionTimeInputField, MoveUpButton, MoveDownButton, Remove, ChangeIcon},
-// Repair/RepairStagesHolder/<n>/{UiPercentInputField, Delete}.
+// Repair/RepairStagesHolder/<n>/{UiPercentInputField, Delete}, RatTrap/UiInventory/PreviewedItemsHolder/<item>/{QuantityInputField,
+// ChanceInputField, DeleteButton} (Rummage's too).
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -70,12 +72,14 @@ namespace Start
             rummage.UiInteractionTimeInputField.onEndEdit.AddListener(rummage.UpdateInteractionTime);
             rummage.UiResourcesNumberField.onEndEdit.AddListener(rummage.UpdateResourcesNumber);
             rummage.UiItemIdInputField.onEndEdit.AddListener(rummage.UpdateItemId);
+            rummage.UiInventory.UiEditorItemPrefab = EditorPrefabs.EditorItemChance;
 
             var ratTrap = ComponentTab<UiRatTrapEditTab>(window, "RatTrap", BuildingType.RatTrap);
             MainScene.Wire(ratTrap, 4);
             ratTrap.UiTrapChanceInputField.onEndEdit.AddListener(ratTrap.UpdateTrapChance);
             ratTrap.UiMaxDayDropInputField.onEndEdit.AddListener(ratTrap.UpdateMaxDayDropInputField);
             CraftingItem(ratTrap.UiItemPrefab);
+            ratTrap.UiInventory.UiEditorItemPrefab = EditorPrefabs.EditorItemChance;
 
             var dormitory = ComponentTab<UiDormitoryEditTab>(window, "Dormitory", BuildingType.Dormitory);
             MainScene.Wire(dormitory, 4);
@@ -110,14 +114,19 @@ namespace Start
 
         /// <summary>
         /// The tab of a building's ActiveCrafting or PassiveCrafting component: its recipes (RecipesHolder/Recipe1 ...), each with
-        /// its ingredients and outputs and its production time (UiProductionTimeActiveCraftingInputField), the passive one's
-        /// UiMaxRecipesInputField, AddNewRecipeButton and ImportFromPreviousTiers.
+        /// its ingredients and outputs and its production time (UiProductionTimeActiveCraftingInputField), its MoveUpButton,
+        /// MoveDownButton, DeleteButton and EditDescriptionButton, the passive one's UiMaxRecipesInputField, AddNewRecipeButton
+        /// and ImportFromPreviousTiers.
         /// </summary>
         static UiCraftingEditTab RecipesTab(UiBuildingComponentEditWindow window, string name, BuildingType type)
         {
             var tab = ComponentTab<UiCraftingEditTab>(window, name, type);
             tab.UiCraftingRecipePrefab = MainScene.UiPrefab<UiCraftingRecipe>("UiCraftingRecipe");
             PersistentCall.Add(tab.UiCraftingRecipePrefab.UiProductionTimeActiveCraftingInputField, "onEndEdit", tab.UiCraftingRecipePrefab, "UpdateProductionTime");
+            OnceButton(tab.UiCraftingRecipePrefab, "MoveUpButton", "MoveUpClick");
+            OnceButton(tab.UiCraftingRecipePrefab, "MoveDownButton", "MoveDownClick");
+            OnceButton(tab.UiCraftingRecipePrefab, "DeleteButton", "DeleteClick");
+            OnceButton(tab.UiCraftingRecipePrefab, "EditDescriptionButton", "EditDescriptionClick");
             CraftingItem(tab.UiCraftingRecipePrefab.UiCraftingItemPrefab);
             Make.Button(tab.transform, "ImportFromPreviousTiers", tab.ImportRecipesFromPreviousTiersClick);
             MainScene.Wire(tab, 4);

@@ -83,6 +83,19 @@ namespace Start
             trigger.AddActivationRequirementButton.onClick.AddListener(trigger.AddActivationTaskRequirementClick);
             trigger.UiAddTaskRequirementContextMenu.ButtonPrefab = EditorPrefabs.NamedButton;
             trigger.UiAddTaskRequirementContextMenu.RequimentButtonsHolder = (RectTransform)Make.Child(trigger.transform, "Requirements").transform;
+            // The icon window (a building component's or a workshop building's icon): a tile, named after its icon
+            // (IconsHolder/GUI_Icon_Craft, BackgroundsHolder/GUI_IconButton_Blue), is picked by its SelectIconButton; AcceptButton
+            // keeps the choice, CancelButton drops it. The tiles are the kept prefab the other icon windows show too.
+            UiInteractionIconSelectWindow icons = ui.UiInteractionIconSelectWindow;
+            Make.Button(icons.transform, "AcceptButton", icons.AcceptClick);
+            Make.Button(icons.transform, "CancelButton", icons.CancelClick);
+            OnceButton(icons.UiItemIconSelectPrefab, "SelectIconButton", "SelectIconClick");
+            Once<NamedByIconPath>(icons.UiItemIconSelectPrefab);
+            // A recipe's description window: UiFirstRecipeToggle/Toggle switches between the item's description and the one
+            // typed in TagInputFieldHolder/UiTagInputFieldDisplay(Clone)/Input; AcceptButton closes it.
+            UiRecipeDescriptionEditWindow description = ui.UiRecipeDescriptionEditWindow;
+            Make.Button(description.UiFirstRecipeToggle.transform, "Toggle", description.UiFirstRecipeToggle.ToggleClick);
+            Make.Button(description.transform, "AcceptButton", description.AcceptClick);
             foreach (Component window in new Component[]
             {
                 ui.UiInteractionIconSelectWindow, ui.UiRecipeDescriptionEditWindow, ui.UiTextEventSketchSelectWindow, ui.UiBastionIconSelectWindow,
