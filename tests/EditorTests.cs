@@ -145,7 +145,7 @@ public class EditorTests
         {
             // The new item gets the Demolish component; a lootpack's list gets 7 wood from the amount window; the
             // fireplace gets a workshop that builds the shelter, and the upgraded forge (further down the list) a recipe's new
-            // time and iron and a new repair time.
+            // time and iron (and the recipe moves up) and a new repair time.
             const string components = "Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow/", wood = "click Editor/MainUi/Economy/ItemsPalette/Palette(Clone)/Items/Item1\n";
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
                 + wood + "click Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
@@ -160,6 +160,7 @@ public class EditorTests
                 + "click Editor/MainUi/Economy/Workshops/BuildingsHolder/Forge II/Select\nclick " + components + "BehindButtonsHolder/ActiveCrafting/Button\n"
                 + "type " + components + "Recipes/RecipesHolder/Recipe2/UiProductionTimeActiveCraftingInputField 77\n"
                 + "type " + components + "Recipes/RecipesHolder/Recipe2/IngredientsHolder/Iron/UiInputField 9\n"
+                + "click " + components + "Recipes/RecipesHolder/Recipe2/MoveUpButton\n"
                 + "click " + components + "BehindButtonsHolder/Repair/Button\ntype " + components + "Repair/UiRepairTimeInputField 25\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Matches("(?s)<Name>ItemSword</Name>((?!</ItemPropertiesBaseData>).)*\"ItemComponentDemolish\"", Part(run, "Items", "ItemDatabase.xml"));
@@ -168,6 +169,8 @@ public class EditorTests
             const string workshop = "xsi:type=\"WorkshopComponentData\"";
             Assert.Equal(Regex.Matches(Base("BuildingsDatabase.xml"), workshop).Count + 1, Regex.Matches(buildings, workshop).Count);
             Assert.Matches("(?s)<Id>5</Id>((?!</BuildingBaseData>).)*<ProductionTime>77</ProductionTime>", buildings);
+            // The recipe moved up is the forge's first.
+            Assert.Matches(@"(?s)<Id>5</Id>\s*<Description>((?!</BuildingBaseData>).)*?<Recipes>\s*<RecipeData>((?!</RecipeData>).)*<ProductionTime>77</ProductionTime>", buildings);
             Assert.Matches(@"(?s)<Id>1</Id>\s*<Description>((?!</BuildingBaseData>).)*<WorkshopBuildingData>\s*<Id>12</Id>", buildings);
             Assert.Matches(@"(?s)<Id>5</Id>\s*<Description>((?!</BuildingBaseData>).)*<Id>5</Id>\s*<Amount>9</Amount>((?!</BuildingBaseData>).)*<RepairTime>25</RepairTime>", buildings);
         }
