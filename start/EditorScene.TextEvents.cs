@@ -7,6 +7,7 @@
 //   Editor/MainUi/TextEvents/Edit/NodeEdit, RootNodeEdit, AnyNodeEdit   the selected node's properties
 //   Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/<entry>/Button   a node's menu (a right click on it): Copy event ...
 //   Editor/TestPlay                                the test run's text-event window, with BackToEditor and Reset
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -75,7 +76,9 @@ namespace Start
             edit.UiNodeEdit.UiTextEventEdit = edit;
             edit.UiNodeEdit.UiIdInputField = Input(edit.UiNodeEdit.transform, "Id", edit.UiNodeEdit.UpdateId);
             edit.UiNodeEdit.UiSpecialExpressionInputField = Input(edit.UiNodeEdit.transform, "SpecialExpression", edit.UiNodeEdit.UpdateSpecialExpression);
-            MainScene.Wire(edit.UiNodeEdit, 3);
+            BuildNodeAddMenu(edit.UiNodeEdit);
+            MainScene.Wire(edit.UiNodeEdit, 5);
+            NodeEditPrefabs(edit.UiNodeEdit);
             edit.UiNodeEdit.gameObject.SetActive(false);
 
             edit.UiRootNodeEdit = Make.Child<UiRootNodeEdit>(e, "RootNodeEdit");
@@ -94,6 +97,228 @@ namespace Start
 
             events.UiTextEventForTest = BuildTestPlayWindow(ui.transform);
             events.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// A node's add buttons and the menu they open (AddNewConsequenceButton, AddNewRequirementButton). The menu's
+        /// entries lie beside it (it closes itself at the next mouse release, and its first Init looks the new buttons'
+        /// texts up among active objects): NodeEdit/AddConsequence/&lt;consequence&gt;, NodeEdit/AddRequirement/&lt;requirement&gt;.
+        /// </summary>
+        static void BuildNodeAddMenu(UiNodeEdit node)
+        {
+            Transform n = node.transform;
+            node.AddNewConsequenceButton = Make.Button(n, "AddNewConsequenceButton", node.OpenNodeConsequencesContextMenu);
+            node.AddNewRequirementButton = Make.Button(n, "AddNewRequirementButton", node.OpenNodeRequirementContextMenu);
+            var menu = Make.Child<UiAddNodeConsequenceContextMenu>(n, "UiAddNodeConsequenceContextMenu");
+            node.UiAddNodeConsequenceContextMenu = menu;
+            menu.ConsequenceButtonsHolder = (RectTransform)Make.Child(n, "AddConsequence").transform;
+            menu.RequimentButtonsHolder = (RectTransform)Make.Child(n, "AddRequirement").transform;
+            menu.ButtonPrefab = EditorPrefabs.NamedButton;
+            menu.gameObject.AddComponent<NodeAddMenuLists>().Menu = menu;
+            menu.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Shows both lists of the node's add menu again once the menu closes. The menu makes a list's buttons the first
+        /// time it opens that list and reads their texts among active objects, while opening one list hides the other;
+        /// without this, the list opened second in a session would be made while hidden and fail.
+        /// </summary>
+        public sealed class NodeAddMenuLists : MonoBehaviour
+        {
+            public UiAddNodeConsequenceContextMenu Menu;
+
+            void OnDisable()
+            {
+                Menu.ConsequenceButtonsHolder.gameObject.SetActive(true);
+                Menu.RequimentButtonsHolder.gameObject.SetActive(true);
+            }
+        }
+
+        /// <summary>
+        /// The rows and windows of the node window (kept prefabs): a requirement's or consequence's row
+        /// (RequirementsContentHolder/UiRequirementLabelItemPrefab(Clone)/{EditButton, Delete}), a link's
+        /// row (LinksContentHolder/UiNodeLinkPrefab(Clone)/{UiMoveUpButton, UiMoveDownButton}), and the
+        /// requirement and consequence windows (Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)).
+        /// </summary>
+        static void NodeEditPrefabs(UiNodeEdit node)
+        {
+            UiRequirementLabelItem requirement = node.UiRequirementLabelItemPrefab;
+            PersistentCall.Add(requirement.EditButton, "onClick", requirement, "EditClick");
+            OnceButton(requirement, "Delete", "DeleteClick");
+            UIConsequenceLabelItem consequence = node.UIConsequenceLabelItemPrefab;
+            PersistentCall.Add(consequence.EditButton, "onClick", consequence, "EditClick");
+            OnceButton(consequence, "Delete", "DeleteClick");
+            UiNodeLink link = node.UiNodeLinkPrefab;
+            PersistentCall.Add(link.UiMoveUpButton, "onClick", link, "MoveUpClick");
+            PersistentCall.Add(link.UiMoveDownButton, "onClick", link, "MoveDownClick");
+            RequirementWindow(node.UiRequirementEditWindowPrefab);
+            ConsequenceWindow(node.UiConsequenceEditWindowPrefab);
+        }
+
+        /// <summary>
+        /// The requirement window: Close; a type's fields named after the code's fields (DayOfGameplayInputField,
+        /// UiBuildingDamagePercentInputField, AddNewOtherTaskCompletedButton, AddNewNodeButton ...), the order toggles under
+        /// their field (DayOfGameplayRelationshipToggles/Exactly); its rows: a task (OtherTasksCompletedHolder/UiOtherTaskSelectPrefab(Clone)/Delete),
+        /// a character's status (CharacterStatusesHolder/UiCharacterStatusSelectPrefab(Clone)/{AddNewCharacterButton, RemoveCharacterButton}
+        /// and its statistics beside it, UiCharacterStatusItemSelectPrefab(Clone)/{UiInputFieldValue, AddButton, RemoveButton,
+        /// RelationshipOfOrderToggles/&lt;order&gt;}), the bastion's status (BastionStatusHolder/UiBastionStatusEditPrefab(Clone)/
+        /// {ValueTogglesHolder/{Relative, Absolute}, RelationshipOfOrderToggles/&lt;order&gt;}), characters, items and text-event nodes.
+        /// </summary>
+        static void RequirementWindow(UiRequirementEditWindow window)
+        {
+            OnceButton(window, "Close", "CloseWindow");
+            Transform w = window.transform;
+            window.ItemsOwnedRelationshipOfOrderToggles = OrderToggles(w, "ItemsOwnedRelationshipOfOrderToggles", window, "RelationShipButtonClick");
+            window.BuildingDamageRealtionshipToggles = OrderToggles(w, "BuildingDamageRealtionshipToggles", window, "RelationShipBuildingDamageToggleClick");
+            window.DayOfGameplayRelationshipToggles = OrderToggles(w, "DayOfGameplayRelationshipToggles", window, "SetDayRelationshipOfOrder");
+            PersistentCall.Add(window.UiBuildingDamagePercentInputField, "onEndEdit", window, "UpdateBuildingDamagePercent");
+            PersistentCall.Add(window.DayOfGameplayInputField, "onEndEdit", window, "UpdateDayOfGameplayField");
+            PersistentCall.Add(window.AddNewOtherTaskCompletedButton, "onClick", window, "AddNewOtherTaskClick");
+            PersistentCall.Add(window.AddNewOtherTaskActiveButton, "onClick", window, "AddNewOtherTaskClick");
+            PersistentCall.Add(window.AddNewNodeButton, "onClick", window, "AddNewNodeData");
+            PersistentCall.Add(window.AddNewLayerButton, "onClick", window, "AddNewLayerClick");
+            window.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
+            CraftingItem(window.UiItemPrefab);
+            AddRemoveRow(Wired(window.UiSpecialCharacterPrefab), window.UiSpecialCharacterPrefab.AddButton, window.UiSpecialCharacterPrefab.RemoveButton);
+            AddRemoveRow(Wired(window.UiCharacterTypePrefab), window.UiCharacterTypePrefab.AddButton, window.UiCharacterTypePrefab.RemoveButton);
+
+            UiNodeSelect node = Wired(window.UiNodeSelectPrefab);
+            PersistentCall.Add(node.RequireNodeButton, "onClick", node, "RequireNodeButtonClick");
+            PersistentCall.Add(node.DeleteNodeButton, "onClick", node, "DeleteNodeButtonClick");
+            PersistentCall.Add(node.DeleteEventWithNodesButton, "onClick", node, "DeleteClick");
+
+            OnceButton(Wired(window.UiOtherTaskSelectPrefab), "Delete", "DeleteTaskClick");
+
+            UiCharacterStatusSelect status = Wired(window.UiCharacterStatusSelectPrefab);
+            PersistentCall.Add(status.AddNewCharacterButton, "onClick", status, "AddCharacterClick");
+            PersistentCall.Add(status.RemoveCharacterButton, "onClick", status, "RemoveCharacter");
+            UiCharacterStatusItemSelect statistic = Wired(status.UiCharacterStatusItemSelectPrefab);
+            PersistentCall.Add(statistic.UiInputFieldValue, "onEndEdit", statistic, "UpdateValue");
+            PersistentCall.Add(statistic.AddButton, "onClick", statistic, "AddNewStatisticClick");
+            PersistentCall.Add(statistic.RemoveButton, "onClick", statistic, "RemoveStatistic");
+            statistic.RelationshipOfOrderToggles = OrderToggles(statistic.transform, "RelationshipOfOrderToggles", statistic, "RelationshipToggleClick");
+
+            UiBastionStatusEdit bastion = Wired(window.UiBastionStatusEditPrefab);
+            Transform values = Group(bastion.ValueTogglesHolder);
+            bastion.ValueToggles = new[]
+            {
+                RowToggle(values, "Relative", bastion, "UpdateIsRelativeValue", null),
+                RowToggle(values, "Absolute", bastion, "UpdateIsAbsoluteValue", null),
+            };
+            bastion.RelationshipOfOrderToggles = OrderToggles(bastion.transform, "RelationshipOfOrderToggles", bastion, "SetRelationshipOfOrder");
+        }
+
+        /// <summary>
+        /// The consequence window (the node's, and the building's summary note): Close; a type's fields named after the code's
+        /// fields (InventoryDropdown, DestinationDropdown ...); ScoutingToggles and AlertLevelToggles/{SetValue, ModifyValue};
+        /// AddNewMoveToBastionItemButtonHolder/AddNewMoveToBastionItemButton, ChangeSummaryNoteImageButton; the statistics rows
+        /// (RewardStatisticHolder/UiRewardStatisticCharacterPrefab(Clone)/{AddNewCharacterButton, RemoveCharacterButton} and its
+        /// statistics beside it, UiRewardStatisticPrefab(Clone)/{UiInputFieldValue, AddButton, RemoveButton}); the lock and unlock
+        /// checkboxes of the bastion's and the night actions' status (BastionCheckboxes/{Lock, Unlock}/On ...).
+        /// </summary>
+        static void ConsequenceWindow(UiConsequenceEditWindow window)
+        {
+            OnceButton(window, "Close", "CloseWindow");
+            Transform w = window.transform;
+            OnceButton(window, "ChangeSummaryNoteImageButton", "ChangeSummaryNoteImageClick");
+            if (window.AddNewMoveToBastionItemButtonHolder.transform.Find("AddNewMoveToBastionItemButton") == null)
+                EditorPrefabs.CallButton(window.AddNewMoveToBastionItemButtonHolder.transform, "AddNewMoveToBastionItemButton", window, "AddNewMoveToBastionItem");
+            window.ScoutingToggles = FlatValueToggles(w, "ScoutingToggles", window);
+            window.AlertLevelToggles = FlatValueToggles(w, "AlertLevelToggles", window);
+            window.BastionCheckboxes = LockCheckboxes(w, "BastionCheckboxes");
+            window.ArmamentCheckboxes = LockCheckboxes(w, "ArmamentCheckboxes");
+            window.FortificationsCheckboxes = LockCheckboxes(w, "FortificationsCheckboxes");
+            window.VictuallingCheckboxes = LockCheckboxes(w, "VictuallingCheckboxes");
+            window.SleepOnGroundCheckboxes = LockCheckboxes(w, "SleepOnGroundCheckboxes");
+            window.ScoutingCheckboxes = LockCheckboxes(w, "ScoutingCheckboxes");
+            window.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
+            CraftingItem(window.UiItemPrefab);
+            AddRemoveRow(Wired(window.UiSpecialCharacterPrefab), window.UiSpecialCharacterPrefab.AddButton, window.UiSpecialCharacterPrefab.RemoveButton);
+
+            UiRewardStatisticCharacter character = Wired(window.UiRewardStatisticCharacterPrefab);
+            PersistentCall.Add(character.AddNewCharacterButton, "onClick", character, "AddCharacterClick");
+            PersistentCall.Add(character.RemoveCharacterButton, "onClick", character, "RemoveCharacterClick");
+            UiRewardStatistic statistic = Wired(character.UiRewardStatisticPrefab);
+            PersistentCall.Add(statistic.UiInputFieldValue, "onEndEdit", statistic, "UpdateValue");
+            PersistentCall.Add(statistic.AddButton, "onClick", statistic, "AddNewStatisticClick");
+            PersistentCall.Add(statistic.RemoveButton, "onClick", statistic, "RemoveStatisticClick");
+
+            UiMoveToBastionItemSelect item = Wired(window.UiMoveToBastionItemSelectPrefab);
+            PersistentCall.Add(item.InputField, "onEndEdit", item, "OnInputValueChanged");
+            OnceButton(item, "Delete", "DeleteClick");
+        }
+
+        /// <summary>A row's AddButton and RemoveButton calling its AddClick and RemoveClick.</summary>
+        static void AddRemoveRow(Component row, Button add, Button remove)
+        {
+            PersistentCall.Add(add, "onClick", row, "AddClick");
+            PersistentCall.Add(remove, "onClick", row, "RemoveClick");
+        }
+
+        /// <summary>A row prefab with the references its code reads (wiring a wired one again fills nothing).</summary>
+        static T Wired<T>(T prefab) where T : Component
+        {
+            MainScene.WirePrefab(prefab.gameObject, 2);
+            return prefab;
+        }
+
+        /// <summary>The holder of a group of toggles (one of them on at a time).</summary>
+        static Transform Group(Transform holder)
+        {
+            Once<ToggleGroup>(holder);
+            return holder;
+        }
+
+        /// <summary>
+        /// A toggle of a group, made the first time only (the prefab is kept), whose change calls <paramref name="method"/> on
+        /// <paramref name="target"/> (with <paramref name="argument"/>, or with the toggle's state if none).
+        /// </summary>
+        static Toggle RowToggle(Transform group, string name, Component target, string method, string argument)
+        {
+            Transform existing = group.Find(name);
+            if (existing != null) return existing.GetComponent<Toggle>();
+            var toggle = Make.Child<Toggle>(group, name);
+            toggle.targetGraphic = toggle.gameObject.AddComponent<Image>();
+            toggle.graphic = Make.Child<Image>(toggle.transform, "Checkmark");
+            toggle.group = group.GetComponent<ToggleGroup>();
+            PersistentCall.Add(toggle, "onValueChanged", target, method, argument);
+            return toggle;
+        }
+
+        /// <summary>The toggles of a relationship of order (<paramref name="parent"/>/<paramref name="name"/>/Exactly ...), in the order of its values; the n-th calls <paramref name="method"/>(n).</summary>
+        static Toggle[] OrderToggles(Transform parent, string name, Component target, string method)
+        {
+            Transform row = parent.Find(name) ?? Make.Child(parent, name).transform;
+            Group(row);
+            string[] orders = System.Enum.GetNames(typeof(RelationshipOfOrder));
+            var toggles = new Toggle[orders.Length];
+            for (int i = 0; i < orders.Length; i++) toggles[i] = RowToggle(row, orders[i], target, method, i.ToString());
+            return toggles;
+        }
+
+        /// <summary>The two toggles of a consequence's value: SetValue (a flat value) and ModifyValue (a change).</summary>
+        static Toggle[] FlatValueToggles(Transform parent, string name, UiConsequenceEditWindow window)
+        {
+            Transform row = parent.Find(name) ?? Make.Child(parent, name).transform;
+            Group(row);
+            return new[] { RowToggle(row, "SetValue", window, "SetValueClick", null), RowToggle(row, "ModifyValue", window, "ModifyValueClick", null) };
+        }
+
+        /// <summary>A status's Lock and Unlock checkboxes (<paramref name="parent"/>/<paramref name="name"/>/Lock/On ...), whose click calls the action the window gives them.</summary>
+        static UiCheckboxEditorEdit[] LockCheckboxes(Transform parent, string name)
+        {
+            Transform row = parent.Find(name);
+            if (row == null)
+            {
+                row = Make.Child(parent, name).transform;
+                foreach (string state in new[] { "Lock", "Unlock" })
+                {
+                    var checkbox = Object.Instantiate(EditorPrefabs.ValueEdits.OfType<UiCheckboxEditorEdit>().First(), row);
+                    checkbox.FieldText.text = state;
+                    checkbox.name = state;
+                }
+            }
+            return row.GetComponentsInChildren<UiCheckboxEditorEdit>(true);
         }
 
         /// <summary>An input field whose end of editing calls <paramref name="onEndEdit"/>.</summary>
