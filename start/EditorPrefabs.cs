@@ -330,7 +330,10 @@ namespace Start
             }
         }
 
-        /// <summary>A node card of the text event graph: its texts, marks, frame and the input and output insets a link is drawn between.</summary>
+        /// <summary>
+        /// A node card of the text event graph: its texts, marks, frame and the input and output insets a link is drawn between;
+        /// CenterOnNodeButton centres the graph on it, and an event node's SetEmptyButton makes it an empty node.
+        /// </summary>
         public static T Node<T>(string name) where T : UiNodeItemBase
         {
             return Get<T>(name, go =>
@@ -351,6 +354,8 @@ namespace Start
                 n.EndInsetColor = Color.red;
                 n.UiInputNodeInset = Inset(go.transform, "Input", n, NodeInsetType.Input);
                 n.UiOutputNodeInset = Inset(go.transform, "Output", n, NodeInsetType.Output);
+                CallButton(go.transform, "CenterOnNodeButton", n, "CenterOnNode");
+                if (n is UiNodeItem) CallButton(go.transform, "SetEmptyButton", n, "SetEmpty");
             });
         }
 

@@ -4,7 +4,12 @@
 //   Editor/MainUi/TextEvents/Edit                  the selected event's node graph (UiTextEventEdit):
 //                                                  Test, NewNode, NewTradeNode, Copy, Unlink, Delete, ZoomIn, ZoomOut
 //   Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1, Node2 ... the root node, the any node, then the event's nodes
-//   Editor/MainUi/TextEvents/Edit/NodeEdit, RootNodeEdit, AnyNodeEdit   the selected node's properties
+//   Editor/MainUi/TextEvents/Edit/NodeEdit, RootNodeEdit, AnyNodeEdit   the selected node's properties; a node's
+//                                                  AddNewRequirementButton and AddNewConsequenceButton open the lists
+//                                                  NodeEdit/AddRequirement/<requirement> and AddConsequence/<consequence>;
+//                                                  its rows RequirementsContentHolder/Requirement1/{EditButton, Delete},
+//                                                  ConsequencesContentHolder/Consequence1/...; ImagesHolder/ChangeBackgroundImageButton
+//   Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)   a row's Edit: its fields, Close
 //   Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/<entry>/Button   a node's menu (a right click on it): Copy event ...
 //   Editor/TestPlay                                the test run's text-event window, with BackToEditor and Reset
 using System.Linq;
@@ -79,6 +84,9 @@ namespace Start
             BuildNodeAddMenu(edit.UiNodeEdit);
             MainScene.Wire(edit.UiNodeEdit, 5);
             NodeEditPrefabs(edit.UiNodeEdit);
+            edit.UiNodeEdit.RequirementsContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Requirement";
+            edit.UiNodeEdit.ConsequencesContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Consequence";
+            Make.Button(edit.UiNodeEdit.ImagesHolder.transform, "ChangeBackgroundImageButton", edit.UiNodeEdit.ChangeBackgroundImageClick);
             edit.UiNodeEdit.gameObject.SetActive(false);
 
             edit.UiRootNodeEdit = Make.Child<UiRootNodeEdit>(e, "RootNodeEdit");
@@ -319,6 +327,19 @@ namespace Start
                 }
             }
             return row.GetComponentsInChildren<UiCheckboxEditorEdit>(true);
+        }
+
+        /// <summary>
+        /// A placed text event's properties (Editor/Properties/ObjectProperties/Content/UiTextEventLabelPrefab(Clone)/ContentHolder/
+        /// UiTextEventPropertiesPrefab(Clone)): AddNewIconButton adds a button icon, and an icon's row
+        /// (SetIconsHolder/UiSetIconTextEventTriggerLabelPrefab(Clone)) changes it with UiButtonPreview/Button or removes it with DeleteButton.
+        /// </summary>
+        static void TextEventTriggerProperties(UiTextEventTriggerProperties properties)
+        {
+            PersistentCall.Add(properties.AddNewIconButton, "onClick", properties, "AddNewButtonIconPathsClick");
+            UiSetIconTextEventTriggerLabel icon = properties.UiSetIconTextEventTriggerLabelPrefab;
+            PersistentCall.Add(icon.UiButtonPreview.Button, "onClick", icon, "ChangeIconClick");
+            PersistentCall.Add(icon.DeleteButton, "onClick", icon, "DeleteClick");
         }
 
         /// <summary>An input field whose end of editing calls <paramref name="onEndEdit"/>.</summary>

@@ -80,8 +80,10 @@ namespace Start
             manage.MaxAmountTextField.onEndEdit.AddListener(manage.UpdateInputRandomFieldMaxValue);
             UiTriggerEffectInput effect = ui.UiNodeTriggerEditorWindow.UiTriggerEffectInputPrefab;
             effect.NameText = EditorPrefabs.Tmp(effect.transform, "Name");
+            PersistentCall.Add(effect.InputField, "onEndEdit", effect, "UpdateSpecialExpression");
             UiNodeTriggerEditorWindow trigger = ui.UiNodeTriggerEditorWindow;
             trigger.AddActivationRequirementButton.onClick.AddListener(trigger.AddActivationTaskRequirementClick);
+            trigger.MapMarkLayerInputField.onEndEdit.AddListener(trigger.UpdateLayerIndex);
             trigger.UiAddTaskRequirementContextMenu.ButtonPrefab = EditorPrefabs.NamedButton;
             trigger.UiAddTaskRequirementContextMenu.RequimentButtonsHolder = (RectTransform)Make.Child(trigger.transform, "Requirements").transform;
             // A map mark's row (UiMapMarkEditorWindow/LabelsHolder/UiMapMarkLabelPrefab(Clone)): its text is typed in
@@ -274,6 +276,7 @@ namespace Start
             PersistentCall.Add(stand.MinInputField, "onEndEdit", stand, "UpdateMinStandTime");
             PersistentCall.Add(stand.MaxInputField, "onEndEdit", stand, "UpdateMaxStandTime");
             BuildInteractiveProperties(panel.UiInteractiveObjectLabelPrefab.UiInteractivePropertiesPrefab);
+            TextEventTriggerProperties(panel.UiTextEventLabelPrefab.UiTextEventPropertiesPrefab);
         }
 
         /// <summary>
