@@ -133,12 +133,16 @@ public class EditorTests
         {
             string output = run.Run(NewScenario("Events") + "type Editor/Header/Tabs Text events\nclick Editor/MainUi/TextEvents/New\n"
                 + "click Editor/MainUi/TextEvents/List/Event1/Select\nclick Editor/MainUi/TextEvents/Edit/Test\nshow Editor/TestPlay\n"
-                + "click Editor/TestPlay/BackToEditor\nrclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1\n"
+                + "click Editor/TestPlay/BackToEditor\nclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node3\n"
+                + "click NodeEdit/AddNewConsequenceButton\nclick \"NodeEdit/AddConsequence/Add items\"\n"
+                + "rclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1\n"
                 + "click Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/Copy event/Button\n" + Save + "quit\n");
             Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
             Assert.Contains("TestPlay/BackToEditor: Button", output);
             Assert.Empty(EditorExceptions(output));
-            Assert.Equal(Count(Base("TextEvents.xml"), "TextEventBaseData") + 2, Count(Part(run, "Events", "TextEvents.xml"), "TextEventBaseData"));
+            string events = Part(run, "Events", "TextEvents.xml");
+            Assert.Equal(Count(Base("TextEvents.xml"), "TextEventBaseData") + 2, Count(events, "TextEventBaseData"));
+            Assert.Matches(@"(?s)<Description>IntroNarration1</Description>((?!</NodeData>).)*<NodeConsequenceType>AddItems</NodeConsequenceType>", events);
         }
     }
 
