@@ -12,6 +12,7 @@
 //   Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)   a row's Edit: its fields, Close
 //   Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/<entry>/Button   a node's menu (a right click on it): Copy event ...
 //   Editor/TestPlay                                the test run's text-event window, with BackToEditor and Reset
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -164,21 +165,48 @@ namespace Start
         }
 
         /// <summary>
-        /// The requirement window: Close; a type's fields named after the code's fields (DayOfGameplayInputField,
-        /// UiBuildingDamagePercentInputField, AddNewOtherTaskCompletedButton, AddNewNodeButton ...), the order toggles under
-        /// their field (DayOfGameplayRelationshipToggles/Exactly); its rows: a task (OtherTasksCompletedHolder/UiOtherTaskSelectPrefab(Clone)/Delete),
-        /// a character's status (CharacterStatusesHolder/UiCharacterStatusSelectPrefab(Clone)/{AddNewCharacterButton, RemoveCharacterButton}
-        /// and its statistics beside it, UiCharacterStatusItemSelectPrefab(Clone)/{UiInputFieldValue, AddButton, RemoveButton,
-        /// RelationshipOfOrderToggles/&lt;order&gt;}), the bastion's status (BastionStatusHolder/UiBastionStatusEditPrefab(Clone)/
-        /// {ValueTogglesHolder/{Relative, Absolute}, RelationshipOfOrderToggles/&lt;order&gt;}), characters, items and text-event nodes.
+        /// The requirement window: Close; a type's panel (shown for its type) holds its fields, named after the code's fields:
+        /// DayOfGameplayPanel/{DayOfGameplayInputField, DayOfGameplayRelationshipToggles/Exactly ...},
+        /// BuildingDamagePanel/{UiBuildingDamagePercentInputField, BuildingDamageRealtionshipToggles/...},
+        /// ItemOwnedPanel/ItemsOwnedRelationshipOfOrderToggles/..., a list's add button last in its list
+        /// (TaskCompletedPanel/OtherTasksCompletedHolder/AddNewOtherTask/AddNewOtherTaskCompletedButton, TextEventPanel/NodeSelectsHolder/
+        /// AddNewNode/AddNewNodeButton, LayersPanel/LayerDropdownsHolder/AddNewLayer/AddNewLayerButton). Its rows: a task
+        /// (UiOtherTaskSelectPrefab(Clone)/Delete), a character's status (CharacterStatusesHolder/UiCharacterStatusSelectPrefab(Clone)/
+        /// {AddNewCharacterButton, RemoveCharacterButton} and its statistics beside it, UiCharacterStatusItemSelectPrefab(Clone)/
+        /// {UiInputFieldValue, AddButton, RemoveButton, RelationshipOfOrderToggles/...}), the bastion's status (BastionStatusHolder/
+        /// UiBastionStatusEditPrefab(Clone)/{ValueTogglesHolder/{Relative, Absolute}, RelationshipOfOrderToggles/...}), characters and
+        /// character types ({AddButton, RemoveButton}), items and text-event nodes. The rows are shared with the task requirement window.
         /// </summary>
         static void RequirementWindow(UiRequirementEditWindow window)
         {
             OnceButton(window, "Close", "CloseWindow");
-            Transform w = window.transform;
-            window.ItemsOwnedRelationshipOfOrderToggles = OrderToggles(w, "ItemsOwnedRelationshipOfOrderToggles", window, "RelationShipButtonClick");
-            window.BuildingDamageRealtionshipToggles = OrderToggles(w, "BuildingDamageRealtionshipToggles", window, "RelationShipBuildingDamageToggleClick");
-            window.DayOfGameplayRelationshipToggles = OrderToggles(w, "DayOfGameplayRelationshipToggles", window, "SetDayRelationshipOfOrder");
+            Sections(new Dictionary<GameObject, Component[]>
+            {
+                { window.ItemOwnedPanel, new Component[] { window.InventoryDropdown, window.PaletteItemsItemOwnedHolder, window.NeededItemsItemOwnedHolder, window.DeleteNeededResourcesHolder } },
+                { window.BuildingBuiltPanel, new Component[] { window.BuildingBuiltDropdown } },
+                { window.BuildingDamagePanel, new Component[] { window.BuildingDamageDropdown, window.UiBuildingDamagePercentInputField } },
+                { window.SpecialCharacterPanel, new Component[] { window.SpecialCharacterScrollRect, window.SpecialCharactersHolder } },
+                { window.CharacterTypePanel, new Component[] { window.CharacterTypesHolder } },
+                { window.NeededArrowsPanel, new Component[] { window.ArrowsNeededInputFieldHolder } },
+                { window.PileCollectedPanel, new Component[] { window.PileIdInputFieldHolder } },
+                { window.CharacterStatusPanel, new Component[] { window.CharacterStatusesScrollRect, window.CharacterStatusesHolder } },
+                { window.CharacterDeathPanel, new Component[] { window.UiCharacterDeathDropdown } },
+                { window.TextEventPanel, new Component[] { window.TextEventScrollRect, window.NodeSelectsHolder } },
+                { window.TaskCompletedPanel, new Component[] { window.OtherTaskCompletedScrollRect, window.OtherTasksCompletedHolder } },
+                { window.TaskActivePanel, new Component[] { window.OtherTaskActiveScrollRect, window.OtherTasksActiveHolder } },
+                { window.DayOfGameplayPanel, new Component[] { window.DayOfGameplayInputField } },
+                { window.BattleFinishedPanel, new Component[] { window.BastionBattleDropdown, window.BattleFinishedYesterdayConditionHolder } },
+                { window.CharacterInTheCurrentPlayerRoosterPanel, new Component[] { window.PlayerRoosterScrollRect, window.PlayerRoosterCharactersHolder } },
+                { window.BastionStatusPanel, new Component[] { window.BastionStatusHolder } },
+                { window.LayersPanel, new Component[] { window.LayerDropdownsHolder } },
+            });
+            LastRow(window.OtherTasksCompletedHolder, "AddNewOtherTask", window.AddNewOtherTaskCompletedButton);
+            LastRow(window.OtherTasksActiveHolder, "AddNewOtherTask", window.AddNewOtherTaskActiveButton);
+            LastRow(window.NodeSelectsHolder, "AddNewNode", window.AddNewNodeButton);
+            LastRow(window.LayerDropdownsHolder, "AddNewLayer", window.AddNewLayerButton);
+            window.ItemsOwnedRelationshipOfOrderToggles = OrderToggles(window.ItemOwnedPanel.transform, "ItemsOwnedRelationshipOfOrderToggles", window, "RelationShipButtonClick");
+            window.BuildingDamageRealtionshipToggles = OrderToggles(window.BuildingDamagePanel.transform, "BuildingDamageRealtionshipToggles", window, "RelationShipBuildingDamageToggleClick");
+            window.DayOfGameplayRelationshipToggles = OrderToggles(window.DayOfGameplayPanel.transform, "DayOfGameplayRelationshipToggles", window, "SetDayRelationshipOfOrder");
             PersistentCall.Add(window.UiBuildingDamagePercentInputField, "onEndEdit", window, "UpdateBuildingDamagePercent");
             PersistentCall.Add(window.DayOfGameplayInputField, "onEndEdit", window, "UpdateDayOfGameplayField");
             PersistentCall.Add(window.AddNewOtherTaskCompletedButton, "onClick", window, "AddNewOtherTaskClick");
@@ -217,28 +245,45 @@ namespace Start
         }
 
         /// <summary>
-        /// The consequence window (the node's, and the building's summary note): Close; a type's fields named after the code's
-        /// fields (InventoryDropdown, DestinationDropdown ...); ScoutingToggles and AlertLevelToggles/{SetValue, ModifyValue};
-        /// AddNewMoveToBastionItemButtonHolder/AddNewMoveToBastionItemButton, ChangeSummaryNoteImageButton; the statistics rows
-        /// (RewardStatisticHolder/UiRewardStatisticCharacterPrefab(Clone)/{AddNewCharacterButton, RemoveCharacterButton} and its
-        /// statistics beside it, UiRewardStatisticPrefab(Clone)/{UiInputFieldValue, AddButton, RemoveButton}); the lock and unlock
-        /// checkboxes of the bastion's and the night actions' status (BastionCheckboxes/{Lock, Unlock}/On ...).
+        /// The consequence window (the node's, and the building's summary note): Close; a type's panel (shown for its type) holds
+        /// its fields, named after the code's fields: RewardItemsPanel/{InventoryDropdown, PaletteItemsHolder/Palette(Clone)/Items/Item1 ...
+        /// (two clicks add the item), RewardItemsHolder/<item>/{UiInputField, CloseButton}}, ChangeReconnaissanceLevelPanel/ScoutingToggles and
+        /// ChangeAlertLevelPanel/AlertLevelToggles/{SetValue, ModifyValue}, MoveItemsToBastionPanel/BastionItemsHolder/
+        /// AddNewMoveToBastionItemButtonHolder/AddNewMoveToBastionItemButton, AddGameSummaryNotePanel/ChangeSummaryNoteImageButton,
+        /// ChangeBastionStatusPanel/BastionCheckboxes/{Lock, Unlock}/{On, Off} ...; the statistics rows (ModifyStatisticsPanel/
+        /// RewardStatisticHolder/UiRewardStatisticCharacterPrefab(Clone)/{AddNewCharacterButton, RemoveCharacterButton} and its statistics
+        /// beside it, UiRewardStatisticPrefab(Clone)/{UiInputFieldValue, AddButton, RemoveButton}).
         /// </summary>
         static void ConsequenceWindow(UiConsequenceEditWindow window)
         {
             OnceButton(window, "Close", "CloseWindow");
-            Transform w = window.transform;
-            OnceButton(window, "ChangeSummaryNoteImageButton", "ChangeSummaryNoteImageClick");
-            if (window.AddNewMoveToBastionItemButtonHolder.transform.Find("AddNewMoveToBastionItemButton") == null)
-                EditorPrefabs.CallButton(window.AddNewMoveToBastionItemButtonHolder.transform, "AddNewMoveToBastionItemButton", window, "AddNewMoveToBastionItem");
-            window.ScoutingToggles = FlatValueToggles(w, "ScoutingToggles", window);
-            window.AlertLevelToggles = FlatValueToggles(w, "AlertLevelToggles", window);
-            window.BastionCheckboxes = LockCheckboxes(w, "BastionCheckboxes");
-            window.ArmamentCheckboxes = LockCheckboxes(w, "ArmamentCheckboxes");
-            window.FortificationsCheckboxes = LockCheckboxes(w, "FortificationsCheckboxes");
-            window.VictuallingCheckboxes = LockCheckboxes(w, "VictuallingCheckboxes");
-            window.SleepOnGroundCheckboxes = LockCheckboxes(w, "SleepOnGroundCheckboxes");
-            window.ScoutingCheckboxes = LockCheckboxes(w, "ScoutingCheckboxes");
+            Sections(new Dictionary<GameObject, Component[]>
+            {
+                { window.RewardItemsPanel, new Component[] { window.ItemsHeaderText, window.InventoryDropdown, window.PaletteItemsHolder, window.RewardItemsHolder } },
+                { window.TimeDelayPanel, new Component[] { window.UiTimeDelayInputFieldHolder } },
+                { window.ModifyStatisticsPanel, new Component[] { window.ModifyStatisticScrollRect, window.RewardStatisticHolder } },
+                { window.TraderPanel, new Component[] { window.TraderSelectDropdown, window.StacksHolder } },
+                { window.BastionDefendersPanel, new Component[] { window.BastionSoldiersDropdown, window.BastionSoldiersCountInputFieldHolder } },
+                { window.MoveToDestinationPanel, new Component[] { window.DestinationDropdown } },
+                { window.MoveItemsToBastionPanel, new Component[] { window.MoveToBastionScrollRect, window.BastionItemsHolder } },
+                { window.ChangeReconnaissanceLevelPanel, new Component[] { window.ScoutingValueEditHolder } },
+                { window.ChangeAlertLevelPanel, new Component[] { window.AlertLevelValueEditHolder } },
+                { window.UnlockNGPlusCharacterPanel, new Component[] { window.NGPlusCharacterScrollRect, window.NGPlusCharactersHolder } },
+                { window.MoraleChangePanel, new Component[] { window.BastionMoraleInputFieldHolder } },
+                { window.AddGameSummaryNotePanel, new Component[] { window.GameSummaryNoteTextFieldHolder, window.SummaryImage, window.SummaryText } },
+            });
+            window.AddNewMoveToBastionItemButtonHolder.transform.SetParent(window.BastionItemsHolder, false);
+            ButtonIn(window.AddNewMoveToBastionItemButtonHolder.transform, "AddNewMoveToBastionItemButton", window, "AddNewMoveToBastionItem");
+            ButtonIn(window.AddGameSummaryNotePanel.transform, "ChangeSummaryNoteImageButton", window, "ChangeSummaryNoteImageClick");
+            window.ScoutingToggles = FlatValueToggles(window.ChangeReconnaissanceLevelPanel.transform, "ScoutingToggles", window);
+            window.AlertLevelToggles = FlatValueToggles(window.ChangeAlertLevelPanel.transform, "AlertLevelToggles", window);
+            Transform bastionStatus = window.ChangeBastionStatusPanel.transform, nightActions = window.ChangeNightActionsStatusPanel.transform;
+            window.BastionCheckboxes = LockCheckboxes(bastionStatus, "BastionCheckboxes");
+            window.ArmamentCheckboxes = LockCheckboxes(bastionStatus, "ArmamentCheckboxes");
+            window.FortificationsCheckboxes = LockCheckboxes(bastionStatus, "FortificationsCheckboxes");
+            window.VictuallingCheckboxes = LockCheckboxes(bastionStatus, "VictuallingCheckboxes");
+            window.SleepOnGroundCheckboxes = LockCheckboxes(nightActions, "SleepOnGroundCheckboxes");
+            window.ScoutingCheckboxes = LockCheckboxes(nightActions, "ScoutingCheckboxes");
             window.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
             CraftingItem(window.UiItemPrefab);
             AddRemoveRow(Wired(window.UiSpecialCharacterPrefab), window.UiSpecialCharacterPrefab.AddButton, window.UiSpecialCharacterPrefab.RemoveButton);
@@ -256,6 +301,26 @@ namespace Start
             OnceButton(item, "Delete", "DeleteClick");
         }
 
+        /// <summary>Puts each panel's fields in their panel (the window shows only its type's panel).</summary>
+        static void Sections(Dictionary<GameObject, Component[]> sections)
+        {
+            foreach (var section in sections)
+                foreach (Component c in section.Value) c.transform.SetParent(section.Key.transform, false);
+        }
+
+        /// <summary>A list's add button in the row the code keeps last in the list (<paramref name="list"/>/<paramref name="row"/>/button).</summary>
+        static void LastRow(Transform list, string row, Button button)
+        {
+            Transform holder = list.Find(row) ?? Make.Child(list, row).transform;
+            button.transform.SetParent(holder, false);
+        }
+
+        /// <summary>A button of a kept prefab in <paramref name="parent"/> that calls <paramref name="method"/> on <paramref name="target"/>, made the first time only.</summary>
+        static void ButtonIn(Transform parent, string name, Component target, string method)
+        {
+            if (parent.Find(name) == null) EditorPrefabs.CallButton(parent, name, target, method);
+        }
+
         /// <summary>A row's AddButton and RemoveButton calling its AddClick and RemoveClick.</summary>
         static void AddRemoveRow(Component row, Button add, Button remove)
         {
@@ -270,10 +335,13 @@ namespace Start
             return prefab;
         }
 
-        /// <summary>The holder of a group of toggles (one of them on at a time).</summary>
+        /// <summary>
+        /// The holder of a group of toggles (turning one on turns the others off). The group lets all be off, as the code turns them
+        /// all off before it turns the stored one on (a toggle kept on would report its own value for the new data).
+        /// </summary>
         static Transform Group(Transform holder)
         {
-            Once<ToggleGroup>(holder);
+            Once<ToggleGroup>(holder).allowSwitchOff = true;
             return holder;
         }
 
