@@ -147,6 +147,8 @@ namespace Start
             UiRequirementLabelItem requirement = edit.UiRequirementLabelItemPrefab;
             PersistentCall.Add(requirement.EditButton, "onClick", requirement, "EditClick");
             ui.UiRequirementEditWindowPrefab = EditorPrefabs.TodoRequirementEditWindow;
+            // A child task's row (ChildTasksHolder/UiChildTaskSelectPrefab(Clone)): Delete removes it.
+            OnceButton(edit.UiChildTaskSelectPrefab, "Delete", "DeleteTaskClick");
 
             var menu = Make.Child<UiAddTaskRequirementContextMenu>(t, "AddRequirement");
             tasks.UiAddTaskRequirementContextMenu = menu;

@@ -8,7 +8,8 @@
 //                                                  AddNewRequirementButton and AddNewConsequenceButton open the lists
 //                                                  NodeEdit/AddRequirement/<requirement> and AddConsequence/<consequence>;
 //                                                  its rows RequirementsContentHolder/Requirement1/{EditButton, Delete},
-//                                                  ConsequencesContentHolder/Consequence1/...; ImagesHolder/ChangeBackgroundImageButton
+//                                                  ConsequencesContentHolder/Consequence1/..., LinksContentHolder/Link1/
+//                                                  {UiMoveUpButton, UiMoveDownButton}; ImagesHolder/ChangeBackgroundImageButton
 //   Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)   a row's Edit: its fields, Close
 //   Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/<entry>/Button   a node's menu (a right click on it): Copy event ...
 //   Editor/TestPlay                                the test run's text-event window, with BackToEditor and Reset
@@ -87,6 +88,7 @@ namespace Start
             NodeEditPrefabs(edit.UiNodeEdit);
             edit.UiNodeEdit.RequirementsContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Requirement";
             edit.UiNodeEdit.ConsequencesContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Consequence";
+            edit.UiNodeEdit.LinksContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Link";
             Make.Button(edit.UiNodeEdit.ImagesHolder.transform, "ChangeBackgroundImageButton", edit.UiNodeEdit.ChangeBackgroundImageClick);
             edit.UiNodeEdit.gameObject.SetActive(false);
 
@@ -96,11 +98,13 @@ namespace Start
             Input(edit.UiRootNodeEdit.transform, "Name", edit.UiRootNodeEdit.UpdateName);
             Input(edit.UiRootNodeEdit.transform, "Id", edit.UiRootNodeEdit.UpdateId);
             MainScene.Wire(edit.UiRootNodeEdit, 3);
+            edit.UiRootNodeEdit.LinksContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Link";
             edit.UiRootNodeEdit.gameObject.SetActive(false);
 
             edit.UiAnyNodeEdit = Make.Child<UiAnyNodeEdit>(e, "AnyNodeEdit");
             edit.UiAnyNodeEdit.UiTextEventEdit = edit;
             MainScene.Wire(edit.UiAnyNodeEdit, 3);
+            edit.UiAnyNodeEdit.LinksContentHolder.gameObject.AddComponent<IntroScene.NumberedChildren>().Prefix = "Link";
             edit.UiAnyNodeEdit.gameObject.SetActive(false);
             edit.gameObject.SetActive(false);
 

@@ -7,7 +7,8 @@
 //                 position, rotation and scale fields (XPos ...), Delete, Center, Copy, MapMark, NodeTrigger ...;
 //                 ObjectProperties/Content: its sections (an enemy's alert levels, a pile's contents, a waypoint's links,
 //                 an interactive object's CorpsePilePanel/UiBurningTimeInputField ...)
-//   Editor/UiNodeTriggerEditorWindow   the selected object's triggers: AddActivationRequirementButton, then Requirements/<requirement>
+//   Editor/UiNodeTriggerEditorWindow   the selected object's triggers: AddActivationRequirementButton, then Requirements/<requirement>;
+//                 an effect's expression EffectsInputsHolder/UiTriggerEffectInputPrefab(Clone)/InputField, MapMarkLayerHolder/MapMarkLayerInputField
 //   Editor/ViewOptions, SceneOptions, MapButton, Map
 //   Editor/Menu/Save, SaveAs, Test, Publish (hidden while the platform is signed out), Exit, Quit, Back
 //   Editor/SaveAs/Name, Save, Close        Editor/Publish/...
@@ -83,6 +84,8 @@ namespace Start
             PersistentCall.Add(effect.InputField, "onEndEdit", effect, "UpdateSpecialExpression");
             UiNodeTriggerEditorWindow trigger = ui.UiNodeTriggerEditorWindow;
             trigger.AddActivationRequirementButton.onClick.AddListener(trigger.AddActivationTaskRequirementClick);
+            // The map marks' layer (shown when the object has marks): MapMarkLayerHolder/MapMarkLayerInputField.
+            trigger.MapMarkLayerInputField.transform.SetParent(trigger.MapMarkLayerHolder.transform, false);
             trigger.MapMarkLayerInputField.onEndEdit.AddListener(trigger.UpdateLayerIndex);
             trigger.UiAddTaskRequirementContextMenu.ButtonPrefab = EditorPrefabs.NamedButton;
             trigger.UiAddTaskRequirementContextMenu.RequimentButtonsHolder = (RectTransform)Make.Child(trigger.transform, "Requirements").transform;
