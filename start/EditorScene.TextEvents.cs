@@ -149,9 +149,9 @@ namespace Start
 
         /// <summary>
         /// The rows and windows of the node window (kept prefabs): a requirement's or consequence's row
-        /// (RequirementsContentHolder/UiRequirementLabelItemPrefab(Clone)/{EditButton, Delete}), a link's
-        /// row (LinksContentHolder/UiNodeLinkPrefab(Clone)/{UiMoveUpButton, UiMoveDownButton}), and the
-        /// requirement and consequence windows (Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)).
+        /// (RequirementsContentHolder/Requirement1/{EditButton, Delete}; the requirement row is the task list's and the trigger
+        /// window's too), a link's row (LinksContentHolder/Link1/{UiMoveUpButton, UiMoveDownButton}), and the requirement and
+        /// consequence windows a row's EditButton opens (Editor/UiRequirementEditWindowPrefab(Clone), Editor/UiConsequenceEditWindowPrefab(Clone)).
         /// </summary>
         static void NodeEditPrefabs(UiNodeEdit node)
         {
@@ -251,7 +251,7 @@ namespace Start
         /// <summary>
         /// The consequence window (the node's, and the building's summary note): Close; a type's panel (shown for its type) holds
         /// its fields, named after the code's fields: RewardItemsPanel/{InventoryDropdown, PaletteItemsHolder/Palette(Clone)/Items/Item1 ...
-        /// (two clicks add the item), RewardItemsHolder/<item>/{UiInputField, CloseButton}}, ChangeReconnaissanceLevelPanel/ScoutingToggles and
+        /// (two clicks add the item), RewardItemsHolder/&lt;item&gt;/{UiInputField, CloseButton}}, ChangeReconnaissanceLevelPanel/ScoutingToggles and
         /// ChangeAlertLevelPanel/AlertLevelToggles/{SetValue, ModifyValue}, MoveItemsToBastionPanel/BastionItemsHolder/
         /// AddNewMoveToBastionItemButtonHolder/AddNewMoveToBastionItemButton, AddGameSummaryNotePanel/ChangeSummaryNoteImageButton,
         /// ChangeBastionStatusPanel/BastionCheckboxes/{Lock, Unlock}/{On, Off} ...; the statistics rows (ModifyStatisticsPanel/
