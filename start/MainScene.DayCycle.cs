@@ -58,8 +58,10 @@ namespace Start
             night.CharacterButtonsHolder.gameObject.AddComponent<NamedAfterNightCharacter>();
             night.PlayerBackpackSlotsHolder.gameObject.AddComponent<NamedAfterItem>();
             night.StartNightButton.onClick.AddListener(night.GoClick);
-            // The scavenger's panel: Start (to the chosen spawn point) and Back (to the characters), each with its text.
+            // The scavenger's panel: Start (to the chosen spawn point) and Back (to the characters), each with its text. Start
+            // also ends the map's choosing of a spawn point (the chosen one stays readable).
             Button start = Make.Button(night.ScavengerPanel.transform, "StartScavenge", night.StartScavengeClick);
+            start.onClick.AddListener(Object.FindObjectOfType<UiMap>().StartScavengeClick);
             night.StartScavengeButtonText.transform.SetParent(start.transform, false);
             Button back = Make.Button(night.ScavengerPanel.transform, "Back", night.BackClick);
             night.BackButtonText.transform.SetParent(back.transform, false);
@@ -86,6 +88,10 @@ namespace Start
             UiCharacterPanel portrait = Object.FindObjectOfType<UiCharacterPanel>();
             portrait.Bio.onClick.AddListener(portrait.ShowBio);
             portrait.BioNewEntry.onClick.AddListener(portrait.ShowBio);
+            // The work icon is the picture of the portrait's work button, which stops the selected character's work.
+            UiCharacterPortrait work = portrait.UiCharacterPortrait;
+            work.WorkIcon.transform.SetParent(work.WorkButton.transform, false);
+            work.WorkButton.onClick.AddListener(work.WorkIconBreakWork);
 
             // The day summary: Start new day with its text (hidden while the battle history is read); its end-of-demo panel
             // shows only when a demo ends.

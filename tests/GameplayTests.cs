@@ -83,13 +83,16 @@ public class GameplayTests
             string output = run.Run(Continue + "key Alpha2\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
                 + "click Characters/Character(Clone)_CharacterName3\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
                 + "click Mira/CharacterButton\nwait 1\nshow UiCharacterPanel/CharacterNameText\n"
-                + "show Characters/Character(Clone)_CharacterName2\nclick MainTerrain/Ground\nwait 5\nshow Characters/Character(Clone)_CharacterName2\nquit\n");
+                + "show Characters/Character(Clone)_CharacterName2\nclick MainTerrain/Ground\nwait 5\nshow Characters/Character(Clone)_CharacterName2\n"
+                + "click Pile2/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 1\nclick UiCharacterPortrait/WorkButton/WorkIcon\nwait 15\nshow UiPile\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             string[] names = Regex.Matches(output, "CharacterNameText: TextMeshProUGUI \"(\\w+)\"").Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
             Assert.Equal(new[] { "Mira", "Otto", "Mira" }, names);
             Assert.Contains("Characters/Character(Clone)_CharacterName2 (active) at (-1.00, 500.00, -5.00)", output);
             Vector3 after = Position(output, "Characters/Character(Clone)_CharacterName2");
             Assert.True(Vector3.Distance(after, new Vector3(0f, 500f, -0.5f)) < 1.5f, "Mira stands at " + after);
+            // Sent to a pile, she stops on the portrait's work icon and never searches it.
+            Assert.Contains("_UiWindowsManager/UiPile (inactive)", output.Substring(output.LastIndexOf("> show UiPile")));
         }
     }
 
