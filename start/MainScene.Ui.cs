@@ -42,8 +42,9 @@ namespace Start
         }
 
         /// <summary>
-        /// Names the character cards (portraits) after their character's name as the player reads it ("Mira"), so that a
-        /// typed line can point at one; the game never reads these names.
+        /// Names the character cards (portraits) and the miniatures of the characters off the screen after their
+        /// character's name as the player reads it ("Mira"), so that a typed line can point at one; the game never reads
+        /// these names.
         /// </summary>
         public sealed class NamedAfterCharacter : MonoBehaviour
         {
@@ -52,8 +53,10 @@ namespace Start
                 foreach (Transform child in transform)
                 {
                     UiCharacterCard card = child.GetComponent<UiCharacterCard>();
-                    if (card == null || card.Character == null) continue;
-                    string name = LanguageManager.Translate(card.Character.NameTag);
+                    UiOffscreenCharacterMiniuature miniature = child.GetComponent<UiOffscreenCharacterMiniuature>();
+                    Character character = card != null ? card.Character : miniature != null ? miniature.Character : null;
+                    if (character == null) continue;
+                    string name = LanguageManager.Translate(character.NameTag);
                     if (child.name != name) child.name = name;
                 }
             }
@@ -142,6 +145,32 @@ namespace Start
             fade.SkipTimeFade.TimeSkip = true;
             Place(MenuStartScene.Options(root));
             Panel<UiLoadGameWindow>(root);
+            Panel<UiOffscreenCharacterMiniaturesController>(root).UiOffscreenCharacterMiniuaturePrefab = OffscreenMiniature();
+        }
+
+        /// <summary>
+        /// The miniature of a character off the screen (UiOffscreenCharacterMiniaturesController keeps one for each playable
+        /// character in UiManager.CharacterMiniaturesHolder, shown at the screen's edge toward the character): the character's
+        /// portrait on a button that selects the character and centres the camera on them, and the area that keeps the
+        /// miniatures apart along the edge.
+        /// </summary>
+        static UiOffscreenCharacterMiniuature OffscreenMiniature()
+        {
+            return Make.UiPrefab("UiOffscreenCharacterMiniuature", go =>
+            {
+                UiOffscreenCharacterMiniuature miniature = go.AddComponent<UiOffscreenCharacterMiniuature>();
+                miniature.RectTransform = (RectTransform)go.transform;
+                miniature.RectTransform.sizeDelta = new Vector2(50f, 50f);
+                miniature.CharacterPortrait = Make.Child<Image>(go.transform, "CharacterPortrait");
+                miniature.OverlapCollider = (RectTransform)Make.Child(go.transform, "OverlapCollider").transform;
+                miniature.OverlapCollider.sizeDelta = miniature.RectTransform.sizeDelta;
+                miniature.ScreenOffset = (RectTransform)Make.Child(go.transform, "ScreenOffset").transform;
+                miniature.ScreenOffset.sizeDelta = Vector2.zero;
+                Button button = go.AddComponent<Button>();
+                Dress(button);
+                PersistentCall.Add(button, "onClick", miniature, "MiniatureClick");
+                FillSerializedDefaults(go, true);
+            }).GetComponent<UiOffscreenCharacterMiniuature>();
         }
     }
 }

@@ -38,6 +38,7 @@ namespace Start
             UiCharacterPanel portraits = Object.FindObjectOfType<UiCharacterPanel>();
             portraits.LeftCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
             portraits.RightCardsHolder.gameObject.AddComponent<NamedAfterCharacter>();
+            UiManager.Instance.CharacterMiniaturesHolder.gameObject.AddComponent<NamedAfterCharacter>();
             Place(Make.Root<LoadingManager>("LoadingManager"));
         }
 
