@@ -111,7 +111,7 @@ namespace Start
         /// <summary>
         /// The pen's window (MainScene.Inventory.cs), opened beside the common inventory, its panel holding the rest: its
         /// feed button feeds what was put in, its close button asks before leaving food unfed; each animal's row has a
-        /// button to slaughter it.
+        /// button to slaughter it; the arrows (shown when the pen holds more animals than its three rows) turn the rows by one.
         /// </summary>
         static void PenWindow()
         {
@@ -123,8 +123,18 @@ namespace Start
             ((Transform)Private(pen, "_animalInfosHolder")).gameObject.AddComponent<NamedAfterContent>();
             UiAnimalInfo info = (UiAnimalInfo)Private(pen, "_animalInfoPrefab");
             PersistentCall.Add(Make.Button(info.transform, "KillButton", null), "onClick", info, "KillButtonClick");
+            ArrowButton((GameObject)Private(pen, "_arrowUp")).onClick.AddListener(() => pen.ChangeAnimalPanel(false));
+            ArrowButton((GameObject)Private(pen, "_arrowDown")).onClick.AddListener(() => pen.ChangeAnimalPanel(true));
             Transform panel = ((GameObject)Private(pen, "_panel")).transform;
             foreach (Transform child in pen.transform.Cast<Transform>().Where(c => c != panel).ToArray()) child.SetParent(panel, false);
+        }
+
+        /// <summary>An arrow's image made a button.</summary>
+        static Button ArrowButton(GameObject arrow)
+        {
+            Button button = arrow.AddComponent<Button>();
+            Dress(button);
+            return button;
         }
 
         /// <summary>

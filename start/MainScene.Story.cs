@@ -1,7 +1,7 @@
 // The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
 // the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
-// tutorial buttons, the buttons of the finished-tutorials list, the tutorial's page and the economy summary's tabs inside
-// their windows.
+// tutorial buttons, the buttons of the finished-tutorials list and its close button, the tutorial's page and the economy
+// summary's tabs inside their windows, with the recipes' replaceable ingredients that show their replacements.
 using TMPro;
 using UnityEngine;
 
@@ -34,12 +34,14 @@ namespace Start
             // The offers' and the stock's slots carry the tag by which the input controller knows the pointer is over a slot.
             trade.UnlimitedSlotPrefab.gameObject.tag = "UiInventorySlot";
 
-            // The game menu lists the finished tutorials and resets them; each listed tutorial opens again on a click.
+            // The game menu lists the finished tutorials and resets them; each listed tutorial opens again on a click, and the
+            // list closes with its button.
             UiWindowGameMenu menu = Object.FindObjectOfType<UiWindowGameMenu>();
             Make.Button(menu.transform, "DoneTutorials", menu.DoneTutorialsClick);
             Make.Button(menu.transform, "ResetTutorials", menu.ResetTutorialClicked);
             UiWindowDoneTutorials done = Object.FindObjectOfType<UiWindowDoneTutorials>();
             done.SingleButtonRef = DoneTutorialButton();
+            Make.Button(done.transform, "HideWindowButton", done.HideWindowClick);
 
             // The tutorial's page (its texts, picture and the buttons that turn it) lies in its panel, hidden with it when no
             // tutorial runs.
@@ -51,6 +53,21 @@ namespace Start
             UiWindowEconomySummary economy = Object.FindObjectOfType<UiWindowEconomySummary>();
             foreach (Component part in new Component[] { economy.WarehousesPanel, economy.ItemsPanel, economy.RecipesPanel, economy.WarehousesTab, economy.ItemsTab, economy.RecipesTab })
                 part.transform.SetParent(economy.Window.transform, false);
+            // An ingredient of the recipes tab that can be replaced (one of a lootpack's items) shows the others in its
+            // recipe's row and hides them again.
+            UiEconomySummaryCraftingSingleItem ingredient = economy.RecipesPanel.UiEconomySummarySingleCraftingCategoryRef
+                .UiEconomySummaryCraftingSingleRecipeRef.UiEconomySummaryCraftingSingleItemRef;
+            EngineHost.MakePrefab(() =>
+            {
+                foreach (GameObject part in new[] { ingredient.ShowReplacementsButton, ingredient.HideReplacementsButton })
+                {
+                    UnityEngine.UI.Button button = part.AddComponent<UnityEngine.UI.Button>();
+                    Dress(button);
+                    PersistentCall.Add(button, "onClick", ingredient, "ChangeReplacementsState");
+                    part.SetActive(false);
+                }
+                return ingredient.gameObject;
+            });
         }
 
         static void DropPlace(Transform area, ItemContainer place)
