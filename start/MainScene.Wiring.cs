@@ -148,7 +148,7 @@ namespace Start
             GameObject child = IsUiType(type) ? Make.Child(owner.transform, f.Name, typeof(RectTransform)) : Make.Child(owner.transform, f.Name);
             Component added = child.GetComponent(type) ?? child.AddComponent(type);
             Dress(added);
-            Listen(owner, f.Name, added as UnityEngine.UI.Button);
+            Listen(owner, f.Name, added as UnityEngine.UI.Button, inPrefab);
             Wire(added, depth - 1, next, inPrefab, linkRoot);
             return added;
         }
@@ -165,9 +165,10 @@ namespace Start
 
         /// <summary>
         /// The click of a button field "XButton" calls the owner's method "XClick" or "XButtonClick" (public, no
-        /// arguments), as the persistent listener the editor stores with the button.
+        /// arguments), as the persistent listener the editor stores with the button; in a prefab it is stored with the
+        /// button, so that each copy calls its own owner.
         /// </summary>
-        static void Listen(Component owner, string field, UnityEngine.UI.Button button)
+        static void Listen(Component owner, string field, UnityEngine.UI.Button button, bool inPrefab)
         {
             if (button == null || !field.EndsWith("Button")) return;
             string stem = field.Substring(0, field.Length - "Button".Length);
@@ -175,6 +176,7 @@ namespace Start
             {
                 MethodInfo m = owner.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public, null, Type.EmptyTypes, null);
                 if (m == null) continue;
+                if (inPrefab) { PersistentCall.Add(button, "onClick", owner, m.Name); return; }
                 button.onClick.AddListener((UnityEngine.Events.UnityAction)Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction), owner, m));
                 return;
             }
