@@ -132,7 +132,7 @@ public class UiAddNodeConsequenceContextMenu : UiContextMenu
                 }
 
                 Button button = Instantiate(ButtonPrefab, ConsequenceButtonsHolder);
-                button.GetComponentInChildren<TextMeshProUGUI>().text = type.ToString().ToProperCase();
+                button.GetComponentInChildren<TextMeshProUGUI>(true).text = type.ToString().ToProperCase();
 
                 _consequenceButtons.Add(button);
                 _consequenceButtonTypes.Add(type);
@@ -181,7 +181,7 @@ public class UiAddNodeConsequenceContextMenu : UiContextMenu
                     continue;
                 }
                 Button button = Instantiate(ButtonPrefab, RequimentButtonsHolder);
-                button.GetComponentInChildren<TextMeshProUGUI>().text = type.ToString().ToProperCase();
+                button.GetComponentInChildren<TextMeshProUGUI>(true).text = type.ToString().ToProperCase();
 
                 _requirmentButtons.Add(button);
                 _requirementButtonTypes.Add(type);

@@ -36,6 +36,7 @@ public class UiInteractionIconSelectWindow : UiImageSelectWindow
     /// </summary>
     public void OpenWindow(Action<InteractiveButtonIconPaths> onIconsSelected, InteractiveButtonIconPaths paths)
     {
+        _onIconSelected = null;
         _onIconsSelected = onIconsSelected;
         _selectedIcon = paths.IconDefaultPath;
         _selectedBackground = paths.BackgroundPath;
@@ -55,6 +56,8 @@ public class UiInteractionIconSelectWindow : UiImageSelectWindow
     /// </summary>
     public void OpenWindow(UiBuildingComponentEditWindow controller, BuildingComponentDataBase buildingComponentBaseData, BuildingBaseData buildingBaseData)
     {
+        _onIconSelected = null;
+        _onIconsSelected = null;
         _buildingBaseData = buildingBaseData;
         _controller = controller;
         _buildingComponentData = buildingComponentBaseData;

@@ -127,24 +127,7 @@ namespace Start
             menu.ConsequenceButtonsHolder = (RectTransform)Make.Child(n, "AddConsequence").transform;
             menu.RequimentButtonsHolder = (RectTransform)Make.Child(n, "AddRequirement").transform;
             menu.ButtonPrefab = EditorPrefabs.NamedButton;
-            menu.gameObject.AddComponent<NodeAddMenuLists>().Menu = menu;
             menu.gameObject.SetActive(false);
-        }
-
-        /// <summary>
-        /// Shows both lists of the node's add menu again once the menu closes. The menu makes a list's buttons the first
-        /// time it opens that list and reads their texts among active objects, while opening one list hides the other;
-        /// without this, the list opened second in a session would be made while hidden and fail.
-        /// </summary>
-        public sealed class NodeAddMenuLists : MonoBehaviour
-        {
-            public UiAddNodeConsequenceContextMenu Menu;
-
-            void OnDisable()
-            {
-                Menu.ConsequenceButtonsHolder.gameObject.SetActive(true);
-                Menu.RequimentButtonsHolder.gameObject.SetActive(true);
-            }
         }
 
         /// <summary>
