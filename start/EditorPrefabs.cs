@@ -575,7 +575,7 @@ namespace Start
                     w.ItemOwnedPanel = Make.Child(t, "ItemOwnedPanel");
                     Transform items = w.ItemOwnedPanel.transform;
                     w.InventoryDropdown = TmpDropdown(items, "InventoryDropdown");
-                    w.ItemsOwnedRelationshipOfOrderToggles = RelationshipToggles(items, "ItemsOwnedRelationshipOfOrderToggles", w, "RelationShipButtonClick");
+                    w.ItemsOwnedRelationshipOfOrderToggles = EditorScene.OrderToggles(items, "ItemsOwnedRelationshipOfOrderToggles", w, "RelationShipButtonClick");
                     w.AddItemsToTaskDescriptionCheckboxHolder = Make.Child(items, "AddItemsToTaskDescriptionCheckboxHolder").transform;
                     w.PaletteItemsItemOwnedHolder = Make.Child(items, "PaletteItemsItemOwnedHolder").transform;
                     w.NeededItemsItemOwnedHolder = Make.Child(items, "NeededItemsItemOwnedHolder").transform;
@@ -603,7 +603,7 @@ namespace Start
                     Transform damage = w.BuildingDamagePanel.transform;
                     w.BuildingDamageSelectDropdown = TmpDropdown(damage, "BuildingDamageSelectDropdown");
                     w.UiBuildingDamagePercentInputField = CallInput(damage, "UiBuildingDamagePercentInputField", w, "UpdateBuildingDamagePercent");
-                    w.BuildingDamageRealtionshipToggles = RelationshipToggles(damage, "BuildingDamageRealtionshipToggles", w, "RelationShipBuildingDamageToggleClick");
+                    w.BuildingDamageRealtionshipToggles = EditorScene.OrderToggles(damage, "BuildingDamageRealtionshipToggles", w, "RelationShipBuildingDamageToggleClick");
 
                     w.CharacterStatusPanel = Make.Child(t, "CharacterStatusPanel");
                     w.CharacterStatusesScrollRect = List(w.CharacterStatusPanel.transform, "CharacterStatusesHolder", out w.CharacterStatusesHolder);
@@ -615,10 +615,10 @@ namespace Start
 
                     w.DayOfGameplayPanel = Make.Child(t, "DayOfGameplayPanel");
                     w.DayOfGameplayInputField = CallInput(w.DayOfGameplayPanel.transform, "DayOfGameplayInputField", w, "UpdateDayOfGameplayField");
-                    w.DayOfGameplayRelationshipToggles = RelationshipToggles(w.DayOfGameplayPanel.transform, "DayOfGameplayRelationshipToggles", w, "SetDayRelationshipOfOrder");
+                    w.DayOfGameplayRelationshipToggles = EditorScene.OrderToggles(w.DayOfGameplayPanel.transform, "DayOfGameplayRelationshipToggles", w, "SetDayRelationshipOfOrder");
                     w.BedOwnedPanel = Make.Child(t, "BedOwnedPanel");
                     w.BedInputField = CallInput(w.BedOwnedPanel.transform, "BedInputField", w, "UpdateBedsInputField");
-                    w.BedRelationshipToggles = RelationshipToggles(w.BedOwnedPanel.transform, "BedRelationshipToggles", w, "SetBedRelationshipOfOrder");
+                    w.BedRelationshipToggles = EditorScene.OrderToggles(w.BedOwnedPanel.transform, "BedRelationshipToggles", w, "SetBedRelationshipOfOrder");
 
                     w.BastionBattlePanel = Make.Child(t, "BastionBattlePanel");
                     w.BastionBattleTickDropdown = TmpDropdown(w.BastionBattlePanel.transform, "BastionBattleTickDropdown");
@@ -655,7 +655,7 @@ namespace Start
                     var i = go.AddComponent<UiAnimalStatusSelectItem>();
                     i.UiDropdown = TmpDropdown(go.transform, "UiDropdown");
                     i.UiInputField = CallInput(go.transform, "UiInputField", i, "UpdateValue");
-                    i.RelationshipOfOrderToggles = RelationshipToggles(go.transform, "RelationshipOfOrderToggles", i, "RelationshipToggleChanged");
+                    i.RelationshipOfOrderToggles = EditorScene.OrderToggles(go.transform, "RelationshipOfOrderToggles", i, "RelationshipToggleChanged");
                     i.AddButton = CallButton(go.transform, "AddButton", i, "AddClick");
                     i.RemoveButton = CallButton(go.transform, "RemoveButton", i, "RemoveClick");
                 });
@@ -677,27 +677,6 @@ namespace Start
             var d = Make.Child<TMP_Dropdown>(parent, name);
             d.targetGraphic = d.gameObject.AddComponent<Image>();
             return d;
-        }
-
-        /// <summary>
-        /// One toggle a relation (HigherThanOrExactly, LowerThan, Exactly, Any) in one group; turning the n-th on or off calls
-        /// <paramref name="method"/>(n), which keeps the one turned on. The group lets all be off, as the code turns them all off
-        /// before it turns the stored one on.
-        /// </summary>
-        static Toggle[] RelationshipToggles(Transform parent, string name, Component target, string method)
-        {
-            var group = Make.Child<ToggleGroup>(parent, name);
-            group.allowSwitchOff = true;
-            string[] relations = Enum.GetNames(typeof(RelationshipOfOrder));
-            var toggles = new Toggle[relations.Length];
-            for (int n = 0; n < relations.Length; n++)
-            {
-                toggles[n] = Make.Child<Toggle>(group.transform, relations[n]);
-                toggles[n].targetGraphic = toggles[n].gameObject.AddComponent<Image>();
-                toggles[n].group = group;
-                PersistentCall.Add(toggles[n], "onValueChanged", target, method, n.ToString());
-            }
-            return toggles;
         }
 
         /// <summary>A button made at run time with its text; it is named after that text.</summary>

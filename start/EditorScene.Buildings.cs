@@ -36,8 +36,6 @@ namespace Start
             // A building's row and a repair stage show whether they are selected by their background image.
             UiWorkshopBuild build = workshop.UiWorkshopBuildPrefab;
             Once<Image>(build);
-            PersistentCall.Add(build.MoveUpButton, "onClick", build, "MoveUpButtonClick");
-            PersistentCall.Add(build.MoveDownButton, "onClick", build, "MoveDownButtonClick");
             PersistentCall.Add(build.ProductionTimeInputField, "onEndEdit", build, "UpdateBuildTime");
             OnceButton(build, "Remove", "RemoveThisBuilding");
             OnceButton(build, "ChangeIcon", "ChangeIconClick");
@@ -138,7 +136,7 @@ namespace Start
         /// <summary>A button of a kept prefab that calls <paramref name="method"/> on it, made the first time only.</summary>
         static void OnceButton(Component prefab, string name, string method)
         {
-            if (prefab.transform.Find(name) == null) EditorPrefabs.CallButton(prefab.transform, name, prefab, method);
+            ButtonIn(prefab.transform, name, prefab, method);
         }
 
         /// <summary>An item row of a recipe or a component's list (kept prefab): named after its item; its amount field and CloseButton change and remove it.</summary>

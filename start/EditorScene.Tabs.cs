@@ -144,8 +144,6 @@ namespace Start
             edit.DeactivationRequirementsHolder.gameObject.AddComponent<NumberedByType>().Add<UiRequirementLabelItem>("Requirement");
             MainScene.Wire(edit, 3);
             // A requirement's row (Activation/Requirement1): EditButton opens the requirement window (EditorPrefabs.TodoRequirementEditWindow).
-            UiRequirementLabelItem requirement = edit.UiRequirementLabelItemPrefab;
-            PersistentCall.Add(requirement.EditButton, "onClick", requirement, "EditClick");
             ui.UiRequirementEditWindowPrefab = EditorPrefabs.TodoRequirementEditWindow;
             // A child task's row (ChildTasksHolder/UiChildTaskSelectPrefab(Clone)): Delete removes it.
             OnceButton(edit.UiChildTaskSelectPrefab, "Delete", "DeleteTaskClick");

@@ -139,10 +139,8 @@ namespace Start
         static void NodeEditPrefabs(UiNodeEdit node)
         {
             UiRequirementLabelItem requirement = node.UiRequirementLabelItemPrefab;
-            PersistentCall.Add(requirement.EditButton, "onClick", requirement, "EditClick");
             OnceButton(requirement, "Delete", "DeleteClick");
             UIConsequenceLabelItem consequence = node.UIConsequenceLabelItemPrefab;
-            PersistentCall.Add(consequence.EditButton, "onClick", consequence, "EditClick");
             OnceButton(consequence, "Delete", "DeleteClick");
             UiNodeLink link = node.UiNodeLinkPrefab;
             PersistentCall.Add(link.UiMoveUpButton, "onClick", link, "MoveUpClick");
@@ -199,15 +197,12 @@ namespace Start
             PersistentCall.Add(window.AddNewOtherTaskCompletedButton, "onClick", window, "AddNewOtherTaskClick");
             PersistentCall.Add(window.AddNewOtherTaskActiveButton, "onClick", window, "AddNewOtherTaskClick");
             PersistentCall.Add(window.AddNewNodeButton, "onClick", window, "AddNewNodeData");
-            PersistentCall.Add(window.AddNewLayerButton, "onClick", window, "AddNewLayerClick");
             window.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
             CraftingItem(window.UiItemPrefab);
-            AddRemoveRow(Wired(window.UiSpecialCharacterPrefab), window.UiSpecialCharacterPrefab.AddButton, window.UiSpecialCharacterPrefab.RemoveButton);
-            AddRemoveRow(Wired(window.UiCharacterTypePrefab), window.UiCharacterTypePrefab.AddButton, window.UiCharacterTypePrefab.RemoveButton);
+            Wired(window.UiSpecialCharacterPrefab);
+            Wired(window.UiCharacterTypePrefab);
 
             UiNodeSelect node = Wired(window.UiNodeSelectPrefab);
-            PersistentCall.Add(node.RequireNodeButton, "onClick", node, "RequireNodeButtonClick");
-            PersistentCall.Add(node.DeleteNodeButton, "onClick", node, "DeleteNodeButtonClick");
             PersistentCall.Add(node.DeleteEventWithNodesButton, "onClick", node, "DeleteClick");
 
             OnceButton(Wired(window.UiOtherTaskSelectPrefab), "Delete", "DeleteTaskClick");
@@ -273,11 +268,10 @@ namespace Start
             window.ScoutingCheckboxes = LockCheckboxes(nightActions, "ScoutingCheckboxes");
             window.UiItemsPalettePrefab = EditorPrefabs.ItemsPalette;
             CraftingItem(window.UiItemPrefab);
-            AddRemoveRow(Wired(window.UiSpecialCharacterPrefab), window.UiSpecialCharacterPrefab.AddButton, window.UiSpecialCharacterPrefab.RemoveButton);
+            Wired(window.UiSpecialCharacterPrefab);
 
             UiRewardStatisticCharacter character = Wired(window.UiRewardStatisticCharacterPrefab);
             PersistentCall.Add(character.AddNewCharacterButton, "onClick", character, "AddCharacterClick");
-            PersistentCall.Add(character.RemoveCharacterButton, "onClick", character, "RemoveCharacterClick");
             UiRewardStatistic statistic = Wired(character.UiRewardStatisticPrefab);
             PersistentCall.Add(statistic.UiInputFieldValue, "onEndEdit", statistic, "UpdateValue");
             PersistentCall.Add(statistic.AddButton, "onClick", statistic, "AddNewStatisticClick");
@@ -308,14 +302,7 @@ namespace Start
             if (parent.Find(name) == null) EditorPrefabs.CallButton(parent, name, target, method);
         }
 
-        /// <summary>A row's AddButton and RemoveButton calling its AddClick and RemoveClick.</summary>
-        static void AddRemoveRow(Component row, Button add, Button remove)
-        {
-            PersistentCall.Add(add, "onClick", row, "AddClick");
-            PersistentCall.Add(remove, "onClick", row, "RemoveClick");
-        }
-
-        /// <summary>A row prefab with the references its code reads (wiring a wired one again fills nothing).</summary>
+        /// <summary>A row prefab with the references its code reads, its XButton calling its XClick (wiring a wired one again fills nothing).</summary>
         static T Wired<T>(T prefab) where T : Component
         {
             MainScene.WirePrefab(prefab.gameObject, 2);
@@ -349,7 +336,7 @@ namespace Start
         }
 
         /// <summary>The toggles of a relationship of order (<paramref name="parent"/>/<paramref name="name"/>/Exactly ...), in the order of its values; the n-th calls <paramref name="method"/>(n).</summary>
-        static Toggle[] OrderToggles(Transform parent, string name, Component target, string method)
+        internal static Toggle[] OrderToggles(Transform parent, string name, Component target, string method)
         {
             Transform row = parent.Find(name) ?? Make.Child(parent, name).transform;
             Group(row);
@@ -394,7 +381,6 @@ namespace Start
             PersistentCall.Add(properties.AddNewIconButton, "onClick", properties, "AddNewButtonIconPathsClick");
             UiSetIconTextEventTriggerLabel icon = properties.UiSetIconTextEventTriggerLabelPrefab;
             PersistentCall.Add(icon.UiButtonPreview.Button, "onClick", icon, "ChangeIconClick");
-            PersistentCall.Add(icon.DeleteButton, "onClick", icon, "DeleteClick");
         }
 
         /// <summary>An input field whose end of editing calls <paramref name="onEndEdit"/>.</summary>

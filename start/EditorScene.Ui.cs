@@ -93,7 +93,6 @@ namespace Start
             // UiTagInputFieldDisplay/InputField, ChangeIcon opens the icon window, DeleteButton removes the mark.
             UiMapMarkLabel mark = ui.UiMapMarkEditorWindow.UiMapMarkLabelPrefab;
             OnceButton(mark, "ChangeIcon", "ChangeIconClick");
-            PersistentCall.Add(mark.DeleteButton, "onClick", mark, "DeleteClick");
             PersistentCall.Add(mark.UiTagInputFieldDisplay.InputField, "onEndEdit", mark.UiTagInputFieldDisplay, "OnEdit");
             // The icon window (a building component's or a workshop building's icon): a tile, named after its icon
             // (IconsHolder/GUI_Icon_Craft, BackgroundsHolder/GUI_IconButton_Blue), is picked by its SelectIconButton; AcceptButton
