@@ -207,6 +207,7 @@ public class UiEditorObjectPalette : MonoBehaviour
             case PaletteObjectType.Enemies:
                 InitWithEnemiesAndMovementPrefabs();
                 InitWaypointsController();
+                InitEnemyExtras();
                 break;
             case PaletteObjectType.Characters:
                 InitWithNpcs();

@@ -91,14 +91,14 @@ public class EditorTests
         using (var run = new StartRun())
         {
             // The whole base game: its piles are listed; a pile is set down in the castle, a guard and a waypoint in the
-            // marketplace (enemies may not stand in the castle); a pile's triggers wait for a day of play; a guard of the
-            // base game no longer comes at alert level 0.
+            // marketplace (enemies may not stand in the castle; the palette's waypoint lines are turned off); a pile's
+            // triggers wait for a day of play; a guard of the base game no longer comes at alert level 0.
             const string buildings = "Editor/Properties/Labels/Buildings/Items/", palette = "Editor/Palette/Objects/";
             string output = run.Run(NewScenario("Scene", "Full content") + "click Editor/PaletteNavigation/Piles\nshow Editor/Properties/Labels/Piles\n"
                 + "click " + palette + "Pile1/Button\npoint Ground/Castle\nclick Ground/Castle\n"
                 + "click Editor/Properties/Labels/Piles/Items/[5] [K]/Select\nclick Editor/Properties/ObjectProperties/BaseOptions/UiBaseEditorObjectsOptions(Clone)/NodeTrigger\n"
                 + "click Editor/UiNodeTriggerEditorWindow/AddActivationRequirementButton\nclick Editor/UiNodeTriggerEditorWindow/Requirements/Day of gameplay\n"
-                + "click Editor/PaletteNavigation/Enemies\nclick " + palette + "Guard1/Button\npoint Ground/Marketplace\nclick Ground/Marketplace\n"
+                + "click Editor/PaletteNavigation/Enemies\nclick \"Editor/Palette/Waypoint lines/Button\"\nclick " + palette + "Guard1/Button\npoint Ground/Marketplace\nclick Ground/Marketplace\n"
                 + "click " + palette + "Waypoint/Button\nclick Ground/Marketplace\n"
                 + "click Editor/Properties/Labels/Enemies/Items/[1] Guard    0  1  2  3  4  /Select\n"
                 + "click Editor/Properties/ObjectProperties/Content/UiEnemyLabelPrefab(Clone)/InputsHolder/UiEnemyAlertLevelPrefab(Clone)/AlertLevelButtonsHolder/UiButtonPrefab(Clone)/Button\n"
@@ -108,6 +108,7 @@ public class EditorTests
                 + "click Editor/PaletteNavigation/ScavengeObjects\nclick \"Editor/Properties/Labels/Corpses/Items/[9] CorpseSingle/Select\"\n"
                 + "type CorpsePilePanel/UiBurningTimeInputField 72.5\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
+            Assert.DoesNotContain("\n! ", output);
             Assert.Equal(Count(Base("Piles.xml"), "PileBaseData"), Regex.Matches(output, @"Piles/Items/\[\d+\][^/]*/Select: Button").Count);
             string piles = Part(run, "Scene", "Piles.xml");
             Assert.Equal(Count(Base("Piles.xml"), "PileBaseData") + 1, Count(piles, "PileBaseData"));
