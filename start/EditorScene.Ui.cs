@@ -288,7 +288,7 @@ namespace Start
         /// </summary>
         static void BuildInteractiveProperties(UiInteractiveProperties p)
         {
-            var sections = new Dictionary<GameObject, Component[]>
+            Sections(new Dictionary<GameObject, Component[]>
             {
                 { p.WaterPanel, new Component[] { p.UiStartAmountInputField, p.InfiniteAmountCheckmarkHolder } },
                 { p.CorpsePilePanel, new Component[] { p.UiBurningTimeInputField, p.EnableCrowsCheckmarkHolder, p.CorpseDistrictDropdown } },
@@ -297,9 +297,7 @@ namespace Start
                 { p.DestinationObjectPanel, new Component[] { p.DestinationInputsHolder } },
                 { p.ChangeItemObjectPanel, new Component[] { p.ChangeItemInteractionTimeHolder, p.ChangeItemStartDropdown, p.ChangeItemEndDropdown } },
                 { p.ScavengeSpawnerPanel, new Component[] { p.ScavegeSpawnerCameraYRotationHolder } },
-            };
-            foreach (var section in sections)
-                foreach (Component c in section.Value) c.transform.SetParent(section.Key.transform, false);
+            });
             PersistentCall.Add(p.UiStartAmountInputField, "onEndEdit", p, "TryChangeStartAmount");
             PersistentCall.Add(p.UiBurningTimeInputField, "onEndEdit", p, "UpdateBurningTime");
             PersistentCall.Add(p.UiHangmanMinTimeInputField, "onEndEdit", p, "UpdateMinTimeHangman");
