@@ -78,7 +78,7 @@ public class AiManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				// The ray starts 8 units above the origin.
 				Vector3 eyeLevel = Vector3.up * 8f;
 				RaycastHit hit;
-				if (Physics.Raycast(origion + eyeLevel, agent.Value.MyTransform.position, out hit, range, MaskConstans.TerrainAndModels))
+				if (Physics.Raycast(origion + eyeLevel, agent.Value.MyTransform.position - (origion + eyeLevel), out hit, range, MaskConstans.TerrainAndModels))
 				{
 					agentIds[++agentsCount] = agent.Key;
 				}
