@@ -18,8 +18,8 @@ public class AnimationController : MonoBehaviour
         {
 
             Debug.Log(Animations[i].name + "animation name");
-            // The empty-string indexer selects the component's default clip.
-            Animations[i][string.Empty].speed = 2;
+            // Indexing by the default clip's name selects the component's default clip.
+            Animations[i][Animations[i].clip.name].speed = 2;
         }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the engine's legacy UnityEngine.Animation and AnimationState: clips are not played; the
-// state of each clip name (its speed) is kept, made on first use.
+// Stand-in for the engine's legacy UnityEngine.Animation, AnimationState and AnimationClip: clips are not
+// played; the state of each clip name (its speed) is kept, made on first use.
 using System;
 using System.Collections.Generic;
 
@@ -10,11 +10,18 @@ namespace UnityEngine
         public float speed { get; set; } = 1f;
     }
 
+    public sealed class AnimationClip : Object
+    {
+    }
+
     public sealed class Animation : Behaviour
     {
         [NonSerialized] Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();
 
-        /// <summary>The state of the clip with this name; the empty name is the default clip.</summary>
+        /// <summary>The default clip.</summary>
+        public AnimationClip clip { get; set; }
+
+        /// <summary>The state of the clip with this name.</summary>
         public AnimationState this[string name]
         {
             get
