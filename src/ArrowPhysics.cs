@@ -190,6 +190,7 @@ public class ArrowPhysics : MonoBehaviour
                 // A later sweep that hits nothing while a far hit is remembered snaps the arrow to
                 // that point and resolves it there.
                 MyTransform.position = _previousRaycastHit.point;
+                collidedInPreviousFrame = false;
                 
                 HandleCollision(_previousCollider, _previousRaycastHit);
             }
