@@ -124,9 +124,9 @@ public class AudioController : DontDestroyOnLoadStaticTagFinderObject
 
     private void Update()
     {
-        // Restarts scene music whenever the current source stops, such as after a fade-out has
-        // paused it.
-        if (!IsMusicPlaying)
+        // Restarts scene music whenever the current source stops, except while a MuteAll fade-out
+        // holds it paused.
+        if (!IsMusicPlaying && _fadeOutMainMusicSourceCoroutine == null)
         {
             PlayMusicBasedOnScene();
         }
@@ -420,8 +420,8 @@ public class AudioController : DontDestroyOnLoadStaticTagFinderObject
     IEnumerator FadeInCurrentMainMusicSource()
     {
         _currentMainMusicAudioSource.UnPause();
-        // The loop runs until volume exceeds 1 by 0.0001; AudioSource clamps volume at 1.
-        while (_currentMainMusicAudioSource.volume - 1 < 0.0001f)
+        // The loop runs until volume is within 0.0001 of 1; AudioSource clamps volume at 1.
+        while (1 - _currentMainMusicAudioSource.volume > 0.0001f)
         {
             float Delta = Time.deltaTime;
             if (Delta < 0.0001f)
@@ -537,7 +537,11 @@ public class AudioController : DontDestroyOnLoadStaticTagFinderObject
     {
         InterfaceSoundSource.mute = false;
 
-
+        if (_fadeOutMainMusicSourceCoroutine != null)
+        {
+            StopCoroutine(_fadeOutMainMusicSourceCoroutine);
+            _fadeOutMainMusicSourceCoroutine = null;
+        }
         if (_fadeInMainMusicSourceCoroutine != null)
         {
             StopCoroutine(_fadeInMainMusicSourceCoroutine);
