@@ -23,8 +23,12 @@ public class BastionBombardmentAutoBalancer
         var value = Mathf.Clamp(autobalancerValue, _lowerValue, _upperValue);
 
         // On the descending list this returns the highest Value strictly below the score; with
-        // values 5, 0, -5 and score 3 it picks 0. If no Value is lower, the result is null.
+        // values 5, 0, -5 and score 3 it picks 0. If no Value is lower, there is no bombardment.
         var attack = initData.Bombardments.Find(x => x.Value < value);
+        if (attack == null)
+        {
+            return null;
+        }
         // Repeating the last type is avoided by taking a neighbour: the next stronger entry, or
         // the second entry when the match is already first.
         if (lastAttackType == attack.BombardmentType)
