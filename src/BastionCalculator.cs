@@ -24,8 +24,8 @@ public static class BastionCalculator
 
     /// <summary>
     /// A pick-best pack is worth its single highest MaxAmountValue. Otherwise it is worth the sum
-    /// of all of them. An empty pack yields 0 in both cases only because bestItemIndex is not read
-    /// when the sum is used; in a pick-best pack with no items, BastionItems[0] throws.
+    /// of all of them. An empty pack yields 0 in both cases, because a pick-best pack with no
+    /// items falls through to the sum.
     /// </summary>
     public static float GetMaxPackValue(BastionItemPackInGame pack, BastionInitData initData, BastionData currentData)
     {
@@ -46,7 +46,7 @@ public static class BastionCalculator
             sum += pack.BastionItems[i].MaxAmountValue;
         }
 
-        if (pack.PickBestFromPack)
+        if (pack.PickBestFromPack && pack.BastionItems.Length > 0)
         {
             return pack.BastionItems[bestItemIndex].MaxAmountValue;
         }
@@ -147,10 +147,12 @@ public static class BastionCalculator
 
     /// <summary>
     /// Same capped, best-first walk as GetCurrentValueForPack, limited to items that modify soldier
-    /// loss. An empty pack throws at BastionItems[0] in the pick-best branch.
+    /// loss. An empty pack returns 0 before the pick-best branch reads BastionItems[0].
     /// </summary>
     private static float GetCurrentLossModifierValueForPack(BastionItemPackInGame pack)
     {
+        if (pack.BastionItems.Length == 0) return 0;
+
         float currentValue = 0;
 
         if (pack.PickBestFromPack)
