@@ -144,7 +144,7 @@ public class BastionItemPackInGame
                                     itemsChange.Add(itemInfo);
                                 }
                             }
-                            itemToCompare = firstWorseItem;
+                            itemToCompare = firstWorseItem != comparedItem ? firstWorseItem : null;
                         }
                     }
 
