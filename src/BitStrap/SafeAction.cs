@@ -77,11 +77,12 @@ namespace BitStrap
 
         public void Call(T p1)
         {
-            for (int i = 0; i < _actions.Count; i++)
+            var actions = _actions.ToArray();
+            for (int i = 0; i < actions.Length; i++)
             {
                 try
                 {
-                    if(_actions[i] != null) _actions[i](p1);
+                    if(actions[i] != null) actions[i](p1);
                 }
                 catch (Exception e)
                 {
