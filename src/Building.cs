@@ -94,6 +94,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
 
   private void OnDestroy()
   {
+    UnregisterMapMark();
     // In the editor nothing was registered with the game managers, so teardown is skipped.
     if (SiegeEditorMainController.IsEditor)
       return;
@@ -173,7 +174,8 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
 
   public void DestroyObject()
   {
-    Destroy(_uiPanel.gameObject);
+    if (_uiPanel != null)
+      Destroy(_uiPanel.gameObject);
     Destroy(this.gameObject);
   }
 
