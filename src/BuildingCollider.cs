@@ -48,9 +48,9 @@ public class BuildingCollider : MonoBehaviour, ILoadBalancerTick
 
     public void UpdateTick()
     {
-        // BoxCollider.center is added without rotation, so the test box is centred at world
-        // position plus the raw offset.
-        Vector3 point = this.BoxCollider.center + this.transform.position;
+        // BoxCollider.center is transformed into world space, so the test box is centred where
+        // the collider actually is.
+        Vector3 point = this.transform.TransformPoint(this.BoxCollider.center);
 
         Physics.PreviewCondition condition = Physics.PreviewCondition.Editor;
         // OverlapBox takes half extents, hence size/2. The rotation comes from the parent, so this
