@@ -284,11 +284,10 @@ public class CameraSystem : MonoBehaviour, ILoadBalancerTick, ILoadBalancer {
             yRotation -= 3f;
         }
 
-        // The x and z arguments are current world euler angles, so Rotate also adds them to the
-        // rotation each tick.
-        CameraRotateHolder.Rotate(new Vector3(CameraRotateHolder.eulerAngles.x,
+        // Only yaw is applied; the existing x and z angles are left as they are.
+        CameraRotateHolder.Rotate(new Vector3(0f,
             yRotation,
-            CameraRotateHolder.eulerAngles.z));
+            0f));
     }
 
     private void KeyboardMove() {
