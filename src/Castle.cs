@@ -331,14 +331,14 @@ public class Castle
 
 	/// <summary>
 	/// Scans multiples of 1000, so ids are 1000, 2000 and so on. Id 0 is never registered, so the
-	/// scan stops at 0 at once and returns 0, which RegisterPileObject then rejects.
+	/// scan starts at 1000.
 	/// </summary>
 	public static int GetFirstFreePileId()
 	{
 		bool found = false;
 		int result = 0;
 		const int idGap = 1000;
-		for (int i = 0; i < int.MaxValue; i += idGap)
+		for (int i = idGap; i < int.MaxValue; i += idGap)
 		{
 			if (!_pileObjects.ContainsKey(i))
 			{
