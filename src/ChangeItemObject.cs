@@ -43,7 +43,7 @@ public class ChangeItemObject : InteractiveObjectBase
             _uiInteractionPanel.StopButtonGlow();
 
             // Moved before StartWork, so a later inventory check sees the input as gone;
-            // _finishingAction and the _interacting check stop this from breaking the work
+            // _finishingAction and the check of the kiln inventory stop this from breaking the work
             // wrongly.
             MoveItemsToObjectInventory();
 
@@ -87,6 +87,10 @@ public class ChangeItemObject : InteractiveObjectBase
     private void MoveItemsToObjectInventory()
     {        
         Inventory properInventory = StaticTagFinder.InventoryManager.GetProperInventoryForActualMode();
+        if (properInventory == null)
+        {
+            properInventory = StaticTagFinder.CommonInventory.Inventory;
+        }
         List<ItemInfo> items = new List<ItemInfo>()
         {
             new ItemInfo()
@@ -236,7 +240,7 @@ public class ChangeItemObject : InteractiveObjectBase
     private void OnInventoryStateChanged(Inventory inv)
     {
         RefreshButtonInteractableState();
-        if (_interacting && !HaveEnoughItems() && !_finishingAction)
+        if (_interacting && !_inventory.HaveAnyItemOfId(_changeItemObjectData.StartItemID) && !_finishingAction)
         {
             BreakWork();
         }
