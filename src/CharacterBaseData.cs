@@ -241,8 +241,8 @@ public class CharacterBaseData : IBaseData
         EqNames[Slot.Earrings] = modelData.GetEqPrefabNameOnSlot(Slot.Earrings);
         EqNames[Slot.Necklace] = modelData.GetEqPrefabNameOnSlot(Slot.Necklace);
         EqNames[Slot.Ammo] = modelData.GetEqPrefabNameOnSlot(Slot.Ammo);
-        // Slot.Null is not written here, so the head stays the empty string even when the live
-        // record has a head.
+        // Slot.Null holds the head.
+        EqNames[Slot.Null] = modelData.GetEqPrefabNameOnSlot(Slot.Null);
         EqNames[Slot.Hairs] = modelData.GetEqPrefabNameOnSlot(Slot.Hairs);
         Name = modelData.Name;
         Id = modelData.Id;
