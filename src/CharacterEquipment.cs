@@ -864,7 +864,7 @@ public class CharacterEquipment:MonoBehaviour
                 {
                     // Light items held while gathering are rotated; OnStateExit resets the
                     // rotation to zero.
-                    if(Weapon != null && _old.CurrentEquippedItem != null && _old.CurrentEquippedItem.HasComponent(ItemComponentType.Light))
+                    if(Weapon != null && _old != null && _old.CurrentEquippedItem != null && _old.CurrentEquippedItem.HasComponent(ItemComponentType.Light))
                     {
                         Weapon.transform.localEulerAngles = new Vector3(20f, 237f, 180f);
                     }
@@ -935,7 +935,7 @@ public class CharacterEquipment:MonoBehaviour
             case CharacterStateType.Interruptable:
                 if (controller.MyType == CharacterInterruptableActivityType.Gathering)
                 {
-                    if (Weapon != null && _old.CurrentEquippedItem != null && _old.CurrentEquippedItem.HasComponent(ItemComponentType.Light))
+                    if (Weapon != null && _old != null && _old.CurrentEquippedItem != null && _old.CurrentEquippedItem.HasComponent(ItemComponentType.Light))
                     { 
                         Weapon.transform.localEulerAngles = Vector3.zero;
                     }
