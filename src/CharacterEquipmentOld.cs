@@ -167,9 +167,10 @@ public class CharacterEquipmentOld : MonoBehaviour
 
     public void RemoveOneItemWithComponent(ItemComponentType compType)
     {
-        if ( this.Backpack.HaveAnyItemWithComponent( compType ) == true )
+        Item item;
+        if ( this.Backpack.HaveAnyItemWithComponent( compType, out item ) == true )
         {
-            this.Backpack.HaveAnyItemWithComponent( compType );
+            this.Backpack.RemoveOneItem( item );
         }
     }
 
