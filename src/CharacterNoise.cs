@@ -139,6 +139,10 @@ public class CharacterNoise : MonoBehaviour
 		Character.OnCharacterDies -= NoiseSetOff;
 		CastleCollider.OnCharacterEnterOrExitCastle -= NoiseSetActive;
 		CharacterAction.OnCharacterChangeMovingStateType -= OnCharacterMovementChange;
+		if (_sphereRenderersPoolParent != null)
+		{
+			Destroy(_sphereRenderersPoolParent.gameObject);
+		}
 	}
 
 	public NoiseSphereStates CurrentNoiseSphereState { get; private set; }
