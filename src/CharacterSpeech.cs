@@ -114,7 +114,8 @@ public class CharacterSpeech : MonoBehaviour
                 {
                     if (FindSpeechWithoutHash(speech, random))
                     {
-                        // A text found here is stored untranslated, with no "#" replaced.
+                        // A text found here is translated; it has no "#" to replace.
+                        AlreadySpeaking = LanguageManager.Translate(AlreadySpeaking);
                         return;
                     }
                 }
