@@ -157,8 +157,9 @@ public class CharactersRefManager : MonoBehaviour
 
             if (type == CharacterType.Dead)
             {
-                // Not null-checked here, unlike the playable branch above.
-                StaticTagFinder.GameSummaryManager.AddDeadCharacter((int)character.Id);
+                // Null-checked here, as in the playable branch above.
+                if (StaticTagFinder.GameSummaryManager != null)
+                    StaticTagFinder.GameSummaryManager.AddDeadCharacter((int)character.Id);
                 StaticTagFinder.SteamAchievmentsClient.TryAddBedsAchievement();
                 StaticTagFinder.UiSpeechBubbleManager.CharacterCanNoLongerSpeak(character.Speech);
             }
