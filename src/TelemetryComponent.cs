@@ -116,8 +116,7 @@ public class TelemetryComponent : DontDestroyOnLoadStaticTagFinderObject {
 
     /// <summary>
     /// DestroyTelemetryInstance returns false on null, so this is harmless when setup never ran.
-    /// The static reference is kept, and the wrapper's finalizer will later destroy the session
-    /// again.
+    /// The static reference is kept; the wrapper's finalizer does not destroy the session again.
     /// </summary>
     void OnDestroy() {
         try {

@@ -72,8 +72,8 @@ namespace CyveVo
             }
 
             /// <summary>
-            /// Runs on the finalizer thread, and it runs even if
-            /// TelemetryManager.DestroyTelemetryInstance already destroyed this session by ID.
+            /// Runs on the finalizer thread, unless TelemetryManager.DestroyTelemetryInstance already
+            /// destroyed this session.
             /// </summary>
             ~Telemetry()
             {

@@ -7,8 +7,8 @@ namespace CyveVo
     namespace CSharpIntegration
     {
         /// <summary>
-        /// Factory and registry for native telemetry sessions and streams. Wrappers it returns own
-        /// their native handle through their finalizers.
+        /// Factory and registry for native telemetry sessions and streams. Wrappers it creates own
+        /// their native handle through their finalizers; wrappers looked up by ID do not.
         /// </summary>
         public unsafe class TelemetryManager
         {
@@ -85,12 +85,13 @@ namespace CyveVo
             }
 
             /// <summary>
-            /// The returned wrapper has its own finalizer, which destroys the native stream. A
-            /// second wrapper for the same ID therefore leads to a double destroy.
+            /// The returned wrapper does not own the native stream: its finalizer is suppressed, so
+            /// the stream stays alive for the wrapper that created it.
             /// </summary>
             public TelemetryStream GetTelemetryStreamInstanceByID(ulong TelemetryStreamInstanceID)
             {
                 TelemetryStream TelemetryStreamInstance = new TelemetryStream(TelemetryManager_GetTelemetryStreamInstanceByID(TelemetryStreamInstanceID));
+                GC.SuppressFinalize(TelemetryStreamInstance);
                 return TelemetryStreamInstance;
             }
 
@@ -112,8 +113,12 @@ namespace CyveVo
                 }
 
                 bool bResult = TelemetryManager_DestroyTelemetryStreamInstanceByID(TelemetryStreamInstance.GetTelemetryStreamInstanceID());
+                if (bResult)
+                {
+                    GC.SuppressFinalize(TelemetryStreamInstance);
+                }
                 // This only clears the local parameter. The caller's wrapper keeps its pointer,
-                // and its finalizer will destroy the stream again.
+                // but its finalizer no longer runs once the stream has been destroyed.
                 TelemetryStreamInstance = null;
 
                 return bResult;
@@ -126,12 +131,13 @@ namespace CyveVo
             }
 
             /// <summary>
-            /// Same double-ownership concern as for streams: the wrapper's finalizer destroys the
-            /// instance.
+            /// As for streams, the returned wrapper does not own the instance: its finalizer is
+            /// suppressed.
             /// </summary>
             public Telemetry GetTelemetryInstanceByID(ulong TelemetryInstanceID)
             {
                 Telemetry TelemetryInstance = new Telemetry(TelemetryManager_GetTelemetryInstanceByID(TelemetryInstanceID));
+                GC.SuppressFinalize(TelemetryInstance);
                 return TelemetryInstance;
             }
 
@@ -153,8 +159,13 @@ namespace CyveVo
                 }
 
                 // Destroys by ID, but the wrapper's pointer is left unchanged, so IsValid still
-                // returns true afterwards.
-                return TelemetryManager_DestroyTelemetryInstanceByID(TelemetryInstance.GetTelemetryInstanceID());
+                // returns true afterwards; its finalizer no longer runs.
+                bool bResult = TelemetryManager_DestroyTelemetryInstanceByID(TelemetryInstance.GetTelemetryInstanceID());
+                if (bResult)
+                {
+                    GC.SuppressFinalize(TelemetryInstance);
+                }
+                return bResult;
             }
 
             public void Release()
