@@ -267,13 +267,17 @@ public class DeleteObjectsController : MonoBehaviour
             {
                 // The highlight is only redone when the target changes and matches the active
                 // palette.
-                if (_speaker != _lastOnMouseSpeakerToDelete && _speaker.IsMatchingCurrentPalette())
+                if (_speaker.IsMatchingCurrentPalette())
                 {
-                    EditorSTF.ObjectSelector.SetAllSpeakersDefaultHighlight();
-                    EditorSTF.ObjectSelector.HighlightOnCursorDelete(_speaker);
-                    _lastOnMouseSpeakerToDelete = _speaker;
+                    if (_speaker != _lastOnMouseSpeakerToDelete)
+                    {
+                        EditorSTF.ObjectSelector.SetAllSpeakersDefaultHighlight();
+                        EditorSTF.ObjectSelector.HighlightOnCursorDelete(_speaker);
+                        _lastOnMouseSpeakerToDelete = _speaker;
+                    }
                     break;
                 }
+                _foundSpeaker = false;
             }
         }
 
