@@ -150,8 +150,8 @@ public class DemolishObject : InteractiveObjectBase
 	private void OnBackpackStateChanged(Inventory inv)
 	{
 		RefreshButtonInteractableState();
-		// Work stops as soon as the backpack no longer holds any demolish tool.
-		if (_interacting && inv != null && !inv.HaveAnyItemWithComponent(ItemComponentType.Demolish))
+		// Work that needs a tool stops as soon as the backpack no longer holds any demolish tool.
+		if (_interacting && inv != null && BuildingDemolishComponent.IsItemToDemolishNeeded && !inv.HaveAnyItemWithComponent(ItemComponentType.Demolish))
 		{
 			BreakWork();
 		}
@@ -267,8 +267,8 @@ public class DemolishObject : InteractiveObjectBase
 		return null;
 	}
 	/// <summary>
-	/// A null item gives zero time; an item without the demolish component falls back to 40 times
-	/// the multiplier.
+	/// A null item gives the multiplier alone as time; an item without the demolish component falls
+	/// back to 40 times the multiplier.
 	/// </summary>
 	private float GetDemolishTime(Item item)
 	{
@@ -283,7 +283,7 @@ public class DemolishObject : InteractiveObjectBase
 		}
 		else
 		{
-			return 0f;
+			return BuildingDemolishComponent.InteractionTimeMultiplier;
 		}
 		return BuildingDemolishComponent.InteractionTimeMultiplier * 40;
 	}
@@ -458,7 +458,7 @@ public class DemolishObject : InteractiveObjectBase
 		}
 
 		List<Item> items = inv.GetAllItemsWithComponent(ItemComponentType.Demolish, true, false);
-		if (items.Count > 0)
+		if (items.Count > 0 || (BuildingDemolishComponent != null && !BuildingDemolishComponent.IsItemToDemolishNeeded))
 		{
 			SetButtonDisabled(false);
 		}
