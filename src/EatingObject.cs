@@ -56,11 +56,14 @@ public class EatingObject : InteractiveObjectBase {
         _characterAction.TargetInteractive = this;
         _characterAction.IsInteractingWithObject = true;
 
-        // A character busy with blocking work cannot eat unless it is scavenging; the item stays
-        // marked as in use.
+        // A character busy with blocking work cannot eat unless it is scavenging; the item is
+        // released again.
         if (_characterAction.ProgressBar.IsBlockingMoving && !_characterAction.ProgressBar.HasWorkEnded &&
             !_characterAction.Character.IsScavenging) {
             StaticTagFinder.AudioController.PlayCantWorkSound();
+            item.UsedByCharacter = null;
+            item.IsInUse = false;
+            EatingItem = null;
             return false;
         }
 
