@@ -140,11 +140,11 @@ public class EatingPlaceObject : InteractiveObjectBase {
     }
 
     /// <summary>
-    /// Reads _characterAction from earlier state rather than from the selected character that
-    /// GoToWork used.
+    /// Uses the selected character for both GoToWork and _characterAction.
     /// </summary>
     public override bool SendSelectedCharacterToWork()
     {
+        _characterAction = StaticTagFinder.UnitsManager.SelectedCharacterAction;
         var success = StaticTagFinder.UnitsManager.SelectedCharacterAction.GoToWork(Transform, this);
         _characterAction.TargetInteractive = this;
 
