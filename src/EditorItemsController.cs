@@ -130,6 +130,8 @@ public class EditorItemsController : MonoBehaviour
     public bool TryDeleteItem(ItemPropertiesBaseData itemData)
     {
         EditorSTF.ModData.DeleteAllItemsOfId(itemData.Id);
+        _itemPropertiesData.RemoveAll(x => x.Id == itemData.Id);
+        _itemPropertiesDataDict.Remove(itemData.Id);
         return _itemDb.RemoveItemFromDatabase(itemData.Id);
     }
 

@@ -159,6 +159,7 @@ public class EditorTests
             string output = run.Run(NewScenario("Items") + "type Editor/Header/Tabs Items and crafting\nclick Editor/MainUi/EconomyTabs/Items\n"
                 + wood + "click Editor/MainUi/Economy/Items/Properties/CreateNewItem\n"
                 + "type Editor/MainUi/Economy/Items/Properties/Name/Name/Input ItemSword\nclick Editor/MainUi/Economy/Items/Properties/NewComponents/Demolish/Off\n"
+                + "click Editor/MainUi/Economy/Items/Properties/CreateNewItem\nclick Editor/MainUi/Economy/Items/Properties/Delete\nclick Decision/Yes\n"
                 + "click Editor/MainUi/EconomyTabs/Lootpacks\nclick Editor/MainUi/Economy/Lootpacks/TabsHolder/LootpackMaterials/Button\n"
                 + "click Editor/MainUi/Economy/Lootpacks/ListsHolder/#2-1\n" + wood + wood
                 + "type Editor/UiItemManage/Slider 7\nclick Editor/UiItemManage/Accept\n"
@@ -173,6 +174,8 @@ public class EditorTests
                 + "click " + components + "BehindButtonsHolder/Repair/Button\ntype " + components + "Repair/UiRepairTimeInputField 25\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Matches("(?s)<Name>ItemSword</Name>((?!</ItemPropertiesBaseData>).)*\"ItemComponentDemolish\"", Part(run, "Items", "ItemDatabase.xml"));
+            // A second new item, deleted, is not saved.
+            Assert.Equal(Count(Base("ItemDatabase.xml"), "ItemPropertiesBaseData") + 1, Count(Part(run, "Items", "ItemDatabase.xml"), "ItemPropertiesBaseData"));
             Assert.Matches(@"(?s)<Name>LootpackMaterials</Name>((?!</LootpackList>).)*<Id>1</Id>\s*<Min>7</Min>\s*<Max>7</Max>", Part(run, "Items", "Lootpacks.xml"));
             string buildings = Part(run, "Items", "BuildingsDatabase.xml");
             const string workshop = "xsi:type=\"WorkshopComponentData\"";
