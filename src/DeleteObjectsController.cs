@@ -240,6 +240,7 @@ public class DeleteObjectsController : MonoBehaviour
 
         Ray edRay = EditorSTF.Camera.ScreenPointToRay(Input.mousePosition);
         RaycastHit[] hits = Physics.RaycastAll(edRay, 2000f);
+        Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         _foundSpeaker = false;
 
         for (int i = 0; i < hits.Length; i++)

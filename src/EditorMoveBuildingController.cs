@@ -197,6 +197,7 @@ public class EditorMoveBuildingController : MonoBehaviour
     {
         _camRay = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit[] hits = Physics.RaycastAll(_camRay, _camRayLength);
+        Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
         for (int i = 0; i < hits.Length; i++)
         {
             ObjectSpeaker speaker = null;
