@@ -94,8 +94,8 @@ public class EquipmentPrefab : MonoBehaviour
                 }
                 else
                 {
-                    // The parent bone is looked up once, using the first simple mesh's RootBone,
-                    // and reused for all later simple meshes.
+                    // The parent bone is looked up for each simple mesh, using its own RootBone.
+                    simpleMeshParent = null;
                     if (simpleMeshParent == null)
                     {
                         simpleMeshParent = parent;
