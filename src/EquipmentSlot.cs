@@ -181,8 +181,8 @@ public class EquipmentSlot : MonoBehaviour, IPointerEnterHandler, IPointerExitHa
     {
         if (_mouseActionsRegistered)
         {
-            StaticTagFinder.ControlsManager.RegisterMouseAction(SiegeMouse.LeftMouseDown, CloseItemsMenuOnClick);
-            StaticTagFinder.ControlsManager.RegisterMouseAction(SiegeMouse.RightMouseDown, CloseItemsMenuOnClick);
+            StaticTagFinder.ControlsManager.UnregisterMouseAction(SiegeMouse.LeftMouseDown, CloseItemsMenuOnClick);
+            StaticTagFinder.ControlsManager.UnregisterMouseAction(SiegeMouse.RightMouseDown, CloseItemsMenuOnClick);
             _mouseActionsRegistered = false;
         }
     }
