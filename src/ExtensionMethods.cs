@@ -641,12 +641,12 @@ public static class ExtensionMethods
 
     public static void SetAndStretchToParentSize(this RectTransform mRect, RectTransform parent)
     {
-        mRect.anchoredPosition = parent.position;
-        mRect.anchorMin = new Vector2(1, 0);
-        mRect.anchorMax = new Vector2(0, 1);
+        mRect.anchoredPosition = Vector2.zero;
+        mRect.anchorMin = new Vector2(0, 0);
+        mRect.anchorMax = new Vector2(1, 1);
         mRect.pivot = new Vector2(0.5f,0.5f);
-        mRect.sizeDelta = parent.rect.size;
-        mRect.transform.SetParent(parent);
+        mRect.sizeDelta = Vector2.zero;
+        mRect.transform.SetParent(parent, false);
     }    
 
     #endregion
