@@ -112,7 +112,7 @@ public class FightingObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 			return;
 		if (EnemyTarget == null || !EnemyTarget.IsAlive)
 			BreakWork();
-		else if (_weaponDrawn)
+		else if (!_weaponDrawn)
 			DrawWeapon();
 		else if (Melee)
 			AttackOpponent(true);
