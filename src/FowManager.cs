@@ -82,6 +82,11 @@ public class FowManager : MonoBehaviour
     private void OnDisable()
     {
         Instance = null;
+        if (occlusionCoroutine != null)
+        {
+            StopCoroutine(occlusionCoroutine);
+            occlusionCoroutine = null;
+        }
         Debug.Log("OnDisable manager");
     }
 
