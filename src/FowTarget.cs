@@ -239,13 +239,15 @@ public class FowTarget : MonoBehaviour
             int sideIntersect2 = -1;
 
             // An endpoint outside the square is replaced by where the wall itself crosses the
-            // square, starting from the inner endpoint; an endpoint inside casts a ray from the
-            // viewer through it to the square edge.
+            // square, starting from the inner endpoint, or from the endpoint itself when both lie
+            // outside; an endpoint inside casts a ray from the viewer through it to the square edge.
             bool p1OutOfBounds = OutOfBounds(line.P1Precise);
             
             if (p1OutOfBounds)
             {
-                sideIntersect1 = SideCollidedClosest(line.P2Precise, line.P1Precise, out intersect1);
+                sideIntersect1 = OutOfBounds(line.P2Precise)
+                    ? SideCollidedClosest(line.P1Precise, line.P2Precise, out intersect1)
+                    : SideCollidedClosest(line.P2Precise, line.P1Precise, out intersect1);
             }
             else
             {
@@ -256,7 +258,9 @@ public class FowTarget : MonoBehaviour
             
             if (p2OutOfBounds)
             {
-                sideIntersect2 = SideCollidedClosest(line.P1Precise, line.P2Precise, out intersect2);
+                sideIntersect2 = p1OutOfBounds
+                    ? SideCollidedClosest(line.P2Precise, line.P1Precise, out intersect2)
+                    : SideCollidedClosest(line.P1Precise, line.P2Precise, out intersect2);
             }
             else
             {
