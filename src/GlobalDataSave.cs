@@ -71,15 +71,21 @@ public static class GlobalDataSave
         _keysCache.Remove(key);
         if (_globalIntData.ContainsKey(key))
         {
-            return _globalIntData.Remove(key);
+            _globalIntData.Remove(key);
+            Save();
+            return true;
         }
         if (_globalFloatData.ContainsKey(key))
         {
-            return _globalFloatData.Remove(key);
+            _globalFloatData.Remove(key);
+            Save();
+            return true;
         }
         if (_globalStringData.ContainsKey(key))
         {
-            return _globalStringData.Remove(key);
+            _globalStringData.Remove(key);
+            Save();
+            return true;
         }
         return false;
     }
