@@ -892,7 +892,7 @@ public class IODatabase : ScriptableObject
             if (BuildingModels[i].Path.Equals(modelPath))
             {
                 BuildingModel model = Instantiate(BuildingModels[i], parent);
-                model.WorkshopIcon = GetModelIconForPath(model.IconPath);
+                model.WorkshopIcon = GetIconForPath(model.IconPath);
                 return model;
             }
         }
