@@ -236,6 +236,10 @@ public class InteractiveSpeaker : ObjectSpeaker
         {
             InteractiveBaseData.MapMarkIndex = -1;
         }
+        else if (position >= 0 && position < InteractiveBaseData.MapMarkIndex)
+        {
+            InteractiveBaseData.MapMarkIndex--;
+        }
         InteractiveBaseData.MapMarks.Remove(mapMarkData);
 
         // The effect showing this mark is dropped; Remove does nothing if none is found.

@@ -118,6 +118,10 @@ public class PileObjectSpeaker : ObjectSpeaker
         {
             PileBaseData.MapMarkIndex = -1;
         }
+        else if (mapMarkIndex >= 0 && mapMarkIndex < PileBaseData.MapMarkIndex)
+        {
+            PileBaseData.MapMarkIndex--;
+        }
 
         PileBaseData.MapMarks.Remove(mapMarkData);
 
