@@ -740,11 +740,12 @@ public class EnemyBaseData
     }
 
     /// <summary>
-    /// Health is not copied, so a copy starts at 100.
+    /// Health is copied along with the other fields.
     /// </summary>
     public EnemyBaseData(EnemyBaseData modelData)
     {
         EnemyType = modelData.EnemyType;
+        Health = modelData.Health;
         Array.Copy(modelData.AlertLevels, AlertLevels, modelData.AlertLevels.Length);
         // New list, but the ChanceWaypoint elements are shared with modelData.
         PossibleWaypoints = new List<ChanceWaypoint>(modelData.PossibleWaypoints);
