@@ -1135,6 +1135,8 @@ public class Inventory : MonoBehaviour
         // The source is reduced before the new stack is spawned; the new stack keeps the same
         // RotTime so freshness carries over.
         item.Amount -= amountToSplit;
+        if (item.Amount <= 0)
+            RemoveItemStack(item, true);
         Item newItem = null;
         newItem = StaticTagFinder.ItemDatabase.SpawnItemOfID(item.Id, amountToSplit, item.RotTime);
         List<Item> editedItems = new List<Item>();
@@ -1227,7 +1229,7 @@ public class Inventory : MonoBehaviour
             if (HaveFreeSlot())
             {
                 AddNewItem(ref oldItem, ref editedItems);
-                return true;
+                return oldItem.Amount == 0;
             }
             else
             {
@@ -1240,7 +1242,7 @@ public class Inventory : MonoBehaviour
             if (HaveFreeSlot())
             {
                 AddNewItem(ref oldItem, ref editedItems);
-                return true;
+                return oldItem.Amount == 0;
             }
             else
             { 
@@ -1377,10 +1379,11 @@ public class Inventory : MonoBehaviour
     }
     /// <summary>
     /// Simulates placing each item in turn against a shrinking free-slot count; remaining stack
-    /// space is counted once per item, not reduced by earlier items in the list.
+    /// space is reduced by earlier items in the list.
     /// </summary>
     public bool HavePlaceForItems(List<Item> items)
     {
+        Dictionary<Item, int> usedSpaceInStacks = new Dictionary<Item, int>();
         int freeSlots = GetFreeSlotsCount();      
         
         for (int i = 0; i < items.Count; i++)
@@ -1391,10 +1394,17 @@ public class Inventory : MonoBehaviour
             if (stackableItems.Count > 0)
             {
                 int freeSpaceInStacks = 0;
+                int amountToStack = item.Amount;
                 for (int j = 0; j < stackableItems.Count; j++)
                 {
                     Item stackableItem = stackableItems[j];
-                    freeSpaceInStacks += stackableItem.MaxStack - stackableItem.Amount;
+                    int usedSpace;
+                    usedSpaceInStacks.TryGetValue(stackableItem, out usedSpace);
+                    int stackGap = stackableItem.MaxStack - stackableItem.Amount - usedSpace;
+                    freeSpaceInStacks += stackGap;
+                    int takenSpace = Mathf.Min(stackGap, amountToStack);
+                    amountToStack -= takenSpace;
+                    usedSpaceInStacks[stackableItem] = usedSpace + takenSpace;
                 }
                 // Free stack space is a sum of non-negative gaps, so this branch is always taken
                 // while stacks exist.
@@ -1789,7 +1799,7 @@ public class Inventory : MonoBehaviour
 
     private void OnGUI()
     {
-        if (Input.anyKeyDown)
+        if (Debug.isDebugBuild && Input.anyKeyDown)
         {
             Event e = Event.current;
 

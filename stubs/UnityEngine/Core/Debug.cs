@@ -41,6 +41,9 @@ namespace UnityEngine
             Application.RaiseLog(text, type);
         }
 
+        /// <summary>The start runs as a release player.</summary>
+        public static bool isDebugBuild { get { return false; } }
+
         public static void Log(object message) { Write(LogType.Log, message); }
         public static void Log(object message, Object context) { Write(LogType.Log, message); }
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
