@@ -123,6 +123,7 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 							// Clears every pending click, not just this item, so one double click
 							// cannot also fire single-click moves in the same tick.
 							LeftClickReset();
+							break;
 						}
 					}
 					_lastClickedItem = _nowClickedItem;
@@ -425,7 +426,10 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
             else if (targetInventory.ItemPlace == ItemContainer.CommonInventory)
             {
                 if (targetInventory != item.InInventory)
+                {
                     StaticTagFinder.CommonInventory.MoveItemTo(item);
+                    return true;
+                }
                 else
                 {
                     StaticTagFinder.WindowsManager.UiWindowCommonInventory.SetItemsInTabs();
@@ -2026,11 +2030,16 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
     public static void RemoveItemsFromCharacter(CharacterEquipmentOld characterEquipment, ref ItemInfo itemInfo)
     {
-        // Loops until the requested amount is removed; if the backpack holds fewer, each removal
-        // returns zero and the loop never ends.
+        // Loops until the requested amount is removed or a removal returns zero because the
+        // backpack holds no more.
         while (itemInfo.Amount > 0)
         {
-            itemInfo.Amount -= characterEquipment.Backpack.RemoveItemsFromInventory(itemInfo.Id, itemInfo.Amount);
+            int removed = characterEquipment.Backpack.RemoveItemsFromInventory(itemInfo.Id, itemInfo.Amount);
+            if (removed <= 0)
+            {
+                break;
+            }
+            itemInfo.Amount -= removed;
         }
     }
 
