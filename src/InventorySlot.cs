@@ -566,7 +566,9 @@ public class InventorySlot : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
             {
                 if (ItemBeingDragged.InInventory != null)
                 {
-                    ItemBeingDragged.InInventory.Refresh();
+                    Inventory sourceInventory = ItemBeingDragged.InInventory;
+                    ItemBeingDragged = null;
+                    sourceInventory.Refresh();
                 }
 
                 Debug.Log("Item movement stopped.");
