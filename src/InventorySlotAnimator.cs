@@ -125,7 +125,7 @@ public class InventorySlotAnimator : MonoBehaviour, ILoadBalancerTick
 	{
 		_shouldStartAmountAnimation = false;
 		// Only stackable items pulse; an item with MaxStack 1 shows no count to animate.
-		if (_currentItem.MaxStack > 1)
+		if (_currentItem != null && _currentItem.MaxStack > 1)
 		{
 			TryStopScaleAmountAnimation();
 			_amountScaleUpAndDownCoroutine = ScaleAmountAnimationCoroutine();
