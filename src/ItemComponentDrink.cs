@@ -29,9 +29,8 @@ public class ItemComponentDrink : ItemComponentBase
 				return eatingPlace.SendSelectedCharacterToWork(item);
 			}
 
-			if (item.InInventory.ItemPlace == ItemContainer.WaterSkin)
+			if (item.InInventory.ItemPlace == ItemContainer.WaterSkin && characterAction != null)
 			{
-				// This path assumes a non-null action, unlike the fallback below.
 				var eatingObject = characterAction.EatingObject;
 				return eatingObject.StartEatItem(characterAction, item);
 			}
