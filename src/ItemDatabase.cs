@@ -85,6 +85,7 @@ public class ItemDatabase : ScriptableObject
     {
         _lootpackForRemoving = new Dictionary<int, LootpackData>();
         _lootpackForCrafting = new Dictionary<int, LootpackData>();
+        _cachedCraftingLootpacks.Clear();
 
         for (int i = 0; i < lootpacksData.Count; i++)
         {
