@@ -330,7 +330,7 @@ public static class LanguageManager
 						translation = LocalizationManager.GetTermTranslation(tags[i], true, 0, true, false, null, DefaultLanguage);
 					}
 
-					foreach (char character in translation)
+					foreach (char character in translation ?? string.Empty)
 					{
 						characters.Add(character);
 					}
