@@ -92,6 +92,7 @@ public class LastClickedButtonInterceptor : DontDestroyOnLoadStaticTagFinderObje
     private void UpdateOnMouseDownRaycasts()
     {
         _wasOnDownSetted = false;
+        _wasOnHeldingDownSetted = false;
 
         _onMouseDownRaycasts.Clear();
         _pointerEventData.position = Input.mousePosition;
@@ -102,6 +103,8 @@ public class LastClickedButtonInterceptor : DontDestroyOnLoadStaticTagFinderObje
             // Index zero is the topmost hit, because the event system sorts raycast results.
             _onMouseDownRaycast = _onMouseDownRaycasts[0];
             _wasOnDownSetted = true;
+            _onMouseHeldingDownRaycast = _onMouseDownRaycast;
+            _wasOnHeldingDownSetted = true;
         }
     }
 
@@ -145,6 +148,7 @@ public class LastClickedButtonInterceptor : DontDestroyOnLoadStaticTagFinderObje
             // such as a label rather than the control itself.
             do
             {
+                _button = null; _toggle = null; _dropdown = null; _tmpDropdown = null;
                 if((_button = _gameObject.GetComponent<Button>()) != null ||
                     (_toggle = _gameObject.GetComponent<Toggle>()) != null ||
                     (_dropdown = _gameObject.GetComponent<Dropdown>()) != null ||
