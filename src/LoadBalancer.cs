@@ -247,7 +247,7 @@ public class LoadBalancer : MonoBehaviour
             }
         }
 
-        if (UpdateTickEveryFourthFrame.Length > 0)
+        if (UpdateTickEveryFourthFrame.Length > 0 && Time.frameCount % 4 == 0)
         {
             for (int i = 0; i < UpdateTickEveryFourthFrame.Length; i++)
             {
