@@ -62,7 +62,7 @@ public class MainMenu : MonoBehaviour
 		// for it.
 		StaticTagFinder.SceneLoader.PreloadScene("IntroScene");
 		
-        // Removing before adding keeps a single subscription when the menu is loaded again.
+        // The event is static and outlives this menu; OnDestroy unsubscribes.
         UiLoadGameWindow.OnSessionRemoved -= UpdateMainMenuButtons;
 		UiLoadGameWindow.OnSessionRemoved += UpdateMainMenuButtons;
 		//jeżeli wchodzimy z gameplayu, ukrywamy plansze ładowania
@@ -75,6 +75,7 @@ public class MainMenu : MonoBehaviour
     void OnDestroy()
     {
 		StaticTagFinder.SceneLoader.OnSceneChanged -= OnSceneChanged;
+		UiLoadGameWindow.OnSessionRemoved -= UpdateMainMenuButtons;
 		if (UiLoadGameWindowHolder != null)
 		{
 			UiLoadGameWindowHolder.OnLoadGameWindowClosed -= OnLoadGameWindowClosed;
