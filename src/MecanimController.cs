@@ -304,7 +304,7 @@ public class MecanimController : MonoBehaviour, IEquipmentUser
     {
         // The tip position is tracked only while the renderer is visible. After a hidden period,
         // the first delta covers all the movement made while hidden.
-        if (this.Equipment != null && this.AttackBone != null && this.Renderer.isVisible)
+        if (this.Equipment != null && this.AttackBone != null && this.RendererCheck())
         {
             EquipmentPrefab equipmentPrefab = this.Equipment.VisibleEquipment.Weapon;
             float bladeLength = (!(equipmentPrefab != null)) ? 5f : equipmentPrefab.BladeLength;
