@@ -409,6 +409,7 @@ public class MouseController : MonoBehaviour
                 StaticTagFinder.SpeechManager.SpeakIfCan(
                     new SpeechInfo(Situation.TooSickOrTiredToMove, SpeechType.Error),
                     _unitsManager.SelectedCharacter);
+                return;
             }
 
             if (_unitsManager.SelectedCharacter.Statistics.IsVerySick ||
