@@ -8,6 +8,7 @@ public class MovementStateMachine : MonoBehaviour
 {
     public MecanimController controller;
     public bool IgnoreStates;
+    private bool wasOnLadder;
 
     public void OnEnter()
     {
@@ -58,7 +59,7 @@ public class MovementStateMachine : MonoBehaviour
 
     /// <summary>
     /// Each frame this reapplies only the ladder targets; the movement-state cases change nothing
-    /// after OnEnter.
+    /// after OnEnter, except that leaving a ladder reapplies the current state's targets.
     /// </summary>
     public void OnUpdate()
     {
@@ -72,9 +73,15 @@ public class MovementStateMachine : MonoBehaviour
             controller.TargetMotion = ControllerConstants.MovingOnLadderSpeed;
             controller.TargetVertical = ControllerConstants.MovingOnLadderSpeed;
             controller.Animator.SetFloat("InputMagnitude", 1.0f);
+            wasOnLadder = true;
         }
         else
         {
+            if (wasOnLadder)
+            {
+                wasOnLadder = false;
+                OnEnter();
+            }
             switch (controller.CurrentMovementStateType)
             {
                 case CharacterStateType.Idle:
