@@ -140,7 +140,9 @@ public class NewDaySpeechesGenerator : MonoBehaviour
 		if (!UpgradeWorkshop
 			&& HaveUpgradeableWorkshop
 			&& day > EventConstants.DaysToUpgradeWorkshop
-			&& !SpeechExist(Situation.UpgradeWorkshop))
+			&& !SpeechExist(Situation.UpgradeWorkshop)
+			&& BuildingController.Instance.BuildingsUnderConstruction.Count > 0
+			&& BuildingController.Instance.BuildingsUnderConstruction[0] != null)
 		{
 			// Points at the first building under construction.
 			speechesToSay.Add(new SpeechInfo(Situation.UpgradeWorkshop, SpeechType.Hint, BuildingController.Instance.BuildingsUnderConstruction[0].transform));
