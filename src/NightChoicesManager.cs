@@ -139,7 +139,7 @@ public class NightChoicesManager : MonoBehaviour
 			if (character.Statistics.Fatigue < InteractiveConstants.MaxFatigueRestoredWhenSleepingAtNightOnGround)
 			{
 				int fatigue = Mathf.Clamp(
-					character.Statistics.Fatigue + InteractiveConstants.MaxFatigueRestoredOnGround,
+					InteractiveConstants.MaxFatigueRestoredOnGround,
 					0,
 					InteractiveConstants.MaxFatigueRestoredWhenSleepingAtNightOnGround - character.Statistics.Fatigue);
 				character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Fatigue, fatigue), false, 1f, false);
