@@ -88,7 +88,7 @@ public class NoiseCircle : MonoBehaviour, ILoadBalancerTick
     {
         // Dead enemies never start the ring, but a ring that is already playing is still stopped
         // when the state turns false.
-        if (EnemyDie.IsAlive && state && !ParticleSystem.isPlaying ) { ParticleSystem.Play(); }
+        if ((EnemyDie == null || EnemyDie.IsAlive) && state && !ParticleSystem.isPlaying ) { ParticleSystem.Play(); }
         else if(!state && ParticleSystem.isPlaying) { ParticleSystem.Stop(); }
     }
 
