@@ -69,8 +69,8 @@ public class ObjectSpeaker : MonoBehaviour, IBoxSelectable
                     {
                         SetSelectionState(global::SelectionState.Selected);
                         // AddToSelectedSpeakers calls OnObjectSelected, which sets IsSelected back
-                        // to true. The nested call is stopped because both SetSelectionState and
-                        // AddToSelectedSpeakers return early when nothing changes.
+                        // to true. The nested call is stopped because AddToSelectedSpeakers
+                        // returns early when nothing changes.
                         EditorSTF.ObjectSelector.AddToSelectedSpeakers(this);
                     }
                     else
@@ -442,7 +442,7 @@ public class ObjectSpeaker : MonoBehaviour, IBoxSelectable
 
         // Hides the outline first, so that setting IsSelected to true can reapply it through a
         // state change.
-        HideHighlight();
+        SetSelectionState(global::SelectionState.None);
         IsSelected = true;
     }
 
