@@ -372,7 +372,7 @@ public class ObjectsEditorController : MonoBehaviour
         {
             EditorSTF.ModData.InteractivesModule.PlacedInteractivesData.Remove(speaker.InteractiveBaseData);
         }
-        else if (speaker.Type == SpeakerType.SmallInteractive)
+        else if (speaker.Type == SpeakerType.SmallInteractive || speaker.Type == SpeakerType.Vegetable)
         {
             EditorSTF.ModData.InteractivesModule.PlacedSmallInteractivesData.Remove(speaker.InteractiveBaseData);
         }
@@ -440,7 +440,7 @@ public class ObjectsEditorController : MonoBehaviour
             StaticTagFinder.EnemyDB.InstantiateEnemySpawner(data.EnemiesModule.EnemiesData[i], EnemiesHolder, out instantiatedEnemy, true, true);
 
             var enemy = instantiatedEnemy.GetComponent<EnemyAi>();
-            enemy.gameObject.name = string.Format("{0} [{1}]", data.EnemiesModule.EnemiesData[i].EnemyType,
+            instantiatedEnemy.name = string.Format("{0} [{1}]", data.EnemiesModule.EnemiesData[i].EnemyType,
                 data.EnemiesModule.EnemiesData[i].Id);
             if (enemy != null)
                 AddEnemy(enemy, data.EnemiesModule.EnemiesData[i]);
