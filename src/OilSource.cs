@@ -77,14 +77,14 @@ public class OilSource : MonoBehaviour, ILoadBalancerTick
 
         var projectile = Instantiate(currentPrefab, EmitStart.position, Quaternion.identity);
 
-        // Spread scales each world-space coordinate of EmitDirection by up to ±Spread of itself,
-        // so the jitter grows with distance from the world origin and is zero on any axis where
-        // that coordinate is 0.
-        float x = EmitDirection.position.x + EmitDirection.position.x *
+        // Spread scales each coordinate of the EmitStart-to-EmitDirection offset by up to ±Spread
+        // of itself, so the jitter grows with that offset and is zero on any axis where the
+        // offset is 0.
+        float x = EmitDirection.position.x + (EmitDirection.position.x - EmitStart.position.x) *
             Random.Range(0.0f, Spread) * RandomSign();
-        float y = EmitDirection.position.y + EmitDirection.position.y *
+        float y = EmitDirection.position.y + (EmitDirection.position.y - EmitStart.position.y) *
             Random.Range(0.0f, Spread) * RandomSign();
-        float z = EmitDirection.position.z + EmitDirection.position.z *
+        float z = EmitDirection.position.z + (EmitDirection.position.z - EmitStart.position.z) *
             Random.Range(0.0f, Spread) * RandomSign();
 
         Vector3 target = new Vector3(x, y, z);
