@@ -56,10 +56,10 @@ public class ParchmentGenerator
 	{
 		if (MainTexture != null)
 		{
-			// MainTexture comes from the temporary pool, so it is handed back there before being
-			// destroyed.
+			// MainTexture comes from the temporary pool, so its GPU memory is freed and the object
+			// is handed back there rather than destroyed.
+			MainTexture.Release();
 			RenderTexture.ReleaseTemporary(MainTexture);
-			UnityEngine.Object.DestroyImmediate(MainTexture);
 		}
 
 		// Cleared so a second call does nothing.
