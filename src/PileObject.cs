@@ -394,8 +394,8 @@ public class PileObject : InteractiveObjectBase, IEditorPaletteObject
             TryUnsubInteractionSoundHandlers();
             Inventory.OnInventoryStateChanged -= CloseWhenEmpty;
 
-            SetInteractionVisibilityState(true);
             _interacting = false;
+            SetInteractionVisibilityState(true);
             _playableInteractionSound.Reset(characterAction.InteractionAudioSource);
 
             if (StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE))
@@ -576,6 +576,11 @@ public class PileObject : InteractiveObjectBase, IEditorPaletteObject
             }
             _characterAction = characterAction;
             _interacting = true;
+            // A pile made without InitData (a dead character's body) takes its model's sound here.
+            if (_playableInteractionSound == null)
+            {
+                _playableInteractionSound = StaticTagFinder.IODatabase.GetInteractionSoundBasedOnPileModel(Data.ModelId);
+            }
 
             _playableInteractionSound.Reset(characterAction.InteractionAudioSource);
             _playableInteractionSound.UpdatePlaying(_interacting);
