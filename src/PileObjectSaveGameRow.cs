@@ -42,7 +42,7 @@ public sealed class PileObjectSaveGameRow: SaveGameRow
         Type = pileType;
         SetInitData(pile);
 
-        if (pileType == PileType.DeadAnimal)
+        if (Type == PileType.DeadAnimal)
         {
             PrefabName = pile.Data.PrefabName;
         }
