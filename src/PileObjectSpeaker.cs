@@ -28,9 +28,6 @@ public class PileObjectSpeaker : ObjectSpeaker
 
         PileBaseData newTemplate = new PileBaseData(PileBaseData);
         newTemplate.Id = EditorSTF.ModData.GetFreePileId();
-        // Replaces the deep-copied item list with a shallow one, so the new pile shares
-        // RandomValue entries with this one.
-        newTemplate.Items = new System.Collections.Generic.List<RandomValue>(PileBaseData.Items);
 
         EditorSTF.UiEditorManager.UiEditorObjectsPalette.TryToBuildPile(newTemplate, false);
     }
