@@ -47,7 +47,7 @@ public class PioritizedSafeAction
   {
     _callingActions = true;
 
-    foreach (KeyValuePair<int,Action> a in _actions)
+    foreach (KeyValuePair<int,Action> a in new List<KeyValuePair<int,Action>>(_actions))
     {
       try
       {
