@@ -540,10 +540,6 @@ public class RenderMap
 
     public void ClearCreatedObjectsInScene(bool checkForCamera = true)
     {
-        if (_renderCam != null)
-        {
-            DestroyObject(_renderCam.gameObject, forceImmediate: true, checkForCamera: checkForCamera);
-        }
         if (_terrainCopyForRender != null)
         {
             DestroyObject(_terrainCopyForRender.gameObject, forceImmediate: true, checkForCamera: checkForCamera);
@@ -551,6 +547,10 @@ public class RenderMap
         for (int i = 0; i < _instantiatedPrototypes.Count; i++)
         {
             DestroyObject(_instantiatedPrototypes[i], forceImmediate: true, checkForCamera: checkForCamera);
+        }
+        if (_renderCam != null)
+        {
+            DestroyObject(_renderCam.gameObject, forceImmediate: true, checkForCamera: checkForCamera);
         }
     }
 
@@ -963,6 +963,10 @@ public class RenderMap
             splats[splatIndex].texture = outCol;
 
             Texture2D normTex = splats[splatIndex].normalMap;
+            if (normTex == null)
+            {
+                continue;
+            }
             int newNormSize = normTex.width / normalCompression;
             int newNormSize2 = normTex.height / normalCompression;
             RenderTexture tempTwo = RenderTexture.GetTemporary(newNormSize, newNormSize2, 0, RenderTextureFormat.ARGB32,
