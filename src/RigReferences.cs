@@ -105,14 +105,18 @@ public class RigReferences : MonoBehaviour
                     }
                 }
                 
-                // Null or empty names are dropped here, so _bones can end up shorter than the
-                // renderer's bone array.
+                // Null or empty names are stored as empty strings here, so _bones keeps the same
+                // length and order as the renderer's bone array.
                 _bonesTemp.Clear();
                 for (int i = 0; i < _bones.Length; i++)
                 {
                     if (!string.IsNullOrEmpty(_bones[i]))
                     {
                         _bonesTemp.Add(_bones[i]);
+                    }
+                    else
+                    {
+                        _bonesTemp.Add(string.Empty);
                     }
                 }
                 _bones = _bonesTemp.ToArray();
