@@ -12,8 +12,8 @@ public class RigReferencesManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Built lazily from _rigBones on first access and never rebuilt, so bones replaced by
-    /// UpdateManager afterwards are not seen here.
+    /// Built lazily from _rigBones on first access and rebuilt after UpdateManager
+    /// replaces the bones.
     /// </summary>
     private Dictionary<string, Transform> Bones
     {
@@ -88,6 +88,7 @@ public class RigReferencesManager : MonoBehaviour
             }
 
             _rigBones = bonesTransforms.ToArray();
+            _rigBonesDictionary = null;
         }
         else
         {
