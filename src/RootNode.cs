@@ -116,6 +116,10 @@ public class RootNode
             StaticTagFinder.TodoManager.ActivateRootNode(Id);
         }
         ActivateFirstNarration();
+        if (ActiveNode == null)
+        {
+            return;
+        }
         var sprite = StaticTagFinder.IODatabase.GetIconForPath(ActiveNode.SpritePath);
         _uiWindow.SketchTransitions.LoadNewSprite(sprite);
         UpdateDisplayedContentOnNarrationNode();
@@ -162,6 +166,10 @@ public class RootNode
         }
 
         ActivateFirstNarration();
+        if (ActiveNode == null)
+        {
+            return;
+        }
         var sprite = StaticTagFinder.IODatabase.GetIconForPath(ActiveNode.SpritePath);
         _uiWindow.SketchTransitions.LoadNewSprite(sprite);
         UpdateDisplayedContentOnNarrationNode();
@@ -335,7 +343,7 @@ public class RootNode
 
         // A scavenger who died in the event ends the scavenge if others survive; if no playable
         // characters remain, the loss check runs instead.
-        if (!_interactingCharacter.IsAlive && StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE) &&
+        if (_interactingCharacter != null && !_interactingCharacter.IsAlive && StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE) &&
             StaticTagFinder.ScavengeManager.ScavengerCharacter.Id == _interactingCharacter.Id)
         {
             if (StaticTagFinder.CharactersRefManager.GetPlayableCharacters().Count > 0)
