@@ -108,8 +108,8 @@ public class RootNodeTriggerValues : MonoBehaviour
 
     /// <summary>
     /// With TrigerIfAllItemsTriggersAreTrue, every item must be present; otherwise any one is
-    /// enough. The loop's final return true also covers an empty list, and an OR-mode list where no
-    /// item matched.
+    /// enough. The loop's final return covers an empty list, which passes, and an OR-mode list where
+    /// no item matched, which fails.
     /// </summary>
     bool DoCharactersHaveItems(List<Character> characters)
     {
@@ -133,7 +133,7 @@ public class RootNodeTriggerValues : MonoBehaviour
                 }
             }
         }
-        return true;
+        return TrigerIfAllItemsTriggersAreTrue || ItemsToHave.Count == 0;
     }
 
     /// <summary>
@@ -162,7 +162,7 @@ public class RootNodeTriggerValues : MonoBehaviour
                 }
             }
         }
-        return true;
+        return TrigerIfAllItemsTriggersAreTrue || ItemsToDontHave.Count == 0;
     }
 
     /// <summary>
@@ -191,7 +191,7 @@ public class RootNodeTriggerValues : MonoBehaviour
                 }
             }
         }
-        return true;
+        return TrigerIfAllCommonInventoryhItemsTriggersAreTrue || ItemsToHaveInCommonInventory.Count == 0;
     }
 
     bool DoCommonInventoryDontHaveItems()
@@ -216,7 +216,7 @@ public class RootNodeTriggerValues : MonoBehaviour
                 }
             }
         }
-        return true;
+        return TrigerIfAllCommonInventoryhItemsTriggersAreTrue || ItemsToDontHaveInCommonInventory.Count == 0;
     }
 
     /// <summary>
@@ -263,8 +263,8 @@ public class RootNodeTriggerValues : MonoBehaviour
 
 
     /// <summary>
-    /// A stat counts as met for a character when that character's value is below stat.Quantity;
-    /// equal or above fails. TriggerIfAllCharactersHaveProperStatistics makes any failing character
+    /// A stat counts as met for a character when that character's value is above stat.Quantity;
+    /// equal or below fails. TriggerIfAllCharactersHaveProperStatistics makes any failing character
     /// end the check with false. An empty stat list or empty character list returns false.
     /// </summary>
     bool DoAllCharacterStatsAreHigher(List<Character> characters)
@@ -277,7 +277,7 @@ public class RootNodeTriggerValues : MonoBehaviour
             bool statIsHigher = false;
             for (int j = 0; j < characters.Count; j++)
             {
-                if(stat.Quantity <= characters[j].Statistics.GetStatisticAccurateValue(stat.Name))
+                if(stat.Quantity >= characters[j].Statistics.GetStatisticAccurateValue(stat.Name))
                 {
                     if (TriggerIfAllCharactersHaveProperStatistics)
                     {
@@ -300,20 +300,20 @@ public class RootNodeTriggerValues : MonoBehaviour
     }
 
     /// <summary>
-    /// This uses StatisticToExceed with the opposite comparison: a stat passes when the character's
-    /// value is above stat.Quantity. StatisticToBeHigher is never read.
+    /// This uses StatisticToBeHigher with the opposite comparison: a stat passes when the character's
+    /// value is below stat.Quantity.
     /// </summary>
     bool DoAllCharacterStatsAreLower(List<Character> characters)
     {
         bool allStatsAreExceeded = false;
 
-        for (int i = 0; i < StatisticToExceed.Count; i++)
+        for (int i = 0; i < StatisticToBeHigher.Count; i++)
         {
-            Statistic stat = StatisticToExceed[i];
+            Statistic stat = StatisticToBeHigher[i];
             bool statIsHigher = false;
             for (int j = 0; j < characters.Count; j++)
             {
-                if (stat.Quantity >= characters[j].Statistics.GetStatisticAccurateValue(stat.Name))
+                if (stat.Quantity <= characters[j].Statistics.GetStatisticAccurateValue(stat.Name))
                 {
                     if (TriggerIfAllCharactersHaveProperStatistics)
                     {
