@@ -330,12 +330,18 @@ public static class RpnEvaluate
             }
         }
 
-        // Only the counts are compared, so ")(" passes this check even though the nesting is
-        // wrong.
+        // The counts are compared, and a ')' that comes before its '(' is also rejected, so ")("
+        // fails this check.
         int leftBracketsCount = expression.Count(x => x == '(');
         int rightBracketsCount = expression.Count(x => x == ')');
 
-        bool hasCorrectBractets = leftBracketsCount == rightBracketsCount;
+        int bracketsDepth = 0;
+        for (int i = 0; i < expression.Length && bracketsDepth >= 0; i++)
+        {
+            bracketsDepth += expression[i] == '(' ? 1 : (expression[i] == ')' ? -1 : 0);
+        }
+
+        bool hasCorrectBractets = leftBracketsCount == rightBracketsCount && bracketsDepth >= 0;
         if(!hasCorrectBractets)
         {
             if(leftBracketsCount > rightBracketsCount)
@@ -635,6 +641,11 @@ public static class RpnEvaluate
                 // Ties the stack position counted from the top to an operator slot; the top
                 // operand maps to slot 0.
                 int signIndex = Mathf.Clamp(removingOffset - 1, 0, int.MaxValue);
+                // A leading '!' belongs to the top operand, so lower operands map one slot further.
+                if (removingOffset > 0 && signIndex + 1 < signsStack.Count && signsStack[0] == '!')
+                {
+                    signIndex++;
+                }
                 if (!signsToRemove.Contains(signIndex) && signIndex < signsStack.Count)
                 {
                     // If the operand's slot holds '!', only the negation is removed and the
