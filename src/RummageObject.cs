@@ -236,6 +236,10 @@ public class RummageObject : InteractiveObjectBase
             else
             {
                 var guaranteeedRandomValue = _rummageComponentData.ItemsToDraw.GetRandomObject();
+                if (guaranteeedRandomValue.LootpackId != -1)
+                {
+                    guaranteeedRandomValue = new RandomValueChance(StaticTagFinder.ItemDatabase.GetRandomListFromLootPack(guaranteeedRandomValue.LootpackId).GetRandomObject());
+                }
                 Debug.Log("[Rummage first guaranteed item] " + LanguageManager.Translate(StaticTagFinder.ItemDatabase.GetItemRefByItemID(guaranteeedRandomValue.Id).Name));
 
                 AddRandomItem(guaranteeedRandomValue);
