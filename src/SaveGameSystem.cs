@@ -350,7 +350,7 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
             // A version mismatch needs the player's confirmation; the pre-update action rewrites
             // the previous save of the session before the chosen one is upgraded.
             LoadAndUpgradeIfAgreedGameWithConfirmationWindow(gamePath, currentVersion, true, false,
-                delegate { LoadGameData(previous, currentVersion, true); });
+                delegate { if (previous != null) LoadGameData(previous, currentVersion, true); });
         }
         else
         {
@@ -436,11 +436,12 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
         uiWindowDecision.Init(delegate
         {
             if (preUpdateAction != null) preUpdateAction.Invoke();
+            // A save file path upgrades that save alone; a game folder path upgrades every save in it.
+            var saves = File.Exists(path) ? new[] { path } : StaticTagFinder.SaveGameSystem.FileManager.GetAllSavesInDirectory(path);
             // updateOnly rewrites every save in the folder without requesting a scene load;
             // otherwise each save is loaded and the game load is requested for each one in turn.
             if (updateOnly)
             {
-                var saves = StaticTagFinder.SaveGameSystem.FileManager.GetAllSavesInDirectory(path);
                 for (int i = 0; i < saves.Length; i++)
                 {
                     LoadGameData(saves[i], currentVersion, true);
@@ -448,7 +449,6 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
             }
             else
             {
-                var saves = StaticTagFinder.SaveGameSystem.FileManager.GetAllSavesInDirectory(path);
                 for (int i = 0; i < saves.Length; i++)
                 {
                     LoadAndUpgradeIfAgreedGame(saves[i], currentVersion, true);
@@ -473,6 +473,7 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
     public void LoadAndUpgradeIfAgreedGame(string path, FormatterVersion currentVersion, bool needToRewrite, bool loadAfterSceneReload = false)
     {
         IsItLoadedGame = true;
+        _loadingFinished = false;
         FileManager.SetCurrentlyLoadedFolderFromSave(path);
         if (loadAfterSceneReload)
         {

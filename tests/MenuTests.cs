@@ -201,6 +201,12 @@ public class MenuTests
             Assert.Contains("! no object at 'MainMenu'", output);
             using (var save = new BinaryReader(File.OpenRead(Path.Combine(run.DataDir, "Saves", "Game1", "1.siege"))))
                 Assert.Equal((int)FormatterVersion.v14_0, save.ReadInt32());
+            // Continue offers the same upgrade for the newest game, and loads that game once agreed.
+            GameData.WriteSavedGame(run.DataDir, FormatterVersion.v13_0);
+            output = run.Run("click MainMenu/Buttons/Continue\nshow Decision/Text\nclick Decision/Yes\nwait 3\nshow MainMenu\nquit\n");
+            Assert.DoesNotContain("[Exception]", BeforeWait(output));
+            Assert.Contains("GameData LOADED: " + Path.Combine(run.DataDir, "Saves", "Game2", "1.siege"), output);
+            Assert.Contains("! no object at 'MainMenu'", output);
         }
     }
 
