@@ -230,12 +230,12 @@ public sealed class SaveGameSystemFileManager
 
     public void CreateGlobalDataFile(string content)
     {
-        // Uses the global data file path as a directory name, and writes the content into the
-        // session ini, not into that path.
-        if (!Directory.Exists(GetGlobalDataFilePath))
+        // Makes sure the save root exists and writes the content into the global data file when
+        // that file does not exist yet.
+        if (!File.Exists(GetGlobalDataFilePath))
         {
-            Directory.CreateDirectory(GetGlobalDataFilePath);
-            using (StreamWriter sw = new StreamWriter(GetLastSaveSessionIniFullPath))
+            Directory.CreateDirectory(GetSaveDirectoryFullPath);
+            using (StreamWriter sw = new StreamWriter(GetGlobalDataFilePath))
             {
                 sw.Write(content);
             }
@@ -339,7 +339,7 @@ public sealed class SaveGameSystemFileManager
             for (int i = 1; i <= toDay; i++)
             {
                 string fileName = $"{i}.{SAVE_EXTENSION}";
-                if (Array.Find(savesSource, (string savePath) => savePath.Contains(fileName)) != null)
+                if (Array.Find(savesSource, (string savePath) => string.Equals(Path.GetFileName(savePath), fileName, StringComparison.OrdinalIgnoreCase)) != null)
                 {
                     string sourcePath = Path.Combine(parentDir.FullName, fileName);
                     string destinationPath = Path.Combine(directoryToCreate, fileName);
