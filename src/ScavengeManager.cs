@@ -601,7 +601,7 @@ public class ScavengeManager : MonoBehaviour
         // Guarded by the day flag so the character is returned at most once per scavenge.
         if (_scavengeStartedThisDay)
         {
-            Debug.Log("TryGetBackCharacterFromScavenge " + _scavengeStartedThisDay + " ExploringCharacter " + ScavengerCharacter.NameTag + " GainedCharacters.Count " + GainedCharacters.Count);
+            Debug.Log("TryGetBackCharacterFromScavenge " + _scavengeStartedThisDay + " ExploringCharacter " + (ScavengerCharacter != null ? (object)ScavengerCharacter.NameTag : "null") + " GainedCharacters.Count " + GainedCharacters.Count);
 
             TryReturnCharacter(ScavengerCharacter);
             _scavengeStartedThisDay = false;
@@ -611,7 +611,7 @@ public class ScavengeManager : MonoBehaviour
     private bool TryReturnCharacter(Character character)
     {
         // A dead character is not returned and stays as ScavengerCharacter.
-        if (character.IsAlive)
+        if (character != null && character.IsAlive)
         {
             ReturnCharacter(character);
             return true;
