@@ -51,7 +51,7 @@ public class ShelterObject : InteractiveObjectBase
     {
         // Each character's BreakWork is expected to call back into BreakWork(characterAction),
         // which removes entries from this list while it is being walked.
-        for (int i = 0; i < _interactingCharacters.Count; ++i)
+        for (int i = _interactingCharacters.Count - 1; i >= 0; --i)
         {
             _interactingCharacters[i].BreakWork();
         }
