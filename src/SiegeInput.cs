@@ -184,6 +184,7 @@ public class SiegeInput
     /// </summary>
     private static void InitKeysDic(Dictionary<SiegeKeyCode, Pair<KeyCode, KeyCode>> keys = null)
     {
+        if (keys == _keys) keys = new Dictionary<SiegeKeyCode, Pair<KeyCode, KeyCode>>(keys);
         _keys.Clear();
         if (keys != null)
         {
