@@ -54,8 +54,9 @@ public class SiegeModSaver
 	}
 
 	/// <summary>
-	/// When the mod was renamed, the folder under the old name is deleted first, so the old and new
-	/// names don't both stay on disk. Workshop mods and mods with no stored path fall back to the
+	/// When the mod was renamed, the folder under the old name is moved to the new name, or deleted
+	/// when it can't be moved, so the old and new names don't both stay on disk. Workshop mods and
+	/// mods with no stored path fall back to the
 	/// app data folder for the old name.
 	/// </summary>
 	public static bool OverrideMod(ModData data, string oldModName)
@@ -68,7 +69,16 @@ public class SiegeModSaver
 				path = GeneratePathToAppDataMod(oldModName);
 			}
 
-			DeleteMod(path);
+			var newPath = GeneratePathToAppDataMod(data.ModName);
+			if (Directory.Exists(path) && !Directory.Exists(newPath))
+			{
+				CreateRootAppDataModDirectoryIfDoesntExist();
+				Directory.Move(path, newPath);
+			}
+			else
+			{
+				DeleteMod(path);
+			}
 		}
 		return SaveModToAppData(data);
 	}
@@ -746,9 +756,9 @@ public class SiegeModSaver
 
 	public static Sprite CreateSpriteBasedOnModel(Sprite modelSprite, Texture2D texture)
 	{
-		// Keeps the model sprite's rect position, pivot and pixels per unit, but sizes the rect to
-		// the whole new texture.
-		var rect = new Rect(modelSprite.rect.x, modelSprite.rect.y, texture.width, texture.height);
+		// Keeps the model sprite's pivot and pixels per unit, but sizes the rect to the whole new
+		// texture.
+		var rect = new Rect(0, 0, texture.width, texture.height);
 		var sprite = Sprite.Create(texture, rect, modelSprite.pivot, modelSprite.pixelsPerUnit);
 		return sprite;
 	}
