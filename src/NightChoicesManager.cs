@@ -248,6 +248,7 @@ public class NightChoicesManager : MonoBehaviour
 		DormitoryObject dormitory = StaticTagFinder.InteractiveObjectManager.GetFirstUnlockedDormitory();
 		if (dormitory != null)
 		{
+			StaticTagFinder.DormitoryObject.ClearTakenInNightFlags();
 			for (int i = 0; i < NightChoicesManager.BedSleepers.Count; i++)
 			{
 				// Spots come from the shared dormitory reference, not the one found above; a null

@@ -100,11 +100,15 @@ public class SleepingManager : InteractiveObjectBase
         {
             SleepingObject spot = SleepingSpots[i];
 
-            if (spot.TakenInNightAction) return spot;
+            if (!spot.TakenInNightAction)
+            {
+                spot.TakenInNightAction = true;
+                return spot;
+            }
         }
 
         Debug.LogWarning("Can't find place for sleep at night.");
-        // With no spot flagged, falls back to the first spot, so several sleepers can share it; an
+        // With every spot flagged, falls back to the first spot, so several sleepers can share it; an
         // empty list throws here.
         return SleepingSpots[0];
     }
