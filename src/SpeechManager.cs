@@ -212,6 +212,7 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
     void OnDestroy()
     {
         RemoveLoadBalancerTick();
+        Castle.OnCharactedDied -= CharacterDied;
     }
 
     private void CharacterDied(Character character)
