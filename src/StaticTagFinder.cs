@@ -1103,6 +1103,7 @@ public static class StaticTagFinder
         // change that caused them.
         Debug.Log("NullAllReferences");
         _camera = null;
+        _othersObjectPool = null;
         _equipmentReferences = null;
         _postProcessBehaviour = null;
         _interactiveObjectsVisibilityManager = null;
