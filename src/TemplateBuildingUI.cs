@@ -24,6 +24,8 @@ public class TemplateBuildingUI : MonoBehaviour
 
     public void Initialize(string buttonText, Transform objToFollow, TemplateObject templateObject, UnityEngine.Events.UnityAction actionOnClick)
     {
+        if (_templateObject != null)
+            _templateObject.OnInteractionVisibilityStateChange -= OnActivityStateChange;
         _templateObject = templateObject;
         // Clearing first keeps a reused panel from stacking click handlers.
         GoToWorkButton.onClick.RemoveAllListeners();
