@@ -492,8 +492,7 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 
                 newBuilding.SetBaseInteractiveData(addData, true);
             }
-
-            if (newBuilding.BuildingId == _fireplaceId || newBuilding.BuildingId == _fireplaceUpgradeId)
+            else if (newBuilding.BuildingId == _fireplaceId || newBuilding.BuildingId == _fireplaceUpgradeId)
             {
                 addData.TryInitTriggerEffects();
 
@@ -527,6 +526,10 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
                 // Re-checks item-owned tasks at once, so items already held count toward the new
                 // trigger.
                 StaticTagFinder.TodoManager.TryActivateOrDeactivateTaskContainingItemOwned(StaticTagFinder.CommonInventory.Inventory);
+            }
+            else
+            {
+                newBuilding.SetBaseInteractiveData(addData, false);
             }
         }
         else
