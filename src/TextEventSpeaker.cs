@@ -244,6 +244,10 @@ public class TextEventSpeaker : ObjectSpeaker
         {
             this.TextEventTriggerData.MapMarkIndex = -1;
         }
+        else if (mapMarkToRemoveIndex >= 0 && mapMarkToRemoveIndex < this.TextEventTriggerData.MapMarkIndex)
+        {
+            this.TextEventTriggerData.MapMarkIndex--;
+        }
 
         this.TextEventTriggerData.MapMarks.Remove(mapMarkData);
 
