@@ -111,7 +111,7 @@ public class TodoElement : RequirableElement
         }
         // Rebuilt as a new list so the element never shares a list with the row.
         ChildTasks = new List<int>();
-        for (int i = 0; i < row.ChildTasks.Count; i++)
+        for (int i = 0; row.ChildTasks != null && i < row.ChildTasks.Count; i++)
         {
             ChildTasks.Add(row.ChildTasks[i]);
         }
