@@ -1522,7 +1522,7 @@ public class TodoManager : MonoBehaviour
                         // The task is now in the active list, so this recursive call takes the
                         // deactivation branch and completes the task.
                         TryActivateOrDeactivateTask(task, refreshTaskList, false, forceDeactivate);
-                        RemoveArgumentsFromTask(requirements, requirementsToRemove, ref task.DeactivationSpecialExpression);
+                        RemoveArgumentsFromTask(task.DeactivationRequirements, requirementsToRemove.FindAll(x => task.DeactivationRequirements.Contains(x)), ref task.DeactivationSpecialExpression);
                         // The recursive call has already refreshed the list and notified
                         // TasksActive dependents, so the tail of this call is skipped.
                         return; // do not refresh lists
@@ -1992,7 +1992,8 @@ public class TodoManager : MonoBehaviour
                         // The message always starts again from the cached template, so each "#" is
                         // replaced with the name of the character who meets the status. With
                         // AnyCharacter, the last matching character wins.
-                        task.Message = _cachedMessages[task.Id].Replace("#", characters[i].NameTag);
+                        if (task != null)
+                            task.Message = _cachedMessages[task.Id].Replace("#", characters[i].NameTag);
                     }
                 }
                 if (!temp)
@@ -2012,7 +2013,8 @@ public class TodoManager : MonoBehaviour
                     }
                     else
                     {
-                        task.Message = _cachedMessages[task.Id].Replace("#", character.NameTag);
+                        if (task != null)
+                            task.Message = _cachedMessages[task.Id].Replace("#", character.NameTag);
                     }
                 }
             }
