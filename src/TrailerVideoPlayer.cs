@@ -110,6 +110,7 @@ public class TrailerVideoPlayer : MonoBehaviour
         {
             Debug.Log("Video was not null");
             VideoPlayer.playOnAwake = false;
+            VideoPlayer.clip = VideoClip;
             AudioSource.playOnAwake = false;
             AudioSource.Pause();
             VideoPlayer.EnableAudioTrack(0, true);
