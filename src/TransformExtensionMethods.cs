@@ -26,7 +26,7 @@ public static class TransformExtensionMethods {
 		else {
 			// With no rect, renderer or collider, the scale stands in for the size around the
 			// pivot.
-			bounds = new Bounds(targetTransform.position, new Vector3(targetTransform.localScale.x, targetTransform.localScale.y, targetTransform.localScale.z));
+			bounds = new Bounds(targetTransform.localPosition, new Vector3(targetTransform.localScale.x, targetTransform.localScale.y, targetTransform.localScale.z));
 		}
 		return bounds;
 	}
