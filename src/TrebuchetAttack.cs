@@ -508,7 +508,7 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		int buildingArrowIndex = arrowsSpawnPos.IndexOf(buildingArrowSpawnPos);
 		// Arrows are fired in about four bursts, with a 0.2 to 0.6 second pause before each burst.
 		// For example, 40 positions give bursts of 10.
-		int arrowsInOneSeries = arrowsSpawnPos.Count / 4;
+		int arrowsInOneSeries = Mathf.Max(1, arrowsSpawnPos.Count / 4);
 		for (int i = 0; i < arrowsSpawnPos.Count; i++)
 		{
 			if (i % arrowsInOneSeries == 0)
