@@ -48,6 +48,7 @@ public class TrebuchetLight : MonoBehaviour, ILoadBalancerTick
 			}
 		}
 		_lightSize.x = _currentLightSize;
+		Light.areaSize = _lightSize;
 	}
 
 	#region Load Balancer
