@@ -191,6 +191,11 @@ public class TrebuchetObject : InteractiveObjectBase
         float unloadingTime = GetLoadingTimeForAttackMode(_trebuchetAttackMode);
         yield return new WaitForSeconds(Progress * unloadingTime);
 
+        if (!TrebuchetUnloading)
+        {
+            yield break;
+        }
+
         GiveBackItemsOnTrebuchetUnloaded();
         TrebuchetUnloading = false;
         SetInteractionVisibilityState(true);
