@@ -70,7 +70,7 @@ public class UiBaseEditorObjectsOptions : MonoBehaviour
 
             // This overrides the type check above, so a lone bastion box never shows the spawner
             // button even if its type is in the valid list.
-            SpawnerButton.SetActive(!IsSpeakerBastionBox(tmpSpeaker));
+            SpawnerButton.SetActive(SpawnerButton.activeSelf && !IsSpeakerBastionBox(tmpSpeaker));
             SetInitialValues(tmpSpeaker);
         }
         UpdateLayerButtons();
