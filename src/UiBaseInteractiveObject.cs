@@ -65,8 +65,10 @@ public class UiBaseInteractiveObject : UiBaseObject
         Button.onClick.AddListener(TryPlayInteractionSound);
 
         StickToObject.ObjectToFollow = objectToFollow;
+        if (InteractiveObject != null)
+            InteractiveObject.OnInteractionVisibilityStateChange -= OnActivityStateChange;
         InteractiveObject = interactiveObject;
-        // Paired with the unsubscribe in OnDestroy; calling Initialize twice subscribes twice.
+        // Paired with the unsubscribe in OnDestroy; any earlier object's subscription is removed first.
         interactiveObject.OnInteractionVisibilityStateChange += OnActivityStateChange;
 
         // Type must be set before SubscribeToDisabler, which picks the disabler flag by Type.
