@@ -235,7 +235,7 @@ public class UiBastionItemLossLabel : MonoBehaviour
     /// </summary>
     public void ResetItemOrSubcategoryDropdowns()
     {
-        _itemChanges.ItemOrCategoryChanges.Clear();
+        _itemChanges.ItemOrCategoryChanges?.Clear();
         Refresh();
     }
 }
