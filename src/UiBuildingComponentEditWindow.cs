@@ -180,14 +180,14 @@ public class UiBuildingComponentEditWindow : MonoBehaviour
             if (rows > _lastButtonRowsCount)
             {
                 // Growing past 2 rows shrinks the scroll areas and viewports; dropping back to 2
-                // or fewer grows them again. Each change is one step of 43 px, so one call is made
-                // per change no matter how many rows it spans.
-                if (rows > _rowsToTriggerAction)
+                // or fewer grows them again. Each crossing is one step of 43 px, so one call is made
+                // per crossing no matter how many rows it spans.
+                if (rows > _rowsToTriggerAction && _lastButtonRowsCount <= _rowsToTriggerAction)
                     ExpandOrShrinkScrollsAndViewports(false);
             }
             else
             {
-                if (rows >= _rowsToTriggerAction)
+                if (rows <= _rowsToTriggerAction && _lastButtonRowsCount > _rowsToTriggerAction)
                     ExpandOrShrinkScrollsAndViewports();
             }
 
