@@ -20,16 +20,18 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
     private List<BuildingBaseData> _buildingsData => EditorSTF.ModData.BuildingsData;
 
     /// <summary>
-    /// Each Init creates a palette item for every model without clearing the earlier ones.
+    /// Each Init replaces the earlier palette items with one for every model.
     /// </summary>
     public void Init(RepairComponentData repairComponent, UiRepairEditTab repairController)
     {
         _repairController = repairController;
         var list = StaticTagFinder.IODatabase.BuildingModels;
+        ClearItems();
 
         for (int i = 0; i < list.Count; i++)
         {
             var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
+            _uiItems.Add(item);
             item.Init(list[i].Path, this);
         }
     }
@@ -39,12 +41,26 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
         _isMainModel = isMainModel;
         _controller = controller;
         var list = StaticTagFinder.IODatabase.BuildingModels;
+        ClearItems();
 
         for (int i = 0; i < list.Count; i++)
         {
             var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
+            _uiItems.Add(item);
             item.Init(list[i].Path, this);
         }
+    }
+
+    private void ClearItems()
+    {
+        foreach (var oldItem in _uiItems)
+        {
+            if (oldItem != null)
+            {
+                Destroy(oldItem.gameObject);
+            }
+        }
+        _uiItems.Clear();
     }
 
     public void SelectBuildingModel(string modelPath)
