@@ -9,8 +9,8 @@ public class UiCommonInventoryEditor : UiEditorItemsWindow
     public void Init()
     {
         var commonItemContainer = EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory);
-        // Without a CommonInventory container an empty list is used, but AddItem and RemoveItem
-        // still look it up and call it.
+        // Without a CommonInventory container an empty list is used, and AddItem and RemoveItem
+        // then skip writing it back.
         _randomItems = commonItemContainer != null
             ? EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory).Items
             : new List<RandomValue>();
@@ -74,14 +74,14 @@ public class UiCommonInventoryEditor : UiEditorItemsWindow
         // lootpackId is not passed on, so the base call uses its own default.
         base.AddItem(id, minAmount, maxAmount);
         // The whole item list is written back to the mod data after each change.
-        EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory).UpdateRandomItems(_items);
+        EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory)?.UpdateRandomItems(_items);
         RefreshContainer();
     }
 
     public override void RemoveItem(Item item)
     {
         _items.Remove(item);
-        EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory).UpdateRandomItems(_items);
+        EditorSTF.ModData.GetItemsContainerWithTag(ItemContainerTag.CommonInventory)?.UpdateRandomItems(_items);
         RefreshContainer();
     }
 
