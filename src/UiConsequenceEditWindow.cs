@@ -188,6 +188,7 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
 
     public void Init(UiNodeEdit controller, NodeConsequence nodeConsequence)
     {
+        _buildingBaseData = null;
         _nodeConsequence = nodeConsequence;
         _controller = controller;
 
@@ -470,6 +471,8 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
             return;
         }
 
+        dropdown.gameObject.SetActive(true);
+
         List<TMP_Dropdown.OptionData> options = new List<TMP_Dropdown.OptionData>();
         for (int i = 0; i < traders.Count; i++)
         {
@@ -490,10 +493,10 @@ public class UiConsequenceEditWindow : UiEditorPopUpWindow
             setTrader = traders[0];
             _nodeConsequence.TraderId = setTrader.Id;
         }
-        dropdown.value = traders.IndexOf(setTrader);
         // Listeners are cleared before the new one is added, because the dropdown is reused on
         // each init and would otherwise call SetTrader once per previous init.
         dropdown.onValueChanged.RemoveAllListeners();
+        dropdown.value = traders.IndexOf(setTrader);
         dropdown.onValueChanged.AddListener((x) => SetTrader(x));
     }
 
