@@ -36,6 +36,7 @@ public class UiCraftingEditTab : UiEditTab
         // Every Init rebuilds all recipe rows from the data, so any change to the data is followed
         // by a call to Init.
         ClearRecipes();
+        bool isNewIncludeSchemesCheckbox = _uiIncludeSchemesCheckbox == null;
 
         if (BuildingType ==global::BuildingType.ActiveCrafting)
         {
@@ -76,7 +77,10 @@ public class UiCraftingEditTab : UiEditTab
 
         // Assumes one of the branches above has created the checkbox; for other building types it
         // is still null here.
-        _uiIncludeSchemesCheckbox.AddWidth(200);
+        if (isNewIncludeSchemesCheckbox)
+        {
+            _uiIncludeSchemesCheckbox.AddWidth(200);
+        }
         // Keeps the add-recipe row below the freshly created recipe rows.
         AddNewRecipeButton.gameObject.transform.parent.SetAsLastSibling();
     }
