@@ -22,9 +22,9 @@ public class UiDropdown : MonoBehaviour
 
     public void Setup(List<string> options, Action<int> onOptionSelected, int selectedIndex = 0, bool optionsAreTags = false)
     {
-        // Callbacks accumulate with +=, so calling Setup again keeps the earlier handlers, which
-        // fire on every selection.
-        _onOptionSelected += onOptionSelected;
+        // Calling Setup again replaces the earlier handler, so only the latest one fires on
+        // each selection.
+        _onOptionSelected = onOptionSelected;
         // destroy old ones spawned
         for (int i = 0; i < _spawnedOptions.Count; i++)
         {
