@@ -25,7 +25,7 @@ public class UiEconomySummaryCraftingSingleRecipe : MonoBehaviour
 
     /// <summary>
     /// Keyed by the id of the first item a loot pack offers; a second loot pack starting with the
-    /// same item would make Add throw.
+    /// same item adds its substitutes to the same list.
     /// </summary>
     private Dictionary<int, List<UiEconomySummaryCraftingSingleReplacement>> _itemsReplacements = new Dictionary<int, List<UiEconomySummaryCraftingSingleReplacement>>();
 
@@ -73,8 +73,11 @@ public class UiEconomySummaryCraftingSingleRecipe : MonoBehaviour
                 List<ItemInfo> possibleItems = StaticTagFinder.ItemDatabase.GetItemsForCraftingFromLootpack(ingredient.LootpackIndex);
                 // Assumes the loot pack yields at least one item; an empty list throws here.
                 Instantiate(UiEconomySummaryCraftingSingleItemRef, RecipesHolder).Init(possibleItems[0], true, this);
-                List<UiEconomySummaryCraftingSingleReplacement> replacements = new List<UiEconomySummaryCraftingSingleReplacement>();
-                _itemsReplacements.Add(possibleItems[0].Id, replacements);
+                if (!_itemsReplacements.TryGetValue(possibleItems[0].Id, out List<UiEconomySummaryCraftingSingleReplacement> replacements))
+                {
+                    replacements = new List<UiEconomySummaryCraftingSingleReplacement>();
+                    _itemsReplacements.Add(possibleItems[0].Id, replacements);
+                }
 
                 for (int i = 1; i < possibleItems.Count; i++)
                 {
