@@ -92,10 +92,11 @@ public class UiEditorBastionOverviewValue : MonoBehaviour
 
     private static string GetDefendersAtStart()
     {
-        int sickAndWounded = _data.HealthyDefendersStartNumber - _data.SickDefendersStartNumber - _data.WoundedDefendersStartNumber;
+        // The start number counts every defender; the wounded and sick are among them.
+        int healthy = Mathf.Max(0, _data.HealthyDefendersStartNumber - _data.SickDefendersStartNumber - _data.WoundedDefendersStartNumber);
         int total = _data.HealthyDefendersStartNumber;
         
-        return $"{sickAndWounded}/{total}";
+        return $"{healthy}/{total}";
     }
     
     private static string GetArmamentStrength()
