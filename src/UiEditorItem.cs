@@ -51,8 +51,8 @@ public class UiEditorItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
     }
 
     /// <summary>
-    /// May be called again on a reused slot; each call with an inventory adds another double-click
-    /// subscription.
+    /// May be called again on a reused slot; an inventory is subscribed to double clicks at most
+    /// once.
     /// </summary>
     public virtual void Init(Item item, IEditorItemContaier container, bool isContextMenuBlocked = false, bool hideAmount = false, EditorInventory eInventory = null)
     {
@@ -112,8 +112,8 @@ public class UiEditorItem : MonoBehaviour, IBeginDragHandler, IDragHandler, IEnd
 
         if (eInventory != null)
         {
-            // Subscriptions are never removed here, so repeated Init with the same inventory makes
-            // one double-click call the handler several times.
+            // Removing first keeps a single subscription when Init runs again with the same inventory.
+            OnDoubleClick -= eInventory.DoubleClickHandler;
             OnDoubleClick += eInventory.DoubleClickHandler;
         }
 
