@@ -150,9 +150,10 @@ public class UiEditorItemsWindow : MonoBehaviour, IEditorItemContaier
         // The grid cell size follows the chosen prefab, so small and normal items fill the grid
         // without gaps or overlap.
         UiEditorItem uiEditorItem = this._smallItems ? this.UiEditorItemSmallPrefab : this.UiEditorItemPrefab;
+        this._uiPreviewItems.Clear();
+        this._uiItems.Clear();
         for (int index = 0; index < this._items.Count; ++index)
         {
-            this._uiPreviewItems.Clear();
             UiEditorItem uiEditorItem1 = UnityEngine.Object.Instantiate<UiEditorItem>(uiEditorItem, this.PreviewedItemsHolder);
             uiEditorItem1.Init(this._items[index], (IEditorItemContaier)this, false, false);
             this._uiItems.Add(uiEditorItem1);
