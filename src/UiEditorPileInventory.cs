@@ -65,6 +65,7 @@ public class UiEditorPileInventory : UiEditorItemsWindow
         // next line throws.
         VegetableData vegetableData = interactiveSpeakers[0].InteractiveBaseData as VegetableData;
         _interactiveSpeakers = interactiveSpeakers;
+        _pileSpeakers = null;
         _smallItems = smallItems;
         _randomItems = vegetableData.Items;
         _items = new List<Item>();
