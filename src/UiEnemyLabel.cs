@@ -53,13 +53,16 @@ public class UiEnemyLabel : UiPropertyLabel
     private void InitPropertiesContent()
     {
         // The properties layout has no header text, so the label object is removed entirely.
-        Destroy(LabelText.gameObject);
+        if (LabelText != null)
+            Destroy(LabelText.gameObject);
     }
 
     private void InitSpawnIfContent()
     {
         LabelText.text = "Spawn if";
         
+        if (_uiEnemyAlertLevel != null)
+            Destroy(_uiEnemyAlertLevel.gameObject);
         _uiEnemyAlertLevel = Instantiate(UiEnemyAlertLevelPrefab, InputsHolder);
         _uiEnemyAlertLevel.Init(_selectedSpeakers);
     }
