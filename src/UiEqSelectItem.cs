@@ -23,7 +23,7 @@ public class UiEqSelectItem : MonoBehaviour
         get
         {
             // Out-of-range indexes read as no selection rather than throwing.
-            return _currentEqIndex < _eqPreviewItems.Length ? _eqPreviewItems[_currentEqIndex] : null;
+            return _eqPreviewItems != null && _currentEqIndex < _eqPreviewItems.Length ? _eqPreviewItems[_currentEqIndex] : null;
         }
     }
 
