@@ -68,6 +68,10 @@ public class UiFade : UiBaseObject
         Text.gameObject.SetActive(false);
         WantToBeActive = true;
         ChangeActivity();
+        if (_coroutine != null)
+        {
+            StopCoroutine(_coroutine);
+        }
         _coroutine = StartCoroutine(FadeIn(_settings.FadeInTransitionTime, callbacks));
     }
 
