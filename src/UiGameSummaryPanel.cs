@@ -147,8 +147,17 @@ public class UiGameSummaryPanel : MonoBehaviour
         ScavengeLabelsHolder.SetHeight( scavengeLabelsHolderHeight );
         CastleLabelsHolder.SetHeight( castleLabelsHolderHeight );
 
-        // Labels are added on every call and never removed here, so calling Init again adds a
+        // Labels from an earlier call are destroyed first, so calling Init again does not add a
         // second set.
+        foreach (var oldLabel in _uiLabels)
+        {
+            if (oldLabel != null)
+            {
+                Destroy(oldLabel.gameObject);
+            }
+        }
+        _uiLabels.Clear();
+
         for( int index = 0; index < labelTypesAll.Length; ++index )
         {
             UiGameSummaryLabel newLabel = null;
@@ -163,6 +172,7 @@ public class UiGameSummaryPanel : MonoBehaviour
             }
 
             newLabel.Init(labelTypesAll[index]);
+            _uiLabels.Add(newLabel);
         }
 
 
