@@ -181,7 +181,7 @@ public class UiGeneralSettingsEditorTabMain : UiGeneralSettingsEditorTab
         // makes night 11.
         if (dayValue >= nightValue)
         {
-            int newValue = nightValue + 1;
+            int newValue = dayValue + 1;
             _cachedNightSlider.Slider.value = newValue;
             _data.NightStartHour = newValue;
         }
@@ -207,10 +207,10 @@ public class UiGeneralSettingsEditorTabMain : UiGeneralSettingsEditorTab
 
         int dayValue = (int)_cachedDaySlider.Slider.value;
         int nightValue = (int)_cachedNightSlider.Slider.value;
-        // Keeps night strictly after day by moving the day hour down by one.
+        // Keeps night strictly after day by moving the day hour to one below night.
         if (nightValue <= dayValue)
         {
-            int newValue = dayValue - 1;
+            int newValue = nightValue - 1;
             _cachedDaySlider.Slider.value = newValue;
             _data.DayStartHour = newValue;
         }
@@ -236,8 +236,16 @@ public class UiGeneralSettingsEditorTabMain : UiGeneralSettingsEditorTab
         if (!Application.isEditor)
         {
             var data = _data.LayerSettings[0];
-            UiLayerSettings newUi = Instantiate(UiLayerSettingsPrefab, LayerSettingsHolder);
-            _uiLayerSettings.Add(newUi);
+            UiLayerSettings newUi = null;
+            if (_uiLayerSettings.Count == 0)
+            {
+                newUi = Instantiate(UiLayerSettingsPrefab, LayerSettingsHolder);
+                _uiLayerSettings.Add(newUi);
+            }
+            else
+            {
+                newUi = _uiLayerSettings[0];
+            }
             newUi.Init(data);
             newUi.LayerText.gameObject.SetActive(false);
         }
