@@ -69,10 +69,10 @@ public class UiInteractionItemTooltipButton : UiInteractionButton, IPointerExitH
 	private void SetTooltipItems()
 	{
 		var commonInventory = StaticTagFinder.CommonInventory.Inventory;
-		// Slots are made once, sized by the first item list; later, longer lists index past them.
-		if (_uiItems.Count == 0)
+		// Slots are added whenever the item list is longer than the slots made so far.
+		if (_uiItems.Count < _tooltipItems.Count)
 		{
-			var slots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(_tooltipItems.Count, null, ItemSlotsHolder, ItemSlotPrefab, false, true);
+			var slots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(_tooltipItems.Count - _uiItems.Count, null, ItemSlotsHolder, ItemSlotPrefab, false, true);
 			for (int i = 0; i < slots.Count; i++)
 			{
 				_uiItems.Add(slots[i].UiDisplayedItem);
