@@ -161,6 +161,13 @@ public class UiLootPackEditTab : UiEconomyEditorTab
             else
             {
                 _selectedLootpack = null;
+                for (int i = 0; i < _uiLists.Count; i++)
+                {
+                    Destroy(_uiLists[i].gameObject);
+                }
+
+                _uiLists.Clear();
+                TrySelectLootpackListItemAndActivateInventory();
                 Init(_lootpacks);
                 return;
             }
