@@ -535,7 +535,7 @@ public class UiMap : UiMapBase
                 .StartingGameSettings.SelectedGameLayer).GetComponent<RenderMapTest>();
             string mapName = layer.MapNameToSave;
             // Builds a Resources path such as UISystems/Map/<name>.
-            string mapPath = string.Format("UISystems{0}Map{0}{1}",System.IO.Path.DirectorySeparatorChar, mapName);
+            string mapPath = string.Format("UISystems/Map/{0}", mapName);
             Sprite sprite = (Sprite)Resources.Load(mapPath, typeof(Sprite));
 
             // The sprite only counts as set up when it actually changes, so the lookup runs again
