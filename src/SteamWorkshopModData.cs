@@ -24,14 +24,15 @@ public class SteamWorkshopModData
     }
 
     /// <summary>
-    /// The load is retried on every call until LoadFromFolder reports success.
+    /// The load is retried on every call until LoadFromFolder reports success, which is returned.
     /// </summary>
-    public void TryInitModData()
+    public bool TryInitModData()
     {
         if (!_wasModDataInited)
         {
             _wasModDataInited = SiegeModSaver.LoadFromFolder(this.MainModule.PathToLocalStorage, out modData_, true, true);
             modData_.IsSteamWorkshopMod = true;
         }
+        return _wasModDataInited;
     }
 }

@@ -213,8 +213,14 @@ public class UiModSelector : MonoBehaviour
 					{
 						// Mod data is set up only when the user starts the game, not when the list
 						// is built.
-						workshopModData.TryInitModData();
-						LoadingManager.StartModdedGame(workshopModData.ModData);
+						if (workshopModData.TryInitModData())
+						{
+							LoadingManager.StartModdedGame(workshopModData.ModData);
+						}
+						else
+						{
+							Debug.LogErrorFormat("Can't load workshop mod \"{0}\"", workshopModData.PublishedFileId_T);
+						}
 					}),
 				() =>
 				{
