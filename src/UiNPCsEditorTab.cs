@@ -165,10 +165,6 @@ public class UiNPCsEditorTab : UiCharactersEditorTab
 		Debug.Log("Not implemented yet");
 	}
 	
-	/// <summary>
-	/// Placed speakers are matched by _selectedNPC's Id, not by npcData, so this is meant to be
-	/// called with the selected NPC.
-	/// </summary>
 	public void DeleteNPC(CharacterBaseData npcData)
 	{
 		_npcsDbData.Remove(npcData);
@@ -178,9 +174,11 @@ public class UiNPCsEditorTab : UiCharactersEditorTab
 		for (int i = speakers.Count - 1; i >= 0; i--)
 		{
 			var speaker = speakers[i];
-			if(_selectedNPC != null && speaker.Data.IsNPC && speaker.Data.Id == _selectedNPC.Id)
+			if(npcData != null && speaker.Data.IsNPC && speaker.Data.Id == npcData.Id)
 				speaker.Delete();
 		}
+		if (_selectedNPC == npcData)
+			_selectedNPC = null;
 
 		Init();
 	}
