@@ -635,6 +635,7 @@ public class UiNodeEdit : MonoBehaviour
             return;
         }
         
+        dropdown.gameObject.SetActive(true);
         NodeData data = _uiNode.NodeData;
         
         List<TMP_Dropdown.OptionData> options = new List<TMP_Dropdown.OptionData>();
