@@ -161,9 +161,10 @@ public class UiNodeSelect : MonoBehaviour
 
     private void SetTextEvent(int x)
     {
-        // Changing the event does not reset NodeId, so a step from the old event stays until
-        // another step is chosen.
+        // Changing the event moves a required step to the new event's first step, or -1 if none.
         _nodeTriggerData.RootNodeId = EditorSTF.ModData.TextEventsData[x].Id;
+        var textEvent = EditorSTF.ModData.TextEventsData[x];
+        _nodeTriggerData.NodeId = _nodeTriggerData.IsNodeTrigger && textEvent.Nodes.Count > 0 ? textEvent.Nodes[0].Id : -1;
         SetNodeDropdown();
         CallOnDataChanged();
     }
