@@ -472,6 +472,8 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
         ClearMarkToggles();
 
+        SetNullAndDestroyToggleGroupIfPossible();
+
         if (_uiStartInteractiveToggles != null)
         {
             for (int i = 0; i < _uiStartInteractiveToggles.Length; i++)
