@@ -241,7 +241,9 @@ public class UiNotificationButton : UiBaseObject, IPointerEnterHandler, IPointer
         {
             // The first "#" in the tooltip takes the character name and the next one the item
             // name, so with both present the character's comes first.
-            tooltip = tooltip.Replace("#", LanguageManager.Translate(character.NameTag));
+            int index = tooltip.IndexOf('#');
+            if (index >= 0)
+                tooltip = tooltip.Remove(index, 1).Insert(index, LanguageManager.Translate(character.NameTag));
         }
 
         if (item != null)
