@@ -38,14 +38,19 @@ public class UiOffscreenCharacterMiniaturesController : MonoBehaviour, ILoadBala
         {
             UiOffscreenCharacterMiniuature uiMiniature = activeMiniatures[i];
             // Each push moves the miniature one collider width along its edge and the check is
-            // repeated. The loop ends only once it overlaps no other active miniature, or keeps
-            // going if it cannot.
+            // repeated. The loop ends once it overlaps no other active miniature, or when a push
+            // leaves it where it was.
             while (MiniatureOverlapsAnything(uiMiniature, activeMiniatures))
             {
                 // The collider width is in canvas units, so it is scaled by the canvas scale
                 // factor into the screen units that transform.position uses.
                 float distanceToMove = uiMiniature.OverlapCollider.rect.size.x * _canvas.scaleFactor;
+                Vector3 positionBeforePush = uiMiniature.OverlapCollider.position;
                 uiMiniature.Unstuck(distanceToMove);
+                if (uiMiniature.OverlapCollider.position == positionBeforePush)
+                {
+                    break;
+                }
             }
         }
     }
