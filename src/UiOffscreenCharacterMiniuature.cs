@@ -131,8 +131,8 @@ public class UiOffscreenCharacterMiniuature : UiBaseObject
         distanceTolerance = distanceTolerance * _canvas.scaleFactor;
 
         float distanceFromLeft = this.transform.position.x - this.RectTransform.rect.width / 2 - ScreenOffset.rect.width;
-        float distanceFromRight = Screen.width - this.transform.position.x - this.RectTransform.rect.width / 2 + ScreenOffset.rect.width;
-        float distanceFromTop = Screen.height - this.transform.position.y - this.RectTransform.rect.height / 2 + ScreenOffset.rect.height;
+        float distanceFromRight = Screen.width - this.transform.position.x - this.RectTransform.rect.width / 2 - ScreenOffset.rect.width;
+        float distanceFromTop = Screen.height - this.transform.position.y - this.RectTransform.rect.height / 2 - ScreenOffset.rect.height;
         float distanceFromBottom = this.transform.position.y - this.RectTransform.rect.height / 2 - ScreenOffset.rect.height;
 
         // Left and top are tested first, so a marker near both left and right gets a left
