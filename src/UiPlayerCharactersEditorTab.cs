@@ -97,6 +97,8 @@ public class UiPlayerCharactersEditorTab : UiCharactersEditorTab
                 EditorSTF.MainController.ObjectsEditorController.RemoveCharacterSpeaker(speakerForDuplicatedCharacter);
             }
 
+            _modData.CharactersData.Remove(SelectedCharacter);
+
             if (lastIndex == 0)
             {
                 SelectedCharacter = _modData.CharactersData[lastIndex];
