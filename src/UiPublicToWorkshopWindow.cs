@@ -121,6 +121,7 @@ public class UiPublicToWorkshopWindow : UiEditorPopUpWindow {
     string[] filenames = StandaloneFileBrowser.OpenFilePanel("Select preview image (< 1Mb)", string.Empty, imageFileTypes, false);
     var filename = filenames != null && filenames.Length > 0 ? filenames[0] : ThumbnailUrlInputField.text;
     ThumbnailUrlInputField.text = filename;
+    _currentMainModule.ThumbnailURL = filename;
   }
 
   public void UploadButtonClick() {
