@@ -126,9 +126,8 @@ public class UiRootNodeEdit : MonoBehaviour
             if (EditorSTF.ModData.BastionData.Attacks.Count > value - 1)
             {
                 BastionAttack selectedAttack = EditorSTF.ModData.BastionData.Attacks[value - 1];
-                // IndexOf returns value-1, so this stores the attack's list position, while
-                // loading matches by attack Id.
-                _uiRootNode.TextEventData.AutoactivateAfterBattle = EditorSTF.ModData.BastionData.Attacks.IndexOf(selectedAttack);
+                // The attack's Id is stored, matching how loading looks it up.
+                _uiRootNode.TextEventData.AutoactivateAfterBattle = selectedAttack.Id;
             }
             else
             {
@@ -148,7 +147,7 @@ public class UiRootNodeEdit : MonoBehaviour
             if (EditorSTF.ModData.BastionData.Attacks.Count > value - 1)
             {
                 BastionAttack selectedAttack = EditorSTF.ModData.BastionData.Attacks[value - 1];
-                _uiRootNode.TextEventData.AutoactivateDayAfterBattle = EditorSTF.ModData.BastionData.Attacks.IndexOf(selectedAttack);
+                _uiRootNode.TextEventData.AutoactivateDayAfterBattle = selectedAttack.Id;
             }
             else
             {

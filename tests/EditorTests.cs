@@ -137,13 +137,16 @@ public class EditorTests
                 + "click Editor/TestPlay/BackToEditor\nclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node3\n"
                 + "click NodeEdit/AddNewConsequenceButton\nclick \"NodeEdit/AddConsequence/Add items\"\n"
                 + "rclick Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1\n"
-                + "click Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/Copy event/Button\n" + Save + "quit\n");
+                + "click Editor/MainUi/TextEvents/Edit/UiNodeItemContextMenu(Clone)/Buttons/Copy event/Button\n"
+                + "click Editor/MainUi/TextEvents/Edit/Graph/Content/Nodes/Node1\ntype Editor/MainUi/TextEvents/Edit/RootNodeEdit/AutoActivateBattleDropdown Attack #2\n" + Save + "quit\n");
             Assert.Contains("TestPlay/Window/Options/Option1/Text", output);
             Assert.Contains("TestPlay/BackToEditor: Button", output);
             Assert.Empty(EditorExceptions(output));
             string events = Part(run, "Events", "TextEvents.xml");
             Assert.Equal(Count(Base("TextEvents.xml"), "TextEventBaseData") + 2, Count(events, "TextEventBaseData"));
             Assert.Matches(@"(?s)<Description>IntroNarration1</Description>((?!</NodeData>).)*<NodeConsequenceType>AddItems</NodeConsequenceType>", events);
+            // The attack chosen to start the event after its battle is stored by its id.
+            Assert.Contains("<AutoactivateAfterBattle>2</AutoactivateAfterBattle>", events);
         }
     }
 
