@@ -98,7 +98,7 @@ public class UiRummageInventoryEditor : UiEditorItemsWindow
             LootpackItem lootpackItem = StaticTagFinder.ItemDatabase.SpawnLootpackItem(lootpackId); 
             _items.Add(lootpackItem);
         }
-        else if (minAmount >= maxAmount && maxAmount > 0)
+        else if (minAmount <= maxAmount && maxAmount > 0)
         {
             RandomItem newItem = StaticTagFinder.ItemDatabase.CreateNewRandomItem(id, minAmount, maxAmount);
             newItem.Chance = 100;
