@@ -83,5 +83,7 @@ public class UiSelectableItem : MonoBehaviour, IPointerDownHandler
         ItemSlot.Image.gameObject.SetActive(false);
         ItemSlot.BackgroundImage.sprite = ItemSlot.DefaultBackground;
         ItemSlot.BlockTooltip = true;
+        VisualItem = null;
+        ActualItem = null;
     }
 }
