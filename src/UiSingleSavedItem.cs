@@ -227,6 +227,7 @@ public class UiSingleSavedItem : MonoBehaviour
                 {
                     // Non-numeric file names are listed as day 1.
                     convertedDay = 1;
+                    AddToDaysDictionary(convertedDay);
                 }
                 dropdownToSave.Add(new DropdownToSave()
                 {
