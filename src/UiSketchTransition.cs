@@ -320,6 +320,7 @@ public class UiSketchTransition : MonoBehaviour
             {
                 Color tempText = TextWindow.color;
                 tempText.a = val;
+                TextWindow.color = tempText;
             })
             .setIgnoreTimeScale(true)
             .setOnComplete(InstantHide);
