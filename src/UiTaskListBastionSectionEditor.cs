@@ -20,10 +20,13 @@ public class UiTaskListBastionSectionEditor : MonoBehaviour
         _bastionTaskData = bastionTaskData;
         HeaderText.text = headerText;
         UiUseInGameToggle.SetAction(SetUseInGameToggle, _bastionTaskData.UseInGame);
-        // The threshold fields are only filled here. Nothing in this class writes them back to the
-        // data.
+        // The threshold fields are filled here and written back to the data when an edit ends.
         ActivateThresholdInputField.text = _bastionTaskData.ActivateTaskThreshold.ToString();
         DeactivateThresholdInputField.text = _bastionTaskData.DeactivateTaskThreshold.ToString();
+        ActivateThresholdInputField.onEndEdit.RemoveAllListeners();
+        ActivateThresholdInputField.onEndEdit.AddListener(ChangeActivateThreshold);
+        DeactivateThresholdInputField.onEndEdit.RemoveAllListeners();
+        DeactivateThresholdInputField.onEndEdit.AddListener(ChangeDeactivateThreshold);
         UiMessageTagDisplay.Init_old(_bastionTaskData.MessageTag, ChangeMessageTag);
     }
 
@@ -35,6 +38,20 @@ public class UiTaskListBastionSectionEditor : MonoBehaviour
     private void SetUseInGameToggle(bool state)
     {
         _bastionTaskData.UseInGame = state;
+    }
+
+    private void ChangeActivateThreshold(string input)
+    {
+        float value;
+        if (float.TryParse(input, out value))
+            _bastionTaskData.ActivateTaskThreshold = value;
+    }
+
+    private void ChangeDeactivateThreshold(string input)
+    {
+        float value;
+        if (float.TryParse(input, out value))
+            _bastionTaskData.DeactivateTaskThreshold = value;
     }
 
 }
