@@ -1220,6 +1220,9 @@ public class UiTextEventEdit : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.X))
             {
                 SetContentHolderPivotBasedOnMousePosition();
+                float currentZoom = _zoomValues[_currentZoomLevel];
+                ContentHolder.localScale = new Vector3(currentZoom, currentZoom, 1);
+                NodeConnectionsController.LinesHolder.localScale = new Vector3(1f / currentZoom, 1f / currentZoom, 1);
             }
         }
     }
