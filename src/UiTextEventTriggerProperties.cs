@@ -28,9 +28,9 @@ public class UiTextEventTriggerProperties : MonoBehaviour {
         _isContentExpanded = isContentExpanded;
         _selectedSpeakers = selectedSpeakers;
 
-        // With several speakers or a collapsed panel only visibility is set; the speaker, data,
+        // With several speakers or a collapsed panel the panel is hidden; the speaker, data,
         // icons and dropdown are left untouched.
-        gameObject.SetActive(_isContentExpanded);
+        gameObject.SetActive(_isContentExpanded && selectedSpeakers.Count == 1);
         if(!_isContentExpanded || selectedSpeakers.Count != 1) { return; }
         _textEventSpeaker = selectedSpeakers[0];
         _eventData = _textEventSpeaker.TextEventTriggerData;
@@ -103,10 +103,10 @@ public class UiTextEventTriggerProperties : MonoBehaviour {
 
         Dropdown.ClearOptions();
         Dropdown.AddOptions(listData);
-        // Value is set before listeners are swapped, so this assignment never fires SetTextEvent
+        // Listeners are removed before the value is set, so this assignment never fires SetTextEvent
         // for the restored selection.
-        Dropdown.value = setIndex;
         Dropdown.onValueChanged.RemoveAllListeners();
+        Dropdown.value = setIndex;
         Dropdown.onValueChanged.AddListener((int x) => {
             SetTextEvent(x);
         });
