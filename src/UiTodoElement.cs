@@ -303,6 +303,7 @@ public class UiTodoElement : MonoBehaviour
                 if (_currentChildTasks[i].Id != tasksToDisplay[i].Id || tasksToDisplay[i].HasItemDescription)
                 {
                     _uiChildTasks[i].Init(tasksToDisplay[i]);
+                    _currentChildTasks[i] = tasksToDisplay[i];
                 }
             }
             else
