@@ -1165,10 +1165,11 @@ public class UiTodoRequirementEditWindow : UiEditorPopUpWindow
 
     private void SetBastionBattleId(int value)
     {
-        var attackData = EditorSTF.ModData.BastionData.Attacks.Find(x => x.Id == value);
+        var attacks = EditorSTF.ModData.BastionData.Attacks;
+        var attackData = value >= 0 && value < attacks.Count ? attacks[value] : null;
         if (attackData != null)
         {
-            _todoRequirement.BattleId = EditorSTF.ModData.BastionData.Attacks.IndexOf(attackData);
+            _todoRequirement.BattleId = attackData.Id;
         }
         else
         {

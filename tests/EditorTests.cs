@@ -200,13 +200,18 @@ public class EditorTests
                 + "click Editor/MainUi/Tasks/List/Task1/Select\nshow Editor/MainUi/Tasks/Task/IdDelayInputFieldHolder\n"
                 + "click Editor/MainUi/Tasks/Task/AddActivationRequirement\nclick Editor/MainUi/Tasks/Requirements/Day of gameplay\n"
                 + "click Editor/MainUi/Tasks/Task/Activation/Requirement1/EditButton\ntype Editor/TaskRequirementWindow(Clone)/DayOfGameplayPanel/DayOfGameplayInputField 7\n"
-                + "click Editor/TaskRequirementWindow(Clone)/DayOfGameplayPanel/DayOfGameplayRelationshipToggles/Exactly\nclick Editor/TaskRequirementWindow(Clone)/Close\n" + Save + "quit\n");
+                + "click Editor/TaskRequirementWindow(Clone)/DayOfGameplayPanel/DayOfGameplayRelationshipToggles/Exactly\nclick Editor/TaskRequirementWindow(Clone)/Close\n"
+                + "click Editor/MainUi/Tasks/Task/AddActivationRequirement\nclick Editor/MainUi/Tasks/Requirements/Battle finished\n"
+                + "click Editor/MainUi/Tasks/Task/Activation/Requirement2/EditButton\ntype Editor/TaskRequirementWindow(Clone)/BattleFinishedPanel/BastionBattleDropdown Attack #2\n"
+                + "click Editor/TaskRequirementWindow(Clone)/Close\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             string tasks = Part(run, "Tasks", "TaskList.xml");
             Assert.Equal(1, Count(tasks, "TodoElement"));
             Assert.Contains("<TodoRequirementType>DayOfGameplay</TodoRequirementType>", tasks);
             // The requirement window sets the day and its relation.
             Assert.Matches(@"<RelationshipOfOrder>Exactly</RelationshipOfOrder>((?!</TodoRequirement>)[\s\S])*<Day>7</Day>", tasks);
+            // The battle is stored by its attack's id.
+            Assert.Matches(@"<TodoRequirementType>BattleFinished</TodoRequirementType>((?!</TodoRequirement>)[\s\S])*<BattleId>2</BattleId>", tasks);
         }
     }
 
