@@ -23,7 +23,7 @@ public class UiTodoWindowController : UiBaseObject
 
     private void OnDestroy()
     {
-        if(_uiBackToCastleElement != null)
+        if (StaticTagFinder.ScavengeManager != null)
         {
             StaticTagFinder.ScavengeManager.OnScavengeMorningHourPassed -= RefreshBackToCastleElement;
         }
@@ -41,8 +41,8 @@ public class UiTodoWindowController : UiBaseObject
     {
         if(StaticTagFinder.ScavengeManager.ScavengeMorningHourPassed && StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE))
         {
-            // Each refresh that meets the condition creates a new element without destroying the
-            // one held before.
+            // A new element is created only when none is held yet.
+            if(_uiBackToCastleElement != null) return;
             _uiBackToCastleElement = Instantiate(UiTodoElementPrefab, TasksHolder);
             _uiBackToCastleElement.transform.SetAsLastSibling();
             _uiBackToCastleElement.Init(_backToCastleTask);
