@@ -21,8 +21,13 @@ public class UiTooltipAnimal : UiBaseObject, ILoadBalancerTick
     private void Start()
     {
         Type = UiSelectableType;
-        // Subscribes to the disabler once at start, while each enable unsubscribes again.
+        // Subscribes to the disabler once at start and unsubscribes when destroyed.
         SubscribeToDisabler();
+    }
+
+    private void OnDestroy()
+    {
+        UnubsribeFromDisabler();
     }
 
     /// <summary>
@@ -32,8 +37,6 @@ public class UiTooltipAnimal : UiBaseObject, ILoadBalancerTick
     private void OnEnable()
     {
         AddLoadBalancerTick();
-
-        UnubsribeFromDisabler();
     }
 
     private void OnDisable()
