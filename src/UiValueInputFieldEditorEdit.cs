@@ -37,8 +37,12 @@ public class UiValueInputFieldEditorEdit : UiValueEditorEdit
         }
 
         // Passes the stored value through the same parse path, so the input shows it and its
-        // content type is set.
-        TrySetValue(_field.GetValue(_obj).ToString());
+        // content type is set. A null string shows as empty text and stays null until edited.
+        object value = _field.GetValue(_obj);
+        if (value == null)
+            InputField.text = string.Empty;
+        else
+            TrySetValue(value.ToString());
     }
 
     public void OnEndEdit(string input)
@@ -46,7 +50,7 @@ public class UiValueInputFieldEditorEdit : UiValueEditorEdit
         // A failing condition restores the stored value and skips the edit callback.
         if (_condition != null && !_condition(input))
         {
-            InputField.text = _field.GetValue(_obj).ToString();
+            InputField.text = Convert.ToString(_field.GetValue(_obj));
             return;
         }
 
