@@ -91,9 +91,8 @@ public class UiVegetablesLabel : UiPropertyLabel
 
     void InitBin()
     {
-        // Pile content and bin show no header, so the label text object is removed entirely rather
-        // than hidden.
-        Destroy(LabelText.gameObject);
+        // Pile content and bin show no header, so the label text object is hidden.
+        LabelText.gameObject.SetActive(false);
 
         if (_uiBin == null)
         {
@@ -103,6 +102,7 @@ public class UiVegetablesLabel : UiPropertyLabel
 
     void InitItemPalette()
     {
+        LabelText.gameObject.SetActive(true);
         LabelText.text = "Items palette";
 
         if (_uiItemsPalette == null)
@@ -116,7 +116,7 @@ public class UiVegetablesLabel : UiPropertyLabel
 
     void InitContent()
     {
-        Destroy(LabelText.gameObject);
+        LabelText.gameObject.SetActive(false);
 
         if (_uiPileContent == null)
         {
