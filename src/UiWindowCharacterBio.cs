@@ -30,13 +30,23 @@ public class UiWindowCharacterBio : UiBaseWindow
 
     void Awake()
     {
-        // Every unit selection adds a new biography note, even while the window is closed.
-        UnitsManager.OnUnitSelected += SetMainBiography;
+        // While the window is open, a unit selection rebuilds the biography for the selected character.
+        UnitsManager.OnUnitSelected += OnUnitSelected;
     }
 
     void OnDestroy()
     {
-        UnitsManager.OnUnitSelected -= SetMainBiography;
+        UnitsManager.OnUnitSelected -= OnUnitSelected;
+    }
+
+    private void OnUnitSelected(Character character)
+    {
+        if (!WantToBeActive)
+            return;
+        _character = character;
+        ClearNotes();
+        SetMainBiography(character);
+        InitPerks();
     }
 
     public void Init(Character character)
