@@ -94,7 +94,7 @@ public class UiWindowCraftingObject : UiInventoryWindow
 
     public override bool OnEnterPressed()
     {
-        bool enoughItemsForRecipe = HaveEnoughItemsForRecipe(_selectedRecipe);
+        bool enoughItemsForRecipe = _selectedRecipe != null && HaveEnoughItemsForRecipe(_selectedRecipe);
 
         if (enoughItemsForRecipe)
         {
