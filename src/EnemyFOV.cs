@@ -101,6 +101,7 @@ public class EnemyFOV : MonoBehaviour
 	private void Awake()
 	{
 		_defaultScale = base.transform.localScale;
+		_obstacleMaskWithoutPlayer = (LayerMask)(ObstacleMask.value & ~(1 << PlayerLayer));
 	}
 
 	/// <summary>
@@ -229,7 +230,7 @@ public class EnemyFOV : MonoBehaviour
 			RayCastUpdateDelay = 0f;
 		}
 		// Obstacle mask minus the player layer, used to measure how far the cone reaches past the
-		// player. Rebuilt in OnValidate and before every ray pass.
+		// player. Built at Awake and rebuilt in OnValidate.
 		_obstacleMaskWithoutPlayer = (LayerMask)(ObstacleMask.value & ~(1 << PlayerLayer));
 	}
 
@@ -319,7 +320,6 @@ public class EnemyFOV : MonoBehaviour
 		if (_angleDistanceBuffer != null)
 		{
 			PlayerIsVisible = false;
-			_obstacleMaskWithoutPlayer = (LayerMask)(ObstacleMask.value & ~(1 << PlayerLayer));
 			for (int j = 0; j < pointCount; j++)
 			{
 				float num5 = ViewCast(j, num4, out var playerIsVisible);

@@ -85,7 +85,6 @@ public class EquipmentPrefab : MonoBehaviour
         }
         else
         {
-            Transform simpleMeshParent = null;
             for (int j = 0; j < RigsReferences.Length; j++)
             {
                 if (RigsReferences[j].IsSimpleMeshWhenOthersAreSMR == false)
@@ -95,23 +94,19 @@ public class EquipmentPrefab : MonoBehaviour
                 else
                 {
                     // The parent bone is looked up for each simple mesh, using its own RootBone.
-                    simpleMeshParent = null;
-                    if (simpleMeshParent == null)
+                    Transform simpleMeshParent = parent;
+                    for (int i = 0; i < rigBones.Length; i++)
                     {
-                        simpleMeshParent = parent;
-                        for (int i = 0; i < rigBones.Length; i++)
+                        try
                         {
-                            try
+                            if (rigBones[i].name == RigsReferences[j].RootBone)
                             {
-                                if (rigBones[i].name == RigsReferences[j].RootBone)
-                                {
-                                    simpleMeshParent = rigBones[i];
-                                }
+                                simpleMeshParent = rigBones[i];
                             }
-                            catch (System.Exception e)
-                            {
-                                Debug.Log(e);
-                            }
+                        }
+                        catch (System.Exception e)
+                        {
+                            Debug.Log(e);
                         }
                     }
 
