@@ -161,12 +161,7 @@ public class UiLootPackEditTab : UiEconomyEditorTab
             else
             {
                 _selectedLootpack = null;
-                for (int i = 0; i < _uiLists.Count; i++)
-                {
-                    Destroy(_uiLists[i].gameObject);
-                }
-
-                _uiLists.Clear();
+                ClearUiLists();
                 TrySelectLootpackListItemAndActivateInventory();
                 Init(_lootpacks);
                 return;
@@ -181,12 +176,7 @@ public class UiLootPackEditTab : UiEconomyEditorTab
 
         // List widgets are always destroyed and rebuilt for the selected pack. They are not reused
         // the way tabs are.
-        for (int i = 0; i < _uiLists.Count; i++)
-        {
-            Destroy(_uiLists[i].gameObject);
-        }
-        
-        _uiLists.Clear();
+        ClearUiLists();
         
         for (int i = 0; i < _selectedLootpack.LootpackLists.Count; i++)
         {
@@ -260,6 +250,16 @@ public class UiLootPackEditTab : UiEconomyEditorTab
         // destroyed on every refresh.
         _selectedLootpackListItemIndex = _uiLists.IndexOf(uiLootpackListItem);
         TrySelectLootpackListItemAndActivateInventory();
+    }
+
+    private void ClearUiLists()
+    {
+        for (int i = 0; i < _uiLists.Count; i++)
+        {
+            Destroy(_uiLists[i].gameObject);
+        }
+
+        _uiLists.Clear();
     }
 
     private void TrySelectLootpackListItemAndActivateInventory()

@@ -224,11 +224,16 @@ public class UiTextEventEdit : MonoBehaviour
                         SetContentHolderPivotBasedOnMousePosition();
                     }
 
-                    ContentHolder.localScale = new Vector3(newZoom, newZoom, 1);
-                    // The lines holder gets the inverse of the content scale. For example, 0.8
-                    // gives 1.25 and 1.3 gives about 0.77.
-                    NodeConnectionsController.LinesHolder.localScale = new Vector3(1f / newZoom, 1f / newZoom, 1);
+                    SetZoomScale(newZoom);
                 }
+            }
+
+            private void SetZoomScale(float zoom)
+            {
+                ContentHolder.localScale = new Vector3(zoom, zoom, 1);
+                // The lines holder gets the inverse of the content scale. For example, 0.8
+                // gives 1.25 and 1.3 gives about 0.77.
+                NodeConnectionsController.LinesHolder.localScale = new Vector3(1f / zoom, 1f / zoom, 1);
             }
 
             private void SetContentHolderPivotBasedOnMousePosition()
@@ -1220,9 +1225,7 @@ public class UiTextEventEdit : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.X))
             {
                 SetContentHolderPivotBasedOnMousePosition();
-                float currentZoom = _zoomValues[_currentZoomLevel];
-                ContentHolder.localScale = new Vector3(currentZoom, currentZoom, 1);
-                NodeConnectionsController.LinesHolder.localScale = new Vector3(1f / currentZoom, 1f / currentZoom, 1);
+                SetZoomScale(_zoomValues[_currentZoomLevel]);
             }
         }
     }

@@ -41,12 +41,8 @@ public class UiWindowCharacterBio : UiBaseWindow
 
     private void OnUnitSelected(Character character)
     {
-        if (!WantToBeActive)
-            return;
-        _character = character;
-        ClearNotes();
-        SetMainBiography(character);
-        InitPerks();
+        if (WantToBeActive)
+            OpenThisWindow(character);
     }
 
     public void Init(Character character)
