@@ -930,7 +930,7 @@ public class WaypointsEditorController : MonoBehaviour
         {
             if (_enemySpeakers[i].ContainsFirstWaypoint(startSpeaker.WaypointBaseData.Id))
             {
-                DrawLine(_enemySpeakers[i], startSpeaker, _connectedNPCColor, _uiEnemyLines);
+                DrawLine(_enemySpeakers[i], startSpeaker, _connectedNPCColor, _uiLines);
             }
 
         }
