@@ -242,10 +242,11 @@ public class FowTarget : MonoBehaviour
             // square, starting from the inner endpoint, or from the endpoint itself when both lie
             // outside; an endpoint inside casts a ray from the viewer through it to the square edge.
             bool p1OutOfBounds = OutOfBounds(line.P1Precise);
+            bool p2OutOfBounds = OutOfBounds(line.P2Precise);
             
             if (p1OutOfBounds)
             {
-                sideIntersect1 = OutOfBounds(line.P2Precise)
+                sideIntersect1 = p2OutOfBounds
                     ? SideCollidedClosest(line.P1Precise, line.P2Precise, out intersect1)
                     : SideCollidedClosest(line.P2Precise, line.P1Precise, out intersect1);
             }
@@ -253,8 +254,6 @@ public class FowTarget : MonoBehaviour
             {
                 sideIntersect1 = SideCollided(GlobalPosition, line.P1Precise, out intersect1);
             }
-            
-            bool p2OutOfBounds = OutOfBounds(line.P2Precise);
             
             if (p2OutOfBounds)
             {

@@ -100,11 +100,7 @@ public class SleepingManager : InteractiveObjectBase
         {
             SleepingObject spot = SleepingSpots[i];
 
-            if (!spot.TakenInNightAction)
-            {
-                spot.TakenInNightAction = true;
-                return spot;
-            }
+            if (!spot.TakenInNightAction) return spot;
         }
 
         Debug.LogWarning("Can't find place for sleep at night.");

@@ -25,33 +25,17 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
     public void Init(RepairComponentData repairComponent, UiRepairEditTab repairController)
     {
         _repairController = repairController;
-        var list = StaticTagFinder.IODatabase.BuildingModels;
-        ClearItems();
-
-        for (int i = 0; i < list.Count; i++)
-        {
-            var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
-            _uiItems.Add(item);
-            item.Init(list[i].Path, this);
-        }
+        InitItems();
     }
 
     public void Init(BuildingBaseData selectedBuilding, UiMainEditTab controller, bool isMainModel)
     {
         _isMainModel = isMainModel;
         _controller = controller;
-        var list = StaticTagFinder.IODatabase.BuildingModels;
-        ClearItems();
-
-        for (int i = 0; i < list.Count; i++)
-        {
-            var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
-            _uiItems.Add(item);
-            item.Init(list[i].Path, this);
-        }
+        InitItems();
     }
 
-    private void ClearItems()
+    private void InitItems()
     {
         foreach (var oldItem in _uiItems)
         {
@@ -61,6 +45,14 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
             }
         }
         _uiItems.Clear();
+
+        var list = StaticTagFinder.IODatabase.BuildingModels;
+        for (int i = 0; i < list.Count; i++)
+        {
+            var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
+            _uiItems.Add(item);
+            item.Init(list[i].Path, this);
+        }
     }
 
     public void SelectBuildingModel(string modelPath)
