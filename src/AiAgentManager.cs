@@ -94,7 +94,7 @@ public class AiAgentManager : MonoBehaviour
             //remove
             foreach (Action invoce in _onInit.GetInvocationList())
             {
-               _onInit -= invoce as Action;
+               _onInit -= invoce;
             }
         }
     }
@@ -109,7 +109,7 @@ public class AiAgentManager : MonoBehaviour
             //remove invocation list after call
             foreach (Action invoce in _onDead.GetInvocationList())
             {
-                _onDead -= invoce as Action;
+                _onDead -= invoce;
             }
         }
     }

@@ -96,7 +96,7 @@ public class AnimalBuildingObject : InteractiveObjectBase
 		    for (int i = 0; i < _animalBuildingData.AnimalToBeSpawned.Food.Count; i++)
 		    {
 			    AcceptableFoodIds.Add(_animalBuildingData.AnimalToBeSpawned.Food[i].Id,
-				    (int) _animalBuildingData.AnimalToBeSpawned.Food[i].NutritionalValue);
+				    _animalBuildingData.AnimalToBeSpawned.Food[i].NutritionalValue);
 		    }
 
 		    // Registration waits for the characters manager if it is not yet initialized.

@@ -298,7 +298,7 @@ public class BastionItemInGame
         var changedAmount = Mathf.Clamp(Amount, 0, MaxAmount);
         Amount = (int)changedAmount;
 
-        return (int) (Amount - oldAmount);
+        return Amount - oldAmount;
     }
 
     /// <summary>

@@ -131,16 +131,16 @@ public class BastionItemPackInGame
                                 var prevAmount = firstWorseItem.Amount;
                                 firstWorseItem.Amount = (int)Mathf.Clamp(firstWorseItem.Amount - diffReword, 0, firstWorseItem.MaxAmount);
                                 var diffForItem = prevAmount - firstWorseItem.Amount;
-                                diffReword -= (int)diffForItem;
+                                diffReword -= diffForItem;
 
                                 if (itemsChange.Exists(x => x.Id == firstWorseItem.Id))
                                 {
                                     var info = itemsChange.Find(x => x.Id == firstWorseItem.Id);
-                                    info.Amount += (int)diffForItem;
+                                    info.Amount += diffForItem;
                                 }
                                 else
                                 {
-                                    var itemInfo = new ItemInfo() { Id = firstWorseItem.Id, Amount = (int)diffForItem };
+                                    var itemInfo = new ItemInfo() { Id = firstWorseItem.Id, Amount = diffForItem };
                                     itemsChange.Add(itemInfo);
                                 }
                             }

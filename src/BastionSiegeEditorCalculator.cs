@@ -46,7 +46,7 @@ public static class BastionSiegeEditorCalculator
 				maxValue = pack.BastionItems[i].Value;
 				indexOfBest = i;
 			}
-			float multiply = pack.BastionItems[i].MultiplyMaxAmountByDefenders ? (float)initData.TotalDefendersAtStart : 1f;
+			float multiply = pack.BastionItems[i].MultiplyMaxAmountByDefenders ? initData.TotalDefendersAtStart : 1f;
 			if (!pack.BastionItems[i].AddValueToArmour)
 			{
 				sum += pack.BastionItems[i].Value * pack.BastionItems[i].MaxAmount * multiply;
@@ -62,7 +62,7 @@ public static class BastionSiegeEditorCalculator
 			{
 				return sum;
 			}
-			float multiply = pack.BastionItems[indexOfBest].MultiplyMaxAmountByDefenders ? (float)initData.TotalDefendersAtStart : 1f;
+			float multiply = pack.BastionItems[indexOfBest].MultiplyMaxAmountByDefenders ? initData.TotalDefendersAtStart : 1f;
 			return item.Value * multiply;
 		}
 
@@ -120,7 +120,7 @@ public static class BastionSiegeEditorCalculator
 			value += attacks[i].BaseAttackStrength;
 		}
 		// An empty array divides by zero and yields NaN.
-		return value / (float)attacks.Length;
+		return value / attacks.Length;
 	}
 
 	public static float GetAverageDaysInterval(List<BastionAttack> attacks, int minDelay, int maxDelay)

@@ -183,7 +183,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
   {
     // A building counts as destroyed only through its first RepairObject. Without one, it is never
     // destroyed.
-    if (InteractiveObjects.Find((Predicate<InteractiveObjectBase>) (x => x is RepairObject)) is RepairObject interactiveObject)
+    if (InteractiveObjects.Find(x => x is RepairObject) is RepairObject interactiveObject)
       return interactiveObject.IsDestroyed;
     return false;
   }
@@ -397,7 +397,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
       for (int index = 0; index < this.InteractiveData.TriggerEffects.Count; ++index)
       {
         if (!flag)
-          this.InteractiveData.TriggerEffects[index].TryToRegisterToTaskManager((ITriggerActivator) this, StaticTagFinder.TodoManager);
+          this.InteractiveData.TriggerEffects[index].TryToRegisterToTaskManager(this, StaticTagFinder.TodoManager);
       }
     }
   }
@@ -407,7 +407,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
     if (this.InteractiveData == null)
       return;
     for (int index = 0; index < this.InteractiveData.TriggerEffects.Count; ++index)
-      this.InteractiveData.TriggerEffects[index].TryToUnregisterFromTaskManager((ITriggerActivator) this, StaticTagFinder.TodoManager);
+      this.InteractiveData.TriggerEffects[index].TryToUnregisterFromTaskManager(this, StaticTagFinder.TodoManager);
   }
 
   public virtual void Activate(TriggerEffectType effectType, int index) => this.OnNodeActivated(effectType);
@@ -481,23 +481,23 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
     if (SiegeEditorMainController.IsEditor)
       this._currentMapMarkIndex = this.InteractiveData.MapMarkIndex;
     // MapMarks must hold an entry at _currentMapMarkIndex whenever ShowMapMark is set.
-    return this.InteractiveData.ShowMapMark ? this.InteractiveData.MapMarks[this._currentMapMarkIndex] : (MapMarkData) null;
+    return this.InteractiveData.ShowMapMark ? this.InteractiveData.MapMarks[this._currentMapMarkIndex] : null;
   }
 
   public virtual UiMapMark RegisterMapMark()
   {
     if (SiegeEditorMainController.IsEditor)
-      return EditorSTF.UiEditorManager.UiMap.RegisterMapMark((IMapMark) this);
+      return EditorSTF.UiEditorManager.UiMap.RegisterMapMark(this);
     // Data with no map marks registers nothing and returns null.
-    return this.InteractiveData.MapMarks.Count > 0 ? UiManager.Instance.UiMap.RegisterMapMark((IMapMark) this) : (UiMapMark) null;
+    return this.InteractiveData.MapMarks.Count > 0 ? UiManager.Instance.UiMap.RegisterMapMark(this) : null;
   }
 
   public virtual void UnregisterMapMark()
   {
     if (SiegeEditorMainController.IsEditor)
-      EditorSTF.UiEditorManager.UiMap.UnregisterMapMark((IMapMark) this);
+      EditorSTF.UiEditorManager.UiMap.UnregisterMapMark(this);
     else if (UiManager.Instance != null)
-      UiManager.Instance.UiMap.UnregisterMapMark((IMapMark) this);
+      UiManager.Instance.UiMap.UnregisterMapMark(this);
   }
 
   public Vector3 GetPostion() => transform.position;

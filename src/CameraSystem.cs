@@ -230,7 +230,7 @@ public class CameraSystem : MonoBehaviour, ILoadBalancerTick, ILoadBalancer {
         if (didHitSomething && rayHit.point.y > CameraZoomHolder.transform.position.y) {
             float yOffset = rayHit.point.y - CameraMoveHolder.position.y + 50f;
             var newCameraHeight = (float)(Radius * Math.Cos((90f + _currentAngle) * Math.PI / 180));
-            _cameraTargetZoomPosition = new Vector3((float)CameraZoomHolder.transform.localPosition.x, yOffset, newCameraHeight);
+            _cameraTargetZoomPosition = new Vector3(CameraZoomHolder.transform.localPosition.x, yOffset, newCameraHeight);
         } else {
             _currentAngle = Mathf.Clamp(_currentAngle, MinAngle, MaxAngle);
             // At 90 degrees with radius 200, cos(180) gives z = -200 and y is just

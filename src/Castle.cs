@@ -63,7 +63,7 @@ public class Castle
 	// utility methods
 	public static float TimeToNormalizedTime(int hour, int minute)
 	{
-		return (hour + minute / 60f) / (float)HoursInDay;
+		return (hour + minute / 60f) / HoursInDay;
 	}
 
 
@@ -169,7 +169,7 @@ public class Castle
 
 	public static float HourToNormalizedTime(float hour)
 	{
-		return hour / (float)HoursInDay;
+		return hour / HoursInDay;
 	}
 
 	public static float MinuteToNormalizedTime(int minute)
@@ -180,7 +180,7 @@ public class Castle
 	public static float GameMinutesToRealTime(float minutes)
 	{
 		// For example, 30 game minutes equal half of GameHourInSeconds.
-		return OtherConstants.GameHourInSeconds / (float)MinutesInHour * minutes;
+		return OtherConstants.GameHourInSeconds / MinutesInHour * minutes;
 	}
 
 	public static void SetNormalizedTime(float time)

@@ -324,9 +324,9 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 					// character sick when the roll is 0 to 29, about 30% of the time. A chance of
 					// 100 or more always makes them sick, and 0 never does. NewDisease limits this
 					// to one new disease per day, and OnDayStart resets it.
-					if (itemComponentAddSickness2.SickChance > (float)UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
+					if (itemComponentAddSickness2.SickChance > UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
 					{
-						this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, (float)EventConstants.NewDisease), false, 1f, false);
+						this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, EventConstants.NewDisease), false, 1f, false);
 						this.Character.NewDisease = true;
 						StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.SickDefault, null, this.Character, null, 0f);
 					}
@@ -355,7 +355,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				StaticTagFinder.SpeechManager.SpeakIfCan(new SpeechInfo(Situation.NotHealthyDrink, SpeechType.Information), this.Character, null);
 				// This uses the same roll as EatItem: the chance is a percentage compared against
 				// 0 to 99, and it is blocked once NewDisease is set for the day.
-				if (itemComponentAddSickness.SickChance > (float)UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
+				if (itemComponentAddSickness.SickChance > UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
 				{
 					this.MakeCharacterSick(whatToDrink);
 				}
@@ -375,7 +375,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	}
 	private void MakeCharacterSick(Item whatToDrink = null)
 	{
-		this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, (float)EventConstants.NewDisease), false, 1f, false);
+		this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, EventConstants.NewDisease), false, 1f, false);
 		this.Character.NewDisease = true;
 		// Only a call that passes an item shows the sickness notification, attached to the
 		// character's transform. A call with no argument changes health silently.

@@ -363,23 +363,23 @@ public class CharacterBaseData : IBaseData
                 case BaseStats.Hunger:
                     // The delta is truncated before it is added, e.g. -2.9 becomes -2.
                     Hunger += (int) delta;
-                    Hunger = Mathf.Clamp(Hunger, (int) CharacterConstants.MinStatValue,
-                        (int) CharacterConstants.MaxStatValue);
+                    Hunger = Mathf.Clamp(Hunger, CharacterConstants.MinStatValue,
+                        CharacterConstants.MaxStatValue);
                     break;
                 case BaseStats.Thirst:
                     Thirst += (int) delta;
-                    Thirst = Mathf.Clamp(Thirst, (int) CharacterConstants.MinStatValue,
-                        (int) CharacterConstants.MaxStatValue);
+                    Thirst = Mathf.Clamp(Thirst, CharacterConstants.MinStatValue,
+                        CharacterConstants.MaxStatValue);
                     break;
                 case BaseStats.Fatigue:
                     Fatigue += (int) delta;
-                    Fatigue = Mathf.Clamp(Fatigue, (int) CharacterConstants.MinStatValue,
-                        (int) CharacterConstants.MaxStatValue);
+                    Fatigue = Mathf.Clamp(Fatigue, CharacterConstants.MinStatValue,
+                        CharacterConstants.MaxStatValue);
                     break;
                 case BaseStats.HitPoints:
                     HitPoints += (int) delta;
-                    HitPoints = Mathf.Clamp(HitPoints, (int) CharacterConstants.MinStatValue,
-                        (int) CharacterConstants.MaxStatValue);
+                    HitPoints = Mathf.Clamp(HitPoints, CharacterConstants.MinStatValue,
+                        CharacterConstants.MaxStatValue);
                     break;
                 case BaseStats.Morale:
                     Morale += delta;
@@ -392,8 +392,8 @@ public class CharacterBaseData : IBaseData
                     break;
                 case BaseStats.Health:
                     Health += (int) delta;
-                    Health = Mathf.Clamp(Health, (int) CharacterConstants.MinStatValue,
-                        (int) CharacterConstants.MaxStatValue);
+                    Health = Mathf.Clamp(Health, CharacterConstants.MinStatValue,
+                        CharacterConstants.MaxStatValue);
                     break;
                 // None only logs a warning; any other stat not handled here throws and aborts the
                 // rest of the list.

@@ -346,7 +346,7 @@ public static class ControllerConstants {
     public static float TooLongFrameAttackDeltaTime() {
         // The fixed step is 1/60 s, about 16.7 ms, taken from TargetFps. Changing TargetFps moves
         // both this step and the threshold above.
-        return 1f / (float)TargetFps;
+        return 1f / TargetFps;
     }
 
     public static float MentorChanceBonus(int playerMentorPoints) {

@@ -235,7 +235,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 	public static double GetLocalTime()
 	{
 		long timestamp = Stopwatch.GetTimestamp();
-		return (double)(timestamp - _initalTimestamp) * initalInvFreq - _timeGameNotFocused / 1000.0;
+		return (timestamp - _initalTimestamp) * initalInvFreq - _timeGameNotFocused / 1000.0;
 	}
 
 	/// <summary>

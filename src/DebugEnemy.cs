@@ -68,7 +68,7 @@ public class DebugEnemy : MonoBehaviour
 			int farSidesAngle = 80;
 			// With 80 degrees this gives 135 - 40 = 95, so the side arc covers 95 to 175 degrees,
 			// centred on 135.
-			int closeSidesStartingAngle = (int)(135.0 - (double)farSidesAngle / 2.0);
+			int closeSidesStartingAngle = (int)(135.0 - farSidesAngle / 2.0);
 			// Built in Start rather than the constructor because it reads the inspector colours,
 			// which are only assigned after construction.
 			_noAgroCircles = new Dictionary<EnemyDebugCircleTypes, EnemyDebugCircleValuesCollection>

@@ -99,7 +99,7 @@ public class EnemyDie : AiDie, IDeadCharacter
         }
 
         // Random.Range with ints excludes the upper bound, so this spawns 1 to 3 blood effects.
-        SpawnBlood(UnityEngine.Random.Range((int)1, 4));
+        SpawnBlood(UnityEngine.Random.Range(1, 4));
     }
 
     public override void ChangeHealthToMax()

@@ -282,7 +282,7 @@ public class EnemyFOV : MonoBehaviour
 			_dataNeedsRecaching = true;
 		}
 		// Angular step between rays; 55 degrees over 56 points gives 1 degree.
-		float num = ViewAngle / (float)(pointCount - 1);
+		float num = ViewAngle / (pointCount - 1);
 		// Start angle snapped to whole steps (truncated toward zero) so small yaw changes skip
 		// recomputation; yaw 90, angle 55, step 1 gives 62.
 		float num2 = (int)((y - ViewAngle * 0.5f) / num) * num;
@@ -296,7 +296,7 @@ public class EnemyFOV : MonoBehaviour
 			_dataNeedsRecaching = false;
 			for (int i = 0; i < pointCount; i++)
 			{
-				float num3 = num * (float)i;
+				float num3 = num * i;
 				num3 += num2;
 				// Wraps into 0-360 for the shader and for DirFromAngle.
 				if (num3 >= 360f)

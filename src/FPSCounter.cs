@@ -72,7 +72,7 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 			_frapsCount = 0;
 			_accum = 0f;
 			// At 12 FPS or below the level jumps straight to High from any other level.
-			if (DeepnesOfPerformanceSettingsOverride != PerformanceSpecialSettingsLevel.High && (float)AverageFrames <= 12f)
+			if (DeepnesOfPerformanceSettingsOverride != PerformanceSpecialSettingsLevel.High && AverageFrames <= 12f)
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 2 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				DeepnesOfPerformanceSettingsOverride = PerformanceSpecialSettingsLevel.High;
@@ -81,7 +81,7 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 					this.SpecialPerformanceSettingsUsageChanged(DeepnesOfPerformanceSettingsOverride);
 				}
 			}
-			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.None && (float)AverageFrames <= 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && (float)AverageFrames <= 20f && (float)AverageFrames > 12f + 5f))
+			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.None && AverageFrames <= 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames <= 20f && AverageFrames > 12f + 5f))
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 1 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				if (this.SpecialPerformanceSettingsUsageChanged != null)
@@ -90,7 +90,7 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				}
 				DeepnesOfPerformanceSettingsOverride = PerformanceSpecialSettingsLevel.Medium;
 			}
-			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && (float)AverageFrames > 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.Medium && (float)AverageFrames > 20f + 5f))
+			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames > 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.Medium && AverageFrames > 20f + 5f))
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 0 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				if (this.SpecialPerformanceSettingsUsageChanged != null)

@@ -51,7 +51,7 @@ public static class Resolutions
 		{
 			Vector2Int values = new Vector2Int(resolutions[i].width, resolutions[i].height);
 			string key = $"{values.x}x{values.y}";
-			float ratio = (float)resolutions[i].width / (float)resolutions[i].height;
+			float ratio = resolutions[i].width / (float)resolutions[i].height;
 			if (ratio < MinRatio)
 			{
 				continue;

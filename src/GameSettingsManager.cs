@@ -146,21 +146,21 @@ public static class GameSettingsManager
 			if (StaticTagFinder.AudioController != null)
 			{
 				// Stored volume is on a 0 to 10 scale; 7 becomes 0.7 for the audio controller.
-				StaticTagFinder.AudioController.SetMasterVolume((float)GameSettings.MasterVolume / 10f);
+				StaticTagFinder.AudioController.SetMasterVolume(GameSettings.MasterVolume / (float)GameSettings.MaxAudioVolume);
 			}
 			break;
 		case SettingType.MusicVolume:
 			GameSettings.MusicVolume = int.Parse(value);
 			if (StaticTagFinder.AudioController != null)
 			{
-				StaticTagFinder.AudioController.SetMusicVolume((float)GameSettings.MusicVolume / 10f);
+				StaticTagFinder.AudioController.SetMusicVolume(GameSettings.MusicVolume / (float)GameSettings.MaxAudioVolume);
 			}
 			break;
 		case SettingType.SfxVolume:
 			GameSettings.SfxVolume = int.Parse(value);
 			if (StaticTagFinder.AudioController != null)
 			{
-				StaticTagFinder.AudioController.SetEffectsVolume((float)GameSettings.SfxVolume / 10f);
+				StaticTagFinder.AudioController.SetEffectsVolume(GameSettings.SfxVolume / (float)GameSettings.MaxAudioVolume);
 			}
 			break;
 		case SettingType.Resolution:

@@ -874,7 +874,7 @@ public class EnviBaseData
         {
             GameObject childGo = childs[i].gameObject;
             // Only children on the Navcube layer become nav cubes.
-            if (childGo.layer == (int)Layers.Navcube)
+            if (childGo.layer == Layers.Navcube)
             {
                 navCubesData.Add(new NavCubeData(childGo));
             }

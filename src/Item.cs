@@ -521,7 +521,7 @@ public class Item
         }
         if (numberOfComponentsWithUseTime > 0)
         {
-            var resultTime = totalTime / (float)numberOfComponentsWithUseTime;
+            var resultTime = totalTime / numberOfComponentsWithUseTime;
             return resultTime;
         }
         else

@@ -562,19 +562,19 @@ public class MecanimController : MonoBehaviour, IEquipmentUser
         // An ActionType of 34 selects the sitting set ahead of the idle type.
         if (this.Animator.GetInteger("ActionType") == 34)
         {
-            this.TargetRandomAnim = (float)UnityEngine.Random.Range(0, ControllerConstants.RandomSittingAnimCount + 1);
+            this.TargetRandomAnim = UnityEngine.Random.Range(0, ControllerConstants.RandomSittingAnimCount + 1);
         }
         else if (this.IdleAnimationType == IdleAnimationType.Normal)
         {
-            this.TargetRandomAnim = (float)UnityEngine.Random.Range(0, ControllerConstants.RandomIddleCount + 1);
+            this.TargetRandomAnim = UnityEngine.Random.Range(0, ControllerConstants.RandomIddleCount + 1);
         }
         else if (this.IdleAnimationType == global::IdleAnimationType.Drunk)
         {
-            this.TargetRandomAnim = (float)UnityEngine.Random.Range(ControllerConstants.RandomIddleDrunardCountStart, ControllerConstants.RandomIddleDrunardCountEnd + 1);
+            this.TargetRandomAnim = UnityEngine.Random.Range(ControllerConstants.RandomIddleDrunardCountStart, ControllerConstants.RandomIddleDrunardCountEnd + 1);
         }
         else if (this.IdleAnimationType == global::IdleAnimationType.Minimal)
         {
-            this.TargetRandomAnim = (float)UnityEngine.Random.Range(0, ControllerConstants.RandomIddleMinimalCountEnd + 1);
+            this.TargetRandomAnim = UnityEngine.Random.Range(0, ControllerConstants.RandomIddleMinimalCountEnd + 1);
         }
     }
 

@@ -221,7 +221,7 @@ public class ObjectSelector : MonoBehaviour
 
         for (int i = 0; i < pileSpeakers.Count; i++)
         {
-            PileObjectSpeaker pileSpeaker = pileSpeakers[i] as PileObjectSpeaker;
+            PileObjectSpeaker pileSpeaker = pileSpeakers[i];
             for (int j = 0; j < pileSpeaker.PileBaseData.Items.Count; j++)
             {
                 RandomValue itemData = pileSpeaker.PileBaseData.Items[j];

@@ -241,7 +241,7 @@ public class PlayerInHearingRange : MonoBehaviour
 			_previousViewAngle = ViewAngle;
 			_dataNeedsRecaching = true;
 		}
-		float num = ViewAngle / (float)(pointCount - 1);
+		float num = ViewAngle / (pointCount - 1);
 		// Start angle snapped to whole steps, truncated toward zero, so small yaw changes skip
 		// recomputation.
 		float num2 = (int)((y - ViewAngle * 0.5f) / num) * num;
@@ -255,7 +255,7 @@ public class PlayerInHearingRange : MonoBehaviour
 			_dataNeedsRecaching = false;
 			for (int i = 0; i < pointCount; i++)
 			{
-				float num3 = num * (float)i;
+				float num3 = num * i;
 				num3 += num2;
 				// Wraps into 0-360 for the shader and for DirFromAngle.
 				if (num3 >= 360f)

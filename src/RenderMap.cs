@@ -2249,8 +2249,8 @@ public class RenderMap
 
         qualitySettingsSet.SetSettings(60f, (int) _localSettings.AntiAliasingLevel);
 
-        RenderTexture temp = GetCreateTemporaryRenderTexture((int)renderResolution,
-            (int)renderResolution, 32, RenderTextureFormat.Depth, RenderTextureReadWrite.Linear, 1);
+        RenderTexture temp = GetCreateTemporaryRenderTexture(renderResolution,
+            renderResolution, 32, RenderTextureFormat.Depth, RenderTextureReadWrite.Linear, 1);
         temp.wrapMode = TextureWrapMode.Clamp;
         const HideFlags flags = HideFlags.DontSave;
         GameObject camObject = new GameObject("HeightCam") {hideFlags = flags};
@@ -2302,7 +2302,7 @@ public class RenderMap
         cam.Render();
         cam.targetTexture = null;
 
-        int floatsInArray = (int)renderResolution * (int)renderResolution;
+        int floatsInArray = renderResolution * renderResolution;
 
         Material fillMat = new Material(Shader.Find("Hidden/RenderMap/RenderMapBake"));
         WorldHeightmapSettings settings = ScriptableObject.CreateInstance<WorldHeightmapSettings>();
@@ -2314,8 +2314,8 @@ public class RenderMap
         float pixelWorldSize = cam.orthographicSize * 2f / renderResolution;
         fillMat.SetFloat("_WorldHeightMap_PixelWorldSize", pixelWorldSize);
 
-        RenderTexture channel1Temp = GetCreateTemporaryRenderTexture((int)renderResolution,
-            (int)renderResolution, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear, 1);
+        RenderTexture channel1Temp = GetCreateTemporaryRenderTexture(renderResolution,
+            renderResolution, 0, RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear, 1);
         channel1Temp.filterMode = FilterMode.Point;
         channel1Temp.wrapMode = TextureWrapMode.Clamp;
         // The depth texture is encoded into an ARGB32 target by the encode shader, so the
@@ -2324,23 +2324,23 @@ public class RenderMap
 
         ReleaseAndDestroyTemporaryRenderTexture(temp);
 
-        RenderTexture columnPass = GetCreateTemporaryRenderTexture((int)renderResolution,
-                (int)renderResolution, 0, RenderTextureFormat.ARGBHalf, RenderTextureReadWrite.Linear, 1);
+        RenderTexture columnPass = GetCreateTemporaryRenderTexture(renderResolution,
+                renderResolution, 0, RenderTextureFormat.ARGBHalf, RenderTextureReadWrite.Linear, 1);
         columnPass.filterMode = FilterMode.Point;
         columnPass.wrapMode = TextureWrapMode.Clamp;
         Graphics.Blit(channel1Temp, columnPass, fillMat, 12);
         
         ReleaseAndDestroyTemporaryRenderTexture(channel1Temp);
 
-        Texture2D channel1Final = new Texture2D((int)renderResolution, (int)renderResolution, TextureFormat.RGBAHalf, false, true);
+        Texture2D channel1Final = new Texture2D(renderResolution, renderResolution, TextureFormat.RGBAHalf, false, true);
         RenderTexture.active = columnPass;
-        channel1Final.ReadPixels(new Rect(0, 0, (int)renderResolution, (int)renderResolution), 0, 0);
+        channel1Final.ReadPixels(new Rect(0, 0, renderResolution, renderResolution), 0, 0);
         RenderTexture.active = null;
         channel1Final.Apply();
         
         ReleaseAndDestroyTemporaryRenderTexture(columnPass);
 
-        Texture2D worldHeightmapTex = new Texture2D((int)renderResolution, (int)renderResolution, TextureFormat.RGHalf, false, true);
+        Texture2D worldHeightmapTex = new Texture2D(renderResolution, renderResolution, TextureFormat.RGHalf, false, true);
         worldHeightmapTex.filterMode = FilterMode.Bilinear;
         Color[] channel1Colors = channel1Final.GetPixels();
         // The half-float result is copied into a two-channel texture, which keeps only red and
@@ -2375,7 +2375,7 @@ public class RenderMap
             RenderTexture.ReleaseTemporary(_mapTexture);
         }
 
-        _mapTexture = RenderTexture.GetTemporary((int)renderResolution, (int)renderResolution, 0,
+        _mapTexture = RenderTexture.GetTemporary(renderResolution, renderResolution, 0,
             RenderTextureFormat.ARGB32, RenderTextureReadWrite.Linear);
 
         if (!_mapTexture.IsCreated())

@@ -886,7 +886,7 @@ public class RepairObject : DestroyableBuilding
 				// Each game minute on fire takes 99/240 percent of health, so a building at 100%
 				// reaches the 1% floor after about 240 minutes. The clamp keeps the value from
 				// falling below 1, so fire alone never drives health to zero here.
-				float value = HealthPercent - 99f / (float)num;
+				float value = HealthPercent - 99f / num;
 				value = Mathf.Clamp(value, 1f, 100f);
 				UpdateHealthPercent(value);
 			}

@@ -242,7 +242,7 @@ public class SaveGameSystem : DontDestroyOnLoadStaticTagFinderObject
             writer.Write(rowsCount);
             for (int i = 0; i < rowsCount; i++)
             {
-                writer.Write((int)reader.ReadInt32());
+                writer.Write(reader.ReadInt32());
             }
 
             // These two ints sit between the header and the consistent data. They are copied as

@@ -450,7 +450,7 @@ public sealed class SaveGameSystemFileManager
             // session count.
             if (Directory.GetFiles(result[i], "*.siege").Length == 0)
             {
-                UnityEngine.Debug.Log((object)("Had empty directory: " + result[i]));
+                UnityEngine.Debug.Log("Had empty directory: " + result[i]);
             }
             else
             {

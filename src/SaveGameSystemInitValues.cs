@@ -190,7 +190,7 @@ public static class SaveGameSystemInitValues
                             // items with mod 0.04 give 0 then raised to 1, with -0.04 they give 0.
                             bool positiveNumberRequired = mod <= 0f;
                             mod = Mathf.Abs(mod);
-                            int modifiedAmount = Mathf.Max(Mathf.RoundToInt((float)item.Amount * mod), positiveNumberRequired ? 0 : 1);
+                            int modifiedAmount = Mathf.Max(Mathf.RoundToInt(item.Amount * mod), positiveNumberRequired ? 0 : 1);
                             // Removes the difference so the item is left at the scaled amount.
                             inventory.RemoveSpecificItem(item, item.Amount - modifiedAmount);
                         }

@@ -24,7 +24,7 @@ public class SpecialBuildingManager : MonoBehaviour
     public void AddBuilding(SpecialBuilding specialBuilding)
     {
         // Kind 0 is never counted; RemoveBuilding ignores it too.
-        if ((int)specialBuilding == 0) return;
+        if (specialBuilding == 0) return;
         if (!_specialBuildings.ContainsKey(specialBuilding))
         {
             _specialBuildings.Add(specialBuilding, 1);
@@ -39,7 +39,7 @@ public class SpecialBuildingManager : MonoBehaviour
 
     public void RemoveBuilding(SpecialBuilding specialBuilding)
     {
-        if (_specialBuildings.ContainsKey(specialBuilding) && (int)specialBuilding != 0)
+        if (_specialBuildings.ContainsKey(specialBuilding) && specialBuilding != 0)
         {
             _specialBuildings[specialBuilding]--;
             // Entries are removed at zero, so ContainsKey means the count is above zero.

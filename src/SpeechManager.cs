@@ -287,7 +287,7 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
         for (int i = 0; i < playableCharacters.Count; i++)
         {
             // WorkType value 0 counts as idle, the same as Walking.
-            isIdle = ((int)playableCharacters[i].Action.WorkType == 0 || playableCharacters[i].Action.WorkType == WorkType.Walking)? true : false;
+            isIdle = (playableCharacters[i].Action.WorkType == 0 || playableCharacters[i].Action.WorkType == WorkType.Walking)? true : false;
             if (playableCharacters[i].CanSpeak == true && playableCharacters[i].IsInsideCastle == true)
             {
                 if (isHint || (isIdle))//can speak only if hint or idle

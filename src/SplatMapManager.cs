@@ -31,7 +31,7 @@ public class SplatMapManager : MonoBehaviour {
 	{
 		// Scales normalised positions to the real texture height. Example: a 3072-pixel texture
 		// gives a scale of 3072/1408 ≈ 2.18, so the map centre lands near pixel 1536.
-		var mapScale = (float)SplatMapTexture.height / (float)_defaultSize;
+		var mapScale = SplatMapTexture.height / (float)_defaultSize;
 		float pX = (worldPos.x - _worldBordersX.x) / (_worldBordersX.y - _worldBordersX.x);
 		float pY = (worldPos.z - _worldBordersY.x) / (_worldBordersY.y - _worldBordersY.x);
 		float x = _defaultSize * pX * mapScale;

@@ -38,7 +38,7 @@ public class StatusIconTooltipBehaviour : TooltipBehaviourBase
 		if (!_updateChecked)
 		{
 			float height = NameText.rectTransform.GetHeight();
-			if (height > (float)_headerStretchMinHeight)
+			if (height > _headerStretchMinHeight)
 			{
 				AdditionalInfoText.gameObject.SetActive(true);
 				NameText.text = _headerText;

@@ -13,7 +13,7 @@ public class TutorialsManager : MonoBehaviour
   /// Number of 32-bit save slots needed to hold one bit per context. For example, a highest value
   /// of 40 gives 40 / 32 + 1 = 2 slots.
   /// </summary>
-  private static int _tutorialsCount = (((IEnumerable)Enum.GetValues(typeof(TutorialContext)))
+  private static int _tutorialsCount = (Enum.GetValues(typeof(TutorialContext))
     .Cast<int>().Max() / 32) + 1;
   private const string TutorialPlayerPrefsKey = "siegeTutorial";
 

@@ -31,7 +31,7 @@ public class UiAddUpgradeToBuilding : MonoBehaviour
         {
             // Reference comparison leaves the selected building itself out of the list, so it
             // cannot upgrade into itself.
-            if ((object)x != (object)_selectedBuilding)
+            if (x != _selectedBuilding)
             {
                 newOption = new TMP_Dropdown.OptionData($"[{x.Id}] {x.GetTranslatedNameWithTier()}");
                 _buildingIds.Add(x.Id);

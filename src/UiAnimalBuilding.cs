@@ -70,10 +70,10 @@ public class UiAnimalBuilding : UiInventoryWindow
     {
         // Fill is the current feed as a fraction of the cap. For example, 30 of 120 gives 0.25. A
         // cap of 0 would make this infinity or NaN.
-        _currentNutritionalValue.fillAmount = (float)_currentlySelectedBuilding.CurrentFeedAmount / (float)_currentlySelectedBuilding.AnimalBuildingData.NutritionalValueCap;
+        _currentNutritionalValue.fillAmount = _currentlySelectedBuilding.CurrentFeedAmount / (float)_currentlySelectedBuilding.AnimalBuildingData.NutritionalValueCap;
         // Previews the level after feeding everything in the room's inventory, and may go above 1
         // before Unity clamps the fill.
-        _nutritionalValueAfterFeed.fillAmount = (float)(_currentlySelectedBuilding.CurrentFeedAmount + _currentlySelectedBuilding.InventoryFeedAmount) / (float)_currentlySelectedBuilding.AnimalBuildingData.NutritionalValueCap;
+        _nutritionalValueAfterFeed.fillAmount = (_currentlySelectedBuilding.CurrentFeedAmount + _currentlySelectedBuilding.InventoryFeedAmount) / (float)_currentlySelectedBuilding.AnimalBuildingData.NutritionalValueCap;
     }
 
     public void DecreaseFoodLevel()

@@ -49,7 +49,7 @@ using System;using System.Collections.Generic;using I2.Loc;using UnityEngine;usi
         if(!state){_portraitPointerDown=state;}else{
         // The double click time is read in milliseconds and compared in seconds, for example 500
         // becomes 0.5.
-        if(Mathf.Abs(_lastClickTimeOnPortrait-Time.time)<=((float)Castle.GetDoubleClickTime()/1000f)){_portraitPointerDown=state;}_lastClickTimeOnPortrait=Time.time;
+        if(Mathf.Abs(_lastClickTimeOnPortrait-Time.time)<=(Castle.GetDoubleClickTime()/1000f)){_portraitPointerDown=state;}_lastClickTimeOnPortrait=Time.time;
         }
     }public void ShowCharacter(Character character){
         // Calls made before Init are ignored, so a selection event that arrives early changes

@@ -100,7 +100,7 @@ public class UiEditorItemsWindow : MonoBehaviour, IEditorItemContaier
         if (lootpackId != -1)
         {
             LootpackItem item = StaticTagFinder.ItemDatabase.SpawnLootpackItem(lootpackId);
-            this._items.Add((Item)item);
+            this._items.Add(item);
         }
         else if (minAmount == maxAmount && maxAmount > 0)
         {
@@ -110,11 +110,11 @@ public class UiEditorItemsWindow : MonoBehaviour, IEditorItemContaier
         else if (maxAmount > minAmount && maxAmount > 0)
         {
             RandomItem newRandomItem = StaticTagFinder.ItemDatabase.CreateNewRandomItem(id, minAmount, maxAmount, 0);
-            this._items.Add((Item)newRandomItem);
+            this._items.Add(newRandomItem);
         }
         else
         {
-            Debug.LogWarning((object)"Can't add item. Wrong input.");
+            Debug.LogWarning("Can't add item. Wrong input.");
         }
         // Runs even after a rejected input, so the list is rebuilt and listeners notified on every
         // call.
@@ -155,7 +155,7 @@ public class UiEditorItemsWindow : MonoBehaviour, IEditorItemContaier
         for (int index = 0; index < this._items.Count; ++index)
         {
             UiEditorItem uiEditorItem1 = UnityEngine.Object.Instantiate<UiEditorItem>(uiEditorItem, this.PreviewedItemsHolder);
-            uiEditorItem1.Init(this._items[index], (IEditorItemContaier)this, false, false);
+            uiEditorItem1.Init(this._items[index], this, false, false);
             this._uiItems.Add(uiEditorItem1);
         }
         this.GridGroup.cellSize = new Vector2(((RectTransform)uiEditorItem.transform).rect.width, ((RectTransform)uiEditorItem.transform).rect.height);
@@ -207,21 +207,21 @@ public class UiEditorItemsWindow : MonoBehaviour, IEditorItemContaier
     {
         Vector2 pos1 = scrollRect1.normalizedPosition;
         Vector2 pos2 = scrollRect2.normalizedPosition;
-        yield return (object)new WaitForEndOfFrame();
+        yield return new WaitForEndOfFrame();
         if (scrollRect1.gameObject.activeInHierarchy)
             scrollRect1.normalizedPosition = pos1;
         if (scrollRect2.gameObject.activeInHierarchy)
             scrollRect2.normalizedPosition = pos2;
         // Clearing the handle lets the next restore request start.
-        this._scrollerCoroutine = (Coroutine)null;
+        this._scrollerCoroutine = null;
     }
 
     private IEnumerator ForceScrollToPos(ScrollRect rectToRestore)
     {
         Vector2 pos = rectToRestore.normalizedPosition;
-        yield return (object)new WaitForEndOfFrame();
+        yield return new WaitForEndOfFrame();
         if (rectToRestore.gameObject.activeInHierarchy)
             rectToRestore.normalizedPosition = pos;
-        this._scrollerCoroutine = (Coroutine)null;
+        this._scrollerCoroutine = null;
     }
 }

@@ -18,7 +18,7 @@ public class UiEditorLayerSelect : MonoBehaviour
         // There are always five layers; each button is given its index as the layer it selects.
         for (int index = 0; index < 5; ++index)
         {
-            UiObjectLayerButton uiObjectLayerButton = Object.Instantiate<UiObjectLayerButton>(this.UiObjectLayerButtonPrefab, (Transform)this.UiObjectLayerButtonsHolder);
+            UiObjectLayerButton uiObjectLayerButton = Object.Instantiate<UiObjectLayerButton>(this.UiObjectLayerButtonPrefab, UiObjectLayerButtonsHolder);
             this._uiLayerButtons.Add(uiObjectLayerButton);
         }
         for (int index = 0; index < this._uiLayerButtons.Count; ++index)

@@ -237,7 +237,7 @@ public class UiEditorManager : MonoBehaviour
         Action actionOnClose)
     {
         // The requirement window is created lazily on first use and reused afterwards.
-        if ((UnityEngine.Object)this._uiRequirementEditWindow == (UnityEngine.Object)null)
+        if (_uiRequirementEditWindow == null)
             this._uiRequirementEditWindow = Instantiate<UiTodoRequirementEditWindow>(this.UiRequirementEditWindowPrefab, this.transform);
         this._uiRequirementEditWindow.Init(todoElement, todoRequirement, actionOnClose);
     }

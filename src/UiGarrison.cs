@@ -184,7 +184,7 @@ public class UiGarrison : MonoBehaviour
   private void SetImprovementStatusIcons(int count, Transform holder, List<GameObject> uiStatuses)
   {
     for (int index = 0; index < uiStatuses.Count; ++index)
-      Destroy((UnityEngine.Object) uiStatuses[index].gameObject);
+      Destroy(uiStatuses[index].gameObject);
     uiStatuses.Clear();
     for (int index = 0; index < count; ++index)
     {

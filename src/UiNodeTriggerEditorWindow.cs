@@ -164,25 +164,25 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
     private void SetActiveRequirementsAndEffectsHolderByPile()
     {
-        var pileSpeaker = (PileObjectSpeaker)_speaker as PileObjectSpeaker;
+        var pileSpeaker = (PileObjectSpeaker)_speaker;
         SetActiveRequirementsAndEffectsHolder(pileSpeaker.PileBaseData.IsTriggered);
     }
 
     private void SetActiveRequirementsAndEffectsHolderByInteractive()
     {
-        var interactiveSpeaker = (InteractiveSpeaker)_speaker as InteractiveSpeaker;
+        var interactiveSpeaker = (InteractiveSpeaker)_speaker;
         SetActiveRequirementsAndEffectsHolder(interactiveSpeaker.InteractiveBaseData.IsTriggered);
     }
 
     private void SetActiveRequirementsAndEffectsHolderByCharacter()
     {
-        var charSpeaker = (CharacterSpeaker)_speaker as CharacterSpeaker;
+        var charSpeaker = (CharacterSpeaker)_speaker;
         SetActiveRequirementsAndEffectsHolder(charSpeaker.Data.IsTriggered);
     }
 
     private void SetActiveRequirementsAndEffectsHolderByTextEvent()
     {
-        var textEvent = (TextEventSpeaker)_speaker as TextEventSpeaker;
+        var textEvent = (TextEventSpeaker)_speaker;
         SetActiveRequirementsAndEffectsHolder(textEvent.TextEventTriggerData.IsTriggeredBySomething);
     }
 
@@ -216,7 +216,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
         switch (_speaker.Type)
         {
             case SpeakerType.Pile:
-                var pileSpeaker = (PileObjectSpeaker)_speaker as PileObjectSpeaker;
+                var pileSpeaker = (PileObjectSpeaker)_speaker;
 
                 // The callback re-reads IsTriggered after the toggle changes, so the panels follow
                 // the checkbox.
@@ -243,7 +243,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
             case SpeakerType.InteractiveBuilding:
             case SpeakerType.SmallInteractive:
-                var interactiveSpeaker = (InteractiveSpeaker)_speaker as InteractiveSpeaker;
+                var interactiveSpeaker = (InteractiveSpeaker)_speaker;
 
                 _uiIsTriggerInfo = EditorSTF.UiValueEditorGenerator
                                         .GenerateSingleUiField(interactiveSpeaker.InteractiveBaseData, 
@@ -257,7 +257,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
             case SpeakerType.Character:
             case SpeakerType.NPC:
-                var charSpeaker = (CharacterSpeaker)_speaker as CharacterSpeaker;
+                var charSpeaker = (CharacterSpeaker)_speaker;
 
                 _uiIsTriggerInfo = EditorSTF.UiValueEditorGenerator
                                         .GenerateSingleUiField(charSpeaker.Data, 
@@ -270,7 +270,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
                 break;
 
             case SpeakerType.TextEvent:
-                var textEvent = (TextEventSpeaker)_speaker as TextEventSpeaker;
+                var textEvent = (TextEventSpeaker)_speaker;
 
                 _uiIsTriggerInfo = EditorSTF.UiValueEditorGenerator
                                         .GenerateSingleUiField(textEvent.TextEventTriggerData, 
@@ -507,7 +507,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
         switch (_speaker.Type)
         {
             case SpeakerType.Pile:
-                var pileSpeaker = (PileObjectSpeaker)_speaker as PileObjectSpeaker;
+                var pileSpeaker = (PileObjectSpeaker)_speaker;
                 var pileData = pileSpeaker.PileBaseData;
 
                 // Fields in the named group are left out of the generated edits.
@@ -544,7 +544,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
             case SpeakerType.InteractiveBuilding:
             case SpeakerType.SmallInteractive:
-                var interactiveSpeaker = (InteractiveSpeaker)_speaker as InteractiveSpeaker;
+                var interactiveSpeaker = (InteractiveSpeaker)_speaker;
                 var interactiveData = interactiveSpeaker.InteractiveBaseData;
 
                 interactiveData.TryInitTriggerEffects();
@@ -586,7 +586,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
 
             case SpeakerType.Character:
             case SpeakerType.NPC:
-                var charSpeaker = (CharacterSpeaker)_speaker as CharacterSpeaker;
+                var charSpeaker = (CharacterSpeaker)_speaker;
                 var characterData = charSpeaker.Data;
 
                 characterData.TryInitTriggerEffects();
@@ -615,7 +615,7 @@ public class UiNodeTriggerEditorWindow : UiEditorPopUpWindow
                 break;
 
             case SpeakerType.TextEvent:
-                var textEvent = (TextEventSpeaker)_speaker as TextEventSpeaker;
+                var textEvent = (TextEventSpeaker)_speaker;
                 var textEventTriggerData = textEvent.TextEventTriggerData;
 
                 // A trigger-type text event hides the base trigger group; any other text event

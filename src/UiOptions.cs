@@ -247,7 +247,7 @@ public class UiOptions : UiBaseWindow
     {
         yield return new WaitForEndOfFrame();
         yield return new WaitForEndOfFrame();
-        float ratio = (float)Screen.currentResolution.width / (float)Screen.currentResolution.height;
+        float ratio = Screen.currentResolution.width / (float)Screen.currentResolution.height;
         int resX = Screen.currentResolution.width;
         if (ratio < Resolutions.MinRatio)
         {

@@ -104,9 +104,9 @@ namespace Elvivia.Utilities
 
 			Vector3 predictedPosition = Input.mousePosition + correctedByScaleOffset;
 
-			float endOfTheScreenRight = (float)Screen.width - (rectSize.x * uiCanvas.scaleFactor / 2);
+			float endOfTheScreenRight = Screen.width - (rectSize.x * uiCanvas.scaleFactor / 2);
 
-			float endOfTheScreenTop = (float)Screen.height - (rectSize.y * uiCanvas.scaleFactor / 2);
+			float endOfTheScreenTop = Screen.height - (rectSize.y * uiCanvas.scaleFactor / 2);
 
 			// The offset flips to the other side of the cursor only at the right and top edges.
 			// The left and bottom edges are not checked.
