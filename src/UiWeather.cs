@@ -214,11 +214,11 @@ public class UiWeather : UiBaseObject, ILoadBalancerTick, ILoadBalancer
 
 	public void SetPanelStateOnGameModeChanged()
 	{
-		bool flag = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE);
-		DayPanelHolder.SetActive(flag);
-		NightPanelHolder.SetActive(!flag);
-		DayRaycastTargetsHolder.SetActive(flag);
-		NightRaycastTargetsHolder.SetActive(!flag);
+		bool isCastleMode = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE);
+		DayPanelHolder.SetActive(isCastleMode);
+		NightPanelHolder.SetActive(!isCastleMode);
+		DayRaycastTargetsHolder.SetActive(isCastleMode);
+		NightRaycastTargetsHolder.SetActive(!isCastleMode);
 	}
 
 	public void UpdateTick()
