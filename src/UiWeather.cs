@@ -88,7 +88,7 @@ public class UiWeather : UiBaseObject, ILoadBalancerTick, ILoadBalancer
 		AddLoadBalancerTick();
 		// Same formula as the daytime branch of GetClockHandRotation, so the hand starts where the
 		// first tick will put it; e.g. a normalized time of 0.5 gives -190 - 109 = -299 degrees.
-		_startQuaternion = Quaternion.Euler(new Vector3(0f, 0f, -190f - Castle.GetNormalizedTimeWithoutDays() * 218f));
+		_startQuaternion = Quaternion.Euler(new Vector3(0f, 0f, _sunMoonStandardOffset - Castle.GetNormalizedTimeWithoutDays() * _oneDayRotation));
 		ClockHand.transform.rotation = _startQuaternion;
 		StaticTagFinder.CoreLoop.RegisterNewDayAction(SafeActionPiorities.Normal, RefreshDayCounter);
 		StaticTagFinder.CoreLoop.RegisterNewDayAction(SafeActionPiorities.Normal, delegate
@@ -293,22 +293,22 @@ public class UiWeather : UiBaseObject, ILoadBalancerTick, ILoadBalancer
 				// After the scavenge hour the time is normalized from the day start hour, and 440
 				// degrees per unit turns the hand faster than the 218 used by day, starting from
 				// the after-midnight offset of 88.5.
-				z = 0f - Castle.GetNormalizedTimeWithoutDays(OtherConstants.DayStartHour, 0) * 440f + 88.5f;
+				z = 0f - Castle.GetNormalizedTimeWithoutDays(OtherConstants.DayStartHour, 0) * _nightRotation + _sunMoonNightOffsetAfterMidnight;
 			}
 			else if (Castle.Hour < OtherConstants.NightStartHour)
 			{
-				z = 0f - Castle.GetNormalizedTimeWithoutDays() * 440f + 88.5f;
+				z = 0f - Castle.GetNormalizedTimeWithoutDays() * _nightRotation + _sunMoonNightOffsetAfterMidnight;
 			}
 			else
 			{
                 // Before midnight at night the daytime 218-degree scale is kept, with the -53.5
                 // offset in place of -190.
-                z = -Castle.GetNormalizedTimeWithoutDays() * 218f + -53.5f;
+                z = -Castle.GetNormalizedTimeWithoutDays() * _oneDayRotation + _sunMoonNightOffsetBeforeMidnight;
 			}
 		}
 		else
 		{
-			z = -Castle.GetNormalizedTimeWithoutDays() * 218f + -190f;
+			z = -Castle.GetNormalizedTimeWithoutDays() * _oneDayRotation + _sunMoonStandardOffset;
 		}
 		return Quaternion.Euler(new Vector3(0f, 0f, z));
 	}
