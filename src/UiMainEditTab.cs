@@ -112,8 +112,8 @@ public class UiMainEditTab : UiEditTab
 
         TierDropdown.ClearOptions();
         TierDropdown.AddOptions(tmpDropdownOptions);
-        var index1 = (int) _buildingBaseData.Tier;
-        TierDropdown.value = index1 - 1;
+        var tierNumber = (int) _buildingBaseData.Tier;
+        TierDropdown.value = tierNumber - 1;
         TierDropdown.onValueChanged.RemoveAllListeners();
         TierDropdown.onValueChanged.AddListener(x => { SelectTier(x); });
     }
@@ -177,9 +177,9 @@ public class UiMainEditTab : UiEditTab
             var building = buildingList[i];
             if (building.HasComponent(global::BuildingType.Upgrade, out var component))
             {
-                var bastionComponentData = (UpgradeComponentData) component;
+                var upgradeData = (UpgradeComponentData) component;
                 
-                if (bastionComponentData.NextBuildingId == buildingToDeleteId)
+                if (upgradeData.NextBuildingId == buildingToDeleteId)
                 {
                     building.RemoveComponent(global::BuildingType.Upgrade);
                 }
@@ -187,12 +187,12 @@ public class UiMainEditTab : UiEditTab
             
             if (building.HasComponent(global::BuildingType.Workshop, out var workshopComponentData))
             {
-                var upgradeComponentData = (WorkshopComponentData) workshopComponentData;
-                var buildingDataForDelete = upgradeComponentData.Buildings.Find(x => x.Id == buildingToDeleteId);
+                var workshopData = (WorkshopComponentData) workshopComponentData;
+                var buildingDataForDelete = workshopData.Buildings.Find(x => x.Id == buildingToDeleteId);
 
                 if (buildingDataForDelete != null)
                 {
-                    upgradeComponentData.Buildings.Remove(buildingDataForDelete);
+                    workshopData.Buildings.Remove(buildingDataForDelete);
                 }
             }
         }
