@@ -136,9 +136,9 @@ public class UiTradersEditTab : UiEconomyEditorTab
         for (int i = 0; i < _traders.Count; i++)
         {
             var trader = _traders[i];
-            var uiMonsterElement = _uiSelectableTraders[i];
+            var uiTraderElement = _uiSelectableTraders[i];
 
-            uiMonsterElement.SetSelectedColor(SelectedTrader == trader);
+            uiTraderElement.SetSelectedColor(SelectedTrader == trader);
         }
     }
 
@@ -476,18 +476,18 @@ public class UiTradersEditTab : UiEconomyEditorTab
     /// </summary>
     private int SetNextUniqueId()
     {
-        List<TraderData> sortedMonstersList = new List<TraderData>(_modData.Traders);
+        List<TraderData> sortedTraders = new List<TraderData>(_modData.Traders);
         // Compares ids by subtraction, which could overflow for ids far apart in sign.
-        sortedMonstersList.Sort((x, y) => x.Id - y.Id);
+        sortedTraders.Sort((x, y) => x.Id - y.Id);
 
-        for (int i = 0; i < sortedMonstersList.Count; i++)
+        for (int i = 0; i < sortedTraders.Count; i++)
         {
-            if (sortedMonstersList[i].Id > i)
+            if (sortedTraders[i].Id > i)
             {
                 return i;
             }
         }
-        return sortedMonstersList.Count;
+        return sortedTraders.Count;
     }
 
     public void SelectInputField()
