@@ -76,7 +76,7 @@ public class UiOptionsKeypindsSingleKeybind : MonoBehaviour
         {
             var currrentText = tmp.Replace(GuiOptionsKeyNameKeypad, string.Empty);
             // Digits print as the translated keypad label plus the number, e.g. "Num 5".
-            if (ExtensionMethods.TryIntParse(currrentText, out int num, int.MinValue, int.MaxValue))
+            if (ExtensionMethods.TryIntParse(currrentText, out int keypadDigit, int.MinValue, int.MaxValue))
                 return string.Format("{0} {1}", LanguageManager.Translate(GuiOptionsKeyNameNum), currrentText);
             else if (currrentText == Period)
                 currrentText = ".";
@@ -97,8 +97,8 @@ public class UiOptionsKeypindsSingleKeybind : MonoBehaviour
         if (tmp.Contains(GuiOptionsKeyNameMouse))
         {
             var currrentText = tmp.Replace(GuiOptionsKeyNameMouse, string.Empty);
-            if (ExtensionMethods.TryIntParse(currrentText, out int num, int.MinValue, int.MaxValue))
-                return LanguageManager.Translate(GuiOptionsKeyNameMouse).Replace("#", num.ToString());
+            if (ExtensionMethods.TryIntParse(currrentText, out int mouseButton, int.MinValue, int.MaxValue))
+                return LanguageManager.Translate(GuiOptionsKeyNameMouse).Replace("#", mouseButton.ToString());
             else
                 LanguageManager.Translate(GuiOptionsKeyNameMouse0);
         }
@@ -110,16 +110,16 @@ public class UiOptionsKeypindsSingleKeybind : MonoBehaviour
             if (currrentText[0] == 'B')
             {
                 currrentText = currrentText.Replace(Button, string.Empty);
-                if (ExtensionMethods.TryIntParse(currrentText, out int num, int.MinValue, int.MaxValue))
-                    return LanguageManager.Translate(GuiOptionsKeyNameJoystickButton0).Replace("#", num.ToString());
+                if (ExtensionMethods.TryIntParse(currrentText, out int joystickButton, int.MinValue, int.MaxValue))
+                    return LanguageManager.Translate(GuiOptionsKeyNameJoystickButton0).Replace("#", joystickButton.ToString());
                 else
                     return LanguageManager.Translate(GuiOptionsKeyNameJoystickButton0);
             }
             else
             {
                 var split = currrentText.Split(ControllerSplit, System.StringSplitOptions.None);
-                if (split.Length == 2 && ExtensionMethods.TryIntParse(split[0], out int num, int.MinValue, int.MaxValue) && ExtensionMethods.TryIntParse(split[1], out int num2, int.MinValue, int.MaxValue))
-                    return LanguageManager.Translate(GuiOptionsKeyNameJoystick1Button0).Replace("##", num2.ToString()).Replace("#", num.ToString());
+                if (split.Length == 2 && ExtensionMethods.TryIntParse(split[0], out int joystickNumber, int.MinValue, int.MaxValue) && ExtensionMethods.TryIntParse(split[1], out int joystickButton, int.MinValue, int.MaxValue))
+                    return LanguageManager.Translate(GuiOptionsKeyNameJoystick1Button0).Replace("##", joystickButton.ToString()).Replace("#", joystickNumber.ToString());
                 else
                     return LanguageManager.Translate(GuiOptionsKeyNameJoystickButton0);
             }
