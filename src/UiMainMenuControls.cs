@@ -65,18 +65,18 @@ public class UiMainMenuControls : MonoBehaviour
 
     private void InitButtons()
     {
-        var array = System.Enum.GetValues(typeof(SiegeKeyCode));
+        var keyCodes = System.Enum.GetValues(typeof(SiegeKeyCode));
         int row = 0;
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < keyCodes.Length; i++)
         {
             // SiegeKeyCode.None is not a bindable action and gets no row.
-            if ((SiegeKeyCode)array.GetValue(i) == SiegeKeyCode.None)
+            if ((SiegeKeyCode)keyCodes.GetValue(i) == SiegeKeyCode.None)
             {
                 continue;
             }
 
             var uiButton = Instantiate(UiButtonPrefab, ButtonsHolder);
-            uiButton.Init((SiegeKeyCode)array.GetValue(i));
+            uiButton.Init((SiegeKeyCode)keyCodes.GetValue(i));
             _uiButtons.Add(uiButton);
             row++;
         }
