@@ -386,7 +386,7 @@ public class UiWindowBastion : UiInventoryWindow
     /// Box changes while the window is closed are ignored. Init rebuilds everything on the next
     /// open anyway.
     /// </summary>
-    private void RefreshUiOnBastionBoxInventoryChanged(Inventory obj)
+    private void RefreshUiOnBastionBoxInventoryChanged(Inventory changedInventory)
     {
         if (IsWindowOpen())
         {
