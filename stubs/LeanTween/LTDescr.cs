@@ -55,13 +55,13 @@ public class LTDescr
 
     public LTDescr setOnUpdate(Action<float> onUpdate)
     {
-        m_OnUpdate = onUpdate == null ? null : (Action<Vector3>)(v => onUpdate(v.x));
+        m_OnUpdate = onUpdate == null ? null : v => onUpdate(v.x);
         return this;
     }
 
     public LTDescr setOnUpdate(Action<Vector2> onUpdate)
     {
-        m_OnUpdate = onUpdate == null ? null : (Action<Vector3>)(v => onUpdate(new Vector2(v.x, v.y)));
+        m_OnUpdate = onUpdate == null ? null : v => onUpdate(new Vector2(v.x, v.y));
         return this;
     }
 

@@ -144,7 +144,7 @@ namespace UnityEngine
                 Resources.s_CreatingAsset = asset;
             }
             if (copy.activeInHierarchy) EngineLoop.OnHierarchyActivated(copy);
-            return original is GameObject ? (Object)copy : map[original];
+            return original is GameObject ? copy : map[original];
         }
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)

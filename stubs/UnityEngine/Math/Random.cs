@@ -18,7 +18,7 @@ namespace UnityEngine
 		{
 			// Spread the seed over the four state words with a splitmix-style mixer so nearby seeds
 			// give unrelated sequences and the state is never all zero.
-			ulong z = (ulong)(uint)seed;
+			ulong z = (uint)seed;
 			_s0 = Mix(ref z);
 			_s1 = Mix(ref z);
 			_s2 = Mix(ref z);
