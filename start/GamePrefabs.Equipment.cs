@@ -62,7 +62,7 @@ namespace Start
             piece.CachedTransformSettings = new CustomPrefabSettings { Scale = Vector3.one };
             GameObject mesh = Make.Child(go.transform, "Mesh");
             RigReferences rig = mesh.AddComponent<RigReferences>();
-            Renderer renderer = simple ? (Renderer)mesh.AddComponent<MeshRenderer>() : mesh.AddComponent<SkinnedMeshRenderer>();
+            Renderer renderer = simple ? mesh.AddComponent<MeshRenderer>() : mesh.AddComponent<SkinnedMeshRenderer>();
             renderer.sharedMaterial = Resources.Load<Material>(go.name + "_material");
             SetField(rig, "_bones", new string[0]);
             SetField(rig, "_rootBone", EquipmentReferences.BronHandR);
