@@ -1,4 +1,4 @@
-// The scenario editor's building components (J37): the tabs of Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow,
+// The scenario editor's building components: the tabs of Editor/MainUi/Economy/Workshops/UiBuildingComponentEditWindow,
 // one a component, which BehindButtonsHolder/<component>/Button opens. Each is named after its component (Main, Workshop,
 // Upgrade, Repair ...; ActiveCrafting is Recipes, PassiveCrafting PassiveRecipes) and holds the fields its code reads, named
 // after them (Dormitory/UiSleepLimitInputField; the generated fields after their label, e.g. Main/NameInputHolder/Name/Input).

@@ -1,4 +1,4 @@
-// The scenario editor's items and economy tab (J37):
+// The scenario editor's items and economy tab:
 //   Editor/MainUi/EconomyTabs/Workshops, CommonInventory, Items, Lootpacks, Traders   the tab buttons
 //   Editor/MainUi/Economy/ItemsPalette/Palette          every item of the scenario: Items/Item1, Item2 ... (a click edits it; the last is the new item tile, its NewItem button adds one)
 //   Editor/MainUi/Economy/Items/Properties              the edited item: Name, Description and the other fields, CreateNewItem, Delete, ChangeIcon;

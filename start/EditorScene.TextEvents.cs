@@ -1,4 +1,4 @@
-// The scenario editor's text events tab (J38):
+// The scenario editor's text events tab:
 //   Editor/MainUi/TextEvents                       the list of events (UiEditorTextEvents): New, Sort, Search
 //   Editor/MainUi/TextEvents/List/Event1, Event2 ... one a text event: Select, Delete
 //   Editor/MainUi/TextEvents/Edit                  the selected event's node graph (UiTextEventEdit):

@@ -1,5 +1,5 @@
-// The scene SiegeMainScene: what the production windows hold beyond what the wiring guesses (J16 crafting, the
-// dryer and the tar kiln; J17 the well, the rat trap, the pantry and the pigsty): the buttons whose clicks the
+// The scene SiegeMainScene: what the production windows hold beyond what the wiring guesses (crafting, the
+// dryer and the tar kiln; the well, the rat trap, the pantry and the pigsty): the buttons whose clicks the
 // editor's persistent listeners route to methods with other names or with arguments, and the inspector's
 // "open the common inventory beside it" switches.
 using System.Linq;

@@ -1,4 +1,4 @@
-// The scene SiegeMainScene: what the story's jobs (text events, trade, tasks, tutorials, HUD feedback) need beyond
+// The scene SiegeMainScene: what the story (text events, trade, tasks, tutorials, HUD feedback) needs beyond
 // the wiring's guesses: the task list on the canvas, the trade window's inventories and drop areas, the game menu's
 // tutorial buttons, the buttons of the finished-tutorials list and its close button, the tutorial's page and the economy
 // summary's tabs inside their windows, with the recipes' replaceable ingredients that show their replacements.
