@@ -3,7 +3,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The bastion's jobs (J24 supplying it and reading its state, J25 its battles) as a player does them, and the rules they rest on.</summary>
+/// <summary>The bastion (supplying it and reading its state, its battles) as a player does them, and the rules they rest on.</summary>
 public class BastionTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";

@@ -5,7 +5,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J13 (build or upgrade a building), J14 (repair buildings) and J15 (dismantle buildings, demolish obstacles) as a
+/// Building or upgrading a building, repairing buildings, and dismantling buildings and demolishing obstacles, as a
 /// player does them in the castle, and the rules they rest on.
 /// </summary>
 public class BuildingTests
@@ -178,7 +178,7 @@ public class BuildingTests
         }
     }
 
-    /// <summary>In a continued game the workbench catches fire, as when a bombardment's arrow hits it (J25); its button
+    /// <summary>In a continued game the workbench catches fire, as when a bombardment's arrow hits it; its button
     /// sends the selected character to put the fire out. Returns: burning, health, burning, health, health a while later.</summary>
     static string PutOutTheWorkbench()
     {

@@ -3,8 +3,8 @@ using System.Text.RegularExpressions;
 using Xunit;
 
 /// <summary>
-/// J44 (the developer console and its hotkeys), J45 (the debug overlays a running game reaches) and J33 (achievements
-/// and analytics during play) as a tester does them with the -debugConsole launch argument.
+/// The developer console and its hotkeys, the debug overlays a running game reaches, and achievements
+/// and analytics during play, as a tester does them with the -debugConsole launch argument.
 /// </summary>
 public class ConsoleTests
 {

@@ -8,7 +8,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>The day's end (J26), the night's plan (J20), the scavenger's hand and backpack (J12), the characters' needs and deaths (J18) and the game's end (J32).</summary>
+/// <summary>The day's end, the night's plan, the scavenger's hand and backpack, the characters' needs and deaths and the game's end.</summary>
 public class DayCycleTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The scenario editor's jobs (J34-J43) as a player does them, and the rules they rest on.</summary>
+/// <summary>The scenario editor as a player uses it, and the rules it rests on.</summary>
 public class EditorTests
 {
     /// <summary>Main menu, Editor, Create: a new scenario from the given template (Basic story unless named), then the editor scene.</summary>

@@ -6,7 +6,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The gameplay scene's jobs (J9 and the jobs that run in it) as a player does them, and the rules they rest on.</summary>
+/// <summary>The gameplay scene and what a player does in it, and the rules they rest on.</summary>
 public class GameplayTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";

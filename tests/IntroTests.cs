@@ -6,7 +6,7 @@ using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J8: the trailer and the intro story after New Game, and the rules they rest on.</summary>
+/// <summary>The trailer and the intro story after New Game, and the rules they rest on.</summary>
 public class IntroTests
 {
     const string NewGame = "click MainMenu/Buttons/NewGame\nclick Scenarios/Basic/Story\n";

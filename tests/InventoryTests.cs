@@ -4,7 +4,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J12 (items: the storage, piles, the context menu) and J19 (piles, vegetable patches, rummaging, burning bodies) as a player does them.</summary>
+/// <summary>Items (the storage, piles, the context menu) and piles, vegetable patches, rummaging and burning bodies as a player does them.</summary>
 public class InventoryTests
 {
     const string Continue = "click MainMenu/Buttons/Continue\nwait 6\n";

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The main menu's jobs (J1-J7) as a player does them, and the rules they rest on.</summary>
+/// <summary>The main menu as a player uses it, and the rules it rests on.</summary>
 public class MenuTests
 {
     static string Read(StartRun run, string file) { return File.ReadAllText(Path.Combine(run.DataDir, file)); }

@@ -10,7 +10,7 @@ using UnityEngine.SceneManagement;
 using Xunit;
 
 /// <summary>
-/// J21 (the night's scavenge), J27 (weather, sun, fog and fog of war) and J30 (the map) as a player plays them, and the
+/// The night's scavenge, the weather, sun, fog and fog of war, and the map as a player plays them, and the
 /// rules they rest on.
 /// </summary>
 public class NightTests

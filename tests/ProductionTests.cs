@@ -5,7 +5,7 @@ using System.Xml.Linq;
 using Xunit;
 
 /// <summary>
-/// J16 (crafting at a workshop, drying unattended, the tar kiln) and J17 (the well, the rat trap, the pantry, the pigsty)
+/// Crafting at a workshop, drying unattended and the tar kiln, and the well, the rat trap, the pantry and the pigsty,
 /// as a player does them. The scrap that a bow's binding may take instead of cloth and the pigs' rotten meat are added, and
 /// the night skipped, with the developer console (-debugConsole).
 /// </summary>

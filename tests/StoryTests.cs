@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// J22 (story text events), J23 (trade), J28 (tasks), J29 (tutorials and onboarding) and J31 (HUD feedback) as a player
+/// Story text events, trade, tasks, tutorials and onboarding, and HUD feedback as a player
 /// meets them, and the rules they rest on.
 /// </summary>
 public class StoryTests
