@@ -113,13 +113,13 @@ namespace Start
         /// <summary>An object placed in the world that a character works at: the work spot, the button anchor and its model.</summary>
         static T SmallInteractive<T>(GameObject go) where T : InteractiveObjectBase
         {
-            T obj = go.AddComponent<T>();
-            obj.WorkPoint = Make.Child(go.transform, "WorkPoint").transform;
-            obj.WorkPoint.localPosition = new Vector3(0f, 0f, -1.5f);
-            obj.ButtonPlace = Make.Child(go.transform, "ButtonPlace").transform;
-            obj.ButtonPlace.localPosition = new Vector3(0f, 2f, 0f);
-            MainScene.Wire(obj, 2);
-            return obj;
+            T interactive = go.AddComponent<T>();
+            interactive.WorkPoint = Make.Child(go.transform, "WorkPoint").transform;
+            interactive.WorkPoint.localPosition = new Vector3(0f, 0f, -1.5f);
+            interactive.ButtonPlace = Make.Child(go.transform, "ButtonPlace").transform;
+            interactive.ButtonPlace.localPosition = new Vector3(0f, 2f, 0f);
+            MainScene.Wire(interactive, 2);
+            return interactive;
         }
 
         /// <summary>Bodies to burn: the corpse that rots (and draws crows) and the spot to burn it from; its burn button shows
