@@ -31,13 +31,13 @@ namespace Start
         /// typed line can point at one; the game never reads these names.</summary>
         public sealed class NamedAfterFood : MonoBehaviour
         {
-            static readonly FieldInfo s_Item = typeof(UiItemInteractionButton).GetField("_itemId", BindingFlags.Instance | BindingFlags.NonPublic);
+            static readonly FieldInfo s_ItemId = typeof(UiItemInteractionButton).GetField("_itemId", BindingFlags.Instance | BindingFlags.NonPublic);
 
             void LateUpdate()
             {
                 foreach (UiItemInteractionButton button in GetComponentsInChildren<UiItemInteractionButton>())
                 {
-                    Item item = StaticTagFinder.ItemDatabase.GetItemRefByItemID((int)s_Item.GetValue(button));
+                    Item item = StaticTagFinder.ItemDatabase.GetItemRefByItemID((int)s_ItemId.GetValue(button));
                     if (item != null && button.name != item.Name) button.name = item.Name;
                 }
             }
