@@ -27,27 +27,27 @@ public class AdditionalObjectsPool : MonoBehaviour {
             else
                 BloodParticlesAttacherPool[particleName].BloodParticles.Add(o);
         }
-        var obj = BloodParticlesAttacherPool[particleName].BloodParticles[0];
+        var particle = BloodParticlesAttacherPool[particleName].BloodParticles[0];
 
 
         // Removes the object from the free list before recording it as in use, so it is never
         // handed out twice.
         BloodParticlesAttacherPool[particleName].BloodParticles.RemoveAt(0);
         if (!BloodParticlesAttacherUsed.ContainsKey(particleName))
-            BloodParticlesAttacherUsed.Add(particleName, new AdditionalParticlesList(obj));
+            BloodParticlesAttacherUsed.Add(particleName, new AdditionalParticlesList(particle));
         else
-            BloodParticlesAttacherUsed[particleName].BloodParticles.Add(obj);
+            BloodParticlesAttacherUsed[particleName].BloodParticles.Add(particle);
 
         // Activation errors are logged with the particle name, and the object is still returned.
         try
         {
-            obj.SetActive(true);
+            particle.SetActive(true);
         }
         catch (Exception ex)
         {
             Debug.LogError(string.Format("{0}\n{1}{2}{3}", particleName, ex.Message, System.Environment.NewLine, ex.StackTrace));
         }
-        return obj;
+        return particle;
     }
 
     public void ReturnParticle(GameObject particle)
