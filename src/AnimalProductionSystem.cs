@@ -35,11 +35,11 @@ public class AnimalProductionSystem : AiSystemBase
     {
         if ((int)this._animalManager.AnimalFoodSystem.FeedLevel < (int)this._animalManager.AnimalData.AnimalProducts.FeedLevelRequiredForProductionGoing)
         {
-            int num;
+            int hoursSinceLastProduction;
             // The counter grows only on hours that pass the feed check; other hours leave it
             // unchanged.
-            this.TimeSinceLastProduction = num = this.TimeSinceLastProduction + 1;
-            if (num < this._animalManager.AnimalData.AnimalProducts.DropMinTime)
+            this.TimeSinceLastProduction = hoursSinceLastProduction = this.TimeSinceLastProduction + 1;
+            if (hoursSinceLastProduction < this._animalManager.AnimalData.AnimalProducts.DropMinTime)
             {
                 return;
             }
@@ -54,8 +54,7 @@ public class AnimalProductionSystem : AiSystemBase
             {
                 // Range(0f, 1f) on floats includes both ends, so a ChanceToDropBeforeMaxTime of 1
                 // always drops and 0 drops only on a roll of exactly 0.
-                float num2 = UnityEngine.Random.Range(0f, 1f);
-                if (num2 <= this._animalManager.AnimalData.AnimalProducts.ChanceToDropBeforeMaxTime)
+                if (UnityEngine.Random.Range(0f, 1f) <= this._animalManager.AnimalData.AnimalProducts.ChanceToDropBeforeMaxTime)
                 {
                     this.Product();
                 }
@@ -69,15 +68,15 @@ public class AnimalProductionSystem : AiSystemBase
     /// </summary>
     private void Product()
     {
-        Item[] array = new Item[this._animalManager.AnimalData.AnimalProducts.Products.Count];
-        for (int i = 0; i < array.Length; i++)
+        Item[] producedItems = new Item[this._animalManager.AnimalData.AnimalProducts.Products.Count];
+        for (int i = 0; i < producedItems.Length; i++)
         {
             // Unity's int Range excludes its upper bound, so Max + 1 makes Max reachable. For
             // example, Min 1 and Max 2 gives 1 or 2.
             int amount = UnityEngine.Random.Range(this._animalManager.AnimalData.AnimalProducts.Products[i].Min, this._animalManager.AnimalData.AnimalProducts.Products[i].Max + 1);
-            array[i] = StaticTagFinder.ItemDatabase.CreateNewItem(this._animalManager.AnimalData.AnimalProducts.Products[i].Id, amount);
+            producedItems[i] = StaticTagFinder.ItemDatabase.CreateNewItem(this._animalManager.AnimalData.AnimalProducts.Products[i].Id, amount);
         }
-        this._animalManager.Building.AddProducts(array);
+        this._animalManager.Building.AddProducts(producedItems);
         // Resetting after the drop starts the next minimum wait from zero.
         this.TimeSinceLastProduction = 0;
     }
