@@ -102,16 +102,16 @@ public class BastionBattleSimulator : MonoBehaviour
     {
         // Category, result, id, day, hour and morale are taken from the last result added, i.e.
         // the most recent tick, not the earliest; a day with no recorded results would throw here.
-        var firstBattle = _todayBattleResults[_todayBattleResults.Count - 1];
+        var latestBattle = _todayBattleResults[_todayBattleResults.Count - 1];
 
         var mergedBattleResult = new BastionBattleResultData
         {
-            BastionConsequenceCategory = firstBattle.BastionConsequenceCategory,
-            BattleResult = firstBattle.BattleResult,
-            BattleId = firstBattle.BattleId,
-            Day = firstBattle.Day,
-            Hour = firstBattle.Hour,
-            CurrentMorale = firstBattle.CurrentMorale,
+            BastionConsequenceCategory = latestBattle.BastionConsequenceCategory,
+            BattleResult = latestBattle.BattleResult,
+            BattleId = latestBattle.BattleId,
+            Day = latestBattle.Day,
+            Hour = latestBattle.Hour,
+            CurrentMorale = latestBattle.CurrentMorale,
             ItemChanges = new List<BastionItemChange>()
         };
 
@@ -218,12 +218,12 @@ public class BastionBattleSimulator : MonoBehaviour
         
         Debug.Log($"[Bastion] Battle tick finished. Final battle: {lastTick}");
 
-        BastionBattleConsequencesData initData = StartBattle(_currentData, enemyPointsBeforeBattle);
+        BastionBattleConsequencesData consequences = StartBattle(_currentData, enemyPointsBeforeBattle);
         LastBastionConsequenceCategory = PickFreeCategoryAndRemoveResultFromList(battleTick);
         Debug.Log($"[Bastion] Consequence category:" + LastBastionConsequenceCategory);
 
         BastionBattleResultData bastionBattleResultData = _bastionManager.ResolveConsequences(
-            consequences: initData,
+            consequences: consequences,
             consequencesCategory: LastBastionConsequenceCategory,
             isFinalTodayBattle: lastTick);
 
@@ -264,7 +264,7 @@ public class BastionBattleSimulator : MonoBehaviour
         {
             if (!lastTick)
             {
-                _bastionManager.RemoveEndBattleItems(initData, bastionBattleResultData);
+                _bastionManager.RemoveEndBattleItems(consequences, bastionBattleResultData);
             }
 
             _battleTicks.Clear();
@@ -369,7 +369,7 @@ public class BastionBattleSimulator : MonoBehaviour
         // The warning time is the first tick's minute minus TimeBeforeFirstTick, shifted by the
         // day's start hour to absolute minutes; with the day starting at 6, a tick 120 minutes
         // into the day and a 30 minute lead gives 450, i.e. 7:30.
-        int preBattleTimeInMinutes = OtherConstants.DayStartHour * 60 + firstBattleHourAsMinutes - CurrentAttackData.TimeBeforeFirstTick;
+        int preBattleTimeInMinutes = OtherConstants.DayStartHour * Castle.MinutesInHour + firstBattleHourAsMinutes - CurrentAttackData.TimeBeforeFirstTick;
         Castle.GetMinuteAndHourFromMinutes(preBattleTimeInMinutes, out _preBattleHour, out _preBattleMinutes);
         
         Debug.Log($"[Bastion] First battle will start at {_preBattleHour}:{_preBattleMinutes}");
