@@ -101,15 +101,15 @@ public sealed class BastionItemInGameSaveGameRow : SaveGameRow
         writer.Write(returnRow.BrokenItemId);
         // Nullable strings are written as a presence flag followed by the string, because
         // BinaryWriter.Write(string) throws on null.
-        bool flag = returnRow.DependencyErrorTag != null;
-        writer.Write(flag);
-        if (flag)
+        bool isPresent = returnRow.DependencyErrorTag != null;
+        writer.Write(isPresent);
+        if (isPresent)
             writer.Write(returnRow.DependencyErrorTag);
         // The same presence-flag scheme is used for the nested init row, so a null init row costs
         // one byte.
-        flag = returnRow.BastionItemInitData != null;
-        writer.Write(flag);
-        if (flag)
+        isPresent = returnRow.BastionItemInitData != null;
+        writer.Write(isPresent);
+        if (isPresent)
             returnRow.BastionItemInitData.Serialize(writer, FormatterVersion.v14_0);
     }
 
@@ -132,11 +132,9 @@ public sealed class BastionItemInGameSaveGameRow : SaveGameRow
         returnRow.CountWoundedDefenders = reader.ReadBoolean();
         returnRow.ModifySoldiersLossValue = reader.ReadBoolean();
         returnRow.BrokenItemId = reader.ReadInt32();
-        bool flag = reader.ReadBoolean();
-        if (flag)
+        if (reader.ReadBoolean())
             returnRow.DependencyErrorTag = reader.ReadString();
-        flag = reader.ReadBoolean();
-        if (flag)
+        if (reader.ReadBoolean())
             returnRow.BastionItemInitData = new BastionItemSaveGameRow(reader);
     }
 }

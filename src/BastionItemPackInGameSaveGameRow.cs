@@ -55,9 +55,9 @@ public sealed class BastionItemPackInGameSaveGameRow : SaveGameRow
     {
         var returnRow = row as BastionItemPackInGameSaveGameRow;
 
-        bool flag = returnRow.NameTag != null;
-        writer.Write(flag);
-        if (flag)
+        bool hasNameTag = returnRow.NameTag != null;
+        writer.Write(hasNameTag);
+        if (hasNameTag)
             writer.Write(returnRow.NameTag);
 
         writer.Write(returnRow.PickBestFromPack);
@@ -73,8 +73,7 @@ public sealed class BastionItemPackInGameSaveGameRow : SaveGameRow
     {
 
         var returnRow = row as BastionItemPackInGameSaveGameRow;
-        bool flag = reader.ReadBoolean();
-        if (flag)
+        if (reader.ReadBoolean())
             returnRow.NameTag = reader.ReadString();
         returnRow.PickBestFromPack = reader.ReadBoolean();
         // The count written by the serializer fixes the array size, so a stream that does not

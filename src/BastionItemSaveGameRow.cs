@@ -81,9 +81,9 @@ public sealed class BastionItemSaveGameRow : SaveGameRow
         writer.Write(returnRow.ModifySoldiersLossValue);
 
         // The optional tag uses a presence flag because BinaryWriter.Write(string) throws on null.
-        bool flag = returnRow.DependencyErrorTag != null;
-        writer.Write(flag);
-        if (flag)
+        bool hasDependencyErrorTag = returnRow.DependencyErrorTag != null;
+        writer.Write(hasDependencyErrorTag);
+        if (hasDependencyErrorTag)
             writer.Write(returnRow.DependencyErrorTag);
     }
 
@@ -102,8 +102,7 @@ public sealed class BastionItemSaveGameRow : SaveGameRow
         returnRow.MultiplyMaxAmountByDefenders = reader.ReadBoolean();
         returnRow.CountWoundedDefenders = reader.ReadBoolean();
         returnRow.ModifySoldiersLossValue = reader.ReadBoolean();
-        bool flag = reader.ReadBoolean();
-        if (flag)
+        if (reader.ReadBoolean())
             returnRow.DependencyErrorTag = reader.ReadString();
     }
 }
