@@ -136,11 +136,11 @@ public sealed class BastionManagerSaveGameRow : SaveGameRow
         BastionBattleResultHistory = new List<BastionBattleResultDataSaveGameRow>();
         foreach (BastionBattleResultData data in bastionManager.BattleSummaryResults)
         {
-            // If a day has no notifications, TryGetValue sets list to null, and that null is what
+            // If a day has no notifications, TryGetValue sets the list to null, and that null is what
             // the result row receives.
-            var list = new List<BastionNotificationData>();
-            bastionManager.BastionNotificationsHistory.TryGetValue(data.Day, out list);
-            BastionBattleResultHistory.Add(new BastionBattleResultDataSaveGameRow(data, list));
+            var dayNotifications = new List<BastionNotificationData>();
+            bastionManager.BastionNotificationsHistory.TryGetValue(data.Day, out dayNotifications);
+            BastionBattleResultHistory.Add(new BastionBattleResultDataSaveGameRow(data, dayNotifications));
         }
         IsTrebuchetUnlocked = bastionManager.TrebuchetUnlocked;
         LastBombardmentType = bastionManager.LastBombardmentType;
