@@ -183,8 +183,8 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
   {
     // A building counts as destroyed only through its first RepairObject. Without one, it is never
     // destroyed.
-    if (InteractiveObjects.Find(x => x is RepairObject) is RepairObject interactiveObject)
-      return interactiveObject.IsDestroyed;
+    if (InteractiveObjects.Find(x => x is RepairObject) is RepairObject repairObject)
+      return repairObject.IsDestroyed;
     return false;
   }
 
@@ -322,16 +322,16 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
     DormitoryBuildingModel buildingModel = (DormitoryBuildingModel) this.BuildingModel;
     for (int index = 0; index < buildingModel.BedSlots.Count; ++index)
     {
-      SleepingObject component = buildingModel.BedSlots[index].gameObject.AddComponent<SleepingObject>();
+      SleepingObject sleepingObject = buildingModel.BedSlots[index].gameObject.AddComponent<SleepingObject>();
       SleepComponentData data = new SleepComponentData(BuildingType.Shelter);
-      component.InitData(data, this);
-      InteractiveObjects.Add(component);
+      sleepingObject.InitData(data, this);
+      InteractiveObjects.Add(sleepingObject);
     }
     // InitBeds runs only after all sleeping objects exist, so each dormitory sees every bed.
     for (int index = 0; index < this.InteractiveObjects.Count; ++index)
     {
-      if (this.InteractiveObjects[index] is DormitoryObject interactiveObject)
-        interactiveObject.InitBeds();
+      if (this.InteractiveObjects[index] is DormitoryObject dormitoryObject)
+        dormitoryObject.InitBeds();
     }
   }
 
@@ -349,8 +349,8 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
         {
           // Infinite water sources keep whatever amount the water objects already have. Only
           // finite ones start at StartAmount.
-          if (InteractiveObjects[index] is WaterObject interactiveObject && !waterSourceBaseData.InfinityAmount)
-            interactiveObject.SetWaterAmount(waterSourceBaseData.StartAmount);
+          if (InteractiveObjects[index] is WaterObject waterObject && !waterSourceBaseData.InfinityAmount)
+            waterObject.SetWaterAmount(waterSourceBaseData.StartAmount);
         }
       }
       if (needToRegister)
@@ -367,7 +367,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
   {
     // For the woodpecker under this pets mode, the first-interaction flash and trigger
     // registration are both skipped.
-    bool flag = PetsManager.IsPtakiOrSsaki && InteractiveData != null && this.InteractiveData.Id == PetsManager.WoodpeckerId;
+    bool isPetsModeWoodpecker = PetsManager.IsPtakiOrSsaki && InteractiveData != null && this.InteractiveData.Id == PetsManager.WoodpeckerId;
     this._isModelHiddenByNode = !this.InteractiveData.ShowModelAtStart;
     this._areButtonsHiddenByNode = !this.InteractiveData.ShowButtonAtStart;
     // A building whose data hides the model at start is deactivated here until an Activate trigger
@@ -376,7 +376,7 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
     if (this._uiPanel != null)
     {
       this._uiPanel.SetHiddenByNodeState(this.AreButtonsHiddenByTriggerSystem());
-      if (this.InteractiveData.FlashUntilFirstInteraction && !flag)
+      if (this.InteractiveData.FlashUntilFirstInteraction && !isPetsModeWoodpecker)
         this._uiPanel.SetButtonGlowUntilFirstInteraction();
     }
     if (this.InteractiveData != null)
@@ -387,16 +387,16 @@ public class Building : MonoBehaviour, ITriggerActivator, IMapMark
       if (this.InteractiveData.TriggerEffects.Count > 1)
       {
         int count = this.InteractiveData.TriggerEffects[0].ActivationRequirements.Count;
-        for (int index1 = 1; index1 < this.InteractiveData.TriggerEffects.Count; ++index1)
+        for (int effectIndex = 1; effectIndex < this.InteractiveData.TriggerEffects.Count; ++effectIndex)
         {
-          this.InteractiveData.TriggerEffects[index1].ActivationRequirements = new List<TodoRequirement>();
-          for (int index2 = 0; index2 < count; ++index2)
-            this.InteractiveData.TriggerEffects[index1].ActivationRequirements.Add(new TodoRequirement(this.InteractiveData.TriggerEffects[0].ActivationRequirements[index2]));
+          this.InteractiveData.TriggerEffects[effectIndex].ActivationRequirements = new List<TodoRequirement>();
+          for (int requirementIndex = 0; requirementIndex < count; ++requirementIndex)
+            this.InteractiveData.TriggerEffects[effectIndex].ActivationRequirements.Add(new TodoRequirement(this.InteractiveData.TriggerEffects[0].ActivationRequirements[requirementIndex]));
         }
       }
       for (int index = 0; index < this.InteractiveData.TriggerEffects.Count; ++index)
       {
-        if (!flag)
+        if (!isPetsModeWoodpecker)
           this.InteractiveData.TriggerEffects[index].TryToRegisterToTaskManager(this, StaticTagFinder.TodoManager);
       }
     }
