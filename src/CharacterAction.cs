@@ -167,13 +167,12 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	{
 		// Speed is chosen only while the agent's destination is farther away than the stopping
 		// distance. Otherwise WorkType is left unchanged.
-		bool flag = Vector3.Distance(base.transform.position, this.NavMeshAgent.destination) > this.NavMeshAgent.stoppingDistance;
-		if (flag)
+		if (Vector3.Distance(base.transform.position, this.NavMeshAgent.destination) > this.NavMeshAgent.stoppingDistance)
 		{
-			bool flag2 = this.CanRun();
+			bool canRun = this.CanRun();
 			// Holding LeftShift always forces walking, even when sprinting is forced or aggro is
 			// on.
-			if (!flag2 || Input.GetKey(KeyCode.LeftShift))
+			if (!canRun || Input.GetKey(KeyCode.LeftShift))
 			{
 				this.WorkType = WorkType.Walking;
 			}
@@ -185,11 +184,11 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				{
 					forceSprint = true;
 				}
-				if (forceSprint && flag2)
+				if (forceSprint && canRun)
 				{
 					this.WorkType = WorkType.Running;
 				}
-				else if (StaticTagFinder.MouseController.IsMovementDoubleClick && flag2)
+				else if (StaticTagFinder.MouseController.IsMovementDoubleClick && canRun)
 				{
 					this.WorkType = WorkType.Running;
 				}
@@ -204,20 +203,20 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	{
 		// Without any critical stat the character can always run. With one, running is allowed
 		// only in scavenge mode and only when CanRunAtScavenge is set.
-		bool flag = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE);
-		bool flag2 = this.Character.Statistics.IsAnyStatisticOnCriticalLevel(true);
+		bool isScavenge = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE);
+		bool hasCriticalStatistic = this.Character.Statistics.IsAnyStatisticOnCriticalLevel(true);
 		bool result;
-		if (!flag2)
+		if (!hasCriticalStatistic)
 		{
 			result = true;
 		}
-		else if (flag)
+		else if (isScavenge)
 		{
 			result = this.CanRunAtScavenge;
 		}
 		else
 		{
-			result = !flag2;
+			result = !hasCriticalStatistic;
 		}
 		return result;
 	}
@@ -319,12 +318,12 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				}
 				if (whatToEat.HasComponent(ItemComponentType.AddSicnkess, out item))
 				{
-					ItemComponentAddSickness itemComponentAddSickness2 = (ItemComponentAddSickness)item;
+					ItemComponentAddSickness itemComponentAddSickness = (ItemComponentAddSickness)item;
 					// Random.Range(0, 100) with ints returns 0 to 99. A SickChance of 30 makes the
 					// character sick when the roll is 0 to 29, about 30% of the time. A chance of
 					// 100 or more always makes them sick, and 0 never does. NewDisease limits this
 					// to one new disease per day, and OnDayStart resets it.
-					if (itemComponentAddSickness2.SickChance > UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
+					if (itemComponentAddSickness.SickChance > UnityEngine.Random.Range(0, 100) && !this.Character.NewDisease)
 					{
 						this.Character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, EventConstants.NewDisease), false, 1f, false);
 						this.Character.NewDisease = true;
@@ -420,9 +419,9 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 			}
 			// This is evaluated while TargetInteractive is still set, because the check reads the
 			// target. It must stay before the target is cleared.
-			bool flag = this.CheckIfCharacterShouldEndCurrentWorkType();
+			bool shouldEndWorkType = this.CheckIfCharacterShouldEndCurrentWorkType();
 			this.TargetInteractive = null;
-			if (flag)
+			if (shouldEndWorkType)
 			{
 				this.WorkType = WorkType.None;
 			}
@@ -449,8 +448,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	{
 		if (this.TargetInteractive != null)
 		{
-			bool flag = this.CheckIfCharacterShouldEndCurrentWorkType();
-			if (flag)
+			if (this.CheckIfCharacterShouldEndCurrentWorkType())
 			{
 				this.WorkType = WorkType.None;
 			}
@@ -528,8 +526,8 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		if (this.TargetInteractive != interactiveObj || !interactiveObj.IsInDistanceToInteractive(base.transform.position, workPoint.position))
 		{
 			NavMeshPath path;
-			Vector3 vector;
-			if (StaticTagFinder.UnitsManager.CanTargetBeReached(workPoint.position, base.transform.position, out path, out vector, true, !interactiveObj.HasWorkpoints, 5))
+			Vector3 targetDestination;
+			if (StaticTagFinder.UnitsManager.CanTargetBeReached(workPoint.position, base.transform.position, out path, out targetDestination, true, !interactiveObj.HasWorkpoints, 5))
 			{
 				// Current work is broken only when the target changes. A repeat order for the same
 				// object keeps its progress.
@@ -539,8 +537,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				}
 				StaticTagFinder.UnitsManager.MoveCharacter(workPoint.position, true, this, false, path);
 				this.TargetInteractive = interactiveObj;
-				bool flag = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE_NO_PAUSE);
-				if (flag)
+				if (StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE_NO_PAUSE))
 				{
 					this.ForceSprint();
 				}
@@ -617,8 +614,8 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		{
 			return;
 		}
-		bool flag = StaticTagFinder.WindowsManager.IsAnyWindowOpen();
-		if (this.InteractiveObjectExists() && !flag && !CharacterAction._anyInteractionStarting && this.TargetInteractive.IsInDistanceToInteractive(base.transform.position, this.NavMeshAgent.destination))
+		bool isAnyWindowOpen = StaticTagFinder.WindowsManager.IsAnyWindowOpen();
+		if (this.InteractiveObjectExists() && !isAnyWindowOpen && !CharacterAction._anyInteractionStarting && this.TargetInteractive.IsInDistanceToInteractive(base.transform.position, this.NavMeshAgent.destination))
 		{
 			this.NavMeshAgent.ResetPath();
 			// The shared flag is set before StartInteractionWithObject, so other characters
@@ -635,34 +632,34 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	private bool TryMakeStartWorkBadConditionSpeech()
 	{
 		List<BaseStats> criticalStates = this.Character.Statistics.GetCriticalStates(false);
-		List<BaseStats> list;
-		this.Character.Statistics.IsAnyStatisticOnInterruptingState(out list);
-		int num;
+		List<BaseStats> interruptingStates;
+		this.Character.Statistics.IsAnyStatisticOnInterruptingState(out interruptingStates);
+		int badConditionSpeechChance;
 		if (criticalStates.Count > 0)
 		{
-			num = 75;
+			badConditionSpeechChance = 75;
 		}
-		else if (list.Count > 0)
+		else if (interruptingStates.Count > 0)
 		{
-			num = 25;
+			badConditionSpeechChance = 25;
 		}
 		else
 		{
-			num = -1;
+			badConditionSpeechChance = -1;
 		}
 		bool result;
 		// Random.Range(0, 101) returns 0 to 100. Critical stats give 76 of 101 rolls (about 75%),
 		// interrupting stats 26 of 101 (about 25%), and -1 never passes. When this returns true,
 		// the normal start-work line is skipped.
-		if (UnityEngine.Random.Range(0, 101) <= num)
+		if (UnityEngine.Random.Range(0, 101) <= badConditionSpeechChance)
 		{
 			if (criticalStates.Count > 0)
 			{
 				this.MakeSpeechBasedOnStats(criticalStates.GetRandomObject<BaseStats>());
 			}
-			else if (list.Count > 0)
+			else if (interruptingStates.Count > 0)
 			{
-				this.MakeSpeechBasedOnStats(list.GetRandomObject<BaseStats>());
+				this.MakeSpeechBasedOnStats(interruptingStates.GetRandomObject<BaseStats>());
 			}
 			result = true;
 		}
@@ -704,31 +701,31 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	public void ConsumeItem(Item item, bool removeAfterUse = true)
 	{
 		Inventory itemInventory = item.InInventory;
-		bool flag = false;
+		bool anyEffectApplied = false;
 		if (item.HasComponent(ItemComponentType.Food))
 		{
 			if (this.EatItem(item, removeAfterUse))
 			{
-				flag = true;
+				anyEffectApplied = true;
 			}
 		}
 		if (item.HasComponent(ItemComponentType.Drink))
 		{
 			if (this.DrinkItem(item, removeAfterUse))
 			{
-				flag = true;
+				anyEffectApplied = true;
 			}
 		}
 		if (item.HasComponent(ItemComponentType.HealWounds) || item.HasComponent(ItemComponentType.HealSickness))
 		{
 			if (this.ApplyHealItem(item, removeAfterUse))
 			{
-				flag = true;
+				anyEffectApplied = true;
 			}
 		}
 		// The item is removed once, even when several components were applied. It is removed only
 		// if at least one of them succeeded.
-		if (flag && removeAfterUse)
+		if (anyEffectApplied && removeAfterUse)
 		{
 			itemInventory.RemoveOneItem(item);
 		}
@@ -759,12 +756,12 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		}
 		else
 		{
-			bool flag = item.CanBeUsed(this.Character);
+			bool canBeUsed = item.CanBeUsed(this.Character);
 			if (generateSpeech)
 			{
-				this.GenerateSpeechOnTryToUseItem(item, flag);
+				this.GenerateSpeechOnTryToUseItem(item, canBeUsed);
 			}
-			result = flag;
+			result = canBeUsed;
 		}
 		return result;
 	}
@@ -827,8 +824,7 @@ public class CharacterAction : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	}
 	private void MakeStartWorkSpeech(WorkType workType)
 	{
-		bool flag = this.TryMakeStartWorkBadConditionSpeech();
-		if (!flag)
+		if (!this.TryMakeStartWorkBadConditionSpeech())
 		{
 			Situation situation = Situation.None;
 			switch (workType)
