@@ -41,37 +41,37 @@ public class CharacterProfessionTooltipBehaviour : TooltipBehaviourBase
 
 	private void InitUiPerks()
 	{
-		int num = _uiPerks.Count;
+		int perkRowCount = _uiPerks.Count;
 		// The first call creates one row for every PerkType value. The row count is fixed from
 		// then on, so PerkType values added later only appear on a new panel.
-		if (num == 0)
+		if (perkRowCount == 0)
 		{
-			PerkType[] array = (PerkType[])Enum.GetValues(typeof(PerkType));
+			PerkType[] perkTypes = (PerkType[])Enum.GetValues(typeof(PerkType));
 			int i = 0;
-			for (int num2 = array.Length; i < num2; i++)
+			for (int perkTypeCount = perkTypes.Length; i < perkTypeCount; i++)
 			{
-				PerkType perkType = array[i];
+				PerkType perkType = perkTypes[i];
 				PerkData perkData = StaticTagFinder.CharactersDatabase.GetPerkData(perkType);
 				UiPerkHorizontalInfo uiPerkHorizontalInfo = UnityEngine.Object.Instantiate(UiPerkPrefab, PerksHolder);
 				uiPerkHorizontalInfo.Init(_characterData, perkData);
 				_uiPerks.Add(uiPerkHorizontalInfo);
 			}
-			num = _uiPerks.Count;
+			perkRowCount = _uiPerks.Count;
 		}
 		else
 		{
-			for (int j = 0; j < num; j++)
+			for (int j = 0; j < perkRowCount; j++)
 			{
-				UiPerkHorizontalInfo uiPerkHorizontalInfo2 = _uiPerks[j];
-				PerkData perkData2 = StaticTagFinder.CharactersDatabase.GetPerkData(uiPerkHorizontalInfo2.PerkType);
-				uiPerkHorizontalInfo2.Init(_characterData, perkData2);
+				UiPerkHorizontalInfo uiPerkHorizontalInfo = _uiPerks[j];
+				PerkData perkData = StaticTagFinder.CharactersDatabase.GetPerkData(uiPerkHorizontalInfo.PerkType);
+				uiPerkHorizontalInfo.Init(_characterData, perkData);
 			}
 		}
 		// OrderBy is stable and puts IsPositive == false first. Each row is then moved to the
 		// front in turn, so the last one moved ends up on top. For [neg, pos], pos becomes the
 		// first child, so positive perks are listed above negative ones.
 		_uiPerks = _uiPerks.OrderBy((UiPerkHorizontalInfo x) => x.IsPositive).ToList();
-		for (int k = 0; k < num; k++)
+		for (int k = 0; k < perkRowCount; k++)
 		{
 			_uiPerks[k].transform.SetAsFirstSibling();
 		}
