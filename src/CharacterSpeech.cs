@@ -201,12 +201,12 @@ public class CharacterSpeech : MonoBehaviour
     
     private bool CanSpeechBeSpoken(SpeechType speechType)
     {
-        // a: the new line is urgent. b: the current line is not urgent, so an alert never cuts off
+        // An urgent new line may cut off only a line that is not urgent, so an alert never cuts off
         // another alert.
-        bool a = speechType == SpeechType.Alarm || speechType == SpeechType.Error;
-        bool b = ActualSpeechType != SpeechType.Alarm && ActualSpeechType != SpeechType.Error;
+        bool isNewLineUrgent = speechType == SpeechType.Alarm || speechType == SpeechType.Error;
+        bool isCurrentLineNotUrgent = ActualSpeechType != SpeechType.Alarm && ActualSpeechType != SpeechType.Error;
        
-        return (!IsAlreadySpeaking || (IsAlreadySpeaking && a && b)) && Character.IsPlayable;
+        return (!IsAlreadySpeaking || (IsAlreadySpeaking && isNewLineUrgent && isCurrentLineNotUrgent)) && Character.IsPlayable;
     }
 
     /// <summary>
