@@ -38,14 +38,14 @@ public class CharactersDatabase : ScriptableObject
 				unlockedCharacters_ = new HashSet<uint>();
 				if (GlobalDataSave.HasKey("UnlockedCharacters"))
 				{
-					string @string = GlobalDataSave.GetString("UnlockedCharacters", string.Empty);
-					string[] array = @string.Split(';');
-					for (int i = 0; i < array.Length; i++)
+					string savedIds = GlobalDataSave.GetString("UnlockedCharacters", string.Empty);
+					string[] savedIdTexts = savedIds.Split(';');
+					for (int i = 0; i < savedIdTexts.Length; i++)
 					{
-						uint result;
-						if (uint.TryParse(array[i], out result))
+						uint characterId;
+						if (uint.TryParse(savedIdTexts[i], out characterId))
 						{
-							unlockedCharacters_.Add(result);
+							unlockedCharacters_.Add(characterId);
 						}
 					}
 				}
@@ -89,12 +89,11 @@ public class CharactersDatabase : ScriptableObject
 				// Sprites load once, on the first portrait-less character, and are reused for the
 				// rest of the object's life.
 				TryLoadPortraits(modData);
-				CharacterBaseData characterBaseData2 = modData.CharactersData[i];
 				// Throws KeyNotFoundException if PortraitsId is outside the loaded sprite range.
-				Sprite sprite = _modPortraitSprites[characterBaseData2.PortraitsId];
+				Sprite sprite = _modPortraitSprites[characterBaseData.PortraitsId];
 				CharacterPortraits avatars = new CharacterPortraits
 				{
-					Id = characterBaseData2.PortraitsId,
+					Id = characterBaseData.PortraitsId,
 					Default = sprite,
 					Obscured = sprite,
 					Selected = sprite
@@ -135,35 +134,35 @@ public class CharactersDatabase : ScriptableObject
 	/// </summary>
 	private Dictionary<int, Sprite> LoadSprites(ModData modData)
 	{
-		Dictionary<int, Sprite> dictionary = new Dictionary<int, Sprite>();
+		Dictionary<int, Sprite> sprites = new Dictionary<int, Sprite>();
 		List<CharacterData> allCharactersData = StaticTagFinder.CharactersSelectionManager.GetAllCharactersData();
-		int num = 0;
+		int nextKey = 0;
 		for (int i = 0; i < allCharactersData.Count; i++)
 		{
 			CharacterData characterData = allCharactersData[i];
-			dictionary.Add(num, characterData.Avatar);
-			num++;
+			sprites.Add(nextKey, characterData.Avatar);
+			nextKey++;
 		}
 		// Custom sprites are modelled on the first avatar, so this throws if there are no
 		// characters.
-		Sprite original = dictionary[0];
-		foreach (Texture2D item in SiegeModSaver.LoadPNG(modData.MainModule.PathToLocalStorage, "Custom Portraits"))
+		Sprite original = sprites[0];
+		foreach (Texture2D texture in SiegeModSaver.LoadPNG(modData.MainModule.PathToLocalStorage, "Custom Portraits"))
 		{
-			Sprite value = SiegeModSaver.CreateSpriteBasedOnModel(original, item);
-			dictionary.Add(num, value);
-			num++;
+			Sprite sprite = SiegeModSaver.CreateSpriteBasedOnModel(original, texture);
+			sprites.Add(nextKey, sprite);
+			nextKey++;
 		}
-		return dictionary;
+		return sprites;
 	}
 
 	public List<Sprite> GetAllAvatarSprites()
 	{
-		List<Sprite> list = new List<Sprite>();
+		List<Sprite> avatarSprites = new List<Sprite>();
 		for (int i = 0; i < Portraits.Length; i++)
 		{
-			list.Add(Portraits[i].Default);
+			avatarSprites.Add(Portraits[i].Default);
 		}
-		return list;
+		return avatarSprites;
 	}
 
 	public CharacterData GetCharacterData(uint characterDataId)
@@ -223,7 +222,7 @@ public class CharactersDatabase : ScriptableObject
 
 	public EquipmentPrefab[] GetEqPrefabsForSlot(Slot slot)
 	{
-		List<EquipmentPrefab> list = new List<EquipmentPrefab>();
+		List<EquipmentPrefab> slotPrefabs = new List<EquipmentPrefab>();
 		for (int i = 0; i < StaticTagFinder.EquipmentCache.Prefabs.Count; i++)
 		{
 			// Counts over Prefabs but indexes PrefabsAsEq, so the two lists must stay the same
@@ -231,10 +230,10 @@ public class CharactersDatabase : ScriptableObject
 			EquipmentPrefab equipmentPrefab = StaticTagFinder.EquipmentCache.PrefabsAsEq[i];
 			if (equipmentPrefab.ItemSlot == slot)
 			{
-				list.Add(equipmentPrefab);
+				slotPrefabs.Add(equipmentPrefab);
 			}
 		}
-		return list.ToArray();
+		return slotPrefabs.ToArray();
 	}
 
 	/// <summary>
@@ -245,9 +244,9 @@ public class CharactersDatabase : ScriptableObject
 	{
 		if (!LoadingManager.IsMod && _unlockedCharacters.Add(characterId))
 		{
-			string @string = GlobalDataSave.GetString("UnlockedCharacters", string.Empty);
+			string savedIds = GlobalDataSave.GetString("UnlockedCharacters", string.Empty);
 			// Appends ";id" to the stored string, e.g. "" becomes ";7" and then ";7;12".
-			GlobalDataSave.SetString("UnlockedCharacters", string.Format("{0}{1}{2}", @string, ';', characterId));
+			GlobalDataSave.SetString("UnlockedCharacters", string.Format("{0}{1}{2}", savedIds, ';', characterId));
 			if (!skipAnalytics)
 			{
 				AnalyticsManager.AddCharacterUnlockedAnalytics(characterId);
@@ -258,20 +257,19 @@ public class CharactersDatabase : ScriptableObject
 	public uint[] GetUnlockedCharacters()
 	{
 		// Copies the set so callers cannot change it; order follows the HashSet enumeration.
-		uint[] array = new uint[_unlockedCharacters.Count];
-		int num = 0;
+		uint[] unlockedIds = new uint[_unlockedCharacters.Count];
+		int index = 0;
 		foreach (uint unlockedCharacter in _unlockedCharacters)
 		{
-			array[num++] = unlockedCharacter;
+			unlockedIds[index++] = unlockedCharacter;
 		}
-		return array;
+		return unlockedIds;
 	}
 
 	public bool IsCharacterUnlocked(uint id)
 	{
 		uint[] unlockedCharacters = GetUnlockedCharacters();
-		List<uint> list = unlockedCharacters.ToList();
-		return list.Contains(id);
+		return unlockedCharacters.ToList().Contains(id);
 	}
 
 	public void SetDataFromStartingGameSettings(StartingGameSettings gameSettings)
