@@ -45,12 +45,12 @@ public class CharactersSelectionManager : DontDestroyOnLoadStaticTagFinderObject
 	/// </summary>
 	public List<CharacterData> GetSelectedCharactersData()
 	{
-		List<CharacterData> list = new List<CharacterData>();
+		List<CharacterData> selectedCharactersData = new List<CharacterData>();
 		for (int i = 0; i < _selectedCharacters.Count; i++)
 		{
-			list.Add(_charactersDB.GetCharacterData(_selectedCharacters[i]));
+			selectedCharactersData.Add(_charactersDB.GetCharacterData(_selectedCharacters[i]));
 		}
-		return list;
+		return selectedCharactersData;
 	}
 
 	public CharacterData GetCharacterData(uint id)
