@@ -55,7 +55,7 @@ public class CommonInventory : UnlimitedInventory
         }
     }
     
-    private void AddNotificationOnItemRotted(Inventory arg1, List<int> arg2, List<int> arg3)
+    private void AddNotificationOnItemRotted(Inventory inventory, List<int> inputIds, List<int> outputIds)
     {
         StaticTagFinder.UiNotificationsManager.
             TryAddNotificationOnStartNewDay(NotificationType.ItemsRottedInCommonInventory);
