@@ -28,24 +28,24 @@ public static class CommandLineArgs
 	public static string[] GetArgs(string name)
 	{
 		string[] commandLineArgs = Environment.GetCommandLineArgs();
-		int num = 0;
+		int valueCount = 0;
 		for (int i = 0; i < commandLineArgs.Length; i++)
 		{
 			if (commandLineArgs[i] == name && commandLineArgs.Length > i + 1)
 			{
-				num++;
+				valueCount++;
 			}
 		}
-		string[] array = new string[num];
-		num = 0;
+		string[] values = new string[valueCount];
+		valueCount = 0;
 		for (int j = 0; j < commandLineArgs.Length; j++)
 		{
 			if (commandLineArgs[j] == name && commandLineArgs.Length > j + 1)
 			{
-				array[num++] = commandLineArgs[j + 1];
+				values[valueCount++] = commandLineArgs[j + 1];
 			}
 		}
-		return array;
+		return values;
 	}
 
 	/// <summary>
