@@ -18,19 +18,19 @@ public class CopyRigTransformValues : MonoBehaviour
 				return;
 			}
 			this.Copy = false;
-			Transform[] componentsInChildren = base.GetComponentsInChildren<Transform>();
-			Transform[] componentsInChildren2 = this.CopyTo.GetComponentsInChildren<Transform>();
+			Transform[] sourceBones = base.GetComponentsInChildren<Transform>();
+			Transform[] targetBones = this.CopyTo.GetComponentsInChildren<Transform>();
 			// Bones are matched only by name, and every same-named pair is copied, so the last
 			// match wins. Position and rotation are copied in world space, scale in local space.
-			foreach (Transform transform in componentsInChildren2)
+			foreach (Transform targetBone in targetBones)
 			{
-				foreach (Transform transform2 in componentsInChildren)
+				foreach (Transform sourceBone in sourceBones)
 				{
-					if (transform.gameObject.name == transform2.gameObject.name)
+					if (targetBone.gameObject.name == sourceBone.gameObject.name)
 					{
-						transform.position = transform2.position;
-						transform.rotation = transform2.rotation;
-						transform.localScale = transform2.localScale;
+						targetBone.position = sourceBone.position;
+						targetBone.rotation = sourceBone.rotation;
+						targetBone.localScale = sourceBone.localScale;
 					}
 				}
 			}
