@@ -15,7 +15,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 	/// One game minute lasts a sixtieth of a game hour; with a 60-second hour each minute takes 1
 	/// second of real time.
 	/// </summary>
-	private Timer.Duration _gameMinuteDuration = new Timer.Duration(OtherConstants.GameHourInSeconds / 60f);
+	private Timer.Duration _gameMinuteDuration = new Timer.Duration(OtherConstants.GameHourInSeconds / Castle.MinutesInHour);
 
 	private Timer _mainGameTimer = new Timer();
 
@@ -251,8 +251,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 		else
 		{
 			_gainFocusTime = DateTime.Now.TimeOfDay.TotalMilliseconds;
-			double num = _gainFocusTime - _loseFocusTime;
-			_timeGameNotFocused += num;
+			_timeGameNotFocused += _gainFocusTime - _loseFocusTime;
 		}
 	}
 
@@ -326,7 +325,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 	public void ChangeHourLength(float newHourLengthInSeconds)
 	{
 		OtherConstants.GameHourInSeconds = newHourLengthInSeconds;
-		_gameMinuteDuration = new Timer.Duration(OtherConstants.GameHourInSeconds / 60f);
+		_gameMinuteDuration = new Timer.Duration(OtherConstants.GameHourInSeconds / Castle.MinutesInHour);
 	}
 
 	public void ForceAddMinutes(int minutes)
@@ -372,7 +371,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 			return;
 		}
 		Castle.Minute++;
-		if (Castle.Minute >= 60)
+		if (Castle.Minute >= Castle.MinutesInHour)
 		{
 			Castle.Minute = 0;
 			Castle.Hour++;
@@ -380,7 +379,7 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 			// observe 24 instead of 0.
 			_hourActions.Call();
 			CallTimeOfDayActions();
-			if (Castle.Hour >= 24)
+			if (Castle.Hour >= Castle.HoursInDay)
 			{
 				Castle.Hour = 0;
 			}
@@ -400,12 +399,12 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 		{
 			Castle.Minute++;
 			Castle.AbsoluteMinutesSinceScavange++;
-			if (Castle.Minute >= 60)
+			if (Castle.Minute >= Castle.MinutesInHour)
 			{
 				Castle.Minute = 0;
 				Castle.Hour++;
 				_scavengeHourActions.Call();
-				if (Castle.Hour >= 24)
+				if (Castle.Hour >= Castle.HoursInDay)
 				{
 					Castle.Hour = 0;
 				}
@@ -580,16 +579,16 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 	{
 		if (AutoBalancerLog != null)
 		{
-			AutoBalancerHistoryData value = AutoBalancerLog.AutoBalancerHistoryData.Find((AutoBalancerHistoryData x) => x.Day == Castle.Day);
-			if (value == null)
+			AutoBalancerHistoryData todayData = AutoBalancerLog.AutoBalancerHistoryData.Find((AutoBalancerHistoryData x) => x.Day == Castle.Day);
+			if (todayData == null)
 			{
-				value = new AutoBalancerHistoryData
+				todayData = new AutoBalancerHistoryData
 				{
 					Day = Castle.Day
 				};
-				AutoBalancerLog.AutoBalancerHistoryData.Add(value);
+				AutoBalancerLog.AutoBalancerHistoryData.Add(todayData);
 			}
-			return value;
+			return todayData;
 		}
 		return null;
 	}
