@@ -90,12 +90,12 @@ public class EnemyFOV : MonoBehaviour
 	/// </summary>
 	public int GetPointCount()
 	{
-		int num = Mathf.RoundToInt(ViewAngle * Resolution) + 1;
-		if (num < 3)
+		int pointCount = Mathf.RoundToInt(ViewAngle * Resolution) + 1;
+		if (pointCount < 3)
 		{
-			num = 3;
+			pointCount = 3;
 		}
-		return num;
+		return pointCount;
 	}
 
 	private void Awake()
@@ -117,7 +117,7 @@ public class EnemyFOV : MonoBehaviour
 		if (pointCount > 0)
 		{
 			_propertyBlock = new MaterialPropertyBlock();
-			_angleDistanceBuffer = new ComputeBuffer(pointCount, 8);
+			_angleDistanceBuffer = new ComputeBuffer(pointCount, AngleDistanceBufferSize);
 			_cachedDirections = new Vector3[pointCount];
 			_angleDistanceBufferArray = new AngleDistanceBuffer[pointCount];
 			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
@@ -269,7 +269,7 @@ public class EnemyFOV : MonoBehaviour
 	/// </summary>
 	private void DrawFieldOfView()
 	{
-		float y = base.transform.rotation.eulerAngles.y;
+		float yaw = base.transform.rotation.eulerAngles.y;
 		int pointCount = GetPointCount();
 		if (_previousPointCount != pointCount || _angleDistanceBuffer == null)
 		{
@@ -282,13 +282,13 @@ public class EnemyFOV : MonoBehaviour
 			_dataNeedsRecaching = true;
 		}
 		// Angular step between rays; 55 degrees over 56 points gives 1 degree.
-		float num = ViewAngle / (pointCount - 1);
+		float angleStep = ViewAngle / (pointCount - 1);
 		// Start angle snapped to whole steps (truncated toward zero) so small yaw changes skip
 		// recomputation; yaw 90, angle 55, step 1 gives 62.
-		float num2 = (int)((y - ViewAngle * 0.5f) / num) * num;
-		if (_previousGlobalRotationStep != num2)
+		float startAngle = (int)((yaw - ViewAngle * 0.5f) / angleStep) * angleStep;
+		if (_previousGlobalRotationStep != startAngle)
 		{
-			_previousGlobalRotationStep = num2;
+			_previousGlobalRotationStep = startAngle;
 			_dataNeedsRecaching = true;
 		}
 		if (_dataNeedsRecaching)
@@ -296,39 +296,39 @@ public class EnemyFOV : MonoBehaviour
 			_dataNeedsRecaching = false;
 			for (int i = 0; i < pointCount; i++)
 			{
-				float num3 = num * i;
-				num3 += num2;
+				float angle = angleStep * i;
+				angle += startAngle;
 				// Wraps into 0-360 for the shader and for DirFromAngle.
-				if (num3 >= 360f)
+				if (angle >= 360f)
 				{
-					num3 %= 360f;
+					angle %= 360f;
 				}
-				if (num3 < 0f)
+				if (angle < 0f)
 				{
-					num3 += 360f;
+					angle += 360f;
 				}
-				_cachedDirections[i] = DirFromAngle(num3);
-				_angleDistanceBufferArray[i].Angle = num3;
+				_cachedDirections[i] = DirFromAngle(angle);
+				_angleDistanceBufferArray[i].Angle = angle;
 			}
 			_angleInfo.x = _angleDistanceBufferArray[0].Angle;
 			_angleInfo.y = _angleDistanceBufferArray[pointCount - 1].Angle;
-			_angleInfo.z = num;
+			_angleInfo.z = angleStep;
 		}
 		Vector3 lossyScale = base.transform.lossyScale;
 		// Ray length is half the larger of x and z world scale, the cone mesh radius.
-		float num4 = Mathf.Max(lossyScale.z, lossyScale.x) * 0.5f;
+		float viewRadius = Mathf.Max(lossyScale.z, lossyScale.x) * 0.5f;
 		if (_angleDistanceBuffer != null)
 		{
 			PlayerIsVisible = false;
 			for (int j = 0; j < pointCount; j++)
 			{
-				float num5 = ViewCast(j, num4, out var playerIsVisible);
+				float distance = ViewCast(j, viewRadius, out var playerIsVisible);
 				if (playerIsVisible)
 				{
 					PlayerIsVisible = true;
 				}
 				// Stored as a fraction of the radius, 1 meaning unobstructed.
-				_angleDistanceBufferArray[j].Distance = num5 / num4;
+				_angleDistanceBufferArray[j].Distance = distance / viewRadius;
 			}
 			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
 			_propertyBlock.SetVector("_AngleInfo", _angleInfo);
