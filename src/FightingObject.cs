@@ -139,10 +139,10 @@ public class FightingObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 
 	private void OnDrawGizmos()
 	{
-		string str1 = EnemyTarget != null ? EnemyTarget.MecanimControllerOfFightTarget.CurrentActivityStateType.ToString() : "null";
-		string str2 = CharacterAction.MecanimController.CurrentActivityStateType.ToString();
-		string str3 = "PlayerState: " + str2 + " EnemyState: " + str1;
-		FightingObject.drawString(str3, this.CharacterAction.MecanimController.transform.position, Color.green);
+		string enemyState = EnemyTarget != null ? EnemyTarget.MecanimControllerOfFightTarget.CurrentActivityStateType.ToString() : "null";
+		string playerState = CharacterAction.MecanimController.CurrentActivityStateType.ToString();
+		string statesText = "PlayerState: " + playerState + " EnemyState: " + enemyState;
+		FightingObject.drawString(statesText, this.CharacterAction.MecanimController.transform.position, Color.green);
 	}
 
 	private static void drawString(string text, Vector3 worldPos, Color? colour = null)
@@ -181,17 +181,17 @@ public class FightingObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 	{
 		// The work point sits 3 units from the enemy toward this object, or on this object if it
 		// is closer than that, so the character stops at striking range.
-		Vector3 vector3 = Vector3.MoveTowards(EnemyTarget.transform.position, base.transform.position, 3f);
-		this.FakeWorkpoint.position = vector3;
-		bool go = CharacterAction.GoToWork(FakeWorkpoint, this);
-		if (go)
+		Vector3 workpointPosition = Vector3.MoveTowards(EnemyTarget.transform.position, base.transform.position, 3f);
+		this.FakeWorkpoint.position = workpointPosition;
+		bool isGoingToWork = CharacterAction.GoToWork(FakeWorkpoint, this);
+		if (isGoingToWork)
 		{
 			StaticTagFinder.AudioController.PlaySendToAttackSoundEffect();
 			UpdateWorktype();
 		}
 		else
 			StaticTagFinder.AudioController.PlayErrorSound();
-		return go;
+		return isGoingToWork;
 	}
 
 	public override bool StartInteraction(CharacterAction characterAction, int actionNumber = 0)
@@ -250,25 +250,25 @@ public class FightingObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 		// The nearest living EnemyDie is picked but not kept; only "none alive" matters, and in
 		// that case fighting stops.
 		List<FightTarget> fightTargetList = CollectEnemies();
-		int index = 0;
-		float num1 = float.MaxValue;
+		int closestIndex = 0;
+		float closestDistance = float.MaxValue;
 		float distance = float.MaxValue;
-		bool flag = false;
-		for (int index1 = 0; index1 < fightTargetList.Count; ++index1)
+		bool anyEnemyAlive = false;
+		for (int targetIndex = 0; targetIndex < fightTargetList.Count; ++targetIndex)
 		{
-			FightTarget fightTarget = fightTargetList[index1];
+			FightTarget fightTarget = fightTargetList[targetIndex];
 			if (fightTarget is EnemyDie enemyDie && enemyDie.IsAlive)
 			{
-				flag = true;
+				anyEnemyAlive = true;
 				distance = Tools.CalculateDistance(this.transform.position, enemyDie.transform.position);
-				if (num1 > distance)
+				if (closestDistance > distance)
 				{
-					num1 = distance;
-					index = index1;
+					closestDistance = distance;
+					closestIndex = targetIndex;
 				}
 			}
 		}
-		if (flag)
+		if (anyEnemyAlive)
 			return;
 		BreakWork();
 	}
@@ -467,7 +467,7 @@ public class FightingObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 		this.CharacterAction.MecanimController.RequestActivityState(CharacterStateType.ReleasingProjectile);
 		bool wasThisAssasination;
 		ShotController.Instance.FireArrow(CharacterAction.transform, EnemyTarget.Transform, EnemyTarget.NavMeshAgent, GetDamage(true, out wasThisAssasination), this.CharacterAction.Character, false, 10f);
-		if (this.CharacterEquipment.Backpack.HaveAnyItemWithComponent(ItemComponentType.RangedWeapon, out Item item1) && item1 != null && item1.HasComponent(ItemComponentType.RangedWeapon, out ItemComponentBase component))
+		if (this.CharacterEquipment.Backpack.HaveAnyItemWithComponent(ItemComponentType.RangedWeapon, out Item rangedWeaponItem) && rangedWeaponItem != null && rangedWeaponItem.HasComponent(ItemComponentType.RangedWeapon, out ItemComponentBase component))
 		{
 			ItemComponentRangedWeapon componentRangedWeapon = (ItemComponentRangedWeapon)component;
 		}
