@@ -81,19 +81,19 @@ public static class GameSettingsManager
 	{
 		// Each entry whose text matches a SettingType name is taken as a key, and the entry after
 		// it as that key's value.
-		string[] array = SettingsHelper.ReadFileToStringArray(_saveFileName);
-		List<string> list = new List<string>();
+		string[] fileEntries = SettingsHelper.ReadFileToStringArray(_saveFileName);
+		List<string> settingNames = new List<string>();
 		foreach (object value in Enum.GetValues(typeof(SettingType)))
 		{
-			list.Add(((SettingType)value).ToString());
+			settingNames.Add(((SettingType)value).ToString());
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < fileEntries.Length; i++)
 		{
-			if (list.Contains(array[i]))
+			if (settingNames.Contains(fileEntries[i]))
 			{
 				// An entry that matches a key name as the last element would read past the end and
 				// throw.
-				SetSettingValue(array[i].ToEnum(SettingType.Undefined), array[i + 1]);
+				SetSettingValue(fileEntries[i].ToEnum(SettingType.Undefined), fileEntries[i + 1]);
 			}
 		}
 	}
@@ -177,9 +177,9 @@ public static class GameSettingsManager
 			break;
 		case SettingType.VSync:
 		{
-			bool flag = bool.Parse(value);
-			GameSettings.VSync = flag;
-			QualitySettings.vSyncCount = (flag ? 1 : 0);
+			bool isVSyncOn = bool.Parse(value);
+			GameSettings.VSync = isVSyncOn;
+			QualitySettings.vSyncCount = (isVSyncOn ? 1 : 0);
 			break;
 		}
 		}
