@@ -83,17 +83,17 @@ public class GameSummaryManager : MonoBehaviour
     public int GetAllPilesCountOnCurrentLayer()
     {
         List<PileBaseData> pilesData = StaticTagFinder.LoadingManager.CurrentModData.PilesData;
-        int num = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
+        int layerBit = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
         int count = pilesData.Count;
-        int num2 = 0;
+        int pileCount = 0;
         for (int i = 0; i < count; i++)
         {
-            if ((pilesData[i].LayerMask & num) != 0)
+            if ((pilesData[i].LayerMask & layerBit) != 0)
             {
-                num2++;
+                pileCount++;
             }
         }
-        return num2;
+        return pileCount;
     }
 
     public void AddSearchedTreasurePile(int id)
@@ -112,18 +112,18 @@ public class GameSummaryManager : MonoBehaviour
     public int GetAllTreasurePilesCountOnCurrentLayer()
     {
         List<PileBaseData> pilesData = StaticTagFinder.LoadingManager.CurrentModData.PilesData;
-        int num = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
+        int layerBit = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
         int count = pilesData.Count;
-        int num2 = 0;
+        int treasurePileCount = 0;
         for (int i = 0; i < count; i++)
         {
             PileBaseData pileBaseData = pilesData[i];
-            if (pileBaseData.IsTreasure && (pileBaseData.LayerMask & num) != 0)
+            if (pileBaseData.IsTreasure && (pileBaseData.LayerMask & layerBit) != 0)
             {
-                num2++;
+                treasurePileCount++;
             }
         }
-        return num2;
+        return treasurePileCount;
     }
 
     public void AddToBurnBodies(int id)
@@ -143,17 +143,17 @@ public class GameSummaryManager : MonoBehaviour
     {
         List<InteractiveBaseData> placedSmallInteractivesData = StaticTagFinder.LoadingManager.CurrentModData.InteractivesModule.PlacedSmallInteractivesData;
         int count = placedSmallInteractivesData.Count;
-        int num = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
-        int num2 = 0;
+        int layerBit = 1 << StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayer;
+        int bodyCount = 0;
         for (int i = 0; i < count; i++)
         {
             InteractiveBaseData interactiveBaseData = placedSmallInteractivesData[i];
-            if (interactiveBaseData is CorpsePileData && (interactiveBaseData.LayerMask & num) != 0)
+            if (interactiveBaseData is CorpsePileData && (interactiveBaseData.LayerMask & layerBit) != 0)
             {
-                num2++;
+                bodyCount++;
             }
         }
-        return num2;
+        return bodyCount;
     }
 
     /// <summary>
@@ -162,16 +162,16 @@ public class GameSummaryManager : MonoBehaviour
     /// </summary>
     public int GetDeadEnemiesCount()
     {
-        int num = 0;
+        int deadEnemiesCount = 0;
         List<Spawner> enemySpawners = StaticTagFinder.EnemyController.GetEnemySpawners();
         for (int i = 0; i < enemySpawners.Count; i++)
         {
             if (enemySpawners[i].IsSpawnedEnemyDead)
             {
-                num++;
+                deadEnemiesCount++;
             }
         }
-        return num;
+        return deadEnemiesCount;
     }
 
     public int GetAllEnemiesCount()
@@ -222,15 +222,15 @@ public class GameSummaryManager : MonoBehaviour
     {
         List<CharacterBaseData> charactersData = StaticTagFinder.LoadingManager.CurrentModData.CharactersData;
         int count = charactersData.Count;
-        int num = 0;
+        int ngPlusCharactersCount = 0;
         for (int i = 0; i < count; i++)
         {
             if (charactersData[i].IsNgPlusCharacter)
             {
-                num++;
+                ngPlusCharactersCount++;
             }
         }
-        return num;
+        return ngPlusCharactersCount;
     }
 
     public void AddTrader(int id)
@@ -271,10 +271,10 @@ public class GameSummaryManager : MonoBehaviour
     public int GetAllPossibleZonesCount()
     {
         District[] districts = (District[])Enum.GetValues(typeof(District));
-        List<District> list = districts.ToList<District>();
-        list.Remove(District.Castle);
-        list.Remove(District.None);
-        return list.Count;
+        List<District> zones = districts.ToList<District>();
+        zones.Remove(District.Castle);
+        zones.Remove(District.None);
+        return zones.Count;
     }
 
     /// <summary>
@@ -309,47 +309,42 @@ public class GameSummaryManager : MonoBehaviour
             {
                 // The trebuchet building counts as buildable even though it does not come from the
                 // workshop list.
-                BuildingBaseData data = StaticTagFinder.LoadingManager.CurrentModData.BuildingsData.Find((BuildingBaseData x) => x.HasComponent(BuildingType.Trebuchet));
+                BuildingBaseData trebuchetBuildingData = StaticTagFinder.LoadingManager.CurrentModData.BuildingsData.Find((BuildingBaseData x) => x.HasComponent(BuildingType.Trebuchet));
                 WorkshopComponentData workshopComponentData = StaticTagFinder.IODatabase.GetBuildingData(workShopObject.Building.BuildingId).Components.Find((BuildingComponentDataBase x) => x is WorkshopComponentData) as WorkshopComponentData;
                 // Merges the current workshop's buildings with those of its next upgrade level,
                 // skipping ids already in the list.
-                List<WorkshopBuildingData> list = new List<WorkshopBuildingData>(workshopComponentData.Buildings);
-                UpgradeComponentData upgradeComponentDataComponentData;
+                List<WorkshopBuildingData> workshopBuildings = new List<WorkshopBuildingData>(workshopComponentData.Buildings);
+                UpgradeComponentData upgradeComponentData;
                 BuildingBaseData buildingData = StaticTagFinder.IODatabase.GetBuildingData(workShopObject.Building.BuildingId);
-                bool flag = buildingData.HasUpgrade(out upgradeComponentDataComponentData);
-                if (flag)
+                if (buildingData.HasUpgrade(out upgradeComponentData))
                 {
-                    BuildingBaseData buildingData2 = StaticTagFinder.IODatabase.GetBuildingData(upgradeComponentDataComponentData.NextBuildingId);
+                    BuildingBaseData upgradedBuildingData = StaticTagFinder.IODatabase.GetBuildingData(upgradeComponentData.NextBuildingId);
                     BuildingComponentDataBase buildingComponentDataBase;
-                    bool flag2 = buildingData2.HasComponent(BuildingType.Workshop, out buildingComponentDataBase);
-                    if (flag2)
+                    if (upgradedBuildingData.HasComponent(BuildingType.Workshop, out buildingComponentDataBase))
                     {
                         WorkshopComponentData upgradeWorkshopCompData = buildingComponentDataBase as WorkshopComponentData;
                         for (int i = 0; i < upgradeWorkshopCompData.Buildings.Count; i++)
                         {
-                            bool flag3 = !list.Exists((WorkshopBuildingData x) => x.Id == upgradeWorkshopCompData.Buildings[i].Id);
-                            if (flag3)
+                            if (!workshopBuildings.Exists((WorkshopBuildingData x) => x.Id == upgradeWorkshopCompData.Buildings[i].Id))
                             {
-                                list.Add(upgradeWorkshopCompData.Buildings[i]);
+                                workshopBuildings.Add(upgradeWorkshopCompData.Buildings[i]);
                             }
                         }
                     }
                 }
-                for (int j = 0; j < list.Count; j++)
+                for (int j = 0; j < workshopBuildings.Count; j++)
                 {
-                    this.AvailableBuildings.Add(list[j].Id);
+                    this.AvailableBuildings.Add(workshopBuildings[j].Id);
                 }
-                bool flag4 = data != null;
-                if (flag4)
+                if (trebuchetBuildingData != null)
                 {
-                    this.AvailableBuildings.Add(data.Id);
+                    this.AvailableBuildings.Add(trebuchetBuildingData.Id);
                 }
                 // Moves cached ids into BuildingsBuilt only if they are buildable. The cache is
                 // not cleared and the ids are not checked against BuildingsBuilt here.
                 for (int k = 0; k < this._cachedBuildingsBuilt.Count; k++)
                 {
-                    bool flag5 = this.AvailableBuildings.Contains(this._cachedBuildingsBuilt[k]);
-                    if (flag5)
+                    if (this.AvailableBuildings.Contains(this._cachedBuildingsBuilt[k]))
                     {
                         this.BuildingsBuilt.Add(this._cachedBuildingsBuilt[k]);
                     }
@@ -372,8 +367,7 @@ public class GameSummaryManager : MonoBehaviour
     public void TryAddUpgrade(int buildingId)
     {
         this.SetAvailableUpgradesList();
-        bool flag = !this.UpgradesBuilt.Contains(buildingId) && this.AvailableUpgrades.Contains(buildingId);
-        if (flag)
+        if (!this.UpgradesBuilt.Contains(buildingId) && this.AvailableUpgrades.Contains(buildingId))
         {
             this.UpgradesBuilt.Add(buildingId);
         }
@@ -383,19 +377,16 @@ public class GameSummaryManager : MonoBehaviour
     {
         // Filled only once; every target of an upgrade found in the building data counts as an
         // available upgrade, each id once.
-        bool flag = this.AvailableUpgrades.Count == 0;
-        if (flag)
+        if (this.AvailableUpgrades.Count == 0)
         {
             List<BuildingBaseData> buildingsData = StaticTagFinder.LoadingManager.CurrentModData.BuildingsData;
             for (int i = 0; i < buildingsData.Count; i++)
             {
                 BuildingComponentDataBase buildingComponentDataBase;
-                bool flag2 = buildingsData[i].HasComponent(BuildingType.Upgrade, out buildingComponentDataBase);
-                if (flag2)
+                if (buildingsData[i].HasComponent(BuildingType.Upgrade, out buildingComponentDataBase))
                 {
                     UpgradeComponentData upgradeComponentData = buildingComponentDataBase as UpgradeComponentData;
-                    bool flag3 = !this.AvailableUpgrades.Contains(upgradeComponentData.NextBuildingId);
-                    if (flag3)
+                    if (!this.AvailableUpgrades.Contains(upgradeComponentData.NextBuildingId))
                     {
                         this.AvailableUpgrades.Add(upgradeComponentData.NextBuildingId);
                     }
@@ -455,42 +446,39 @@ public class GameSummaryManager : MonoBehaviour
     /// </summary>
     public int GetAnimalsCount()
     {
-        int num = 0;
+        int animalsCount = 0;
         List<Building> allRegisteredBuildingsRef = StaticTagFinder.InteractiveObjectManager.GetAllRegisteredBuildingsRef();
         for (int i = 0; i < allRegisteredBuildingsRef.Count; i++)
         {
             AnimalBuildingObject animalBuildingObject = allRegisteredBuildingsRef[i].InteractiveObjects.Find((InteractiveObjectBase x) => x is AnimalBuildingObject) as AnimalBuildingObject;
-            bool flag = animalBuildingObject != null;
-            if (flag)
+            if (animalBuildingObject != null)
             {
-                num += animalBuildingObject.SpawnedAnimals.Count;
+                animalsCount += animalBuildingObject.SpawnedAnimals.Count;
             }
         }
-        return num;
+        return animalsCount;
     }
 
     public int GetStartAnimalsCount()
     {
-        int num = 0;
+        int startAnimalsCount = 0;
         List<BuildingBaseData> buildingsData = StaticTagFinder.LoadingManager.CurrentModData.BuildingsData;
         for (int i = 0; i < buildingsData.Count; i++)
         {
             BuildingComponentDataBase buildingComponentDataBase;
-            bool flag = buildingsData[i].HasComponent(BuildingType.AnimalRoom, out buildingComponentDataBase);
-            if (flag)
+            if (buildingsData[i].HasComponent(BuildingType.AnimalRoom, out buildingComponentDataBase))
             {
                 AnimalBuildingData animalBuildingData = buildingComponentDataBase as AnimalBuildingData;
-                num += animalBuildingData.AnimalsCount;
+                startAnimalsCount += animalBuildingData.AnimalsCount;
             }
         }
-        return num;
+        return startAnimalsCount;
     }
 
     public void UpdateMaxDefenseStrengthThisSession(int strength)
     {
         // Keeps the highest value seen; a loaded save can only raise it.
-        bool flag = strength > this.HighestDefenseStrength;
-        if (flag)
+        if (strength > this.HighestDefenseStrength)
         {
             this.HighestDefenseStrength = strength;
         }
@@ -511,8 +499,8 @@ public class GameSummaryManager : MonoBehaviour
         BastionInitData bastionData = StaticTagFinder.LoadingManager.CurrentModData.BastionData;
         // The maximum is the largest value of the armament packs plus the fortification packs plus
         // the number of healthy defenders at the start, cut down to a whole number.
-        float num = BastionSiegeEditorCalculator.GetTotalMaxValueForPacks(bastionData.ArmamentItemPacks, bastionData) + BastionSiegeEditorCalculator.GetTotalMaxValueForPacks(bastionData.FortificationItemPacks, bastionData) + bastionData.HealthyDefendersStartNumber;
-        return (int)num;
+        float maxDefenseStrength = BastionSiegeEditorCalculator.GetTotalMaxValueForPacks(bastionData.ArmamentItemPacks, bastionData) + BastionSiegeEditorCalculator.GetTotalMaxValueForPacks(bastionData.FortificationItemPacks, bastionData) + bastionData.HealthyDefendersStartNumber;
+        return (int)maxDefenseStrength;
     }
 
     public int GetWonBattlesCount()
