@@ -99,10 +99,10 @@ public class HideObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBalance
 		{
 			// Shown only for a living scavenger within 50 units, before the hour ends and while
 			// aggro is off, and never while the spot is in use or hidden by a node.
-			bool flag1 = Tools.CalculateDistance(scavengerCharacter.transform.position, this.transform.position) < 50.0;
+			bool isScavengerNear = Tools.CalculateDistance(scavengerCharacter.transform.position, this.transform.position) < 50.0;
 			bool scavengeHourPassed = StaticTagFinder.ScavengeManager.ScavengeHourPassed;
 			bool isAggroOn = StaticTagFinder.ScavengeAggroController.IsAggroOn;
-			if (scavengerCharacter.IsAlive && flag1 && (!scavengeHourPassed && !isAggroOn))
+			if (scavengerCharacter.IsAlive && isScavengerNear && (!scavengeHourPassed && !isAggroOn))
 				visible = true;
 		}
 		// The UI is refreshed only when visibility changes, not on every tick.
