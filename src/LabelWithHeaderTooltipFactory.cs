@@ -18,8 +18,8 @@ public class LabelWithHeaderTooltipFactory : TooltipFactoryBase
 	{
 		if (_cachedTooltipInstance == null)
 		{
-			TooltipBehaviourBase original = UnityEngine.Object.Instantiate(tooltipPrefab, StaticTagFinder.TooltipManager.TooltipHolder);
-			_cachedTooltipInstance = original as LabelWithHeaderTooltipBehaviour;
+			TooltipBehaviourBase tooltipInstance = UnityEngine.Object.Instantiate(tooltipPrefab, StaticTagFinder.TooltipManager.TooltipHolder);
+			_cachedTooltipInstance = tooltipInstance as LabelWithHeaderTooltipBehaviour;
 		}
 		// Both texts are measured while active. ForceMeshUpdate makes preferredWidth and
 		// preferredHeight reflect the text just assigned.
@@ -30,17 +30,17 @@ public class LabelWithHeaderTooltipFactory : TooltipFactoryBase
 		_cachedTooltipInstance.HeaderTextComponent.ForceMeshUpdate();
 		// Width is the wider of body and header plus 50 of padding. Example: body 200, header 260
 		// gives 310.
-		float num = ((!(_cachedTooltipInstance.MainTextComponent.preferredWidth > _cachedTooltipInstance.HeaderTextComponent.preferredWidth)) ? (_cachedTooltipInstance.HeaderTextComponent.preferredWidth + 50f) : (_cachedTooltipInstance.MainTextComponent.preferredWidth + 50f));
+		float width = ((!(_cachedTooltipInstance.MainTextComponent.preferredWidth > _cachedTooltipInstance.HeaderTextComponent.preferredWidth)) ? (_cachedTooltipInstance.HeaderTextComponent.preferredWidth + 50f) : (_cachedTooltipInstance.MainTextComponent.preferredWidth + 50f));
 		// Height stacks the two texts. It is replaced with NaN below when the width hits the cap,
 		// because wrapping changes the height.
 		float preferedHeight = _cachedTooltipInstance.MainTextComponent.preferredHeight + _cachedTooltipInstance.HeaderTextComponent.preferredHeight;
 		_cachedTooltipInstance.gameObject.SetActive(false);
-		if (num > preferredWidth)
+		if (width > preferredWidth)
 		{
-			num = preferredWidth;
+			width = preferredWidth;
 			preferedHeight = float.NaN;
 		}
-		_cachedTooltipInstance.SetupTooltip(new LabelWithHeaderTooltip(new LabelWithHeaderTooltipHeader(_header), new LabelTooltipContent(_label), num, preferedHeight));
+		_cachedTooltipInstance.SetupTooltip(new LabelWithHeaderTooltip(new LabelWithHeaderTooltipHeader(_header), new LabelTooltipContent(_label), width, preferedHeight));
 		return _cachedTooltipInstance;
 	}
 }
