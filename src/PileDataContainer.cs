@@ -30,11 +30,11 @@ public class PileDataContainer : MonoBehaviour
 	{
 		// Iterates backwards so removals do not shift entries not yet checked; every matching id
 		// is removed.
-		for (int num = RandomizeBoundaries.Count - 1; num >= 0; num--)
+		for (int i = RandomizeBoundaries.Count - 1; i >= 0; i--)
 		{
-			if (RandomizeBoundaries[num].Id == id)
+			if (RandomizeBoundaries[i].Id == id)
 			{
-				RandomizeBoundaries.Remove(RandomizeBoundaries[num]);
+				RandomizeBoundaries.Remove(RandomizeBoundaries[i]);
 			}
 		}
 	}
