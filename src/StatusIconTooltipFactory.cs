@@ -27,14 +27,14 @@ public class StatusIconTooltipFactory : TooltipFactoryBase
 	{
 		if (_cachedTooltipInstance == null)
 		{
-			TooltipBehaviourBase original = UnityEngine.Object.Instantiate(tooltipPrefab, StaticTagFinder.TooltipManager.TooltipHolder);
-			_cachedTooltipInstance = original as StatusIconTooltipBehaviour;
+			TooltipBehaviourBase tooltipInstance = UnityEngine.Object.Instantiate(tooltipPrefab, StaticTagFinder.TooltipManager.TooltipHolder);
+			_cachedTooltipInstance = tooltipInstance as StatusIconTooltipBehaviour;
 		}
 		// The text visibility is set before Init, which uses the same content to pick the layout.
-		bool flag = !string.IsNullOrEmpty(_content);
+		bool hasContent = !string.IsNullOrEmpty(_content);
 		_cachedTooltipInstance.ContentText.text = _content;
-		_cachedTooltipInstance.ContentText.gameObject.SetActive(flag);
-		_cachedTooltipInstance.Spacer.SetActive(flag);
+		_cachedTooltipInstance.ContentText.gameObject.SetActive(hasContent);
+		_cachedTooltipInstance.Spacer.SetActive(hasContent);
 		_cachedTooltipInstance.Init(_header, _headerPart2Text, _content);
 		return _cachedTooltipInstance;
 	}
