@@ -483,17 +483,17 @@ public class MecanimController : MonoBehaviour, IEquipmentUser
 
     public void CheckFootPlacement()
     {
-        Vector3 position = this.LeftFoot.position;
-        Vector3 position2 = this.RightFoot.position;
+        Vector3 leftFootPosition = this.LeftFoot.position;
+        Vector3 rightFootPosition = this.RightFoot.position;
         // True when the left foot is at or below the right foot, so equal heights count as true.
         // The bool is sent only when it flips.
-        bool flag = !(position.y > position2.y);
-        if (this._currentIsRu != flag)
+        bool isRu = !(leftFootPosition.y > rightFootPosition.y);
+        if (this._currentIsRu != isRu)
         {
-            this._currentIsRu = flag;
+            this._currentIsRu = isRu;
             if (!this.IgnoreLayerWeights)
             {
-                this.Animator.SetBool("IsRU", flag);
+                this.Animator.SetBool("IsRU", isRu);
             }
         }
     }
