@@ -224,8 +224,8 @@ public class ModData : BaseData
     {
         for (int i = 0; i < ItemsData.Count; i++)
         {
-            int num = ItemsData[i].Items.Count;
-            for (int j = num - 1; j >= 0; j--)
+            int itemCount = ItemsData[i].Items.Count;
+            for (int j = itemCount - 1; j >= 0; j--)
             {
                 if (ItemsData[i].Items[j].Id == id)
                 {
@@ -243,8 +243,8 @@ public class ModData : BaseData
 
         for (int i = 0; i < PilesData.Count; i++)
         {
-            int num = PilesData[i].Items.Count;
-            for (int j = num - 1; j >= 0; j--)
+            int itemCount = PilesData[i].Items.Count;
+            for (int j = itemCount - 1; j >= 0; j--)
             {
                 if (PilesData[i].Items[j].Id == id)
                 {
