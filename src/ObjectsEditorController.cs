@@ -185,10 +185,10 @@ public class ObjectsEditorController : MonoBehaviour
     /// </summary>
     public WaypointSpeaker GetWaypointObjectSpeaker(int id)
     {
-        var characters = GetWaypointSpeakers();
-        for (var i = 0; i < characters.Count; i++)
+        var waypoints = GetWaypointSpeakers();
+        for (var i = 0; i < waypoints.Count; i++)
         {
-            if (characters[i].WaypointBaseData.Id == id) return characters[i];
+            if (waypoints[i].WaypointBaseData.Id == id) return waypoints[i];
         }
         Debug.LogWarning("Can't find waypoint speaker with id: " + id);
         return null;
