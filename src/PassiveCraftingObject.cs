@@ -237,23 +237,23 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 	{
 		// Scales ingredients and output by amount, e.g. 2 wood per craft with amount 3 becomes 6
 		// wood.
-		List<ItemInfo> list = new List<ItemInfo>();
+		List<ItemInfo> scaledIngredients = new List<ItemInfo>();
 		for (int i = 0; i < itemRecipe.SelectedSingleIngredients.Count; i++)
 		{
-			ItemInfo itemInfo = new ItemInfo(itemRecipe.SelectedSingleIngredients[i]);
-			itemInfo.Amount *= amount;
-			list.Add(itemInfo);
+			ItemInfo ingredient = new ItemInfo(itemRecipe.SelectedSingleIngredients[i]);
+			ingredient.Amount *= amount;
+			scaledIngredients.Add(ingredient);
 		}
-		List<ItemInfo> list2 = new List<ItemInfo>();
+		List<ItemInfo> scaledOutput = new List<ItemInfo>();
 		for (int j = 0; j < itemRecipe.Output.Count; j++)
 		{
-			ItemInfo itemInfo2 = new ItemInfo(itemRecipe.Output[j]);
-			itemInfo2.Amount *= amount;
-			list2.Add(itemInfo2);
+			ItemInfo outputItem = new ItemInfo(itemRecipe.Output[j]);
+			outputItem.Amount *= amount;
+			scaledOutput.Add(outputItem);
 		}
 		_recipeInUse = new RecipeData(itemRecipe);
-		_recipeInUse.Ingredients = list;
-		_recipeInUse.Output = list2;
+		_recipeInUse.Ingredients = scaledIngredients;
+		_recipeInUse.Output = scaledOutput;
 		// Zeroes ProductionTime on the caller's recipe, not on the copy stored in _recipeInUse.
 		itemRecipe.ProductionTime = 0f;
 		if (itemRecipe.PreparationTime > 0f)
@@ -393,10 +393,10 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 			else
 			{
 				_characterAction.TargetInteractive = this;
-				float num = Castle.GameMinutesToRealTime(_recipeInUse.PreparationTime);
+				float preparationTime = Castle.GameMinutesToRealTime(_recipeInUse.PreparationTime);
 				_workType = WorkType.Preparing;
 				bool enableAcceleration = InteractiveData != null && InteractiveData.EnableAcceleration;
-				Work work = new Work(this.WorkType, 0f, num, 1, CharacterInterruptableActivityType.DefaultInteraction, false, true, false, true, true, false, CharacterEmotionActivityType.NONE, 1f, enableAcceleration);
+				Work work = new Work(this.WorkType, 0f, preparationTime, 1, CharacterInterruptableActivityType.DefaultInteraction, false, true, false, true, true, false, CharacterEmotionActivityType.NONE, 1f, enableAcceleration);
 				_characterAction.StartWork(work, CharacterStateType.Interruptable);
 			}
 			_characterAction.IsInteractingWithObject = true;
@@ -502,16 +502,16 @@ public class PassiveCraftingObject : InteractiveObjectBase, IReadyToCollect
 		// Picks the first recipe whose ingredients are all present in the station inventory.
 		for (int i = 0; i < Recipes.Count; i++)
 		{
-			bool flag = true;
+			bool hasAllIngredients = true;
 			for (int j = 0; j < Recipes[i].SelectedSingleIngredients.Count; j++)
 			{
 				ItemInfo itemInfo = Recipes[i].SelectedSingleIngredients[j];
 				if (!Inventory.HaveEnoughItemsOfId(itemInfo.Id, itemInfo.Amount))
 				{
-					flag = false;
+					hasAllIngredients = false;
 				}
 			}
-			if (flag)
+			if (hasAllIngredients)
 			{
 				_recipeInUse = Recipes[i];
 				return true;
