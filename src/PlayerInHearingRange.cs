@@ -75,12 +75,12 @@ public class PlayerInHearingRange : MonoBehaviour
 	/// </summary>
 	public int GetPointCount()
 	{
-		int num = Mathf.RoundToInt(ViewAngle * Resolution) + 1;
-		if (num < 3)
+		int pointCount = Mathf.RoundToInt(ViewAngle * Resolution) + 1;
+		if (pointCount < 3)
 		{
-			num = 3;
+			pointCount = 3;
 		}
-		return num;
+		return pointCount;
 	}
 
 	/// <summary>
@@ -96,7 +96,7 @@ public class PlayerInHearingRange : MonoBehaviour
 		if (pointCount > 0)
 		{
 			_propertyBlock = new MaterialPropertyBlock();
-			_angleDistanceBuffer = new ComputeBuffer(pointCount, 8);
+			_angleDistanceBuffer = new ComputeBuffer(pointCount, AngleDistanceBufferSize);
 			_cachedDirections = new Vector3[pointCount];
 			_angleDistanceBufferArray = new AngleDistanceBuffer[pointCount];
 			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
@@ -241,13 +241,13 @@ public class PlayerInHearingRange : MonoBehaviour
 			_previousViewAngle = ViewAngle;
 			_dataNeedsRecaching = true;
 		}
-		float num = ViewAngle / (pointCount - 1);
+		float angleStep = ViewAngle / (pointCount - 1);
 		// Start angle snapped to whole steps, truncated toward zero, so small yaw changes skip
 		// recomputation.
-		float num2 = (int)((y - ViewAngle * 0.5f) / num) * num;
-		if (_previousGlobalRotationStep != num2)
+		float startAngle = (int)((y - ViewAngle * 0.5f) / angleStep) * angleStep;
+		if (_previousGlobalRotationStep != startAngle)
 		{
-			_previousGlobalRotationStep = num2;
+			_previousGlobalRotationStep = startAngle;
 			_dataNeedsRecaching = true;
 		}
 		if (_dataNeedsRecaching)
@@ -255,27 +255,27 @@ public class PlayerInHearingRange : MonoBehaviour
 			_dataNeedsRecaching = false;
 			for (int i = 0; i < pointCount; i++)
 			{
-				float num3 = num * i;
-				num3 += num2;
+				float angle = angleStep * i;
+				angle += startAngle;
 				// Wraps into 0-360 for the shader and for DirFromAngle.
-				if (num3 >= 360f)
+				if (angle >= 360f)
 				{
-					num3 %= 360f;
+					angle %= 360f;
 				}
-				if (num3 < 0f)
+				if (angle < 0f)
 				{
-					num3 += 360f;
+					angle += 360f;
 				}
-				_cachedDirections[i] = DirFromAngle(num3);
-				_angleDistanceBufferArray[i].Angle = num3;
+				_cachedDirections[i] = DirFromAngle(angle);
+				_angleDistanceBufferArray[i].Angle = angle;
 			}
 			_angleInfo.x = _angleDistanceBufferArray[0].Angle;
 			_angleInfo.y = _angleDistanceBufferArray[pointCount - 1].Angle;
-			_angleInfo.z = num;
+			_angleInfo.z = angleStep;
 		}
 		Vector3 lossyScale = base.transform.lossyScale;
 		// Radius is half the larger of x and z world scale.
-		float num4 = Mathf.Max(lossyScale.z, lossyScale.x) * 0.5f;
+		float radius = Mathf.Max(lossyScale.z, lossyScale.x) * 0.5f;
 		if (_angleDistanceBuffer != null)
 		{
 			// PlayerIsVisible is reset here and never set true by this component.
@@ -283,7 +283,7 @@ public class PlayerInHearingRange : MonoBehaviour
 			for (int j = 0; j < pointCount; j++)
 			{
 				// Writes the raw radius for every ray, not a 0-1 fraction as the sight cone does.
-				_angleDistanceBufferArray[j].Distance = num4;
+				_angleDistanceBufferArray[j].Distance = radius;
 			}
 			_angleDistanceBuffer.SetData(_angleDistanceBufferArray);
 			_propertyBlock.SetVector("_AngleInfo", _angleInfo);
