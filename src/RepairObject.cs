@@ -173,13 +173,13 @@ public class RepairObject : DestroyableBuilding
 	public void TryStartFire()
 	{
 		// Fireplaces and buildings carrying a trebuchet never catch fire.
-		bool flag = Building != null && Building.BuildingBaseData != null && Building.BuildingBaseData != null && Building.BuildingBaseData.SpecialBuildingType == SpecialBuilding.Fireplace;
-		bool flag2 = Building != null && Building.InteractiveObjects.Exists((InteractiveObjectBase x) => x is TrebuchetObject);
-		if (!IsOnFire && !flag && !flag2)
+		bool isFireplace = Building != null && Building.BuildingBaseData != null && Building.BuildingBaseData != null && Building.BuildingBaseData.SpecialBuildingType == SpecialBuilding.Fireplace;
+		bool carriesTrebuchet = Building != null && Building.InteractiveObjects.Exists((InteractiveObjectBase x) => x is TrebuchetObject);
+		if (!IsOnFire && !isFireplace && !carriesTrebuchet)
 		{
 			// This check is read before this building registers its own fire, so the alarm line is
 			// spoken only for the first fire in the castle.
-			bool num = StaticTagFinder.TrebuchetAttack.IsAnyBuildingOnFire();
+			bool anyBuildingAlreadyOnFire = StaticTagFinder.TrebuchetAttack.IsAnyBuildingOnFire();
 			_minutesWithAfterFire = 0;
 			if (_buildingOnFire == null)
 			{
@@ -196,7 +196,7 @@ public class RepairObject : DestroyableBuilding
 			Progress = 0f;
 			SetRepairObjectState(RepairObjectState.OnFire);
 			RegisterFire();
-			if (!num)
+			if (!anyBuildingAlreadyOnFire)
 			{
 				StaticTagFinder.SpeechManager.SpeechBySomeoneInside(new SpeechInfo(Situation.BattleQuestFireInCastle, SpeechType.Alarm));
 			}
@@ -370,14 +370,13 @@ public class RepairObject : DestroyableBuilding
 
 	public override bool SendSelectedCharacterToWork()
 	{
-		CharacterAction selectedCharacterAction = StaticTagFinder.UnitsManager.SelectedCharacterAction;
-		return SendCharacterToWork(selectedCharacterAction);
+		return SendCharacterToWork(StaticTagFinder.UnitsManager.SelectedCharacterAction);
 	}
 
 	private bool SendCharacterToWork(CharacterAction charAction)
 	{
 		Inventory inventory = StaticTagFinder.CommonInventory.Inventory;
-		bool flag = false;
+		bool canStartWork = false;
 		// A worker already busy elsewhere, or an object already being worked, refuses a second
 		// worker.
 		if (_interacting || charAction.IsInteractingWithObject)
@@ -388,29 +387,29 @@ public class RepairObject : DestroyableBuilding
 		// current stage's cost, available in the shared stockpile.
 		if (IsOnFire)
 		{
-			flag = true;
+			canStartWork = true;
 		}
 		else if (inventory.HaveEveryItemFromList(GetCostForRepair(), 1))
 		{
-			flag = true;
+			canStartWork = true;
 		}
-		if (flag)
+		if (canStartWork)
 		{
 			return charAction.GoToWork(Transform, this);
 		}
 		StaticTagFinder.SpeechManager.SpeakIfCan(new SpeechInfo(Situation.RepairNoResources, SpeechType.Error), charAction.Character);
-		return flag;
+		return canStartWork;
 	}
 
 	private List<ItemInfo> GetCostForRepair()
 	{
-		List<ItemInfo> list = new List<ItemInfo>();
+		List<ItemInfo> cost = new List<ItemInfo>();
 		if (RepairComponent.PartialRepair)
 		{
 			List<ItemInfo> costForRepairOneStage = RepairComponent.GetCostForRepairOneStage(HealthPercent);
 			for (int i = 0; i < costForRepairOneStage.Count; i++)
 			{
-				list.Add(new ItemInfo(costForRepairOneStage[i]));
+				cost.Add(new ItemInfo(costForRepairOneStage[i]));
 			}
 		}
 		else
@@ -418,26 +417,26 @@ public class RepairObject : DestroyableBuilding
 			List<ItemInfo> costForRepair = RepairComponent.GetCostForRepair(HealthPercent);
 			for (int j = 0; j < costForRepair.Count; j++)
 			{
-				list.Add(new ItemInfo(costForRepair[j]));
+				cost.Add(new ItemInfo(costForRepair[j]));
 			}
 		}
 		// The loop runs backwards so that RemoveAt does not shift entries that have not been
 		// visited yet. Items already moved into this object's own inventory are subtracted, so
 		// resuming a paused repair only asks for what is still missing. Lines that drop to zero
 		// are removed.
-		int num = list.Count;
-		while (num-- > 0)
+		int index = cost.Count;
+		while (index-- > 0)
 		{
-			int num2 = ((Inventory != null) ? Inventory.GetAmountOfItemsWithId(list[num].Id) : 0);
+			int amountHeld = ((Inventory != null) ? Inventory.GetAmountOfItemsWithId(cost[index].Id) : 0);
 			// The clamp keeps the amount from going negative when the object's inventory holds
 			// more than this cost line needs.
-			list[num].Amount = Mathf.Clamp(list[num].Amount - num2, 0, int.MaxValue);
-			if (list[num].Amount == 0)
+			cost[index].Amount = Mathf.Clamp(cost[index].Amount - amountHeld, 0, int.MaxValue);
+			if (cost[index].Amount == 0)
 			{
-				list.RemoveAt(num);
+				cost.RemoveAt(index);
 			}
 		}
-		return list;
+		return cost;
 	}
 
 	public void InitData(RepairComponentData repairComponentData, Building building)
@@ -478,8 +477,7 @@ public class RepairObject : DestroyableBuilding
 		// StartHealthPercent is a 0–100 percentage and is converted to absolute health.
 		Health = (RepairComponent.DamageAtStart ? (RepairComponent.StartHealthPercent / 100f * MaxHealth) : MaxHealth);
 		Progress = 0f;
-		float healthPercent = HealthPercent;
-		UpdateHealthPercent(healthPercent);
+		UpdateHealthPercent(HealthPercent);
 		TryRegisterBuilding();
 	}
 
@@ -500,8 +498,7 @@ public class RepairObject : DestroyableBuilding
 		_uiInteractionPanel.InstantCollapseButtons();
 		for (int i = 0; i < Building.InteractiveObjects.Count; i++)
 		{
-			InteractiveObjectBase interactiveObjectBase = Building.InteractiveObjects[i];
-			interactiveObjectBase.OnBuildingRepaired();
+			Building.InteractiveObjects[i].OnBuildingRepaired();
 		}
 	}
 
@@ -601,10 +598,10 @@ public class RepairObject : DestroyableBuilding
 	{
 		float charactersGivenBonus = _characterAction.Character.CharacterPerksModifier.BulidingRepairingSpeedMultiplier;
 		SetWorkPaused(state: false);
-		float num = Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
+		float repairTime = Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
 		// Work starts at Progress * total, so a paused repair resumes where it stopped instead of
 		// from zero.
-		_characterAction.StartWork(new Work(WorkType.Repairing, Progress * num, num, 1, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, charactersGivenBonus, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
+		_characterAction.StartWork(new Work(WorkType.Repairing, Progress * repairTime, repairTime, 1, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, charactersGivenBonus, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
 		if (!AudioSource.isPlaying)
 		{
 			if (AudioSource.clip != StaticTagFinder.GlobalSoundList.BuildingIdleSound)
@@ -620,15 +617,15 @@ public class RepairObject : DestroyableBuilding
 	{
 		// The last stage is shortened so health never goes past 100. For example, at 95% health
 		// with a stage size of 10, the stage covers only 5%.
-		float num = RepairComponent.MinimumRepairSize;
+		float stageSize = RepairComponent.MinimumRepairSize;
 		if (HealthPercent + RepairComponent.MinimumRepairSize > 100f)
 		{
-			num = 100f - HealthPercent;
+			stageSize = 100f - HealthPercent;
 		}
 		// The work time scales with the stage size: a 10% stage takes a tenth of the full
 		// RepairTime converted to real time.
-		float num2 = num / 100f * Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
-		_characterAction.StartWork(new Work(WorkType.Repairing, Progress, num2, 1000, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
+		float stageTime = stageSize / 100f * Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
+		_characterAction.StartWork(new Work(WorkType.Repairing, Progress, stageTime, 1000, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
 		if (!AudioSource.isPlaying)
 		{
 			if (AudioSource.clip != StaticTagFinder.GlobalSoundList.BuildingIdleSound)
@@ -701,8 +698,7 @@ public class RepairObject : DestroyableBuilding
 
 	private void MoveItemsToObjectInventory(List<ItemInfo> items)
 	{
-		Inventory properInventoryForActualMode = StaticTagFinder.InventoryManager.GetProperInventoryForActualMode();
-		properInventoryForActualMode.MoveItemsToAnotherInventory(items, Inventory);
+		StaticTagFinder.InventoryManager.GetProperInventoryForActualMode().MoveItemsToAnotherInventory(items, Inventory);
 	}
 
 	private void GetBackObjectItems()
@@ -882,13 +878,13 @@ public class RepairObject : DestroyableBuilding
 			}
 			else
 			{
-				int num = 240;
+				int burnMinutes = 240;
 				// Each game minute on fire takes 99/240 percent of health, so a building at 100%
 				// reaches the 1% floor after about 240 minutes. The clamp keeps the value from
 				// falling below 1, so fire alone never drives health to zero here.
-				float value = HealthPercent - 99f / num;
-				value = Mathf.Clamp(value, 1f, 100f);
-				UpdateHealthPercent(value);
+				float newHealthPercent = HealthPercent - 99f / burnMinutes;
+				newHealthPercent = Mathf.Clamp(newHealthPercent, 1f, 100f);
+				UpdateHealthPercent(newHealthPercent);
 			}
 		}
 	}
@@ -907,12 +903,12 @@ public class RepairObject : DestroyableBuilding
 		{
 			return;
 		}
-		List<RandomValue> list = new List<RandomValue>();
+		List<RandomValue> lootItems = new List<RandomValue>();
 		// The pile holds the building's full repair cost as loot.
 		List<ItemInfo> totalCost = RepairComponent.GetTotalCost();
 		for (int i = 0; i < totalCost.Count; i++)
 		{
-			list.Add(new RandomValue(totalCost[i]));
+			lootItems.Add(new RandomValue(totalCost[i]));
 		}
 		PileBaseData data = new PileBaseData
 		{
@@ -923,7 +919,7 @@ public class RepairObject : DestroyableBuilding
 			EnableAcceleration = false,
 			AlreadyLooted = false,
 			ShowButtonAtStart = true,
-			Items = list,
+			Items = lootItems,
 			LayerMask = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayerInLayerMask
 		};
 		PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(data, null, true, PileType.DestroyedBuilding);
