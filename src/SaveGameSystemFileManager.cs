@@ -136,10 +136,10 @@ public sealed class SaveGameSystemFileManager
                 string[] allGamesFolders = GetAllGamesFolders;
                 foreach (string folder in allGamesFolders)
                 {
-                    string[] savesPaths2 = GetAllSavesInDirectory(folder);
+                    string[] savesInFolder = GetAllSavesInDirectory(folder);
                     // Only the last file in the listing is read per folder, so "newest" depends on
                     // the file-system ordering of the names.
-                    if (savesPaths2.Length != 0 && StaticTagFinder.SaveGameSystem.GetConsistantData(savesPaths2[savesPaths2.Length - 1]) is ConsistentDataSaveGameRow latestSave && latestSave.Date > latestDate)
+                    if (savesInFolder.Length != 0 && StaticTagFinder.SaveGameSystem.GetConsistantData(savesInFolder[savesInFolder.Length - 1]) is ConsistentDataSaveGameRow latestSave && latestSave.Date > latestDate)
                     {
                         latestDate = latestSave.Date;
                         pathOfLatestSave = folder;
@@ -256,14 +256,14 @@ public sealed class SaveGameSystemFileManager
                 {
                     // The cap stops at 1000 entries; the early return leaves the map marked
                     // unbuilt, so the next unforced call rescans.
-                    if (SavePaths.Count < 1000)
+                    if (SavePaths.Count < MAX_SESSIONS_COUNT)
                     {
                         SavePaths.Add(directory, GetAllSavesInDirectory(directory));
                         continue;
                     }
                     UnityEngine.Debug.LogErrorFormat("[SaveGameFileManager] Only first {0} sessions may be stored, next ones will be ignored", new object[]
                 {
-                    1000
+                    MAX_SESSIONS_COUNT
                     });
                     return;
                 }
@@ -290,8 +290,7 @@ public sealed class SaveGameSystemFileManager
         GlobalDataSave.SetInt("GameNumberBranch", 1);
         GlobalDataSave.SetInt("LastGameKey", currentGameNumber);
         GlobalDataSave.SetInt("LastGameBranch", 1);
-        bool num = CreateDirForSaveFromGivenData(ref directory, currentGameNumber, 1);
-        if (num)
+        if (CreateDirForSaveFromGivenData(ref directory, currentGameNumber, 1))
         {
             GetCurrentlyLoadedGameDirectoryFolder = directory;
         }
@@ -325,8 +324,7 @@ public sealed class SaveGameSystemFileManager
         directoryToCreate = Path.Combine(GetSaveDirectoryFullPath, SUBDIRECTORY_NAME + gameNumber + "_" + maxBranchNumber);
         GlobalDataSave.SetInt("LastGameKey", gameNumber);
         GlobalDataSave.SetInt("LastGameBranch", maxBranchNumber);
-        bool dir = CreateDirForSaveFromGivenData(ref directoryToCreate, gameNumber, maxBranchNumber);
-        if (dir)
+        if (CreateDirForSaveFromGivenData(ref directoryToCreate, gameNumber, maxBranchNumber))
         {
             // The source saves are read from the parent of the path given, so currentSaveDirectory
             // is expected to be a save file path, not a folder.
@@ -382,7 +380,7 @@ public sealed class SaveGameSystemFileManager
     {
         string[] allSubdirectories = GetAllSubdirectoriesWithPrefixInDirectory();
         // Strictly greater than 1000, so one more session can still be created at exactly 1000.
-        if (allSubdirectories.Length > 1000)
+        if (allSubdirectories.Length > MAX_SESSIONS_COUNT)
         {
             UnityEngine.Debug.LogErrorFormat("[SaveGameFileManager] Reached limit of save sessions. You should remove any save before creating new one", new object[0]);
             return true;
