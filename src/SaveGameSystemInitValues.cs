@@ -90,10 +90,10 @@ public static class SaveGameSystemInitValues
             rows.Add(new CharacterSaveGameRow(newData));
         }
         // Placed NPCs are copied as they are, with no start-state changes.
-        foreach (CharacterBaseData characterData2 in modData.InteractivesModule.PlacedNPCsData)
+        foreach (CharacterBaseData npcData in modData.InteractivesModule.PlacedNPCsData)
         {
-            CharacterBaseData newData2 = new CharacterBaseData(characterData2);
-            rows.Add(new CharacterSaveGameRow(newData2));
+            CharacterBaseData newNpcData = new CharacterBaseData(npcData);
+            rows.Add(new CharacterSaveGameRow(newNpcData));
         }
         return rows;
     }
@@ -174,9 +174,9 @@ public static class SaveGameSystemInitValues
                 try
                 {
                     inventory.AddRandomItems(pileBaseData.Items);
-                    for (int num = 0; num < inventory.Items.Count; num++)
+                    for (int i = 0; i < inventory.Items.Count; i++)
                     {
-                        Item item = inventory.Items[num];
+                        Item item = inventory.Items[i];
                         if (item != null)
                         {
                             // The cache is never filled, so the mod is looked up again for every
