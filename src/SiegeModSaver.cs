@@ -694,8 +694,7 @@ public class SiegeModSaver
 			bool active = child.gameObject.activeSelf;
 			if (active || includeInactive)
 			{
-				List<Transform> collection = GetChilds(child, namesFilter);
-				list.AddRange(collection);
+				list.AddRange(GetChilds(child, namesFilter));
 			}
 		}
 		return list;
