@@ -110,43 +110,43 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		_bombardmentType = bombardmentData.BombardmentType;
 		StaticTagFinder.BastionManager.LastBombardmentType = _bombardmentType;
 		Debug.LogFormat("[TrebuchetAttack] Bombardment type: {0} ID: {1}", _bombardmentType, _bombardmentData.Id);
-		int num = _bastionAttack.Bombardment.MinBombardmentHour * 60;
+		int firstShotMinute = _bastionAttack.Bombardment.MinBombardmentHour * Castle.MinutesInHour;
 		// The last shot must leave the projectile's 20 flying minutes before the bombardment
 		// window closes, e.g. a max hour of 14 gives 840 - 20 = 820, which is 13:40.
-		int num2 = _bastionAttack.Bombardment.MaxBombardmentHour * 60 - 20;
+		int lastShotMinute = _bastionAttack.Bombardment.MaxBombardmentHour * Castle.MinutesInHour - _projectileFlyingMinutesTime;
 		// BattleTicks must hold at least one entry here, because the first and last are read
 		// without a check.
-		BattleTick battleTick = _bastionAttack.BattleTicks[0];
-		BattleTick battleTick2 = _bastionAttack.BattleTicks[_bastionAttack.BattleTicks.Count - 1];
+		BattleTick firstBattleTick = _bastionAttack.BattleTicks[0];
+		BattleTick lastBattleTick = _bastionAttack.BattleTicks[_bastionAttack.BattleTicks.Count - 1];
 		// The ambient stone window runs from TimeBeforeFirstTick minutes before the first battle
 		// tick to TimeAfterLastTick after the last, less 20 minutes of flight. With a first tick
 		// at 10:30 and 15 minutes before, it opens at minute 615.
-		int num3 = battleTick.Hour * 60 + battleTick.Minute - _bastionAttack.TimeBeforeFirstTick;
-		int num4 = battleTick2.Hour * 60 + battleTick2.Minute + _bastionAttack.TimeAfterLastTick - 20;
+		int fakeWindowStart = firstBattleTick.Hour * Castle.MinutesInHour + firstBattleTick.Minute - _bastionAttack.TimeBeforeFirstTick;
+		int fakeWindowEnd = lastBattleTick.Hour * Castle.MinutesInHour + lastBattleTick.Minute + _bastionAttack.TimeAfterLastTick - _projectileFlyingMinutesTime;
 		_realTrebuchetAttacks.Clear();
 		_fakeTrebuchetAttacks.Clear();
-		List<int> list = new List<int>();
+		List<int> realShotMinutes = new List<int>();
 		// Arrow and corpse bombardments use NumberOfShots. Stone bombardments get one shot per
 		// entry in the building/ground target pool, so every shot consumes exactly one pool entry.
 		if (_bombardmentType == BastionBombardmentType.Arrows || _bombardmentType == BastionBombardmentType.Corpses)
 		{
-			list = Tools.GetRandomNumbersInRangeWithMinimumSpace(bombardmentData.NumberOfShots, num, num2, _minDelayBetweenAttacks);
+			realShotMinutes = Tools.GetRandomNumbersInRangeWithMinimumSpace(bombardmentData.NumberOfShots, firstShotMinute, lastShotMinute, _minDelayBetweenAttacks);
 		}
 		else
 		{
-			list = Tools.GetRandomNumbersInRangeWithMinimumSpace(bombardmentData.BuildingTargets + bombardmentData.GroundTargets, num, num2, _minDelayBetweenAttacks);
+			realShotMinutes = Tools.GetRandomNumbersInRangeWithMinimumSpace(bombardmentData.BuildingTargets + bombardmentData.GroundTargets, firstShotMinute, lastShotMinute, _minDelayBetweenAttacks);
 		}
-		List<int> list2 = new List<int>();
+		List<int> fakeShotMinutes = new List<int>();
 		if (_bombardmentType == BastionBombardmentType.Stones)
 		{
 			// Decoy stones are only scheduled for stone bombardments and use their own wider time
 			// window. Random.Range on ints excludes the max, so AmbientStonesBombardmentMax itself
 			// is never drawn.
-			list2 = Tools.GetRandomNumbersInRangeWithMinimumSpace(UnityEngine.Random.Range(_minDefaultStoneAttacks, _maxDefaultStoneAttacks), num3, num4, _minDelayBetweenAttacks);
+			fakeShotMinutes = Tools.GetRandomNumbersInRangeWithMinimumSpace(UnityEngine.Random.Range(_minDefaultStoneAttacks, _maxDefaultStoneAttacks), fakeWindowStart, fakeWindowEnd, _minDelayBetweenAttacks);
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < realShotMinutes.Count; i++)
 		{
-			TimeToAttack timeToAttack = new TimeToAttack(list[i]);
+			TimeToAttack timeToAttack = new TimeToAttack(realShotMinutes[i]);
 			Debug.LogFormat("[TrebuchetAttack] Real trebuchet attack will be at {0}:{1}.", timeToAttack.Hour, timeToAttack.Minute);
 			_realTrebuchetAttacks.Add(timeToAttack);
 		}
@@ -162,11 +162,11 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 			_targetsPool.Add(false);
 		}
 		_targetsPool.Shuffle();
-		for (int l = 0; l < list2.Count; l++)
+		for (int l = 0; l < fakeShotMinutes.Count; l++)
 		{
-			TimeToAttack timeToAttack2 = new TimeToAttack(list2[l]);
-			Debug.LogFormat("[TrebuchetAttack] Fake trebuchet attack will be at {0}:{1}.", timeToAttack2.Hour, timeToAttack2.Minute);
-			_fakeTrebuchetAttacks.Add(timeToAttack2);
+			TimeToAttack fakeTimeToAttack = new TimeToAttack(fakeShotMinutes[l]);
+			Debug.LogFormat("[TrebuchetAttack] Fake trebuchet attack will be at {0}:{1}.", fakeTimeToAttack.Hour, fakeTimeToAttack.Minute);
+			_fakeTrebuchetAttacks.Add(fakeTimeToAttack);
 		}
 		// The minute callback is registered only when something is scheduled. TryToShoot
 		// unregisters itself once both lists are empty.
@@ -228,10 +228,10 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
 	public void DebugShootTrebuchet()
 	{
-		Vector3 zero = Vector3.zero;
+		Vector3 placeOfHit = Vector3.zero;
 		bool buildingTargeted = false;
-		zero = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted);
-		InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(zero, ProjectileType.Stone));
+		placeOfHit = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted);
+		InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(placeOfHit, ProjectileType.Stone));
 	}
 
 	public void InitStoneAttackProjectile()
@@ -240,19 +240,19 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		// This reads the next target pool entry. It requires a non-empty pool, which holds as long
 		// as stone shots equal BuildingTargets + GroundTargets.
 		bool targetBuildings = !_targetsPool[0];
-		Vector3 zero = Vector3.zero;
+		Vector3 placeOfHit = Vector3.zero;
 		if (targetBuildings)
 		{
-			zero = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted);
+			placeOfHit = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted);
 			// When a building is aimed at, ignoreBuildings is passed as true.
-			InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(zero, ProjectileType.Stone), false, true, true);
+			InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(placeOfHit, ProjectileType.Stone), false, true, true);
 		}
 		else
 		{
-			zero = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted, false, false, true);
+			placeOfHit = GetPlaceOfHit(MaskConstans.TrebuchetTargets, out buildingTargeted, false, false, true);
 			// For a ground shot, a pile is spawned only when the point did not end up on a
 			// building.
-			InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(zero, ProjectileType.Stone), false, !buildingTargeted);
+			InitStoneOrCorpseProjectile(new BombardmentTimeAndPlace(placeOfHit, ProjectileType.Stone), false, !buildingTargeted);
 		}
 		_targetsPool.RemoveAt(0);
 	}
@@ -322,10 +322,10 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
 	private Vector3 GetRandomPositionForFakeProjectile()
 	{
-		FakeTrebuchetTarget randomObject = FakeTrebuchetTargets.GetRandomObject();
-		Debug.LogFormat("[TrebuchetAttack] Choosen fake target to hit by stone: {0}", randomObject.gameObject.name);
-		Vector3 min = randomObject.Mesh.bounds.min;
-		Vector3 max = randomObject.Mesh.bounds.max;
+		FakeTrebuchetTarget fakeTarget = FakeTrebuchetTargets.GetRandomObject();
+		Debug.LogFormat("[TrebuchetAttack] Choosen fake target to hit by stone: {0}", fakeTarget.gameObject.name);
+		Vector3 min = fakeTarget.Mesh.bounds.min;
+		Vector3 max = fakeTarget.Mesh.bounds.max;
 		return new Vector3(UnityEngine.Random.Range(min.x, max.x), UnityEngine.Random.Range(min.y, max.y), UnityEngine.Random.Range(min.z, max.z));
 	}
 
@@ -344,63 +344,63 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		buildingTargeted = false;
 		if (forceTargetBuildings)
 		{
-			List<Building> list = new List<Building>(StaticTagFinder.InteractiveObjectManager.GetAllRegisteredBuildingsRef());
-			list.RemoveAll((Building x) => _buildingsTargetedThisBattle.Contains(x));
-			list.RemoveAll((Building x) => !x.InteractiveObjects.Exists((InteractiveObjectBase y) => y is RepairObject));
-			list.RemoveAll((Building x) => !Tools.IsPositionInsideDangerZone(x.transform.position));
-			if (list.Count > 0)
+			List<Building> candidateBuildings = new List<Building>(StaticTagFinder.InteractiveObjectManager.GetAllRegisteredBuildingsRef());
+			candidateBuildings.RemoveAll((Building x) => _buildingsTargetedThisBattle.Contains(x));
+			candidateBuildings.RemoveAll((Building x) => !x.InteractiveObjects.Exists((InteractiveObjectBase y) => y is RepairObject));
+			candidateBuildings.RemoveAll((Building x) => !Tools.IsPositionInsideDangerZone(x.transform.position));
+			if (candidateBuildings.Count > 0)
 			{
-				Building randomObject = list.GetRandomObject();
-				Debug.LogFormat("[TrebuchetAttack] Choosen building to hit by stone: {0}", randomObject.gameObject.name);
-				_buildingsTargetedThisBattle.Add(randomObject);
+				Building building = candidateBuildings.GetRandomObject();
+				Debug.LogFormat("[TrebuchetAttack] Choosen building to hit by stone: {0}", building.gameObject.name);
+				_buildingsTargetedThisBattle.Add(building);
 				buildingTargeted = true;
-				return randomObject.transform.position;
+				return building.transform.position;
 			}
 			Debug.Log("[TrebuchetAttack] Can't choose building to hit by stone. Choosing random location.");
 		}
-		int num = 0;
-		bool flag = false;
-		Vector3 vector = Vector3.zero;
+		int attempts = 0;
+		bool foundPlace = false;
+		Vector3 point = Vector3.zero;
 		// Points are sampled and sphere-cast straight down, starting 60 units above, with radius
 		// 15 and length 150. Without stopAtChoosenLayers the loop accepts a terrain hit, or a
 		// non-terrain hit when shootNotOnTerrain is set.
 		do
 		{
-			vector = (fakeAttack ? GetRandomPositionForFakeProjectile() : StaticTagFinder.CastleCollider.GetRandomPointInsideCollider());
-			Vector3 origin = new Vector3(vector.x, vector.y + 60f, vector.z);
+			point = (fakeAttack ? GetRandomPositionForFakeProjectile() : StaticTagFinder.CastleCollider.GetRandomPointInsideCollider());
+			Vector3 origin = new Vector3(point.x, point.y + 60f, point.z);
 			RaycastHit hitInfo;
 			if (Physics.SphereCast(origin, 15f, Vector3.down, out hitInfo, 150f, layerMask))
 			{
 				if (stopAtChoosenLayers)
 				{
-					Debug.LogFormat("Vector to choosen layers ({0};{1};{2}) generated in {3} attempt(s).", vector.x, vector.y, vector.z, num);
+					Debug.LogFormat("Vector to choosen layers ({0};{1};{2}) generated in {3} attempt(s).", point.x, point.y, point.z, attempts);
 					return hitInfo.point;
 				}
 				if (shootNotOnTerrain)
 				{
 					if (!hitInfo.transform.CompareTag("MainTerrain"))
 					{
-						flag = true;
+						foundPlace = true;
 					}
 				}
 				else if (hitInfo.transform.CompareTag("MainTerrain"))
 				{
-					flag = true;
+					foundPlace = true;
 				}
 			}
-			num++;
+			attempts++;
 		}
-		while (!flag && num < 10000);
-		Debug.LogFormat("Vector to terrain ({0};{1};{2}) generated in {3} attempt(s).", vector.x, vector.y, vector.z, num);
-		return vector;
+		while (!foundPlace && attempts < 10000);
+		Debug.LogFormat("Vector to terrain ({0};{1};{2}) generated in {3} attempt(s).", point.x, point.y, point.z, attempts);
+		return point;
 	}
 
 	public void AddKilledCharacter(IDeadCharacter character)
 	{
 		if (character.IsCharacter)
 		{
-			Character character2 = (Character)character;
-			_deadCharactersIds.Add(character2.Id);
+			Character deadCharacter = (Character)character;
+			_deadCharactersIds.Add(deadCharacter.Id);
 		}
 		_lastKiledCharacters.Add(character);
 	}
@@ -555,40 +555,40 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
 	private List<Vector3> GetPositionsForArrowsSpawn(int toShootAtEnviro, int toShootAtTerrainAndObjects, bool targetBuilding, out Building buildingTargeted)
 	{
-		List<Vector3> list = new List<Vector3>();
+		List<Vector3> spawnPositions = new List<Vector3>();
 		buildingTargeted = null;
 		RaycastHit hitInfo;
 		if (targetBuilding)
 		{
-			List<Building> list2 = new List<Building>(StaticTagFinder.InteractiveObjectManager.GetAllRegisteredBuildingsRef());
-			list2.RemoveAll((Building x) => _buildingsTargetedThisBattle.Contains(x));
-			list2.RemoveAll((Building x) => !x.InteractiveObjects.Exists((InteractiveObjectBase y) => y is RepairObject));
-			list2.RemoveAll((Building x) => !Tools.IsPositionInsideDangerZone(x.transform.position));
+			List<Building> candidateBuildings = new List<Building>(StaticTagFinder.InteractiveObjectManager.GetAllRegisteredBuildingsRef());
+			candidateBuildings.RemoveAll((Building x) => _buildingsTargetedThisBattle.Contains(x));
+			candidateBuildings.RemoveAll((Building x) => !x.InteractiveObjects.Exists((InteractiveObjectBase y) => y is RepairObject));
+			candidateBuildings.RemoveAll((Building x) => !Tools.IsPositionInsideDangerZone(x.transform.position));
 			// Fireplaces are excluded from arrow targets but not from stone targets.
-			list2.RemoveAll((Building x) => x.BuildingBaseData != null && x.BuildingBaseData.SpecialBuildingType == SpecialBuilding.Fireplace);
-			if (list2.Count > 0)
+			candidateBuildings.RemoveAll((Building x) => x.BuildingBaseData != null && x.BuildingBaseData.SpecialBuildingType == SpecialBuilding.Fireplace);
+			if (candidateBuildings.Count > 0)
 			{
-				buildingTargeted = list2.GetRandomObject();
+				buildingTargeted = candidateBuildings.GetRandomObject();
 				Debug.LogFormat("[TrebuchetAttack] Choosen building to hit by arrow: {0}", buildingTargeted.gameObject.name);
 				_buildingsTargetedThisBattle.Add(buildingTargeted);
-				Vector3 position = buildingTargeted.transform.position;
-				Vector3 vector = position + ArrowStartOffset;
-				Debug.DrawRay(vector, position - vector, Color.red, 10f);
-				list.Add(vector);
+				Vector3 buildingPosition = buildingTargeted.transform.position;
+				Vector3 spawnPos = buildingPosition + ArrowStartOffset;
+				Debug.DrawRay(spawnPos, buildingPosition - spawnPos, Color.red, 10f);
+				spawnPositions.Add(spawnPos);
 			}
 		}
 		Vector3 randomPointInsideCollider = StaticTagFinder.CastleCollider.GetRandomPointInsideCollider();
-		int num = 0;
+		int attempts = 0;
 		// Environment shots are filled before terrain and object shots. Only the second phase is
 		// bound by the 10000 attempt cap.
-		while (toShootAtEnviro > 0 || (toShootAtTerrainAndObjects > 0 && num < 10000))
+		while (toShootAtEnviro > 0 || (toShootAtTerrainAndObjects > 0 && attempts < 10000))
 		{
 			randomPointInsideCollider = StaticTagFinder.CastleCollider.GetRandomPointInsideCollider();
-			Vector3 vector2 = randomPointInsideCollider + ArrowStartOffset;
+			Vector3 spawnPos = randomPointInsideCollider + ArrowStartOffset;
 			Ray ray = new Ray
 			{
-				direction = randomPointInsideCollider - vector2,
-				origin = vector2
+				direction = randomPointInsideCollider - spawnPos,
+				origin = spawnPos
 			};
 			if (toShootAtEnviro > 0)
 			{
@@ -596,20 +596,20 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				// layer is in the wanted list, so blocked points are sampled again.
 				if (Physics.Raycast(ray, out hitInfo, 2500f, MaskConstans.ArrowsAllTargets) && MaskConstans.EnviroArrowsTargets.Contains(hitInfo.transform.gameObject.layer))
 				{
-					Debug.DrawRay(vector2, randomPointInsideCollider - vector2, Color.blue, 10f);
-					list.Add(vector2);
+					Debug.DrawRay(spawnPos, randomPointInsideCollider - spawnPos, Color.blue, 10f);
+					spawnPositions.Add(spawnPos);
 					toShootAtEnviro--;
 				}
 			}
 			else if (toShootAtTerrainAndObjects > 0 && Physics.Raycast(ray, out hitInfo, 2500f, MaskConstans.ArrowsAllTargets) && MaskConstans.BastionArrowsTargets.Contains(hitInfo.transform.gameObject.layer))
 			{
-				Debug.DrawRay(vector2, randomPointInsideCollider - vector2, Color.green, 10f);
-				list.Add(vector2);
+				Debug.DrawRay(spawnPos, randomPointInsideCollider - spawnPos, Color.green, 10f);
+				spawnPositions.Add(spawnPos);
 				toShootAtTerrainAndObjects--;
 			}
-			num++;
+			attempts++;
 		}
-		return list;
+		return spawnPositions;
 	}
 
 	private TrebuchetProjectile SpawnProjectile(BombardmentTimeAndPlace trebuchetTimeAndPlace)
@@ -619,13 +619,13 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		case ProjectileType.Corpse:
 		case ProjectileType.ImportantCorpse:
 		{
-			Vector3 position2 = new Vector3(trebuchetTimeAndPlace.WhereToHit.x + _stoneSpawnXoffset, trebuchetTimeAndPlace.WhereToHit.y + _stoneSpawnYoffset, trebuchetTimeAndPlace.WhereToHit.z + _stoneSpawnZoffset);
-			return UnityEngine.Object.Instantiate(CorpsePrefab, position2, Quaternion.identity);
+			Vector3 spawnPosition = new Vector3(trebuchetTimeAndPlace.WhereToHit.x + _stoneSpawnXoffset, trebuchetTimeAndPlace.WhereToHit.y + _stoneSpawnYoffset, trebuchetTimeAndPlace.WhereToHit.z + _stoneSpawnZoffset);
+			return UnityEngine.Object.Instantiate(CorpsePrefab, spawnPosition, Quaternion.identity);
 		}
 		case ProjectileType.Stone:
 		{
-			Vector3 position = new Vector3(trebuchetTimeAndPlace.WhereToHit.x + _stoneSpawnXoffset, trebuchetTimeAndPlace.WhereToHit.y + _stoneSpawnYoffset, trebuchetTimeAndPlace.WhereToHit.z + _stoneSpawnZoffset);
-			return UnityEngine.Object.Instantiate(StonePrefab, position, Quaternion.identity);
+			Vector3 spawnPosition = new Vector3(trebuchetTimeAndPlace.WhereToHit.x + _stoneSpawnXoffset, trebuchetTimeAndPlace.WhereToHit.y + _stoneSpawnYoffset, trebuchetTimeAndPlace.WhereToHit.z + _stoneSpawnZoffset);
+			return UnityEngine.Object.Instantiate(StonePrefab, spawnPosition, Quaternion.identity);
 		}
 		default:
 			Debug.LogError("Unknown or empty ProjectileType");
@@ -658,34 +658,32 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		RaycastHit hitInfo;
 		// The hit point is snapped to the terrain height found by a downward ray from 1000 units
 		// above. If nothing is hit, the original height is kept.
-		if (Physics.Raycast(whereToHit + base.transform.up * 1000f, -base.transform.up, out hitInfo, 2500f, MaskConstans.Terrain))
+		if (Physics.Raycast(whereToHit + base.transform.up * 1000f, -base.transform.up, out hitInfo, _maxDistanceToGround, MaskConstans.Terrain))
 		{
 			whereToHit.y = hitInfo.point.y;
 		}
 		// The projectile is spawned at the unsnapped point, then given a start position computed
 		// from the snapped one.
 		TrebuchetProjectile trebuchetProjectile = SpawnProjectile(trebuchetTimeAndPlace);
-		Vector3 vector = new Vector3(whereToHit.x + _stoneSpawnXoffset, whereToHit.y + _stoneSpawnYoffset, whereToHit.z + _stoneSpawnZoffset);
-		// 10 is the gravity and 450 the basic rotation speed, matching the _gravity and
-		// _basicProjectileRotationSpeed constants.
-		trebuchetProjectile.ProjectileMovement.Initialize(vector, 10f, trebuchetTimeAndPlace.ProjectileType, 450f);
+		Vector3 spawnPosition = new Vector3(whereToHit.x + _stoneSpawnXoffset, whereToHit.y + _stoneSpawnYoffset, whereToHit.z + _stoneSpawnZoffset);
+		trebuchetProjectile.ProjectileMovement.Initialize(spawnPosition, _gravity, trebuchetTimeAndPlace.ProjectileType, _basicProjectileRotationSpeed);
 		trebuchetProjectile.TrebuchetAttack = this;
 		// The target point lies halfway along this segment, so the projectile keeps flying past it
 		// to twice the distance from the spawn point, e.g. spawn (400,650,1100) above the hit
 		// point gives an end point 400,650,1100 below and behind it.
-		trebuchetProjectile.WhereWeFly = (whereToHit - vector) * 2f + vector;
+		trebuchetProjectile.WhereWeFly = (whereToHit - spawnPosition) * 2f + spawnPosition;
 		trebuchetProjectile.VerticalRaycastHitPosition = whereToHit;
 		if (!HideTrebuchetLight)
 		{
 			// The warning light marks the snapped landing spot. It starts 180 units wide on x and
 			// z, and the projectile holds it as StartingLightWidth.
-			GameObject gameObject = UnityEngine.Object.Instantiate(LightPrefab, new Vector3(whereToHit.x, whereToHit.y, whereToHit.z), Quaternion.identity);
-			trebuchetProjectile.Light = gameObject;
-			trebuchetProjectile.StartingLightWidth = 180f;
-			Vector3 localScale = gameObject.transform.localScale;
-			localScale.x = 180f;
-			localScale.z = 180f;
-			gameObject.transform.localScale = localScale;
+			GameObject lightObject = UnityEngine.Object.Instantiate(LightPrefab, new Vector3(whereToHit.x, whereToHit.y, whereToHit.z), Quaternion.identity);
+			trebuchetProjectile.Light = lightObject;
+			trebuchetProjectile.StartingLightWidth = _lightStartingRange;
+			Vector3 localScale = lightObject.transform.localScale;
+			localScale.x = _lightStartingRange;
+			localScale.z = _lightStartingRange;
+			lightObject.transform.localScale = localScale;
 		}
 		trebuchetProjectile.UiNotification = MakeTrebuchetEventInfo(trebuchetTimeAndPlace.ProjectileType);
 		trebuchetProjectile.ShootWasSeen = true;
@@ -797,28 +795,28 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 	public void OrderAllCharactersToHide()
 	{
 		List<DormitoryObject> dormitoryObjects = StaticTagFinder.InteractiveObjectManager.GetDormitoryObjects();
-		List<CharacterAction> list = new List<CharacterAction>();
+		List<CharacterAction> charactersToHide = new List<CharacterAction>();
 		List<Character> playableCharacters = StaticTagFinder.CharactersRefManager.GetPlayableCharacters();
 		foreach (Character characterRef in playableCharacters)
 		{
 			if (!characterRef.Action.IsInKeep() && characterRef.Action.WorkType != WorkType.Hiding)
 			{
-				list.Add(characterRef.Action);
+				charactersToHide.Add(characterRef.Action);
 			}
 		}
 		// Each hideout takes at most one character. Characters already in the keep or already
 		// hiding are skipped, and characters left over once hideouts run out are not sent.
-		List<CastleHideObject> list2 = new List<CastleHideObject>(CastleHideObjects);
-		for (int i = 0; i < list.Count; i++)
+		List<CastleHideObject> freeHideouts = new List<CastleHideObject>(CastleHideObjects);
+		for (int i = 0; i < charactersToHide.Count; i++)
 		{
-			CharacterAction characterAction = list[i];
-			CastleHideObject closestCastleHideout = GetClosestCastleHideout(characterAction.transform.position, list2);
+			CharacterAction characterAction = charactersToHide[i];
+			CastleHideObject closestCastleHideout = GetClosestCastleHideout(characterAction.transform.position, freeHideouts);
 			if (!(closestCastleHideout != null))
 			{
 				continue;
 			}
 			closestCastleHideout.SendCharacter(characterAction);
-			list2.Remove(closestCastleHideout);
+			freeHideouts.Remove(closestCastleHideout);
 		}
 	}
 
@@ -850,15 +848,15 @@ public class TrebuchetAttack : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		}
 		// Hideouts are ranked by navmesh path distance, not straight-line distance. A single
 		// hideout is returned without any path query.
-		float num = float.MaxValue;
+		float shortestDistance = float.MaxValue;
 		for (int i = 0; i < hideouts.Count; i++)
 		{
 			CastleHideObject castleHideObject = hideouts[i];
 			float distanceOnNavmesh = NavmeshController.GetDistanceOnNavmesh(pos, castleHideObject.Transform.position);
-			if (distanceOnNavmesh < num)
+			if (distanceOnNavmesh < shortestDistance)
 			{
 				result = castleHideObject;
-				num = distanceOnNavmesh;
+				shortestDistance = distanceOnNavmesh;
 			}
 		}
 		return result;
