@@ -295,8 +295,8 @@ public class UiBuildingComponentEditWindow : MonoBehaviour
         CommonOptionsPanel.SetActive(_selectedType != BuildingType.None && _selectedType != BuildingType.Repair);
     }
 
-    private void SetDisable(bool obj)
+    private void SetDisable(bool isDisabled)
     {
-        _selectedComponent.IsDisabled = obj;
+        _selectedComponent.IsDisabled = isDisabled;
     }
 }
