@@ -70,13 +70,13 @@ public class UiCredits : MonoBehaviour
         ScrollViewCanvasGroup.LeanAlpha(1f, TextFadeInSec)
         .setIgnoreTimeScale(true).setDelay(DelayBeforeStartSec).setEase(TextFadeInType);
 
-        float tweenFadeInLength = Content.rect.height;
+        float contentHeight = Content.rect.height;
         // Scroll time grows with content height. For example, a height of 2000 times 0.02 gives 40
         // seconds.
-        float fadingDuration = tweenFadeInLength * ScrollingSpeedMultiplier;
+        float scrollDuration = contentHeight * ScrollingSpeedMultiplier;
 
         // Normalized 1 is the top and 0 the bottom, so this scrolls downward.
-        LeanTween.value(this.gameObject, 1f, 0f, fadingDuration)
+        LeanTween.value(this.gameObject, 1f, 0f, scrollDuration)
             .setOnUpdate((float val) =>
             {
                 ScrollRect.normalizedPosition = new Vector2(0f, val);
