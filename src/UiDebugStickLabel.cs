@@ -107,22 +107,22 @@ public class UiDebugStickLabel : MonoBehaviour
             labelGo.name = "Text";
             labelGo.transform.parent = _debugCanvas.transform;
 
-            Text text2 = labelGo.AddComponent<Text>();
+            Text labelText = labelGo.AddComponent<Text>();
             RectTransform rt = labelGo.GetComponent<RectTransform>();
             rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, 3);
             rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, 3);
-            text2.alignment = TextAnchor.MiddleCenter;
-            text2.horizontalOverflow = HorizontalWrapMode.Overflow;
-            text2.verticalOverflow = VerticalWrapMode.Overflow;
+            labelText.alignment = TextAnchor.MiddleCenter;
+            labelText.horizontalOverflow = HorizontalWrapMode.Overflow;
+            labelText.verticalOverflow = VerticalWrapMode.Overflow;
             Font mFont = (Font)Resources.GetBuiltinResource(typeof(Font), "Arial.ttf");
-            text2.font = mFont;
-            text2.fontSize = fontSize;
-            text2.text = text;
-            text2.enabled = true;
-            text2.color = color;
+            labelText.font = mFont;
+            labelText.fontSize = fontSize;
+            labelText.text = text;
+            labelText.enabled = true;
+            labelText.color = color;
             if (bold)
             {
-                text2.fontStyle = FontStyle.Bold;
+                labelText.fontStyle = FontStyle.Bold;
             }
             labelGo.name = "Text Label";
             // false keeps local values instead of world position when reparenting, so the
@@ -138,7 +138,7 @@ public class UiDebugStickLabel : MonoBehaviour
             dl.Label = labelGo;
             dl.ToStick = toStick;
             dl.Offset = offset;
-            dl.Text = text2;
+            dl.Text = labelText;
 
             _labels.Add(dl.Id, dl);
 
