@@ -46,12 +46,12 @@ public class UiBuildingModelSelectWindow : MonoBehaviour
         }
         _uiItems.Clear();
 
-        var list = StaticTagFinder.IODatabase.BuildingModels;
-        for (int i = 0; i < list.Count; i++)
+        var buildingModels = StaticTagFinder.IODatabase.BuildingModels;
+        for (int i = 0; i < buildingModels.Count; i++)
         {
             var item = Instantiate(UiPaletteItemPrefab, ModelsHolder);
             _uiItems.Add(item);
-            item.Init(list[i].Path, this);
+            item.Init(buildingModels[i].Path, this);
         }
     }
 
