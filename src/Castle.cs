@@ -63,7 +63,7 @@ public class Castle
 	// utility methods
 	public static float TimeToNormalizedTime(int hour, int minute)
 	{
-		return (hour + minute / 60f) / HoursInDay;
+		return (hour + minute / (float)MinutesInHour) / HoursInDay;
 	}
 
 

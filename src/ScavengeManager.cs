@@ -140,26 +140,26 @@ public class ScavengeManager : MonoBehaviour
 
             // Needs hour 4 or later and minute 30 or later, so 5:10 does not pass, but 4:30 and
             // 5:30 do.
-            if (!ScavengeMorningHourPassed && Castle.Hour >= 4 && Castle.Minute >= 30)
+            if (!ScavengeMorningHourPassed && Castle.Hour >= OtherConstants.ScavengeMorningStartHour && Castle.Minute >= OtherConstants.ScavengeMorningStartMinutes)
             {
                 ScavengeMorningHourPassed = true;
                 StaticTagFinder.TutorialsManager.ShowTutorial(TutorialContext.ScavengeBackToCastle);
                 OnScavengeMorningStarted();
             }
 
-            if (!ScavengeStopSunTimePassed && Castle.Hour >= 8)
+            if (!ScavengeStopSunTimePassed && Castle.Hour >= OtherConstants.ScavengeStopSunHour)
             {
                 ScavengeStopSunTimePassed = true;
             }
 
-            if (!ScavengeExceededTimePassed && Castle.Hour >= 10)
+            if (!ScavengeExceededTimePassed && Castle.Hour >= OtherConstants.ScavengeExceededHour)
             {
                 ScavengeExceededTimePassed = true;
                 TriggerOnScavengeExceededTimePassed();
             }
 
             // Two o'clock marks the safe alert-level hour.
-            if (!ScavengeAlertLevelSafeHourPassed && Castle.Hour >= 2)
+            if (!ScavengeAlertLevelSafeHourPassed && Castle.Hour >= OtherConstants.ScavengeAlertLevelSafeHour)
             {
                 ScavengeAlertLevelSafeHourPassed = true;
                 TriggerOnScavengeAlertLevelSafePassed();

@@ -261,7 +261,7 @@ public class SleepingObject : InteractiveObjectBase
 
         // Four 15-minute ticks make one hour; the minutes then reset to 0.
         characterAction.MinutesSleeptToday += 15;
-        if (characterAction.MinutesSleeptToday >= 60)
+        if (characterAction.MinutesSleeptToday >= Castle.MinutesInHour)
         {
             characterAction.HoursSleptToday++;
             characterAction.MinutesSleeptToday = 0;

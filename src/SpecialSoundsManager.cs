@@ -16,7 +16,7 @@ public class SpecialSoundsManager : MonoBehaviour
         {
             Play(StaticTagFinder.GlobalSoundList.MorningClip);
         }
-        else if (Castle.Hour == 21)
+        else if (Castle.Hour == OtherConstants.EveningStartHour)
         {
             Play(StaticTagFinder.GlobalSoundList.EveningClip);
         }

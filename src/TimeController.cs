@@ -165,7 +165,7 @@ public class TimeController : MonoBehaviour, ILoadBalancerTick
         {
             // One full day adds 1 to NormalizedTime: a game hour of 60 seconds adds 1/24 per 60
             // seconds of scaled time, so pausing or speeding time changes the clock too.
-            Castle.NormalizedTime += Time.deltaTime / OtherConstants.GameHourInSeconds / 24f;
+            Castle.NormalizedTime += Time.deltaTime / OtherConstants.GameHourInSeconds / Castle.HoursInDay;
         }
 
         UpdateTimeAnimation();

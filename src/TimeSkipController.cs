@@ -56,7 +56,7 @@ public class TimeSkipController : MonoBehaviour, ILoadBalancerTick
         }
         // Shown only from noon on, after today's battle or when none is planned, and only when not
         // shown already.
-        return TimeSkipButton.gameObject.activeSelf == false && Castle.Hour >= 12
+        return TimeSkipButton.gameObject.activeSelf == false && Castle.Hour >= EventConstants.TimeSkipButtonActiveHour
             && StaticTagFinder.BastionManager.IsAfterBattleOrNoBattleToday();
     }
     

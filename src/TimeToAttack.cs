@@ -11,8 +11,8 @@ internal class TimeToAttack
     /// </summary>
     public TimeToAttack(int minutes)
     {
-        Hour = minutes / 60;
-        Minute = minutes % 60;
+        Hour = minutes / Castle.MinutesInHour;
+        Minute = minutes % Castle.MinutesInHour;
     }
 
     public int Hour { get; private set; }

@@ -146,7 +146,7 @@ public class WeatherManager : MonoBehaviour
 				if (Castle.Hour != OtherConstants.NightStartHour)
 				{
 					_weatherChangeMinuteCounter++;
-					if (_weatherChangeMinuteCounter == 320)
+					if (_weatherChangeMinuteCounter == EventConstants.ChangeWeatherPeriodInMinutes)
 					{
 						RandomWeather();
 						_weatherChangeMinuteCounter = 0;
