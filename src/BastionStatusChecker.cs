@@ -114,7 +114,7 @@ public class BastionStatusChecker
 
         /////////////////////////////////////////////////
         // arrows
-        BastionItemInGame bastionArrow = changedData.FindBastionItem(401);
+        BastionItemInGame bastionArrow = changedData.FindBastionItem(SpecialItemsIds.Arrow);
         if (bastionArrow != null) {
             if (bastionArrow.Amount <= 0) {
                 issues.Add(BastionIssue.NoArrows);

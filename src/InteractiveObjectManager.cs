@@ -790,7 +790,7 @@ public class InteractiveObjectManager : LoadBalancerTick
                         // Eating and drinking need the item with that id in the common inventory;
                         // the item handed over is taken from the inventory with the first matching
                         // id.
-                        if (StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(309) > 0)
+                        if (StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(SpecialItemsIds.Meal) > 0)
                         {
                             // Eating places are searched among fireplace crafting buildings of the
                             // highest tier, not in the registered eating place list.
@@ -798,19 +798,19 @@ public class InteractiveObjectManager : LoadBalancerTick
                             var eatingPlaceObject = GetClosestInteractive(eatingPlaces);
                             if (eatingPlaceObject != null)
                             {
-                                eatingPlaceObject.SendSelectedCharacterToWork(StaticTagFinder.CommonInventory.Inventory.GetFirstItemOfID(309, true));
+                                eatingPlaceObject.SendSelectedCharacterToWork(StaticTagFinder.CommonInventory.Inventory.GetFirstItemOfID(SpecialItemsIds.Meal, true));
                             }
                         }
                     }
 
                     if (SiegeInput.GetKeyUp(SiegeKeyCode.Drinking))
                     {
-                        if (StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(505) > 0)
+                        if (StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(SpecialItemsIds.Water) > 0)
                         {
                             EatingPlaceObject pantryObject = GetClosestInteractive(GetInteractivesList<EatingPlaceObject>(BuildingType.Pantry, SpecialBuilding.Pantry));
                             if (pantryObject != null)
                             {
-                                pantryObject.SendSelectedCharacterToWork(StaticTagFinder.CommonInventory.Inventory.GetFirstItemOfID(505, true));
+                                pantryObject.SendSelectedCharacterToWork(StaticTagFinder.CommonInventory.Inventory.GetFirstItemOfID(SpecialItemsIds.Water, true));
                             }
                         }
                     }

@@ -1571,7 +1571,7 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		    return false;
 	    }
 		// Out of the ammo place only swaps with item 401 are allowed.
-		if (targetItem.Id != 401 && inventoryInWhichWasItem.ItemPlace == ItemContainer.Ammo)
+		if (targetItem.Id != SpecialItemsIds.Arrow && inventoryInWhichWasItem.ItemPlace == ItemContainer.Ammo)
 		{
 			inventoryInWhichWasItem.Refresh();
 			return false;
@@ -2058,8 +2058,8 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
     public bool HaveWood()
     {
-        int haveCount = CountItems(1);
-        if (haveCount < 10)
+        int haveCount = CountItems(EventConstants.WoodId);
+        if (haveCount < EventConstants.NoWood)
         {
             return false;
         }
@@ -2076,7 +2076,7 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
         }
         amount += StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithType(ItemComponentType.Food);
 
-        if (amount < 5)
+        if (amount < EventConstants.NoFood)
         {
             return false;
         }
@@ -2110,8 +2110,8 @@ public class InventoryManager : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 
     public bool HaveProjectiles()
     {
-        int haveCount = CountItems(401);
-        if (haveCount < 30)
+        int haveCount = CountItems(SpecialItemsIds.Arrow);
+        if (haveCount < EventConstants.NoProjectile)
         {
             return false;
         }

@@ -391,7 +391,7 @@ public class NodeRequirement
     {
         // Removes NeededArrows of item id 401; DoCharacterHaveBowAndArrows counts any Ammo
         // component, so the two can refer to different items.
-        ItemInfo ammoItem = new ItemInfo(401, NeededArrows);
+        ItemInfo ammoItem = new ItemInfo(SpecialItemsIds.Arrow, NeededArrows);
         InventoryManager.RemoveItemsFromCharacter(character.Equipment, ref ammoItem);
     }
 }

@@ -225,7 +225,7 @@ public class TrebuchetProjectile : MonoBehaviour, ILoadBalancerTick
 							Items = new List<RandomValue>(),
 							LayerMask = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.SelectedGameLayerInLayerMask
 						};
-						pileBaseData.Items.Add(new RandomValue(new ItemInfo(4, 1)));
+						pileBaseData.Items.Add(new RandomValue(new ItemInfo(SpecialItemsIds.Rock, 1)));
 						PileObject pileObject = StaticTagFinder.IODatabase.InstantiatePile(pileBaseData, null, true, PileType.TrebuchetStone);
 						pileObject.IsTrebuchetStone = true;
 						pileObject.gameObject.SetActive(true);

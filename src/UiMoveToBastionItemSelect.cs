@@ -66,11 +66,11 @@ public class UiMoveToBastionItemSelect : MonoBehaviour
 		Dropdown.ClearOptions();
 		Dropdown.AddOptions(list);
 
-		if (_itemData.Id == -2)
+		if (_itemData.Id == SpecialItemsIds.AnyFoodBastion)
 		{
 			Dropdown.value = Dropdown.options.Count - 2;
 		}
-		else if (_itemData.Id == -3)
+		else if (_itemData.Id == SpecialItemsIds.AnyDrinkBastion)
 		{
 			Dropdown.value = Dropdown.options.Count - 1;
 		}
@@ -90,11 +90,11 @@ public class UiMoveToBastionItemSelect : MonoBehaviour
 	{
 		if (x == Dropdown.options.Count - 2)
 		{
-			_itemData.Id = -2;
+			_itemData.Id = SpecialItemsIds.AnyFoodBastion;
 		}
 		else if (x == Dropdown.options.Count - 1)
 		{
-			_itemData.Id = -3;
+			_itemData.Id = SpecialItemsIds.AnyDrinkBastion;
 		}
 		else
 		{

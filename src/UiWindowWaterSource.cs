@@ -78,7 +78,7 @@ public class UiWindowWaterSource : UiInventoryWindow
 
     private bool CanUseItem(Item item)
     {
-        return item.Id != 505;
+        return item.Id != SpecialItemsIds.Water;
     }
 
     protected override void CloseThisWindow(Character character)

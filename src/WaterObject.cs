@@ -36,7 +36,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
     public bool ItemsReadyToCollect
     {
         // 505 is the water item id used throughout this class.
-        get { return Inventory.GetAmountOfItemsWithId(505) > 0; }
+        get { return Inventory.GetAmountOfItemsWithId(SpecialItemsIds.Water) > 0; }
     }
 
     private void Start()
@@ -199,7 +199,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
         {
             var item = Inventory.Items[0];
             // Another item in the slot is left untouched but still refreshed.
-            if (item.Id == 505)
+            if (item.Id == SpecialItemsIds.Water)
             {
                 item.Amount = amount;
             }
@@ -207,7 +207,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
         }
         else
         {
-            var water = StaticTagFinder.ItemDatabase.SpawnItemOfID(505, amount);
+            var water = StaticTagFinder.ItemDatabase.SpawnItemOfID(SpecialItemsIds.Water, amount);
             Inventory.AddItem(ref water);
         }
 
@@ -236,7 +236,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
         if (Inventory.Items.Count > 0)
         {
             var item = Inventory.Items[0];
-            if (item.Id == 505)
+            if (item.Id == SpecialItemsIds.Water)
             {
                 item.Amount += amount;
             }
@@ -244,7 +244,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
         }
         else if (amount > 0)
         {
-            var water = StaticTagFinder.ItemDatabase.SpawnItemOfID(505, amount);
+            var water = StaticTagFinder.ItemDatabase.SpawnItemOfID(SpecialItemsIds.Water, amount);
             Inventory.AddItem(ref water);
 
             StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.WaterCollector, this.SimpleTransform);

@@ -243,7 +243,7 @@ public class WeatherManager : MonoBehaviour
 	private float GetWeatherBalancerNumber()
 	{
 		int collectorsWaterLevel = 0;
-		int allItemsWaterInFireplacesAndStorages = StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(505);
+		int allItemsWaterInFireplacesAndStorages = StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(SpecialItemsIds.Water);
 		int allInventoryTeas = StaticTagFinder.CommonInventory.Inventory.GetAmountOfItemsWithId(508);
 
 		bool anyAdvancedFireplaceInGame = false;
@@ -279,7 +279,7 @@ public class WeatherManager : MonoBehaviour
 						BuildingBaseData data = StaticTagFinder.IODatabase.GetBuildingData(building.BuildingId);
 						int value = data.Tier == BuildingTier.I ? 1 : 2;
 						collectorsWaterLevel += value;
-						allItemsWaterInFireplacesAndStorages += wo.Inventory.GetAmountOfItemsWithId(505);
+						allItemsWaterInFireplacesAndStorages += wo.Inventory.GetAmountOfItemsWithId(SpecialItemsIds.Water);
 					}
 				}
 			}
