@@ -405,7 +405,7 @@ public class InventorySlot : MonoBehaviour, IBeginDragHandler, IDragHandler, IEn
     {
         // Items with RotTime of at least 1440 never show the rot marker. Below that, the marker
         // shows only on unblocked slots.
-        if (CurrentItem.RotTime >= 1440f)
+        if (CurrentItem.RotTime >= InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum)
         {
             RotImage.gameObject.SetActive(false);
         }

@@ -580,11 +580,11 @@ public class Item
         }
         // 1440 splits one id into two stacks, one at or above and one below the threshold; 2000
         // and 1500 stack, 2000 and 1000 do not.
-        if (item.RotTime >= 1440f && RotTime >= 1440f)
+        if (item.RotTime >= InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum && RotTime >= InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum)
         {
             return true;
         }
-        else if(item.RotTime < 1440f && RotTime < 1440f)
+        else if(item.RotTime < InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum && RotTime < InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum)
         {
             return true;
         }

@@ -108,7 +108,7 @@ public class UiItemToolTip : UiTextTooltip
     {
         // RotTime of 1440 or more reads as fresh, anything below as smelly; 1439 is already
         // smelly.
-        if (item.RotTime >= 1440f)
+        if (item.RotTime >= InteractiveConstants.FreshItemRotTimeInGameMinutesMinimum)
         {
             return ($"<color=#{"1ece75"}>{LanguageManager.Translate("GuiFresh")}</color>");
         }
