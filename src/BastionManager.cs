@@ -261,7 +261,7 @@ public class BastionManager : MonoBehaviour
             UiBastionBattle.SetAdditionalPoints((int)(pointsAfter - pointsBefore), false);
         }
 
-        if(pointsAfter >= 38)
+        if(pointsAfter >= AchievmentConstants.BastionPoints)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_BASTION_POWER_MAX);
         }

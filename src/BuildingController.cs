@@ -320,7 +320,7 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         {
             // Cached after the first lookup; throws if building 19 or its workshop component does
             // not exist.
-            _achievmentWorkshop = LoadingManager.BaseGameDataNoEnviro.BuildingsData.Find(x => x.Id == 19).Components.Find(x => x.BuildingType == BuildingType.Workshop) as WorkshopComponentData;
+            _achievmentWorkshop = LoadingManager.BaseGameDataNoEnviro.BuildingsData.Find(x => x.Id == AchievmentConstants.WorkshopIdToCheckBuildings).Components.Find(x => x.BuildingType == BuildingType.Workshop) as WorkshopComponentData;
         }
 
         bool isAllBuild = true;

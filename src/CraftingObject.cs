@@ -622,17 +622,17 @@ public class CraftingObject : InteractiveObjectBase
         }
 
         // It's very sketchy way of checking if a forge is the object
-        if (Building.BuildingId == 4)
+        if (Building.BuildingId == AchievmentConstants.BuildingArmoury2Id)
         {
             for (int i = _itemRecipe.Output.Count, j = 0; j < i; j++)
             {
                 int itemId = _itemRecipe.Output[j].Id;
 
-                if (itemId == 407)
+                if (itemId == AchievmentConstants.CraftingSwordItemId)
                 {
                     StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CRAFT_SWORD);
                 }
-                else if (itemId == 504)
+                else if (itemId == AchievmentConstants.CraftingHeavyArmorItemId)
                 {
                     StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_CRAFT_HEAVY_ARMOUR);
                 }

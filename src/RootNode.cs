@@ -540,11 +540,11 @@ public class RootNode
 
         // Achievements are tied to fixed event and node id pairs and fire whenever those nodes are
         // applied.
-        if (Id == 2006 && ActiveNode.Id == 11)
+        if (Id == AchievmentConstants.GalvikReturnsRootNodeId && ActiveNode.Id == AchievmentConstants.GalvikReturnsButtonNodeId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_GALVIK_RETURNS);
         }
-        else if (Id == 2007 && ActiveNode.Id == 2)
+        else if (Id == AchievmentConstants.BigVictoryRootNodeId && ActiveNode.Id == AchievmentConstants.BigVictoryNarrationNodeId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_FINAL_VICTORY);
         }

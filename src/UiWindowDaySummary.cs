@@ -248,7 +248,7 @@ public class UiWindowDaySummary : UiBaseWindow
     private void TryAddAchievment(BastionBattleResultData battleResultData)
     {
         // Awarded only for a big victory in the battle with id 1.
-        if (battleResultData.BattleResult == BastionBattleConsequenceType.BigVictory && battleResultData.BattleId == 1)
+        if (battleResultData.BattleResult == BastionBattleConsequenceType.BigVictory && battleResultData.BattleId == AchievmentConstants.BattleBigSuccessId)
         {
             StaticTagFinder.SteamAchievmentsClient.AddAchievment(SteamAchievmentType.ACH_VICTORY_LARGE);
         }
