@@ -22,7 +22,7 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
     private int _fireplaceUpgradeId = 2;
 
     private int _stumpId = 15;
-    private int _stumpUpgradeId = 16;
+    private int _stumpUpgradeId = InteractiveConstants.StumpLevelTwoId;
 
     /// <summary>
     /// Id handed back by the load balancer; SafeUnregister takes it by ref when removing the tick.

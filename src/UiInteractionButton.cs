@@ -287,11 +287,11 @@ public class UiInteractionButton : MonoBehaviour
 					{
 						// These next-building ids get their own tooltip tags; any other upgrade
 						// uses the tag for its building type.
-						if (upgradeComponentData.NextBuildingId == 16 || upgradeComponentData.NextBuildingId == 35)
+						if (upgradeComponentData.NextBuildingId == InteractiveConstants.StumpLevelTwoId || upgradeComponentData.NextBuildingId == InteractiveConstants.ButchersTableLevelTwoId)
 						{
 							InitTooltip("TooltipUpgradeBetterCraft");
 						}
-						else if (upgradeComponentData.NextBuildingId == 40)
+						else if (upgradeComponentData.NextBuildingId == InteractiveConstants.WaterCollectorLevelTwoId)
 						{
 							InitTooltip("TooltipUpgrade");
 						}
