@@ -24,10 +24,10 @@ public class EnviLoader : MonoBehaviour
             Transform child = childs[i];
             // An exact name match is needed here, while CacheNavcubeTransforms matches the name
             // case-insensitively; objects already on layer 8 keep it.
-            if(child.gameObject.name == "NavCube" && child.gameObject.layer != 8)
-                child.gameObject.layer = 8;
-            else if(child.gameObject.layer != 8)
-                child.gameObject.layer = 15;
+            if(child.gameObject.name == "NavCube" && child.gameObject.layer != OtherConstants.NavcubeLayer)
+                child.gameObject.layer = OtherConstants.NavcubeLayer;
+            else if(child.gameObject.layer != OtherConstants.NavcubeLayer)
+                child.gameObject.layer = OtherConstants.ModelsLayer;
         }
     }
     
@@ -40,13 +40,13 @@ public class EnviLoader : MonoBehaviour
         for(int i=0; i<childs.Count; i++)
         {
             Transform child = childs[i];
-            if(child.gameObject.layer == 8)
+            if(child.gameObject.layer == OtherConstants.NavcubeLayer)
             {
                 navcubeChilds.Add(child);
             }
             else if(child.gameObject.name.ToLower().Equals(_navcuveName))
             {
-                child.gameObject.layer = 8;
+                child.gameObject.layer = OtherConstants.NavcubeLayer;
                 navcubeChilds.Add(child);
             }
         }

@@ -93,6 +93,6 @@ public class NavcubeSpeaker : ObjectSpeaker
         }
 
         // Layer 21 while selected in the window, otherwise back to nav cube layer 8.
-        gameObject.layer = value ? 21 : 8;
+        gameObject.layer = value ? OtherConstants.NavcubeVisibleLayer : OtherConstants.NavcubeLayer;
     }
 }
