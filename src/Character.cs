@@ -180,7 +180,7 @@ public class Character : MonoBehaviour, IEquatable<Character>, IDeadCharacter
         // The character can sleep only if fatigue, health and hit points are all at least 81, and
         // today's restored fatigue has not reached the cap. The cap is MaxFatigueRestoredInBed for
         // a bed and MaxFatigueRestoredOnGround otherwise.
-        bool fatigueHealthCondition = Statistics.Fatigue >= 81 && Statistics.Health >= 81 && Statistics.HitPoints >= 81;
+        bool fatigueHealthCondition = Statistics.Fatigue >= CharacterConstants.HighestLevel && Statistics.Health >= CharacterConstants.HighestLevel && Statistics.HitPoints >= CharacterConstants.HighestLevel;
         // The && binds tighter than ||, so each side tests one sleeping place against its own cap.
         bool notEnoughFatigueRestored = ((!IsItBed) && (Statistics.FatigueGivenToday >= InteractiveConstants.MaxFatigueRestoredOnGround) || (IsItBed) && (Statistics.FatigueGivenToday >= InteractiveConstants.MaxFatigueRestoredInBed));
 

@@ -98,17 +98,17 @@ public class CharacterStatistics : MonoBehaviour
     /// </summary>
     public bool IsHungry
     {
-        get { return 100 > Hunger; }
+        get { return CharacterConstants.MaxStatValue > Hunger; }
     }
 
     public bool IsThirsty
     {
-        get { return 100 > Thirst; }
+        get { return CharacterConstants.MaxStatValue > Thirst; }
     }
 
     public bool IsWounded
     {
-        get { return 100 > HitPoints; }
+        get { return CharacterConstants.MaxStatValue > HitPoints; }
     }
 
     /// <summary>
@@ -117,7 +117,7 @@ public class CharacterStatistics : MonoBehaviour
     /// </summary>
     public bool MoraleBelowDejectedLevel
     {
-        get { return Morale < -4f; }
+        get { return Morale < CharacterConstants.DejectedMoraleLevel; }
     }
 
     public bool HasHealingWoundsItemApplied
@@ -168,9 +168,9 @@ public class CharacterStatistics : MonoBehaviour
         var statValues = GetStatisticAccurateValue(baseStats);
         if (baseStats == BaseStats.Morale || baseStats == BaseStats.LongTermMorale)
         {
-            return statValues >= -6;
+            return statValues >= CharacterConstants.DepressedMoraleLevel;
         }
-        return statValues >= 21;
+        return statValues >= CharacterConstants.BadLevel;
     }
 
     public bool IsAnyStatisticOnCriticalLevel(bool skipMorale = false)
@@ -268,46 +268,46 @@ public class CharacterStatistics : MonoBehaviour
     /// </summary>
     public Statistics GetHungerStatistics()
     {
-        if (Hunger >= 81) return Statistics.Hunger0;
-        if (Hunger >= 61) return Statistics.Hunger1;
-        if (Hunger >= 41) return Statistics.Hunger2;
-        if (Hunger >= 21) return Statistics.Hunger3;
+        if (Hunger >= CharacterConstants.HighestLevel) return Statistics.Hunger0;
+        if (Hunger >= CharacterConstants.MediumLevel) return Statistics.Hunger1;
+        if (Hunger >= CharacterConstants.LowLevel) return Statistics.Hunger2;
+        if (Hunger >= CharacterConstants.BadLevel) return Statistics.Hunger3;
         return Statistics.Hunger4;
     }
 
     public Statistics GetThirstStatistics()
     {
-        if (Thirst >= 81) return Statistics.Thirst0;
-        if (Thirst >= 61) return Statistics.Thirst1;
-        if (Thirst >= 41) return Statistics.Thirst2;
-        if (Thirst >= 21) return Statistics.Thirst3;
+        if (Thirst >= CharacterConstants.HighestLevel) return Statistics.Thirst0;
+        if (Thirst >= CharacterConstants.MediumLevel) return Statistics.Thirst1;
+        if (Thirst >= CharacterConstants.LowLevel) return Statistics.Thirst2;
+        if (Thirst >= CharacterConstants.BadLevel) return Statistics.Thirst3;
         return Statistics.Thirst4;
     }
 
     public Statistics GetFatigueStatistics()
     {
-        if (Fatigue >= 81) return Statistics.Fatigue0;
-        if (Fatigue >= 61) return Statistics.Fatigue1;
-        if (Fatigue >= 41) return Statistics.Fatigue2;
-        if (Fatigue >= 21) return Statistics.Fatigue3;
+        if (Fatigue >= CharacterConstants.HighestLevel) return Statistics.Fatigue0;
+        if (Fatigue >= CharacterConstants.MediumLevel) return Statistics.Fatigue1;
+        if (Fatigue >= CharacterConstants.LowLevel) return Statistics.Fatigue2;
+        if (Fatigue >= CharacterConstants.BadLevel) return Statistics.Fatigue3;
         return Statistics.Fatigue4;
     }
 
     public Statistics GetHitPointsStatistics()
     {
-        if (HitPoints >= 81) return Statistics.Wounds0;
-        if (HitPoints >= 61) return Statistics.Wounds1;
-        if (HitPoints >= 41) return Statistics.Wounds2;
-        if (HitPoints >= 21) return Statistics.Wounds3;
+        if (HitPoints >= CharacterConstants.HighestLevel) return Statistics.Wounds0;
+        if (HitPoints >= CharacterConstants.MediumLevel) return Statistics.Wounds1;
+        if (HitPoints >= CharacterConstants.LowLevel) return Statistics.Wounds2;
+        if (HitPoints >= CharacterConstants.BadLevel) return Statistics.Wounds3;
         return Statistics.Wounds4;
     }
 
     public Statistics GetHealthStatistics()
     {
-        if (Health >= 81) return Statistics.Sickness0;
-        if (Health >= 61) return Statistics.Sickness1;
-        if (Health >= 41) return Statistics.Sickness2;
-        if (Health >= 21) return Statistics.Sickness3;
+        if (Health >= CharacterConstants.HighestLevel) return Statistics.Sickness0;
+        if (Health >= CharacterConstants.MediumLevel) return Statistics.Sickness1;
+        if (Health >= CharacterConstants.LowLevel) return Statistics.Sickness2;
+        if (Health >= CharacterConstants.BadLevel) return Statistics.Sickness3;
         return Statistics.Sickness4;
     }
 
@@ -315,10 +315,10 @@ public class CharacterStatistics : MonoBehaviour
     {
         // Morale uses its own bands. Above 1 is Sadness0, [-0.5, 1] is 1, [-2, -0.5) is 2, [-4,
         // -2) is 3, and below -4 is 4.
-        if (Morale > 1) return Statistics.Sadness0;
-        if (Morale >= -0.5f) return Statistics.Sadness1;
-        if (Morale >= -2) return Statistics.Sadness2;
-        if (Morale >= -4) return Statistics.Sadness3;
+        if (Morale > CharacterConstants.HappyMoraleLevel) return Statistics.Sadness0;
+        if (Morale >= CharacterConstants.MiddleMoraleLevel) return Statistics.Sadness1;
+        if (Morale >= CharacterConstants.SadMoraleLevel) return Statistics.Sadness2;
+        if (Morale >= CharacterConstants.DejectedMoraleLevel) return Statistics.Sadness3;
         return Statistics.Sadness4;
     }
     #endregion
@@ -498,11 +498,11 @@ public class CharacterStatistics : MonoBehaviour
                 // Morale and LongTermMorale are floats clamped to [-8, 3]. They leave oldState and
                 // newState at 0, so they never report a state change.
                 Morale += quantityWithPerkMultiplier;
-                Morale = Mathf.Clamp(Morale, -8, 3);
+                Morale = Mathf.Clamp(Morale, CharacterConstants.MinMoraleValue, CharacterConstants.MaxMoraleValue);
                 break;
             case BaseStats.LongTermMorale:
                 LongTermMorale += quantityWithPerkMultiplier;
-                LongTermMorale = Mathf.Clamp(LongTermMorale, -8, 3);
+                LongTermMorale = Mathf.Clamp(LongTermMorale, CharacterConstants.MinMoraleValue, CharacterConstants.MaxMoraleValue);
                 break;
             case BaseStats.Health:
                 oldState = StatisticsManager.GetStateFromSituationEnum(GetHealthStatistics());
@@ -619,11 +619,11 @@ public class CharacterStatistics : MonoBehaviour
         if (minimumEnabled)
         {
             // The upper bound is always 100. Gains past it are lost, so 95 + 20 gives 100.
-            statistic = Mathf.Clamp(statistic, 1, 100);
+            statistic = Mathf.Clamp(statistic, CharacterConstants.DownBorderStatValue, CharacterConstants.MaxStatValue);
         }
         else
         {
-            statistic = Mathf.Clamp(statistic, 0, 100);
+            statistic = Mathf.Clamp(statistic, CharacterConstants.MinStatValue, CharacterConstants.MaxStatValue);
         }
     }
 
@@ -725,15 +725,15 @@ public class CharacterStatistics : MonoBehaviour
     private void ThirstChange(bool plusChange, bool forceSpeech)
     {
         // IsVeryThirst becomes true below 21 and false from 21 up.
-        if (Thirst > 61)
+        if (Thirst > CharacterConstants.MediumLevel)
         {
             IsVeryThirst = false;
         }
-        else if (Thirst <= 61 && Thirst >= 21)
+        else if (Thirst <= CharacterConstants.MediumLevel && Thirst >= CharacterConstants.BadLevel)
         {
             IsVeryThirst = false;
         }
-        else if (Thirst < 21 && Thirst > 0)
+        else if (Thirst < CharacterConstants.BadLevel && Thirst > 0)
         {
             IsVeryThirst = true;
         }

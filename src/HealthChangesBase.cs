@@ -97,25 +97,25 @@ public class HealthChangesBase : MonoBehaviour
     /// </summary>
     protected StatisticLevels GetLevel(int points, ref bool criticalState, ref int daysDying)
     {
-        if (points >= 81)
+        if (points >= CharacterConstants.HighestLevel)
         {
             criticalState = false;
             daysDying = 0;
             return StatisticLevels.Good;
         }
-        if (points >= 61)
+        if (points >= CharacterConstants.MediumLevel)
         {
             criticalState = false;
             daysDying = 0;
             return StatisticLevels.Medium;
         }
-        if (points >= 41)
+        if (points >= CharacterConstants.LowLevel)
         {
             criticalState = false;
             daysDying = 0;
             return StatisticLevels.Low;
         }
-        if (points >= 21)
+        if (points >= CharacterConstants.BadLevel)
         {
             criticalState = false;
             daysDying = 0;
@@ -134,7 +134,7 @@ public class HealthChangesBase : MonoBehaviour
     protected void TryAddNotification(Character character, int pointsBeforeChange, int pointsAfterChange)
     {
         // Notifies only when points cross into the Good band, not while they stay in it.
-        if (pointsBeforeChange < 81 && pointsAfterChange >= 81)
+        if (pointsBeforeChange < CharacterConstants.HighestLevel && pointsAfterChange >= CharacterConstants.HighestLevel)
             StaticTagFinder.UiNotificationsManager.TryAddNewNotification(NotificationType.CharacterHealed, null, character, null);
     }
 }

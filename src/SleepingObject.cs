@@ -139,7 +139,7 @@ public class SleepingObject : InteractiveObjectBase
 
             // Fatigue under 61 on waking makes the character remark that they are not fully
             // rested.
-            if (characterAction.Character.Statistics.Fatigue < 61)
+            if (characterAction.Character.Statistics.Fatigue < CharacterConstants.MediumLevel)
             {
                 StaticTagFinder.SpeechManager.SpeakIfCan(new SpeechInfo(Situation.NotFullFatigue, SpeechType.Information), characterAction.Character);
             }
