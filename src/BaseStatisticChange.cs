@@ -187,7 +187,7 @@ public class BaseStatisticChange : MonoBehaviour
         characterStatictic.ChangeCharacterBaseStat(longTermMoraleStatistic, true);
         characterStatictic.ChangeCharacterBaseStat(moraleStatistic, true);
 
-        if (characterStatictic.LongTermMorale > 0.5f)
+        if (characterStatictic.LongTermMorale > OtherConstants.HighLongTermMorale)
         {
             probeValue = -0.5f;
         }

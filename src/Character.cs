@@ -383,7 +383,7 @@ public class Character : MonoBehaviour, IEquatable<Character>, IDeadCharacter
                     TryAddEndGameNote(typeOfDeath);
 					// Every other survivor loses 2 morale for each non-actor death that triggers
 					// death events.
-					StaticTagFinder.CharactersManager.ChangeAllCharactersMorale(CharacterMoraleChangeReason.DeathOfFriend, -2f);
+					StaticTagFinder.CharactersManager.ChangeAllCharactersMorale(CharacterMoraleChangeReason.DeathOfFriend, OtherConstants.MoraleChangeAfterDeathOfFriend);
                     StaticTagFinder.UiNotificationsManager.TryAddNewNotification(typeOfDeath, transform, this);
                 }
                 if(!characterAttackedInRaid)
