@@ -200,7 +200,7 @@ public class NodeRequirement
             case NodeRequirementType.PlayableCharactersMaxCapReached:
                 // Fixed cap of four playable characters: the requirement holds once the roster has
                 // four or more.
-                return StaticTagFinder.CharactersRefManager.GetPlayableCharacters().Count >= 4;
+                return StaticTagFinder.CharactersRefManager.GetPlayableCharacters().Count >= CharacterConstants.MaxCharactersCount;
 
             // Checks SpecialCharacters against the current player roster, so the same list also
             // serves SpecialCharacter, which instead matches the given character's Id.

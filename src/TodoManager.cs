@@ -1801,7 +1801,7 @@ public class TodoManager : MonoBehaviour
         else if (requirement.TodoRequirementType == TodoRequirementType.PlayableCharactersMaxCapReached)
         {
             // This is true once there are four or more playable characters.
-            return StaticTagFinder.CharactersRefManager.GetPlayableCharacters().Count >= 4;
+            return StaticTagFinder.CharactersRefManager.GetPlayableCharacters().Count >= CharacterConstants.MaxCharactersCount;
         }
         else if (requirement.TodoRequirementType == TodoRequirementType.CharacterInTheCurrentPlayerRooster)
         {

@@ -270,8 +270,8 @@ public class UiNewGamePlus : MonoBehaviour
     {
         // Allows starting with up to four characters, and locks further picks once four are
         // selected.
-        StartGame.interactable = CharactersGrid.GetSelectedCharacters().Count <= 4;
-        if (CharactersGrid.GetSelectedCharacters().Count == 4)
+        StartGame.interactable = CharactersGrid.GetSelectedCharacters().Count <= CharacterConstants.MaxCharactersCount;
+        if (CharactersGrid.GetSelectedCharacters().Count == CharacterConstants.MaxCharactersCount)
         {
             CharactersGrid.SetTogleInteractable(false);
         }
