@@ -68,11 +68,11 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 		{
 			// The int cast happens before division, e.g. 45.9 summed over 3 frames gives 15.
 			AverageFrames = (int)_accum / _frapsCount;
-			_timeLeft = 1f;
+			_timeLeft = UpdateTimeForAverageFPS;
 			_frapsCount = 0;
 			_accum = 0f;
 			// At 12 FPS or below the level jumps straight to High from any other level.
-			if (DeepnesOfPerformanceSettingsOverride != PerformanceSpecialSettingsLevel.High && AverageFrames <= 12f)
+			if (DeepnesOfPerformanceSettingsOverride != PerformanceSpecialSettingsLevel.High && AverageFrames <= MinimalFPSToTurnOnSpecialSettingsDeepness2)
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 2 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				DeepnesOfPerformanceSettingsOverride = PerformanceSpecialSettingsLevel.High;
@@ -81,7 +81,7 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 					this.SpecialPerformanceSettingsUsageChanged(DeepnesOfPerformanceSettingsOverride);
 				}
 			}
-			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.None && AverageFrames <= 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames <= 20f && AverageFrames > 12f + 5f))
+			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.None && AverageFrames <= MinimalFPSToTurnOnSpecialSettingsDeepness1) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames <= MinimalFPSToTurnOnSpecialSettingsDeepness1 && AverageFrames > MinimalFPSToTurnOnSpecialSettingsDeepness2 + AmountOfFPSRequiredToTakeOffRestrictions))
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 1 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				if (this.SpecialPerformanceSettingsUsageChanged != null)
@@ -90,7 +90,7 @@ public class FPSCounter : MonoBehaviour, ILoadBalancerTick, ILoadBalancer
 				}
 				DeepnesOfPerformanceSettingsOverride = PerformanceSpecialSettingsLevel.Medium;
 			}
-			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames > 20f) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.Medium && AverageFrames > 20f + 5f))
+			else if ((DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.High && AverageFrames > MinimalFPSToTurnOnSpecialSettingsDeepness1) || (DeepnesOfPerformanceSettingsOverride == PerformanceSpecialSettingsLevel.Medium && AverageFrames > MinimalFPSToTurnOnSpecialSettingsDeepness1 + AmountOfFPSRequiredToTakeOffRestrictions))
 			{
 				Debug.Log("Setting ShouldUseSpeciallPerformanceSettings 0 " + AverageFrames + " time is " + Time.time + " frame " + Time.frameCount);
 				if (this.SpecialPerformanceSettingsUsageChanged != null)
