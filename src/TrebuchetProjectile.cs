@@ -169,7 +169,7 @@ public class TrebuchetProjectile : MonoBehaviour, ILoadBalancerTick
 	private void DestroySurroundings()
 	{
 		List<RepairObject> repairObjects = new List<RepairObject>();
-		Collider[] collidersInTrebuchetRange = Physics.OverlapSphere(transform.position, 20f);
+		Collider[] collidersInTrebuchetRange = Physics.OverlapSphere(transform.position, EventConstants.StoneRadiusOfHit);
 		for (int i = 0; i < collidersInTrebuchetRange.Length; i++)
 		{
 			switch (collidersInTrebuchetRange[i].tag)
@@ -191,7 +191,7 @@ public class TrebuchetProjectile : MonoBehaviour, ILoadBalancerTick
 					EnemyDie enemyDie;
 					if (collidersInTrebuchetRange[i].TryGetComponent(out enemyDie))
 					{
-						enemyDie.ChangeHitPoints(null, -500f, false, true);
+						enemyDie.ChangeHitPoints(null, -_hpDamage, false, true);
 						Debug.Log("Enemy hit by trebuchet stone");
 					}
 					break;
