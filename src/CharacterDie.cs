@@ -50,9 +50,9 @@ public class CharacterDie : FightTarget
         if (this.Character != null && this.Character.IsPlayable)
         {
             // Dmg of projectiles on upper battlements is 50%
-            if (Character.Transform.position.y >= 542f && projectileDamage)
+            if (Character.Transform.position.y >= EnemyConstants.WallsHeightY && projectileDamage)
             {
-                change *= .5f;
+                change *= EnemyConstants.WallsSelfDamageModifitier;
             }
 
             if (attacker != null && StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.Scavenge))

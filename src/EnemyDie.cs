@@ -37,11 +37,11 @@ public class EnemyDie : AiDie, IDeadCharacter
         if (StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) !=
             StartingGameSettingsScale.Medium)
         {
-            enemiesHpModifier = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? 0.5f : 1.3f;
+            enemiesHpModifier = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? EnemyConstants.EasyModMaxHealth : EnemyConstants.HardModMaxHealth;
         }
 
-        Debug.LogFormat("Set AI health to {0}", 100f * enemiesHpModifier);
-        SetMaxHitPoints(100f * enemiesHpModifier);
+        Debug.LogFormat("Set AI health to {0}", EnemyConstants.MaxHealth * enemiesHpModifier);
+        SetMaxHitPoints(EnemyConstants.MaxHealth * enemiesHpModifier);
     }
 
     private void OnDestroy()

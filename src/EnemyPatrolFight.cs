@@ -142,8 +142,8 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			DamageMod = 1f;
 			if (StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) != StartingGameSettingsScale.Medium)
 			{
-				HearingAndSeeingMod = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? 0.7f : 1.3f;
-				DamageMod = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? 0.7f : 1f;
+				HearingAndSeeingMod = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? EnemyConstants.EasyModSightAndHear : EnemyConstants.HardModSightAndHear;
+				DamageMod = StaticTagFinder.StartingGameSettingsManager.StartingGameSettings.GetSettingValue(StartingGameSettingsSettingType.ScavangeDifficulty) == StartingGameSettingsScale.Easy ? EnemyConstants.EasyModDamage : EnemyConstants.HardModDamage;
 			}
 		}
 		RegisterActions();
