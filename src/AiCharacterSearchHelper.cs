@@ -19,7 +19,7 @@ public abstract class AiCharacterSearchHelper : MonoBehaviour {
         NoiseSphereStates noiseState = character.Noise.CurrentNoiseSphereState;
 
         if(noiseState == NoiseSphereStates.Big)
-            return (PrineRel.Tools.CalculateDistance(transform.position, character.transform.position) <= (75 * hearingMod));
+            return (PrineRel.Tools.CalculateDistance(transform.position, character.transform.position) <= (EnemyConstants.NormalHearDistance * hearingMod));
 
         return false;
     }

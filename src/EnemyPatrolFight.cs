@@ -207,8 +207,8 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		MecanimController.FightTarget = GetComponent<FightTarget>();
 		MecanimController.FightTarget.NavMeshAgent = NavMeshAgent;
 		MecanimController.SetStoppingDistance(StoppingDistanceType.NotFighting, 2f);
-		_searchMaxTime = 120;
-		_callFriendsAvaliable = Castle.Day >= 4;
+		_searchMaxTime = EnemyConstants.MaxSearchingTime;
+		_callFriendsAvaliable = Castle.Day >= EnemyConstants.MinDayToMakeBigCall;
 		_atAttackRange = 225;
 
 		StaticTagFinder.AiManager.RegisterAgent(this);
@@ -388,7 +388,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			else
 			{
 				FoV.SetSecondColorDistance(0f);
-				FoV.ViewAngle = 55;
+				FoV.ViewAngle = EnemyConstants.AngleOfFrontSight;
 				FoV.ChangeConeScale(HearingAndSeeingMod);
 			}
 		}
@@ -400,7 +400,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			PointToLookAtHolder.enabled = false;
 
 			PointToLookAtHolder.transform.localEulerAngles = Vector3.zero;
-			FoV.ViewAngle = 35;
+			FoV.ViewAngle = EnemyConstants.AngleOfFrontSightNarrowed;
 			if ((AiStateMachine.Action & AiState.SHOW_AGGRO) == 0)
 			{
 				RotateTowardsPlayer();
@@ -425,7 +425,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		}
 
 		// SEEING RANGE
-		if (GetOpponentDistance <= 75f * HearingAndSeeingMod &&
+		if (GetOpponentDistance <= EnemyConstants.NormalHearDistance * HearingAndSeeingMod &&
 			!FoV.PlayerIsVisible &&
 			AiStateMachine.Action != AiState.Attacking)
 		{
@@ -1233,7 +1233,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 				// Each responder makes the search window 240 minutes instead of 120.
 				enemy.ForceGoToCaller(this);
 				_calledAllies.Add(enemy.Id);
-				_searchMaxTime = 240;
+				_searchMaxTime = EnemyConstants.MaxSearchingTimeFromBigCall;
 			}
 		}
 		// Responders report arrival through CalledFinishedWalk; the search starts when all have
@@ -1279,7 +1279,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		{
 			_callerId = 0;
 			_timesInSearch = 0;
-			_searchMaxTime = 240;
+			_searchMaxTime = EnemyConstants.MaxSearchingTimeFromBigCall;
 			ForceSearch(searchStarted);
 		}
 	}
@@ -1504,7 +1504,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 						MecanimController.RequestMovementState(CharacterStateType.Idle);
 						_timeInSearchpoint += _deltaTime;
 						// The guard waits 3 s at each searchpoint before moving to another.
-						if (_timeInSearchpoint >= 3f)
+						if (_timeInSearchpoint >= EnemyConstants.MinTimeToWaitOnSearchpoint)
 						{
 							GetNextSearchWaypoint();
 						}
@@ -1524,7 +1524,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		_searchStarted = DefaultSearchValue;
 		_wasCalledToPatrol = false;
 		_timesInSearch++;
-		_searchMaxTime = 120;
+		_searchMaxTime = EnemyConstants.MaxSearchingTime;
 
 		if (CurrentSearchpoint != null)
 		{
