@@ -8,7 +8,7 @@ using UnityEngine;
 public class AiNonFightCharacterSearchHelper : AiCharacterSearchHelper {
 
     private void Awake() {
-        _maxSightRange = 50;
+        _maxSightRange = EnemyConstants.NonFighterMaxSightRange;
     }
 
     protected override AiSearchHelperResults FrontSpot(Transform opponent, Vector3 rayDirection, float distance, bool isArcher, LookForTargets target) {

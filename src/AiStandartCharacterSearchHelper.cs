@@ -7,7 +7,7 @@ using UnityEngine;
 public class AiStandartCharacterSearchHelper : AiCharacterSearchHelper {
 
     private void Awake() {
-        _maxSightRange = 150;
+        _maxSightRange = EnemyConstants.MaxSightRange;
     }
 
     // arbitralne wartości znalezione empirycznie
@@ -34,11 +34,11 @@ public class AiStandartCharacterSearchHelper : AiCharacterSearchHelper {
     protected override AiSearchHelperResults SidesSpot(Transform opponent, Vector3 rayDirection, float distance, LookForTargets target) {
         Vector3 offset = GetUpOffsetFromTargetType(target);
         RaycastHit hit;
-        if(distance < 20 && Physics.Raycast(transform.position + offset, rayDirection, out hit, 20, MaskConstans.NoEnemies)) {
+        if(distance < EnemyConstants.CloseSidesSight && Physics.Raycast(transform.position + offset, rayDirection, out hit, EnemyConstants.CloseSidesSight, MaskConstans.NoEnemies)) {
             if(AiCharacterSearchHelper.DoRayHitActualOpponent(hit.collider.gameObject, opponent))
                 return AiSearchHelperResults.CloseFoundEnemy;
         }
-        else if(distance < 45 && Physics.Raycast(transform.position + offset, rayDirection, out hit, 45, MaskConstans.NoEnemies)) {
+        else if(distance < EnemyConstants.FarSidesSight && Physics.Raycast(transform.position + offset, rayDirection, out hit, EnemyConstants.FarSidesSight, MaskConstans.NoEnemies)) {
             if(AiCharacterSearchHelper.DoRayHitActualOpponent(hit.collider.gameObject, opponent))
                 return AiSearchHelperResults.FarFoundEnemy;
         }
@@ -48,11 +48,11 @@ public class AiStandartCharacterSearchHelper : AiCharacterSearchHelper {
     protected override AiSearchHelperResults BackSpot(Transform opponent, Vector3 rayDirection, float distance, LookForTargets target) {
         Vector3 offset = GetUpOffsetFromTargetType(target);
         RaycastHit hit;
-        if(distance < 10 && Physics.Raycast(transform.position + offset, rayDirection, out hit, 10, MaskConstans.NoEnemies)) {
+        if(distance < EnemyConstants.CloseBackSight && Physics.Raycast(transform.position + offset, rayDirection, out hit, EnemyConstants.CloseBackSight, MaskConstans.NoEnemies)) {
             if(AiCharacterSearchHelper.DoRayHitActualOpponent(hit.collider.gameObject, opponent))
                 return AiSearchHelperResults.CloseFoundEnemy;
         }
-        else if(distance < 15 && Physics.Raycast(transform.position + offset, rayDirection, out hit, 15, MaskConstans.NoEnemies)) {
+        else if(distance < EnemyConstants.FarBackSight && Physics.Raycast(transform.position + offset, rayDirection, out hit, EnemyConstants.FarBackSight, MaskConstans.NoEnemies)) {
             if(AiCharacterSearchHelper.DoRayHitActualOpponent(hit.collider.gameObject, opponent))
                 return AiSearchHelperResults.FarFoundEnemy;
         }

@@ -23,11 +23,11 @@ public class EnemyController : MonoBehaviour
     public static Action OnEnemiesInited;
 
     public float FarFrontSight = 80;
-    public float FarSidesSight = 45;
-    public float FarBackSight = 15;
+    public float FarSidesSight = EnemyConstants.FarSidesSight;
+    public float FarBackSight = EnemyConstants.FarBackSight;
     public float CloseFrontSight = 37;
-    public float CloseSidesSight = 20;
-    public float CloseBackSight = 10;
+    public float CloseSidesSight = EnemyConstants.CloseSidesSight;
+    public float CloseBackSight = EnemyConstants.CloseBackSight;
 
     private List<Spawner> _spawners = new List<Spawner>();
 
@@ -277,11 +277,11 @@ public class EnemyController : MonoBehaviour
                         // Light bonuses are added to the base ranges, for example a 20 m front
                         // bonus gives far front sight 100.
                         FarFrontSight = 80 + farFrontMeters;
-                        FarSidesSight = 45 + farSidesMeters;
-                        FarBackSight = 15 + farBackMeters;
+                        FarSidesSight = EnemyConstants.FarSidesSight + farSidesMeters;
+                        FarBackSight = EnemyConstants.FarBackSight + farBackMeters;
                         CloseFrontSight = 37 + closeFrontMeters;
-                        CloseSidesSight = 20 + closeSidesMeters;
-                        CloseBackSight = 10 + closeBackMeters;
+                        CloseSidesSight = EnemyConstants.CloseSidesSight + closeSidesMeters;
+                        CloseBackSight = EnemyConstants.CloseBackSight + closeBackMeters;
                     }
                 }
             }
@@ -295,10 +295,10 @@ public class EnemyController : MonoBehaviour
     private void SetDefaultSightValues()
     {
         FarFrontSight = 80;
-        FarSidesSight = 45;
-        FarBackSight = 15;
+        FarSidesSight = EnemyConstants.FarSidesSight;
+        FarBackSight = EnemyConstants.FarBackSight;
         CloseFrontSight = 37;
-        CloseSidesSight = 20;
-        CloseBackSight = 10;
+        CloseSidesSight = EnemyConstants.CloseSidesSight;
+        CloseBackSight = EnemyConstants.CloseBackSight;
     }
 }
