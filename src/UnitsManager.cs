@@ -292,7 +292,7 @@ public class UnitsManager : MonoBehaviour, ILoadBalancerTick
         {
             var maxDistanceFromSpawnpoint = (StaticTagFinder.ScavengeManager.GetClosestScavengeSpawner(characterAction.Character).SimpleTransform.position - destination).sqrMagnitude <= 15;
             var pathLength = NavmeshController.GetPathLength(path);
-            canReachTarget = maxDistanceFromSpawnpoint && pathLength < float.MaxValue || pathLength < 108900;
+            canReachTarget = maxDistanceFromSpawnpoint && pathLength < float.MaxValue || pathLength < CharacterConstants.DestinationTooFarAwayAtScavengeSquered;
         }
         if (!canReachTarget)
         {
