@@ -14,8 +14,8 @@ public class SplatMapManager : MonoBehaviour {
 
     protected Vector2 _worldBordersY => OtherConstants.MapWorldBordersY;
 
-    protected int _zoomedSize => 3072;
-    protected int _defaultSize => 1408;
+    protected int _zoomedSize => OtherConstants.ZoomedMapSize;
+    protected int _defaultSize => OtherConstants.DefaultMapSize;
     public Texture2D SplatMapTexture;
     public GameObject TestGameobject;
     public Vector3 ObjPos;

@@ -41,7 +41,7 @@ public class UiMapBase : UiBaseWindow
     {
         get
         {
-            return 3072;
+            return OtherConstants.ZoomedMapSize;
         }
     }
 
@@ -49,7 +49,7 @@ public class UiMapBase : UiBaseWindow
     {
         get
         {
-            return 1408;
+            return OtherConstants.DefaultMapSize;
         }
     }
 
