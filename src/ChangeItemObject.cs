@@ -21,7 +21,7 @@ public class ChangeItemObject : InteractiveObjectBase
     {
         get
         {
-            return 12;
+            return InteractiveConstants.InteractiveDistanceToChangeItemObject;
         }
     }
 

@@ -43,7 +43,7 @@ public class ExpeditionInventory : MonoBehaviour
 
         // The grid always has 12 slots, whatever the size of the backpack.
         _inventorySlots =
-            StaticTagFinder.InventoryManager.CreateUiInventorySlots(12, Inventory, SlotsHolder, null, true, false, false);
+            StaticTagFinder.InventoryManager.CreateUiInventorySlots(InteractiveConstants.MaxCharacterInventorySlots, Inventory, SlotsHolder, null, true, false, false);
     }
 
     public void Refresh()

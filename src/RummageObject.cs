@@ -187,7 +187,7 @@ public class RummageObject : InteractiveObjectBase
         if (_inventory == null)
         {
             _inventory = gameObject.AddComponent<Inventory>();
-            _inventory.Slots = 12;
+            _inventory.Slots = InteractiveConstants.RummageObjectSlots;
         }
         _rummageComponentData = data;
 

@@ -63,11 +63,11 @@ public class UiBackpackWindow : Elvivia.Windows.UiInventoryWindow
             // produce 12 slots for the backpack.
             if (_inventorySlots != null)
             {
-                _inventorySlots = StaticTagFinder.InventoryManager.RefreshSlots(_inventorySlots, 12, _inventory, SlotsHolder);
+                _inventorySlots = StaticTagFinder.InventoryManager.RefreshSlots(_inventorySlots, InteractiveConstants.MaxCharacterInventorySlots, _inventory, SlotsHolder);
             }
             else
             {
-                _inventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(12, _inventory, SlotsHolder);
+                _inventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(InteractiveConstants.MaxCharacterInventorySlots, _inventory, SlotsHolder);
             }
         }
     }

@@ -625,7 +625,7 @@ public class UiWindowNightChoices : UiBaseWindow
         _backpackInventorySlots.Clear();
 
         _backpackInventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(
-            12, _scavengeCharacter.Equipment.Backpack,
+            InteractiveConstants.MaxCharacterInventorySlots, _scavengeCharacter.Equipment.Backpack,
             PlayerBackpackSlotsHolder);
 
         _scavengeCharacter.Equipment.Backpack.ActiveInventory = true;

@@ -143,7 +143,7 @@ public class UiWindowTrade : MonoBehaviour
         // when the trader's stock is larger than the existing slot count.
         if (!_slotsInitialized)
         {
-            _backpackInventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(12, _character.Equipment.Backpack, PlayerBackpackSlotsHolder, null, true, false, false);
+            _backpackInventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(InteractiveConstants.MaxCharacterInventorySlots, _character.Equipment.Backpack, PlayerBackpackSlotsHolder, null, true, false, false);
             
             _playerOfferInventorySlots = StaticTagFinder.InventoryManager.CreateUiInventorySlots(_slotsInPlayerOffer, 
                 PlayerOfferUnlimitedInventory.Inventory, PlayerOfferSlotsHolder, UnlimitedSlotPrefab, true, false, false);
