@@ -432,7 +432,7 @@ public class AnimalBuildingObject : InteractiveObjectBase
 	public void AddFood()
 	{
 		int quantitiy = InventoryFeedAmount;
-		float workTime = 5;
+		float workTime = InteractiveConstants.FeedTime;
 
 		_characterAction.CustomActionValue = quantitiy;
 		StaticTagFinder.UiAnimalBuilding.ForceHidePanel();
@@ -721,7 +721,7 @@ public class AnimalBuildingObject : InteractiveObjectBase
         _animalToBeKilled = manager;
         StaticTagFinder.UiAnimalBuilding.ForceHidePanel();
         _workType = WorkType.Killing;
-        _characterAction.StartWork(new Work(WorkType.Killing, Progress, 15, 1, CharacterInterruptableActivityType.Gathering), CharacterStateType.Interruptable);
+        _characterAction.StartWork(new Work(WorkType.Killing, Progress, InteractiveConstants.KillTime, 1, CharacterInterruptableActivityType.Gathering), CharacterStateType.Interruptable);
     }
 
     public void AnimalDied(AiAgentManager manager)

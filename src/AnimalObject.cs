@@ -172,14 +172,14 @@ public class AnimalObject : InteractiveObjectBase
         if (workOption == 0)
         {
             _workType = WorkType.Feeding;
-            _characterAction.StartWork(new Work(_workType, Progress, 5, 1, CharacterInterruptableActivityType.Gathering,
+            _characterAction.StartWork(new Work(_workType, Progress, InteractiveConstants.FeedTime, 1, CharacterInterruptableActivityType.Gathering,
             infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         }
         else if (workOption == 1)
         {
             _workType = WorkType.Killing;
-            _characterAction.StartWork(new Work(_workType, Progress, 15, 1, CharacterInterruptableActivityType.Gathering,
+            _characterAction.StartWork(new Work(_workType, Progress, InteractiveConstants.KillTime, 1, CharacterInterruptableActivityType.Gathering,
             infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         }

@@ -453,7 +453,7 @@ public class RatTrapObject : InteractiveObjectBase, IReadyToCollect
         _characterAction = character.Action;
         SettingBait = true;
         _characterAction.TargetInteractive = this;
-        _characterAction.StartWork(new Work(WorkType, Progress, 5, 1, CharacterInterruptableActivityType.Gathering,
+        _characterAction.StartWork(new Work(WorkType, Progress, InteractiveConstants.SettingBaitTime, 1, CharacterInterruptableActivityType.Gathering,
             infinityWork: false, showBar: true, showCounter: false, interruptable: true, showProgress: true,
             false, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null && InteractiveData.EnableAcceleration), CharacterStateType.Interruptable);
         SetInteractionVisibilityState(false);
