@@ -219,13 +219,13 @@ public class TrebuchetObject : InteractiveObjectBase
         switch (attackMode)
         {
             case 1:
-                workTime = 16f;
+                workTime = InteractiveConstants.TrebuchetLoadingTimeShort;
                 break;
             case 2:
-                workTime = 18f;
+                workTime = InteractiveConstants.TrebuchetLoadingTimeMedium;
                 break;
             case 3:
-                workTime = 20f;
+                workTime = InteractiveConstants.TrebuchetLoadingTimeLong;
                 break;
         }
         
@@ -267,15 +267,15 @@ public class TrebuchetObject : InteractiveObjectBase
         switch (attackMode)
         {
             case 1:
-                return 16f;
+                return InteractiveConstants.TrebuchetLoadingTimeShort;
             case 2:
-                return 18f;
+                return InteractiveConstants.TrebuchetLoadingTimeMedium;
             case 3:
-                return 20f;
+                return InteractiveConstants.TrebuchetLoadingTimeLong;
         }
         Debug.LogError("[Trebuchet object] Wrong attack mode for loading time!");
         // Unknown modes fall back to the long-range time after logging.
-        return 20f;
+        return InteractiveConstants.TrebuchetLoadingTimeLong;
     }
 
     private void StopLoadingTrebuchet()
