@@ -285,7 +285,7 @@ public class DemolishObject : InteractiveObjectBase
 		{
 			return BuildingDemolishComponent.InteractionTimeMultiplier;
 		}
-		return BuildingDemolishComponent.InteractionTimeMultiplier * 40;
+		return BuildingDemolishComponent.InteractionTimeMultiplier * InteractiveConstants.DefaultDemolishTime;
 	}
 
 	/// <summary>

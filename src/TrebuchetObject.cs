@@ -357,7 +357,7 @@ public class TrebuchetObject : InteractiveObjectBase
     /// </summary>
     private IEnumerator OnTrebuchetFiredCoroutine()
     {
-        yield return new WaitForSeconds(3f);
+        yield return new WaitForSeconds(InteractiveConstants.TrebuchetFiringTime);
 
         TrebuchetFiring = false;
         _trebuchetAttackMode = 0;
