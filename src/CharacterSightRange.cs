@@ -46,7 +46,7 @@ public class CharacterSightRange : MonoBehaviour
             }
             else if (StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.CASTLE))
             {
-                FowTarget.Range = 150;
+                FowTarget.Range = OtherConstants.CharacterMaxSightRange;
                 if (FowTarget.Range != lastRange)
                     Debug.LogFormat("Sight range changed from {0} to {1}. Character: {2}", lastRange, FowTarget.Range, character.NameTag);
             }
