@@ -40,7 +40,7 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
         {
             _timer += Time.deltaTime;//update timer
 
-            if (_speechesToSayPioritized.Count > 0 && _timer > 30)//check if we have any pioritized speeches and how much time passed since the last speech
+            if (_speechesToSayPioritized.Count > 0 && _timer > WaitConstants.SpeechInterval)//check if we have any pioritized speeches and how much time passed since the last speech
             {
                 _pioritizedSpeechesGoing = true;
                 // Only the situation and type are passed on. LetEveryoneSpeak has each character
@@ -49,7 +49,7 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
                 _speechesToSayPioritized.RemoveAt(0);//remove it from list
                 _timer = 0;
             }
-            else if (_timer > 30)
+            else if (_timer > WaitConstants.SpeechInterval)
             {
                 _timer = 0;
                 if (_speechesToSay.Count == 0)//if there is no speeches to say, break
