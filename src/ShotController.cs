@@ -60,7 +60,7 @@ public class ShotController : MonoBehaviour
     {
         // Half-width of the square a missed arrow can land in, so a miss lands up to 18 units off
         // on each of x and z.
-        float offset = 18;
+        float offset = InteractiveConstants.MaxMissDistance;
         // With no shooter, FireProjectile takes the Motion path and the arrowDamage argument is
         // not passed on.
         if (shooter == null)
@@ -93,14 +93,14 @@ public class ShotController : MonoBehaviour
 
     public void ThrowStone(Character whoShoots, Transform whereWeShoot, NavMeshAgent meshAgent)
     {
-        float offset = 18;
+        float offset = InteractiveConstants.MaxMissDistance;
         // Stones always carry this damage value of 2.
-        float randomSuperHit = 2;
+        float stoneDamage = InteractiveConstants.StoneDamage;
 
         // A stone hits about 70 times in 100 (rolls 30 to 99) and misses on rolls 0 to 29.
-        if (UnityEngine.Random.Range(0, 100) >= 30)
+        if (UnityEngine.Random.Range(0, 100) >= InteractiveConstants.BaseChanceToMissWithStone)
         {
-            InstantiateProjectile(whoShoots.transform.position, randomSuperHit, whereWeShoot.position,
+            InstantiateProjectile(whoShoots.transform.position, stoneDamage, whereWeShoot.position,
                 meshAgent,
                 StonePrefab, whoShoots);
         }
@@ -110,7 +110,7 @@ public class ShotController : MonoBehaviour
             float z = whereWeShoot.position.z + UnityEngine.Random.Range(-offset, offset);
 
             Vector3 randomVector = new Vector3(x, whereWeShoot.position.y, z);
-            InstantiateProjectile(whoShoots.transform.position, randomSuperHit, randomVector, null, StonePrefab, whoShoots);
+            InstantiateProjectile(whoShoots.transform.position, stoneDamage, randomVector, null, StonePrefab, whoShoots);
         }
     }
 
@@ -120,16 +120,16 @@ public class ShotController : MonoBehaviour
     /// </summary>
     private Vector3 CalculateArrowPosition(Vector3 startPosition, Vector3 whereWeShoot, NavMeshAgent meshAgent)
     {
-        float maxForce = 18;
-        float maxRange = 150;
+        float gravity = InteractiveConstants.ProjectileGravity;
+        float projectileSpeed = InteractiveConstants.ProjectileSpeed;
 
         // Grows with the height gap, so a shooter higher than the target gets a longer estimated
         // flight time.
-        float aDistance = 2 * maxForce * Mathf.Abs(startPosition.y - whereWeShoot.y);
+        float aDistance = 2 * gravity * Mathf.Abs(startPosition.y - whereWeShoot.y);
 
-        float Vx = maxRange * Mathf.Sin(angle);
-        float Vy = maxRange * Mathf.Cos(angle);
-        float Ax = Vy / maxForce * (Vx + Mathf.Sqrt(Mathf.Pow(Vx, 2) + aDistance));
+        float Vx = projectileSpeed * Mathf.Sin(angle);
+        float Vy = projectileSpeed * Mathf.Cos(angle);
+        float Ax = Vy / gravity * (Vx + Mathf.Sqrt(Mathf.Pow(Vx, 2) + aDistance));
 
         float time = Ax / Vy;
 
@@ -207,8 +207,8 @@ public class ShotController : MonoBehaviour
         Vector3 startPositionUpdate = startPosition + Vector3.forward * _projectileStartOffsetForward + Vector3.up * _projectileStartOffsetUp;
 
 
-        float maxForce = 18;
-        float maxRange = 150;
+        float gravity = InteractiveConstants.ProjectileGravity;
+        float projectileSpeed = InteractiveConstants.ProjectileSpeed;
 
 
         Projectile launchedProjectile = Instantiate(projectilePrefab, null);
@@ -216,10 +216,10 @@ public class ShotController : MonoBehaviour
         // Hands movement to ProjectileMovement alone so the Motion component does not move the
         // projectile too.
         launchedProjectile.Motion.IsEnabled = false;
-        launchedProjectile.ProjectileMovement.Initialize(startPositionUpdate, maxForce, ProjectileType.Projectile, 1f);
+        launchedProjectile.ProjectileMovement.Initialize(startPositionUpdate, gravity, ProjectileType.Projectile, 1f);
 
         // Solves once for the static aim point; its angle feeds the first lead prediction.
-        int result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, maxRange, whereWeShootUpdate, maxForce, out launchPosition, out target, out angle);
+        int result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, projectileSpeed, whereWeShootUpdate, gravity, out launchPosition, out target, out angle);
 
         // Alternates lead prediction and arc solve four times so the predicted flight time and the
         // launch angle settle toward each other.
@@ -227,16 +227,16 @@ public class ShotController : MonoBehaviour
         {
             Vector3 estimatePosition = CalculateArrowPosition(startPosition, whereWeShoot, meshAgent);
 
-            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, maxRange, estimatePosition, maxForce, out launchPosition, out target, out angle);
+            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, projectileSpeed, estimatePosition, gravity, out launchPosition, out target, out angle);
             estimatePosition = CalculateArrowPosition(startPosition, whereWeShoot, meshAgent);
 
-            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, maxRange, estimatePosition, maxForce, out launchPosition, out target, out angle);
+            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, projectileSpeed, estimatePosition, gravity, out launchPosition, out target, out angle);
             estimatePosition = CalculateArrowPosition(startPosition, whereWeShoot, meshAgent);
 
-            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, maxRange, estimatePosition, maxForce, out launchPosition, out target, out angle);
+            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, projectileSpeed, estimatePosition, gravity, out launchPosition, out target, out angle);
             estimatePosition = CalculateArrowPosition(startPosition, whereWeShoot, meshAgent);
 
-            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, maxRange, estimatePosition, maxForce, out launchPosition, out target, out angle);
+            result = BallisticTrajectory.CalculateBallisticArc(launchedProjectile.transform.position, projectileSpeed, estimatePosition, gravity, out launchPosition, out target, out angle);
         }
 
         // Result codes 1 and 2 both use the impulse the solver returned; any other code launches
@@ -254,7 +254,7 @@ public class ShotController : MonoBehaviour
     }
 
     /// <summary>
-    /// Read-only query with the same force and range as the real shot, so the angle matches what
+    /// Read-only query with the same gravity and speed as the real shot, so the angle matches what
     /// would be fired; it still writes no fields.
     /// </summary>
     public float GetShootAngle(Vector3 shooterHandPosition, Vector3 shootingTarget)
@@ -262,9 +262,9 @@ public class ShotController : MonoBehaviour
         Vector3 temp1;
         Vector3 temp2;
         float shootAngle = 0f;
-        float shootForce = 18;
-        float maxRange = 150;
-        BallisticTrajectory.CalculateBallisticArc(shooterHandPosition, maxRange, shootingTarget, shootForce, out temp1, out temp2, out shootAngle);
+        float gravity = InteractiveConstants.ProjectileGravity;
+        float projectileSpeed = InteractiveConstants.ProjectileSpeed;
+        BallisticTrajectory.CalculateBallisticArc(shooterHandPosition, projectileSpeed, shootingTarget, gravity, out temp1, out temp2, out shootAngle);
         return shootAngle;
     }
 }
