@@ -200,7 +200,7 @@ public class PlayerProjectile : MonoBehaviour
             if ((fightTarget = col.gameObject.GetComponentInChildren<FightTarget>()) != null)
             {
                 _dealtDamage = true;
-                fightTarget.ChangeHitPoints(null, 20 * EnemyPatrolFight.DamageMod, false, false);
+                fightTarget.ChangeHitPoints(null, EnemyConstants.ArrowDamage * EnemyPatrolFight.DamageMod, false, false);
                 fightTarget.MecanimControllerOfFightTarget.ReceiveHitAnimation();
             }
         }
