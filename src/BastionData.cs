@@ -460,16 +460,16 @@ public class BastionData
                 switch (battleResult)
                 {
                     case BastionBattleConsequenceType.BigLoss:
-                        howManyDefendersLostFight = 2;
+                        howManyDefendersLostFight = AutoBalancerConstants.BigLossPoints;
                         break;
                     case BastionBattleConsequenceType.BigVictory:
-                        howManyDefendersLostFight = -2;
+                        howManyDefendersLostFight = AutoBalancerConstants.BigVictoryPoints;
                         break;
                     case BastionBattleConsequenceType.SmallLoss:
-                        howManyDefendersLostFight = 1;
+                        howManyDefendersLostFight = AutoBalancerConstants.SmallLossPoints;
                         break;
                     case BastionBattleConsequenceType.SmallVictory:
-                        howManyDefendersLostFight = -1;
+                        howManyDefendersLostFight = AutoBalancerConstants.SmallVictoryPoints;
                         break;
                     default:
                         break;
@@ -483,11 +483,11 @@ public class BastionData
                 // A score of 1 or more slows the next attack to the maximum delay, and a score of
                 // -4 or less speeds it to the minimum; values in between fall through to the
                 // alternating rule.
-                if (battlePacingPoints >= 1)
+                if (battlePacingPoints >= AutoBalancerConstants.MaxDelayPoints)
                 {
                     NextBattleDay = (Castle.Day + _initData.MaxDelayBetweenBattles) + nextAttack.DelayModifier;
                 }
-                else if (battlePacingPoints <= -4)
+                else if (battlePacingPoints <= AutoBalancerConstants.MinDelayPoints)
                 {
                     NextBattleDay = (Castle.Day + _initData.MinDelayBetweenBattles) + nextAttack.DelayModifier;
                 }
