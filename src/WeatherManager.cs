@@ -78,7 +78,7 @@ public class WeatherManager : MonoBehaviour
 			int rand = UnityEngine.Random.Range(0, 100);
 			// Each hour of rain, 3% chance of sickness, 6% in a storm; StormNoRain is never
 			// raining, so that branch never applies.
-			if (rand < 3 || ((CurrentWeather == WeatherState.Storm || CurrentWeather == WeatherState.StormNoRain) &&
+			if (rand < EventConstants.SickChance || ((CurrentWeather == WeatherState.Storm || CurrentWeather == WeatherState.StormNoRain) &&
 				rand < 6))
 			{
 				TryAddCharacterSickness(StaticTagFinder.CharactersRefManager.GetPlayableCharacters());
@@ -358,7 +358,7 @@ public class WeatherManager : MonoBehaviour
 		int daysCounter = DaysNoRainOrStorm;
 		// Example: 3 dry days, no balancer, sunny bonus 2, roll 4, Harsh +2 gives 11, which maps
 		// to Dry.
-		int balancer = _bValueModfiedThisDay ? -5 : (LastDayWeatherNumber <= 0 || LastDayWeatherNumber >= 10) ? _bValue : 0;
+		int balancer = _bValueModfiedThisDay ? AutoBalancerConstants.WeatherBValueModified : (LastDayWeatherNumber <= 0 || LastDayWeatherNumber >= 10) ? _bValue : 0;
 		int sunnyValue = TwoDaysSunny ? _cValue : 0;
 		int randomValue = weatherSetting == StartingGameSettingsScale.Mild ? 0 : _rnd.Next(1, 7);
 		int harshWeatherModifier = (weatherSetting == StartingGameSettingsScale.Harsh) ? 2 : 0;
