@@ -175,10 +175,10 @@ public class RatTrapsManager : MonoBehaviour
             }
         }
 
-        float firePlaceMultiplier = friendlyFire ? 1.3f : 1f;
-        float foodModifier = (float)foodValue / 30;
-        float caracassModifier = (float)caracassValue / 50;
-        float thirstOrHungryCharsModifier = (float)anyStatisticOnCritical * 2;
+        float firePlaceMultiplier = friendlyFire ? AutoBalancerConstants.RatTrapItemsValueModifier : AutoBalancerConstants.RatTrapItemsValueModifierBase;
+        float foodModifier = (float)foodValue / AutoBalancerConstants.RatTrapItemsValueDivider;
+        float caracassModifier = (float)caracassValue / AutoBalancerConstants.RatTrapCaracassValueDivider;
+        float thirstOrHungryCharsModifier = (float)anyStatisticOnCritical * AutoBalancerConstants.RatTrapThirstOrHungryCharacterMultiplier;
         // Maps the ratio 0..1 onto -4..6, so a full store subtracts 6 and an empty one adds 4.
         float bastionModifier = 10 * (float)bastionFoodModifier - 4;
 
@@ -197,9 +197,9 @@ public class RatTrapsManager : MonoBehaviour
         StaticTagFinder.CoreLoop.UpdateRatTrapLog(balancerInfo);
 
         // -0.4 from the example above is not at or below -1, so it earns no guarantee.
-        guaranteedOneReward = balancer <= -1;
+        guaranteedOneReward = balancer <= AutoBalancerConstants.RatTrapMinBalancerValue;
 
         // High stocks (12 or more) allow only one catch; anything lower allows two.
-        return balancer >= 12 ? 1 : 2;
+        return balancer >= AutoBalancerConstants.RatTrapMaxBalancerValue ? AutoBalancerConstants.RatTrapRatCaughtWorseCap : AutoBalancerConstants.RatTrapRatCaughtBetterCap;
     }
 }
