@@ -88,8 +88,8 @@ public class BastionBombardmentAutoBalancer
         float castlePowerDifference = StaticTagFinder.BastionManager.CurrentData.GetDefenseValue() -
             StaticTagFinder.BastionManager.CurrentData.CurrentEnemyPower;
         var issues = BastionStatusChecker.GetBastionIssues(StaticTagFinder.BastionManager.CurrentData);
-        var armourIssuePoints = issues.Contains(BastionIssue.Armour) ? 3 : 0;
-        var waterFoodIssuePoints = issues.Contains(BastionIssue.Water) || issues.Contains(BastionIssue.Food) ? 3 : 0;
+        var armourIssuePoints = issues.Contains(BastionIssue.Armour) ? AutoBalancerConstants.BombardmentBastionArmourIssues : 0;
+        var waterFoodIssuePoints = issues.Contains(BastionIssue.Water) || issues.Contains(BastionIssue.Food) ? AutoBalancerConstants.BombardmentBasitonWaterFoodIssues : 0;
         // Each character counts at most once in each of these counts, even if both thirst and
         // hunger are critical.
         var characterSicknessAndWoundsPoints = 0;
@@ -165,7 +165,7 @@ public class BastionBombardmentAutoBalancer
                             {
                                 // A trebuchet with no entry in the table is worth a flat 3. Any
                                 // other building falls back to its tier number.
-                                buildingPoints += 3;
+                                buildingPoints += AutoBalancerConstants.BombardmentTrebuchetBonus;
                             }
 
                             var trebRequiredItemsCount = trebData.RequiredItems.Count;
