@@ -44,7 +44,7 @@ public class GlobalEventController : MonoBehaviour
             // DaysBeforeGameEnd + 5 on, it always ends.
             int rand = Random.Range(0, 101);
 
-            if (rand >= 50 || Castle.Day >= EventConstants.DaysBeforeGameEnd + 5)
+            if (rand >= EventConstants.ChanceForRescue || Castle.Day >= EventConstants.DaysBeforeGameEnd + 5)
             {
                 StaticTagFinder.GameStateManager.WonGame(EndGameReason.Win);
             }
