@@ -181,7 +181,7 @@ public class TimeController : MonoBehaviour, ILoadBalancerTick
                 StartCoroutine(ThunderFlash());
                 // The next flash comes 3 to 15 seconds later; in a storm the first one fires on
                 // the first tick because the timer starts at 0.
-                _remainingTimeToNextThunderflash = UnityEngine.Random.Range(3f, 15f);
+                _remainingTimeToNextThunderflash = UnityEngine.Random.Range(OtherConstants.MinTimeToThunderflash, OtherConstants.MaxTimeToThunderflash);
             }
         }
 
@@ -435,9 +435,9 @@ public class TimeController : MonoBehaviour, ILoadBalancerTick
             if (gotMax == false)
             {
                 // Rises 0.9 per step until it reaches at least 4, then falls by the same step.
-                SunLight.intensity += .9f;
+                SunLight.intensity += OtherConstants.MaxLightIntensivityTick;
 
-                if (SunLight.intensity >= 4f)
+                if (SunLight.intensity >= OtherConstants.MaxLightIntensivity)
                 {
                     gotMax = true;
                 }
@@ -446,7 +446,7 @@ public class TimeController : MonoBehaviour, ILoadBalancerTick
             }
             else
             {
-                SunLight.intensity -= .9f;
+                SunLight.intensity -= OtherConstants.MaxLightIntensivityTick;
 
                 // The loop ends when the light reaches or drops below its starting value, and the
                 // exact start values are then restored.
