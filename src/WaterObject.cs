@@ -117,7 +117,7 @@ public class WaterObject : InteractiveObjectBase, IReadyToCollect
         var weatherState = StaticTagFinder.WeatherManager.CurrentWeather;
         // Range(1, 100) with ints returns 1 to 99, so 75 of 99 rolls, about 76 percent, give the
         // high amount.
-        bool isChanceSuccess = UnityEngine.Random.Range(1, 100) <= 75;
+        bool isChanceSuccess = UnityEngine.Random.Range(1, 100) <= OtherConstants.ChanceToTakeFirstValueMorningProduction;
 
         // Weather values not listed here add nothing in the morning.
         switch (weatherState)
