@@ -84,8 +84,7 @@ public class NightChoicesManager : MonoBehaviour
 	private void OnFadeInEnds()
 	{
 		// An end-of-day text event takes over; night choices open only when no event started.
-		bool start = StaticTagFinder.RootNodeManager.TryStartEndOfDayTextEvent();
-		if (!start)
+		if (!StaticTagFinder.RootNodeManager.TryStartEndOfDayTextEvent())
 		{
 			this.StartNightChoices();
 		}

@@ -248,8 +248,7 @@ public class TemplateObject : InteractiveObjectBase, ILoadBalancerTick, ILoadBal
 
     private void SendCharacterAndPlaySound()
     {
-        bool success = SendSelectedCharacterToWork();
-        if (success)
+        if (SendSelectedCharacterToWork())
         {
             StaticTagFinder.AudioController.PlayInterfaceSound(StaticTagFinder.GlobalSoundList
                 .AdditionalSounds[2]);

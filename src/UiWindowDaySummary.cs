@@ -184,8 +184,7 @@ public class UiWindowDaySummary : UiBaseWindow
         {
             // Enemy power is advanced only on the day after a battle. A null next attack leaves
             // the current power untouched.
-            bool wasBattleLastDay = StaticTagFinder.BastionManager.WasBattleLastDay();
-            if (wasBattleLastDay)
+            if (StaticTagFinder.BastionManager.WasBattleLastDay())
             {
                 BastionAttack nextEnemyPowerState = StaticTagFinder.BastionManager.InitData.GetNextAttack();
                 if (nextEnemyPowerState != null)

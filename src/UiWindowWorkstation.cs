@@ -522,8 +522,7 @@ public class UiWindowWorkstation : UiBaseWindow, ILoadBalancerTick
 
         UpgradeComponentData upgradeData;
         BuildingBaseData thisBuildingData = StaticTagFinder.IODatabase.GetBuildingData(_workShopObject.Building.BuildingId);
-        bool hasUpgrade = thisBuildingData.HasUpgrade(out upgradeData);
-        if (hasUpgrade)
+        if (thisBuildingData.HasUpgrade(out upgradeData))
         {
             BuildingBaseData upgradeBuilding = StaticTagFinder.IODatabase.GetBuildingData(upgradeData.NextBuildingId);
             if (upgradeBuilding.HasComponent(BuildingType.Workshop, out BuildingComponentDataBase compData))

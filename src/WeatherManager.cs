@@ -138,8 +138,7 @@ public class WeatherManager : MonoBehaviour
 		}
 		else
 		{
-			bool isThisScavengeMode = StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE);
-			if (!isThisScavengeMode)
+			if (!StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE))
 			{
 				// No change during the night start hour; at 320 counted minutes the weather is
 				// re-picked from the same daily number.
