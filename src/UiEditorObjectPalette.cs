@@ -725,30 +725,30 @@ public class UiEditorObjectPalette : MonoBehaviour
     private void InitWithEnemiesAndMovementPrefabs()
     {
         //Characters Movement
-        var textHolder = InitHeader("Enemy movement", SpeakerType.Waypoint, SmallInteractivePaletteType.None);
-        UiEditorObjectPaletteItem uiObjectItem = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
-        uiObjectItem.Init(EditorSTF.WaypointsEditorController.WaypointPrefab, this);
-        _uiObjectItems.Add(uiObjectItem);
+        var movementHeader = InitHeader("Enemy movement", SpeakerType.Waypoint, SmallInteractivePaletteType.None);
+        UiEditorObjectPaletteItem waypointItem = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
+        waypointItem.Init(EditorSTF.WaypointsEditorController.WaypointPrefab, this);
+        _uiObjectItems.Add(waypointItem);
 
-        UiEditorObjectPaletteItem uiObjectItem1 = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
-        uiObjectItem1.Init(EditorSTF.WaypointsEditorController.SearchPointPrefab, this);
-        _uiObjectItems.Add(uiObjectItem1);
+        UiEditorObjectPaletteItem searchPointItem = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
+        searchPointItem.Init(EditorSTF.WaypointsEditorController.SearchPointPrefab, this);
+        _uiObjectItems.Add(searchPointItem);
 
-        textHolder.SetAssociatedPrefabs(new List<UiEditorObjectPaletteItem>() { uiObjectItem, uiObjectItem1 });
+        movementHeader.SetAssociatedPrefabs(new List<UiEditorObjectPaletteItem>() { waypointItem, searchPointItem });
 
         //Enemies
-        var textHolder1 = InitHeader("Enemies", SpeakerType.Enemy, SmallInteractivePaletteType.None);
+        var enemiesHeader = InitHeader("Enemies", SpeakerType.Enemy, SmallInteractivePaletteType.None);
         var enemyItemsInGroup = new List<UiEditorObjectPaletteItem>();
         for (int i = 0; i < StaticTagFinder.EnemyDB.EnemyPatrolFightPrefab.Count; i++)
         {
             EnemyAi enemyPrefab = StaticTagFinder.EnemyDB.EnemyPatrolFightPrefab[i];
-            UiEditorObjectPaletteItem uiObjectItem2 = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
-            uiObjectItem2.Init(enemyPrefab, this);
-            _uiObjectItems.Add(uiObjectItem2);
-            enemyItemsInGroup.Add(uiObjectItem2);
+            UiEditorObjectPaletteItem enemyItem = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
+            enemyItem.Init(enemyPrefab, this);
+            _uiObjectItems.Add(enemyItem);
+            enemyItemsInGroup.Add(enemyItem);
         }
 
-        textHolder1.SetAssociatedPrefabs(enemyItemsInGroup);
+        enemiesHeader.SetAssociatedPrefabs(enemyItemsInGroup);
     }
 
     private void InitWithBuildings()
@@ -768,11 +768,11 @@ public class UiEditorObjectPalette : MonoBehaviour
         {
             //Obj
             BuildingBaseData bldData = buildingDatas[i];
-            UiEditorObjectPaletteItem uiObject1 = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
+            UiEditorObjectPaletteItem buildingItem = Instantiate(UiObjectItemPrefab, ObjectItemsHolder);
 
-            uiObject1.Init(bldData, this);
-            _uiObjectItems.Add(uiObject1);
-            buildingItemsInGroup.Add(uiObject1);
+            buildingItem.Init(bldData, this);
+            _uiObjectItems.Add(buildingItem);
+            buildingItemsInGroup.Add(buildingItem);
         }
 
         if (textHolder != null)
