@@ -71,10 +71,10 @@ public class BastionBombardmentAutoBalancer
                     }
                 }
 
-                var buildingId2 = woorhops[i].Building.BuildingId;
-                if (!buildingIds.Contains(buildingId2))
+                var workshopBuildingId = woorhops[i].Building.BuildingId;
+                if (!buildingIds.Contains(workshopBuildingId))
                 {
-                    buildingIds.Add(buildingId2);
+                    buildingIds.Add(workshopBuildingId);
                 }
             }
         }

@@ -469,11 +469,11 @@ public class MouseController : MonoBehaviour
         if (TimeController.IsTimeStoppedBySystem()) return;
 
         // Panning needs middle button or Alt, no dragged item, and a mode other than scavenge.
-        bool someCondition = _scrollHeld || _pressedAlt;
-        bool someCondition2 = !StaticTagFinder.InventoryManager.IsItemBeingDragged;
-        bool someCondition3 = !StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE);
+        bool panButtonHeld = _scrollHeld || _pressedAlt;
+        bool noItemDragged = !StaticTagFinder.InventoryManager.IsItemBeingDragged;
+        bool notScavenging = !StaticTagFinder.GameModeManager.CheckIfGameModeIs(GameMode.SCAVENGE);
         
-        if (someCondition == true && someCondition2 && someCondition3)
+        if (panButtonHeld == true && noItemDragged && notScavenging)
         {
             if (_scrollUp)
             {

@@ -259,12 +259,12 @@ public class ShotController : MonoBehaviour
     /// </summary>
     public float GetShootAngle(Vector3 shooterHandPosition, Vector3 shootingTarget)
     {
-        Vector3 temp1;
-        Vector3 temp2;
+        Vector3 lowTrajectory;
+        Vector3 highTrajectory;
         float shootAngle = 0f;
         float gravity = InteractiveConstants.ProjectileGravity;
         float projectileSpeed = InteractiveConstants.ProjectileSpeed;
-        BallisticTrajectory.CalculateBallisticArc(shooterHandPosition, projectileSpeed, shootingTarget, gravity, out temp1, out temp2, out shootAngle);
+        BallisticTrajectory.CalculateBallisticArc(shooterHandPosition, projectileSpeed, shootingTarget, gravity, out lowTrajectory, out highTrajectory, out shootAngle);
         return shootAngle;
     }
 }

@@ -258,8 +258,8 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
                 return character;
             else
             {
-                int random2 = Random.Range(0, charactersOnScreen.Count);
-                return charactersOnScreen[random2];
+                int randomIndex = Random.Range(0, charactersOnScreen.Count);
+                return charactersOnScreen[randomIndex];
             }
         }
         else
@@ -268,8 +268,8 @@ public class SpeechManager : MonoBehaviour, ILoadBalancerTick
                 return character;
             else
             {
-                int random2 = Random.Range(0, characters.Count);
-                return characters[random2];
+                int randomIndex = Random.Range(0, characters.Count);
+                return characters[randomIndex];
             }
         }
     }

@@ -64,8 +64,8 @@ public class UIConsequenceLabelItem : MonoBehaviour
 
                 // Morale is always shown as a change, with "+" only for positive values; zero
                 // prints as "0".
-                var formattedValue2 = _nodeConsequence.Value > 0 ? "+" + _nodeConsequence.Value.ToString() : _nodeConsequence.Value.ToString();
-                LabelText.text = $"{LabelText.text} {formattedValue2}";
+                var formattedMoraleChange = _nodeConsequence.Value > 0 ? "+" + _nodeConsequence.Value.ToString() : _nodeConsequence.Value.ToString();
+                LabelText.text = $"{LabelText.text} {formattedMoraleChange}";
                 break;
         }
     }
