@@ -11,17 +11,17 @@ public class PlayerInHearingRangeManager : MonoBehaviour
 
     public void ShowHearingRangeForEnemy(GameObject enemy, Color col)
     {
-        PlayerInHearingRangePositioner obj;
+        PlayerInHearingRangePositioner marker;
 
         // Markers are reused: a second show for the same enemy only re-targets and recolours the
         // existing one.
-        if (!_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out obj))
+        if (!_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out marker))
         {
-            obj = Instantiate(PrefabRef, transform);
-            _spawnedObjects.Add(enemy.GetInstanceID(), obj);
+            marker = Instantiate(PrefabRef, transform);
+            _spawnedObjects.Add(enemy.GetInstanceID(), marker);
         }
 
-        obj.Setup(transform, enemy.transform, col);
+        marker.Setup(transform, enemy.transform, col);
     }
 
     /// <summary>
@@ -29,24 +29,24 @@ public class PlayerInHearingRangeManager : MonoBehaviour
     /// </summary>
     public void HideHearingRangeForEnemy(GameObject enemy)
     {
-        PlayerInHearingRangePositioner obj;
+        PlayerInHearingRangePositioner marker;
 
-        if (_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out obj))
+        if (_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out marker))
         {
-            if (obj != null && obj.gameObject)
+            if (marker != null && marker.gameObject)
             {
-                obj.gameObject.SetActive(false);
+                marker.gameObject.SetActive(false);
             }
         }
     }
 
     public void RemoveHeadingRangeForEnemy(GameObject enemy)
     {
-        PlayerInHearingRangePositioner obj;
+        PlayerInHearingRangePositioner marker;
 
-        if (_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out obj))
+        if (_spawnedObjects.TryGetValue(enemy.GetInstanceID(), out marker))
         {
-            Destroy(obj.gameObject);
+            Destroy(marker.gameObject);
             _spawnedObjects.Remove(enemy.GetInstanceID());
         }
     }

@@ -1983,12 +1983,12 @@ public class TodoManager : MonoBehaviour
 
             if (charStatusData.AnyCharacter)
             {
-                bool temp = false;
+                bool anyCharacterMatches = false;
                 for (int i = 0; i < characters.Count; i++)
                 {
                     if (characters[i].Statistics.CharacterStatusCheck(charStatusData))
                     {
-                        temp = true;
+                        anyCharacterMatches = true;
                         // The message always starts again from the cached template, so each "#" is
                         // replaced with the name of the character who meets the status. With
                         // AnyCharacter, the last matching character wins.
@@ -1996,7 +1996,7 @@ public class TodoManager : MonoBehaviour
                             task.Message = _cachedMessages[task.Id].Replace("#", characters[i].NameTag);
                     }
                 }
-                if (!temp)
+                if (!anyCharacterMatches)
                 {
                     wholeResult = false;
                 }

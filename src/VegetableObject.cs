@@ -124,10 +124,10 @@ public class VegetableObject : PileObject
         StaticTagFinder.AudioController.PlayInterfaceSound(StaticTagFinder.GlobalSoundList.NotificationClips[3]);
     }
 
-    private void ChangeDataAmount(Inventory obj)
+    private void ChangeDataAmount(Inventory inventory)
     {
         // Only the first stack is tracked, and an emptied inventory reports zero.
-        _vegetableData.VegetablesCount = obj.Items.Count == 0 ? 0 : obj.Items[0].Amount;
+        _vegetableData.VegetablesCount = inventory.Items.Count == 0 ? 0 : inventory.Items[0].Amount;
     }
 
     /// <summary>

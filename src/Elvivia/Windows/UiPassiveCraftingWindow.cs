@@ -146,11 +146,11 @@ namespace Elvivia.Windows
             }
         }
 
-        private void CloseWindowOnBreakWork(IInteractiveObject obj)
+        private void CloseWindowOnBreakWork(IInteractiveObject interactiveObject)
         {
             // The window closes only when the broken work is this object and the character already
             // has a new target.
-            if (_currentObject == (PassiveCraftingObject)obj && _character.Action.TargetInteractive != null)
+            if (_currentObject == (PassiveCraftingObject)interactiveObject && _character.Action.TargetInteractive != null)
             {
                 CloseWindow(_character);
             }
