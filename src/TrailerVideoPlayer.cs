@@ -20,7 +20,7 @@ public class TrailerVideoPlayer : MonoBehaviour
 
     private const float StopTime = 1f;
     private const float LoadTime = 3f;
-    private Coroutine _c;
+    private Coroutine _playCoroutine;
     private Coroutine _fadeInOutAudioSource;
     private float _holdTime;
     private Action _postTrailerAction;
@@ -31,7 +31,7 @@ public class TrailerVideoPlayer : MonoBehaviour
         float timeLeft = Time.time - _holdTime;
         // Skipping only counts while Play has started, the video is playing and no fade is
         // running. The last check also keeps a second fade-out from starting on the next frame.
-        bool keyPressed = Input.GetMouseButton(1) && _c != null && VideoPlayer.isPlaying && _fadeInOutAudioSource == null;
+        bool keyPressed = Input.GetMouseButton(1) && _playCoroutine != null && VideoPlayer.isPlaying && _fadeInOutAudioSource == null;
         if (keyPressed)
         {
             SkippingCircle.fillAmount = timeLeft / StopTime;
@@ -67,7 +67,7 @@ public class TrailerVideoPlayer : MonoBehaviour
     public void StartTrailer(Action action)
     {
         _postTrailerAction = action;
-        _c = StartCoroutine(Play());
+        _playCoroutine = StartCoroutine(Play());
     }
 
     private IEnumerator FadeInOutAudioSource(bool fadingIn)
