@@ -1030,7 +1030,7 @@ public class BastionData
 
     public List<ItemInfo> ApplyChanges(Inventory bastionBoxInventory, bool removeRealItems = false, bool forceAddFoodAndWater = false)
     {
-        List<ItemInfo> consumedItemsFunkyArray = new List<ItemInfo>();
+        List<ItemInfo> consumedItems = new List<ItemInfo>();
 
         List<BastionItemPackInGame> allPacks = GetAllItemPacks();
         List<Item> itemsSortedByQuality = GetItemsSortedByMaxAmountItemDependantFirstAndThenRotTimeAndQuality(bastionBoxInventory, allPacks);
@@ -1048,10 +1048,10 @@ public class BastionData
             BastionItemInGame itemFromPack = FindBastionItemInPacks(itemFromInventory.Id, allPacks, out usedPack);
             if (itemFromPack != null)
             {
-                consumedItemsFunkyArray.AddRange(usedPack.TryAddItem(itemFromInventory, removeRealItems));
-                for (int j = 0; j < consumedItemsFunkyArray.Count; j++)
+                consumedItems.AddRange(usedPack.TryAddItem(itemFromInventory, removeRealItems));
+                for (int j = 0; j < consumedItems.Count; j++)
                 {
-                    Debug.LogFormat("[Bastion] Return {0} amount: {1}", consumedItemsFunkyArray[j].Id, consumedItemsFunkyArray[j].Amount);
+                    Debug.LogFormat("[Bastion] Return {0} amount: {1}", consumedItems[j].Id, consumedItems[j].Amount);
                 }
             }
             else
@@ -1166,7 +1166,7 @@ public class BastionData
         // Good and bad victualling flags are refreshed from the pack values after every change, on
         // both the forced path and the normal path.
         SetVictualling(_initData);
-        return consumedItemsFunkyArray;
+        return consumedItems;
     }
 
     public bool HealDefendersOnDayChanged(out bool someoneRecoveredSickness, out bool someoneRecoveredWounds)

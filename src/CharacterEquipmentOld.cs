@@ -272,16 +272,16 @@ public class CharacterEquipmentOld : MonoBehaviour
             {
                 int xp = 0;
                 int yp = 0;
-                ItemComponentBase torem = null;
-                if (x.HasComponent(ItemComponentType.InHand, out torem))
+                ItemComponentBase inHandComponent = null;
+                if (x.HasComponent(ItemComponentType.InHand, out inHandComponent))
                 {
-                    ItemComponentInHand iihThisItem = torem as ItemComponentInHand;
+                    ItemComponentInHand iihThisItem = inHandComponent as ItemComponentInHand;
                     xp = iihThisItem.Priority;
                 }
 
-                if (y.HasComponent(ItemComponentType.InHand, out torem))
+                if (y.HasComponent(ItemComponentType.InHand, out inHandComponent))
                 {
-                    ItemComponentInHand iihThisItem = torem as ItemComponentInHand;
+                    ItemComponentInHand iihThisItem = inHandComponent as ItemComponentInHand;
                     yp = iihThisItem.Priority;
                 }
                 // Sorts by descending Priority, so index 0 is the highest-priority item; e.g.

@@ -108,17 +108,17 @@ public class WeatherManager : MonoBehaviour
 			// from the rain.
 			RaycastHit[] collider = Physics.RaycastAll(character.transform.position, Vector3.up, 100f);
 			int collidersLength = collider.Length;
-			bool screenAvoider = false;
+			bool isSheltered = false;
 			for (int j = 0; j < collidersLength; j++)
 			{
 				SickFromRainAvoider sickFromRainAvoider = collider[j].transform.GetComponent<SickFromRainAvoider>();
 				if (sickFromRainAvoider != null)
 				{
-					screenAvoider = true;
+					isSheltered = true;
 					break;
 				}
 			}
-			if (!screenAvoider)
+			if (!isSheltered)
 			{
 				character.Statistics.ChangeCharacterBaseStat(new Statistic(BaseStats.Health, EventConstants.NewDisease));
 
