@@ -395,7 +395,7 @@ public class UnitsManager : MonoBehaviour, ILoadBalancerTick
         var hasNoFollowers = SelectedCharacter.CharacterDie.Followers.Count == 0;
         var enemyDie = enemy as EnemyDie;
         var dist = Vector3.Distance(enemy.transform.position, SelectedCharacter.transform.position);
-        hasNoFollowers &= dist <= 30 || dist <= 50 && SelectedCharacter.IsHidden;
+        hasNoFollowers &= dist <= CharacterConstants.AssasinateMaxDistance || dist <= CharacterConstants.HiddenAssasinateMaxDistance && SelectedCharacter.IsHidden;
         return hasNoFollowers;
     }
     #endregion
