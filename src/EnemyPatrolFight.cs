@@ -319,7 +319,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		}
 		// Alert decays only while the player is neither seen nor heard recently, and only below
 		// 0.8; from 0.8 upward it holds until something resets it.
-		if (!_seenOrHeardPlayer && AlertLevel < 0.8f) // IDLE
+		if (!_seenOrHeardPlayer && AlertLevel < EnemyConstants.HighEnoughtAlert) // IDLE
 		{
 			step = -deltaAlert;
 		}
@@ -1130,7 +1130,7 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 			else
 			{
 				// Base damage is 10, scaled by difficulty (0.7 on Easy).
-				ApplyMeleeDamage(Opponent, 10 * DamageMod, false, ThisEnemyHitPoints);
+				ApplyMeleeDamage(Opponent, EnemyConstants.AttackPower * DamageMod, false, ThisEnemyHitPoints);
 				Opponent.MecanimControllerOfFightTarget.ReceiveHitAnimation();
 			}
 
