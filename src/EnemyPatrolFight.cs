@@ -282,8 +282,8 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		_squeredDistanceToPlayer = Opponent != null ? _squeredDistanceToPlayer : 999999;
 		GetPlayerVisibility(out _seePlayer, out _hearPlayer);
 
-		_recentlySeenPlayer = _seePlayer || IsOpponentCloseAndWasSeenRecently();
-		_recentlyHearPlayer = _hearPlayer || IsOpponentCloseAndWasHeardRecently();
+		_recentlySeenPlayer = _seePlayer || WasOpponentSeenRecently();
+		_recentlyHearPlayer = _hearPlayer || WasOpponentHeardRecently();
 		_seenOrHeardPlayer = _recentlySeenPlayer || _recentlyHearPlayer;
 		_seeingOrHearingPlayer = _seePlayer || _hearPlayer;
 
@@ -642,12 +642,12 @@ public class EnemyPatrolFight : EnemyAi, ILoadBalancerTick, IBSMAgent, ISpawnabl
 		}
 	}
 
-	private bool IsOpponentCloseAndWasSeenRecently()
+	private bool WasOpponentSeenRecently()
 	{
 		return Time.time - _lastTimeSeenInRealTime < SeeAfterHideTime;
 	}
 
-	private bool IsOpponentCloseAndWasHeardRecently()
+	private bool WasOpponentHeardRecently()
 	{
 		return Time.time - _lastTimeHeardInRealTime < HearAfterHideTime;
 	}
