@@ -42,10 +42,10 @@ public class UIConsequenceLabelItem : MonoBehaviour
                 InitResourceMiniatures();
                 break;
             case NodeConsequenceType.AddTraderStack:
-                LabelText.text = SetAddTraderStackText();
+                LabelText.text = GetAddTraderStackText();
                 break;
             case NodeConsequenceType.BastionSoldiersCount:
-                LabelText.text = SetBastionSoldiersCounteText();
+                LabelText.text = GetBastionSoldiersCounteText();
                 break;
             case NodeConsequenceType.MoveToDestination:
                 SetMoveToDestinationTextLabel();
@@ -58,7 +58,7 @@ public class UIConsequenceLabelItem : MonoBehaviour
                 LabelText.text = $"{LabelText.text} {(_nodeConsequence.IsFlatValue?"set ":string.Empty)}{formattedValue}";
                 break;
             case NodeConsequenceType.UnlockNGPlusCharacter:
-                LabelText.text = SetNGPlusCharactersText();
+                LabelText.text = GetNGPlusCharactersText();
                 break;
             case NodeConsequenceType.ChangeBastionMorale:
 
@@ -74,7 +74,7 @@ public class UIConsequenceLabelItem : MonoBehaviour
     /// Lists the translated names of the reward characters that are found in the mod data; unknown
     /// ids are skipped without a marker.
     /// </summary>
-    private string SetNGPlusCharactersText()
+    private string GetNGPlusCharactersText()
     {
         var sb = new StringBuilder();
         sb.Append("Unlock NG+ Characters: ");
@@ -98,7 +98,7 @@ public class UIConsequenceLabelItem : MonoBehaviour
         LabelText.text = $"{LabelText.text} {(destination == null ? " NO OBJECT!" : destination.ObjectID + "_" + destination.ObjectName)}";
     }
 
-    private string SetAddTraderStackText()
+    private string GetAddTraderStackText()
     {
         var sb = new StringBuilder();
         var trader = EditorSTF.ModData.Traders.Find(x => x.Id == _nodeConsequence.TraderId);
@@ -112,7 +112,7 @@ public class UIConsequenceLabelItem : MonoBehaviour
         return sb.ToString();
     }
 
-    private string SetBastionSoldiersCounteText()
+    private string GetBastionSoldiersCounteText()
     {
         // The "+" is added only for positive values; negative values carry their own minus sign.
         return $"Bastion soldiers {_nodeConsequence.BastionDefenderState.ToString()} {(_nodeConsequence.Value>0 ? "+" : string.Empty)}{_nodeConsequence.Value}";

@@ -145,7 +145,7 @@ public class UiEditorTextEvents : MonoBehaviour
     public void CreateNewTextEvent()
     {
         TextEventBaseData newEvent = new TextEventBaseData();
-        newEvent.Id = SetNextUniqueIdForRootNode();
+        newEvent.Id = GetNextUniqueIdForRootNode();
         newEvent.Name = string.Empty;
 
         NodeData anyNode = new NodeData { NodeType = TextEventNodeType.AnyNode, UiPosX = newEvent.UiRootNodePosX + 300f, UiPosY = newEvent.UiRootNodePosY };
@@ -173,7 +173,7 @@ public class UiEditorTextEvents : MonoBehaviour
     public void CopyTextEvent(TextEventBaseData textEventData)
     {
         TextEventBaseData newEvent = new TextEventBaseData(textEventData);
-        newEvent.Id = SetNextUniqueIdForRootNode();
+        newEvent.Id = GetNextUniqueIdForRootNode();
         newEvent.Name = $"{textEventData.Name} - copy";
 
         _allTextEvents.Add(newEvent);
@@ -238,7 +238,7 @@ public class UiEditorTextEvents : MonoBehaviour
     /// Returns the lowest unused non-negative id and sorts the event list by id as a side effect.
     /// Example: ids 0, 1, 3 give 2, and ids 0, 1, 2 give 3.
     /// </summary>
-    private int SetNextUniqueIdForRootNode()
+    private int GetNextUniqueIdForRootNode()
     {
         _allTextEvents.Sort((TextEventBaseData x, TextEventBaseData y) => { return x.Id - y.Id; });
 

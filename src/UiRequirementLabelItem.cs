@@ -157,7 +157,7 @@ public class UiRequirementLabelItem : MonoBehaviour
         switch (_todoRequirement.TodoRequirementType)
         {
             case TodoRequirementType.TextEvents:
-                LabelText.text = $"({index}) {capitalizedWord} {SetTextEventsLabel()}";
+                LabelText.text = $"({index}) {capitalizedWord} {GetTextEventsLabel()}";
                 break;
             case TodoRequirementType.ItemEquipped:
                 // An ItemId of 0 is shown as "NONE" rather than as a number.
@@ -178,7 +178,7 @@ public class UiRequirementLabelItem : MonoBehaviour
                 break;
             case TodoRequirementType.TasksCompleted:
             case TodoRequirementType.TasksActive:
-                LabelText.text = $"({index}) {capitalizedWord} {SetOtherTasksLabel()}";
+                LabelText.text = $"({index}) {capitalizedWord} {GetOtherTasksLabel()}";
                 break;
             case TodoRequirementType.BuildingBuilt:
             case TodoRequirementType.BuildingUnderConstruction:
@@ -186,13 +186,13 @@ public class UiRequirementLabelItem : MonoBehaviour
                 LabelText.text = $"({index}) {capitalizedWord} {(buildingBaseData != null ? buildingBaseData.GetTranslatedNameWithTier() : string.Empty)} ";
                 break;
             case TodoRequirementType.BuildingDamage:
-                LabelText.text = SetBuildingDamageStatusLabel(index);
+                LabelText.text = GetBuildingDamageStatusLabel(index);
                 break;
             case TodoRequirementType.CharacterStatus:
-                LabelText.text = SetTodoCharacterStatusLabel(index);
+                LabelText.text = GetTodoCharacterStatusLabel(index);
                 break;
             case TodoRequirementType.AnimalStatus:
-                LabelText.text = SetTodoAnimalStatusLabel(index);
+                LabelText.text = GetTodoAnimalStatusLabel(index);
                 break;
             case TodoRequirementType.BedOwned:
                 var relationshipOfBeds = _todoRequirement.RelationshipOfOrder.ToStringValue();
@@ -244,10 +244,10 @@ public class UiRequirementLabelItem : MonoBehaviour
                 LabelText.text = $"({index}) {capitalizedWord} - {4}";
                 break;
             case TodoRequirementType.CharacterInTheCurrentPlayerRooster:
-                LabelText.text = SetTaskCharacterPlayerRoosterLabel(index);
+                LabelText.text = GetTaskCharacterPlayerRoosterLabel(index);
                 break;
             case TodoRequirementType.Layer:
-                LabelText.text = SetLayerLabel();
+                LabelText.text = GetLayerLabel();
                 break;
             case TodoRequirementType.BastionStrength:
             case TodoRequirementType.BastionSoldiers:
@@ -255,7 +255,7 @@ public class UiRequirementLabelItem : MonoBehaviour
             case TodoRequirementType.BastionArmament:
             case TodoRequirementType.BastionApprovisation:
             case TodoRequirementType.BastionMorale:
-                LabelText.text = SetBastionStatusLabel(index, _todoRequirement.BastionRequirementData);
+                LabelText.text = GetBastionStatusLabel(index, _todoRequirement.BastionRequirementData);
                 break;
             default:
                 LabelText.text = $"({index}) {capitalizedWord}";
@@ -292,24 +292,24 @@ public class UiRequirementLabelItem : MonoBehaviour
                 LabelText.text = $"({index}) {capitalizedWord} {(buildingBaseData != null ? LanguageManager.Translate(buildingBaseData.Name) : string.Empty)} ";
                 break;
             case NodeRequirementType.BuildingDamage:
-                LabelText.text = SetBuildingDamageStatusLabel(index);
+                LabelText.text = GetBuildingDamageStatusLabel(index);
                 break;
             case NodeRequirementType.SpecialCharacter:
-                LabelText.text = SetSpecialCharacterLabel(index);
+                LabelText.text = GetSpecialCharacterLabel(index);
                 break;
             case NodeRequirementType.CharacterType:
-                LabelText.text = SetCharacterTypeLabel(index);
+                LabelText.text = GetCharacterTypeLabel(index);
                 break;
             case NodeRequirementType.CharacterStatus:
             case NodeRequirementType.CharacterDeath:
-                LabelText.text = SetNodeCharacterStatusLabel(index);
+                LabelText.text = GetNodeCharacterStatusLabel(index);
                 break;
             case NodeRequirementType.TextEvent:
-                LabelText.text = $"({index}) {capitalizedWord} {SetTextEventsLabel()}";
+                LabelText.text = $"({index}) {capitalizedWord} {GetTextEventsLabel()}";
                 break;
             case NodeRequirementType.TaskCompleted:
             case NodeRequirementType.TaskActive:
-                LabelText.text = $"({index}) {capitalizedWord} {SetOtherTasksLabel()}";
+                LabelText.text = $"({index}) {capitalizedWord} {GetOtherTasksLabel()}";
                 break;
             case NodeRequirementType.DayOfGameplay:
                 var relationshipOfDays = _nodeRequirement.RelationshipOfOrder.ToStringValue();
@@ -325,7 +325,7 @@ public class UiRequirementLabelItem : MonoBehaviour
                 break;
             case NodeRequirementType.CharacterInTheCurrentPlayerRooster:
                 // Roster requirements on nodes reuse the special-character list for their names.
-                LabelText.text = SetSpecialCharacterLabel(index);
+                LabelText.text = GetSpecialCharacterLabel(index);
                 break;
             case NodeRequirementType.PileCollected:
                 LabelText.text = $"({index}) {capitalizedWord} ID: {(_nodeRequirement.PileUnlockId != 0 ? _nodeRequirement.PileUnlockId.ToString() : "NONE")}";
@@ -347,7 +347,7 @@ public class UiRequirementLabelItem : MonoBehaviour
                 LabelText.text = $"({index}) {capitalizedWord} {battleName} {(isYesterdayCondition ? "(yesterday)" : string.Empty)}";
                 break;
             case NodeRequirementType.Layer:
-                LabelText.text = SetLayerLabel();
+                LabelText.text = GetLayerLabel();
                 break;
             case NodeRequirementType.BastionStrength:
             case NodeRequirementType.BastionSoldiers:
@@ -355,7 +355,7 @@ public class UiRequirementLabelItem : MonoBehaviour
             case NodeRequirementType.BastionArmament:
             case NodeRequirementType.BastionApprovisation:
             case NodeRequirementType.BastionMorale:
-                LabelText.text = SetBastionStatusLabel(index, _nodeRequirement.BastionRequirementData);
+                LabelText.text = GetBastionStatusLabel(index, _nodeRequirement.BastionRequirementData);
                 break;
             default:
                 LabelText.text = $"({index}) {capitalizedWord}";
@@ -368,7 +368,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// instead of the type name. For example, a relative morale requirement of 20 reads "(0)
     /// Bastion Morale ... 20%".
     /// </summary>
-    private string SetBastionStatusLabel(int requirementIndex, BastionRequirementData data)
+    private string GetBastionStatusLabel(int requirementIndex, BastionRequirementData data)
     {
         var sb = new System.Text.StringBuilder();
         string dataType;
@@ -398,7 +398,7 @@ public class UiRequirementLabelItem : MonoBehaviour
         return sb.ToString();
     }
 
-    private string SetCharacterTypeLabel(int requirementIndex)
+    private string GetCharacterTypeLabel(int requirementIndex)
     {
         var capitalizedWord = _nodeRequirement.RequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -415,7 +415,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// Ids with no character entry are skipped silently, so an unresolved list leaves only the
     /// prefix.
     /// </summary>
-    private string SetSpecialCharacterLabel(int requirementIndex)
+    private string GetSpecialCharacterLabel(int requirementIndex)
     {
         var capitalizedWord = _nodeRequirement.RequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -432,7 +432,7 @@ public class UiRequirementLabelItem : MonoBehaviour
         return stringBuilder.ToString();
     }
     
-    private string SetTaskCharacterPlayerRoosterLabel(int requirementIndex)
+    private string GetTaskCharacterPlayerRoosterLabel(int requirementIndex)
     {
         var capitalizedWord = _todoRequirement.TodoRequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -452,7 +452,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// <summary>
     /// Entries flagged ActiveCharacter print a fixed text and skip the character lookup.
     /// </summary>
-    private string SetNodeCharacterStatusLabel(int requirementIndex)
+    private string GetNodeCharacterStatusLabel(int requirementIndex)
     {
         var capitalizedWord = _nodeRequirement.RequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -515,7 +515,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// The node requirement wins when both are set. Events missing from mod data are skipped. Node
     /// triggers print "eventId.nodeId" and root triggers print just the event id.
     /// </summary>
-    private string SetTextEventsLabel()
+    private string GetTextEventsLabel()
     {
         var textEventBaseDatas = new List<NodeObjectTriggerData>();
         if (_nodeRequirement != null)
@@ -547,10 +547,10 @@ public class UiRequirementLabelItem : MonoBehaviour
     }
 
     /// <summary>
-    /// Checks the task requirement before the node requirement. SetLayerLabel checks them the other
+    /// Checks the task requirement before the node requirement. GetLayerLabel checks them the other
     /// way round, which matters only if both are set.
     /// </summary>
-    private string SetOtherTasksLabel()
+    private string GetOtherTasksLabel()
     {
         var stringBuilder = new System.Text.StringBuilder();
         if (_todoRequirement != null)
@@ -574,7 +574,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// The damage percent is omitted when the relationship is Any. If the building id is unknown,
     /// only the index and type are shown.
     /// </summary>
-    private string SetBuildingDamageStatusLabel(int requirementIndex)
+    private string GetBuildingDamageStatusLabel(int requirementIndex)
     {
         var capitalizedWordTodo = string.Empty;
         var capitalizedWordNode = string.Empty;
@@ -613,7 +613,7 @@ public class UiRequirementLabelItem : MonoBehaviour
     /// <summary>
     /// Entries flagged AnyCharacter print a fixed text and skip the lookup.
     /// </summary>
-    private string SetTodoCharacterStatusLabel(int requirementIndex)
+    private string GetTodoCharacterStatusLabel(int requirementIndex)
     {
         var capitalizedWord = _todoRequirement.TodoRequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -636,7 +636,7 @@ public class UiRequirementLabelItem : MonoBehaviour
         return stringBuilder.ToString();
     }
 
-    private string SetTodoAnimalStatusLabel(int requirementIndex)
+    private string GetTodoAnimalStatusLabel(int requirementIndex)
     {
         var capitalizedWord = _todoRequirement.TodoRequirementType.ToString().ToProperCase();
         var stringBuilder = new System.Text.StringBuilder();
@@ -652,7 +652,7 @@ public class UiRequirementLabelItem : MonoBehaviour
         return stringBuilder.ToString();
     }
 
-    private string SetLayerLabel()
+    private string GetLayerLabel()
     {
         var stringBuilder = new System.Text.StringBuilder();
         stringBuilder.Append("Layer");

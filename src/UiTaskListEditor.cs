@@ -114,7 +114,7 @@ public class UiTaskListEditor : MonoBehaviour
     {
         var TodoElement = new TodoElement();
         // Takes the smallest unused id, so the ids of removed tasks are reused.
-        TodoElement.Id = SetNextUniqueId();
+        TodoElement.Id = GetNextUniqueId();
         _todoSystemData.ToDoElements.Add(TodoElement);
         Refresh();
         // Layout is not final until the end of the frame, so scrolling is delayed until then.
@@ -191,7 +191,7 @@ public class UiTaskListEditor : MonoBehaviour
     /// Returns the first gap in the sorted ids, for example ids {0,1,3} give 2. With no gaps it
     /// returns Count, for example {0,1,2} give 3.
     /// </summary>
-    private int SetNextUniqueId()
+    private int GetNextUniqueId()
     {
         var copy = new List<TodoElement>(_todoSystemData.ToDoElements);
         // Sorting by subtraction can overflow for ids at the far ends of the int range.
