@@ -189,8 +189,8 @@ public class DebugEnemy : MonoBehaviour
 		if (Debug)
 		{
 			Debug = false;
-			EnemyAi[] array = FindObjectsOfType<EnemyAi>();
-			foreach (EnemyAi ai in array)
+			EnemyAi[] sceneEnemies = FindObjectsOfType<EnemyAi>();
+			foreach (EnemyAi ai in sceneEnemies)
 			{
 				// Keyed by the component's hash code, so pressing Debug again never adds an enemy
 				// twice.
