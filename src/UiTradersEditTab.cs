@@ -215,7 +215,7 @@ public class UiTradersEditTab : UiEconomyEditorTab
 
         trader.Multipliers = new List<TraderMultiplierData>();
 
-        trader.Id = SetNextUniqueId();
+        trader.Id = GetNextUniqueId();
         trader.Name = "Trader " + trader.Id;
 
         _modData.Traders.Add(trader);
@@ -474,7 +474,7 @@ public class UiTradersEditTab : UiEconomyEditorTab
     /// Returns the smallest unused id that is 0 or more. For ids {0,1,3} it returns 2, and for
     /// {0,1,2} it returns 3.
     /// </summary>
-    private int SetNextUniqueId()
+    private int GetNextUniqueId()
     {
         List<TraderData> sortedTraders = new List<TraderData>(_modData.Traders);
         // Compares ids by subtraction, which could overflow for ids far apart in sign.
