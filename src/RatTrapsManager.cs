@@ -178,7 +178,7 @@ public class RatTrapsManager : MonoBehaviour
         float firePlaceMultiplier = friendlyFire ? AutoBalancerConstants.RatTrapItemsValueModifier : AutoBalancerConstants.RatTrapItemsValueModifierBase;
         float foodModifier = (float)foodValue / AutoBalancerConstants.RatTrapItemsValueDivider;
         float caracassModifier = (float)caracassValue / AutoBalancerConstants.RatTrapCaracassValueDivider;
-        float thirstOrHungryCharsModifier = (float)anyStatisticOnCritical * AutoBalancerConstants.RatTrapThirstOrHungryCharacterMultiplier;
+        float thirstOrHungryCharsModifier = anyStatisticOnCritical * AutoBalancerConstants.RatTrapThirstOrHungryCharacterMultiplier;
         // Maps the ratio 0..1 onto -4..6, so a full store subtracts 6 and an empty one adds 4.
         float bastionModifier = 10 * (float)bastionFoodModifier - 4;
 
