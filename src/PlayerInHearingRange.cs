@@ -229,7 +229,7 @@ public class PlayerInHearingRange : MonoBehaviour
 	/// </summary>
 	private void DrawFieldOfView()
 	{
-		float y = base.transform.rotation.eulerAngles.y;
+		float yaw = base.transform.rotation.eulerAngles.y;
 		int pointCount = GetPointCount();
 		if (_previousPointCount != pointCount || _angleDistanceBuffer == null)
 		{
@@ -244,7 +244,7 @@ public class PlayerInHearingRange : MonoBehaviour
 		float angleStep = ViewAngle / (pointCount - 1);
 		// Start angle snapped to whole steps, truncated toward zero, so small yaw changes skip
 		// recomputation.
-		float startAngle = (int)((y - ViewAngle * 0.5f) / angleStep) * angleStep;
+		float startAngle = (int)((yaw - ViewAngle * 0.5f) / angleStep) * angleStep;
 		if (_previousGlobalRotationStep != startAngle)
 		{
 			_previousGlobalRotationStep = startAngle;
