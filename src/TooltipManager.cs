@@ -151,10 +151,10 @@ public class TooltipManager : MonoBehaviour, ITooltipManager, IDisposable {
 		// With a target the tooltip is placed from the target's bounds; without one it follows the
 		// mouse.
 		if(targetTransform != null) {
-			nextPos = GetPositionFromTransform(tooltipTransform, targetTransform);
 			//force update tooltip rect size
 			LayoutRebuilder.ForceRebuildLayoutImmediate(Tooltip.RectTransform);
 			Canvas.ForceUpdateCanvases();
+			nextPos = GetPositionFromTransform(tooltipTransform, targetTransform);
 		}
 		else {
 			nextPos = GetPositionFromMouse(tooltipTransform);
