@@ -74,19 +74,20 @@ public class UiWindowDecision : UiBaseWindow
         AcceptButton.onClick.RemoveAllListeners();
         // RemoveAllListeners first so callbacks from an earlier use of this dialog never fire
         // again.
+
+        // Only with a start window and CloseStartWindowOnAccept does accepting also close that
+        // window; otherwise closing reopens it. The flag is set before the close below reads it.
+        if (CloseStartWindowOnAccept && startWindow != null)
+        {
+            AcceptButton.onClick.AddListener(delegate { _acceptClicked = true; });
+        }
+
         AcceptButton.onClick.AddListener(delegate { CloseWindow(); });
 
         // add other action to accept button
         if (acceptAction != null)
         {
             AcceptButton.onClick.AddListener(acceptAction);
-        }
-
-        // Only with a start window and CloseStartWindowOnAccept does accepting also close that
-        // window; otherwise closing reopens it.
-        if (CloseStartWindowOnAccept && startWindow != null)
-        {
-            AcceptButton.onClick.AddListener(delegate { _acceptClicked = true; });
         }
 
         // cancel ---------
