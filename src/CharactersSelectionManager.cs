@@ -33,10 +33,12 @@ public class CharactersSelectionManager : DontDestroyOnLoadStaticTagFinderObject
 	}
 
 	/// <summary>
-	/// Appends rather than replaces, so repeated calls accumulate ids, duplicates included.
+	/// Replaces the earlier selection; the ids are copied, so later changes to the caller's list do
+	/// not reach it.
 	/// </summary>
 	public void SetSelectedCharacters(List<uint> selectedCharactersIds)
 	{
+		_selectedCharacters.Clear();
 		_selectedCharacters.AddRange(selectedCharactersIds);
 	}
 
