@@ -76,8 +76,7 @@ public class ControlsManager : DontDestroyOnLoadStaticTagFinderObject
     {
         SetMouseInput();
 
-        // Update can run via GetMouseState before Start has built the action table, so actions are
-        // only called once it exists.
+        // Actions are only called once Start has built the action table.
         if (_mouseActionsDicInitialized)
         {
             CallMouseActions();
@@ -92,8 +91,8 @@ public class ControlsManager : DontDestroyOnLoadStaticTagFinderObject
     public void UnregisterAllMouseActions(SiegeMouse mouseCode, Action action) { _mouseActions[mouseCode].UnregisterAll(); }
     public bool GetMouseState(SiegeMouse mouseCode){
         // Re-samples input so the answer is current even when read before this object's own Update
-        // this frame; this also calls subscribed actions again.
-        Update();
+        // this frame; subscribed actions are left to Update.
+        SetMouseInput();
 
         return _mouseState[mouseCode];
     }
