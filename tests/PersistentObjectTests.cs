@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -22,5 +23,31 @@ public class PersistentObjectTests
         Assert.Single(all);
         Assert.Same(first, all[0]);
         Assert.Equal("SiegeMainScene", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void AMouseActionRunsOnceForAClickHoweverOftenTheButtonIsAskedAbout()
+    {
+        EngineHost.Reset();
+        StaticTagFinder.NullAllReferences();
+        try
+        {
+            ControlsManager controls = null;
+            EngineHost.Build(() => controls = new GameObject("ControlsManager").AddComponent<ControlsManager>());
+            EngineHost.Step();
+            int calls = 0;
+            controls.RegisterMouseAction(SiegeMouse.LeftMouseDown, () => calls++);
+            EngineHost.PressKey(KeyCode.Mouse0);
+            EngineHost.Step();
+            Assert.True(controls.GetMouseState(SiegeMouse.LeftMouseDown));
+            Assert.Equal(1, calls);
+        }
+        finally
+        {
+            EngineHost.Reset();
+            StaticTagFinder.NullAllReferences();
+            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            made.GetType().GetMethod("Clear").Invoke(made, null);
+        }
     }
 }
