@@ -49,7 +49,7 @@ public class UiCharacterPortrait : MonoBehaviour, ILoadBalancerTick
 
 	public void UpdateTick()
 	{
-		if (_character.Action.WorkType == WorkType.None)
+		if (_character == null || _character.Action.WorkType == WorkType.None)
 		{
 			WorkButton.enabled = false;
 		}
