@@ -102,26 +102,26 @@ public static class AnimatorMisc
 		return AttackDirection.LeftToRight;
 	}
     /// <summary>
-    /// Doesn't really work, DON'T USE
+    /// Waits while the flag reads true.
     /// </summary>
     /// <param name="flag"></param>
     /// <returns></returns>
-    public static IEnumerator WhileFlagIsTrue(this bool flag)
+    public static IEnumerator WhileFlagIsTrue(this Func<bool> flag)
 	{
-		// The bool is copied into the iterator when called, so later changes by the caller are
-		// never seen. The do-while also always yields at least once.
+		// The flag is read again each frame, so later changes by the caller are seen. The
+		// do-while also always yields at least once.
 		do
 		{
 			yield return null;
-		} while (flag);
+		} while (flag());
 	}
 
-	public static IEnumerator WhileFlagIsFalse(this bool flag)
+	public static IEnumerator WhileFlagIsFalse(this Func<bool> flag)
 	{
 		do
 		{
 			yield return null;
-		} while (!flag);
+		} while (!flag());
 	}
 
 	public static void TunnelVisionLayer(this Animator animator, string layerName)
