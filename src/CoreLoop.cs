@@ -348,10 +348,9 @@ public class CoreLoop : MonoBehaviour, ILoadBalancerFixedUpdateTick, ILoadBalanc
 		{
 			for (int j = 0; j < minutes; j++)
 			{
-				// Scavenge minute actions are called directly here; AddGameNightMinute is also
-				// registered among them in Start, so each iteration can advance two minutes.
+				// Scavenge minute actions are called directly here; AddGameNightMinute is registered
+				// among them in Start, so each iteration advances one minute.
 				_scavengeMinuteActions.Call();
-				AddGameNightMinute();
 			}
 		}
 	}
