@@ -29,7 +29,7 @@ using UnityEngine;
         /// <summary>
         /// The texts are copied, so later changes to the caller's list do not reach this speech.
         /// </summary>
-        public Speech(Situation situation, List<string> texts)
+        public void Init(Situation situation, List<string> texts)
         {
             _thisSpeech = this;
             Situation = situation;
