@@ -79,12 +79,11 @@ public class UiBastionBombardmentLabel : MonoBehaviour
         TypeDropdown.ClearOptions();
         TypeDropdown.AddOptions(optionsList);
 
+        // Listeners are cleared before the value is set, because Init runs again on every refresh;
+        // the listener is added after it, so setting the value does not trigger SetType.
+        TypeDropdown.onValueChanged.RemoveAllListeners();
         // If the stored type is not in the options list, IndexOf returns -1.
         TypeDropdown.value = _availableOptions.IndexOf(_bombardmentData.BombardmentType);
-
-        // Listeners are cleared before adding a new one, because Init runs again on every refresh.
-        // The value is set before the listener is added, so it does not trigger SetType.
-        TypeDropdown.onValueChanged.RemoveAllListeners();
         TypeDropdown.onValueChanged.AddListener(x => SetType(x));
     }
 

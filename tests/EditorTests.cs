@@ -221,12 +221,15 @@ public class EditorTests
         using (var run = new StartRun())
         {
             string output = run.Run(NewScenario("Bastion") + "type Editor/Header/Tabs Bastion\nclick Editor/MainUi/BastionHeader/Attacks\n"
-                + "click Editor/MainUi/Bastion/Attacks/AddAttack\nshow Editor/MainUi/Bastion/Attacks/AttackList\n" + Save + "quit\n");
+                + "click Editor/MainUi/Bastion/Attacks/AddAttack\nshow Editor/MainUi/Bastion/Attacks/AttackList\n"
+                + "click Editor/MainUi/BastionHeader/BattleSettings\ntype BombardmentLabelsHolder/UiBastionBombardmentLabelPrefab(Clone)/TypeDropdown Arrows\n" + Save + "quit\n");
             Assert.Empty(EditorExceptions(output));
             Assert.Contains("AttackList/Attack3", output);
             Assert.Equal(3, Count(Part(run, "Bastion", "Bastion.xml"), "BastionAttack"));
             // The daily use per defender is kept as the tab allows it (-100..0), so opening the tab leaves it as it was.
             Assert.Contains("<DailyPointsConsumptionPerDefender>-1</DailyPointsConsumptionPerDefender>", Part(run, "Bastion", "Bastion.xml"));
+            // The stone bombardment, turned to arrows on the battle settings, is saved as the second one is: arrows.
+            Assert.Equal(2, Regex.Matches(Part(run, "Bastion", "Bastion.xml"), "<BombardmentType>Arrows</BombardmentType>").Count);
         }
     }
 
