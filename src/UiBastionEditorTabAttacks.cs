@@ -96,13 +96,13 @@ public class UiBastionEditorTabAttacks : UiBastionEditorTab
                 InitMainValues();
                 InitBombardmentDropdowns();
                 InitBombardmentHours();
-                InitBattleTicks();
-                // Runs after InitBattleTicks has already read BattleTicks.Count, so a null list is
-                // only replaced after that read.
+                // Runs before InitBattleTicks reads BattleTicks.Count, so a null list is replaced
+                // before that read.
                 if (_selectedAttack.BattleTicks == null)
                 {
                     _selectedAttack.BattleTicks = new List<BattleTick>();
                 }
+                InitBattleTicks();
             }
         }
     }
