@@ -527,8 +527,8 @@ public class BastionBattleSimulator : MonoBehaviour
 
     /// <summary>
     /// Adds each sent stack to every active task, summing amounts by item id; a task not seen
-    /// before gets a new list, and a new id stores the given ItemInfo itself, so later additions
-    /// change that object.
+    /// before gets a new list, and a new id stores a copy of the given ItemInfo, so each task
+    /// counts its own amount.
     /// </summary>
     public void AddItemsSentSinceToAllActivatedTasks(List<ItemInfo> items)
     {
@@ -551,7 +551,7 @@ public class BastionBattleSimulator : MonoBehaviour
                 }
                 else
                 {
-                    _sentItemsSinceTaskActivated[activeTasksIds[i]].Add(items[j]);
+                    _sentItemsSinceTaskActivated[activeTasksIds[i]].Add(new ItemInfo(items[j]));
                 }
             }
         }

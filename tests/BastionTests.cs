@@ -196,4 +196,21 @@ public class BastionTests
         Assert.Equal(result, simulator.StartBattle(bastion, 30f).BattleResult);
         EngineHost.Reset();
     }
+
+    /// <summary>Items sent again count once more for each task active since the first sending; the sender's stacks stay as sent.</summary>
+    [Fact]
+    public void WoodSentTwiceWhileTwoTasksAreActiveCountsTwentyForEach()
+    {
+        EngineHost.Reset();
+        var todo = new GameObject("TodoManager") { tag = "ToDoManager" }.AddComponent<TodoManager>();
+        typeof(TodoManager).GetField("_activeTasks", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(todo, new System.Collections.Generic.List<TodoElement> { new TodoElement { Id = 1 }, new TodoElement { Id = 2 } });
+        BastionBattleSimulator simulator = new GameObject("BattleSimulator").AddComponent<BastionBattleSimulator>();
+        var wood = new ItemInfo(1, 10);
+        simulator.AddItemsSentSinceToAllActivatedTasks(new System.Collections.Generic.List<ItemInfo> { wood });
+        simulator.AddItemsSentSinceToAllActivatedTasks(new System.Collections.Generic.List<ItemInfo> { new ItemInfo(1, 10) });
+        Assert.Equal(new[] { 20, 20 }, new[] { simulator.GetItemsSinceTaskActivated(1)[0].Amount, simulator.GetItemsSinceTaskActivated(2)[0].Amount });
+        Assert.Equal(10, wood.Amount);
+        EngineHost.Reset();
+    }
 }
