@@ -26,8 +26,8 @@ public sealed class BastionBattleResultDataSaveGameRow : SaveGameRow
   public float VictuallingChange;
 
   /// <summary>
-  /// GameLostTooFewSoldiers is set from the data but no formatter writes or reads it, so it is
-  /// false after any load.
+  /// GameLostTooFewSoldiers is written only by the v14_0 formatter, so it is false after loading
+  /// an older row.
   /// </summary>
   public bool GameLostTooFewSoldiers;
   public bool GameLostTooFewHealthySoldiers;
@@ -38,7 +38,7 @@ public sealed class BastionBattleResultDataSaveGameRow : SaveGameRow
   public List<BastionNotificationType> Notifications;
 
   /// <summary>
-  /// Written only by the v7_0 formatter, which appends it after the whole v5_0 layout.
+  /// Written from the v7_0 formatter on, which appends it after the whole v5_0 layout.
   /// </summary>
   public int ResultDescriptionIndex;
   //end of declaration
@@ -47,6 +47,7 @@ public sealed class BastionBattleResultDataSaveGameRow : SaveGameRow
   private static Dictionary<FormatterVersion, Pair<System.Action<BinaryReader, SaveGameRow>, System.Action<BinaryWriter, SaveGameRow>>> _binaryFormatters = new Dictionary<FormatterVersion, Pair<System.Action<BinaryReader, SaveGameRow>, System.Action<BinaryWriter, SaveGameRow>>>() {
     { FormatterVersion.v5_0, new Pair<System.Action<BinaryReader, SaveGameRow>, System.Action<BinaryWriter, SaveGameRow>>(Deserialize_v5_0, Serialize_v5_0) },
     { FormatterVersion.v7_0, new Pair<System.Action<BinaryReader, SaveGameRow>, System.Action<BinaryWriter, SaveGameRow>>(Deserialize_v7_0, Serialize_v7_0) },
+    { FormatterVersion.v14_0, new Pair<System.Action<BinaryReader, SaveGameRow>, System.Action<BinaryWriter, SaveGameRow>>(Deserialize_v14_0, Serialize_v14_0) },
   };
   //end
   public BastionBattleResultDataSaveGameRow(BastionBattleResultData data, List<BastionNotificationData> notifications)
@@ -134,8 +135,8 @@ public sealed class BastionBattleResultDataSaveGameRow : SaveGameRow
     writer.Write(resultRow.CurrentLossPoints);
     writer.Write(resultRow.VictuallingChange);
 
-    // Only three of the four loss flags are written; the reader expects exactly these three
-    // booleans in this order.
+    // Only three of the four loss flags are written here; the reader expects exactly these three
+    // booleans in this order, and v14_0 appends the fourth.
     writer.Write(resultRow.GameLostTooFewHealthySoldiers);
     writer.Write(resultRow.GameLostDueToMorale);
     writer.Write(resultRow.EnemyFled);
@@ -212,6 +213,21 @@ public sealed class BastionBattleResultDataSaveGameRow : SaveGameRow
     // Reads the shared v5_0 prefix first, then the field that v7_0 added.
     Deserialize_v5_0(reader, row);
     resultRow.ResultDescriptionIndex = reader.ReadInt32();
+  }
+
+  public static void Serialize_v14_0(BinaryWriter writer, SaveGameRow row)
+  {
+    var resultRow = (row as BastionBattleResultDataSaveGameRow);
+    // v14_0 is the v7_0 layout plus the loss flag that the older layouts leave out.
+    Serialize_v7_0(writer, row);
+    writer.Write(resultRow.GameLostTooFewSoldiers);
+  }
+
+  public static void Deserialize_v14_0(BinaryReader reader, SaveGameRow row)
+  {
+    var resultRow = (row as BastionBattleResultDataSaveGameRow);
+    Deserialize_v7_0(reader, row);
+    resultRow.GameLostTooFewSoldiers = reader.ReadBoolean();
   }
   #endregion Formatter
 }

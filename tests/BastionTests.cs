@@ -213,4 +213,15 @@ public class BastionTests
         Assert.Equal(10, wood.Amount);
         EngineHost.Reset();
     }
+
+    /// <summary>A battle that lost the game for too few soldiers is still a lost game once saved and loaded.</summary>
+    [Fact]
+    public void ABattleLostForTooFewSoldiersStaysLostThroughTheSave()
+    {
+        var lost = new BastionBattleResultData { GameLostTooFewSoldiers = true, ItemChanges = new System.Collections.Generic.List<BastionItemChange>() };
+        var stream = new System.IO.MemoryStream();
+        new BastionBattleResultDataSaveGameRow(lost, new System.Collections.Generic.List<BastionNotificationData>()).Serialize(new System.IO.BinaryWriter(stream));
+        stream.Position = 0;
+        Assert.True(new BastionBattleResultData(new BastionBattleResultDataSaveGameRow(new System.IO.BinaryReader(stream))).GameLost);
+    }
 }
