@@ -374,7 +374,11 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
 
     private void SetBuildingModeOn()
     {
-        _buildingCharacter = StaticTagFinder.UnitsManager.SelectedCharacterAction;
+        // Build stores the character it was given; the selected unit stands in only when none was.
+        if (_buildingCharacter == null)
+        {
+            _buildingCharacter = StaticTagFinder.UnitsManager.SelectedCharacterAction;
+        }
 
         BuildingNow = true;
 

@@ -43,10 +43,10 @@ public class BuildingTests
         {
             NewGame.Start(run.DataDir);
             string output = run.Run(Continue + Workbench + "show UiWindowWorkstation/IngredientsHolder\n"
-                + "click SlotsHolder/BuildingForge/EnabledButton\nclick UiWindowWorkstation/BuildButton\n"
+                + "click SlotsHolder/BuildingForge/EnabledButton\nclick Mira/CharacterButton\nclick UiWindowWorkstation/BuildButton\n"
                 + "point MainTerrain/Ground\nclick MainTerrain/Ground\nshow " + Template + "\n"
                 + "point ScavengeSpawner(Clone)\nscroll 0.9\nshow " + Template + "\nclick ScavengeSpawner(Clone)\n"
-                + "wait 10\nshow " + Template + "\nwait 50\nshow ObjectButtonsHolder/BuildingForge\n"
+                + "wait 10\nshow " + Template + "\nclick Bran/CharacterButton\nwait 50\nshow ObjectButtonsHolder/BuildingForge\n"
                 + Upgrade + "key Escape\n" + TakeThePilesStone + Upgrade
                 + "click UiWindowUpgrade/UpgradeButton\nwait 5\nshow \"" + Template + "\"\nwait 40\nshow ObjectButtonsHolder/BuildingForge\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
@@ -59,8 +59,9 @@ public class BuildingTests
             Assert.Contains(Template + " (active) at (0.00, 500.00, -40.01) turned 90", After(output, "show " + Template, 1));
             Assert.Contains("PlacingBuilding to Castle", After(output, "click ScavengeSpawner(Clone)"));
 
-            // The character builds it over time, then the forge stands there with its upgrade button.
-            Assert.Contains("started interaction with " + Template, After(output, "wait 10"));
+            // Bran, who opened the workbench, builds it over time though Mira was picked meanwhile; then the forge stands
+            // there with its upgrade button.
+            Assert.Contains("CharacterName1 started interaction with " + Template, After(output, "wait 10"));
             Assert.Contains(Template + " (active)", After(output, "show " + Template, 2));
             Assert.Contains("setting building with id: 4  NAME: BuildingForge", output);
             Assert.Contains("BuildingForge/RightButtonsHolder/UiItemsButtonPrefabSmall(Clone)/Button: Button", After(output, "show ObjectButtonsHolder/BuildingForge"));
