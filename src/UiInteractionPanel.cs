@@ -449,9 +449,9 @@ public class UiInteractionPanel : UiBaseObject, IPointerExitHandler
     {
         // Bed counts need the characters. Until they are initialized, the refresh is deferred to
         // the OnCharactersInitialized event.
+        _dormitoryObject = dormitoryObject;
         if (!StaticTagFinder.CharactersManager.IsInitialized)
         {
-            _dormitoryObject = dormitoryObject;
             // The handler unsubscribes itself after one call, so it runs once per deferral.
             StaticTagFinder.CharactersManager.OnCharactersInitialized += RefreshDormitoryButtonsOnCharactersInitialized;
         }

@@ -121,7 +121,8 @@ public class BuildingTests
                 + "click UiTutorial/Panel/ContinueButton\nclick UiTutorial/Panel/ContinueButton\nkey Escape\nwait 2\nshow UiPile\n"
                 + "click ObjectButtonsHolder/Pile7/FrontButtonHolder/UiButtonPrefab(Clone)/Button\nwait 5\nshow UiPile/SlotsHolder\n"
                 + "click UiPile/TakeAllSlot/TakeAllCustomPrefab(Clone)/Button\nwait 2\n"
-                + "show UiPile\nshow ObjectButtonsHolder/BuildingWorkbench\n" + ShowStorage + "quit\n");
+                + "show UiPile\nshow ObjectButtonsHolder/BuildingWorkbench\n" + ShowStorage + Workbench
+                + "click SlotsHolder/BuildingDormitory/EnabledButton\nclick UiWindowWorkstation/BuildButton\npoint ScavengeSpawner(Clone)\nclick ScavengeSpawner(Clone)\nwait 70\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             Assert.DoesNotContain("Catched exception", output);
             Assert.Contains("ItemsHolder/UiItemPrefab(Clone)/AmountText: TextMeshProUGUI \"1\"", output);
@@ -148,6 +149,8 @@ public class BuildingTests
             Assert.Equal(Stone(After(output, "show Window/TabsHolder")) + Stone(pile), Stone(After(output, "show Window/TabsHolder", 1)));
             Assert.Contains("UiPile (inactive)", After(output, "show UiPile", 1));
             Assert.Contains("ObjectButtonsHolder/BuildingWorkbench (active)", After(output, "show ObjectButtonsHolder/BuildingWorkbench"));
+            // A second dormitory, built at the workbench once the characters are in the castle, stands.
+            Assert.Contains("setting building with id: 8  NAME: BuildingDormitory", After(output, "wait 70"));
         }
     }
 
