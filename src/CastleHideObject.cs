@@ -41,11 +41,11 @@ public class CastleHideObject : InteractiveObjectBase
             // Tick time float.MaxValue and int.MaxValue repeats mean the work never completes by
             // itself; it ends only when broken.
             _characterAction.StartWork(new Work(_workType, Progress, float.MaxValue, int.MaxValue, CharacterInterruptableActivityType.Kneeling,true, enableSpeedUp: InteractiveData != null ? InteractiveData.EnableAcceleration : false), CharacterStateType.Interruptable);
+            return true;
         }
 
-        // Returns true even when already occupied, so a second character is not refused but does
-        // not take the spot.
-        return _interacting;
+        // An occupied spot refuses a second character.
+        return false;
     }
 
     public override void RegisterObject()
