@@ -90,10 +90,10 @@ public sealed class TemplateObjectSaveGameRow : SaveGameRow
     #region Template
     public void SetInitData(TemplateObject templateObject)
     {
-        // The inventory snapshot is taken before TryInitInventory runs, so it copies the inventory
-        // as it stood before that call.
-        InventorySaveGameRow = new InventorySaveGameRow(templateObject.Inventory);
+        // The inventory snapshot is taken after TryInitInventory runs, so there is always an
+        // inventory to copy.
         templateObject.TryInitInventory();
+        InventorySaveGameRow = new InventorySaveGameRow(templateObject.Inventory);
 
         Id = templateObject.WorkshopBuildingData.Id;
         Position = templateObject.transform.position.ToFloatArray();
