@@ -625,7 +625,7 @@ public class RepairObject : DestroyableBuilding
 		// The work time scales with the stage size: a 10% stage takes a tenth of the full
 		// RepairTime converted to real time.
 		float stageTime = stageSize / 100f * Castle.GameMinutesToRealTime(RepairComponent.RepairTime);
-		_characterAction.StartWork(new Work(WorkType.Repairing, Progress, stageTime, 1000, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
+		_characterAction.StartWork(new Work(WorkType.Repairing, Progress * stageTime, stageTime, 1000, CharacterInterruptableActivityType.Gathering, infinityWork: false, showBar: false, showCounter: false, interruptable: false, showProgress: true, forceBlockMovement: true, CharacterEmotionActivityType.NONE, 1f, InteractiveData != null ? InteractiveData.EnableAcceleration : false));
 		if (!AudioSource.isPlaying)
 		{
 			if (AudioSource.clip != StaticTagFinder.GlobalSoundList.BuildingIdleSound)

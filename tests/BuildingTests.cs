@@ -89,7 +89,11 @@ public class BuildingTests
         {
             NewGame.Start(run.DataDir);
             const string Repair = "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 20\n";
-            string output = run.Run(Continue + "show BuildingTrebuchet/UiHealthBar\n" + ShowStorage + Repair + "show BuildingTrebuchet/UiHealthBar\n"
+            // The first stage is broken off about halfway (Backspace) and the character resumes it.
+            const string Progress = "show BuildingTrebuchet/UiHealthBar/ProgressBar\n";
+            const string Paused = "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 1.4\nkey Backspace\nwait 0.5\n" + Progress
+                + "click BuildingTrebuchet/FrontButtonHolder/UiItemsButtonPrefab(Clone)/Button\nwait 0.5\n" + Progress;
+            string output = run.Run(Continue + "show BuildingTrebuchet/UiHealthBar\n" + ShowStorage + Paused + Repair + "show BuildingTrebuchet/UiHealthBar\n"
                 + ShowStorage + Repair + TakeThePilesStone + Repair + "show ObjectButtonsHolder/BuildingTrebuchet\nquit\n");
             Assert.DoesNotContain("[Exception]", output);
             string[] bars = Regex.Matches(output, @"BuildingTrebuchet/UiHealthBar \((\w+)\)\n(?:.*\n)*?UiHealthBar/Bar: Image fillAmount=([\d.]+)")
@@ -98,7 +102,12 @@ public class BuildingTests
             Assert.Equal(new[] { "active 0.6", "active 0.9" }, bars);
             Assert.Contains("SlotsHolder/Stone/Amount: TextMeshProUGUI \"6\"", After(output, "show Window/TabsHolder"));
             Assert.DoesNotContain("SlotsHolder/Stone/", After(output, "show Window/TabsHolder", 1));
-            string[] repairs = Regex.Split(output, "^> click BuildingTrebuchet/", RegexOptions.Multiline).Skip(1).ToArray();
+            // The resumed stage goes on from where it was broken off, still short of the next tenth.
+            float[] fills = Regex.Matches(output, @"ProgressBar \(active\)\nProgressBar: Image fillAmount=([\d.]+)").Cast<Match>()
+                .Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+            Assert.Contains("started interaction with BuildingTrebuchet", After(output, "wait 0.5", 1));
+            Assert.True(fills[0] > 0.62f && fills[1] > fills[0] && fills[1] < 0.7f, "the stage was at " + fills[0] + ", resumed at " + fills[1]);
+            string[] repairs = Regex.Split(output, "^> click BuildingTrebuchet/", RegexOptions.Multiline).Skip(3).ToArray();
             Assert.DoesNotContain("started interaction with BuildingTrebuchet", repairs[1]);
             Assert.Contains("started interaction with BuildingTrebuchet", repairs[2]);
             // Repaired, the trebuchet shows its own button again in place of the repair button and the health bar.
