@@ -18,7 +18,8 @@ public class RecipeData
 	public bool ItemDescription = true;
 
 	/// <summary>
-	/// Built lazily from Ingredients and not serialized, so substitute choices live only in memory.
+	/// Built lazily from Ingredients and not serialized; a save game keeps the substitute choices as
+	/// selected ingredient ids.
 	/// </summary>
 	private List<SingleIngredient> _lootpackIngredients;
 
@@ -84,6 +85,11 @@ public class RecipeData
 
 		foreach (int id in saveGameRow.SelectedIngredients)
 			_selectedIngredients.Add(id);
+
+		// Each slot takes back the item chosen for it; an id the slot does not list keeps its first
+		// choice.
+		for (int i = 0; i < _selectedIngredients.Count; i++)
+			LootpackIngredients[i].SetCurrentIngredient(_selectedIngredients[i]);
 
 		_selectedInitialized = saveGameRow.SelectedInitialized;
 	}

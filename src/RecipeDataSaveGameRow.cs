@@ -62,13 +62,13 @@ public sealed class RecipeDataSaveGameRow: SaveGameRow
         ItemDescription = recipeData.ItemDescription;
         Description = recipeData.Description;
 
-        // Selection is reset to every ingredient's Id in order, e.g. ingredients with ids 4 and 9
-        // give [4, 9]; earlier selection state on RecipeData is not read.
+        // The item chosen for each ingredient slot, in order, e.g. scrap picked in place of cloth
+        // gives scrap's id in that slot.
         SelectedIngredients = new List<int>();
 
-        for (int i = 0; i < recipeData.Ingredients.Count; i++)
+        for (int i = 0; i < recipeData.SelectedSingleIngredients.Count; i++)
         {
-            SelectedIngredients.Add(recipeData.Ingredients[i].Id);
+            SelectedIngredients.Add(recipeData.SelectedSingleIngredients[i].Id);
         }
 
         SelectedInitialized = recipeData.SelectedInitialized;

@@ -53,7 +53,10 @@ public class ProductionTests
                 + dryer + Tutorial + Craft("Dried meat") + "click UiWorkshopOutput/AddButton\nclick UiWindowCraftingObject/CraftButton\nwait 5\n"
                 + dryer + "show UiWindowBreakPassiveCrafting/InfoText\nclick UiWindowBreakPassiveCrafting/StopButton\nwait 5\nshow UiPile\n" + TakeAll
                 + dryer + Craft("Dried meat") + "click UiWindowCraftingObject/CraftButton\nwait 80\n" + dryer + "show UiPile\n" + TakeAll
-                + Use("BuildingPantry") + "wait 15\n" + Stock + "key Escape\n" + Console("ch_time hour 5 58") + "wait 10\nquit\n", "-debugConsole");
+                + Use("BuildingPantry") + "wait 15\n" + Stock + "key Escape\n"
+                + Console("additem 3 2") + Console("additem 1 2") + bench + Craft("Bow") + "click IngredientSlotsHolder/Cloth/ExpandButton\n"
+                + "click Cloth/UiIngredientSelector/IngredientsHolder/Scrap/EnabledButton\nclick UiWindowCraftingObject/CraftButton\nclick Decision/Yes\nwait 1\nkey Backspace\n"
+                + Console("ch_time hour 5 58") + "wait 10\nquit\n", "-debugConsole");
             Assert.DoesNotContain("[Exception]", output);
 
             // The dryer, built at the workbench, took three wood and a cloth. A bow's binding takes cloth, the first alternative
@@ -79,10 +82,17 @@ public class ProductionTests
             // The crafting log, written with the next day's save.
             XElement[] buildings = XDocument.Load(Path.Combine(run.DataDir, "Saves", "Game1", "Crafting.xml")).Root.Element("Buildings").Elements("Building").ToArray();
             XElement workbench = buildings.Single(b => (string)b.Element("Id") == "19"), dryerLog = buildings.Single(b => (string)b.Element("Id") == "6");
-            Assert.Equal("2", (string)workbench.Element("StartedUsings"));
+            Assert.Equal("3", (string)workbench.Element("StartedUsings"));
             Assert.Equal(new[] { "402:2" }, workbench.Descendants("ItemInfo").Select(i => i.Element("Id").Value + ":" + i.Element("Amount").Value));
             Assert.Equal("2", (string)dryerLog.Element("StartedUsings"));
             Assert.Equal(new[] { "106:1" }, dryerLog.Descendants("ItemInfo").Select(i => i.Element("Id").Value + ":" + i.Element("Amount").Value));
+
+            // A third bow, bound with scrap, is broken off before the day's save; continued from it, the bow is finished
+            // with the scrap that the workbench holds.
+            string continued = run.Run(Continue + bench + "quit\n");
+            Assert.DoesNotContain("[Exception]", continued);
+            Assert.Contains("Set work paused False on BuildingWorkbench", continued);
+            Assert.Contains("Removing stack of 2 Scrap", continued);
         }
     }
 
