@@ -10,7 +10,8 @@ public class UiWorkshopRecipeItem : MonoBehaviour
   public Text  Amount;
 
   /// <summary>
-  /// The icon is always set. The amount text is written only for items whose MaxStack is 1 or less.
+  /// The icon is always set. The amount is shown only for items that stack; an item whose MaxStack is
+  /// 1 or less shows none.
   /// </summary>
   public void SetItem(int id, int amount)
   {
@@ -19,8 +20,9 @@ public class UiWorkshopRecipeItem : MonoBehaviour
 
     if (item.MaxStack > 1)
     {
+      Amount.text = amount.ToString();
       return;
     }
-    Amount.text = amount.ToString();
+    Amount.text = string.Empty;
   }
 }
