@@ -90,7 +90,8 @@ public class UiTextEventsManager : MonoBehaviour
     
     /// <summary>
     /// Blocks the camera and hides the character panel while the event is shown; HideEventWindow
-    /// undoes both.
+    /// shows the panel again, and what closes the event (its fade out, a time skip or the end of
+    /// the scavenge) frees the camera.
     /// </summary>
     public void ShowEventWindow()
     {
