@@ -212,8 +212,9 @@ public class BuildingController : MonoBehaviour, ILoadBalancerTick, ILoadBalance
         _haveMaterialsChanged = true;
 
         TimeController.StopTime();
-        // Only the footprint collider stays on for overlap checks; the call below then turns every
-        // collider under the plan off, this one included if it lies under the plan.
+        // Only the footprint check stays on for overlap checks; the call below then turns every
+        // collider under the plan off, the footprint's box included, whose size and centre the
+        // check still reads.
         BuildingPlan.BuildingCollider.enabled = true;
         ChangeActivityOfAllColliders(BuildingPlan.transform, false);
 
