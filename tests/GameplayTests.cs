@@ -1,7 +1,6 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -68,8 +67,7 @@ public class GameplayTests
                 // tests start as a fresh process would.
                 EngineHost.Reset();
                 StaticTagFinder.NullAllReferences();
-                object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-                made.GetType().GetMethod("Clear").Invoke(made, null);
+                GameData.ForgetPersistentObjects();
             }
         }
     }

@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -46,8 +45,7 @@ public class PersistentObjectTests
         {
             EngineHost.Reset();
             StaticTagFinder.NullAllReferences();
-            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            made.GetType().GetMethod("Clear").Invoke(made, null);
+            GameData.ForgetPersistentObjects();
         }
     }
 }

@@ -320,8 +320,7 @@ public class StoryTests
             // emptied too, so later tests start as a fresh process would.
             EngineHost.Reset();
             StaticTagFinder.NullAllReferences();
-            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-            made.GetType().GetMethod("Clear").Invoke(made, null);
+            GameData.ForgetPersistentObjects();
             GlobalDataSave.SetPathToFile(old);
             GlobalDataSave.DeleteAll();
             File.Delete(file);

@@ -79,10 +79,15 @@ public static class GameData
         {
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", old);
             EngineHost.Reset();
-            // The game's register of persistent objects (one a kind) outlives the engine's reset; the
-            // objects made here are gone, so later tests start as a fresh process would.
-            object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-            made.GetType().GetMethod("Clear").Invoke(made, null);
+            ForgetPersistentObjects();
         }
+    }
+
+    /// <summary>The game's register of persistent objects (one a kind) outlives the engine's reset; once the objects made
+    /// in a test are gone, it is emptied, so later tests start as a fresh process would.</summary>
+    public static void ForgetPersistentObjects()
+    {
+        object made = typeof(DontDestroyOnLoadStaticTagFinderObject).GetField("_initializedData", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        made.GetType().GetMethod("Clear").Invoke(made, null);
     }
 }
