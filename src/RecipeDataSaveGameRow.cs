@@ -66,9 +66,11 @@ public sealed class RecipeDataSaveGameRow: SaveGameRow
         // gives scrap's id in that slot.
         SelectedIngredients = new List<int>();
 
-        for (int i = 0; i < recipeData.SelectedSingleIngredients.Count; i++)
+        // The chosen items are gathered anew on each read, so they are read once.
+        List<ItemInfo> selectedItems = recipeData.SelectedSingleIngredients;
+        for (int i = 0; i < selectedItems.Count; i++)
         {
-            SelectedIngredients.Add(recipeData.SelectedSingleIngredients[i].Id);
+            SelectedIngredients.Add(selectedItems[i].Id);
         }
 
         SelectedInitialized = recipeData.SelectedInitialized;
