@@ -5,8 +5,9 @@ using UnityEngine.AI;
 using PrineRel;
 
 /// <summary>
-/// Farm animal driven by the core loop. Each night it walks back, advances the hunger day counter
-/// and may slow down or die. Feeding resets the counter and allows one resource drop.
+/// Farm animal driven by the core loop. Each night it walks to its sleep point and stays there;
+/// each morning it walks back out, advances the hunger day counter and may slow down or die.
+/// Feeding resets the counter and allows one resource drop.
 /// </summary>
 public class AnimalAI : MonoBehaviour,
     IComparable<AnimalAI>
@@ -492,7 +493,7 @@ public class AnimalAI : MonoBehaviour,
     /// </summary>
     private void EveningHide()
     {
-        if (Castle.TimeOfDay == TimeOfDay.Night)
+        if (Castle.TimeOfDay == TimeOfDay.Day)
         {
             if (MovementBlocked == false)
             {
@@ -501,7 +502,7 @@ public class AnimalAI : MonoBehaviour,
             }
             NewFeedDay();
         }
-        else if (Castle.TimeOfDay == TimeOfDay.Day)
+        else if (Castle.TimeOfDay == TimeOfDay.Night)
         {
             if (MovementBlocked == false)
             {
@@ -538,12 +539,12 @@ public class AnimalAI : MonoBehaviour,
 
     private void NewFeedDay()
     {
-        // Increases once per night for every night without food.
+        // Increases once per morning for every day without food.
         _daysWithoutFeed += 1;
         IsFeededToday = false;
         ReleaseAnimal();
-        // Days 1 to 3: speed is divided by 1.5 each night and the slowdowns compound. For example,
-        // 6 becomes 4, then 2.67, then 1.78.
+        // Days 1 to 3: speed is divided by 1.5 each morning and the slowdowns compound. For
+        // example, 6 becomes 4, then 2.67, then 1.78.
         if (_daysWithoutFeed > _feededToday && _daysWithoutFeed < _daysWhenWalkingSlows)
         {
             _actualSpeed = _actualSpeed / _speedDenominator;
