@@ -528,8 +528,10 @@ public class AnimalAI : MonoBehaviour,
     public void FeedEnd()
     {
         ReleaseAnimal();
-        // Feeding always restores full walking and turning speed, whatever slowdown came before.
+        // Feeding always restores full walking and turning speed, whatever slowdown came before,
+        // and the next morning's slowdown starts again from full speed.
         NavmeshAgent.speed = _maxSpeed;
+        _actualSpeed = _maxSpeed;
         NavmeshAgent.angularSpeed = _maxAngularSpeed;
         // Resets the hunger day counter to 0.
         _daysWithoutFeed = _feededToday;
