@@ -235,7 +235,6 @@ public class EconomySummaryManager
                         c.Value.Recipes.RemoveAt(i--);
                         continue;
                     }
-                    recipes.Add(recipe);
                     if (allWorkshops.ContainsKey(recipe.Building.Id))
                     {
                         recipe.Workshop = allWorkshops[recipe.Building.Id];
@@ -243,10 +242,12 @@ public class EconomySummaryManager
                     else 
                     {
                         // Recipes whose building isn't part of any workshop chain are dropped from
-                        // the overview.
+                        // the overview before they are counted, so a later entry of the same recipe
+                        // from a workshop building is kept.
                         c.Value.Recipes.RemoveAt(i--);
                         continue;
                     }
+                    recipes.Add(recipe);
                 }
             }
             foreach (var s in warehouses)
