@@ -200,10 +200,14 @@ public class ItemDatabase : ScriptableObject
 
     public void ApplyModItemsData(ModData modData)
     {
-        // modData is dereferenced here, before the null check below, so a null modData throws at
-        // this call.
+        // Without mod data or its item list the database is left as it is; a mod with no items
+        // still gets its empty item list and its lootpacks set.
+        if (modData == null || modData.ItemPropertiesData == null)
+        {
+            return;
+        }
         SetBaseItems(modData.ItemPropertiesData, modData.Lootpacks);
-        if (modData == null || modData.ItemPropertiesData == null || modData.ItemPropertiesData.Count == 0)
+        if (modData.ItemPropertiesData.Count == 0)
         {
             return;
         }
