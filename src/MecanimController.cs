@@ -734,9 +734,9 @@ public class MecanimController : MonoBehaviour, IEquipmentUser
                 }
 
                 this.Animator.SetLayerWeight(4, this._currentLayersFourWeight);
-                // Once layer 4 comes within 0.1 of full weight, its target is set back to 0, so
-                // that layer fades in and then out again.
-                if (Math.Abs(this._currentLayersFourWeight - 1f) < 0.1f)
+                // Once layer 4 comes within 0.1 of its target weight, its target is set back to 0,
+                // so that layer fades in and then out again.
+                if (Math.Abs(this._currentLayersFourWeight - this._targetLayersFourWeight) < 0.1f)
                 {
                     this.SetTargetLayerWeight(4, 0f, 1f, false);
                 }
