@@ -586,6 +586,7 @@ public class RenderMap
         }
         _localParchmentSettings.RosePosition = position;
         _localParchmentSettings.RoseRotation = rotation;
+        _localParchmentSettings.RoseScale = scale;
     }
 
     public void SetRoseActive(bool active)
