@@ -236,12 +236,8 @@ public class ControlsManager : DontDestroyOnLoadStaticTagFinderObject
             for (int i = 0; i < _mouseClickTypes.Length; i++)
             {
                 SiegeMouse clickType = _mouseClickTypes[i];
-                // Only buttons active this frame get their subscribers cleared; other buttons keep
-                // theirs.
-                if (_mouseState[clickType])
-                {
-                    _mouseActions[clickType].UnregisterAll();
-                }
+                // Every button loses its subscribers, whether or not it is active this frame.
+                _mouseActions[clickType].UnregisterAll();
             }
         }
     }
