@@ -14,6 +14,7 @@ public class UiTodoWindowController : UiBaseObject
     /// Id -2 is a local task that is never in the manager's lists.
     /// </summary>
     TodoElement _backToCastleTask = new TodoElement { Id = -2, Message = "TooltipReturnToCastle" };
+    BooleanAction _backToCastleModeAction;
 
     void Start()
     {
@@ -27,13 +28,14 @@ public class UiTodoWindowController : UiBaseObject
         {
             StaticTagFinder.ScavengeManager.OnScavengeMorningHourPassed -= RefreshBackToCastleElement;
         }
+        StaticTagFinder.GameModeManager.UnRegisterGameModeChangedAction(GameMode.Castle, _backToCastleModeAction);
         UnubsribeFromDisabler();
     }
 
     public void SetToShowBackToCastleTask()
     {
         StaticTagFinder.ScavengeManager.OnScavengeMorningHourPassed += RefreshBackToCastleElement;
-        StaticTagFinder.GameModeManager.RegisterGameModeChangedAction(GameMode.Castle, true, RefreshBackToCastleElement);
+        _backToCastleModeAction = StaticTagFinder.GameModeManager.RegisterGameModeChangedAction(GameMode.Castle, true, RefreshBackToCastleElement);
         RefreshBackToCastleElement();
     }
 
