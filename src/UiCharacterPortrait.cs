@@ -33,6 +33,7 @@ public class UiCharacterPortrait : MonoBehaviour, ILoadBalancerTick
 	void OnDestroy()
 	{
 		UnitsManager.OnUnitSelected -= SetPortrait;
+		RemoveLoadBalancerTick();
 
 		// This uses Unity's destroyed-object check, because the manager may already be gone during
 		// scene teardown.
