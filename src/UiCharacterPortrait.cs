@@ -100,7 +100,7 @@ public class UiCharacterPortrait : MonoBehaviour, ILoadBalancerTick
 	void RequestGreyOutAvatarWithDelay(Character character)
 	{
 		// Repeated state changes of a dead character must not start extra delayed grey-out
-		// coroutines.
+		// coroutines while one is waiting; a later death can request it again once it has ended.
 		if (!_greyOutRequested)
 		{
 			StartCoroutine(GreyOut(character));
@@ -119,6 +119,7 @@ public class UiCharacterPortrait : MonoBehaviour, ILoadBalancerTick
 			UiManager.Instance.UiCharacterPanel.Avatar.sprite = _character.AvatarGrey;
 			WorkIcon.sprite = UiManager.Instance.UiCharacterPanel.Death;
 		}
+		_greyOutRequested = false;
 	}
 
 	public void WorkIconBreakWork()
